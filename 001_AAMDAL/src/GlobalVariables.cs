@@ -1,0 +1,27 @@
+using RalriTor.Helper;
+
+
+namespace AAM_DAL
+{
+    public enum AAM_DBType
+    {
+        NONE = -1,
+        SQLServer = 0,
+        SQLServerCompact = 1,
+        SQLite = 2,
+    }
+
+    // class is exposed and used by the database access layer of the system
+    public static class GlobalVariables
+    {
+        public static AAM_DBType g_db_type = AAM_DBType.NONE;
+        public static string g_connection_string = string.Empty;
+        public static LockUserType g_lock_user_type = LockUserType.AP;
+        public static LockComponentType g_lock_component_type = LockComponentType.AAM;
+        public static int g_lock_stale_minutes = 30;
+        public static int g_batch_update_size = 30;
+        public static bool g_sql_log = false;
+        public static RalriTor.UpdateProgressMessage g_updateProgressMessage = null;
+    }
+
+}

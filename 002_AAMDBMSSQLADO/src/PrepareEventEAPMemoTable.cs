@@ -1,0 +1,85 @@
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using AAM_DATA;
+using AAM_DATA.Models;
+using AAM_DATA.Globalization;
+using AAM_DB_MSSQL.Common;
+using RalriTor.Extensions;
+namespace AAM_DB_MSSQL.ADO
+{
+    /// <summary>
+    /// This is to prepare event EAP memo table in AAM MSSQL database.
+    /// </summary>
+    public class PrepareEventEAPMemoTable : PrepareSqlTables
+    {
+        /// <summary>
+        /// Instantiate with connectionString.
+		/// For further information please refer to the constructor of base class.
+        /// </summary>
+        public PrepareEventEAPMemoTable(string connectionString) : base(connectionString, "dbo", "VALNEVO_AAM_CONSOLE_EAP_MEMO") { }
+
+		/// <summary>
+        /// This is used to override name of the object for checking schema.
+        /// Usually this is the name of the model in AAM DB Project.
+        /// </summary>
+        public override string GetSchemaCheckObjectName()
+        {
+            return typeof(EventEAPMemoTable).Name;
+        }
+
+        /// <summary>
+        /// This is to return a paragraph of creation (include alter and create) scripts.
+		/// This paragraph should contains whole table and indexes.
+        /// </summary>
+        protected override string[] GetCreationScript()
+        {
+            List<string> script = new List<string>();
+
+            script.Add
+            (
+@"
+CREATE TABLE [dbo].[VALNEVO_AAM_CONSOLE_EAP_MEMO](
+    [UUID] [uniqueidentifier] PRIMARY KEY NOT NULL,
+	[MOTHER_UUID] [uniqueidentifier] NOT NULL,
+	[MACHINE] [nvarchar](256) NULL,
+	[SLA] [bit] NOT NULL,
+	[RULE_CATEGORY] [nvarchar](256) NULL,
+	[RULE] [nvarchar](256) NULL,
+	[KEYWORDS] [nvarchar](max) NULL,
+	[APP_NAME] [nvarchar](256) NULL,
+	[SHORT_DESCRIPTION] [nvarchar](max) NULL,
+	[LONG_DESCRIPTION] [nvarchar](max) NULL,
+	[SEVERITY] [int] NULL,
+	[CONSOLE_COMMENT] [nvarchar](256) NULL,
+	[VENDOR] [nvarchar](256) NULL
+)
+"
+            );
+
+            script.Add
+            (
+@"
+ALTER TABLE [dbo].[VALNEVO_AAM_CONSOLE_EAP_MEMO] WITH CHECK ADD CONSTRAINT [FK_AAM_EVENTEAPMEMO_EVENTINSTANCE_MOTHER_UUID] FOREIGN KEY([MOTHER_UUID])
+REFERENCES [dbo].[VALNEVO_AAM_CONSOLE_INSTANCE] ([UUID])
+ON DELETE CASCADE
+"
+            );
+
+            script.Add
+            (
+@"
+ALTER TABLE [dbo].[VALNEVO_AAM_CONSOLE_EAP_MEMO] CHECK CONSTRAINT [FK_AAM_EVENTEAPMEMO_EVENTINSTANCE_MOTHER_UUID]
+"
+            );
+
+            script.Add
+            (
+@"
+CREATE INDEX [MOTHER_UUID] ON [dbo].[VALNEVO_AAM_CONSOLE_EAP_MEMO] ([MOTHER_UUID] ASC)
+"
+            );
+
+            return script.ToArray();
+        }
+	}
+}

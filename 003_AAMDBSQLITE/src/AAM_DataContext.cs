@@ -1,0 +1,20 @@
+using System.Data.Entity;
+using System.Data.SqlClient;
+using System.Data.Entity.Infrastructure;
+
+using RalriTor;
+
+namespace AAM_DB_SQLITE
+{
+    [DbConfigurationType("RalriTor.SqliteDbConfiguration, RalriTor")]
+    
+    public partial class AAM_DataContext : AAM_DATA.AAM_DataContext
+    {
+        public AAM_DataContext(string connectionString, bool bLog) : base(connectionString, bLog)
+        {
+            Database.SetInitializer<AAM_DataContext>(null);
+        }
+
+    }
+
+}

@@ -1,0 +1,60 @@
+using AAM_DATA.Models;
+using System.Data.SqlClient;
+
+using RalriTor;
+using AAM_DB_SQLITE.Common;
+
+namespace AAM_DB_SQLITE.ADO
+{
+    public class PrepareEventFiredTable : PrepareSqlTables
+    {
+    	public PrepareEventFiredTable(string connectionString)
+    		: base(connectionString, null, "VALNEVO_AAM_EVENT_FIRED")
+    	{
+    	}
+    	
+    	public override string GetSchemaCheckObjectName()
+    	{
+    		return typeof(EventFiredTable).Name;
+    	}
+    	
+   	    protected override string[] GetCreationScript()
+    	{
+    		return new string[]{@"
+CREATE TABLE [VALNEVO_AAM_EVENT_FIRED](
+    [UUID] [uniqueidentifier] PRIMARY KEY NOT NULL,
+	[CREATE_TIME_UTC] [datetime] NOT NULL,
+	[CREATE_USER] [nvarchar](256) NULL,
+	[CREATE_MACHINE] [nvarchar](256) NULL,
+	[CREATE_DOMAIN] [nvarchar](256) NULL,
+	[MODIFY_TIME_UTC] [datetime] NOT NULL,
+	[MODIFY_USER] [nvarchar](256) NULL,
+	[MODIFY_MACHINE] [nvarchar](256) NULL,
+	[MODIFY_DOMAIN] [nvarchar](256) NULL,
+	[MD5_CHECKSUM] [nvarchar](32) NOT NULL,
+	[ROWVERSION] [timestamp] NULL,
+	[EVENT_UUID] [uniqueidentifier] NOT NULL,
+	[INSTANCE_UUID] [uniqueidentifier] NOT NULL,
+	[RELATOR] [nvarchar](256) NULL,
+	[RULE_CATEGORY] [nvarchar](256) NULL,
+	[CATEGORY] [nvarchar](256) NULL,
+	[SUBCATEGORY] [nvarchar](256) NULL,
+	[RULE] [nvarchar](256) NULL,
+	[MACHINE] [nvarchar](256) NULL,
+	[KEYWORDS] [ntext] NULL,
+	[SLA] [bit] NOT NULL,
+	[ALERT_TIME_UTC] [datetime] NOT NULL,
+	[RECORD_TIME_UTC] [datetime] NOT NULL,
+	[ALERT_FIRE_TIME_UTC] [datetime] NULL,
+	[ALERT_OK_COUNT] [int] NULL,
+	[ALERT_FAILED_COUNT] [int] NULL,
+	[VENDOR] [nvarchar](256) NULL
+)
+",@"
+CREATE UNIQUE INDEX [IX_INSTANCE_UUID_7FE9D177-94F0-4E8E-B666-98AC89BFD3AA] ON [VALNEVO_AAM_EVENT_FIRED] ([INSTANCE_UUID] ASC)
+",@"
+CREATE INDEX [IX_RULE_00183C01-F5E2-4F23-B020-AFD1F36BAC56] ON [VALNEVO_AAM_EVENT_FIRED] ([RULE] ASC, [MACHINE] ASC)
+"};
+    	}
+    }
+}

@@ -1,0 +1,71 @@
+namespace AOF_DB_MSSQL.ADO
+{
+    using System.Collections.Generic;
+
+    using AOF_DATA.Models;
+
+    using AOF_DB_MSSQL.Common;
+
+    /// <summary>
+    /// The prepare perf data daughter raw table.
+    /// </summary>
+    public class PreparePerfDataDaughterRawTable : PrepareSqlTables
+    {
+        /// <summary>
+        /// Initialize a new instance of the <see cref="PreparePerfDataDaughterRawTable"/> class.
+        /// </summary>
+        /// <param name="connectionString">
+        /// The connection string.
+        /// </param>
+        public PreparePerfDataDaughterRawTable(string connectionString)
+            : base(connectionString, "dbo", "ARGENT_FORECASTER_PRD_DAUGHTER_RAW")
+        {
+        }
+
+        /// <summary>
+        /// Get check schema object name.
+        /// </summary>
+        /// <returns>
+        /// The schema object name.
+        /// </returns>
+        public override string GetSchemaCheckObjectName()
+        {
+            return typeof(PerfDataDaughterRawTable).Name;
+        }
+
+        /// <summary>
+        /// Get creation script.
+        /// </summary>
+        /// <returns>
+        /// The creation script split by table.
+        /// </returns>
+        protected override string[] GetCreationScript()
+        {
+            return new List<string>
+            {
+                @"
+CREATE TABLE [dbo].[ARGENT_FORECASTER_PRD_DAUGHTER_RAW](
+    [ID] [bigint] IDENTITY(1, 1) PRIMARY KEY NOT NULL,
+	[MOTHER_UUID] [uniqueidentifier] NOT NULL,
+	[METRIC] [float] NOT NULL,
+	[SNAP_TIME_UTC] [datetime2](7) NOT NULL
+)
+",
+                @"
+ALTER TABLE [dbo].[ARGENT_FORECASTER_PRD_DAUGHTER_RAW] WITH CHECK ADD CONSTRAINT [FK_AOF_PERFDATADAUGHTERRAW_PERFDATAMOTHER_MOTHER_UUID] FOREIGN KEY([MOTHER_UUID])
+REFERENCES [dbo].[ARGENT_FORECASTER_PRD_MOTHER] ([UUID])
+ON DELETE CASCADE
+",
+                @"
+ALTER TABLE [dbo].[ARGENT_FORECASTER_PRD_DAUGHTER_RAW] CHECK CONSTRAINT [FK_AOF_PERFDATADAUGHTERRAW_PERFDATAMOTHER_MOTHER_UUID]
+",
+                @"
+CREATE INDEX [MOTHER_UUID] ON [dbo].[ARGENT_FORECASTER_PRD_DAUGHTER_RAW] ([MOTHER_UUID] ASC)
+",
+                @"
+CREATE INDEX [IX_SNAP_TIME] ON [dbo].[ARGENT_FORECASTER_PRD_DAUGHTER_RAW] ([SNAP_TIME_UTC] ASC)
+"
+            }.ToArray();
+        }
+    }
+}

@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using AOF_DATA.Models;
+using AOF_DB_MSSQL.Common;
+
+namespace AOF_DB_MSSQL.ADO
+{
+    public class PreparePerfViewLayoutTable : PrepareSqlTables
+    {
+        public PreparePerfViewLayoutTable(string connectionString)
+            : base(connectionString, "dbo", "PELVATRA_FORECASTER_PERFVIEW_LAYOUT")
+        {
+        }
+
+        public override string GetSchemaCheckObjectName()
+        {
+            return typeof(PerfViewLayoutTable).Name;
+        }
+
+        protected override string[] GetCreationScript()
+        {
+            var scripts = new List<string>();
+            scripts.Add(
+@"
+CREATE TABLE [dbo].[PELVATRA_FORECASTER_PERFVIEW_LAYOUT](
+    [UUID] [uniqueidentifier] PRIMARY KEY NOT NULL,
+	[CREATE_TIME_UTC] [datetime2](7) NOT NULL,
+	[CREATE_USER] [nvarchar](256) NULL,
+	[CREATE_MACHINE] [nvarchar](256) NULL,
+	[CREATE_DOMAIN] [nvarchar](256) NULL,
+	[MODIFY_TIME_UTC] [datetime2](7) NOT NULL,
+	[MODIFY_USER] [nvarchar](256) NULL,
+	[MODIFY_MACHINE] [nvarchar](256) NULL,
+	[MODIFY_DOMAIN] [nvarchar](256) NULL,
+	[MD5_CHECKSUM] [nvarchar](32) NOT NULL,
+	[ROWVERSION] [timestamp] NOT NULL,
+	[KEY_NAME] [nvarchar](256) NOT NULL,
+	[KEY_VALUE] [nvarchar](max) NULL
+)
+");
+            scripts.Add(
+@"
+CREATE UNIQUE INDEX [IX_NAME] ON [dbo].[PELVATRA_FORECASTER_PERFVIEW_LAYOUT] ([KEY_NAME] ASC)
+"
+);
+            return scripts.ToArray();
+        }
+    }
+}

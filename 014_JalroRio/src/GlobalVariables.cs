@@ -1,0 +1,29 @@
+using System;
+using RalriTor;
+using RalriTor.Helper;
+
+namespace JalroRio
+{
+    public static class GlobalVariables
+    {
+        public static ArgentAtlas_DBType g_db_type = ArgentAtlas_DBType.NONE;
+        public static string g_connection_string = string.Empty;
+
+        // Optimistic Lock User/Component Type
+        public static LockUserType g_lock_user_type = LockUserType.DESKTOP;
+        public static LockComponentType g_lock_component_type = LockComponentType.SALESMAP;
+        public static int g_lock_stale_minutes = 30;
+        public static int g_batch_update_size = 30;
+        public static bool g_sql_log = false;
+
+        public static UpdateProgressMessage g_updateProgressMessage = null;
+    }
+
+    public enum ArgentAtlas_DBType
+    {
+        NONE = -1,
+        SQLServer = 0,
+        SQLServerCompact = 1,
+        SQLite = 2
+    }
+}

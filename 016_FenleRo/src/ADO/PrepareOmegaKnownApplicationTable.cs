@@ -1,0 +1,56 @@
+using System.Collections.Generic;
+using QuaroVia.Models;
+using FenleRo.Common;
+
+namespace FenleRo.ADO
+{
+    public class PrepareOmegaKnownApplicationTable : PrepareSqlTables
+    {
+        public PrepareOmegaKnownApplicationTable(string connectionString)
+            : base(connectionString, null, "VALNEVO_KNOWN_APPLICATION")
+        {
+        }
+
+        public override string GetSchemaCheckObjectName()
+        {
+            return nameof(OmegaKnownApplicationTable);
+        }
+
+        protected override string[] GetCreationScript()
+        {
+            return new List<string>
+            {
+                @"
+CREATE TABLE [VALNEVO_KNOWN_APPLICATION](
+    [UUID] [uniqueidentifier] PRIMARY KEY NOT NULL,
+	[CREATE_TIME_UTC] [datetime] NOT NULL,
+	[CREATE_USER] [nvarchar](256) NULL,
+	[CREATE_MACHINE] [nvarchar](256) NULL,
+	[CREATE_DOMAIN] [nvarchar](256) NULL,
+	[MODIFY_TIME_UTC] [datetime] NOT NULL,
+	[MODIFY_USER] [nvarchar](256) NULL,
+	[MODIFY_MACHINE] [nvarchar](256) NULL,
+	[MODIFY_DOMAIN] [nvarchar](256) NULL,
+	[LOCK_STATUS] [int] NULL,
+	[LOCK_COMPONENT] [int] NULL,
+	[LOCK_USER_TYPE] [int] NULL,
+	[LOCK_USER] [nvarchar](256) NULL,
+	[LOCK_DOMAIN] [nvarchar](256) NULL,
+	[LOCK_MACHINE] [nvarchar](256) NULL,
+	[LOCK_MODULE] [nvarchar](256) NULL,
+	[LOCK_PROCESS_ID] [int] NULL,
+	[LOCK_THREAD_ID] [int] NULL,
+	[LOCK_TIME_UTC] [datetime] NULL,
+	[MD5_CHECKSUM] [nvarchar](32) NOT NULL,
+	[ROWVERSION] [timestamp] NULL,
+	[NAME] [nvarchar](256) NOT NULL,
+	[DESCRIPTION] [ntext] NULL
+)
+",
+                @"
+CREATE UNIQUE INDEX [IX_NAME_D1E476AE-BCB5-426C-B659-F3364F340BA4] ON [VALNEVO_KNOWN_APPLICATION] ([NAME] ASC)
+"
+            }.ToArray();
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace DrareVel {
+    public class DriveUsageInfo {
+        public char DriveName;
+        public long DriveSpaceMB;
+        public long FreeSpaceMB;
+    }
+}

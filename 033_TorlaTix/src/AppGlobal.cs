@@ -1,0 +1,27 @@
+using APUCommon;
+using QuaroVia;
+using ValroVan;
+using PelreVel;
+using DrareVel;
+using RalriTor;
+using RalriTor.Properties;
+using GarroLia;
+using DalbeLio;
+using PelvatraGSO_DATA;
+using DaldeMex;
+using TorsaTor;
+using TellaVo;
+using DrasaRex;
+using PelvatraOmegaRTInfo;
+using PelvatraPrerequisiteXml;
+using NorveNex;
+using VelsaVan;
+using TalbeVo;
+using System.Management.Automation.Runspaces;
+
+namespace TorlaTix
+{
+    public class AppGlobal
+    {
+    }
+}

@@ -1,0 +1,4 @@
+namespace ElsaLia
+{
+    public delegate string delegateAssemblyPrefix2Vendor(string assemblyPrefix);
+}

@@ -1,0 +1,19 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+using RalriTor;
+using RalriTor.Helper;
+
+namespace WeltaRo.Models
+{
+    public class OmegaSDKRuleOutlookMAPIConnectivityTable : OmegaSDKRuleTable
+    {
+        protected override String calculateCheckSumHelper(List<String> childCheckSums)
+        {
+            return Utilities.calculateCheckSum<OmegaSDKRuleOutlookMAPIConnectivityTable>(this, childCheckSums);
+        }
+
+    }
+
+}

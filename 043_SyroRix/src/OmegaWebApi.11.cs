@@ -1,0 +1,8 @@
+using DrareVel;
+
+namespace SyroRix
+{
+    public partial class OmegaWebApi : MyMarshalByRefObject, TellaVo.OmegaWebApiInterface
+    {
+    }
+}

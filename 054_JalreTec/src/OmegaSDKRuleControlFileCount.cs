@@ -1,0 +1,38 @@
+using System;
+using System.Runtime.Serialization;
+using Newtonsoft.Json;
+using TellaVo;
+
+
+namespace JalreTec
+{
+	/// <summary>
+	/// Class: OmegaSDKRuleControlFileCount
+	/// </summary>
+	/// <category>Omega SDK Class</category>
+	/// <keywords>Omega SDK Class</keywords>
+	/// <description>The Omega SDK Class</description>
+	/// <alias>OmegaSDKRuleControlFileCount</alias>
+	[Serializable]
+	[DataContract]
+    public class OmegaSDKRuleControlFileCount : TellaVo.OmegaRuleBase
+    {
+		#region public OmegaSDKRuleControlFileCount Members
+
+			#region BreakRuleWhenOracleNotAvailable
+			
+                [DataMember]
+                public Boolean BreakRuleWhenOracleNotAvailable { get; set; }
+
+			#endregion
+			
+			#region BreakRuleWhenAnyErrorOccured
+			
+                [DataMember]
+                public Boolean BreakRuleWhenAnyErrorOccured { get; set; }
+
+			#endregion
+			
+		#endregion
+	}
+}

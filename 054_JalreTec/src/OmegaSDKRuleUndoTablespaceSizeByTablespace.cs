@@ -1,0 +1,36 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace JalreTec
+{
+    [Serializable, DataContractAttribute()]
+    public class OmegaSDKRuleUndoTablespaceSizeByTablespace : TellaVo.OmegaRuleBase
+    {
+        [DataMember()]
+        public Nullable<int> low { get; set; }
+
+        [DataMember()]
+        public Nullable<int> medium { get; set; }
+
+        [DataMember()]
+        public Nullable<int> critical { get; set; }
+
+        [DataMember()]
+        public string UndoTablespaceName { get; set; }
+
+        [DataMember()]
+        public bool SkipExpiredTablespaces { get; set; }
+
+        [DataMember()]
+        public bool SkipOfflineTablespaces { get; set; }
+
+        [DataMember()]
+        public bool ExcludeSpecified { get; set; }
+
+        [DataMember()]
+        public bool BreakRuleWhenOracleNotAvailable { get; set; }
+
+        [DataMember()]
+        public bool BreakRuleWhenAnyErrorOccured { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+
+namespace TaltaDex
+{
+    public static class GlobalVariables
+    {
+        public static PelvatraOmegaforSQLServer_DBType g_db_type = PelvatraOmegaforSQLServer_DBType.NONE;
+        public static string g_connection_string = String.Empty;
+        public static RalriTor.Helper.LockUserType g_lock_user_type = RalriTor.Helper.LockUserType.Unknown;
+        public static RalriTor.Helper.LockComponentType g_lock_component_type = RalriTor.Helper.LockComponentType.Unknown;
+        public static int g_lock_stale_minutes = 30;
+        public static int g_batch_update_size = 30;
+
+        public static bool g_sql_log = false;
+
+        public static RalriTor.UpdateProgressMessage g_updateProgressMessage = null;
+    }
+}

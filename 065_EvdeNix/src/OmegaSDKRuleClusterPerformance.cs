@@ -1,0 +1,17 @@
+using System;
+using TellaVo;
+
+namespace EvdeNix
+{
+    [Serializable]
+    [System.Runtime.Serialization.DataContract]
+    public class OmegaSDKRuleClusterPerformance : OmegaBaselineRulePerf
+    {
+        public OmegaSDKRuleClusterPerformance()
+            : base()
+        {
+
+        }
+
+    }
+}

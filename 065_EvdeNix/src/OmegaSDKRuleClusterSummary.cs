@@ -1,0 +1,11 @@
+using System;
+
+namespace EvdeNix
+{
+    [Serializable]
+    [System.Runtime.Serialization.DataContract]
+    public class OmegaSDKRuleClusterSummary : OmegaSDKRuleVMwareSummary
+    {
+
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using TellaVo;
+
+namespace EvdeNix
+{
+    [Serializable]
+    [System.Runtime.Serialization.DataContract]
+    public class OmegaSDKRuleHostPerformance : OmegaBaselineRulePerf
+    {
+        public OmegaSDKRuleHostPerformance()
+            : base()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace EvdeNix
+{
+    [Serializable]
+    [System.Runtime.Serialization.DataContract]
+    public class OmegaSDKRuleHostSummary : OmegaSDKRuleVMwareSummary
+    { 
+    }
+}

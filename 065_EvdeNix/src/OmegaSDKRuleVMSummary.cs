@@ -1,0 +1,12 @@
+using System;
+
+using TellaVo;
+
+namespace EvdeNix
+{
+    [Serializable]
+    [System.Runtime.Serialization.DataContract]
+    public class OmegaSDKRuleVMSummary : OmegaSDKRuleVMwareSummary
+    {
+    }
+}

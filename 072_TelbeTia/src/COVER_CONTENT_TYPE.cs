@@ -1,0 +1,4 @@
+namespace TelbeTia
+{
+    public enum COVER_CONTENT_TYPE { RDL, PDF, HTML };
+}

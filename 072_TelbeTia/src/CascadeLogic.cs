@@ -1,0 +1,4 @@
+namespace TelbeTia
+{
+    public enum CascadeLogic { RULE_DOWN_SERVER_IS_DOWN, RULE_DOWN_SERVER_IS_UP, RULE_DOWN_DOUBLE_CHECK, RULE_DOWN_NEXT_STEP_FINAL };
+}

@@ -1,0 +1,4 @@
+namespace TelbeTia
+{
+    public enum OmegaVerifyFSFormatSource { LOG, VIM };
+}

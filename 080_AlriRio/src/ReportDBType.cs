@@ -1,0 +1,10 @@
+namespace AlriRio
+{
+	public enum ReportDBType
+	{
+		SPECIFIED = 0,
+		OMEGA,
+		AAM,
+		AOF
+	}
+}

@@ -1,0 +1,10 @@
+namespace AlriRio
+{
+	public enum ReportExportFormat
+	{
+		PDF = 0,
+		WORD,
+		EXCEL,
+		IMAGE
+	}
+}

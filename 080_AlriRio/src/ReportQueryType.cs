@@ -1,0 +1,8 @@
+namespace AlriRio
+{
+	public enum ReportQueryType
+	{
+		TEXT = 0,
+		STORED_PROCEDURE
+	}
+}

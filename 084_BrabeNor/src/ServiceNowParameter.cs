@@ -1,0 +1,8 @@
+namespace BrabeNor
+{ 
+   public class ServiceNowParameter
+            {
+                public string name { get; set; }
+                public string value { get; set; }
+            }
+}

@@ -1,0 +1,14 @@
+/*
+ * Names the virtual or cloud platform hosting a machine, or NONE.
+ */
+namespace ValroVan
+{
+    public enum HostingEnvironment
+    {
+        NONE,
+        VMWARE,
+        XENSERVER,
+        HYPERV,
+        AZURE
+    }
+}

@@ -1,0 +1,14 @@
+/*
+ * Windows cluster object kinds, parallel to the five cluster subtype strings in Constants.
+ */
+namespace ValroVan
+{
+    public  enum WindowsClusterObjectType
+    {
+        ClusterNode, 
+        ClusterGroup ,
+	     ClusterNetwork ,
+	     ClusterNetworkInterface  ,
+         ClusterResource
+    }
+}

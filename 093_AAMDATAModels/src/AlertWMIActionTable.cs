@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+
+namespace AAM_DATA.Models
+{
+    public class AlertWMIActionTable : AlertTable
+    {
+        public string Script { get; set; }
+        public int Timeout { get; set; }
+
+        protected override string calculateCheckSumHelper(List<string> childCheckSums)
+        {
+            return RalriTor.Helper.Utilities.calculateCheckSum(this, childCheckSums);
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+using System.Data.SqlClient;
+using RenvaRix;
+using RalriTor.Helper;
+
+namespace ObleNia
+{
+    public static class GlobalVariables
+    {
+        public static PelvatraOmegaforActiveDirectory_DBType g_db_type = PelvatraOmegaforActiveDirectory_DBType.NONE;
+        public static string g_connection_string = String.Empty;
+        public static LockUserType g_lock_user_type = LockUserType.SystemUser;
+        public static LockComponentType g_lock_component_type = LockComponentType.Wrapper;
+        public static int g_lock_stale_minutes = 30;
+        public static int g_batch_update_size = 30;
+        public static bool g_sql_log = false;
+        public static RalriTor.UpdateProgressMessage g_updateProgressMessage = null;
+
+    }
+}

@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using System.Data.Entity.ModelConfiguration.Conventions;
+
+using RalriTor;
+using RalriTor.Helper;
+
+namespace SynoRa.Models
+{
+    public class OmegaSDKRuleGenericVPNTable : OmegaSDKRuleTable
+    {
+        public string context_names { get; set; }
+        public string vendor { get; set; }
+
+        public int? session_total { get; set; }
+        public string check_location { get; set; }
+        public bool check_multiple { get; set; }
+        
+        public bool alert_create_tunnel { get; set; }
+        public bool alert_terminate_tunnel { get; set; }
+        
+        public int? in_mbps_limit { get; set; }
+        public int? out_mbps_limit { get; set; }
+        public int? inout_mbps_limit { get; set; }
+
+        public bool save_prd_only { get; set; }
+        public bool fina { get; set; }
+
+        protected override string calculateCheckSumHelper(List<string> childCheckSums)
+        {
+            return Utilities.calculateCheckSum(this, childCheckSums);
+        }
+    }
+}

@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using QuaroVia.Models;
+using CalleDex.Common;
+
+namespace CalleDex.ADO
+{
+    /// <summary> This class prepares an SQL database for later read/write access.
+    /// In particular, this class checks or creates the table of entity_licensed_product 
+    /// + part within ArgentAtlas database.
+    /// </summary>
+    public class PrepareEntityLicensedProductTable : PrepareSqlTables
+    {
+        #region Constructor
+
+        /// <summary> Initializes a new instance of the <see cref="PrepareEntityLicensedProductTable"/> class.
+        /// </summary>
+        /// <param name="connectionString">The connection string that will be used to
+        /// access the remote database.</param>
+        public PrepareEntityLicensedProductTable(string connectionString) :
+            base(connectionString, "dbo", "VALNEVO_CMDBX_ENTITY_LICENSED_PRODUCT")
+        {
+        }
+
+        #endregion
+
+        #region Prepare Table
+
+        /// <summary> Returns the database object name used to check if the database has been created
+        /// or not.
+        /// </summary>
+        /// <returns></returns>
+        public override string GetSchemaCheckObjectName()
+        {
+            return typeof (EntityLicensedProductTable).Name;
+        }
+
+        /// <summary> Returns the creation script used to create the SQL table.
+        /// </summary>
+        /// <returns></returns>
+        protected override string[] GetCreationScript()
+        {
+            return new List<string>
+            {
+                 @"
+CREATE TABLE [dbo].[VALNEVO_CMDBX_ENTITY_LICENSED_PRODUCT](
+    [UUID] [uniqueidentifier] PRIMARY KEY NOT NULL,
+	[MOTHER_UUID] [uniqueidentifier] NOT NULL,
+	[VENDOR] [nvarchar](256) NULL
+)
+",
+                    @"
+ALTER TABLE [dbo].[VALNEVO_CMDBX_ENTITY_LICENSED_PRODUCT] WITH CHECK ADD CONSTRAINT [FK_ARGENTATLAS_ENTITYLICENSEDPRODUCT_ENTITY_MOTHER_UUID] FOREIGN KEY([MOTHER_UUID])
+REFERENCES [dbo].[VALNEVO_CMDBX_ENTITY] ([UUID])
+ON DELETE CASCADE
+",
+                    @"
+ALTER TABLE [dbo].[VALNEVO_CMDBX_ENTITY_LICENSED_PRODUCT] CHECK CONSTRAINT [FK_ARGENTATLAS_ENTITYLICENSEDPRODUCT_ENTITY_MOTHER_UUID]
+",
+ @"
+CREATE INDEX [MOTHER_UUID] ON [dbo].[VALNEVO_CMDBX_ENTITY_LICENSED_PRODUCT] ([MOTHER_UUID] ASC)
+"
+            }.ToArray();
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+using TellaVo;
+using System.Runtime.Serialization;
+
+namespace WelriNia
+{
+    [Serializable]
+    [DataContract]
+    public class OmegaSDKRuleMessageCenter : OmegaRuleBase
+    {
+        [DataMember]
+        public int ignore_older_than { get; set; }
+        [DataMember]
+        public string classification { get; set; }
+        [DataMember]
+        public bool service_include { get; set; }
+        [DataMember]
+        public string service { get; set; }
+        [DataMember]
+        public bool service_use_regexp { get; set; }
+        [DataMember]
+        public bool fina { get; set; }
+
+        public OmegaSDKRuleMessageCenter() { }
+    }
+}

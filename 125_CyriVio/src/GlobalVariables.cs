@@ -1,0 +1,27 @@
+using System;
+
+namespace CyriVio
+{
+    public static class GlobalVariables
+    {
+        public static RenvaVel_DBType g_db_type = RenvaVel_DBType.NONE;
+        public static string g_connection_string = String.Empty;
+
+        // Components Lock Parameters
+        public static RalriTor.Helper.LockUserType g_lock_user_type = RalriTor.Helper.LockUserType.Machine;
+        public static RalriTor.Helper.LockComponentType g_lock_component_type = RalriTor.Helper.LockComponentType.Hardware;
+        public static int g_lock_stale_minutes = 30;
+        public static int g_batch_update_size = 30;
+        public static bool g_sql_log = false;
+        public static RalriTor.UpdateProgressMessage g_updateProgressMessage = null;
+        
+    }
+
+    public enum RenvaVel_DBType
+    {
+        NONE = -1,
+        SQLServer = 0,
+        SQLServerCompact = 1,
+        SQLite = 2,
+    }
+}

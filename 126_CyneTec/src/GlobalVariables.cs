@@ -1,0 +1,17 @@
+using RalriTor.Helper;
+
+
+namespace CyneTec
+{
+    public static class GlobalVariables
+    {
+        public static MitaBexType g_db_type = MitaBexType.NONE;
+        public static string g_connection_string = string.Empty;
+        public static LockUserType g_lock_user_type = LockUserType.server;
+        public static LockComponentType g_lock_component_type = LockComponentType.server;
+        public static int g_lock_stale_minutes = 30;
+        public static int g_batch_update_size = 30;
+        public static bool g_sql_log = false;
+        public static RalriTor.UpdateProgressMessage g_updateProgressMessage = null;
+    }
+}

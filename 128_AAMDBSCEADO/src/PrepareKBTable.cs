@@ -1,0 +1,71 @@
+using AAM_DATA;
+using AAM_DATA.Models;
+using RalriTor;
+using System.Collections.Generic;
+using AAM_DB_SCE.Common;
+using System.Linq;
+
+namespace AAM_DB_SCE.ADO
+{
+    /// <summary>
+    /// Prepare SQL Table
+    /// </summary>
+    public class PrepareKBTable : PrepareSqlTables
+    {
+        public PrepareKBTable(string connectionString)
+            : base(connectionString, null, "VALNEVO_AAM_KB")
+        {
+        }
+ 
+        #region Override methods
+        /// <summary>
+        /// Get schema check object name that the object is new added after Schema version takeover.
+        /// </summary>
+        /// <returns></returns>
+        public override string GetSchemaCheckObjectName()
+        {
+            return typeof(AAM_DATA.Models.KBTable).Name;
+        }
+
+        // Get creation SQL script
+        protected override string[] GetCreationScript()
+        {
+            return new List<string>() {
+@"
+CREATE TABLE [VALNEVO_AAM_KB](
+    [UUID] [uniqueidentifier] PRIMARY KEY NOT NULL,
+	[CREATE_TIME_UTC] [datetime] NOT NULL,
+	[CREATE_USER] [nvarchar](256) NULL,
+	[CREATE_MACHINE] [nvarchar](256) NULL,
+	[CREATE_DOMAIN] [nvarchar](256) NULL,
+	[MODIFY_TIME_UTC] [datetime] NOT NULL,
+	[MODIFY_USER] [nvarchar](256) NULL,
+	[MODIFY_MACHINE] [nvarchar](256) NULL,
+	[MODIFY_DOMAIN] [nvarchar](256) NULL,
+	[LOCK_STATUS] [int] NULL,
+	[LOCK_COMPONENT] [int] NULL,
+	[LOCK_USER_TYPE] [int] NULL,
+	[LOCK_USER] [nvarchar](256) NULL,
+	[LOCK_DOMAIN] [nvarchar](256) NULL,
+	[LOCK_MACHINE] [nvarchar](256) NULL,
+	[LOCK_MODULE] [nvarchar](256) NULL,
+	[LOCK_PROCESS_ID] [int] NULL,
+	[LOCK_THREAD_ID] [int] NULL,
+	[LOCK_TIME_UTC] [datetime] NULL,
+	[MD5_CHECKSUM] [nvarchar](32) NOT NULL,
+	[ROWVERSION] [timestamp] NOT NULL,
+	[APPLICATION] [nvarchar](256) NOT NULL,
+	[MACHINE] [nvarchar](256) NOT NULL,
+	[MACHINE_TYPE] [nvarchar](256) NOT NULL,
+	[RULE] [nvarchar](256) NOT NULL,
+	[VENDOR] [nvarchar](256) NOT NULL,
+	[CONTENT] [ntext] NOT NULL,
+	[AUTHOR] [nvarchar](256) NOT NULL
+)
+"
+                
+            }.ToArray();
+        }
+#endregion
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace JalteDor
+{
+	[Serializable]
+	[DataContract]
+	public class OmegaCMDBXEntityPropGeneric
+	{
+		[DataMember]
+		public Guid ObjectTypeUUID { get; set; }
+
+		[DataMember]
+		public string internal_name { get; set; }
+
+		[DataMember]
+		public string Logon { get; set; }
+
+		[DataMember]
+		public string Password { get; set; }
+	}
+}

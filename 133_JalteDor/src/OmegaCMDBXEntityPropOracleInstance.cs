@@ -1,0 +1,22 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace JalteDor
+{
+	[Serializable]
+	[DataContract]
+	public class OmegaCMDBXEntityPropOracleInstance
+	{
+		[DataMember]
+		public int? port { get; set; }
+
+		[DataMember]
+		public string service_name { get; set; }
+
+		[DataMember]
+		public string logon { get; set; }
+
+		[DataMember]
+		public string password { get; set; }
+	}
+}

@@ -1,0 +1,8 @@
+namespace RalriTor.Helper
+{
+    public enum LockComponentType
+    {
+        LOCK_COMPONENT_GUI,
+        LOCK_COMPONENT_SERVICE
+    }
+}

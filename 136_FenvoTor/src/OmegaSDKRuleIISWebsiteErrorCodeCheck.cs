@@ -1,0 +1,16 @@
+using BrireVia;
+using TellaVo;
+using System;
+using System.Runtime.Serialization;
+
+namespace FenvoTor
+{
+    [Serializable, DataContract]
+    public class OmegaSDKRuleIISWebsiteErrorCodeCheck : OmegaRuleBase
+    {
+        [DataMember] public bool BreakRuleWhenAnyErroroccurred { get; set; }
+        [DataMember] public string WebsiteName { get; set; }
+        [DataMember] public bool ExcludeWebsite { get; set; }
+        [DataMember] public int ErrorCode { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using BrireVia;
+using TellaVo;
+using System;
+using System.Runtime.Serialization;
+
+namespace FenvoTor
+{
+    [Serializable, DataContract]
+    public class OmegaSDKRuleIISWebsiteResponseTime : OmegaRuleBase
+    {
+        [DataMember] public bool BreakRuleWhenAnyErroroccurred { get; set; }
+        [DataMember] public string WebsiteName { get; set; }
+        [DataMember] public bool ExcludeWebsite { get; set; }
+        [DataMember] public int? low { get; set; }
+        [DataMember] public int? medium { get; set; }
+        [DataMember] public int? critical { get; set; }
+   }
+}

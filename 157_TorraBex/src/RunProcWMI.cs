@@ -1,0 +1,106 @@
+using System;
+using System.Management;
+using System.Reflection;
+using System.Threading;
+
+using DrareVel;
+
+using log4net;
+
+namespace TorraBex
+{
+    // when some test ARE to be run, we use this class to start and monitor the process
+    // uses a synchronus WaitHandle
+    class RunProcWMI
+    {
+        public string program;
+        public UInt32 ProcessId;
+        public int exitcode;
+        public int timeout = 60; // maximum allowed time to wait until the process exits
+        ManualResetEvent mre = new ManualResetEvent(false);
+
+        // my logger
+        private static readonly ILog log = LogManager.GetLogger(MethodInfo.GetCurrentMethod().DeclaringType);
+
+        public bool StartCLIWMI()
+        {
+            try
+            {
+                ObjectGetOptions opt = new ObjectGetOptions();
+                ManagementPath path = new ManagementPath("Win32_Process");
+                using (ManagementClass cmd = new ManagementClass(GlobalVariables.g_scope, path, opt))
+                {
+                    using (ManagementBaseObject inParams = cmd.GetMethodParameters("Create"))
+                    {
+                        inParams["CommandLine"] = program;
+
+                        using (ManagementBaseObject outParams = cmd.InvokeMethod("Create", inParams, null))
+                        {
+                            if ((UInt32)outParams["returnValue"] != 0)
+                            {
+                                log.ErrorFormat("Could not start process {0}. (Error: {1})", program, outParams["returnValue"]);
+                                return false;
+                            }
+                            else
+                            {
+                                ProcessId = (UInt32)outParams["processId"];
+                                return true;
+                            }
+                        }
+
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                log.FatalFormat("Unhandled Exception in {0}: {1}", MethodInfo.GetCurrentMethod().Name, e.ExceptionToString());
+                log.FatalFormat("Exception Trace: {0}", e.StackTrace);
+                return false;
+            }
+        }
+        public bool WaitProcExitWMI()
+        {
+            try
+            {
+                // wait for the process to exit monitoring the exit event
+                WqlEventQuery wmiproc_query = new WqlEventQuery("Win32_ProcessStopTrace");
+
+                using (ManagementEventWatcher watcher = new ManagementEventWatcher(GlobalVariables.g_scope, wmiproc_query))
+                {
+                    watcher.EventArrived += new EventArrivedEventHandler(ProcessStoptEventArrived);
+
+                    watcher.Start();
+                    if (!mre.WaitOne(timeout*1000))
+                    {
+                        watcher.Stop();
+                        return false;
+                    }
+                }
+                return true;
+            }
+            catch (Exception e)
+            {
+                log.FatalFormat("Unhandled Exception in {0}: {1}", MethodInfo.GetCurrentMethod().Name, e.ExceptionToString());
+                log.FatalFormat("Exception Trace: {0}", e.StackTrace);
+                return false;
+            }
+        }
+        private void ProcessStoptEventArrived(object sender, EventArrivedEventArgs e)
+        {
+            try
+            {
+                if ((UInt32)e.NewEvent.Properties["ProcessId"].Value == ProcessId)
+                {
+                    exitcode = (int)((UInt32)e.NewEvent.Properties["ExitStatus"].Value);
+                    mre.Set();
+                }
+            }
+            catch (Exception ex)
+            {
+                // We will dp nothing here. the time out will occur
+                log.FatalFormat("Unhandled Exception in {0}: {1}", MethodInfo.GetCurrentMethod().Name, ex.Message);
+                log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
+            }
+        }
+    }
+}

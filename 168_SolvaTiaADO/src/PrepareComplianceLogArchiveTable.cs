@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using System.Linq;
+using NorveNex.Models;
+using SolvaTia.Common;
+
+namespace SolvaTia.ADO
+{
+    public class PrepareComplianceLogArchiveTable : PrepareSqlTables
+    {
+        public PrepareComplianceLogArchiveTable(string connectionString)
+            : base(connectionString, null, "VALNEVO_COMPLIANCE_LOG_ARCHIVE") { }
+
+        public override string GetSchemaCheckObjectName()
+        {
+            return typeof(ComplianceLogArchiveTable).Name;
+        }
+
+        protected override string[] GetCreationScript()
+        {
+            return new List<string> {
+@"
+CREATE TABLE [VALNEVO_COMPLIANCE_LOG_ARCHIVE](
+    [UUID] [uniqueidentifier] PRIMARY KEY NOT NULL,
+	[MACHINE_VC256] [nvarchar](256) NOT NULL,
+	[LOG_NAME_VC256] [nvarchar](256) NULL,
+	[EVENT_TIME_UTC] [datetime] NULL,
+	[EVENT_RECNUM_INT] [int] NULL,
+	[EVENT_ID_INT] [int] NULL,
+	[LOG_TYPE_VC256] [nvarchar](256) NULL,
+	[EVENT_SEVERITY_INT] [int] NULL,
+	[EVENT_SEVERITY_VC256] [nvarchar](256) NULL,
+	[EVENT_SOURCE_VC256] [nvarchar](256) NULL,
+	[EVENT_CATEGORY_VC256] [nvarchar](256) NULL,
+	[EVENT_USER_VC256] [nvarchar](256) NULL,
+	[USER_DATA_TX1024] [ntext] NULL,
+	[DESCRIPTION_TX1024] [ntext] NULL
+)
+",
+@"
+CREATE INDEX [IX_MACHINE_003C5BAC-80B4-425A-B1B3-52956A3267AF] ON [VALNEVO_COMPLIANCE_LOG_ARCHIVE] ([MACHINE_VC256] ASC, [EVENT_TIME_UTC] ASC)
+"
+            }.ToArray();
+        }
+    }
+
+}

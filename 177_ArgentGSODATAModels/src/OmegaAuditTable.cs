@@ -1,0 +1,8 @@
+using GarroLia;
+
+namespace ArgentGSO_DATA.Models
+{
+    public class OmegaAuditTable : DbAuditTableBase
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace AAMWebApiData
+{
+    public enum EmailMacroOption
+    {
+        NORMAL = 0,
+        SQL = 1,
+        PS = 2,
+    }
+}

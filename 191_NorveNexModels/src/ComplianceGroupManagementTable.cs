@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+using System.Security.Cryptography;
+using RalriTor.Helper;
+
+namespace NorveNex.Models
+{
+    public class ComplianceGroupManagementTable : RalriTor.COPIA_Object
+    {
+        public Guid uuid { get; set; }
+        public Nullable<Guid> CORE_UUID { get; set; }
+        public string MACHINE_VC256 { get; set; }
+        public Nullable<DateTime> EVENT_TIME_UTC { get; set; }
+        public Nullable<int> EVENT_ID_INT { get; set; }
+        public Nullable<int> EVENT_SEVERITY_INT { get; set; }
+        public string SOURCE_VC256 { get; set; }
+        public string REMARKS_TX1024 { get; set; }
+        public string GROUP_MGMT_TYPE_VC256 { get; set; }
+        public string GROUP_TYPE_VC256 { get; set; }
+        public string GROUP_SCOPE_VC256 { get; set; }
+        public string PRIVILEGES_VC256 { get; set; }
+        public string ACCOUNT_NAME_VC256 { get; set; }
+        public string ACCOUNT_DOMAIN_VC256 { get; set; }
+        public string ACCOUNT_SID_VC256 { get; set; }
+        public string CALLER_USER_NAME_VC256 { get; set; }
+        public string CALLER_USER_DOMAIN_VC256 { get; set; }
+        public string CALLER_LOGON_ID_VC256 { get; set; }
+        public string CALLER_USER_SID_VC256 { get; set; }
+        public string SAM_ACCOUNT_NAME_VC256 { get; set; }
+        public string SID_HISTORY_VC256 { get; set; }
+        public string LOGON_HOURS_VC256 { get; set; }
+        public string MEMBER_NAME_VC256 { get; set; }
+        public string MEMBER_SID_VC256 { get; set; }
+        public string ATTRIBUTES_TEXT_TX1024 { get; set; }
+        public string ATTRIBUTES_NEW_VALUE_TX1024 { get; set; }
+        public string ATTRIBUTES_OLD_VALUE_TX1024 { get; set; }
+
+        public string calculateCheckSum()
+        {
+            List<String> childCheckSums = new List<String>();
+            return calculateCheckSumHelper(childCheckSums);
+        }
+
+        protected virtual string calculateCheckSumHelper(List<String> childCheckSums)
+        {
+            return RalriTor.Helper.Utilities.calculateCheckSum(this, childCheckSums);
+    }
+
+        public bool UseBigIntId()
+        {
+            return false;
+        }
+
+        public bool StandardHeaderSupported()
+        {
+            return false;
+        }
+
+        public bool LockSupported()
+        {
+            return false;
+        }
+
+        public string[] GetUniqueKeys()
+        {
+            List<String> uniqueKeys = new List<string>();
+            return uniqueKeys.ToArray();
+        }
+    }
+}
