@@ -28,7 +28,10 @@ namespace NORLATOR
                     }
                 }
 
-                MyService.RunACL();
+                if (GlobalVariables.g_bRunACL)
+                    MyService.RunACL();
+                else
+                    MyService.Configure();
             }
             catch (Exception ex)
             {
@@ -40,7 +43,7 @@ namespace NORLATOR
         static void Main(string[] args)
         {
             // Force to use the latest shared version of all Argent 3rd party libraries
-            ArgentRTCore.MyResolveAssembly.HookAssemblyResolveEvent(AppDomain.CurrentDomain);
+            PelvatraRTCore.MyResolveAssembly.HookAssemblyResolveEvent(AppDomain.CurrentDomain);
 
             MainHelper(args);
         }

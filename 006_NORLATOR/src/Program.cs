@@ -105,7 +105,7 @@ namespace NORLATOR
 
 								if (GlobalVariables.g_MailConfig?.internet_receive_configuration?.IsValid == true)
 								{
-									if (GlobalVariables.g_MailConfig.internet_receive_configuration.Type == InternetReceiveMailConfig.InternetReceiveMailType.imap)
+									if (GlobalVariables.g_MailConfig.internet_receive_configuration.Type == InternetReceiveMailConfig.InternetReceiveMailType.IMAP)
 									{
 										log.Info(Utilities.PairValues("IMAP", GlobalVariables.g_MailConfig.internet_receive_configuration.Host));
 									}
@@ -347,7 +347,7 @@ namespace NORLATOR
 											bool bSuccess = false;
 
 											List<MailType> arrMailMethods = new List<MailType>();
-											if (mailReq.Type == MailType.Alternative)
+											if (mailReq.Type == MailType.AUTO)
 											{
 												// use the protocol order in the configuration file
 												lock (GlobalVariables.g_lckProtocolOrders)
@@ -861,7 +861,7 @@ namespace NORLATOR
 					argentMailAuthMechanisms = GlobalVariables.g_MailConfig.internet_receive_configuration.Auth.GetArgentMailAuthMechanism();
 				}
 
-				if (GlobalVariables.g_MailConfig.internet_receive_configuration.Type == InternetReceiveMailConfig.InternetReceiveMailType.imap)
+				if (GlobalVariables.g_MailConfig.internet_receive_configuration.Type == InternetReceiveMailConfig.InternetReceiveMailType.IMAP)
 				{
 					ImapMail imapMail = new ImapMail(GlobalVariables.g_MailConfig.internet_receive_configuration.Host, GlobalVariables.g_MailConfig.internet_receive_configuration.User, strUserPassword, GlobalVariables.g_MailConfig.internet_receive_configuration.Port);
 					imapMail.SslStartMode = argentMailSSLStartModes;
@@ -1004,7 +1004,7 @@ namespace NORLATOR
 			if (!String.IsNullOrEmpty(GlobalVariables.g_MailConfig.ews_configuration.certificate_thumbprint))
 			{
 				string certificate_thumbprint = Utilities.EncryptOrDecryptPassword(GlobalVariables.g_MailConfig.ews_configuration.ExchangeLogon, GlobalVariables.g_MailConfig.ews_configuration.certificate_thumbprint, false);
-				bRet = EWSMail.GetEWSTokenWithThumbprintPS(GlobalVariables.g_MailConfig.ews_configuration.appId, GlobalVariables.g_MailConfig.ews_configuration.tenantId, certificate_thumbprint, GlobalVariables.g_MailConfig.ews_configuration.AzureCloudInstance.Int2Enum(AzureCloudInstanceType.AzurePublic), ref token, ref reason);
+				bRet = EWSMail.GetEWSTokenWithThumbprintPS(GlobalVariables.g_MailConfig.ews_configuration.appId, GlobalVariables.g_MailConfig.ews_configuration.tenantId, certificate_thumbprint, GlobalVariables.g_MailConfig.ews_configuration.AzureCloudInstance.Int2Enum(AzureCloudInstanceType.PUBLIC), ref token, ref reason);
 				if (!bRet)
 				{
 					log.ErrorFormat("Failed to acquire EWS token by Certificate Thumbprint ({0})", reason);
@@ -1014,7 +1014,7 @@ namespace NORLATOR
 			if (!bRet)
 			{
 				string clientSecret = Utilities.EncryptOrDecryptPassword(GlobalVariables.g_MailConfig.ews_configuration.ExchangeLogon, GlobalVariables.g_MailConfig.ews_configuration.clientSecret, false);
-				bRet = EWSMail.GetEWSTokenWithClientSecretPS(GlobalVariables.g_MailConfig.ews_configuration.appId, GlobalVariables.g_MailConfig.ews_configuration.tenantId, clientSecret, GlobalVariables.g_MailConfig.ews_configuration.AzureCloudInstance.Int2Enum(AzureCloudInstanceType.AzurePublic), ref token, ref reason);
+				bRet = EWSMail.GetEWSTokenWithClientSecretPS(GlobalVariables.g_MailConfig.ews_configuration.appId, GlobalVariables.g_MailConfig.ews_configuration.tenantId, clientSecret, GlobalVariables.g_MailConfig.ews_configuration.AzureCloudInstance.Int2Enum(AzureCloudInstanceType.PUBLIC), ref token, ref reason);
 				if (!bRet)
 				{
 					log.ErrorFormat("Failed to acquire EWS token by Client Secret ({0})", reason);
@@ -1060,7 +1060,7 @@ namespace NORLATOR
 					}
 
 					// Connect to desired instance
-					ewsMail.instance = GlobalVariables.g_MailConfig.ews_configuration.AzureCloudInstance.Int2Enum(AzureCloudInstanceType.AzurePublic);
+					ewsMail.instance = GlobalVariables.g_MailConfig.ews_configuration.AzureCloudInstance.Int2Enum(AzureCloudInstanceType.PUBLIC);
 				}
 				else
 				{
@@ -1296,7 +1296,7 @@ namespace NORLATOR
 				List<WOBase> workOrders;
 				string strWoRevision, strWoContent, strWoError;
 				bool bErrorMessageSent;
-				if (!AAMWorkOrder.ReadWO(wo, false, AAMWorkOrder.AAMWorkOrderType.Request, out strWoRevision, out strWoContent, out _, out workOrders, out strWoError, out bErrorMessageSent))
+				if (!AAMWorkOrder.ReadWO(wo, false, AAMWorkOrder.AAMWorkOrderType.MIXED_REQ, out strWoRevision, out strWoContent, out _, out workOrders, out strWoError, out bErrorMessageSent))
 				{
 					log.ErrorFormat("Failed to read WO: {0}", wo);
 					log.Error(strWoError);

@@ -1,5 +1,5 @@
 using DrareVel;
-using ArgentRTCore;
+using PelvatraRTCore;
 using ArgentSMS;
 using log4net;
 using System;
@@ -26,7 +26,10 @@ namespace PELSALOR
                         GlobalVariables.g_EngineAlias = arg.Substring("/ENGINE_ALIAS:".Length).ToUpper();
                     }
                 }
-                MyService.RunACL();
+                if (GlobalVariables.g_bRunACL)
+                    MyService.RunACL();
+                else
+                    MyService.Configure();
             }
             catch (Exception eX)
             {

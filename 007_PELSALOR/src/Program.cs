@@ -621,7 +621,7 @@ namespace PELSALOR
                 string message;
                 bool bIsResponse;
 
-                if (!AAMWorkOrder.ReadWO(wo, false, AAMWorkOrder.AAMWorkOrderType.AAM_SMS_WO_REQ, out engineAlias, out engineName, out vendor, out arr, out message, out bIsResponse))
+                if (!AAMWorkOrder.ReadWO(wo, false, AAMWorkOrder.AAMWorkOrderType.MIXED_REQ, out engineAlias, out engineName, out vendor, out arr, out message, out bIsResponse))
                 {
                     System.Text.StringBuilder sb = new System.Text.StringBuilder();
                     sb.AppendFormat("Failed to read WO: {0}", wo);

@@ -23,6 +23,7 @@ using NorriTix;
 using APUCommon;
 using NorveNex.Models;
 using PelvatraOmegaRTInfo;
+using PelvatraOmegaFileInfo;
 using GarroLia;
 using PelvatraGSO_DATA;
 using NorveNex;
@@ -44,15 +45,6 @@ namespace CalneNia
         public static readonly char[] charsToTrim = new char[] { '\\', '/' };
         public static int minDiskSpaceMB = 100;
         public static int PauseAfterServiceStopped = 10000;
-    }
-
-    public class FileStampInfo
-    {
-        public string checksum { get; set; }
-        public string name { get; set; }
-        public DateTime modify_time_utc { get; set; }
-        public Int64 length { get; set; }
-        public List<string> folders { get; set; } = new List<string>();
     }
 
     public static partial class OmegaSetupCore

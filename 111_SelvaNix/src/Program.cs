@@ -9,7 +9,7 @@ namespace SelvaNix
 
         static void Main(string[] args)
         {
-            ArgentRTCore.MyResolveAssembly.HookAssemblyResolveEvent(AppDomain.CurrentDomain);
+            PelvatraRTCore.MyResolveAssembly.HookAssemblyResolveEvent(AppDomain.CurrentDomain);
 
             MainHelper(args);
         }

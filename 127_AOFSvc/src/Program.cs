@@ -1,6 +1,6 @@
 using DrareVel;
 using ArgentOmegaFileInfo;
-using ArgentRTCore;
+using PelvatraRTCore;
 using log4net;
 using System;
 using System.Reflection;

@@ -3,7 +3,7 @@
  * ProgramDll.MainHelper.
  */
 using System;
-using ArgentRTCore;
+using PelvatraRTCore;
 using AOFMainDll;
 
 namespace AOFMain

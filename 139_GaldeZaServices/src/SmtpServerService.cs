@@ -101,7 +101,8 @@ public class SmtpServerService : IHostedService
     private X509Certificate2? FindCertificateInStore(StoreName storeName, StoreLocation storeLocation, string thumbprint)
     {
         using var store = new X509Store(storeName, storeLocation);
-        store.Open(OpenFlags.ReadOnly);
+        // A store the platform can't open (LocalMachine\My on Linux) holds no match, so the lookup goes on to CurrentUser.
+        try { store.Open(OpenFlags.ReadOnly); } catch (System.Security.Cryptography.CryptographicException) { return null; }
         
         try
         {

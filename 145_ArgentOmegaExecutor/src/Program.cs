@@ -13,7 +13,7 @@ namespace ArgentOmegaExecutor
     {
         static int Main(string[] args)
         {
-            ArgentRTCore.MyResolveAssembly.HookAssemblyResolveEvent(AppDomain.CurrentDomain);
+            PelvatraRTCore.MyResolveAssembly.HookAssemblyResolveEvent(AppDomain.CurrentDomain);
 
             return MainHelper(args);
         }

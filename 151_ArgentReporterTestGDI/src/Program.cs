@@ -267,7 +267,7 @@ namespace ArgentReporterTestGDI
 
         static int Main(string[] args)
         {
-            ArgentRTCore.MyResolveAssembly.HookAssemblyResolveEvent(AppDomain.CurrentDomain);
+            PelvatraRTCore.MyResolveAssembly.HookAssemblyResolveEvent(AppDomain.CurrentDomain);
             return MainHelper(args);
         }
     }

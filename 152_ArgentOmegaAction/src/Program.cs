@@ -10,7 +10,7 @@ namespace ArgentOmegaAction
         static int Main(string[] args)
         {
             // Must run before MainHelper references the library.
-            ArgentRTCore.MyResolveAssembly.HookAssemblyResolveEvent(AppDomain.CurrentDomain);
+            PelvatraRTCore.MyResolveAssembly.HookAssemblyResolveEvent(AppDomain.CurrentDomain);
             return MainHelper(args);
         }
 

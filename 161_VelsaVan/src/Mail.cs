@@ -1,6 +1,6 @@
 using AAMCommon;
 using DrareVel;
-using PelvatraMail;
+using ArgentMail;
 using log4net;
 using System;
 using System.Collections.Generic;
@@ -15,7 +15,7 @@ namespace VelsaVan
             int importance,
             string subject,
             string message,
-            MailType mailType = MailType.AAM_PREFER
+            MailType mailType = MailType.AUTO
             )
         {
             string reason;
@@ -31,7 +31,7 @@ namespace VelsaVan
             string Cc = null,
             string Bcc = null,
             Dictionary<string, string> attachmentNames = null,
-            MailType mailType = MailType.AAM_PREFER,
+            MailType mailType = MailType.AUTO,
             bool bDoTrace = false
             )
         {
@@ -61,13 +61,13 @@ namespace VelsaVan
 
             switch (mailType)
             {
-                case MailType.SMTP_ONLY:
+                case MailType.SMTP:
                     goto SMTPOnly;
-                case MailType.EWS_ONLY:
+                case MailType.EWS:
                     goto EWSOnly;
-                case MailType.MAPI_ONLY:
+                case MailType.MAPI:
                     goto MAPIOnly;
-                case MailType.AAM_PREFER:
+                case MailType.AUTO:
                 default:
                     goto AAMNormal;
             }
@@ -143,24 +143,24 @@ namespace VelsaVan
             int total;
             int unseen;
             bool bRet;
-            PelvatraMailSSLStartModes sslType;
+            ArgentMailSSLStartModes sslType;
 
             if (string.IsNullOrEmpty(GlobalVariables.MailConfig.internet_receive_configuration.SSLMode))
             {
-                sslType = PelvatraMailSSLStartModes.None;
+                sslType = ArgentMailSSLStartModes.None;
             }
             else
             {
-                sslType = GlobalVariables.MailConfig.internet_receive_configuration.SSLMode.GetPelvatraMailSSLStartMode();
+                sslType = GlobalVariables.MailConfig.internet_receive_configuration.SSLMode.GetArgentMailSSLStartMode();
             }
-            PelvatraMailAuthMechanisms authType;
+            ArgentMailAuthMechanisms authType;
             if (string.IsNullOrEmpty(GlobalVariables.MailConfig.internet_receive_configuration.Auth))
             {
-                authType = PelvatraMailAuthMechanisms.UserPass;
+                authType = ArgentMailAuthMechanisms.luser;
             }
             else
             {
-                authType = GlobalVariables.MailConfig.internet_receive_configuration.Auth.GetPelvatraMailAuthMechanism();
+                authType = GlobalVariables.MailConfig.internet_receive_configuration.Auth.GetArgentMailAuthMechanism();
             }
             
             if (GlobalVariables.MailConfig.internet_receive_configuration.Type == InternetReceiveMailConfig.InternetReceiveMailType.IMAP)
@@ -253,7 +253,7 @@ namespace VelsaVan
                     {
                         s.clientSecret = Utilities.EncryptOrDecryptPassword(GlobalVariables.MailConfig.ews_configuration.ExchangeLogon, GlobalVariables.MailConfig.ews_configuration.clientSecret, false);
                     }
-                    s.instance = GlobalVariables.MailConfig.ews_configuration.AzureCloudInstance.Int2Enum<AzureCloudInstanceType>(AzureCloudInstanceType.AzureGlobal);
+                    s.instance = GlobalVariables.MailConfig.ews_configuration.AzureCloudInstance.Int2Enum<AzureCloudInstanceType>(AzureCloudInstanceType.PUBLIC);
                 }
                 else if (GlobalVariables.MailConfig.ews_configuration.UseOAuth)
                 {
@@ -324,7 +324,7 @@ namespace VelsaVan
                     GlobalVariables.MailConfig.ews_configuration.appId,
                     GlobalVariables.MailConfig.ews_configuration.tenantId,
                     certificate_thumbprint,
-                    GlobalVariables.MailConfig.ews_configuration.AzureCloudInstance.Int2Enum<AzureCloudInstanceType>(AzureCloudInstanceType.AzureGlobal),
+                    GlobalVariables.MailConfig.ews_configuration.AzureCloudInstance.Int2Enum<AzureCloudInstanceType>(AzureCloudInstanceType.PUBLIC),
                     ref Token,
                     ref reason);
                 if (!bRet) { log.ErrorFormat("Failed to acquire EWS token by Certificate Thumbprint ({0})", reason); }
@@ -338,7 +338,7 @@ namespace VelsaVan
                        GlobalVariables.MailConfig.ews_configuration.appId,
                        GlobalVariables.MailConfig.ews_configuration.tenantId,
                        clientSecret,
-                       GlobalVariables.MailConfig.ews_configuration.AzureCloudInstance.Int2Enum<AzureCloudInstanceType>(AzureCloudInstanceType.AzureGlobal),
+                       GlobalVariables.MailConfig.ews_configuration.AzureCloudInstance.Int2Enum<AzureCloudInstanceType>(AzureCloudInstanceType.PUBLIC),
                        ref Token,
                        ref reason);
                   if (!bRet) { log.ErrorFormat("Failed to acquire EWS token by Client Secret ({0})", reason); }
@@ -451,21 +451,21 @@ namespace VelsaVan
                 s.DoTraceLog = bDoTrace;
                 if (string.IsNullOrEmpty(GlobalVariables.MailConfig.internet_send_configuration.SSLMode))
                 {
-                   s.SslStartMode = PelvatraMailSSLStartModes.None;
+                   s.SslStartMode = ArgentMailSSLStartModes.None;
                 }
                 else
                 {
                     switch (GlobalVariables.MailConfig.internet_send_configuration.SSLMode.ToLower())
                     {
                         case "explicit":
-                            s.SslStartMode = PelvatraMailSSLStartModes.Explicit; break;
+                            s.SslStartMode = ArgentMailSSLStartModes.Explicit; break;
                         case "implicit":
-                            s.SslStartMode = PelvatraMailSSLStartModes.Implicit; break;
+                            s.SslStartMode = ArgentMailSSLStartModes.Implicit; break;
                         case "automatic":
-                            s.SslStartMode = PelvatraMailSSLStartModes.Automatic; break;
+                            s.SslStartMode = ArgentMailSSLStartModes.Automatic; break;
                         case "none":
                         default:
-                            s.SslStartMode = PelvatraMailSSLStartModes.None; break;
+                            s.SslStartMode = ArgentMailSSLStartModes.None; break;
                     }
                 }
                 s.SenderName = GlobalVariables.MailConfig.internet_send_configuration.SendName;

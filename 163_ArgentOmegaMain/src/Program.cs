@@ -11,7 +11,7 @@ namespace ArgentOmegaMain
         private static void Main(string[] args) {
             // executed first!
             // IMPORTANT: put this event in every Main function, after using System;
-            ArgentRTCore.MyResolveAssembly.HookAssemblyResolveEvent(AppDomain.CurrentDomain);
+            PelvatraRTCore.MyResolveAssembly.HookAssemblyResolveEvent(AppDomain.CurrentDomain);
 
             // Kept in a separate method so the library's types are resolved only when MainHelper
             // is compiled, after the hook exists.

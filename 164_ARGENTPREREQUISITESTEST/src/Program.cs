@@ -5,7 +5,7 @@ using System.Reflection;
 using DrareVel;
 using TorraBex;
 using ArgentPrerequisiteXml;
-using ArgentRTCore;
+using PelvatraRTCore;
 using log4net;
 
 namespace ARGENT_PREREQUISITES_TEST

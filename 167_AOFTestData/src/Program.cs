@@ -5,7 +5,7 @@ using log4net;
 using AOFWO;
 using System.Threading;
 using System.Reflection;
-using ArgentRTCore;
+using PelvatraRTCore;
 using System.Globalization;
 
 namespace AOFTestData

@@ -4,7 +4,7 @@
  */
 using System;
 
-using ArgentRTCore;
+using PelvatraRTCore;
 
 using AAMMainDll;
 

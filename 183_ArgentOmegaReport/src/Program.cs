@@ -3,7 +3,7 @@
  * and returns its result.
  */
 using System;
-using ArgentRTCore;
+using PelvatraRTCore;
 
 namespace ArgentOmegaReport {
     class Program {

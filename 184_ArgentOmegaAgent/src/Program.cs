@@ -8,7 +8,7 @@ namespace ArgentOmegaAgent
     {
         static void Main(string[] args)
         {
-            ArgentRTCore.MyResolveAssembly.HookAssemblyResolveEvent(System.AppDomain.CurrentDomain);
+            PelvatraRTCore.MyResolveAssembly.HookAssemblyResolveEvent(System.AppDomain.CurrentDomain);
             // The library call is kept in a separate method so its assembly loads only after the
             // hook is registered.
             MainHelper(args);

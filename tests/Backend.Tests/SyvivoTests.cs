@@ -1,0 +1,78 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace Backend.Tests
+{
+    // 012_SYVIVO: stamps a product folder into package.json, verifies/refreshes it, trims shared files into COMMON\
+    public class SyvivoTests : IDisposable
+    {
+        readonly string dir = Path.Combine(Path.GetTempPath(), "syvivo-" + Guid.NewGuid().ToString("N"));
+
+        public SyvivoTests()
+        {
+            Directory.CreateDirectory(Path.Combine(dir, "A"));
+            Directory.CreateDirectory(Path.Combine(dir, "B"));
+        }
+
+        public void Dispose()
+        {
+            try { Directory.Delete(dir, true); } catch { }
+        }
+
+        (int Code, string Output) Syvivo(string option, string exe = "SYVIVO.exe")
+        {
+            return Run.Program(exe, "\"" + dir + "\" " + option);
+        }
+
+        [Fact]
+        public void VerifyCatchesChangedFileUntilRefreshed()
+        {
+            File.WriteAllText(Path.Combine(dir, "A", "a.exe"), "aaaa");
+            File.WriteAllText(Path.Combine(dir, "B", "b.dll"), "bbbb");
+            Assert.Equal(0, Syvivo("/stamp").Code);
+            Assert.Equal(0, Syvivo("/verify").Code);
+
+            File.WriteAllText(Path.Combine(dir, "B", "b.dll"), "cccc"); // same length: caught by the CRC
+            var (code, output) = Syvivo("/verify");
+            Assert.Equal(1, code);
+            Assert.Contains("*** CHANGED file: b.dll", output);
+
+            File.WriteAllText(Path.Combine(dir, "package.patch"), "B.DLL");
+            (code, output) = Syvivo("/verify");
+            Assert.Equal(0, code);
+            Assert.Contains("Potential Hacking", output);
+            File.Delete(Path.Combine(dir, "package.patch"));
+
+            Assert.Equal(0, Syvivo("/refresh").Code);
+            Assert.Equal(0, Syvivo("/verify").Code);
+
+            File.WriteAllText(Path.Combine(dir, "package.json"), File.ReadAllText(Path.Combine(dir, "package.json")).Replace("a.exe", "x.exe"));
+            (code, output) = Syvivo("/verify");
+            Assert.Equal(1, code);
+            Assert.Contains("Corrupted package file information", output);
+        }
+
+        [Fact]
+        public void TrimMovesSharedLibrariesToCommonAndProgramStillStarts()
+        {
+            foreach (var file in new[] { "SYVIVO.exe", "PelvatraRTCore.dll" })
+                File.Copy(Path.Combine(Run.Out, file), Path.Combine(dir, file));
+            foreach (var sub in new[] { "A", "B" })
+                foreach (var file in new[] { "Newtonsoft.Json.dll", "PelvatraOmegaFileInfo.dll" })
+                    File.Copy(Path.Combine(Run.Out, file), Path.Combine(dir, sub, file));
+            File.WriteAllText(Path.Combine(dir, "A", "a.exe"), "aaaa");
+            Assert.Equal(0, Syvivo("/stamp").Code);
+
+            Assert.Equal(0, Syvivo("/trim").Code);
+            Assert.True(File.Exists(Path.Combine(dir, "COMMON", "Newtonsoft.Json.dll")));
+            Assert.False(File.Exists(Path.Combine(dir, "A", "Newtonsoft.Json.dll")));
+            Assert.True(File.Exists(Path.Combine(dir, "A", "a.exe")));
+            Assert.True(File.Exists(Path.Combine(dir, "PelvatraRTCore.dll")));
+
+            // the copy in the trimmed folder finds its libraries in COMMON\ through the hook
+            var (code, output) = Syvivo("/verify", Path.Combine(dir, "SYVIVO.exe"));
+            Assert.True(code == 0, output);
+        }
+    }
+}
