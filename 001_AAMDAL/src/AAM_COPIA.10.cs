@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace AAM_DAL
 {
-    public static class AAM_COPIA
+    public static partial class AAM_COPIA
     {
 
         public static int Delete<T,TBase>(AAM_DATA.AAM_DataContext context, System.Linq.Expressions.Expression<Func<TBase, bool>> pr, GarroLia.DbAuditUser auditUser = null)

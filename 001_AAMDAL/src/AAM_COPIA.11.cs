@@ -3,7 +3,6 @@ using System.Linq.Expressions;
 
 using AAM_DATA;
 using RalriTor;
-using RalriTor.Database;
 using RalriTor.Helper;
 using GarroLia;
 using Newtonsoft.Json.Linq;

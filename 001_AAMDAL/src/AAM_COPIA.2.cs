@@ -12,7 +12,6 @@ using RalriTor;
 using RalriTor.Helper;
 using AAM_DATA;
 using AAM_DATA.Models;
-using AAM_DATA.Helper;
 
 using AAM_DB_MSSQL;
 using AAM_DB_SCE;
@@ -369,7 +368,7 @@ namespace AAM_DAL
         private static LockOperationStatus RequireLockHelper(STLock lck)
         {
             // require a lock, returns LockOperationStatus.LockOperationFail if fails to obtain a lock
-            if (!lck.status.HasValue || lck.status.Value == LockStatus.Unlocked) return LockOperationStatus.LockOperationSuccess;
+            if (!lck.status.HasValue || lck.status.Value == LockStatus.LOCK_STATUS_FREE) return LockOperationStatus.GOT_LOCK;
 
             if (lck.user == Environment.UserName &&
                 lck.machine == Environment.MachineName &&
@@ -377,33 +376,33 @@ namespace AAM_DAL
                 lck.process_id == Process.GetCurrentProcess().Id)
             {
                 // dull, I am locking this object
-                return LockOperationStatus.LockOperationSuccess;
+                return LockOperationStatus.GOT_LOCK;
             }
 
-            if (!lck.lock_time_utc.HasValue) return LockOperationStatus.LockOperationSuccess;
+            if (!lck.lock_time_utc.HasValue) return LockOperationStatus.GOT_LOCK;
 
             var ts = DateTime.UtcNow - lck.lock_time_utc.Value;
-            if (ts.TotalMinutes > GlobalVariables.g_lock_stale_minutes) return LockOperationStatus.LockOperationSuccess;
+            if (ts.TotalMinutes > GlobalVariables.g_lock_stale_minutes) return LockOperationStatus.GOT_LOCK;
 
-            return LockOperationStatus.LockOperationFail;
+            return LockOperationStatus.LOCK_NOT_AVAILABLE;
         }
 
         private static LockOperationStatus RequireLock(STLock lck)
         {
             var rt = RequireLockHelper(lck);
-            if (rt == LockOperationStatus.LockOperationFail)
+            if (rt == LockOperationStatus.LOCK_NOT_AVAILABLE)
             {
                 throw new MyUserException("Object is locked by {0}\\{1} at workstation {2} (UTC: {3})",
                     lck.domain, lck.user, lck.machine, lck.lock_time_utc.Value.ToString("dd MMM yyyy HH:mm:ss"));
             }
-            else if (rt == LockOperationStatus.LockOperationStolen)
+            else if (rt == LockOperationStatus.STOLE_LOCK)
             {
                 log.WarnFormat("Stolen object lock owned by  {0}\\{1} at workstation {2} (UTC: {3})",
                     lck.domain, lck.user, lck.machine, lck.lock_time_utc.Value.ToString("dd MMM yyyy HH:mm:ss"));
             }
 
             // ok, lock it
-            lck.status = LockStatus.LockedByMe;
+            lck.status = LockStatus.LOCK_STATUS_HELD;
             lck.component = GlobalVariables.g_lock_component_type;
             lck.user_type = GlobalVariables.g_lock_user_type;
             lck.user = Environment.UserName;

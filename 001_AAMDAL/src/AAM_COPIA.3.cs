@@ -313,13 +313,13 @@ namespace AAM_DAL
         #region Lock helper
         private static bool FreeLock(STLock lck)
         {
-            if (!lck.status.HasValue || lck.status.Value == LockStatus.Free)
+            if (!lck.status.HasValue || lck.status.Value == LockStatus.LOCK_STATUS_FREE)
                 return false;
             if (lck.user == System.Environment.UserName && lck.machine == System.Environment.MachineName && 
                 lck.domain == System.Environment.UserDomainName &&
                 lck.process_id == System.Diagnostics.Process.GetCurrentProcess().Id)
             {
-                lck.status = LockStatus.Free;
+                lck.status = LockStatus.LOCK_STATUS_FREE;
                 return true;
             }
             throw new MyUserException("Object was stolen by {0}\\{1} at workstation {2} (UTC: {3})", lck.domain, lck.user, lck.machine, lck.lock_time_utc.Value.ToString("dd MMM yyyy HH:mm:ss"));

@@ -7,13 +7,9 @@ using System.Data.Entity.Infrastructure;
 using System.Linq;
 
 using AAM_DATA;
-using AAM_DATA.Chart;
 using AAM_DATA.Models;
-using AAM_DATA.Reports;
-using AAM_DATA.ViewModels;
 
 using AAM_DB_MSSQL;
-using AAM_DB_MSSQL.Models;
 
 using AAM_DB_SQLITE;
 
@@ -31,7 +27,7 @@ namespace AAM_DAL
 		/// Child records are included where the table has them.
 		/// Raises an exception for an unknown table type.
 		/// </summary>
-		public static ICollection<T> Query<T> (AAM_DataContext context,
+		public static ICollection<T> Query<T> (AAM_DATA.AAM_DataContext context,
 											   System.Linq.Expressions.Expression<Func<T, bool>> pr = null) // predicate
 			where T : class
 		{

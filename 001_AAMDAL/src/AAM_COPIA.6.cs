@@ -9,7 +9,7 @@ using AAM_DATA.Models;
 
 namespace AAM_DAL
 {
-    public static class AAM_COPIA
+    public static partial class AAM_COPIA
     {
         public static ICollection<T> Query<T, TBase>(AAM_DataContext context, System.Linq.Expressions.Expression<Func<TBase, bool>> pr = null) where T : class
         {

@@ -3,7 +3,6 @@ using System.Linq;
 using AAM_DAL;
 using AAM_DATA;
 using AAM_DATA.Models;
-using System.Data.Objects;
 using DrareVel;
 using GarroLia;
 using System.Linq.Expressions;

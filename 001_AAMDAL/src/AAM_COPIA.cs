@@ -34,11 +34,11 @@ namespace AAM_DAL
             if (!string.IsNullOrEmpty(sqlmi))
             {
                 if (sqlmi.ToUpper() == "ADPASS")
-                    init.sqlmi = SQLMILogonOption.ADInteractive;
+                    init.sqlmi = SQLMILogonOption.ADINTEGRATE;
                 else if (sqlmi.ToUpper() == "ADPASS")
-                    init.sqlmi = SQLMILogonOption.ADPassword;
+                    init.sqlmi = SQLMILogonOption.ADPASS;
                 else
-                    init.sqlmi = SQLMILogonOption.None;
+                    init.sqlmi = SQLMILogonOption.SQLSERVER;
             }
 
             string jsonString = JsonConvert.SerializeObject(init, Formatting.Indented, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });

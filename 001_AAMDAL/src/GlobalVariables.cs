@@ -16,8 +16,8 @@ namespace AAM_DAL
     {
         public static AAM_DBType g_db_type = AAM_DBType.NONE;
         public static string g_connection_string = string.Empty;
-        public static LockUserType g_lock_user_type = LockUserType.AP;
-        public static LockComponentType g_lock_component_type = LockComponentType.AAM;
+        public static LockUserType g_lock_user_type = LockUserType.LOCK_USER_NORMAL;
+        public static LockComponentType g_lock_component_type = LockComponentType.LOCK_COMPONENT_SERVICE;
         public static int g_lock_stale_minutes = 30;
         public static int g_batch_update_size = 30;
         public static bool g_sql_log = false;

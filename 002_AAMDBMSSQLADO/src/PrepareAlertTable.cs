@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using AAM_DATA;
 using AAM_DATA.Models;
-using AAM_DATA.Globalization;
 using AAM_DB_MSSQL.Common;
-using RalriTor.Extensions;
 namespace AAM_DB_MSSQL.ADO
 {
     /// <summary>

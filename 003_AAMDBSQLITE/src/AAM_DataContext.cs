@@ -15,6 +15,13 @@ namespace AAM_DB_SQLITE
             Database.SetInitializer<AAM_DataContext>(null);
         }
 
+        // SQLite has no server-stamped row version: ROWVERSION ([Timestamp] in the models) stays a plain column here
+        protected override void OnModelCreating(DbModelBuilder modelBuilder)
+        {
+            base.OnModelCreating(modelBuilder);
+            modelBuilder.Conventions.Remove<System.Data.Entity.ModelConfiguration.Conventions.TimestampAttributeConvention>();
+        }
+
     }
 
 }

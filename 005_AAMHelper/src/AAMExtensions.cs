@@ -123,7 +123,7 @@ namespace AAMHelper
                     var x = new AAMWebApiAccountMacroEntity
                     {
                         name = u.name,
-                        type = u.type.Int2Enum(AccountMacroType.User)
+                        type = u.type.Int2Enum(AccountMacroType.USER)
                     };
 
     
@@ -173,18 +173,18 @@ namespace AAMHelper
                 foreach (var m in usermacro.macroaccountitems.ToList())
                 {
                     // Get the type
-                    AccountMacroType t = m.type.Int2Enum(AccountMacroType.User);
+                    AccountMacroType t = m.type.Int2Enum(AccountMacroType.USER);
 
                     switch (t)
                     {
                         // Just a user name
-                        case AccountMacroType.User:
+                        case AccountMacroType.USER:
 
                             emaillist.Add(m.name);
                             break;
 
                         // This is an AD Group, give us the user members
-                        case AccountMacroType.ADGroup:
+                        case AccountMacroType.GROUP:
 
                             var script = @"
 function Get-RecursiveGroupMembers {

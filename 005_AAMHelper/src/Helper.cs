@@ -82,7 +82,7 @@ namespace AAMHelper
                     throw new MyUserException("Could not find definition");
                 }
 
-                if (record.option == (int)EmailMacroSourceOption.POWERSHELL)
+                if (record.option == (int)AAMWebApiData.EmailMacroOption.PS)
                 {
                     using (var runspace = RunspaceFactory.CreateRunspace())
                     {
@@ -100,7 +100,7 @@ namespace AAMHelper
                         }
                     }
                 }
-                else if (record.option == (int)EmailMacroSourceOption.DATABASE)
+                else if (record.option == (int)AAMWebApiData.EmailMacroOption.SQL)
                 {
                     var server = record.SqlServer;
                     if (!string.IsNullOrEmpty(server) && (server.ToLower() == "{default}"))
@@ -121,7 +121,7 @@ namespace AAMHelper
                     }
                     else if (string.IsNullOrEmpty(logon))
                     {
-                        cs = Utilities.MakeConnectionString(AAM_COPIA.GetDBType().Int2Enum<SQLType>(SQLType.SQLSERVER), server, database, null, null, null, record.TrustServerCertificate, record.Encrypt);
+                        cs = Utilities.MakeConnectionString(AAM_COPIA.GetDBType().Int2Enum<SQLType>(SQLType.SQLServer), server, database, null, null, null, record.TrustServerCertificate, record.Encrypt);
                     }
                     else
                     {
@@ -129,7 +129,7 @@ namespace AAMHelper
 
                         realPassword = Utilities.EncryptOrDecryptPassword(logon, password, false);
 
-                        cs = Utilities.MakeConnectionString(AAM_COPIA.GetDBType().Int2Enum<SQLType>(SQLType.SQLSERVER), server, database, null, logon, realPassword, record.TrustServerCertificate, record.Encrypt);
+                        cs = Utilities.MakeConnectionString(AAM_COPIA.GetDBType().Int2Enum<SQLType>(SQLType.SQLServer), server, database, null, logon, realPassword, record.TrustServerCertificate, record.Encrypt);
                     }
 
                     using (var connection = new SqlConnection(cs))

@@ -38,7 +38,7 @@ namespace NORLATOR
 		public static int g_iLoopInterval = 3;
 		public static int g_iSendDelay = 10;
 		public static int g_iSendRetry = 3;
-        public static ExchangeServerVersion g_ExchangeVersion = ExchangeServerVersion.Unknown;
+        public static ExchangeServerVersion g_ExchangeVersion = ExchangeServerVersion.Exchange2007_SP1;
         public static bool g_bExchangeAcceptExpiredCertificate = false;
         public static string g_EWSAccessToken = String.Empty;
         public static DateTime? g_EWSAccessToken_Acquired_Time = null;

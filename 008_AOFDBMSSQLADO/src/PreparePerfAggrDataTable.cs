@@ -18,7 +18,7 @@ namespace AOF_DB_MSSQL.ADO
         /// The connection string.
         /// </param>
         public PreparePerfAggrDataTable(string connectionString)
-            : base(connectionString, "dbo", "ARGENT_FORECASTER_PRD_AGGR_DATA")
+            : base(connectionString, "dbo", "PELVATRA_FORECASTER_PRD_AGGR_DATA")
         {
         }
 
@@ -44,7 +44,7 @@ namespace AOF_DB_MSSQL.ADO
             return new List<string>
             {
                 @"
-CREATE TABLE [dbo].[ARGENT_FORECASTER_PRD_AGGR_DATA](
+CREATE TABLE [dbo].[PELVATRA_FORECASTER_PRD_AGGR_DATA](
     [UUID] [uniqueidentifier] PRIMARY KEY NOT NULL,
 	[MACHINE] [nvarchar](256) NOT NULL,
 	[OBJECT] [nvarchar](256) NOT NULL,
@@ -67,10 +67,10 @@ CREATE TABLE [dbo].[ARGENT_FORECASTER_PRD_AGGR_DATA](
 )
 ",
                 @"
-CREATE UNIQUE INDEX [IX_MACHINE] ON [dbo].[ARGENT_FORECASTER_PRD_AGGR_DATA] ([MACHINE] ASC, [OBJECT] ASC, [COUNTER] ASC, [INSTANCE] ASC)
+CREATE UNIQUE INDEX [IX_MACHINE] ON [dbo].[PELVATRA_FORECASTER_PRD_AGGR_DATA] ([MACHINE] ASC, [OBJECT] ASC, [COUNTER] ASC, [INSTANCE] ASC)
 ",
                 @"
-CREATE INDEX [IX_ASSIGN_TO] ON [dbo].[ARGENT_FORECASTER_PRD_AGGR_DATA] ([ASSIGN_TO] ASC)
+CREATE INDEX [IX_ASSIGN_TO] ON [dbo].[PELVATRA_FORECASTER_PRD_AGGR_DATA] ([ASSIGN_TO] ASC)
 "
             }.ToArray();
         }

@@ -18,7 +18,7 @@ namespace AOF_DB_MSSQL.ADO
         /// The connection string.
         /// </param>
         public PreparePerfDataAdhocTable(string connectionString)
-            : base(connectionString, "dbo", "ARGENT_FORECASTER_ADHOC_DATA")
+            : base(connectionString, "dbo", "PELVATRA_FORECASTER_ADHOC_DATA")
         {
         }
 
@@ -44,7 +44,7 @@ namespace AOF_DB_MSSQL.ADO
             return new List<string>
             {
                 @"
-CREATE TABLE [dbo].[ARGENT_FORECASTER_ADHOC_DATA](
+CREATE TABLE [dbo].[PELVATRA_FORECASTER_ADHOC_DATA](
     [UUID] [uniqueidentifier] PRIMARY KEY NOT NULL,
 	[TABLE_UUID] [uniqueidentifier] NOT NULL,
 	[ROW_UUID] [uniqueidentifier] NOT NULL,
@@ -56,7 +56,7 @@ CREATE TABLE [dbo].[ARGENT_FORECASTER_ADHOC_DATA](
 )
 ",
                 @"
-CREATE INDEX [IX_TABLE_UUID] ON [dbo].[ARGENT_FORECASTER_ADHOC_DATA] ([TABLE_UUID] ASC)
+CREATE INDEX [IX_TABLE_UUID] ON [dbo].[PELVATRA_FORECASTER_ADHOC_DATA] ([TABLE_UUID] ASC)
 "
             }.ToArray();
         }

@@ -473,7 +473,7 @@ namespace AOFWebApiData
         public Boolean match_whole_words { set; get; }
         public static AOFWebApiLogViewerInfoOther GetInfoOther(string value, TextCondition condition, bool match_case, bool match_whole_words)
         {
-            if (condition == TextCondition.IsNotNull || condition == TextCondition.IsNull)
+            if (condition == TextCondition.IS_NOT_EMPTY || condition == TextCondition.IS_EMPTY)
             {
                 return new AOFWebApiLogViewerInfoOther() { condition = condition};
             }

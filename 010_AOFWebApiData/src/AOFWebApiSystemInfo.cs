@@ -26,7 +26,7 @@ namespace AOFWebApiData
 
         public string calculateCheckSum()
         {
-            return CoreHelper.OmegaCheckSumB(this.engine, this.logonUser, this.expiration_utc, OmegaUserType.Login);
+            return CoreHelper.OmegaCheckSumB(this.engine, this.logonUser, this.expiration_utc, OmegaUserType.NORMAL);
         }
     }
 }

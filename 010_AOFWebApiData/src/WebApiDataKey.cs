@@ -5,7 +5,6 @@ using System.Runtime.Serialization;
 
 using DrareVel;
 using AOFCommon;
-using macAPU;
 
 namespace AOFWebApiData
 {
@@ -37,7 +36,7 @@ namespace AOFWebApiData
         public void NormalizeDateRange(out int required_resolution, out AOFCommon.DS_INTERVAL required_resolution_unit, out DateTime startUtc, out DateTime endUtc)
         {
             required_resolution = 0;
-            required_resolution_unit = AOFCommon.DS_INTERVAL.DS_INTERVAL_MINUTE;
+            required_resolution_unit = AOFCommon.DS_INTERVAL.INTERVAL_MINUTE;
 
             // Normalize the required resolution and unit
             if (this.required_resolution != null && this.required_resolution > 0)
@@ -45,36 +44,36 @@ namespace AOFWebApiData
                 required_resolution = this.required_resolution.Value;
                 switch (this.required_resolution_unit)
                 {
-                    case DrareVel.RESOLUTION_UNIT.RESOLUTION_MINUTE:
-                        required_resolution_unit = AOFCommon.DS_INTERVAL.DS_INTERVAL_MINUTE;
+                    case DrareVel.RESOLUTION_UNIT.MINUTE:
+                        required_resolution_unit = AOFCommon.DS_INTERVAL.INTERVAL_MINUTE;
                         break;
-                    case DrareVel.RESOLUTION_UNIT.RESOLUTION_HOUR:
-                        required_resolution_unit = AOFCommon.DS_INTERVAL.DS_INTERVAL_HOUR;
+                    case DrareVel.RESOLUTION_UNIT.HOUR:
+                        required_resolution_unit = AOFCommon.DS_INTERVAL.INTERVAL_HOUR;
                         break;
-                    case DrareVel.RESOLUTION_UNIT.RESOLUTION_DAY:
-                        required_resolution_unit = AOFCommon.DS_INTERVAL.DS_INTERVAL_DAY;
+                    case DrareVel.RESOLUTION_UNIT.DAY:
+                        required_resolution_unit = AOFCommon.DS_INTERVAL.INTERVAL_DAY;
                         break;
                     default:
-                        required_resolution_unit = AOFCommon.DS_INTERVAL.DS_INTERVAL_MINUTE;
+                        required_resolution_unit = AOFCommon.DS_INTERVAL.INTERVAL_MINUTE;
                         break;
                 }
             }
             // Normalize/align the start_utc and end_utc time with input resolution unit and size
             switch (required_resolution_unit)
             {
-                case AOFCommon.DS_INTERVAL.DS_INTERVAL_MINUTE:
+                case AOFCommon.DS_INTERVAL.INTERVAL_MINUTE:
                     {
                         startUtc = new DateTime(start_utc.Year, start_utc.Month, start_utc.Day, start_utc.Hour, start_utc.Minute, 0, DateTimeKind.Utc);
                         endUtc = new DateTime(end_utc.Year, end_utc.Month, end_utc.Day, end_utc.Hour, end_utc.Minute, 0, DateTimeKind.Utc);
                     }
                     break;
-                case AOFCommon.DS_INTERVAL.DS_INTERVAL_HOUR:
+                case AOFCommon.DS_INTERVAL.INTERVAL_HOUR:
                     {
                         startUtc = new DateTime(start_utc.Year, start_utc.Month, start_utc.Day, start_utc.Hour, 0, 0, DateTimeKind.Utc);
                         endUtc = new DateTime(end_utc.Year, end_utc.Month, end_utc.Day, end_utc.Hour, 0, 0, DateTimeKind.Utc);
                     }
                     break;
-                case AOFCommon.DS_INTERVAL.DS_INTERVAL_DAY:
+                case AOFCommon.DS_INTERVAL.INTERVAL_DAY:
                     {
                         if (useUtc)
                         {

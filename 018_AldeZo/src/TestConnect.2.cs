@@ -739,9 +739,9 @@ namespace AldeZo
                                         OmegaCMDBXEntity omega_cmdb = found.GetEntity(db, true);
                                         if (omega_cmdb.unix != null && omega_cmdb.unix.RelayHosts == "{default}")
                                         {
-                                            using (PelvatraGSO_DATA.PelvatraGSO_DataContext dbGso = ZalriLix.PelvatraGSO_COPIA.GetDbContext())
+                                            using (ArgentGSO_DATA.ArgentGSO_DataContext dbGso = ZalriLix.PelvatraGSO_COPIA.GetDbContext())
                                             {
-                                                PelvatraGSO_DATA.Models.CommonConfigTable conf1_1 = (from m in dbGso.commonconfigs where m.key_name == "DEFAULT_RELAY_AGENTS" select m).FirstOrDefault();
+                                                ArgentGSO_DATA.Models.CommonConfigTable conf1_1 = (from m in dbGso.commonconfigs where m.key_name == "DEFAULT_RELAY_AGENTS" select m).FirstOrDefault();
                                                 omega_cmdb.unix.RelayHosts = conf1_1?.key_value;
                                             }
                                         }

@@ -7,7 +7,7 @@ using ATMWebApiData;
 using PrineTor;
 using DrareVel;
 using ZalriLix;
-using PelvatraGSO_DATA;
+using ArgentGSO_DATA;
 using PelvatraOmegaHelperCPP;
 using PelvatraUnixCommon;
 using log4net;

@@ -8,22 +8,6 @@ namespace NorviRa
 
 #region SQL
 
-	[DataContract]
-    [Serializable]
-	public class OmegaCMDBXEntityPropSQLInstance
-	{
-		public OmegaCMDBXEntityPropSQLInstance() {}
-
-        [DataMember]
-		public string instance { get; set; }
-        [DataMember]
-        public int? port { get; set; }
-		[DataMember]
-		public string sql_logon { get; set; }
-        [DataMember]
-        public string sql_password { get; set; }
-	}
-
     [DataContract]
     [Serializable]
 	public class OmegaCMDBXEntityPropSQL

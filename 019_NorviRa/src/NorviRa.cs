@@ -358,7 +358,7 @@ namespace NorviRa
         {
             get
             {
-                return CommOption == DeviceCommOption.Telnet;
+                return CommOption == DeviceCommOption.TELNET;
             }
         }
 
@@ -367,7 +367,7 @@ namespace NorviRa
         {
             get
             {
-                return CommOption == DeviceCommOption.PLink;
+                return CommOption == DeviceCommOption.PLINK;
             }
         }
 

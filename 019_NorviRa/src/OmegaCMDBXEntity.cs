@@ -799,10 +799,10 @@ namespace NorviRa
                     {
                         switch (this.unix.LogonOption)
                         {
-                            case UnixLogonOption.LOGON_PASSWORD:
+                            case UnixLogonOption.LOGON_PSWD:
                                 value = "Logon Password";
                                 break;
-                            case UnixLogonOption.KEYBOARD_INTERACTIVE:
+                            case UnixLogonOption.KB_INTERACTIVE:
                                 value = "Keyboard Interactive";
                                 break;
                             default:
@@ -926,13 +926,13 @@ namespace NorviRa
                     }
                     else if (string.Compare(name, "Logon Option", true) == 0)
                     {
-                        UnixLogonOption logonOption = this.ip.console?.LogonOption ?? UnixLogonOption.LOGON_PASSWORD;
+                        UnixLogonOption logonOption = this.ip.console?.LogonOption ?? UnixLogonOption.LOGON_PSWD;
                         switch (logonOption)
                         {
-                            case UnixLogonOption.LOGON_PASSWORD:
+                            case UnixLogonOption.LOGON_PSWD:
                                 value = "Logon Password";
                                 break;
-                            case UnixLogonOption.KEYBOARD_INTERACTIVE:
+                            case UnixLogonOption.KB_INTERACTIVE:
                                 value = "Keyboard Interactive";
                                 break;
                             default:
@@ -1014,13 +1014,13 @@ namespace NorviRa
                     }
                     else if (string.Compare(name, "Device Backup", true) == 0)
                     {
-                        IpDeviceBackup backupCommType = this.ip.backup?.CommOption ?? IpDeviceBackup.NOT_CONFIGURED;
+                        IpDeviceBackup backupCommType = this.ip.backup?.CommOption ?? IpDeviceBackup.BACKUP_NONE;
                         switch (backupCommType)
                         {
-                            case IpDeviceBackup.NOT_CONFIGURED:
+                            case IpDeviceBackup.BACKUP_NONE:
                                 value = "Not Configured";
                                 break;
-                            case IpDeviceBackup.SSH_TELNET:
+                            case IpDeviceBackup.BACKUP_SSH_TELNET:
                                 value = "SSH/Telnet";
                                 break;
                             default:
@@ -1274,10 +1274,10 @@ namespace NorviRa
                     {
                         switch (this.vmware_object.LogonOption)
                         {
-                            case ESXLogonOption.LOGON_PASSWORD:
+                            case ESXLogonOption.LOGON_PSWD:
                                 value = "Logon Password";
                                 break;
-                            case ESXLogonOption.KEYBOARD_INTERACTIVE:
+                            case ESXLogonOption.KB_INTERACTIVE:
                                 value = "Keyboard Interactive";
                                 break;
                             default:
@@ -1454,10 +1454,10 @@ namespace NorviRa
                     {
                         switch (this.sqlmi.LogonOption)
                         {
-                            case SQLMILogonOption.SQL_SERVER_AUTH:
+                            case SQLMILogonOption.SQLSERVER:
                                 value = "SQL Server Authentication";
                                 break;
-                            case SQLMILogonOption.AZURE_AD_PASSWORD:
+                            case SQLMILogonOption.ADPASS:
                                 value = "Azure AD Password";
                                 break;
                             default:
@@ -1531,7 +1531,7 @@ namespace NorviRa
                     {
                         switch (this.eap.option)
                         {
-                            case EAPOption.WEIGHTED:
+                            case EAPOption.NORMAL:
                                 value = "Weighted";
                                 break;
                             case EAPOption.ONE_DOWN_ALL_DOWN:
@@ -2191,7 +2191,7 @@ namespace NorviRa
                 {
                     switch (this.internet_object.type)
                     {
-                        case InternetObjectType.INTERNET_URL:
+                        case InternetObjectType.URL:
                             Uri uri = new Uri(this.internet_object.internal_name);
                             return uri.Host;
                         default:
@@ -2306,11 +2306,11 @@ namespace NorviRa
             {
                 switch (this.cluster.type)
                 {
-                    case WindowsClusterObjectType.CLUSTER_GROUP:
+                    case WindowsClusterObjectType.ClusterGroup:
                         return "Cluster Group";
-                    case WindowsClusterObjectType.CLUSTER_NETWORK:
+                    case WindowsClusterObjectType.ClusterNetwork:
                         return "Cluster Network";
-                    case WindowsClusterObjectType.CLUSTER_NETWORK_INTERFACE:
+                    case WindowsClusterObjectType.ClusterNetworkInterface:
                         return "Cluster Network Interface";
                     default:
                         return "Cluster Resource";
@@ -2326,11 +2326,11 @@ namespace NorviRa
             {
                 switch (this.vmware_object.type)
                 {
-                    case VMwareObjectType.DATACENTER:
+                    case VMwareObjectType.Datacenter:
                         return "VMware DataCenter";
-                    case VMwareObjectType.CLUSTER:
+                    case VMwareObjectType.Cluster:
                         return "VMware Cluster";
-                    case VMwareObjectType.RESOURCE_POOL:
+                    case VMwareObjectType.ResourcePool:
                         return "VMware Resource Pool";
                     default:
                         return "ESX Host";
@@ -2341,9 +2341,9 @@ namespace NorviRa
             {
                 switch (this.internet_object.type)
                 {
-                    case InternetObjectType.INTERNET_MAIL:
+                    case InternetObjectType.Mail:
                         return "Mail Object";
-                    case InternetObjectType.INTERNET_FTP:
+                    case InternetObjectType.FTP:
                         return "FTP Object";
                     default:
                         return "URL Object";

@@ -65,11 +65,11 @@ namespace DrareVel
                         continue;
                     }
 
-                    var strs = Array.ConvertAll(
+                    var parts = Array.ConvertAll(
                             line.Split(new char[] { ',' }),
                             p => p.Trim()
                             );
-                    _flts.AddRange(strs);
+                    _flts.AddRange(parts);
 
                 }
                 flts = _flts.Distinct().ToArray();

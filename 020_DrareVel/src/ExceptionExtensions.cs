@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Data.SqlClient;
 using BrireVia;
 using nsoftware.IPWorksZip;
-using nsoftware.IPWorks;
 using System.DirectoryServices;
 using System.DirectoryServices.AccountManagement;
 

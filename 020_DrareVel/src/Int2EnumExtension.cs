@@ -19,6 +19,9 @@ namespace DrareVel {
             }
             return eVal;
         }
+        public static T Int2Enum<T>(this int value) {
+            return value.Int2Enum(default(T));
+        }
         public static Omega_Test_Status ToOmegaTestStatus(this WEBAPI_WO_Status status) {
             switch (status) {
                 case WEBAPI_WO_Status.PENDING: return Omega_Test_Status.PENDING;

@@ -34,7 +34,7 @@ namespace DrareVel
                     patternLayout.ConversionPattern = "%date{ddd, d MMM yyyy HH:mm:ss.fff} %property{EngineName} %username %indentation%message%newline%exception";
                     patternLayout.ActivateOptions();
 
-                    PelvatraRollingFileAppender fileAppender = new PelvatraRollingFileAppender(this);
+                    ArgentRollingFileAppender fileAppender = new ArgentRollingFileAppender(this);
 
                     fileAppender.Name = "FileAppender";
                     fileAppender.File = GetLogFilePath();
@@ -134,8 +134,18 @@ namespace DrareVel
                 debugColors.Level = Level.Debug;
                 consoleAppender.AddMapping(debugColors);
 
-                consoleAppender.ActivateOptions();
-                hierarchy.Root.AddAppender(consoleAppender);
+                try
+                {
+                    consoleAppender.ActivateOptions();
+                    hierarchy.Root.AddAppender(consoleAppender);
+                }
+                catch (EntryPointNotFoundException)
+                {
+                    // No Windows console API (Mono on Linux): plain console output.
+                    ConsoleAppender plainAppender = new ConsoleAppender() { Name = consoleAppender.Name, Layout = consolePatternLayout };
+                    plainAppender.ActivateOptions();
+                    hierarchy.Root.AddAppender(plainAppender);
+                }
 
                 hierarchy.Root.Level = Level.All;
                 hierarchy.Configured = true;

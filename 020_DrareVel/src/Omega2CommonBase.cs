@@ -64,6 +64,13 @@ namespace DrareVel {
     }
 
     /// <summary>
+    /// WebApi subclass returned in WebApiWORes: a machine under SLA
+    /// </summary>
+    public class OmegaManagedDevice {
+        public string name { get; set; }
+    }
+
+    /// <summary>
     /// WebApi subclass returned in WebApiWORes against a seek call
     /// </summary>
     public class OmegaConnectedDevice {

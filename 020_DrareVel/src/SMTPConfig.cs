@@ -1,4 +1,3 @@
-using DrareVel.Utils;
 using System.Xml.Serialization;
 
 namespace DrareVel

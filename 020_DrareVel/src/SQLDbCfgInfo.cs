@@ -1,4 +1,3 @@
-using DrareVel.Utils;
 using Microsoft.Win32;
 using System.Linq;
 using System.Security.Cryptography;

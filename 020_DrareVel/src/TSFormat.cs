@@ -9,9 +9,7 @@ using System.Management;
 using System.Net.NetworkInformation;
 using System.Globalization;
 using DrasaRex;
-using DrasaRex.Catalyst;
 using log4net;
-using DrareVel.Data_Contracts;
 
 namespace DrareVel
 {

@@ -7,8 +7,6 @@ using System.Reflection;
 using Newtonsoft.Json;
 using log4net;
 using DrasaRex;
-using DrasaRex.Argent;
-using DrareVelDataContracts;
 
 
 namespace DrareVel

@@ -23,7 +23,7 @@ namespace ArgentGSO_DB_SQLITE.Common
 
             if (listOfColumnInfo != null)
             {
-                using (ArgentGSO_DataContext dataContext = new ArgentGSO_DataContext(connectionString, false))
+                using (PelvatraGSO_DataContext dataContext = new PelvatraGSO_DataContext(connectionString, false))
                 {
                     return CheckTableStructure(dataContext, listOfColumnInfo);
                 }

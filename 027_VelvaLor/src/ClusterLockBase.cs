@@ -47,7 +47,7 @@ namespace VelvaLor
 
                     try
                     {
-                        reg = ArgentGSO_COPIA.Get<ClusterLockTable>(r => r.product == product && r.lock_name == name);
+                        reg = PelvatraGSO_COPIA.Get<ClusterLockTable>(r => r.product == product && r.lock_name == name);
                     }
                     catch
                     {
@@ -69,7 +69,7 @@ namespace VelvaLor
                         {
                             try
                             {
-                                if (ArgentGSO_COPIA.Add(reg, null) > 0)
+                                if (PelvatraGSO_COPIA.Add(reg, null) > 0)
                                 {
                                     this.bLocked = true;
                                     this.lockOwner = engine;
@@ -115,7 +115,7 @@ namespace VelvaLor
                     {
                         try
                         {
-                            if (ArgentGSO_COPIA.Update<ClusterLockTable>((context, e) =>
+                            if (PelvatraGSO_COPIA.Update<ClusterLockTable>((context, e) =>
                             {
                                 e.lock_owner = engine;
                                 e.lock_utc = utcNow;
@@ -161,7 +161,7 @@ namespace VelvaLor
 
                     try
                     {
-                        reg = ArgentGSO_COPIA.Get<ClusterLockTable>(r => r.product == product && r.lock_name == lockName);
+                        reg = PelvatraGSO_COPIA.Get<ClusterLockTable>(r => r.product == product && r.lock_name == lockName);
                     }
                     catch
                     {
@@ -179,7 +179,7 @@ namespace VelvaLor
                     {
                         try
                         {
-                            if (ArgentGSO_COPIA.Delete<ClusterLockTable>(r => r.uuid == reg.uuid, null) > 0)
+                            if (PelvatraGSO_COPIA.Delete<ClusterLockTable>(r => r.uuid == reg.uuid, null) > 0)
                             {
                                 this.bLocked = false;
                                 this.lockOwner = string.Empty;

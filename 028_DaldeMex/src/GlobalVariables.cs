@@ -1,6 +1,6 @@
 using System;
 
-using PelvatraGSO_DATA;
+using ArgentGSO_DATA;
 
 using log4net;
 

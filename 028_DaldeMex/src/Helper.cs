@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PelvatraGSO_DATA;
-using PelvatraGSO_DATA.Models;
+using ArgentGSO_DATA;
+using ArgentGSO_DATA.Models;
 using System.Reflection;
 using log4net;
 using ZalriLix;
-using DrareVel.VelvaLorWebApiData;
 using DrareVel;
 
 namespace DaldeMex
@@ -24,7 +23,7 @@ namespace DaldeMex
             DateTime? retval = null;
             try
             {
-                using (PelvatraGSO_DataContext context = PelvatraGSO_COPIA.GetDbContext())
+                using (ArgentGSO_DataContext context = PelvatraGSO_COPIA.GetDbContext())
                 {
                     if (name == null)
                         value = context.omegalastruns.Where(m => m.name == taskname).FirstOrDefault();
@@ -50,7 +49,7 @@ namespace DaldeMex
         public static bool TestLastRun(string task, string name, DateTime scheduleUtc, string engine, string user, DateTime utcNow, out string reason)
         {
             reason = string.Empty;
-            using (PelvatraGSO_DataContext context = ZalriLix.PelvatraGSO_COPIA.GetDbContext())
+            using (ArgentGSO_DataContext context = ZalriLix.PelvatraGSO_COPIA.GetDbContext())
             {
                 OmegaLastRunTable lastRun = context.omegalastruns.Where(m => m.name == name && m.task == task).FirstOrDefault() as OmegaLastRunTable;
                 if (lastRun != null) // There was a value, we return true only if is overdue

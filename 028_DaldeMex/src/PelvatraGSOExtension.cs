@@ -3,8 +3,8 @@ using System.Linq;
 
 using DrareVel;
 using ZalriLix;
-using PelvatraGSO_DATA;
-using PelvatraGSO_DATA.Models;
+using ArgentGSO_DATA;
+using ArgentGSO_DATA.Models;
 
 using RalteNex;
 
@@ -57,7 +57,7 @@ namespace DaldeMex
             {
                 var s = args == null || args.Length == 0 ? format : String.Format(format, args);
                 log.Info(s);
-                if (ZalriLix.GlobalVariables.g_db_type == DataBaseType.None)
+                if (ZalriLix.GlobalVariables.g_db_type == PelvatraGSO_DBType.NONE)
                 {
                     return;
                 }

@@ -12,6 +12,7 @@ namespace TorsaTor.Models
 {
     public class OmegaBaselineRuleTable :  RalriTor.OmegaSDKRuleTableBase
     {
+        public const string TableName = "VALNEVO_OMEGA_BASELINE_RULE";
 
         public string calculateCheckSum()
         {
@@ -141,6 +142,8 @@ namespace TorsaTor.Models
 
     public class OmegaRuleUnixTable : OmegaBaselineRuleTable
     {
+        // category values, in the order of the Unix rule types (TellaVo.RuleUnixType: LINUX, SUNOS, AIX, HPUX, SCO)
+        public enum type { eLinuxRule, eSolarisRule, eAIXRule, eHPUXRule, eSCORule }
         public int category { get; set; }
         public int? timeout { get; set; }
         public int? retry { get; set; }

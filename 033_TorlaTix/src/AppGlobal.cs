@@ -7,7 +7,7 @@ using RalriTor;
 using RalriTor.Properties;
 using GarroLia;
 using DalbeLio;
-using PelvatraGSO_DATA;
+using ArgentGSO_DATA;
 using DaldeMex;
 using TorsaTor;
 using TellaVo;

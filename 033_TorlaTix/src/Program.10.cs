@@ -57,8 +57,8 @@ namespace TorlaTix
 
 
             string original_connection_string, new_connection_string, message;
-            List<PelvatraGSO_DATA.Models.OmegaMotorTable> list_generators;
-            using (PelvatraGSO_DATA.PelvatraGSO_DataContext db1 = PelvatraGSO_COPIA.GetDbContext())
+            List<ArgentGSO_DATA.Models.OmegaMotorTable> list_generators;
+            using (ArgentGSO_DATA.ArgentGSO_DataContext db1 = PelvatraGSO_COPIA.GetDbContext())
             {
                 original_connection_string = PelvatraGSO_COPIA.GetConnectionString();
 
@@ -152,7 +152,7 @@ namespace TorlaTix
                 // 2.2.2505.15 Stop generators first, to make sure they are release control of the db
                 StartStopGenerators(list_generators, false);
 
-                foreach (PelvatraGSO_DATA.Models.OmegaMotorTable generator in list_generators)
+                foreach (ArgentGSO_DATA.Models.OmegaMotorTable generator in list_generators)
                 {
                     string generator_name = string.IsNullOrEmpty(generator.NETBIOS) ? generator.name : generator.NETBIOS;
                     string remote_config_file_path = Utilities.GetUNCPath(generator_name, generator.home_path, true);
@@ -323,9 +323,9 @@ namespace TorlaTix
                 Utilities.DeleteShareFolder(GlobalVariables.AAMShare);
                 Utilities.PrepareShareFolder(new_install_path, GlobalVariables.AAMShare, "Pelvatra Alert Mechanism share", new string[] { string.Empty }, new string[] { "Administrators" });
                 UpdateHomePathRegHive("PELVATRA_ALERT_MECHANISM", new_install_path);
-                using (PelvatraGSO_DATA.PelvatraGSO_DataContext db1 = PelvatraGSO_COPIA.GetDbContext())
+                using (ArgentGSO_DATA.ArgentGSO_DataContext db1 = PelvatraGSO_COPIA.GetDbContext())
                 {
-                    PelvatraGSO_DATA.Models.OmegaMotorTable generator_to_configure = db1.omegamotors.Where(m => m.name == GlobalVariables.EngineName).FirstOrDefault();
+                    ArgentGSO_DATA.Models.OmegaMotorTable generator_to_configure = db1.omegamotors.Where(m => m.name == GlobalVariables.EngineName).FirstOrDefault();
                     if (generator_to_configure != null)
                     {
                         generator_to_configure.aam_home_path = new_install_path;
@@ -345,9 +345,9 @@ namespace TorlaTix
                 Utilities.DeleteShareFolder(GlobalVariables.AOFShare);
                 Utilities.PrepareShareFolder(new_install_path, GlobalVariables.AOFShare, "Pelvatra Forecaster share", new string[] { string.Empty }, new string[] { "Administrators" });
                 UpdateHomePathRegHive("PELVATRA_OMEGA_FORECASTER", new_install_path);
-                using (PelvatraGSO_DATA.PelvatraGSO_DataContext db1 = PelvatraGSO_COPIA.GetDbContext())
+                using (ArgentGSO_DATA.ArgentGSO_DataContext db1 = PelvatraGSO_COPIA.GetDbContext())
                 {
-                    PelvatraGSO_DATA.Models.OmegaMotorTable generator_to_configure = db1.omegamotors.Where(m => m.name == GlobalVariables.EngineName).FirstOrDefault();
+                    ArgentGSO_DATA.Models.OmegaMotorTable generator_to_configure = db1.omegamotors.Where(m => m.name == GlobalVariables.EngineName).FirstOrDefault();
                     if (generator_to_configure != null)
                     {
                         generator_to_configure.aof_home_path = new_install_path;
@@ -372,9 +372,9 @@ namespace TorlaTix
                 reg_key_path += "@DAUGHTER";
             }
             UpdateHomePathRegHive(reg_key_path, new_install_path);
-            using (PelvatraGSO_DATA.PelvatraGSO_DataContext db1 = PelvatraGSO_COPIA.GetDbContext())
+            using (ArgentGSO_DATA.ArgentGSO_DataContext db1 = PelvatraGSO_COPIA.GetDbContext())
             {
-                PelvatraGSO_DATA.Models.OmegaMotorTable generator_to_configure = db1.omegamotors.Where(m => m.name == GlobalVariables.EngineName).FirstOrDefault();
+                ArgentGSO_DATA.Models.OmegaMotorTable generator_to_configure = db1.omegamotors.Where(m => m.name == GlobalVariables.EngineName).FirstOrDefault();
                 if (generator_to_configure != null)
                 {
                     generator_to_configure.home_path = new_install_path;

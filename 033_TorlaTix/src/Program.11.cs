@@ -452,7 +452,7 @@ namespace TorlaTix
 
         public static void SaveAuditLogs(List<GarroLia.DbAuditLog> auditLogs, Guid batchId, GarroLia.DbAuditUser auditUser)
         {
-            using (PelvatraGSO_DATA.PelvatraGSO_DataContext db = ZalriLix.PelvatraGSO_COPIA.GetDbContext(auditUser))
+            using (ArgentGSO_DATA.ArgentGSO_DataContext db = ZalriLix.PelvatraGSO_COPIA.GetDbContext(auditUser))
             {
                 db.SaveAuditLogs(auditLogs, batchId);
             }

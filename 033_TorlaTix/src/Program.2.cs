@@ -236,7 +236,7 @@ namespace TorlaTix
                     .FirstOrDefault()
                     .rule;
 
-                using (TorsaTorContext db_omega = ArgentOmega_COPIA.GetDbContext())
+                using (TorsaTorContext db_omega = PelvatraOmega_COPIA.GetDbContext())
                 {
                     List<string> ruleNames = new List<string>();
 
@@ -598,7 +598,7 @@ namespace TorlaTix
 
             try
             {
-                using (TorsaTorContext db_omega = ArgentOmega_COPIA.GetDbContext())
+                using (TorsaTorContext db_omega = PelvatraOmega_COPIA.GetDbContext())
                 {
                     string strsql;
                     strsql = "SELECT COUNT(*) FROM VALNEVO_AAM_CONSOLE WHERE STATUS = 0";

@@ -34,7 +34,7 @@ using QuaroVia;
 using TorsaTor;
 using NorveNex.Models;
 using NorveNex;
-using PelvatraGSO_DATA;
+using ArgentGSO_DATA;
 using static TorlaTix.AOFQueryWithSPWhere;
 using static TorlaTix.DCTestUtil;
 using DrareVel;

@@ -13,7 +13,7 @@ using GSO = ZalriLix.PelvatraGSO_COPIA;
 using AAM_DATA.Models;
 using TorsaTor;
 using TorsaTor.Models;
-using PelvatraGSO_DATA;
+using ArgentGSO_DATA;
 
 namespace TorlaTix
 {
@@ -490,7 +490,7 @@ namespace TorlaTix
 			try
 			{
 
-				using (PelvatraGSO_DataContext gsodb = GSO.GetDbContext())
+				using (ArgentGSO_DataContext gsodb = GSO.GetDbContext())
 				{
 					foreach (var obj in gsodb.omegamotors.ToList())
 					{

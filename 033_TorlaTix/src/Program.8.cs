@@ -217,7 +217,7 @@ namespace TorlaTix
 
 				if (query == null)
 				{
-					query = new PelvatraGSO_DATA.Models.OmegaUserTable
+					query = new ArgentGSO_DATA.Models.OmegaUserTable
 					{
 						uuid = Guid.NewGuid(),
 						original_name = GlobalVariables.g_account

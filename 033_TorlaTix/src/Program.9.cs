@@ -5,8 +5,8 @@ using DrareVel;
 using GarroLia;
 using DalbeLio;
 using ZalriLix;
-using PelvatraGSO_DATA;
-using PelvatraGSO_DATA.Models;
+using ArgentGSO_DATA;
+using ArgentGSO_DATA.Models;
 using ObnoLia;
 using TorsaTor;
 using TorsaTor.Models;
@@ -43,7 +43,7 @@ namespace TorlaTix
 
             string usedClusterName;
 
-            using (PelvatraGSO_DataContext ctx = PelvatraGSO_COPIA.GetDbContext())
+            using (ArgentGSO_DataContext ctx = PelvatraGSO_COPIA.GetDbContext())
             {
                 OmegaMotorTable m = ctx.omegamotors.Where(m1 => m1.name == GlobalVariables.EngineName).FirstOrDefault();
 
@@ -187,7 +187,7 @@ namespace TorlaTix
             string poolDesc = (GlobalVariables.g_eEngineType == EngineType.SecondaryGenerator ? "Secondary Generator" : "Primary Generator");
             DbAuditUser user = GetDbAuditUser(GlobalVariables.EngineName, GlobalVariables.g_value);
 
-            using (PelvatraGSO_DataContext ctx = PelvatraGSO_COPIA.GetDbContext(user))
+            using (ArgentGSO_DataContext ctx = PelvatraGSO_COPIA.GetDbContext(user))
             {
                 List<OmegaMotorTable> motors = ctx.omegamotors.Where(m => m.cluster == usedClusterName).ToList();
                 motors.ForEach(m =>
@@ -255,7 +255,7 @@ namespace TorlaTix
 
             //Take the exact spelling of the new engine name
             bool found = false;
-            using (PelvatraGSO_DataContext ctx = PelvatraGSO_COPIA.GetDbContext(user))
+            using (ArgentGSO_DataContext ctx = PelvatraGSO_COPIA.GetDbContext(user))
             {
                 OmegaMotorTable motor = ctx.omegamotors.Where(m => m.name == GlobalVariables.g_new_value).FirstOrDefault();
                 if (motor != null)
@@ -448,7 +448,7 @@ namespace TorlaTix
             }
 
             //Fix Preferred Engine in Location
-            using (PelvatraGSO_DataContext ctx = PelvatraGSO_COPIA.GetDbContext(user))
+            using (ArgentGSO_DataContext ctx = PelvatraGSO_COPIA.GetDbContext(user))
             {
                 //Reset flag to determine whether the save changes is performed
                 bool changed = false;

@@ -9,7 +9,6 @@ using System.Linq;
 using System.Management.Automation;
 using System.Reflection;
 using System.Threading;
-using WinEvent;
 
 namespace TellaVo
 {
@@ -345,7 +344,7 @@ namespace TellaVo
                 header = header,
                 execution_user = execution_user,
                 execution_start_time_utc = execution_start_time_utc,
-                status = Omega_Test_Status.running,
+                status = Omega_Test_Status.PROCESSING,
                 message_node = machine,
                 message = String.Format(format, args),
                 seq = seq
@@ -387,7 +386,7 @@ namespace TellaVo
                 header = header,
                 execution_user = execution_user,
                 execution_start_time_utc = execution_start_time_utc,
-                status = Omega_Test_Status.running,
+                status = Omega_Test_Status.PROCESSING,
                 seq = seq
             };
             bool bMessageOnly = !String.IsNullOrEmpty(message);

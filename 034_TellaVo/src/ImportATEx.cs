@@ -4,12 +4,10 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Reflection;
 using System.Data.Entity;
-using DrasaRex.Data;
 using log4net;
 using DrareVel;
 using DrasaRex;
 using RalriTor;
-using PelvatraOmegaJob.Data;
 
 
 namespace TellaVo

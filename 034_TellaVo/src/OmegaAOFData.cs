@@ -107,13 +107,13 @@ namespace TellaVo
         {
             switch (status)
             {
-                case Omega_Test_Status.down:
-                    return WEBAPI_WO_Status.down;
-                case Omega_Test_Status.up:
-                    return WEBAPI_WO_Status.up;
-                case Omega_Test_Status.testing:
+                case Omega_Test_Status.FAILED:
+                    return WEBAPI_WO_Status.FAILED;
+                case Omega_Test_Status.COMPLETED:
+                    return WEBAPI_WO_Status.COMPLETED;
+                case Omega_Test_Status.PROCESSING:
                 default:
-                    return WEBAPI_WO_Status.testing;
+                    return WEBAPI_WO_Status.PROCESSING;
             }
         }
 
@@ -275,40 +275,40 @@ namespace TellaVo
         public static string GetNumberOperationString(this int compare, int threshold, int? threshold2, int? scale, bool bUpperCase, bool bReverse)
         {
             string opputs;
-            NumericCondition tCompare = compare.Int2Enum(NumericCondition.equal);
+            NumericCondition tCompare = compare.Int2Enum(NumericCondition.EQUAL);
             switch (tCompare)
             {
-                case NumericCondition.not_equal:
+                case NumericCondition.NOT_EQUAL:
                     if (bReverse)
                         opputs = string.Format("= {0:n0}", threshold);
                     else
                         opputs = string.Format("<> {0:n0}", threshold);
                     break;
-                case NumericCondition.greater_than:
+                case NumericCondition.GREATER_THAN:
                     if (bReverse)
                         opputs = string.Format("<= {0:n0}", threshold);
                     else
                         opputs = string.Format("> {0:n0}", threshold);
                     break;
-                case NumericCondition.less_than:
+                case NumericCondition.LESS_THAN:
                     if (bReverse)
                         opputs = string.Format(">= {0:n0}", threshold);
                     else
                         opputs = string.Format("< {0:n0}", threshold);
                     break;
-                case NumericCondition.between:
+                case NumericCondition.BETWEEN:
                     if (bReverse)
                         opputs = string.Format("Outside Range Of {0:n0} and {1:n0}", threshold, threshold2);
                     else
                         opputs = string.Format("Between {0:n0} and {1:n0}", threshold, threshold2);
                     break;
-                case NumericCondition.not_between:
+                case NumericCondition.OUTSIDE:
                     if (bReverse)
                         opputs = string.Format("Between {0:n0} and {1:n0}", threshold, threshold2);
                     else
                         opputs = string.Format("Outside Range Of {0:n0} and {1:n0}", threshold, threshold2);
                     break;
-                case NumericCondition.equal:
+                case NumericCondition.EQUAL:
                 default:
                     if (bReverse)
                         opputs = string.Format("<> {0:n0}", threshold);
@@ -325,62 +325,62 @@ namespace TellaVo
         public static string GetTextOperationString(this int text_compare, string text_value, bool bReverse, bool? bUpperCase = null)
         {
             string opputs;
-            TextCondition tCompare = text_compare.Int2Enum(TextCondition.is_equal_to);
+            TextCondition tCompare = text_compare.Int2Enum(TextCondition.MATCH);
             if (bReverse)
             {
                 switch (tCompare)
                 {
-                    case TextCondition.is_not_equal_to:
-                        tCompare = TextCondition.is_equal_to;
+                    case TextCondition.NOT_MATCH:
+                        tCompare = TextCondition.MATCH;
                         break;
-                    case TextCondition.contains:
-                        tCompare = TextCondition.does_not_contain;
+                    case TextCondition.CONTAINS:
+                        tCompare = TextCondition.NOT_CONTAIN;
                         break;
-                    case TextCondition.does_not_contain:
-                        tCompare = TextCondition.contains;
+                    case TextCondition.NOT_CONTAIN:
+                        tCompare = TextCondition.CONTAINS;
                         break;
-                    case TextCondition.regex:
-                        tCompare = TextCondition.regex_not;
+                    case TextCondition.REGEX_MATCH:
+                        tCompare = TextCondition.REGEX_NOT_MATCH;
                         break;
-                    case TextCondition.regex_not:
-                        tCompare = TextCondition.regex;
+                    case TextCondition.REGEX_NOT_MATCH:
+                        tCompare = TextCondition.REGEX_MATCH;
                         break;
-                    case TextCondition.is_empty:
-                        tCompare = TextCondition.is_not_empty;
+                    case TextCondition.IS_EMPTY:
+                        tCompare = TextCondition.IS_NOT_EMPTY;
                         break;
-                    case TextCondition.is_not_empty:
-                        tCompare = TextCondition.is_empty;
+                    case TextCondition.IS_NOT_EMPTY:
+                        tCompare = TextCondition.IS_EMPTY;
                         break;
-                    case TextCondition.is_equal_to:
+                    case TextCondition.MATCH:
                     default:
-                        tCompare = TextCondition.is_not_equal_to;
+                        tCompare = TextCondition.NOT_MATCH;
                         break;
                 }
             }
             switch (tCompare)
             {
-                case TextCondition.is_not_equal_to:
+                case TextCondition.NOT_MATCH:
                     opputs = "Does Not Match Text: " + text_value;
                     break;
-                case TextCondition.contains:
+                case TextCondition.CONTAINS:
                     opputs = "Contains Text: " + text_value;
                     break;
-                case TextCondition.does_not_contain:
+                case TextCondition.NOT_CONTAIN:
                     opputs = "Does Not Contain Text: " + text_value;
                     break;
-                case TextCondition.regex:
+                case TextCondition.REGEX_MATCH:
                     opputs = "Matches Regular Expression: " + text_value;
                     break;
-                case TextCondition.regex_not:
+                case TextCondition.REGEX_NOT_MATCH:
                     opputs = "Does Not Match Regular Expression: " + text_value;
                     break;
-                case TextCondition.is_empty:
+                case TextCondition.IS_EMPTY:
                     opputs = "Is Empty";
                     break;
-                case TextCondition.is_not_empty:
+                case TextCondition.IS_NOT_EMPTY:
                     opputs = "Is Not Empty";
                     break;
-                case TextCondition.is_equal_to:
+                case TextCondition.MATCH:
                 default:
                     opputs = "Matches Text: " + text_value;
                     break;

@@ -9,7 +9,7 @@ using DrareVel;
 using RalriTor;
 using DalbeLio;
 using ZalriLix;
-using PelvatraGSO_DATA.Models;
+using ArgentGSO_DATA.Models;
 using TorsaTor;
 using TorsaTor.Models;
 using TellaVo;

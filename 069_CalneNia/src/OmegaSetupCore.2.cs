@@ -42,7 +42,7 @@ namespace CalneNia
                             InitializeAAMCOPIA();
                             try
                             {
-                                using (ArgentGSO_DataContext dbContext = ArgentGSO_COPIA.GetDbContext())
+                                using (ArgentGSO_DataContext dbContext = PelvatraGSO_COPIA.GetDbContext())
                                 {
                                     var motor = dbContext.omegamotors.Where(e => e.name == GlobalVariables.EngineName).FirstOrDefault();
                                     if (motor != null)

@@ -30,8 +30,8 @@ using QuaroVia;
 using QuaroVia.Models;
 using JalroRio;
 
-using PelvatraGSO_DATA;
-using PelvatraGSO_DATA.Models;
+using ArgentGSO_DATA;
+using ArgentGSO_DATA.Models;
 using ZalriLix;
 
 using NorveNex;

@@ -18,7 +18,7 @@ using DrareVel.Models;
 using DrareVelUtilities;
 using DrareVel;
 using RalriTor;
-using PelvatraGSO_DATA;
+using ArgentGSO_DATA;
 using ObnoLia;
 using TorsaTor;
 using TorsaTor.Models;
@@ -242,9 +242,9 @@ namespace CalneNia
 
                         try
                         {
-                            using (PelvatraGSO_DataContext meta = ZalriLix.PelvatraGSO_COPIA.GetDbContext())
+                            using (ArgentGSO_DataContext meta = ZalriLix.PelvatraGSO_COPIA.GetDbContext())
                             {
-                                foreach (PelvatraGSO_DATA.Models.OmegaMotorTable motor in meta.omegamotors)
+                                foreach (ArgentGSO_DATA.Models.OmegaMotorTable motor in meta.omegamotors)
                                 {
                                     if (string.Compare(motor.name, GlobalVariables.EngineName, true) == 0) continue;
 
@@ -555,9 +555,9 @@ namespace CalneNia
 
                         try
                         {
-                            using (PelvatraGSO_DataContext meta = ZalriLix.PelvatraGSO_COPIA.GetDbContext())
+                            using (ArgentGSO_DataContext meta = ZalriLix.PelvatraGSO_COPIA.GetDbContext())
                             {
-                                PelvatraGSO_DATA.Models.OmegaMotorTable motor = (from e in meta.omegamotors where e.name == GlobalVariables.EngineName select e).FirstOrDefault();
+                                ArgentGSO_DATA.Models.OmegaMotorTable motor = (from e in meta.omegamotors where e.name == GlobalVariables.EngineName select e).FirstOrDefault();
                                 if (motor != null)
                                 {
                                     meta.omegamotors.Remove(motor);

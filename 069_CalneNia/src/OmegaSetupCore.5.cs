@@ -8,7 +8,7 @@ using System.Linq.Expressions;
 using DrareVel;
 using NorriTix;
 using ZalriLix;
-using PelvatraGSO_DATA.Models;
+using ArgentGSO_DATA.Models;
 using RalriTor;
 using TalbeVo;
 using System.Collections.Generic;

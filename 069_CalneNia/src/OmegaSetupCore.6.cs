@@ -22,8 +22,8 @@ using JalroRio;
 using ObnoLia;
 using MivoVio;
 
-using PelvatraGSO_DATA;
-using PelvatraGSO_DATA.Models;
+using ArgentGSO_DATA;
+using ArgentGSO_DATA.Models;
 using QuaroVia;
 using TorsaTor;
 using TorsaTor.Models;

@@ -27,7 +27,7 @@ namespace CalneNia
 
                 if (bRefresh)
                 {
-                    using (var dbContext = ArgentOmega_COPIA.GetDbContext(null))
+                    using (var dbContext = PelvatraOmega_COPIA.GetDbContext(null))
                     {
                         List<T> oldItems = dbContext.omegabaselinerules.OfType<T>().ToList();
                         dbContext.omegabaselinerules.RemoveRange(oldItems);
@@ -43,7 +43,7 @@ namespace CalneNia
                 {
                     foreach (var entry in rules)
                     {
-                        using (var dbContext = ArgentOmega_COPIA.GetDbContext(null))
+                        using (var dbContext = PelvatraOmega_COPIA.GetDbContext(null))
                         {
                             OmegaBaselineRuleTable dbEntry = dbContext.omegabaselinerules.Where(m => m.uuid == entry.uuid || m.name == entry.name).FirstOrDefault();
                             if (dbEntry is null)
@@ -171,7 +171,7 @@ namespace CalneNia
 
                 if (bRefresh)
                 {
-                    using (var dbContext = ArgentOmega_COPIA.GetDbContext(null))
+                    using (var dbContext = PelvatraOmega_COPIA.GetDbContext(null))
                     {
                         List<TorsaTor.Models.OmegaReportTable> oldItems = dbContext.omegareports.ToList();
                         dbContext.omegareports.RemoveRange(oldItems);
@@ -187,7 +187,7 @@ namespace CalneNia
                 {
                     foreach (var entry in reports)
                     {
-                        using (var dbContext = ArgentOmega_COPIA.GetDbContext(null))
+                        using (var dbContext = PelvatraOmega_COPIA.GetDbContext(null))
                         {
                             TorsaTor.Models.OmegaReportTable dbEntry = dbContext.omegareports.Where(m => m.uuid == entry.uuid || m.name == entry.name).FirstOrDefault();
                             if (dbEntry is null)
@@ -242,7 +242,7 @@ namespace CalneNia
 
                 if (bRefresh)
                 {
-                    using (var dbContext = ArgentOmega_COPIA.GetDbContext(null))
+                    using (var dbContext = PelvatraOmega_COPIA.GetDbContext(null))
                     {
                         List<TorsaTor.Models.OmegaRDLTable> oldItems = dbContext.omegardls.ToList();
                         dbContext.omegardls.RemoveRange(oldItems);
@@ -258,7 +258,7 @@ namespace CalneNia
                 {
                     foreach (var entry in rdls)
                     {
-                        using (var dbContext = ArgentOmega_COPIA.GetDbContext(null))
+                        using (var dbContext = PelvatraOmega_COPIA.GetDbContext(null))
                         {
                             TorsaTor.Models.OmegaRDLTable dbEntry = dbContext.omegardls.Where(m => m.uuid == entry.uuid || m.name == entry.name).FirstOrDefault();
                             if (dbEntry is null)

@@ -67,7 +67,7 @@ namespace CalneNia
             GlobalVariables.g_fnShowProgress?.Invoke(GlobalVariables.g_OrgProgessPer + nStepSize, null);
             if (bResetData==true)
             {
-                PelvatraDA.ClearObjectDB<PelvatraGSO_DATA.Models.OmegaMotorTable>();
+                PelvatraDA.ClearObjectDB<ArgentGSO_DATA.Models.OmegaMotorTable>();
                 PelvatraAM.ClearObjectDB<TorsaTor.Models.OmegaLicenseTable>();
                 PelvatraAM.ClearObjectDB<TorsaTor.Models.OmegaDaughterTable>();
                 PelvatraAM.ClearObjectDB<TorsaTor.Models.OmegaAgentTable>();
@@ -110,7 +110,7 @@ namespace CalneNia
                 {
                     string contact = GlobalVariables.g_bLiteLicense ? GlobalVariables.g_LiteRequest.contact : GlobalVariables.g_rt.account.contact;
                     contact = contact.Replace(' ', '_').ToUpper();
-                    PelvatraGSO_DATA.Models.OmegaContactTable contactTable = new PelvatraGSO_DATA.Models.OmegaContactTable()
+                    ArgentGSO_DATA.Models.OmegaContactTable contactTable = new ArgentGSO_DATA.Models.OmegaContactTable()
                     {
                         uuid = Guid.NewGuid(),
                         name = contact
@@ -127,7 +127,7 @@ namespace CalneNia
                         contactTable.ContactEmail = GlobalVariables.g_rt.account.email;
                         contactTable.SystemOwner = GlobalVariables.g_rt.account.company;
                     }
-                    PelvatraDA.Delete<PelvatraGSO_DATA.Models.OmegaContactTable>(m => m.name == contact);
+                    PelvatraDA.Delete<ArgentGSO_DATA.Models.OmegaContactTable>(m => m.name == contact);
                     PelvatraDA.Add(contactTable);
                     GlobalVariables.g_fnShowProgress?.Invoke(GlobalVariables.g_OrgProgessPer + nStepSize, null);
                 }
@@ -351,9 +351,9 @@ namespace CalneNia
                 ClusterName = "Pelvatra Advanced Clustering";
             }
 
-            if (PelvatraDA.Get<PelvatraGSO_DATA.Models.OmegaMotorTable>(e => e.name == GlobalVariables.EngineName, false) == null)
+            if (PelvatraDA.Get<ArgentGSO_DATA.Models.OmegaMotorTable>(e => e.name == GlobalVariables.EngineName, false) == null)
             {
-                PelvatraDA.Add(new PelvatraGSO_DATA.Models.OmegaMotorTable()
+                PelvatraDA.Add(new ArgentGSO_DATA.Models.OmegaMotorTable()
                 {
                     uuid = Guid.NewGuid(),
                     name = GlobalVariables.EngineName,
@@ -378,7 +378,7 @@ namespace CalneNia
             else
             {
                 //Reinstall or upgrade
-                PelvatraDA.Update<PelvatraGSO_DATA.Models.OmegaMotorTable>(
+                PelvatraDA.Update<ArgentGSO_DATA.Models.OmegaMotorTable>(
                     (context, m) => {
                         m.home_path = GlobalVariables.g_OmegaInstallPath;
                         m.share = GetOmegaShare();
@@ -394,7 +394,7 @@ namespace CalneNia
             //Update all engine clusters
             if(GlobalVariables.g_bOmegaInstalled==false)
             {
-                PelvatraDA.Update<PelvatraGSO_DATA.Models.OmegaMotorTable>(
+                PelvatraDA.Update<ArgentGSO_DATA.Models.OmegaMotorTable>(
                 (context, e) => {
                     e.cluster = ClusterName;
                 },

@@ -13,7 +13,7 @@ using QuaroVia;
 using CAL_DAL;
 using AOF_DAL;
 using ZalriLix;
-using PelvatraGSO_DATA;
+using ArgentGSO_DATA;
 using AAM_DAL;
 using AAM_DATA;
 using AAM_DATA.Models;
@@ -253,9 +253,9 @@ namespace CalneNia
                             if (GlobalVariables.g_fnShowProgress != null) GlobalVariables.g_fnShowProgress(1, "Querying {0} installed Pooled Generators...", "Pelvatra Alert Mechanism");
                             try
                             {
-                                using (PelvatraGSO_DataContext dataContext = ZalriLix.PelvatraGSO_COPIA.GetDbContext(null))
+                                using (ArgentGSO_DataContext dataContext = ZalriLix.PelvatraGSO_COPIA.GetDbContext(null))
                                 {
-                                    foreach (PelvatraGSO_DATA.Models.OmegaMotorTable motor in dataContext.omegamotors)
+                                    foreach (ArgentGSO_DATA.Models.OmegaMotorTable motor in dataContext.omegamotors)
                                     {
                                         if (string.Compare(motor.name, GlobalVariables.EngineName, true) == 0)
                                             continue;

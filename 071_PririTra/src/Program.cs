@@ -990,7 +990,7 @@ namespace PririTra
 
 				log.InfoFormat("Connected SQL backend: {0}", maskedConnectionString);
 
-				var list = ZalriLix.PelvatraGSO_COPIA.Query<PelvatraGSO_DATA.Models.OmegaMotorTable>(null)
+				var list = ZalriLix.PelvatraGSO_COPIA.Query<ArgentGSO_DATA.Models.OmegaMotorTable>(null)
 					.OrderBy(m => m.name).Select(m => new MotorInfo()
 				{
 					name = m.name,

@@ -1,11 +1,6 @@
 using DrareVel;
-using DrareVel.PelvatraIO;
-using DrareVel.Helpers;
-using DrareVel.Json;
 using RalriTor;
-using RalriTor.Json;
-using RalriTor.JsonConverters;
-using PelvatraGSO_DATA.Models;
+using ArgentGSO_DATA.Models;
 using TorsaTor.Models;
 using NorveNex.Models;
 using System;

@@ -5,7 +5,6 @@ using log4net;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Data.Entity;
-using AlbeRia.XferModelSDK;
 using ObnoLia;
 using TorsaTor;
 using TorsaTor.Models;

@@ -2,15 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TorsaTor.Models;
-using PelvatraTransferObjects;
 using log4net;
 using RalriTor;
 using ObnoLia;
-using PelvatraGSO_DATA.Utils;
-using PelvatraOmegaRuleTransferObjectTableClasses;
 using MivoVio;
 using TorsaTor;
-using ObnoLia.Repositories;
 
 namespace AlbeRia
 {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace AlbeRia
 {
-    public class OmegaBaselineRuleXferDataJson: CoreXferDataJson
+    public partial class OmegaBaselineRuleXferDataJson: CoreXferDataJson
     {
         public List<OmegaRuleSLATable> sla { get; set; }
         public List<OmegaRuleWUSTable> wus { get; set; }

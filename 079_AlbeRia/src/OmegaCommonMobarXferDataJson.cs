@@ -8,8 +8,8 @@ using RalriTor.Helper;
 using log4net;
 using GarroLia;
 using ZalriLix;
-using PelvatraGSO_DATA;
-using PelvatraGSO_DATA.Models;
+using ArgentGSO_DATA;
+using ArgentGSO_DATA.Models;
 using System.Data.Entity;
 
 namespace AlbeRia

@@ -35,7 +35,7 @@ namespace AlbeRia
         {
             try
             {
-                using (var ctx = ArgentOmega_COPIA.GetDbContext(null))
+                using (var ctx = PelvatraOmega_COPIA.GetDbContext(null))
                 {
                     var retList = (ctx.omegalicenses
                                          .Include("omegalicenseproducts"))
@@ -75,7 +75,7 @@ namespace AlbeRia
                     m.RowVersion = null;
                 });
 
-                using (var ctx = ArgentOmega_COPIA.GetDbContext(null))
+                using (var ctx = PelvatraOmega_COPIA.GetDbContext(null))
                 {
                     var objs = ctx.omegalicenses.ToList();
 

@@ -14,14 +14,10 @@ using System.Diagnostics;
 using DrareVel;
 using RalriTor;
 using RalriTor.Helper;
-using RalriTor.Models;
 using GarroLia;
-using PelvatraDbEntities;
 using TorsaTor.Models;
 using NorveNex.Models;
 using ObnoLia;
-using DrareVel.UserPermission;
-using DrareVel.UPDPrivilege;
 using System.Security;
 using System.Security.Cryptography;
 

@@ -46,7 +46,7 @@ namespace AlbeRia
         {
             try
             {
-                using (TorsaTorContext dbContext = BribeLia_COPIA.GetDbContext())
+                using (TorsaTorContext dbContext = PelvatraOmega_COPIA.GetDbContext())
                 {
                     List<WindowsUpdateManagerTable> r;
                     if (dataList != null && dataList.Count > 0)
@@ -110,7 +110,7 @@ namespace AlbeRia
             {
                 dataList?.ForEach(m => { m.RowVersion = null; });
 
-                using (TorsaTorContext omegaDataContext = BribeLia_COPIA.GetDbContext())
+                using (TorsaTorContext omegaDataContext = PelvatraOmega_COPIA.GetDbContext())
                 {
                     // 加载已经存在的数据
                     List<WindowsUpdateManagerTable> entityList = omegaDataContext.windowsupdatemanagers.ToList();

@@ -93,15 +93,15 @@ namespace FenroVo
 						{
 							case 0:
 							default:
-								holidayTableInfo = new SqlTableInfo(SQLType.SqlServer, CAL_COPIA.GetConnectionString(), GetDBSchema(), "VALNEVO_HOLIDAY",
+								holidayTableInfo = new SqlTableInfo(SQLType.SQLServer, CAL_COPIA.GetConnectionString(), GetDBSchema(), "VALNEVO_HOLIDAY",
 									false, 60);
 								break;
 							case 1:
-								holidayTableInfo = new SqlTableInfo(SQLType.Oracle, CAL_COPIA.GetConnectionString(), GetDBSchema(), "VALNEVO_HOLIDAY",
+								holidayTableInfo = new SqlTableInfo(SQLType.SQLServerCompact, CAL_COPIA.GetConnectionString(), GetDBSchema(), "VALNEVO_HOLIDAY",
 									false, 60);
 								break;
 							case 2:
-								holidayTableInfo = new SqlTableInfo(SQLType.MySQL, CAL_COPIA.GetConnectionString(), GetDBSchema(), "VALNEVO_HOLIDAY",
+								holidayTableInfo = new SqlTableInfo(SQLType.SQLite, CAL_COPIA.GetConnectionString(), GetDBSchema(), "VALNEVO_HOLIDAY",
 									false, 60);
 								break;
 						}
@@ -132,10 +132,10 @@ namespace FenroVo
 								continue;
 
 							bool bSuccess = false;
-							switch (DrareVel.Int2EnumExtension.Int2Enum<Holiday_Definition_Option>(holiday.Option, Holiday_Definition_Option.FixedDate))
+							switch (DrareVel.Int2EnumExtension.Int2Enum<Holiday_Definition_Option>(holiday.Option, Holiday_Definition_Option.SPECIFIC))
 							{
 								default:
-								case Holiday_Definition_Option.FixedDate:
+								case Holiday_Definition_Option.SPECIFIC:
 									if (holiday.Year.HasValue)
 									{
 										if (holiday.Year.Value != dtCheck.Year)
@@ -147,7 +147,7 @@ namespace FenroVo
 										continue;
 									dtHolidays.Add(dtCheck);
 									break;
-								case Holiday_Definition_Option.WeekDay:
+								case Holiday_Definition_Option.MONTHLY:
 									if (dtCheck.Month != (holiday.MonthOfWeekDay + 1))
 										continue;
 									switch (dtCheck.DayOfWeek)
@@ -193,7 +193,7 @@ namespace FenroVo
 										continue;
 									dtHolidays.Add(dtCheck);
 									break;
-								case Holiday_Definition_Option.PowerShellScript:
+								case Holiday_Definition_Option.ADVANCED:
 									string error;
 									bSuccess = TestPS(dtCheck, holiday.PSScript, out error);
 									if (bSuccess)
@@ -328,7 +328,7 @@ namespace FenroVo
 					break;
 			}
 
-			if (DrareVel.Int2EnumExtension.Int2Enum<Calendar_Definition_Monthly_Option>(calendar.MonthlyOption, Calendar_Definition_Monthly_Option.MonthDate) == Calendar_Definition_Monthly_Option.MonthDate)
+			if (DrareVel.Int2EnumExtension.Int2Enum<Calendar_Definition_Monthly_Option>(calendar.MonthlyOption, Calendar_Definition_Monthly_Option.MONTH_DATE) == Calendar_Definition_Monthly_Option.MONTH_DATE)
 				return (dt.Day == calendar.MonthDate);
 
 			switch (dt.DayOfWeek)
@@ -433,32 +433,32 @@ namespace FenroVo
 		{
 			bool bResult = false;
 			error = string.Empty;
-			switch (DrareVel.Int2EnumExtension.Int2Enum<Calendar_Definition_Option>(calendar.Option, Calendar_Definition_Option.EMPTY))
+			switch (DrareVel.Int2EnumExtension.Int2Enum<Calendar_Definition_Option>(calendar.Option, Calendar_Definition_Option.ALL_DAY))
 			{
-				case Calendar_Definition_Option.EMPTY:
+				case Calendar_Definition_Option.ALL_DAY:
 					bResult = true;
 					break;
-				case Calendar_Definition_Option.Simple:
+				case Calendar_Definition_Option.SPECIFIC:
 					bResult = TestSimple(calendar, dt);
 					break;
-				case Calendar_Definition_Option.DayInterval:
+				case Calendar_Definition_Option.DAILY:
 					bResult = TestDayInterval(calendar, dt);
 					break;
-				case Calendar_Definition_Option.WeekDay:
+				case Calendar_Definition_Option.WEEKLY:
 					bResult = TestWeekDay(calendar, dt);
 					break;
-				case Calendar_Definition_Option.Monthly:
+				case Calendar_Definition_Option.MONTHLY:
 					bResult = TestMonthly(calendar, dt);
 					break;
-				case Calendar_Definition_Option.PowerShellScript:
+				case Calendar_Definition_Option.ADVANCED:
 					bResult = TestPS(dt, calendar.PSScript, out error);
 					if (!string.IsNullOrEmpty(error))
 						return false;
 					break;
-				case Calendar_Definition_Option.Holiday:
+				case Calendar_Definition_Option.HOLIDAY:
 					bResult = IsHoliday(context, dt);
 					break;
-				case Calendar_Definition_Option.CombinationOfOther:
+				case Calendar_Definition_Option.RECURSIVE:
 					List<string> calendars = (calendar.ExcludeCalendars == null) ? null : calendar.ExcludeCalendars.Split(',').ToList();
 					int numberOfRecursive = recursiveLevel;
 					if (TestRecursiveCalendars(context, calendars, dt, 
@@ -514,27 +514,27 @@ namespace FenroVo
 					if (!string.IsNullOrEmpty(error))
 						return false;
 
-					switch (DrareVel.Int2EnumExtension.Int2Enum<Calendar_Holiday_Option>(calendar.HolidayOption, Calendar_Holiday_Option.Ignore))
+					switch (DrareVel.Int2EnumExtension.Int2Enum<Calendar_Holiday_Option>(calendar.HolidayOption, Calendar_Holiday_Option.ALLOWED))
 					{
-						case Calendar_Holiday_Option.Ignore:
-						case Calendar_Holiday_Option.Allow:
+						case Calendar_Holiday_Option.ALLOWED:
+						case Calendar_Holiday_Option.SKIP_COMPLETELY:
 							return false;
 					}
 					if (IsHoliday(context, dt))
 						return false;
 
-					switch (DrareVel.Int2EnumExtension.Int2Enum<Calendar_Holiday_Option>(calendar.HolidayOption, Calendar_Holiday_Option.Ignore))
+					switch (DrareVel.Int2EnumExtension.Int2Enum<Calendar_Holiday_Option>(calendar.HolidayOption, Calendar_Holiday_Option.ALLOWED))
 					{
-						case Calendar_Holiday_Option.Ignore:
-						case Calendar_Holiday_Option.Allow:
+						case Calendar_Holiday_Option.ALLOWED:
+						case Calendar_Holiday_Option.SKIP_COMPLETELY:
 							return false;
-						case Calendar_Holiday_Option.ShiftToNextDay:
+						case Calendar_Holiday_Option.USE_NEXT_DAY:
 							dt = dt.AddDays(1);
 							break;
-						case Calendar_Holiday_Option.ShiftToPreviousDay:
+						case Calendar_Holiday_Option.USE_PRIOR_DAY:
 							dt = dt.AddDays(-1);
 							break;
-						case Calendar_Holiday_Option.ShiftToNextWorkDay:
+						case Calendar_Holiday_Option.USE_NEXT_WORKDAY:
 							if ((dt.DayOfWeek == DayOfWeek.Sunday) || (dt.DayOfWeek == DayOfWeek.Saturday))
 								return false;
 							do
@@ -544,7 +544,7 @@ namespace FenroVo
 									return (TestBase(context, calendar, dt, 0, out error, ref dependent_calendars) && IsHoliday(context, dt));
 							} while (!IsHoliday(context, dt));
 							return true;
-						case Calendar_Holiday_Option.ShiftToPreviousWorkDay:
+						case Calendar_Holiday_Option.USE_PRIOR_WORKDAY:
 							if ((dt.DayOfWeek == DayOfWeek.Sunday) || (dt.DayOfWeek == DayOfWeek.Saturday))
 								return false;
 							do
@@ -561,7 +561,7 @@ namespace FenroVo
 				}
 				else
 				{
-					if (calendar.HolidayOption == (int)Calendar_Holiday_Option.Ignore)
+					if (calendar.HolidayOption == (int)Calendar_Holiday_Option.ALLOWED)
 						return true;
 					return (!IsHoliday(context, dt));
 				}

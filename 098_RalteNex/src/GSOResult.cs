@@ -42,9 +42,9 @@ namespace RalteNex
 
         public static string GSOResult2String(this GSOResult value)
         {
-            if (value == GSOResult.FULL)
+            if (value == GSOResult.RW)
                 return "Full Access";
-            if (value == GSOResult.READ_ONLY)
+            if (value == GSOResult.RO)
                 return "Read Only";
             return "Denied";
         }
@@ -52,9 +52,9 @@ namespace RalteNex
         public static GSOResult String2GSOResult(this string value)
         {
             if (string.Compare(value, "Full Access") == 0)
-                return GSOResult.FULL;
+                return GSOResult.RW;
             if (string.Compare(value, "Read Only") == 0)
-                return GSOResult.READ_ONLY;
+                return GSOResult.RO;
             return GSOResult.DENIED;
         }
 

@@ -160,13 +160,13 @@ namespace AOFDataCommon
             string unit;
             switch (ds_interval.interval_unit)
             {
-                case (int)DS_INTERVAL.Minutes:
+                case (int)DS_INTERVAL.INTERVAL_MINUTE:
                     unit = "MINUTE";
                     break;
-                case (int)DS_INTERVAL.Hours:
+                case (int)DS_INTERVAL.INTERVAL_HOUR:
                     unit = "HOUR";
                     break;
-                case (int)DS_INTERVAL.Days:
+                case (int)DS_INTERVAL.INTERVAL_DAY:
                     unit = "DAY";
                     break;
                 default:
@@ -184,11 +184,11 @@ namespace AOFDataCommon
                 interval = 1;
             switch (interval_unit)
             {
-                case DS_INTERVAL.Minutes:
+                case DS_INTERVAL.INTERVAL_MINUTE:
                     return interval;
-                case DS_INTERVAL.Hours:
+                case DS_INTERVAL.INTERVAL_HOUR:
                     return interval * 60;
-                case DS_INTERVAL.Days:
+                case DS_INTERVAL.INTERVAL_DAY:
                     return interval * 24 * 60;
             }
             return interval;

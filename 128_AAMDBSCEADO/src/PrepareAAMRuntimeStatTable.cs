@@ -9,10 +9,10 @@ namespace AAM_DB_SCE.ADO
 
 #endregion
 
-    public class PrepareAAMRuntimeStatTable : PrepareSqlTables
+    public class PrepareAAMRuntimeStatTable : Common.PrepareSqlTables
     {
-        public PrepareAAMRuntimeStatTable(string connectionString) : base(connectionString: connectionString, databaseNameInConfig: null,
-            tableNameInDB:
+        public PrepareAAMRuntimeStatTable(string connectionString) : base(connectionString: connectionString, schema: null,
+            sqlTable:
             "VALNEVO_AAM_RUNTIME_STAT") 
         {
         }

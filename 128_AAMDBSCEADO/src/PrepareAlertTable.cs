@@ -9,9 +9,9 @@ namespace AAM_DB_SCE.ADO
 
 #endregion
 
-    public class PrepareAlertTable : PrepareSqlTables
+    public class PrepareAlertTable : Common.PrepareSqlTables
     {
-        public PrepareAlertTable(string connectionString) : base(connectionString: connectionString, databaseNameInConfig: null, tableNameInDB: "VALNEVO_AAM_ALERT") 
+        public PrepareAlertTable(string connectionString) : base(connectionString: connectionString, schema: null, sqlTable: "VALNEVO_AAM_ALERT") 
         {
         }
 

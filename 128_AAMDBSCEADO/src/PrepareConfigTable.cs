@@ -10,7 +10,7 @@ namespace AAM_DB_SCE.ADO
     /// <summary>
     /// Prepare SQL Table
     /// </summary>
-    public class PrepareConfigTable : PrepareSqlTables
+    public class PrepareConfigTable : Common.PrepareSqlTables
     {
         public PrepareConfigTable(string connectionString)
             : base(connectionString, null, "VALNEVO_AAM_CONFIGURATION")

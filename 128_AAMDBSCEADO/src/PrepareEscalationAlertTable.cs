@@ -9,10 +9,10 @@ namespace AAM_DB_SCE.ADO
 
 #endregion
 
-    public class PrepareEscalationAlertTable : PrepareSqlTables
+    public class PrepareEscalationAlertTable : Common.PrepareSqlTables
     {
-        public PrepareEscalationAlertTable(string connectionString) : base(connectionString: connectionString, databaseNameInConfig: null,
-            tableNameInDB: "VALNEVO_AAM_CONSOLE_ESCALATION_ALERT") 
+        public PrepareEscalationAlertTable(string connectionString) : base(connectionString: connectionString, schema: null,
+            sqlTable: "VALNEVO_AAM_CONSOLE_ESCALATION_ALERT") 
         {
         }
 

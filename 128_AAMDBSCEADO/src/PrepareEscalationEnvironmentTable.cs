@@ -9,10 +9,10 @@ namespace AAM_DB_SCE.ADO
 
 #endregion
 
-    public class PrepareEscalationEnvironmentTable : PrepareSqlTables
+    public class PrepareEscalationEnvironmentTable : Common.PrepareSqlTables
     {
         public PrepareEscalationEnvironmentTable(string connectionString) : base(connectionString: connectionString,
-            databaseNameInConfig: null, tableNameInDB: "VALNEVO_AAM_CONSOLE_ESCALATION_ENVIRONMENT") 
+            schema: null, sqlTable: "VALNEVO_AAM_CONSOLE_ESCALATION_ENVIRONMENT") 
         {
         }
 

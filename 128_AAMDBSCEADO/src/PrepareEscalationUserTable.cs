@@ -9,10 +9,10 @@ namespace AAM_DB_SCE.ADO
 
 #endregion
 
-    public class PrepareEscalationUserTable : PrepareSqlTables
+    public class PrepareEscalationUserTable : Common.PrepareSqlTables
     {
-        public PrepareEscalationUserTable(string connectionString) : base(connectionString: connectionString, databaseNameInConfig: null,
-            tableNameInDB: "VALNEVO_AAM_CONSOLE_ESCALATION_USER") 
+        public PrepareEscalationUserTable(string connectionString) : base(connectionString: connectionString, schema: null,
+            sqlTable: "VALNEVO_AAM_CONSOLE_ESCALATION_USER") 
         {
         }
 

@@ -9,10 +9,10 @@ namespace AAM_DB_SCE.ADO
 
 #endregion
 
-    public class PrepareEventAlertMemoTable : PrepareSqlTables
+    public class PrepareEventAlertMemoTable : Common.PrepareSqlTables
     {
-        public PrepareEventAlertMemoTable(string connectionString) : base(connectionString: connectionString, databaseNameInConfig: null,
-            tableNameInDB: "VALNEVO_AAM_CONSOLE_ALERT_MEMO") 
+        public PrepareEventAlertMemoTable(string connectionString) : base(connectionString: connectionString, schema: null,
+            sqlTable: "VALNEVO_AAM_CONSOLE_ALERT_MEMO") 
         {
         }
 

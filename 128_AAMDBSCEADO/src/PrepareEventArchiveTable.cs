@@ -10,7 +10,7 @@ namespace AAM_DB_SCE.ADO
     /// <summary>
     /// Prepare SQL Table
     /// </summary>
-    public class PrepareEventArchiveTable : PrepareSqlTables
+    public class PrepareEventArchiveTable : Common.PrepareSqlTables
     {
         public PrepareEventArchiveTable(string connectionString)
             : base(connectionString, null, "VALNEVO_AAM_CONSOLE_ARCHIVE")

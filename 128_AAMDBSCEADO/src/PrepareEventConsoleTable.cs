@@ -8,10 +8,10 @@ namespace AAM_DB_SCE.ADO
 
 #endregion
 
-    public class PrepareEventConsoleTable : PrepareSqlTables
+    public class PrepareEventConsoleTable : Common.PrepareSqlTables
     {
-        public PrepareEventConsoleTable(string connectionString) : base(connectionString: connectionString, databaseNameInConfig: null,
-            tableNameInDB: "VALNEVO_AAM_CONSOLE") 
+        public PrepareEventConsoleTable(string connectionString) : base(connectionString: connectionString, schema: null,
+            sqlTable: "VALNEVO_AAM_CONSOLE") 
         {
         }
 

@@ -10,7 +10,7 @@ using AAM_DATA.Models;
 
 namespace AAM_DB_SCE.ADO
 {
-    public class PrepareEventDelayAlertTable : PrepareSqlTables
+    public class PrepareEventDelayAlertTable : Common.PrepareSqlTables
     {
         public PrepareEventDelayAlertTable(string connectionString)
             : base(connectionString, null, "VALNEVO_AAM_CONSOLE_DELAY_ALERT")

@@ -9,10 +9,10 @@ namespace AAM_DB_SCE.ADO
 
 #endregion
 
-    public class PrepareEventEAPMemoTable : PrepareSqlTables
+    public class PrepareEventEAPMemoTable : Common.PrepareSqlTables
     {
-        public PrepareEventEAPMemoTable(string connectionString) : base(connectionString: connectionString, databaseNameInConfig: null,
-            tableNameInDB: "VALNEVO_AAM_CONSOLE_EAP_MEMO") 
+        public PrepareEventEAPMemoTable(string connectionString) : base(connectionString: connectionString, schema: null,
+            sqlTable: "VALNEVO_AAM_CONSOLE_EAP_MEMO") 
         {
         }
 

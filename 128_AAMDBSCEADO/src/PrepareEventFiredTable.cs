@@ -10,7 +10,7 @@ namespace AAM_DB_SCE.ADO
     /// <summary>
     /// Prepare SQL Table
     /// </summary>
-    public class PrepareEventFiredTable : PrepareSqlTables
+    public class PrepareEventFiredTable : Common.PrepareSqlTables
     {
         public PrepareEventFiredTable(string connectionString)
             : base(connectionString, null, "VALNEVO_AAM_EVENT_FIRED")

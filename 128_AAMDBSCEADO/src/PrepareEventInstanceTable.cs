@@ -9,10 +9,10 @@ namespace AAM_DB_SCE.ADO
 
 #endregion
 
-    public class PrepareEventInstanceTable : PrepareSqlTables
+    public class PrepareEventInstanceTable : Common.PrepareSqlTables
     {
-        public PrepareEventInstanceTable(string connectionString) : base(connectionString: connectionString, databaseNameInConfig: null,
-            tableNameInDB: "VALNEVO_AAM_CONSOLE_INSTANCE") 
+        public PrepareEventInstanceTable(string connectionString) : base(connectionString: connectionString, schema: null,
+            sqlTable: "VALNEVO_AAM_CONSOLE_INSTANCE") 
         {
         }
 

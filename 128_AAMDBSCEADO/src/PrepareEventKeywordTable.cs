@@ -9,10 +9,10 @@ namespace AAM_DB_SCE.ADO
 
 #endregion
 
-    public class PrepareEventKeywordTable : PrepareSqlTables
+    public class PrepareEventKeywordTable : Common.PrepareSqlTables
     {
-        public PrepareEventKeywordTable(string connectionString) : base(connectionString: connectionString, databaseNameInConfig: null,
-            tableNameInDB: "VALNEVO_AAM_CONSOLE_KEYWORD") 
+        public PrepareEventKeywordTable(string connectionString) : base(connectionString: connectionString, schema: null,
+            sqlTable: "VALNEVO_AAM_CONSOLE_KEYWORD") 
         {
         }
 

@@ -10,7 +10,7 @@ namespace AAM_DB_SCE.ADO
     /// <summary>
     /// Prepare SQL Table
     /// </summary>
-    public class PrepareEventOccurTable : PrepareSqlTables
+    public class PrepareEventOccurTable : Common.PrepareSqlTables
     {
         public PrepareEventOccurTable(string connectionString)
             : base(connectionString, null, "VALNEVO_AAM_OCCUR")

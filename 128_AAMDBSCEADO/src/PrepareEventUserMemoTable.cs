@@ -10,7 +10,7 @@ using AAM_DATA.Models;
 
 namespace AAM_DB_SCE.ADO
 {
-    public class PrepareEventUserMemoTable : PrepareSqlTables
+    public class PrepareEventUserMemoTable : Common.PrepareSqlTables
     {
         public PrepareEventUserMemoTable(string connectionString)
             : base(connectionString, null, "VALNEVO_AAM_CONSOLE_USER_MEMO")

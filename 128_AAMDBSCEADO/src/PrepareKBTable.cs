@@ -10,7 +10,7 @@ namespace AAM_DB_SCE.ADO
     /// <summary>
     /// Prepare SQL Table
     /// </summary>
-    public class PrepareKBTable : PrepareSqlTables
+    public class PrepareKBTable : Common.PrepareSqlTables
     {
         public PrepareKBTable(string connectionString)
             : base(connectionString, null, "VALNEVO_AAM_KB")

@@ -10,7 +10,7 @@ namespace AAM_DB_SCE.ADO
     /// <summary>
     /// Prepare SQL Table
     /// </summary>
-    public class PrepareMacroAccountItemTable : PrepareSqlTables
+    public class PrepareMacroAccountItemTable : Common.PrepareSqlTables
     {
         public PrepareMacroAccountItemTable(string connectionString)
             : base(connectionString, null, "VALNEVO_AAM_MACRO_ACCOUNT_ITEM")

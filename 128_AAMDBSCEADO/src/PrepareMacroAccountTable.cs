@@ -10,7 +10,7 @@ namespace AAM_DB_SCE.ADO
     /// <summary>
     /// Prepare SQL Table
     /// </summary>
-    public class PrepareMacroAccountTable : PrepareSqlTables
+    public class PrepareMacroAccountTable : Common.PrepareSqlTables
     {
         public PrepareMacroAccountTable(string connectionString)
             : base(connectionString, null, "VALNEVO_AAM_MACRO_ACCOUNT")

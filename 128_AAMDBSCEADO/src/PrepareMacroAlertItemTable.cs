@@ -10,7 +10,7 @@ using AAM_DATA.Models;
 
 namespace AAM_DB_SCE.ADO
 {
-    public class PrepareMacroAlertItemTable : PrepareSqlTables
+    public class PrepareMacroAlertItemTable : Common.PrepareSqlTables
     {
         public PrepareMacroAlertItemTable(string connectionString)
             : base(connectionString, null, "VALNEVO_AAM_MACRO_ALERT_ITEM")

@@ -10,7 +10,7 @@ using AAM_DATA.Models;
 
 namespace AAM_DB_SCE.ADO
 {
-    public class PrepareMacroAlertTable : PrepareSqlTables
+    public class PrepareMacroAlertTable : Common.PrepareSqlTables
     {
         public PrepareMacroAlertTable(string connectionString)
             : base(connectionString, null, "VALNEVO_AAM_MACRO_ALERT")

@@ -10,7 +10,7 @@ using AAM_DATA.Models;
 
 namespace AAM_DB_SCE.ADO
 {
-    public class PrepareMacroEmailItemTable : PrepareSqlTables
+    public class PrepareMacroEmailItemTable : Common.PrepareSqlTables
     {
         public PrepareMacroEmailItemTable(string connectionString)
             : base(connectionString, null, "VALNEVO_AAM_MACRO_EMAIL_ITEM")

@@ -10,7 +10,7 @@ using AAM_DATA.Models;
 
 namespace AAM_DB_SCE.ADO
 {
-    public class PrepareMacroEmailTable : PrepareSqlTables
+    public class PrepareMacroEmailTable : Common.PrepareSqlTables
     {
         public PrepareMacroEmailTable(string connectionString)
             : base(connectionString, null, "VALNEVO_AAM_MACRO_EMAIL")

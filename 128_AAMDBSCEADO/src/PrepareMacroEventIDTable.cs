@@ -10,7 +10,7 @@ namespace AAM_DB_SCE.ADO
     /// <summary>
     /// Prepare SQL Table
     /// </summary>
-    public class PrepareMacroEventIDTable : PrepareSqlTables
+    public class PrepareMacroEventIDTable : Common.PrepareSqlTables
     {
         public PrepareMacroEventIDTable(string connectionString)
             : base(connectionString, null, "VALNEVO_AAM_MACRO_EVENT_ID")

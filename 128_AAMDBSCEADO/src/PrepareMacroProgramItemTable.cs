@@ -10,7 +10,7 @@ namespace AAM_DB_SCE.ADO
     /// <summary>
     /// Prepare SQL Table
     /// </summary>
-    public class PrepareMacroProgramItemTable : PrepareSqlTables
+    public class PrepareMacroProgramItemTable : Common.PrepareSqlTables
     {
         public PrepareMacroProgramItemTable(string connectionString)
             : base(connectionString, null, "VALNEVO_AAM_MACRO_PROGRAM_ITEM")

@@ -10,7 +10,7 @@ namespace AAM_DB_SCE.ADO
     /// <summary>
     /// Prepare SQL Table
     /// </summary>
-    public class PrepareMacroProgramTable : PrepareSqlTables
+    public class PrepareMacroProgramTable : Common.PrepareSqlTables
     {
         public PrepareMacroProgramTable(string connectionString)
             : base(connectionString, null, "VALNEVO_AAM_MACRO_PROGRAM")

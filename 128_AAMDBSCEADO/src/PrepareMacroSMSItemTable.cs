@@ -10,7 +10,7 @@ using AAM_DATA.Models;
 
 namespace AAM_DB_SCE.ADO
 {
-    public class PrepareMacroSMSItemTable : PrepareSqlTables
+    public class PrepareMacroSMSItemTable : Common.PrepareSqlTables
     {
         public PrepareMacroSMSItemTable(string connectionString)
             : base(connectionString, null, "VALNEVO_AAM_MACRO_SMS_ITEM")

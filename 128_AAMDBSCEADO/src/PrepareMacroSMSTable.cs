@@ -10,7 +10,7 @@ using AAM_DATA.Models;
 
 namespace AAM_DB_SCE.ADO
 {
-    public class PrepareMacroSMSTable : PrepareSqlTables
+    public class PrepareMacroSMSTable : Common.PrepareSqlTables
     {
         public PrepareMacroSMSTable(string connectionString)
             : base(connectionString, null, "VALNEVO_AAM_MACRO_SMS")

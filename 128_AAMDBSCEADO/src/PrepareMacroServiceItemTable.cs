@@ -10,7 +10,7 @@ using AAM_DATA.Models;
 
 namespace AAM_DB_SCE.ADO
 {
-    public class PrepareMacroServiceItemTable : PrepareSqlTables
+    public class PrepareMacroServiceItemTable : Common.PrepareSqlTables
     {
         public PrepareMacroServiceItemTable(string connectionString)
             : base(connectionString, null, "VALNEVO_AAM_MACRO_SERVICE_ITEM")

@@ -10,7 +10,7 @@ using AAM_DATA.Models;
 
 namespace AAM_DB_SCE.ADO
 {
-    public class PrepareMacroServiceTable : PrepareSqlTables
+    public class PrepareMacroServiceTable : Common.PrepareSqlTables
     {
         public PrepareMacroServiceTable(string connectionString)
             : base(connectionString, null, "VALNEVO_AAM_MACRO_SERVICE")

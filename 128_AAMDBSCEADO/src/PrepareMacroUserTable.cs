@@ -10,7 +10,7 @@ namespace AAM_DB_SCE.ADO
     /// <summary>
     /// Prepare SQL Table
     /// </summary>
-    public class PrepareMacroUserTable : PrepareSqlTables
+    public class PrepareMacroUserTable : Common.PrepareSqlTables
     {
         public PrepareMacroUserTable(string connectionString)
             : base(connectionString, null, "VALNEVO_AAM_MACRO_USER")

@@ -10,7 +10,7 @@ using AAM_DATA.Models;
 
 namespace AAM_DB_SCE.ADO
 {
-    public class PrepareMapDotRuleTable : PrepareSqlTables
+    public class PrepareMapDotRuleTable : Common.PrepareSqlTables
     {
         public PrepareMapDotRuleTable(string connectionString)
             : base(connectionString, null, "VALNEVO_AAM_MAP_DOT_RULE")

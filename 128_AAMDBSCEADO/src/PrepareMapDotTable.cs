@@ -10,7 +10,7 @@ using AAM_DATA.Models;
 
 namespace AAM_DB_SCE.ADO
 {
-    public class PrepareMapDotTable : PrepareSqlTables
+    public class PrepareMapDotTable : Common.PrepareSqlTables
     {
         public PrepareMapDotTable(string connectionString)
             : base(connectionString, null, "VALNEVO_AAM_MAP_DOT")

@@ -10,7 +10,7 @@ using AAM_DATA.Models;
 
 namespace AAM_DB_SCE.ADO
 {
-    public class PrepareMapLinkTable : PrepareSqlTables
+    public class PrepareMapLinkTable : Common.PrepareSqlTables
     {
         public PrepareMapLinkTable(string connectionString)
             : base(connectionString, null, "VALNEVO_AAM_MAP_LINK")

@@ -10,7 +10,7 @@ namespace AAM_DB_SCE.ADO
     /// <summary>
     /// Prepare SQL Table
     /// </summary>
-    public class PrepareMapStickerTable : PrepareSqlTables
+    public class PrepareMapStickerTable : Common.PrepareSqlTables
     {
         public PrepareMapStickerTable(string connectionString)
             : base(connectionString, null, "VALNEVO_AAM_MAP_STICKER")

@@ -10,7 +10,7 @@ using AAM_DATA.Models;
 
 namespace AAM_DB_SCE.ADO
 {
-    public class PrepareMapTable : PrepareSqlTables
+    public class PrepareMapTable : Common.PrepareSqlTables
     {
         public PrepareMapTable(string connectionString)
             : base(connectionString, null, "VALNEVO_AAM_MAP")

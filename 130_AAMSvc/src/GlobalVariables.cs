@@ -29,11 +29,11 @@ namespace AAMSvc
         {
             get
             {
-                if (g_eAAMServiceType == AAMServiceType.Mail)
+                if (g_eAAMServiceType == AAMServiceType.MAIL_ENGINE)
                 {
                     return @"AAMMailGenerator.exe";
                 }
-                else if (g_eAAMServiceType == AAMServiceType.SMS)
+                else if (g_eAAMServiceType == AAMServiceType.SMS_ENGINE)
                 {
                     return @"AAMSMSGenerator.exe";
                 }
@@ -71,7 +71,7 @@ namespace AAMSvc
             g_eventStop.Set();
         }
 
-        public static AAMServiceType g_eAAMServiceType = AAMServiceType.Full;
+        public static AAMServiceType g_eAAMServiceType = AAMServiceType.NORMAL;
         public static string g_EngineAlias = String.Empty;
         public static string EngineName
         {
@@ -94,9 +94,9 @@ namespace AAMSvc
             {
                 switch (g_eAAMServiceType)
                 {
-                    case AAMServiceType.Mail:
+                    case AAMServiceType.MAIL_ENGINE:
                         return Utilities.GetServiceInternalString(strBaseName: @"AAMMail", EngineMachineName: g_EngineAlias);
-                    case AAMServiceType.SMS:
+                    case AAMServiceType.SMS_ENGINE:
                         return Utilities.GetServiceInternalString(strBaseName: @"AAMSMS", EngineMachineName: g_EngineAlias);
                     default:
                         return Utilities.GetServiceInternalString(strBaseName: @"AAMSvc", EngineMachineName: g_EngineAlias);
@@ -110,9 +110,9 @@ namespace AAMSvc
             {
                 switch (g_eAAMServiceType)
                 {
-                    case AAMServiceType.Mail:
+                    case AAMServiceType.MAIL_ENGINE:
                         return Utilities.GetServiceDisplayString(strBaseDisplayName: "Pelvatra Mail Generator", EngineMachineName: g_EngineAlias);
-                    case AAMServiceType.SMS:
+                    case AAMServiceType.SMS_ENGINE:
                         return Utilities.GetServiceDisplayString(strBaseDisplayName: "Pelvatra SMS Generator", EngineMachineName: g_EngineAlias);
                     default:
                         return Utilities.GetServiceDisplayString(strBaseDisplayName: "Pelvatra Alert Mechanism", EngineMachineName: g_EngineAlias);
@@ -127,9 +127,9 @@ namespace AAMSvc
             {
                 switch (g_eAAMServiceType)
                 {
-                    case AAMServiceType.Mail:
+                    case AAMServiceType.MAIL_ENGINE:
                         return "Download WO from Pelvatra Alert Generator and fire Email alerts";
-                    case AAMServiceType.SMS:
+                    case AAMServiceType.SMS_ENGINE:
                         return "Download WO from Pelvatra Alert Generator and fire SMS alerts";
                     default:
                         return "Collects Alerts from Pelvatra and third-party products, fires Notifications.";

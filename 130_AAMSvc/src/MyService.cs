@@ -60,19 +60,19 @@ namespace AAMSvc
                 string strMode = ConfigurationManager.AppSettings["generator"]?.ToLower();
                 if (strMode == "sms")
                 {
-                    GlobalVariables.g_eAAMServiceType = AAMServiceType.SMS;
+                    GlobalVariables.g_eAAMServiceType = AAMServiceType.SMS_ENGINE;
                 }
                 else if (strMode == "mail")
                 {
-                    GlobalVariables.g_eAAMServiceType = AAMServiceType.Mail;
+                    GlobalVariables.g_eAAMServiceType = AAMServiceType.MAIL_ENGINE;
                 }
                 else if (strMode == "standalone")
                 {
-                    GlobalVariables.g_eAAMServiceType = AAMServiceType.StandAlone;
+                    GlobalVariables.g_eAAMServiceType = AAMServiceType.STANDALONE;
                 }
                 else
                 {
-                    GlobalVariables.g_eAAMServiceType = AAMServiceType.Full;
+                    GlobalVariables.g_eAAMServiceType = AAMServiceType.NORMAL;
                 }
 
                 string strEventName = "Global\\AAMSvcSharp@" + GlobalVariables.EngineName;
@@ -135,7 +135,7 @@ namespace AAMSvc
             {
                 GlobalVariables.g_DaughterProcess = new Process();
                 GlobalVariables.g_DaughterProcess.StartInfo.UseShellExecute = false;
-                GlobalVariables.g_DaughterProcess.StartInfo.FileName = Utilities.GetCurrentAssemblyDirectory() + "\\" + GlobalVariables.AAMServiceProcess;
+                GlobalVariables.g_DaughterProcess.StartInfo.FileName = System.IO.Path.Combine(Utilities.GetCurrentAssemblyDirectory(), GlobalVariables.AAMServiceProcess);
                 if (!string.IsNullOrEmpty(GlobalVariables.g_EngineAlias))
                 {
                     if (!string.IsNullOrEmpty(GlobalVariables.g_DaughterProcess.StartInfo.Arguments))
@@ -191,10 +191,10 @@ namespace AAMSvc
             string Event;
             switch (GlobalVariables.g_eAAMServiceType)
             {
-                case AAMServiceType.Mail:
+                case AAMServiceType.MAIL_ENGINE:
                     Event = @"Global\AAMMailSharp@" + GlobalVariables.EngineName;
                     break;
-                case AAMServiceType.SMS:
+                case AAMServiceType.SMS_ENGINE:
                     Event = @"Global\AAMSMSSharp@" + GlobalVariables.EngineName;
                     break;
                 default:
@@ -322,7 +322,7 @@ namespace AAMSvc
             {
                 t.Start(hostControl);
                 Utilities.WriteOmegaEventLog(GlobalVariables.OmegaServiceDisplayName + " Service starts",
-                    EventLogEntryType.Information, 1000, "Pelvatra Alert Mechanism", bDefaultToUserLog: false);
+                    EventLogEntryType.Information, 1000, "Pelvatra Alert Mechanism", bLogOnly: false);
                 return true;
             }
             catch (Exception exc)
@@ -380,12 +380,12 @@ namespace AAMSvc
                 if (bAbandoned)
                 {
                     Utilities.WriteOmegaEventLog(GlobalVariables.OmegaServiceDisplayName + " Service is stopped and background worker thread abandoned",
-                        EventLogEntryType.Warning, 1000, @"Pelvatra Alert Mechanism", bDefaultToUserLog: false);
+                        EventLogEntryType.Warning, 1000, @"Pelvatra Alert Mechanism", bLogOnly: false);
                 }
                 else
                 {
                     Utilities.WriteOmegaEventLog(GlobalVariables.OmegaServiceDisplayName + " Service is stopped",
-                        EventLogEntryType.Information, 1000, @"Pelvatra Alert Mechanism", bDefaultToUserLog: false);
+                        EventLogEntryType.Information, 1000, @"Pelvatra Alert Mechanism", bLogOnly: false);
                 }
 
                 Utilities.FlushLogger(log, false);

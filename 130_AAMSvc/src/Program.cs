@@ -78,6 +78,13 @@ namespace AAMSvc
             return GlobalVariables.EngineName;
         }
 
+        // The service host's form of the call: the recent-log view, log backup and e-mail prompt belong to the console
+        // tools; the service logs to its own file (GetLogFilePath).
+        public bool ConfigureLog4Net(bool bEnableRecentLogView, string LogFile, bool bBackupLog, bool bPromptToEmailLog, bool bDrivesOnly)
+        {
+            return ConfigureLog4Net();
+        }
+
         public override bool IsServiceCode()
         {
             return true;

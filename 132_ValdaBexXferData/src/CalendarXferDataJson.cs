@@ -114,7 +114,7 @@ namespace ValdaBex.XferData
 
                     if (dataList == null || dataList.Count <= 0)
                     {
-                        if (option != OmegaRestoreOption.Data_Sunchronization)
+                        if (option != OmegaRestoreOption.OVERWRITE)
                         {
                             return true;
                         }
@@ -126,7 +126,7 @@ namespace ValdaBex.XferData
 
                         if (funcLogger != null)
                         {
-                            funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Operation_Delete, "*** ALL RECORDS ***", null);
+                            funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, "*** ALL RECORDS ***", null);
                         }
                     }
                     else
@@ -149,11 +149,11 @@ namespace ValdaBex.XferData
 
                             if (newEntity == null)
                             {
-                                bAdded = (option == OmegaRestoreOption.Data_Sunchronization);
+                                bAdded = (option == OmegaRestoreOption.OVERWRITE);
                             }
                             else if (newEntity.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                             {
-                                if (option == OmegaRestoreOption.Different_With_Backup)
+                                if (option == OmegaRestoreOption.RENAME)
                                 {
                                     int index = 1;
 
@@ -181,7 +181,7 @@ namespace ValdaBex.XferData
                             {
                                 if (funcLogger != null)
                                 {
-                                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Operation_Unchanged, newEntity.name, null);
+                                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, newEntity.name, null);
                                 }
 
                                 dataList.Remove(newEntity);
@@ -194,7 +194,7 @@ namespace ValdaBex.XferData
                                 {
                                     if (funcLogger != null)
                                     {
-                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Operation_Delete, entity.name, null);
+                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name, null);
                                     }
                                 }
 
@@ -222,7 +222,7 @@ namespace ValdaBex.XferData
 
                         foreach (CalendarTable newEntity in dataList)
                         {
-                            if (option != OmegaRestoreOption.Data_Sunchronization)
+                            if (option != OmegaRestoreOption.OVERWRITE)
                             {
                                 newEntity.uuid = Guid.NewGuid();
                             }
@@ -240,14 +240,14 @@ namespace ValdaBex.XferData
                                     {
                                         if (funcLogger != null)
                                         {
-                                            funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Operation_Add, newEntity.name, null);
+                                            funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, newEntity.name, null);
                                         }
                                     }
                                     else
                                     {
                                         if (funcLogger != null)
                                         {
-                                            funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Operation_Backup, newEntity.name, backupName);
+                                            funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, newEntity.name, backupName);
                                         }
                                     }
                                 }
@@ -255,7 +255,7 @@ namespace ValdaBex.XferData
                                 {
                                     if (funcLogger != null)
                                     {
-                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Operation_Modify, newEntity.name, null);
+                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, newEntity.name, null);
                                     }
                                 }
                             }
@@ -287,7 +287,7 @@ namespace ValdaBex.XferData
             {
                 if (funcLogger != null)
                 {
-                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Operation_Exception, ex.ExceptionSimpleToString(), null);
+                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, ex.ExceptionSimpleToString(), null);
                 }
 
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());

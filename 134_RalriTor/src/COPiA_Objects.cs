@@ -79,7 +79,7 @@ namespace RalriTor
 
         public static void RemoveEdmx(String installPath) //we must remove edmx on install/upgrade as might point to different database provider e.g. SQLCE
         {
-            foreach (String file in Directory.GetFiles(installPath, "*.edmx"))
+            foreach (String file in System.IO.Directory.GetFiles(installPath, "*.edmx"))
             {
                 try
                 {

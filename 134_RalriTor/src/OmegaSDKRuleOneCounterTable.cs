@@ -7,6 +7,7 @@ namespace RalriTor
 {
     public class OmegaSDKRuleOneCounterTable 
     {
+        public enum OPT_SUBRULE_TYPE { COUNTER = 0, FORMULA = 1 }
         public Guid uuid { get; set; }
         public Guid mother_uuid { get; set; }
         public Int32 rank { get; set; }

@@ -7,6 +7,7 @@ namespace RalriTor
 {
     public class OmegaSDKRulePSParamTable 
     { 
+        public enum OPT_PARAM_TYPE { STRING = 0 }
         public Guid uuid { get; set; }
         public Guid mother_uuid { get; set; }
         public String name { get; set; }

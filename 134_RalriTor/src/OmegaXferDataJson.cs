@@ -188,7 +188,7 @@ namespace RalriTor
                     }
 
                     sqlTable.subtype = subtype;
-                    if (!sqlTable.IsChanged(dataRestore) && option != OmegaRestoreOption.Overwrite)
+                    if (!sqlTable.IsChanged(dataRestore) && option != OmegaRestoreOption.OVERWRITE)
                     {
                         log.InfoFormat("SQL Table '{0}' is up-to-date (row: {1}, last modification UTC: {2})",
                                        sqlTableName, dataRestore.rowCount, dataRestore.lastModifyUTC != null ? dataRestore.lastModifyUTC.Value.ToString("dd MMM yyyy HH:mm:ss") : "None");

@@ -56,7 +56,7 @@ namespace RalriTor
                         return true;
                     }
                 }
-                else if (sqlType == SQLType.SQLCE)
+                else if (sqlType == SQLType.SQLServerCompact)
                 {
                     using (SqlCeConnection cn = new SqlCeConnection(connectionString))
                     {
@@ -124,7 +124,7 @@ namespace RalriTor
                                 return true;
                             }
                         }
-                        else if (sqlType == SQLType.SQLCE)
+                        else if (sqlType == SQLType.SQLServerCompact)
                         {
                             using (SqlCeConnection cn = new SqlCeConnection(connectionString))
                             {
@@ -167,7 +167,7 @@ namespace RalriTor
                         log.WarnFormat("*** CREATED SQL table: {0}", this.FullSqlTable);
                     }
                 }
-                else if (sqlType == SQLType.SQLCE)
+                else if (sqlType == SQLType.SQLServerCompact)
                 {
                     using (SqlCeConnection cn = new SqlCeConnection(connectionString))
                     {
@@ -228,7 +228,7 @@ namespace RalriTor
                         log.ErrorFormat("Could not query table info for SQL Table:  [{0}].[{1}] ({2})", schema, sqlTable, sqlx.Message);
                     }
                 }
-                else if (sqlType == SQLType.SQLCE)
+                else if (sqlType == SQLType.SQLServerCompact)
                 {
                     try
                     {
@@ -310,7 +310,7 @@ namespace RalriTor
                         log.ErrorFormat("Could not query table info for SQL Table:  [{0}].[{1}] ({2})", schema, sqlTable, sqlX.Message);
                     }
                 }
-                else if (sqlType == SQLType.SQLCE)
+                else if (sqlType == SQLType.SQLServerCompact)
                 {
                     try
                     {

@@ -75,16 +75,16 @@ namespace RalriTor
                         sqlPassword = Utilities.EncryptOrDecryptPassword(sqlLogon, dllInfo.sql_logon_password);
                     else
                         sqlPassword = string.Empty;
-                    if (sqlType == SQLType.SQLClient)
+                    if (sqlType == SQLType.SQLServer)
                     {
                         if (string.IsNullOrEmpty(dllInfo.sqlmi))
                             sqlmi = default(SQLMILogonOption?);
                         else if (dllInfo.sqlmi.ToUpper() == "ADPASS")
-                            sqlmi = SQLMILogonOption.ActiveDirectoryPassword;
+                            sqlmi = SQLMILogonOption.ADPASS;
                         else if (dllInfo.sqlmi.ToUpper() == "ADINTEGRATE")
-                            sqlmi = SQLMILogonOption.ActiveDirectoryIntegrated;
+                            sqlmi = SQLMILogonOption.ADINTEGRATE;
                         else
-                            sqlmi = SQLMILogonOption.Default;
+                            sqlmi = SQLMILogonOption.SQLSERVER;
                     }
                     else
                         sqlmi = default(SQLMILogonOption?);

@@ -76,11 +76,11 @@ namespace RalriTor
         {
             bool bIsChanged;
 
-            if (sqlType == SQLType.sqlite)
+            if (sqlType == SQLType.SQLite)
             {
                 bIsChanged = IsChanged_SQLite(datetimeFormat);
             }
-            else if (sqlType == SQLType.sqlce35)
+            else if (sqlType == SQLType.SQLServerCompact)
             {
                 bIsChanged = IsChanged_SQLServerCompact(datetimeFormat);
             }

@@ -1,4 +1,4 @@
-using PelvatraGSO_DATA.Models;
+using ArgentGSO_DATA.Models;
 using ObmeTo.Common;
 using System.Collections.Generic;
 using System.Linq;

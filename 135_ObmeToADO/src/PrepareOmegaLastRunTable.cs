@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using ObmeTo.Common;
-using PelvatraGSO_DATA.Models;
+using ArgentGSO_DATA.Models;
 
 namespace ObmeTo.ADO
 {

@@ -6,6 +6,7 @@ using System.Reflection;
 using DrareVel;
 using log4net;
 using RalriTor;
+using AOF_DATA;
 using AOF_DATA.Models;
 using AOF_DAL;
 using System.Data.Entity;
@@ -20,7 +21,7 @@ namespace AOFHelper.XferData
 
         public override String GetSqlTableName()
         {
-            return "ARGENT_FORECASTER_CONFIGURATION";
+            return "PELVATRA_FORECASTER_CONFIGURATION";
         }
 
         public override String GetCategory()
@@ -136,7 +137,7 @@ namespace AOFHelper.XferData
                         {
                             if (funcLogger != null)
                             {
-                                funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.SKIP, dataEntity.key_name);
+                                funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, dataEntity.key_name);
                             }
                             dataList.Remove(dataEntity);
                         }
@@ -158,7 +159,7 @@ namespace AOFHelper.XferData
                     }
                     foreach (ConfigTable entity in dataList)
                     {
-                        if (option != OmegaRestoreOption.KEEP) entity.uuid = Guid.NewGuid();
+                        if (option != OmegaRestoreOption.OVERWRITE) entity.uuid = Guid.NewGuid();
                         entity.record_header.md5_checksum = entity.calculateCheckSum();
                         entity.RowVersion = null;
                         if (funcLogger != null)
@@ -168,7 +169,7 @@ namespace AOFHelper.XferData
                                 String oldValue = dictToLog[entity.key_name.ToUpper()];
                                 if (String.IsNullOrEmpty(oldValue))
                                 {
-                                    if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.ADD, entity.key_name);
+                                    if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, entity.key_name);
                                 }
                                 else
                                 {
@@ -200,7 +201,7 @@ namespace AOFHelper.XferData
             }
             catch (Exception ex)
             {
-                if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.FAIL, ex.ExceptionSimpleToString());
+                if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, ex.ExceptionSimpleToString());
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
             }

@@ -11,8 +11,8 @@ namespace AOFHelper.XferData
         public override SQLType GetSqlType(out String connectionString)
         {
             connectionString = AOF_COPIA.GetConnectionString();
-            SQLType sqlType = AOF_COPIA.GetDBType().Int2Enum<SQLType>(SQLType.MSSQL);
-            if (sqlType == SQLType.MYSQL || sqlType == SQLType.ORACLE)
+            SQLType sqlType = AOF_COPIA.GetDBType().Int2Enum<SQLType>(SQLType.SQLServer);
+            if (sqlType == SQLType.SQLServerCompact || sqlType == SQLType.SQLite)
                 schema = String.Empty;
             else
                 schema = "dbo";

@@ -114,7 +114,7 @@ namespace AOFHelper.XferData
                     
                     if (dataList == null || dataList.Count == 0)
                     {
-                        if (option != OmegaRestoreOption.None)
+                        if (option != OmegaRestoreOption.OVERWRITE)
                         {
                             return true;
                         }
@@ -129,7 +129,7 @@ namespace AOFHelper.XferData
                             }
                             db.Database.ExecuteSqlCommand(strSql, parameters.ToArray());
                         }
-                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Delete, "*** ALL RECORDS ***");
+                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, "*** ALL RECORDS ***");
                     }
                     else
                     {
@@ -149,13 +149,13 @@ namespace AOFHelper.XferData
                             var data = dataList.Where(m => string.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
                             if (data == null)
                             {
-                                bDeleted = (option == OmegaRestoreOption.None);
+                                bDeleted = (option == OmegaRestoreOption.OVERWRITE);
                             }
                             else
                             {
                                 if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                                 {
-                                    if (option == OmegaRestoreOption.New)
+                                    if (option == OmegaRestoreOption.RENAME)
                                     {
                                         for (var i = 1; true; i++)
                                         {
@@ -176,7 +176,7 @@ namespace AOFHelper.XferData
                                 }
                                 else
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Skip, data.name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, data.name);
                                     dataList.Remove(data);
                                 }
                             }
@@ -184,7 +184,7 @@ namespace AOFHelper.XferData
                             {
                                 if (!dictKeyToValue.ContainsKey(entity.name.ToUpper()))
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Delete, entity.name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name);
                                 }
                                 if (!bSimulate)
                                 {
@@ -205,7 +205,7 @@ namespace AOFHelper.XferData
                         }
                         foreach (var incoming in dataList)
                         {
-                            if (option != OmegaRestoreOption.None)
+                            if (option != OmegaRestoreOption.OVERWRITE)
                             {
                                 incoming.uuid = Guid.NewGuid();
                             }
@@ -218,16 +218,16 @@ namespace AOFHelper.XferData
                                     var name = dictKeyToValue[incoming.name.ToUpper()];
                                     if (string.IsNullOrEmpty(name))
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Add, incoming.name);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, incoming.name);
                                     }
                                     else
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Rename, incoming.name, name);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, incoming.name, name);
                                     }
                                 }
                                 catch
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Update, incoming.name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, incoming.name);
                                 }
                             }
                             if (!bSimulate)
@@ -250,7 +250,7 @@ namespace AOFHelper.XferData
             }
             catch (Exception ex)
             {
-                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Error, ex.ExceptionSimpleToString());
+                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, ex.ExceptionSimpleToString());
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
             }

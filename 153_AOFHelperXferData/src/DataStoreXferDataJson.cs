@@ -16,7 +16,7 @@ namespace AOFHelper.XferData
 
         public override string GetSqlTableName()
         {
-            return "ARGENT_FORECASTER_DATASTORE";
+            return "PELVATRA_FORECASTER_DATASTORE";
         }
 
         public override string GetCategory()
@@ -118,7 +118,7 @@ namespace AOFHelper.XferData
                     var originalList = entities.datastores.ToList();
                     if (dataList == null || dataList.Count <= 0)
                     {
-                        if (option != OmegaRestoreOption.delete_all)
+                        if (option != OmegaRestoreOption.OVERWRITE)
                         {
                             return true;
                         }
@@ -126,7 +126,7 @@ namespace AOFHelper.XferData
                         {
                             entities.Database.ExecuteSqlCommand(string.Format("DELETE FROM {0}", GetSqlTableName()));
                         }
-                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.delete, "*** ALL RECORDS ***");
+                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, "*** ALL RECORDS ***");
                     }
                     else
                     {
@@ -149,13 +149,13 @@ namespace AOFHelper.XferData
 
                             if (update == null)
                             {
-                                bDelete = option == OmegaRestoreOption.delete_all;
+                                bDelete = option == OmegaRestoreOption.OVERWRITE;
                             }
                             else
                             {
                                 if (update.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                                 {
-                                    if (option == OmegaRestoreOption.rename)
+                                    if (option == OmegaRestoreOption.RENAME)
                                     {
                                         int index = 1;
                                         string nextName;
@@ -179,7 +179,7 @@ namespace AOFHelper.XferData
                                 }
                                 else
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.none, update.name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, update.name);
 
                                     dataList.Remove(update);
                                 }
@@ -188,7 +188,7 @@ namespace AOFHelper.XferData
                             if (bDelete)
                             {
                                 if (!xRefDict.ContainsKey(entity.name.ToUpper()))
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.delete, entity.name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name);
                                 if (!bSimulate)
                                 {
                                     entities.datastores.Remove(entity);
@@ -212,7 +212,7 @@ namespace AOFHelper.XferData
 
                         foreach (var update in dataList)
                         {
-                            if (option != OmegaRestoreOption.delete_all)
+                            if (option != OmegaRestoreOption.OVERWRITE)
                                 update.uuid = System.Guid.NewGuid();
                             update.record_header.md5_checksum = update.calculateCheckSum();
                             update.RowVersion = null;
@@ -224,16 +224,16 @@ namespace AOFHelper.XferData
 
                                     if (string.IsNullOrEmpty(origName))
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.insert, update.name);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, update.name);
                                     }
                                     else
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.rename, update.name, origName);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, update.name, origName);
                                     }
                                 }
                                 catch
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.update, update.name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, update.name);
                                 }
                             }
                             if (!bSimulate)
@@ -256,7 +256,7 @@ namespace AOFHelper.XferData
             }
             catch (Exception e)
             {
-                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.error, e.ExceptionSimpleToString());
+                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, e.ExceptionSimpleToString());
                 log.FatalFormat("Unhandled Exception in {0}: {1}", System.Reflection.MethodBase.GetCurrentMethod().Name, e.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", e.StackTrace);
             }

@@ -22,7 +22,7 @@ namespace AOFHelper.XferData
 
         public override string GetSqlTableName()
         {
-            return "ARGENT_FORECASTER_PERFVIEW_LAYOUT";
+            return "PELVATRA_FORECASTER_PERFVIEW_LAYOUT";
         }
 
         protected override string GetChangeFilter()
@@ -174,7 +174,7 @@ namespace AOFHelper.XferData
                     {
                         // special case - wiping out all
                         //
-                        if (option != OmegaRestoreOption.WipeThenImportAll)
+                        if (option != OmegaRestoreOption.OVERWRITE)
                         {
                             return true;
                         }
@@ -193,7 +193,7 @@ namespace AOFHelper.XferData
                         }
                         if (funcLogger != null)
                         {
-                            funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Delete, "*** ALL RECORDS ***", null);
+                            funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, "*** ALL RECORDS ***", null);
                         }
                     }
                     else
@@ -216,7 +216,7 @@ namespace AOFHelper.XferData
 
                                 if (data == null)
                                 {
-                                    remove = option == OmegaRestoreOption.WipeThenImportAll;
+                                    remove = option == OmegaRestoreOption.OVERWRITE;
                                 }
                                 else if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                                 {
@@ -228,7 +228,7 @@ namespace AOFHelper.XferData
                                     if (funcLogger != null)
                                     {
                                         string displayName = data.key_name;
-                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Skip, displayName, null);
+                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, displayName, null);
                                     }
 
                                     dataList.Remove(data);
@@ -241,7 +241,7 @@ namespace AOFHelper.XferData
                                         if (funcLogger != null)
                                         {
                                             string displayName = entity.key_name;
-                                            funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Delete, displayName, null);
+                                            funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, displayName, null);
                                         }
                                     }
 
@@ -263,7 +263,7 @@ namespace AOFHelper.XferData
 
                             foreach (var data in dataList)
                             {
-                                if (option != OmegaRestoreOption.WipeThenImportAll)
+                                if (option != OmegaRestoreOption.OVERWRITE)
                                 {
                                     data.uuid = Guid.NewGuid();
                                 }
@@ -281,7 +281,7 @@ namespace AOFHelper.XferData
                                             if (funcLogger != null)
                                             {
                                                 string displayName = data.key_name;
-                                                funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Create, displayName, null);
+                                                funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, displayName, null);
                                             }
                                         }
                                         else
@@ -289,7 +289,7 @@ namespace AOFHelper.XferData
                                             if (funcLogger != null)
                                             {
                                                 string displayName = data.key_name;
-                                                funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Update, displayName, reason);
+                                                funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, displayName, reason);
                                             }
                                         }
                                     }
@@ -298,7 +298,7 @@ namespace AOFHelper.XferData
                                         if (funcLogger != null)
                                         {
                                             string displayName = data.key_name;
-                                            funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Insert, displayName, null);
+                                            funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, displayName, null);
                                         }
                                     }
                                 }
@@ -329,7 +329,7 @@ namespace AOFHelper.XferData
             {
                 if (funcLogger != null)
                 {
-                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Failed, ex.ExceptionSimpleToString(), null);
+                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, ex.ExceptionSimpleToString(), null);
                 }
 
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());

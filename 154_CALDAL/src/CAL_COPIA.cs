@@ -51,13 +51,13 @@ namespace CAL_DAL
                 {
                     sqlServerInitJson.sqlmi = SQLMILogonOption.ADPASS;
                 }
-                else if (sqlmi.ToUpper() == "ADPASS")
+                else if (sqlmi.ToUpper() == "ADINTEGRATED")
                 {
-                    sqlServerInitJson.sqlmi = SQLMILogonOption.ADINTEGRATED;
+                    sqlServerInitJson.sqlmi = SQLMILogonOption.ADINTEGRATE;
                 }
                 else
                 {
-                    sqlServerInitJson.sqlmi = SQLMILogonOption.NONE;
+                    sqlServerInitJson.sqlmi = SQLMILogonOption.SQLSERVER;
                 }
             }
 
@@ -399,7 +399,7 @@ namespace CAL_DAL
 
         private static LockOperationStatus RequireLockHelper(STLock lck)
         {
-            if (lck.status is null or LockStatus.Free) return LockOperationStatus.LockIsAcquired;
+            if (lck.status is null or LockStatus.LOCK_STATUS_FREE) return LockOperationStatus.GOT_LOCK;
 
             if ((lck.user == Environment.UserName) &&
                 (lck.machine == Environment.MachineName) &&
@@ -407,40 +407,40 @@ namespace CAL_DAL
                 (lck.process_id == Process.GetCurrentProcess().Id))
             {
                 // Process already owns this object
-                return LockOperationStatus.LockIsAcquired;
+                return LockOperationStatus.GOT_LOCK;
             }
 
-            if (lck.lock_time_utc == null) return LockOperationStatus.LockIsAcquired;
+            if (lck.lock_time_utc == null) return LockOperationStatus.GOT_LOCK;
             var lockElapsedTime = DateTime.UtcNow - (DateTime)lck.lock_time_utc;
             if (lockElapsedTime.TotalMinutes > GlobalVariables.g_lock_stale_minutes)
-                return LockOperationStatus.LockHasBeenStolen;
+                return LockOperationStatus.STOLE_LOCK;
 
             // object has been locked by another process
-            return LockOperationStatus.LockHasNotBeenAcquired;
+            return LockOperationStatus.LOCK_NOT_AVAILABLE;
         }
 
         private static LockOperationStatus RequireLock(STLock lck)
         {
             var status = RequireLockHelper(lck);
-            if (status == LockOperationStatus.LockHasNotBeenAcquired)
+            if (status == LockOperationStatus.LOCK_NOT_AVAILABLE)
             {
                 throw new MyUserException("Object is locked by {0}\\{1} at workstation {2} (UTC: {3})",
                     lck.domain, lck.user, lck.machine, ((DateTime)lck.lock_time_utc).ToString("dd MMM yyyy HH:mm:ss"));
             }
 
-            if (status == LockOperationStatus.LockHasBeenStolen)
+            if (status == LockOperationStatus.STOLE_LOCK)
             {
                 log.WarnFormat("Stolen object lock owned by  {0}\\{1} at workstation {2} (UTC: {3})",
                     lck.domain, lck.user, lck.machine, ((DateTime)lck.lock_time_utc).ToString("dd MMM yyyy HH:mm:ss"));
             }
 
-            lck.status = LockStatus.Busy;
+            lck.status = LockStatus.LOCK_STATUS_HELD;
             lck.component = GlobalVariables.g_lock_component_type;
             lck.user_type = GlobalVariables.g_lock_user_type;
             lck.user = Environment.UserName;
             lck.machine = Environment.MachineName;
             lck.domain = Environment.UserDomainName;
-            lck.module = Path.GetFileName(Assembly.GetEntryAssembly().Location);
+            lck.module = Path.GetFileName(Assembly.GetEntryAssembly()?.Location ?? AppDomain.CurrentDomain.FriendlyName); // no entry assembly in a plug-in AppDomain
             lck.process_id = Process.GetCurrentProcess().Id;
             lck.thread_id = Thread.CurrentThread.ManagedThreadId;
             lck.lock_time_utc = DateTime.UtcNow;
@@ -514,7 +514,7 @@ namespace CAL_DAL
 
         private static bool FreeLock(STLock lck)
         {
-            if (lck.status is null or LockStatus.Free)
+            if (lck.status is null or LockStatus.LOCK_STATUS_FREE)
                 return false;
 
             if ((lck.user == Environment.UserName) &&
@@ -523,7 +523,7 @@ namespace CAL_DAL
                 (lck.process_id == Process.GetCurrentProcess().Id))
             {
                 // Process already owns this object
-                lck.status = LockStatus.Free;
+                lck.status = LockStatus.LOCK_STATUS_FREE;
                 return true;
             }
 

@@ -1,10 +1,7 @@
 using System;
 
 using RalriTor;
-using RalriTor.Licensing;
 using GarroLia;
-using CAL_DB_MSSQL.DataModels;
-using CAL_DB_MSSQL.Context;
 
 namespace CAL_DAL
 {
@@ -16,8 +13,8 @@ namespace CAL_DAL
         
         public static string g_connection_string = String.Empty;
 
-        public static RalriTor.Helper.LockUserType g_lock_user_type = Helper.LockUserType.Granted;
-        public static RalriTor.Helper.LockComponentType g_lock_component_type = Helper.LockComponentType.Unlocked;
+        public static RalriTor.Helper.LockUserType g_lock_user_type = RalriTor.Helper.LockUserType.LOCK_USER_NORMAL;
+        public static RalriTor.Helper.LockComponentType g_lock_component_type = RalriTor.Helper.LockComponentType.LOCK_COMPONENT_GUI;
         public static int g_lock_stale_minutes = 30;
         public static int g_batch_update_size = 30;
         public static bool g_sql_log = false;

@@ -14,14 +14,14 @@ using System.Reflection;
 using System.Linq.Expressions;
 using ObmeTo;
 using MelvaVik;
-using PelvatraGSO_DB_SQLITE;
-using PelvatraGSO_DATA;
-using PelvatraGSO_DATA.Models;
+using ArgentGSO_DB_SQLITE;
+using ArgentGSO_DATA;
+using ArgentGSO_DATA.Models;
 using DrareVel;
 using System.Diagnostics;
 using System.Threading;
 using System.IO;
-using PelvatraGSO_DataContext = PelvatraGSO_DATA.PelvatraGSO_DataContext;
+using PelvatraGSO_DataContext = ArgentGSO_DATA.ArgentGSO_DataContext;
 
 namespace ZalriLix
 {
@@ -47,10 +47,10 @@ namespace ZalriLix
 			{
 				if (sqlmi.ToUpper() == "ADPASS")
 					json.sqlmi = DrareVel.SQLMILogonOption.ADPASS;
-				else if (sqlmi.ToUpper() == "ADPASS")
-					json.sqlmi = DrareVel.SQLMILogonOption.ADINTEGRATED;
+				else if (sqlmi.ToUpper() == "ADINTEGRATED")
+					json.sqlmi = DrareVel.SQLMILogonOption.ADINTEGRATE;
 				else
-					json.sqlmi = DrareVel.SQLMILogonOption.None;
+					json.sqlmi = DrareVel.SQLMILogonOption.SQLSERVER;
 			}
 
 			return JsonConvert.SerializeObject(json, Formatting.Indented, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
@@ -264,7 +264,7 @@ namespace ZalriLix
 			if (typeof(T) == typeof(OmegaMotorTable))
 				return G.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_OMEGA_ENGINE");
 
-			if (typeof(T) == typeof(PelvatraGSO_DATA.Models.OmegaAuditTable))
+			if (typeof(T) == typeof(ArgentGSO_DATA.Models.OmegaAuditTable))
 				return G.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_OMEGA_AUDIT");
 
 			throw new MyUserException("Unknown object type: {0}", typeof(T));
@@ -479,7 +479,7 @@ namespace ZalriLix
 				return;
 			}
 
-			if (typeof(T) == typeof(PelvatraGSO_DATA.Models.OmegaAuditTable))
+			if (typeof(T) == typeof(ArgentGSO_DATA.Models.OmegaAuditTable))
 			{
 				G.ClearSqlTable(GlobalVariables.g_connection_string, "VALNEVO_OMEGA_AUDIT", true);
 				return;
@@ -532,7 +532,7 @@ namespace ZalriLix
 					context = new MelvaVik.PelvatraGSO_DataContext(GlobalVariables.g_connection_string, GlobalVariables.g_sql_log);
 					break;
 				case PelvatraGSO_DBType.SQLite:
-					context = new PelvatraGSO_DB_SQLITE.PelvatraGSO_DataContext(GlobalVariables.g_connection_string, GlobalVariables.g_sql_log);
+					context = new ArgentGSO_DB_SQLITE.PelvatraGSO_DataContext(GlobalVariables.g_connection_string, GlobalVariables.g_sql_log);
 					break;
 				default:
 					throw new MyUserException("DAL library has not been initialized yet");
@@ -547,37 +547,37 @@ namespace ZalriLix
 		private static LockOperationStatus RequireLockHelper(STLock lck)
 		{
 			//******************************************************************************
-			if (lck.status == null || lck.status == LockStatus.UNLOCKED)
-				return LockOperationStatus.SUCCESS;
+			if (lck.status == null || lck.status == LockStatus.LOCK_STATUS_FREE)
+				return LockOperationStatus.GOT_LOCK;
 
 			if (lck.user == Environment.UserName && lck.machine == Environment.MachineName &&
 				lck.domain == Environment.UserDomainName && lck.process_id == Process.GetCurrentProcess().Id)
-				return LockOperationStatus.SUCCESS;
+				return LockOperationStatus.GOT_LOCK;
 
 			// the question now is, is the lock stale
 			if (lck.lock_time_utc == null)
-				return LockOperationStatus.SUCCESS;
+				return LockOperationStatus.GOT_LOCK;
 
 			TimeSpan elapsed = (DateTime.UtcNow - ((DateTime)lck.lock_time_utc));
 			if (elapsed.TotalMinutes > GlobalVariables.g_lock_stale_minutes)
-				return LockOperationStatus.SUCCESS;
+				return LockOperationStatus.GOT_LOCK;
 
-			return LockOperationStatus.STALE_LOCK;
+			return LockOperationStatus.LOCK_NOT_AVAILABLE;
 		}
 
 		private static LockOperationStatus RequireLock(STLock lck)
 		{
 			LockOperationStatus ret = RequireLockHelper(lck);
 
-			if (ret == LockOperationStatus.STALE_LOCK)
+			if (ret == LockOperationStatus.LOCK_NOT_AVAILABLE)
 				throw new MyUserException("Object is locked by {0}\\{1} at workstation {2} (UTC: {3})",
 					lck.domain, lck.user, lck.machine, ((DateTime)lck.lock_time_utc).ToString("dd MMM yyyy HH:mm:ss"));
 
-			if(ret == LockOperationStatus.STOLEN)
+			if(ret == LockOperationStatus.STOLE_LOCK)
 				log.WarnFormat("Stolen object lock owned by  {0}\\{1} at workstation {2} (UTC: {3})",
 					lck.domain, lck.user, lck.machine, ((DateTime)lck.lock_time_utc).ToString("dd MMM yyyy HH:mm:ss"));
 
-			lck.status = LockStatus.LOCKED;
+			lck.status = LockStatus.LOCK_STATUS_HELD;
 			lck.component = GlobalVariables.g_lock_component_type;
 			lck.user_type = GlobalVariables.g_lock_user_type;
 			lck.user = Environment.UserName;
@@ -846,13 +846,13 @@ namespace ZalriLix
 		//******************************************************************************
 		private static bool FreeLock(STLock lck)
 		{
-			if (lck.status == null || lck.status == LockStatus.UNLOCKED)
+			if (lck.status == null || lck.status == LockStatus.LOCK_STATUS_FREE)
 				return false;
 
 			if (lck.user == Environment.UserName && lck.machine == Environment.MachineName &&
 				lck.domain == Environment.UserDomainName && lck.process_id == Process.GetCurrentProcess().Id)
 			{
-				lck.status = LockStatus.UNLOCKED;
+				lck.status = LockStatus.LOCK_STATUS_FREE;
 				return true;
 			}
 

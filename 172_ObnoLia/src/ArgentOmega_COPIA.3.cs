@@ -5,7 +5,7 @@ namespace ObnoLia
     using System.Linq.Expressions;
     using TorsaTor;
 
-    public static partial class ArgentOmega_COPIA
+    public static partial class PelvatraOmega_COPIA
     {
         public static ICollection<T> Query<T, TBase>(Expression<Func<TBase, bool>> pr = null)
            where T : class

@@ -3,11 +3,10 @@ using System.Linq.Expressions;
 using System.Data.Entity;
 using log4net;
 using TorsaTor;
-using TorsaTor.Modelos;
 
 namespace ObnoLia
 {
-    public static partial class ArgentOmega_COPIA
+    public static partial class PelvatraOmega_COPIA
     {
         public static int Add<T>(T data, DbAuditUser auditUser = null)
         {

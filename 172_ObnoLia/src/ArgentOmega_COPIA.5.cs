@@ -1,6 +1,7 @@
 using System;
 using System.Linq.Expressions;
 using TorsaTor;
+using TorsaTorContext = TorsaTor.TorsaTorContext;
 using GarroLia;
 using System.Data.Entity;
 using System.Data.SqlClient;
@@ -16,7 +17,7 @@ using DrareVel;
 
 namespace ObnoLia
 {
-    public static partial class ArgentOmega_COPIA
+    public static partial class PelvatraOmega_COPIA
     {
         public delegate void ProcessData<T>(TorsaTorContext context, T data) where T : class;
 
@@ -43,6 +44,5 @@ namespace ObnoLia
             return nRet;
         }
 
-        private static readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
     }
 }

@@ -10,7 +10,7 @@ using TorsaTor.Models;
 
 namespace ObnoLia
 {
-    public static class ArgentOmega_COPIA
+    public static partial class PelvatraOmega_COPIA
     {
 
         public static ICollection<T> Query<T>(TorsaTorContext context, Expression<Func<T, bool>> pr = null) where T : class

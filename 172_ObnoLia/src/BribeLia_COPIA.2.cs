@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using TorsaTor;
+using TorsaTorContext = TorsaTor.TorsaTorContext;
 using TorsaTor.Models;
 using DrareVel;
 using log4net;
@@ -14,7 +15,7 @@ namespace ObnoLia
 {
 	#region BribeLia_COPIA
 
-	public static partial class BribeLia_COPIA 
+	public static partial class PelvatraOmega_COPIA 
 	{
 		public static int Delete<T, TBase>(TorsaTorContext context, Expression<Func<TBase, bool>> pr, DbAuditUser auditUser = null) where T : class where TBase : class
 		{

@@ -2,8 +2,6 @@ using log4net;
 using System;
 using System.Linq.Expressions;
 using TorsaTor;
-using RalriTor.EntityBase;
-using RalriTor.DALBase;
 using GarroLia;
 
 namespace ObnoLia
@@ -11,7 +9,7 @@ namespace ObnoLia
     /// <summary>
     /// BribeLia data access methods
     /// </summary>
-    public static partial class BribeLia_COPIA
+    public static partial class PelvatraOmega_COPIA
     {
         /// <summary>
         /// Updates a database entity using a custom processing function  

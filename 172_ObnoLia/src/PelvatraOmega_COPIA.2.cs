@@ -10,10 +10,9 @@ using ElreRen;
 
 namespace ObnoLia
 {
-    public static class PelvatraOmega_COPIA
+    public static partial class PelvatraOmega_COPIA
     {
         #region private fields
-        private static readonly ILog log = LogManager.GetLogger ( MethodBase.GetCurrentMethod ().DeclaringType );
         #endregion
 
         #region public methods

@@ -405,35 +405,35 @@ namespace ObnoLia
 
         private static LockOperationStatus RequireLockHelper(STLock lck)
         {
-            if (lck.status == null || lck.status == LockStatus.Free) return LockOperationStatus.LOCK_OK_VALID;
+            if (lck.status == null || lck.status == LockStatus.LOCK_STATUS_FREE) return LockOperationStatus.GOT_LOCK;
 
             if (lck.user == Environment.UserName &&
                     lck.machine == Environment.MachineName &&
                     lck.domain == Environment.UserDomainName &&
-                    lck.process_id == Process.GetCurrentProcess().Id) return LockOperationStatus.LOCK_OK_VALID;
+                    lck.process_id == Process.GetCurrentProcess().Id) return LockOperationStatus.GOT_LOCK;
 
-            if (lck.lock_time_utc == null) return LockOperationStatus.LOCK_OK_VALID;
+            if (lck.lock_time_utc == null) return LockOperationStatus.GOT_LOCK;
 
             TimeSpan span = (DateTime.UtcNow) - (DateTime)lck.lock_time_utc;
-            if (span.TotalMinutes > GlobalVariables.g_lock_stale_minutes) return LockOperationStatus.LOCK_OK_VALID;
+            if (span.TotalMinutes > GlobalVariables.g_lock_stale_minutes) return LockOperationStatus.GOT_LOCK;
 
-            return LockOperationStatus.LOCK_NR_ANOTHERUSER;
+            return LockOperationStatus.LOCK_NOT_AVAILABLE;
         }
 
         private static LockOperationStatus RequireLock(STLock lck)
         {
             LockOperationStatus status = RequireLockHelper(lck);
-            if (status == LockOperationStatus.LOCK_NR_ANOTHERUSER)
+            if (status == LockOperationStatus.LOCK_NOT_AVAILABLE)
             {
                 throw new MyUserException("Object is locked by {0}\\{1} at workstation {2} (UTC: {3})", lck.domain, lck.user, lck.machine, ((DateTime)lck.lock_time_utc).ToString("dd MMM yyyy HH:mm:ss"));
             }
-            else if (status == LockOperationStatus.LOCK_OK_STOLEN)
+            else if (status == LockOperationStatus.STOLE_LOCK)
             {
                 log.WarnFormat("Stolen object lock owned by  {0}\\{1} at workstation {2} (UTC: {3})", lck.domain, lck.user, lck.machine, ((DateTime)lck.lock_time_utc).ToString("dd MMM yyyy HH:mm:ss"));
             }
 
             // Update lock
-            lck.status = LockStatus.User;
+            lck.status = LockStatus.LOCK_STATUS_HELD;
             lck.component = GlobalVariables.g_lock_component_type;
             lck.user_type = GlobalVariables.g_lock_user_type;
             lck.user = System.Environment.UserName;

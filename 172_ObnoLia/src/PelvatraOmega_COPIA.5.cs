@@ -251,12 +251,12 @@ namespace ObnoLia
 
         private static bool FreeLock(STLock lck)
         {
-            if (!lck.status.HasValue || lck.status.Value == LockStatus.FREE)
+            if (!lck.status.HasValue || lck.status.Value == LockStatus.LOCK_STATUS_FREE)
                 return false;
 
             if (lck.user == Environment.UserName && lck.machine == Environment.MachineName && lck.domain == Environment.UserDomainName && lck.process_id == Process.GetCurrentProcess().Id)
             {
-                lck.status = LockStatus.FREE;
+                lck.status = LockStatus.LOCK_STATUS_FREE;
                 return true;
             }
             throw new MyUserException("Object was stolen by {0}\\{1} at workstation {2} (UTC: {3})", lck.domain, lck.user, lck.machine, lck.lock_time_utc.Value.ToString("dd MMM yyyy HH:mm:ss"));

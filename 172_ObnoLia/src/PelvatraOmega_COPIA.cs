@@ -6,6 +6,7 @@ namespace ObnoLia
     using RalriTor.SCE;
     using RalriTor.SQLITE;
     using TorsaTor;
+    using TorsaTorContext = TorsaTor.TorsaTorContext;
     using TelroVel;
     using WelleRex;
     using ElreRen;
@@ -35,11 +36,11 @@ namespace ObnoLia
             if(!string.IsNullOrEmpty(sqlmi))
             {
                 if(sqlmi.ToUpper() == "ADPASS")
-                    json.sqlmi = SQLMILogonOption.ActiveDirectoryPassword;
+                    json.sqlmi = SQLMILogonOption.ADPASS;
                 else if (sqlmi.ToUpper() == "ADINTEGRATED")
-                    json.sqlmi = SQLMILogonOption.ActiveDirectoryIntegrated;
+                    json.sqlmi = SQLMILogonOption.ADINTEGRATE;
                 else
-                    json.sqlmi = SQLMILogonOption.No;
+                    json.sqlmi = SQLMILogonOption.SQLSERVER;
             }
 
             return Newtonsoft.Json.JsonConvert.SerializeObject(json, Newtonsoft.Json.Formatting.Indented,

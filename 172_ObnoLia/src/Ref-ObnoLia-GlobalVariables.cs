@@ -8,7 +8,7 @@ using TorsaTor;
 
 namespace ObnoLia
 {
-    public enum ArgentOmega_DBType
+    public enum PelvatraOmega_DBType
     {
         NONE = -1,
         SQLServer = 0,
@@ -18,10 +18,10 @@ namespace ObnoLia
 
     public static class GlobalVariables
     {
-        public static ArgentOmega_DBType g_db_type = ArgentOmega_DBType.NONE;
+        public static PelvatraOmega_DBType g_db_type = PelvatraOmega_DBType.NONE;
         public static String g_connection_string = String.Empty;
-        public static LockUserType g_lock_user_type = LockUserType.NONE;
-        public static LockComponentType g_lock_component_type = LockComponentType.NONE;
+        public static LockUserType g_lock_user_type = LockUserType.LOCK_USER_NORMAL;
+        public static LockComponentType g_lock_component_type = LockComponentType.LOCK_COMPONENT_GUI;
         public static int g_lock_stale_minutes = 30;
         public static int g_batch_update_size = 30;
         public static bool g_sql_log = false;

@@ -108,9 +108,9 @@ namespace ATMWebApiData
         [System.Runtime.Serialization.DataMember]
         public DeviceCommOption CommOption { get; set; }
         [System.Runtime.Serialization.IgnoreDataMember]
-        public bool bTelnet { get { return this.CommOption == DeviceCommOption.Telnet; } }
+        public bool bTelnet { get { return this.CommOption == DeviceCommOption.TELNET; } }
         [System.Runtime.Serialization.IgnoreDataMember]
-        public bool bUsePLink { get { return this.CommOption == DeviceCommOption.Plink; } }
+        public bool bUsePLink { get { return this.CommOption == DeviceCommOption.PLINK; } }
         [System.Runtime.Serialization.DataMember]
         public int? Port { get; set; }
         [System.Runtime.Serialization.DataMember]

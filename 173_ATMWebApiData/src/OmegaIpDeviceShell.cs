@@ -21,11 +21,11 @@ namespace ATMWebApiData
 
         [System.Runtime.Serialization.IgnoreDataMember]
         public bool bTelnet { 
-            get { return this.CommunicationOpiton == DeviceCommOption.Telnet; } 
+            get { return this.CommunicationOpiton == DeviceCommOption.TELNET; } 
         }
         [System.Runtime.Serialization.IgnoreDataMember]
         public bool bUsePLink { 
-            get { return this.CommunicationOpiton == DeviceCommOption.Plink; } 
+            get { return this.CommunicationOpiton == DeviceCommOption.PLINK; } 
         }
 
         [System.Runtime.Serialization.DataMember]

@@ -8,6 +8,8 @@ namespace ArgentGSO_DATA.Models
 {
     public class CommonConfigTable : COPIA_Object
     {
+        public enum CommonConfigType { STRING, INT }
+
         public Guid uuid { get; set; }
         public string key_name { get; set; }
         public string key_value { get; set; }

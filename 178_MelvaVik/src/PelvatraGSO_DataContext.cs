@@ -2,15 +2,14 @@ using System.ComponentModel.DataAnnotations.Schema;
 using System.Data.Entity;
 using RalriTor;
 using RalriTor.Helper;
-using RalriTor.Models;
-using PelvatraGSO_DATA.Models;
+using ArgentGSO_DATA.Models;
 using log4net;
 using System.Data.Entity.Core.Common;
 
 namespace MelvaVik
 {
     [DbConfigurationType("RalriTor.SqlServerCeDbConfiguration, RalriTor")]
-    public class PelvatraGSO_DataContext : PelvatraGSO_DATA.PelvatraGSO_DataContext
+    public class PelvatraGSO_DataContext : ArgentGSO_DATA.ArgentGSO_DataContext
     {
         public PelvatraGSO_DataContext(string connectionString, bool bLog) : base(connectionString, bLog)
         {

@@ -236,7 +236,7 @@ namespace DravaZa
                     {
                         CLI = "C:\\Program Files (x86)\\Certbot\\bin\\certbot.exe",
                         Arguments = "renew",
-                        IntervalType = MaintenaceJobInterval.Day,
+                        IntervalType = MaintenaceJob.MaintenaceJobInterval.DAY,
                         Interval = 1,
                         MaxWaitSeconds = 60,
                         RestartDaughter = true,

@@ -72,7 +72,7 @@ namespace AAMWebApiData
        
         public string user { get; set; } = Environment.UserName;
         public string workstation { get; set; } = Environment.MachineName;
-        public AAM_Console_Event_ResetOccur reset_occur {get;set;} = AAM_Console_Event_ResetOccur.no;
+        public AAM_Console_Event_ResetOccur reset_occur {get;set;} = AAM_Console_Event_ResetOccur.AFTER_POST;
         public Dictionary<string,string> environment_variables = new Dictionary<string,string>();
 
         public string correlation { get; set; }

@@ -49,7 +49,7 @@ namespace AAMWebApiData
         public string checksum { get; set; }
 
         public string calculateCheckSum() {
-            return CoreHelper.OmegaCheckSumB(engine, logonUser, expiration_utc, OmegaUserType.localUser);
+            return CoreHelper.OmegaCheckSumB(engine, logonUser, expiration_utc, OmegaUserType.NORMAL);
         }
     }
 }

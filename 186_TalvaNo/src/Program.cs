@@ -13,8 +13,8 @@ using QuaroVia.Models;
 using DrareVel;
 using PelvatraRTCore;
 using ZalriLix;
-using PelvatraGSO_DATA;
-using PelvatraGSO_DATA.Models;
+using ArgentGSO_DATA;
+using ArgentGSO_DATA.Models;
 using MivoVio;
 using NorveNex;
 using NorveNex.Models;
@@ -131,7 +131,7 @@ namespace TalvaNo
             }
             System.IO.Directory.CreateDirectory(path);
 
-            using (PelvatraGSO_DataContext dbContext = PelvatraGSO_COPIA.GetDbContext(null))
+            using (ArgentGSO_DataContext dbContext = PelvatraGSO_COPIA.GetDbContext(null))
             {
                 var items = dbContext.omegagsos.OrderBy(a => a.name).ToList<OmegaGSOTable>();
                 if (items.Count() > 0)
@@ -140,7 +140,7 @@ namespace TalvaNo
                     log.InfoFormat("Successfully export GSO (record count: {0})", items.Count());
                 }
             }
-            using (PelvatraGSO_DataContext dbContext = PelvatraGSO_COPIA.GetDbContext(null))
+            using (ArgentGSO_DataContext dbContext = PelvatraGSO_COPIA.GetDbContext(null))
             {
                 var items = dbContext.omegalocations.OrderBy(a => a.name).ToList<OmegaLocationTable>();
                 if (items.Count() > 0)
@@ -149,7 +149,7 @@ namespace TalvaNo
                     log.InfoFormat("Successfully export Location (record count: {0})", items.Count());
                 }
             }
-            using (PelvatraGSO_DataContext dbContext = PelvatraGSO_COPIA.GetDbContext(null))
+            using (ArgentGSO_DataContext dbContext = PelvatraGSO_COPIA.GetDbContext(null))
             {
                 var items = dbContext.omegacontacts.OrderBy(a => a.name).ToList<OmegaContactTable>();
                 if (items.Count() > 0)

@@ -49,11 +49,11 @@ namespace AOF_DAL
             if (!string.IsNullOrEmpty(sqlmi))
             {               
                 if(sqlmi.ToUpper() == "ADPASS")
-                    json.sqlmi = SQLMILogonOption.AD_INTEGRATED;
+                    json.sqlmi = SQLMILogonOption.ADINTEGRATE;
                 else if (sqlmi.ToUpper() == "ADPASS")
-                    json.sqlmi = SQLMILogonOption.AD_PASSWORD;
+                    json.sqlmi = SQLMILogonOption.ADPASS;
                 else 
-                    json.sqlmi = SQLMILogonOption.NONE;
+                    json.sqlmi = SQLMILogonOption.SQLSERVER;
             }
 
             // serialize JSON to a string
@@ -599,37 +599,37 @@ namespace AOF_DAL
 
         private static LockOperationStatus RequireLockHelper(STLock lck)
         {
-            if (!lck.status.HasValue || lck.status.Value == LockStatus.LOCKED_NO)
-                return LockOperationStatus.SUCCEED;
+            if (!lck.status.HasValue || lck.status.Value == LockStatus.LOCK_STATUS_FREE)
+                return LockOperationStatus.GOT_LOCK;
 
             if (lck.user == Environment.UserName
                         && lck.machine == Environment.MachineName
                         && lck.domain == Environment.UserDomainName
                         && lck.process_id == Process.GetCurrentProcess().Id)
-                return LockOperationStatus.SUCCEED;
+                return LockOperationStatus.GOT_LOCK;
 
             if (!lck.lock_time_utc.HasValue)
-                return LockOperationStatus.SUCCEED;
+                return LockOperationStatus.GOT_LOCK;
 
             var ts = DateTime.UtcNow - lck.lock_time_utc.Value;
 
             if (ts.TotalMinutes > GlobalVariables.g_lock_stale_minutes)
-                return LockOperationStatus.SUCCEED;
+                return LockOperationStatus.GOT_LOCK;
 
-            return LockOperationStatus.FAILED;
+            return LockOperationStatus.LOCK_NOT_AVAILABLE;
         }
 
         private static LockOperationStatus RequireLock(STLock lck)
         {
             var ls = RequireLockHelper(lck);
 
-            if (ls == LockOperationStatus.FAILED)
+            if (ls == LockOperationStatus.LOCK_NOT_AVAILABLE)
                 throw new MyUserException("Object is locked by {0}\\{1} at workstation {2} (UTC: {3})", lck.domain, lck.user, lck.machine, lck.lock_time_utc.Value.ToString("dd MMM yyyy HH:mm:ss"));
 
-            if (ls == LockOperationStatus.TAKEN)
+            if (ls == LockOperationStatus.STOLE_LOCK)
                 log.WarnFormat("Stolen object lock owned by  {0}\\{1} at workstation {2} (UTC: {3})", lck.domain, lck.user, lck.machine, lck.lock_time_utc.Value.ToString("dd MMM yyyy HH:mm:ss"));
 
-            lck.status = LockStatus.LOCKED_YES;
+            lck.status = LockStatus.LOCK_STATUS_HELD;
             lck.component = GlobalVariables.g_lock_component_type;
             lck.user_type = GlobalVariables.g_lock_user_type;
             lck.user = Environment.UserName;
@@ -760,7 +760,7 @@ namespace AOF_DAL
 
         private static bool FreeLock(STLock lck)
         {
-            if (!lck.status.HasValue || lck.status.Value == LockStatus.LOCKED_NO)
+            if (!lck.status.HasValue || lck.status.Value == LockStatus.LOCK_STATUS_FREE)
                 return false;
 
             if (lck.user == Environment.UserName
@@ -768,7 +768,7 @@ namespace AOF_DAL
                         && lck.domain == Environment.UserDomainName
                         && lck.process_id == Process.GetCurrentProcess().Id)
             {
-                lck.status = LockStatus.LOCKED_NO;
+                lck.status = LockStatus.LOCK_STATUS_FREE;
                 return true;
             }
 

@@ -7,7 +7,7 @@ using System.Text;
 namespace PelvatraOmegaFileInfo
 {
     // package.json of a product folder: the stamps of its files and the MD5 of their JSON list
-    public class FileListInfo
+    public partial class FileListInfo
     {
         public string checksum { get; set; }
         public List<FileStampInfo> infoList { get; set; } = new List<FileStampInfo>();

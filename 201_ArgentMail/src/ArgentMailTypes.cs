@@ -16,7 +16,7 @@ namespace ArgentMail
         Explicit,
         /// <summary>Plain text only</summary>
         None,
-        /// <summary>STARTTLS only where the server offers it, else plain text</summary>
+        /// <summary>IMAP/POP3: STARTTLS only where the server offers it, else plain text; SMTP: plain text</summary>
         Passive
     }
 

@@ -1,9 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.IO.Ports;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
+using System.Threading.Tasks;
 using DrareVel;
 
 namespace ArgentSMS
@@ -13,6 +14,12 @@ namespace ArgentSMS
     {
         private const char CtrlZ = (char)26;
         private SerialPort port;
+        // The port's stream, or the device opened as a file where it has no modem-control lines (a pty)
+        private Stream stream;
+        private Stream output;
+        private string portName;
+        private readonly byte[] buffer = new byte[1024];
+        private Task<int> pendingRead;
 
         public int CommandTimeout { get; set; } = 10000;
         public int SendTimeout { get; set; } = 60000;
@@ -23,26 +30,43 @@ namespace ArgentSMS
                 return Fail(config?.Port, "No COM port configured", 0);
             try
             {
-                port = new SerialPort(config.Port, config.BaudRate ?? 9600, Parity.None, 8, StopBits.One)
+                portName = config.Port;
+                try
                 {
-                    Handshake = Handshake.None,
-                    DtrEnable = true,
-                    RtsEnable = true,
-                    WriteTimeout = CommandTimeout,
-                    Encoding = Encoding.ASCII
-                };
-                port.Open();
+                    port = new SerialPort(config.Port, config.BaudRate ?? 9600, Parity.None, 8, StopBits.One)
+                    {
+                        Handshake = Handshake.None,
+                        DtrEnable = true,
+                        RtsEnable = true,
+                        ReadTimeout = 200,
+                        WriteTimeout = CommandTimeout
+                    };
+                    port.Open();
+                    stream = output = port.BaseStream;
+                }
+                catch (IOException) when (File.Exists(config.Port))
+                {
+                    // Mono's SerialPort fails to set DTR/RTS on a tty without modem-control lines: talk to the device directly
+                    port.Dispose();
+                    port = null;
+                    stream = new FileStream(config.Port, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1);
+                    output = new FileStream(config.Port, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1);
+                }
 
                 string response;
                 foreach (string cmd in new[] { "AT", "ATE0", "AT+CMGF=1" })
                 {
                     if (!Command(cmd, out response))
+                    {
+                        Dispose();
                         return Fail(config.Port, $"Modem refused {cmd}: {response.Trim()}", ErrorCode(response));
+                    }
                 }
                 return true;
             }
             catch (Exception ex)
             {
+                Dispose();
                 return Fail(config.Port, "Failed to open the modem: " + ex.Message, -1);
             }
         }
@@ -53,16 +77,16 @@ namespace ArgentSMS
             {
                 string response;
                 if (!Command($"AT+CMGS=\"{phone}\"", out response, "> "))
-                    return Fail(port.PortName, $"Modem refused the recipient {phone}: {response.Trim()}", ErrorCode(response));
+                    return Fail(portName, $"Modem refused the recipient {phone}: {response.Trim()}", ErrorCode(response));
 
-                port.Write(message + CtrlZ);
+                Write(message + CtrlZ);
                 if (!WaitResult(out response, null, SendTimeout))
-                    return Fail(port.PortName, $"Failed to send SMS to {phone}: {response.Trim()}", ErrorCode(response));
+                    return Fail(portName, $"Failed to send SMS to {phone}: {response.Trim()}", ErrorCode(response));
                 return true;
             }
             catch (Exception ex)
             {
-                return Fail(port?.PortName, "Failed to send SMS: " + ex.Message, -1);
+                return Fail(portName, "Failed to send SMS: " + ex.Message, -1);
             }
         }
 
@@ -72,7 +96,7 @@ namespace ArgentSMS
             {
                 string response;
                 if (!Command(bUnreadOnly ? "AT+CMGL=\"REC UNREAD\"" : "AT+CMGL=\"ALL\"", out response))
-                    return Fail(port.PortName, "Failed to list SMS messages: " + response.Trim(), ErrorCode(response));
+                    return Fail(portName, "Failed to list SMS messages: " + response.Trim(), ErrorCode(response));
 
                 // +CMGL: <index>,"<status>","<sender>",[<alpha>],"<time>" followed by the text lines
                 var messages = new List<Tuple<string, string, string, StringBuilder>>();
@@ -106,14 +130,13 @@ namespace ArgentSMS
             }
             catch (Exception ex)
             {
-                return Fail(port?.PortName, "Failed to read SMS messages: " + ex.Message, -1);
+                return Fail(portName, "Failed to read SMS messages: " + ex.Message, -1);
             }
         }
 
         private bool Command(string cmd, out string response, string prompt = null)
         {
-            port.DiscardInBuffer();
-            port.Write(cmd + "\r");
+            Write(cmd + "\r");
             return WaitResult(out response, prompt, CommandTimeout);
         }
 
@@ -124,10 +147,7 @@ namespace ArgentSMS
             DateTime until = DateTime.Now.AddMilliseconds(timeout);
             while (DateTime.Now < until)
             {
-                if (port.BytesToRead > 0)
-                    sb.Append(port.ReadExisting());
-                else
-                    Thread.Sleep(20);
+                sb.Append(Read((int)Math.Max(1, (until - DateTime.Now).TotalMilliseconds)));
 
                 response = sb.ToString();
                 if (prompt != null && response.Contains(prompt))
@@ -139,6 +159,31 @@ namespace ArgentSMS
             }
             response = sb.ToString() + " (no answer from modem)";
             return false;
+        }
+
+        private void Write(string text)
+        {
+            byte[] bytes = Encoding.ASCII.GetBytes(text);
+            output.Write(bytes, 0, bytes.Length);
+            output.Flush();
+        }
+
+        // What the modem has sent within the wait; a read still pending is taken up by the next call
+        private string Read(int wait)
+        {
+            if (pendingRead == null)
+            {
+                pendingRead = Task.Run(() =>
+                {
+                    try { return stream.Read(buffer, 0, buffer.Length); }
+                    catch (TimeoutException) { return 0; }
+                });
+            }
+            if (!pendingRead.Wait(wait))
+                return string.Empty;
+            int n = pendingRead.Result;
+            pendingRead = null;
+            return Encoding.ASCII.GetString(buffer, 0, n);
         }
 
         private static int ErrorCode(string response)
@@ -156,6 +201,13 @@ namespace ArgentSMS
                 port.Dispose();
                 port = null;
             }
+            else
+            {
+                stream?.Dispose();
+                output?.Dispose();
+            }
+            stream = output = null;
+            pendingRead = null;
         }
     }
 }

@@ -4,6 +4,10 @@
 using System.Data.Common;
 using System.Data.Entity.Core.Common;
 using System.Data.Entity.Core.Common.CommandTrees;
+using System.Data.Entity.Core.Metadata.Edm;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Xml;
 using System.Data.SqlServerCe;
 using System.Data.SQLite.EF6;
 
@@ -26,10 +30,48 @@ namespace System.Data.Entity.SqlServerCompact
             Inner.GetProviderManifestToken(Unwrap(connection));
 
         protected override DbProviderManifest GetDbProviderManifest(string manifestToken) =>
-            Inner.GetProviderManifest(manifestToken);
+            new SqlCeProviderManifest(Inner.GetProviderManifest(manifestToken));
 
         protected override DbCommandDefinition CreateDbCommandDefinition(DbProviderManifest providerManifest, DbCommandTree commandTree) =>
-            new SqlCeCommandDefinition(Inner.CreateCommandDefinition(providerManifest, commandTree));
+            new SqlCeCommandDefinition(Inner.CreateCommandDefinition(((SqlCeProviderManifest)providerManifest).Inner, commandTree));
+
+        // The SQLite manifest, plus the "rowversion" store type of SQL Server Compact (IsRowVersion/[Timestamp] columns).
+        private sealed class SqlCeProviderManifest : DbProviderManifest
+        {
+            internal readonly DbProviderManifest Inner;
+            private readonly PrimitiveType rowversion;
+
+            public SqlCeProviderManifest(DbProviderManifest inner)
+            {
+                Inner = inner;
+                string xml = "<ProviderManifest Namespace='" + inner.NamespaceName + "' xmlns='http://schemas.microsoft.com/ado/2006/04/edm/providermanifest'>" +
+                             "<Types><Type Name='rowversion' PrimitiveTypeKind='Binary'><FacetDescriptions>" +
+                             "<MaxLength DefaultValue='8' Constant='true' /><FixedLength DefaultValue='true' Constant='true' />" +
+                             "</FacetDescriptions></Type></Types><Functions /></ProviderManifest>";
+                rowversion = new RowVersionManifest(XmlReader.Create(new IO.StringReader(xml))).GetStoreTypes().Single();
+            }
+
+            public override string NamespaceName => Inner.NamespaceName;
+            public override ReadOnlyCollection<PrimitiveType> GetStoreTypes() => Inner.GetStoreTypes().Concat(new[] { rowversion }).ToList().AsReadOnly();
+            public override ReadOnlyCollection<EdmFunction> GetStoreFunctions() => Inner.GetStoreFunctions();
+            public override ReadOnlyCollection<FacetDescription> GetFacetDescriptions(EdmType edmType) =>
+                edmType == rowversion ? rowversion.FacetDescriptions : Inner.GetFacetDescriptions(edmType);
+            public override TypeUsage GetEdmType(TypeUsage storeType) =>
+                storeType.EdmType == rowversion ? RowVersionManifest.Binary8 : Inner.GetEdmType(storeType);
+            public override TypeUsage GetStoreType(TypeUsage edmType) => Inner.GetStoreType(edmType);
+            protected override XmlReader GetDbInformation(string informationType) => Inner.GetInformation(informationType);
+            public override bool SupportsEscapingLikeArgument(out char escapeCharacter) => Inner.SupportsEscapingLikeArgument(out escapeCharacter);
+            public override string EscapeLikeArgument(string argument) => Inner.EscapeLikeArgument(argument);
+        }
+
+        private sealed class RowVersionManifest : DbXmlEnabledProviderManifest
+        {
+            internal static readonly TypeUsage Binary8 = TypeUsage.CreateBinaryTypeUsage(PrimitiveType.GetEdmPrimitiveType(PrimitiveTypeKind.Binary), true, 8);
+            public RowVersionManifest(XmlReader reader) : base(reader) { }
+            public override TypeUsage GetEdmType(TypeUsage storeType) => Binary8;
+            public override TypeUsage GetStoreType(TypeUsage edmType) => throw new NotSupportedException();
+            protected override XmlReader GetDbInformation(string informationType) => throw new NotSupportedException();
+        }
 
         private sealed class SqlCeCommandDefinition : DbCommandDefinition
         {

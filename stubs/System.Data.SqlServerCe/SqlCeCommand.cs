@@ -2,6 +2,7 @@
 // A SqlCeCommand runs its text through a System.Data.SQLite command on the connection's SQLite connection.
 using System.Data.Common;
 using System.Data.SQLite;
+using System.Text.RegularExpressions;
 
 namespace System.Data.SqlServerCe
 {
@@ -58,7 +59,34 @@ namespace System.Data.SqlServerCe
         public override void Cancel() => Inner.Cancel();
         public override void Prepare() => Inner.Prepare();
 
-        public override int ExecuteNonQuery() => Run(() => Inner.ExecuteNonQuery());
+        public override int ExecuteNonQuery() => Run(() =>
+        {
+            string sql = Inner.CommandText ?? string.Empty;
+            var table = CreateTable.Match(sql);
+            var rowversion = table.Success ? RowVersionColumn.Match(sql) : Match.Empty;
+            try
+            {
+                Inner.CommandText = rowversion.Success ? sql.Remove(rowversion.Index, rowversion.Length)
+                                                              .Insert(rowversion.Index, $"[{rowversion.Groups["column"].Value}] [blob] NOT NULL DEFAULT (randomblob(8))")
+                                                       : CreateIndex.Replace(sql, "CREATE ${unique}INDEX [${table}_${index}] ON [${table}]");
+                int n = Inner.ExecuteNonQuery();
+                if (rowversion.Success)
+                {
+                    // SQL Server Compact gives a rowversion column a new value on every insert and update.
+                    string t = table.Groups["table"].Value, c = rowversion.Groups["column"].Value;
+                    Inner.CommandText = $"CREATE TRIGGER [{t}_{c}] AFTER UPDATE ON [{t}] FOR EACH ROW WHEN NEW.[{c}] IS OLD.[{c}] " +
+                                        $"BEGIN UPDATE [{t}] SET [{c}] = randomblob(8) WHERE rowid = NEW.rowid; END";
+                    Inner.ExecuteNonQuery();
+                }
+                return n;
+            }
+            finally { Inner.CommandText = sql; }
+        });
+
+        // SQL Server Compact dialect that SQLite reads otherwise: index names are per table, rowversion columns fill themselves.
+        private static readonly Regex CreateTable = new Regex(@"^\s*CREATE\s+TABLE\s+\[?(?<table>\w+)\]?", RegexOptions.IgnoreCase);
+        private static readonly Regex RowVersionColumn = new Regex(@"\[?(?<column>\w+)\]?\s+\[?(timestamp|rowversion)\]?\s+NOT\s+NULL", RegexOptions.IgnoreCase);
+        private static readonly Regex CreateIndex = new Regex(@"CREATE\s+(?<unique>UNIQUE\s+)?INDEX\s+\[?(?<index>[^\]\s]+)\]?\s+ON\s+\[?(?<table>\w+)\]?", RegexOptions.IgnoreCase);
         public override object ExecuteScalar() => Run(() => Inner.ExecuteScalar());
         public new SqlCeDataReader ExecuteReader() => ExecuteReader(CommandBehavior.Default);
         public new SqlCeDataReader ExecuteReader(CommandBehavior behavior) => (SqlCeDataReader)ExecuteDbDataReader(behavior);

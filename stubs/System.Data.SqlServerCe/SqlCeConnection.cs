@@ -11,8 +11,13 @@ namespace System.Data.SqlServerCe
     {
         internal readonly SQLiteConnection Inner;
 
-        public SqlCeConnection() { Inner = new SQLiteConnection(); }
-        public SqlCeConnection(string connectionString) { Inner = new SQLiteConnection(connectionString); }
+        public SqlCeConnection() : this(null) { }
+
+        public SqlCeConnection(string connectionString)
+        {
+            Inner = new SQLiteConnection(connectionString);
+            Inner.StateChange += (sender, e) => OnStateChange(e);
+        }
 
         public override string ConnectionString { get => Inner.ConnectionString; set => Inner.ConnectionString = value; }
         public override string Database => Inner.Database;
@@ -112,9 +117,11 @@ namespace System.Data.SqlServerCe
         }
     }
 
+    [Serializable]
     public class SqlCeException : DbException
     {
         public SqlCeException(string message, Exception inner) : base(message, inner) { }
+        private SqlCeException(Runtime.Serialization.SerializationInfo info, Runtime.Serialization.StreamingContext context) : base(info, context) { }
     }
 
     // Creates the database file named by "Data Source".

@@ -1,5 +1,6 @@
 // Stand-in for the nsoftware IPWorks Encrypt Hash component (library not served here): only the members that
 // 035_DrasaRex calls. The digest is computed by System.Security.Cryptography and returned hex-encoded.
+// RuntimeLicense is kept as given: this stand-in has no licence of its own to check.
 using System;
 using System.IO;
 using System.Security.Cryptography;

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace AAM_DB_SQLITE.ADO
 {
-    public class PrepareAAMRuntimeStatTable : PrepareSqlTables
+    public class PrepareAAMRuntimeStatTable : Common.PrepareSqlTables
     {
         public PrepareAAMRuntimeStatTable(string connectionString) : 
             base(connectionString, null, "VALNEVO_AAM_RUNTIME_STAT")
@@ -46,7 +46,7 @@ CREATE UNIQUE INDEX [IX_NAME_1F126AEF-F5EE-443B-8A4B-8F2554357D2E] ON [VALNEVO_A
     }
 
 
-    public class PrepareAlertTable : PrepareSqlTables
+    public class PrepareAlertTable : Common.PrepareSqlTables
     {
         public PrepareAlertTable(string connectionString) : 
             base(connectionString, null, "VALNEVO_AAM_ALERT")
@@ -215,7 +215,7 @@ CREATE UNIQUE INDEX [IX_NAME_6BA2CD8F-46AA-4C85-B654-379B835D5FB5] ON [VALNEVO_A
     }
 
 
-    public class PrepareEventConsoleTable : PrepareSqlTables
+    public class PrepareEventConsoleTable : Common.PrepareSqlTables
     {
         public PrepareEventConsoleTable(string connectionString) : 
             base(connectionString, null, "VALNEVO_AAM_CONSOLE")
@@ -308,7 +308,7 @@ CREATE INDEX [IX_RULE_E224A9FD-9413-49AA-B637-9986572DD04E] ON [VALNEVO_AAM_CONS
     }
 
 
-    public class PrepareEventKeywordTable : PrepareSqlTables
+    public class PrepareEventKeywordTable : Common.PrepareSqlTables
     {
         public PrepareEventKeywordTable(string connectionString) : 
             base(connectionString, null, "VALNEVO_AAM_CONSOLE_KEYWORD")
@@ -348,7 +348,7 @@ CREATE INDEX [MOTHER_UUID_56AC5F79-CDC9-4FA7-880A-9775E679AAF1] ON [VALNEVO_AAM_
     }
 
 
-    public class PrepareEventInstanceTable : PrepareSqlTables
+    public class PrepareEventInstanceTable : Common.PrepareSqlTables
     {
         public PrepareEventInstanceTable(string connectionString) : 
             base(connectionString, null, "VALNEVO_AAM_CONSOLE_INSTANCE")
@@ -419,7 +419,7 @@ CREATE INDEX [MOTHER_UUID_67B33AFE-5A15-41D8-BD3D-D69C8199095E] ON [VALNEVO_AAM_
     }
 
 
-    public class PrepareEventEAPMemoTable : PrepareSqlTables
+    public class PrepareEventEAPMemoTable : Common.PrepareSqlTables
     {
         public PrepareEventEAPMemoTable(string connectionString) : 
             base(connectionString, null, "VALNEVO_AAM_CONSOLE_EAP_MEMO")
@@ -468,7 +468,7 @@ CREATE INDEX [MOTHER_UUID_B7BE6B1E-CBD7-4A39-83FA-5BF8B714CE9F] ON [VALNEVO_AAM_
     }
 
 
-    public class PrepareEventAlertMemoTable : PrepareSqlTables
+    public class PrepareEventAlertMemoTable : Common.PrepareSqlTables
     {
         public PrepareEventAlertMemoTable(string connectionString) : 
             base(connectionString, null, "VALNEVO_AAM_CONSOLE_ALERT_MEMO")
@@ -513,7 +513,7 @@ CREATE INDEX [MOTHER_UUID_C57332EA-4A16-435A-A08A-D84D30C01404] ON [VALNEVO_AAM_
     }
 
 
-    public class PrepareEscalationEnvironmentTable : PrepareSqlTables
+    public class PrepareEscalationEnvironmentTable : Common.PrepareSqlTables
     {
         public PrepareEscalationEnvironmentTable(string connectionString) : 
             base(connectionString, null, "VALNEVO_AAM_CONSOLE_ESCALATION_ENVIRONMENT")
@@ -553,7 +553,7 @@ CREATE INDEX [MOTHER_UUID_8518523F-AC16-467A-AA02-CC182767CDD1] ON [VALNEVO_AAM_
     }
 
 
-    public class PrepareEscalationUserTable : PrepareSqlTables
+    public class PrepareEscalationUserTable : Common.PrepareSqlTables
     {
         public PrepareEscalationUserTable(string connectionString) : 
             base(connectionString, null, "VALNEVO_AAM_CONSOLE_ESCALATION_USER")
@@ -593,7 +593,7 @@ CREATE INDEX [MOTHER_UUID_C88C3CC6-870F-447D-87C9-2264B5C605AF] ON [VALNEVO_AAM_
     }
 
 
-    public class PrepareEscalationAlertTable : PrepareSqlTables
+    public class PrepareEscalationAlertTable : Common.PrepareSqlTables
     {
         public PrepareEscalationAlertTable(string connectionString) : 
             base(connectionString, null, "VALNEVO_AAM_CONSOLE_ESCALATION_ALERT")

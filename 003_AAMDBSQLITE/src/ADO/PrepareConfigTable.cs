@@ -6,7 +6,7 @@ using AAM_DB_SQLITE.Common;
 
 namespace AAM_DB_SQLITE.ADO
 {
-    public class PrepareConfigTable : PrepareSqlTables
+    public class PrepareConfigTable : Common.PrepareSqlTables
     {
     	public PrepareConfigTable(string connectionString)
     		: base(connectionString, null, "VALNEVO_AAM_CONFIGURATION")

@@ -6,7 +6,7 @@ using AAM_DB_SQLITE.Common;
 
 namespace AAM_DB_SQLITE.ADO
 {
-    public class PrepareEventArchiveTable : PrepareSqlTables
+    public class PrepareEventArchiveTable : Common.PrepareSqlTables
     {
     	public PrepareEventArchiveTable(string connectionString)
     		: base(connectionString, null, "VALNEVO_AAM_CONSOLE_ARCHIVE")

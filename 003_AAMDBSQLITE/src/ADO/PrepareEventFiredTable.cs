@@ -6,7 +6,7 @@ using AAM_DB_SQLITE.Common;
 
 namespace AAM_DB_SQLITE.ADO
 {
-    public class PrepareEventFiredTable : PrepareSqlTables
+    public class PrepareEventFiredTable : Common.PrepareSqlTables
     {
     	public PrepareEventFiredTable(string connectionString)
     		: base(connectionString, null, "VALNEVO_AAM_EVENT_FIRED")

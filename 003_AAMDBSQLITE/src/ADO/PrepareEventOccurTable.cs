@@ -6,7 +6,7 @@ using AAM_DB_SQLITE.Common;
 
 namespace AAM_DB_SQLITE.ADO
 {
-    public class PrepareEventOccurTable : PrepareSqlTables
+    public class PrepareEventOccurTable : Common.PrepareSqlTables
     {
     	public PrepareEventOccurTable(string connectionString)
     		: base(connectionString, null, "VALNEVO_AAM_OCCUR")

@@ -6,7 +6,7 @@ using AAM_DB_SQLITE.Common;
 
 namespace AAM_DB_SQLITE.ADO
 {
-    public class PrepareKBTable : PrepareSqlTables
+    public class PrepareKBTable : Common.PrepareSqlTables
     {
     	public PrepareKBTable(string connectionString)
     		: base(connectionString, null, "VALNEVO_AAM_KB")

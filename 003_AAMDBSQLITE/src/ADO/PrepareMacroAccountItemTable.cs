@@ -6,7 +6,7 @@ using AAM_DB_SQLITE.Common;
 
 namespace AAM_DB_SQLITE.ADO
 {
-    public class PrepareMacroAccountItemTable : PrepareSqlTables
+    public class PrepareMacroAccountItemTable : Common.PrepareSqlTables
     {
     	public PrepareMacroAccountItemTable(string connectionString)
     		: base(connectionString, null, "VALNEVO_AAM_MACRO_ACCOUNT_ITEM")

@@ -6,7 +6,7 @@ using AAM_DB_SQLITE.Common;
 
 namespace AAM_DB_SQLITE.ADO
 {
-    public class PrepareMacroAccountTable : PrepareSqlTables
+    public class PrepareMacroAccountTable : Common.PrepareSqlTables
     {
     	public PrepareMacroAccountTable(string connectionString)
     		: base(connectionString, null, "VALNEVO_AAM_MACRO_ACCOUNT")

@@ -6,7 +6,7 @@ using AAM_DB_SQLITE.Common;
 
 namespace AAM_DB_SQLITE.ADO
 {
-    public class PrepareMacroEventIDTable : PrepareSqlTables
+    public class PrepareMacroEventIDTable : Common.PrepareSqlTables
     {
     	public PrepareMacroEventIDTable(string connectionString)
     		: base(connectionString, null, "VALNEVO_AAM_MACRO_EVENT_ID")

@@ -6,7 +6,7 @@ using AAM_DB_SQLITE.Common;
 
 namespace AAM_DB_SQLITE.ADO
 {
-    public class PrepareMacroProgramItemTable : PrepareSqlTables
+    public class PrepareMacroProgramItemTable : Common.PrepareSqlTables
     {
     	public PrepareMacroProgramItemTable(string connectionString)
     		: base(connectionString, null, "VALNEVO_AAM_MACRO_PROGRAM_ITEM")

@@ -6,7 +6,7 @@ using AAM_DB_SQLITE.Common;
 
 namespace AAM_DB_SQLITE.ADO
 {
-    public class PrepareMacroProgramTable : PrepareSqlTables
+    public class PrepareMacroProgramTable : Common.PrepareSqlTables
     {
     	public PrepareMacroProgramTable(string connectionString)
     		: base(connectionString, null, "VALNEVO_AAM_MACRO_PROGRAM")

@@ -6,7 +6,7 @@ using AAM_DB_SQLITE.Common;
 
 namespace AAM_DB_SQLITE.ADO
 {
-    public class PrepareMacroUserTable : PrepareSqlTables
+    public class PrepareMacroUserTable : Common.PrepareSqlTables
     {
     	public PrepareMacroUserTable(string connectionString)
     		: base(connectionString, null, "VALNEVO_AAM_MACRO_USER")

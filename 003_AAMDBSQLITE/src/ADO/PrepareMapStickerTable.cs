@@ -6,7 +6,7 @@ using AAM_DB_SQLITE.Common;
 
 namespace AAM_DB_SQLITE.ADO
 {
-    public class PrepareMapStickerTable : PrepareSqlTables
+    public class PrepareMapStickerTable : Common.PrepareSqlTables
     {
     	public PrepareMapStickerTable(string connectionString)
     		: base(connectionString, null, "VALNEVO_AAM_MAP_STICKER")

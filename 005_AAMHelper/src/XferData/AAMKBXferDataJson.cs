@@ -136,7 +136,7 @@ namespace AAMHelper.XferData
                             }
                             else
                             {
-                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.NoNeedToRestore, kb.KeyName(), null);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, kb.KeyName(), null);
                                 dataList.Remove(kb);
                             }
                         }
@@ -144,7 +144,7 @@ namespace AAMHelper.XferData
                         {
                             if (!dictResult.ContainsKey(entity.KeyName().ToUpper()))
                             {
-                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Delete, entity.KeyName(), null);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.KeyName(), null);
                             }
                             if (!bSimulate)
                             {
@@ -162,7 +162,7 @@ namespace AAMHelper.XferData
                     }
                     foreach (var kb in dataList)
                     {
-                        if (option != OmegaRestoreOption.Overwrite)
+                        if (option != OmegaRestoreOption.OVERWRITE)
                         {
                             kb.uuid = Guid.NewGuid();
                         }
@@ -175,16 +175,16 @@ namespace AAMHelper.XferData
                                 string before = dictResult[kb.KeyName().ToUpper()];
                                 if (string.IsNullOrEmpty(before))
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Add, kb.KeyName(), null);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, kb.KeyName(), null);
                                 }
                                 else
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Modify, kb.KeyName(), before);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, kb.KeyName(), before);
                                 }
                             }
                             catch
                             {
-                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ModifyError, kb.KeyName(), null);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, kb.KeyName(), null);
                             }
                         }
                         if (!bSimulate)
@@ -207,7 +207,7 @@ namespace AAMHelper.XferData
             }
             catch (Exception exc)
             {
-                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Error, exc.ExceptionSimpleToString(), null);
+                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, exc.ExceptionSimpleToString(), null);
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, exc.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", exc.StackTrace);
             }

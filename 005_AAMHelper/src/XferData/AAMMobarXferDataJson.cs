@@ -75,7 +75,7 @@ namespace AAMHelper.XferData
         {
             try
             {
-                using (AAM_DataContext context = AAM_DAL.AAM_COPIA.GetDbContext(user: null))
+                using (AAM_DataContext context = AAM_DAL.AAM_COPIA.GetDbContext(auditUser: null))
                 {
                     // if necessary remove the records that are not in restore list
                     List<ConfigTable> localList;
@@ -176,7 +176,7 @@ namespace AAMHelper.XferData
                 // reset RowVersion so we can compare based on the record_header
                 dataList?.ForEach(m => m.RowVersion = null);
 
-                using (AAM_DataContext context = AAM_DAL.AAM_COPIA.GetDbContext(user: null))
+                using (AAM_DataContext context = AAM_DAL.AAM_COPIA.GetDbContext(auditUser: null))
                 {
                     List<ConfigTable> localList = context.configs.ToList();
 
@@ -228,7 +228,7 @@ namespace AAMHelper.XferData
                             }
                             else
                             {
-                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.RESTORE_UPTODATE, selEntity.key_name, null);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, selEntity.key_name, null);
 
                                 dataList.Remove(selEntity);
                             }
@@ -238,7 +238,7 @@ namespace AAMHelper.XferData
                         {
                             if (!update.ContainsKey(entity.key_name.ToUpper()))
                             {
-                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.RESTORE_UPDATE, entity.key_name, null);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, entity.key_name, null);
                             }
 
                             if (!bSimulate)
@@ -260,7 +260,7 @@ namespace AAMHelper.XferData
                     // now the added entities. show all new additional updated values
                     foreach (ConfigTable entity in dataList)
                     {
-                        if (option != OmegaRestoreOption.REPLACE)
+                        if (option != OmegaRestoreOption.OVERWRITE)
                         {
                             entity.uuid = Guid.NewGuid();
                         }
@@ -276,16 +276,16 @@ namespace AAMHelper.XferData
 
                                 if (string.IsNullOrEmpty(updated))
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.RESTORE_ADD, entity.key_name, null);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, entity.key_name, null);
                                 }
                                 else
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.RESTORE_ADD_AFTERUPDATE, entity.key_name, updated);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, entity.key_name, updated);
                                 }
                             }
                             catch
                             {
-                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.RESTORE_ADD_NEW, entity.key_name, null);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, entity.key_name, null);
                             }
                         }
 
@@ -312,7 +312,7 @@ namespace AAMHelper.XferData
             }
             catch (Exception ex)
             {
-                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.EXCEPTION, ex.ExceptionSimpleToString(), null);
+                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, ex.ExceptionSimpleToString(), null);
 
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);

@@ -9,8 +9,8 @@ namespace AAMHelper.XferData
         public override SQLType GetSqlType(out string connectionString)
         {
             connectionString = AAM_COPIA.GetConnectionString();
-            SQLType sqlType = AAM_COPIA.GetDBType().Int2Enum(SQLType.SQLServerType);
-            if (sqlType == SQLType.SQLITEType || sqlType == SQLType.MySQLType)
+            SQLType sqlType = AAM_COPIA.GetDBType().Int2Enum(SQLType.SQLServer);
+            if (sqlType == SQLType.SQLite || sqlType == SQLType.SQLServerCompact)
             {
                 this.schema = string.Empty;
             }

@@ -186,7 +186,7 @@ namespace AAMHelper.XferData
                     };
                 case "alertlinux":
                     return new ImportSelection {
-                        objects = unix?.Where(m => m.Category == (int)OStype.linux).Select(m => new ImportObject {
+                        objects = unix?.Where(m => m.Category == (int)AAMCommon.AAM_Alert_UnixAction_Category.LINUX).Select(m => new ImportObject {
                             name = m.name,
                             modify_time_utc = m.record_header.modify_time_utc,
                             modify_user = m.record_header.modify_user,
@@ -196,7 +196,7 @@ namespace AAMHelper.XferData
                     };
                 case "alertaix":
                     return new ImportSelection {
-                        objects = unix?.Where(m => m.Category == (int)OStype.AIX).Select(m => new ImportObject {
+                        objects = unix?.Where(m => m.Category == (int)AAMCommon.AAM_Alert_UnixAction_Category.AIX).Select(m => new ImportObject {
                             name = m.name,
                             modify_time_utc = m.record_header.modify_time_utc,
                             modify_user = m.record_header.modify_user,
@@ -206,7 +206,7 @@ namespace AAMHelper.XferData
                     };
                 case "alerthpux":
                     return new ImportSelection {
-                        objects = unix?.Where(m => m.Category == (int)OStype.HPUX).Select(m => new ImportObject {
+                        objects = unix?.Where(m => m.Category == (int)AAMCommon.AAM_Alert_UnixAction_Category.HPUX).Select(m => new ImportObject {
                             name = m.name,
                             modify_time_utc = m.record_header.modify_time_utc,
                             modify_user = m.record_header.modify_user,
@@ -216,7 +216,7 @@ namespace AAMHelper.XferData
                     };
                 case "alertsolaris":
                     return new ImportSelection {
-                        objects = unix?.Where(m => m.Category == (int)OStype.Solaris).Select(m => new ImportObject {
+                        objects = unix?.Where(m => m.Category == (int)AAMCommon.AAM_Alert_UnixAction_Category.SUNOS).Select(m => new ImportObject {
                             name = m.name,
                             modify_time_utc = m.record_header.modify_time_utc,
                             modify_user = m.record_header.modify_user,
@@ -226,7 +226,7 @@ namespace AAMHelper.XferData
                     };
                 case "alertsco":
                     return new ImportSelection {
-                        objects = unix?.Where(m => m.Category == (int)OStype.SCO).Select(m => new ImportObject {
+                        objects = unix?.Where(m => m.Category == (int)AAMCommon.AAM_Alert_UnixAction_Category.SCO).Select(m => new ImportObject {
                             name = m.name,
                             modify_time_utc = m.record_header.modify_time_utc,
                             modify_user = m.record_header.modify_user,

@@ -1,12 +1,5 @@
-using AAM_DATA.Account;
-using AMS.Data.Common.TableInfo;
-using AMS.Data.Entity;
-using AMS.Data.DbLogger;
 using System;
 using System.Data.SqlClient;
-using AAM_DATA_XferJsonData;
-using AMS.Data.Entity.XFer.JsonData;
-using AAM_DAL.Xfer.JsonData;
 using AAM_DATA;
 using AAM_DAL;
 
@@ -23,22 +16,22 @@ namespace AAMHelper.XferData
                 switch (subtype.ToLower())
                 {
                     case "alertlinux":
-                        query = string.Format(@"DISCRIMINATOR = 'alertunixaction' AND CATEGORY = {0}", (int)AlertActionCategory.Linux);
+                        query = string.Format(@"DISCRIMINATOR = 'alertunixaction' AND CATEGORY = {0}", (int)AAMCommon.AAM_Alert_UnixAction_Category.LINUX);
                         break;
                     case "alertaix":
-                        query = string.Format(@"DISCRIMINATOR = 'alertunixaction' AND CATEGORY = {0}", (int)AlertActionCategory.AIX);
+                        query = string.Format(@"DISCRIMINATOR = 'alertunixaction' AND CATEGORY = {0}", (int)AAMCommon.AAM_Alert_UnixAction_Category.AIX);
                         break;
                     case "alerthpux":
-                        query = string.Format(@"DISCRIMINATOR = 'alertunixaction' AND CATEGORY = {0}", (int)AlertActionCategory.HPUX);
+                        query = string.Format(@"DISCRIMINATOR = 'alertunixaction' AND CATEGORY = {0}", (int)AAMCommon.AAM_Alert_UnixAction_Category.HPUX);
                         break;
                     case "alertsolaris":
-                        query = string.Format(@"DISCRIMINATOR = 'alertunixaction' AND CATEGORY = {0}", (int)AlertActionCategory.Solaris);
+                        query = string.Format(@"DISCRIMINATOR = 'alertunixaction' AND CATEGORY = {0}", (int)AAMCommon.AAM_Alert_UnixAction_Category.SUNOS);
                         break;
                     case "alertsco":
-                        query = string.Format(@"DISCRIMINATOR = 'alertunixaction' AND CATEGORY = {0}", (int)AlertActionCategory.SCO);
+                        query = string.Format(@"DISCRIMINATOR = 'alertunixaction' AND CATEGORY = {0}", (int)AAMCommon.AAM_Alert_UnixAction_Category.SCO);
                         break;
                     case "alertunixaction":
-                        query = string.Format(@"DISCRIMINATOR = 'alertunixaction' AND CATEGORY IN ({0}, {1}, {2}, {3})", (int)AlertActionCategory.AIX, (int)AlertActionCategory.HPUX, (int)AlertActionCategory.Solaris, (int)AlertActionCategory.SCO);
+                        query = string.Format(@"DISCRIMINATOR = 'alertunixaction' AND CATEGORY IN ({0}, {1}, {2}, {3})", (int)AAMCommon.AAM_Alert_UnixAction_Category.AIX, (int)AAMCommon.AAM_Alert_UnixAction_Category.HPUX, (int)AAMCommon.AAM_Alert_UnixAction_Category.SUNOS, (int)AAMCommon.AAM_Alert_UnixAction_Category.SCO);
                         break;
                     case "correction":
                         query = @"DISCRIMINATOR in ('alertunixaction', 'alertas400', 'alertwmiaction', 'alertps', 'alertsql', 'alertcommand', 'alertreboot', 'alertservice')";

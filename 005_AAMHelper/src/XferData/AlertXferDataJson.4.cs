@@ -12,36 +12,13 @@ using System.Reflection;
 
 namespace AAMHelper.XferData
 {
-    public class AlertXferDataJson : AAMXferDataJson
+    public partial class AlertXferDataJson : AAMXferDataJson
     {
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
-        // Manage alert json data
-        public List<AlertServiceNowTable> servicenow { get; set; }
-        public List<AlertServiceManagerTable> servicemanager { get; set; }
-        public List<AlertOpsGenieTable> opsgenie { get; set; }
-
-        public List<AlertBeepTable> beep { get; set; }
-        public List<AlertTeamsTable> teams { get; set; }
-        public List<AlertEmailTable> email { get; set; }
-        public List<AlertMessageTable> message { get; set; }
-        public List<AlertRebootTable> reboot { get; set; }
-        public List<AlertSnmpTable> snmp { get; set; }
-        public List<AlertCommandTable> command { get; set; }
-        public List<AlertAS400Table> as400 { get; set; }
-        public List<AlertSqlTable> sql { get; set; }
-        public List<AlertServiceTable> service { get; set; }
-        public List<AlertSMSTable> sms { get; set; }
-        public List<AlertUnixActionTable> unix { get; set; }
-        public List<AlertWMIActionTable> wmi { get; set; }
-        public List<AlertHelpDeskTable> helpdesk { get; set; }
-        public List<AlertEventLogTable> eventlog { get; set; }
-        public List<AlertPSTable> ps { get; set; }
-        public List<AlertTweetTable> tweet { get; set; }
-
         public override void SyncFromDatabase(bool bForced)
         {
-            if (IsChanged() || bForced)
+            if (IsChanged(this) || bForced)
             {
                 if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertservicenow" || subtype.ToLower() == "notification")
                 {
@@ -149,7 +126,7 @@ namespace AAMHelper.XferData
                     if (dataList == null || dataList.Count <= 0)
                     {
                         // Other options only remove the entries to restore
-                        if (option != OmegaRestoreOption.WIPEOUT)
+                        if (option != OmegaRestoreOption.OVERWRITE)
                         {
                             if (names_to_restore != null)
                             {
@@ -235,13 +212,13 @@ namespace AAMHelper.XferData
 
                             if (e == null)
                             {
-                                bRemove = (option == OmegaRestoreOption.WIPEOUT);
+                                bRemove = (option == OmegaRestoreOption.OVERWRITE);
                             }
                             else
                             {
                                 if (e.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                                 {
-                                    if (option == OmegaRestoreOption.CLONE)
+                                    if (option == OmegaRestoreOption.RENAME)
                                     {
                                         for (int i = 1; true; ++i)
                                         {
@@ -267,7 +244,7 @@ namespace AAMHelper.XferData
                                 else
                                 {
                                     // No change
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.IGNORE, e.name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, e.name);
 
                                     dataList.Remove(e);
                                 }
@@ -306,7 +283,7 @@ namespace AAMHelper.XferData
                         foreach (T e in dataList)
                         {
                             // Generate new uuid
-                            if (option != OmegaRestoreOption.WIPEOUT)
+                            if (option != OmegaRestoreOption.OVERWRITE)
                             {
                                 e.uuid = Guid.NewGuid();
                             }
@@ -321,16 +298,16 @@ namespace AAMHelper.XferData
 
                                     if (String.IsNullOrEmpty(oldName))
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ADD, e.name);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, e.name);
                                     }
                                     else
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.CLONE, e.name, oldName);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, e.name, oldName);
                                     }
                                 }
                                 catch
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.MODIFY, e.name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, e.name);
                                 }
                             }
 
@@ -359,7 +336,7 @@ namespace AAMHelper.XferData
             }
             catch (Exception e)
             {
-                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.FAILURE, e.ExceptionSimpleToString());
+                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, e.ExceptionSimpleToString());
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, e.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", e.StackTrace);
             }
@@ -375,7 +352,7 @@ namespace AAMHelper.XferData
             bool bSimulate,
             List<string> names_to_restore)
         {
-            if (IsChanged() || bForced)
+            if (IsChanged(this) || bForced)
             {
                 // Modify alert json data
                 if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertservicenow")

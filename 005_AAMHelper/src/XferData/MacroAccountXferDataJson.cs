@@ -147,7 +147,7 @@ namespace AAMHelper.XferData
 
                     if (dataList == null || dataList.Count <= 0)
                     {
-                        if (option != OmegaRestoreOption.Overwrite)
+                        if (option != OmegaRestoreOption.OVERWRITE)
                         {
                             return true;
                         }
@@ -157,7 +157,7 @@ namespace AAMHelper.XferData
                             dbContext.Database.ExecuteSqlCommand($"DELETE FROM {GetSqlTableName()}");
                         }
 
-                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Delete, "*** ALL RECORDS ***", null);
+                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, "*** ALL RECORDS ***", null);
                     }
                     else
                     {
@@ -181,12 +181,12 @@ namespace AAMHelper.XferData
 
                             if (table == null)
                             {
-                                bRemoveThisRecord = (option == OmegaRestoreOption.Overwrite);
+                                bRemoveThisRecord = (option == OmegaRestoreOption.OVERWRITE);
                             }
                             else if (table.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                             {
                                 // 若同名，但最後修改時間不一樣
-                                if (option == OmegaRestoreOption.None)
+                                if (option == OmegaRestoreOption.RESTORE)
                                 {
                                     int index = 1;
                                     while (true)
@@ -209,7 +209,7 @@ namespace AAMHelper.XferData
                             }
                             else
                             {
-                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Skip, table.name, null);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, table.name, null);
                                 dataList.Remove(table);
                             }
 
@@ -217,7 +217,7 @@ namespace AAMHelper.XferData
                             {
                                 if (!dictRenamed.ContainsKey(entity.name.ToUpper()))
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Delete, entity.name, null);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name, null);
                                 }
 
                                 if (!bSimulate)
@@ -241,7 +241,7 @@ namespace AAMHelper.XferData
 
                         foreach (MacroAccountTable data in dataList)
                         {
-                            if (option != OmegaRestoreOption.Overwrite)
+                            if (option != OmegaRestoreOption.OVERWRITE)
                             {
                                 data.uuid = Guid.NewGuid();
                                 data.macroaccountitems?.ToList().ForEach(m => {
@@ -260,16 +260,16 @@ namespace AAMHelper.XferData
                                     string content = dictRenamed[data.name.ToUpper()];
                                     if (string.IsNullOrEmpty(content))
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Create, data.name, null);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name, null);
                                     }
                                     else
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Update, data.name, content);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name, content);
                                     }
                                 }
                                 catch
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Restore, data.name, null);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name, null);
                                 }
                             }
 
@@ -296,7 +296,7 @@ namespace AAMHelper.XferData
             }
             catch (Exception ex)
             {
-                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Error, ex.ExceptionSimpleToString(), null);
+                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, ex.ExceptionSimpleToString(), null);
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
             }

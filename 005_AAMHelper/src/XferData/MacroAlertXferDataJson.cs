@@ -136,11 +136,11 @@ namespace AAMHelper.XferData
                     // clear db, and exit
                     if (dataList is null || dataList.Count is 0)
                     {
-                        if (option != OmegaRestoreOption.CLEAR_ALL) return true;
+                        if (option != OmegaRestoreOption.OVERWRITE) return true;
 
                         // this is faster than db.SaveChanges()
                         if (!bSimulate) db.Database.ExecuteSqlCommand(string.Format("DELETE FROM {0}", GetSqlTableName()));
-                        if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE_OK, "*** ALL RECORDS ***", null);
+                        if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, "*** ALL RECORDS ***", null);
 
                         return bReturn;
                     }
@@ -161,7 +161,7 @@ namespace AAMHelper.XferData
 
                         // find record in restoration file
                         var data = dataList.Where(m => string.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
-                        if (data is null) bDelete = (option == OmegaRestoreOption.CLEAR_ALL);
+                        if (data is null) bDelete = (option == OmegaRestoreOption.OVERWRITE);
                         // found with a different date_time, rename or replace
                         else if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                         {
@@ -189,13 +189,13 @@ namespace AAMHelper.XferData
                         // exact match, don't delete
                         else
                         {
-                            if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.EXISTS, data.name, null);
+                            if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, data.name, null);
                             dataList.Remove(data);
                         }
                         if (bDelete)
                         {
                             if (!newNameDict.ContainsKey(entity.name.ToUpper()))
-                                if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE_OK, entity.name, null);
+                                if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name, null);
 
                             if (!bSimulate)
                             {
@@ -220,7 +220,7 @@ namespace AAMHelper.XferData
                     // remainder add to environment
                     foreach (var data in dataList)
                     {
-                        if (option != OmegaRestoreOption.CLEAR_ALL)
+                        if (option != OmegaRestoreOption.OVERWRITE)
                         {
                             // new guid to prevent conflicts with zero guid or useless guid
                             data.uuid = Guid.NewGuid();
@@ -246,13 +246,13 @@ namespace AAMHelper.XferData
                                 newNameDict.TryGetValue(data.name.ToUpper(), out var oldName);
                                 if (string.IsNullOrEmpty(oldName))
                                 {
-                                    if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.ADD_OK, data.name, null);
+                                    if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name, null);
                                 }
                                 else if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, data.name, oldName);
                             }
                             catch
                             {
-                                if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR_NOTICE, data.name, null);
+                                if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, data.name, null);
                             }
                         }
 
@@ -274,7 +274,7 @@ namespace AAMHelper.XferData
             }
             catch (Exception ex)
             {
-                if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.RESTORE_ERROR, ex.ExceptionSimpleToString(), null);
+                if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, ex.ExceptionSimpleToString(), null);
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
             }

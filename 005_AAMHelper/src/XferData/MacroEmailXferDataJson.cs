@@ -163,11 +163,11 @@ namespace AAMHelper.XferData
                     if (dataList == null || dataList.Count <= 0)
                     {
                         // remove all records and assume no restore option
-                        if (option != OmegaRestoreOption.CLEAN_ALL_RECORDS)
+                        if (option != OmegaRestoreOption.OVERWRITE)
                             return true;
                         if (!bSimulate)
                             dbCtx.Database.ExecuteSqlCommand($"DELETE FROM {GetSqlTableName()}");
-                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE_ENTRY, "*** ALL RECORDS ***");
+                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, "*** ALL RECORDS ***");
                     }
                     else
                     {
@@ -189,12 +189,12 @@ namespace AAMHelper.XferData
                             if (data == null)
                             {
                                 // DELETE - for record that exist on the DB but not in the restore list
-                                bRemove = (option == OmegaRestoreOption.CLEAN_ALL_RECORDS);
+                                bRemove = (option == OmegaRestoreOption.OVERWRITE);
                             }
                             else if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                             {
                                 // OVERWRITE - found record with same name but different timestamp
-                                if (option == OmegaRestoreOption.INCLUDE_RECORDS_MAKE_NEW)
+                                if (option == OmegaRestoreOption.RENAME)
                                 {
                                     // create new name
                                     for (var i = 1; ; i++)
@@ -217,7 +217,7 @@ namespace AAMHelper.XferData
                             else
                             {
                                 // no change
-                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UNCHANGED_ENTRY, data.name);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, data.name);
                                 dataList.Remove(data);  // no longer need
                             }
                             // remove the record if bRemove = true
@@ -225,7 +225,7 @@ namespace AAMHelper.XferData
                             {
                                 if (!recorder.ContainsKey(entity.name.ToUpper()))
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE_ENTRY, entity.name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name);
                                 }
                                 if (!bSimulate)
                                 {
@@ -251,7 +251,7 @@ namespace AAMHelper.XferData
                         // add new records
                         foreach (var data in dataList)
                         {
-                            if (option != OmegaRestoreOption.CLEAN_ALL_RECORDS)
+                            if (option != OmegaRestoreOption.OVERWRITE)
                             {
                                 data.uuid = Guid.NewGuid();
                                 var children = data.macroemailitems?.ToList();
@@ -270,16 +270,16 @@ namespace AAMHelper.XferData
                                     var oldname = recorder[data.name.ToUpper()];
                                     if (string.IsNullOrEmpty(oldname))
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ADD_REPLACE_ENTRY, data.name);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name);
                                     }
                                     else
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME_ENTRY, data.name, oldname);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, data.name, oldname);
                                     }
                                 }
                                 catch
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ADD_NEW_ENTRY, data.name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name);
                                 }
                             }
                             if (!bSimulate)
@@ -304,7 +304,7 @@ namespace AAMHelper.XferData
             }
             catch (Exception e)
             {
-                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UNEXPECTED_EXCEPTION_OCCURRED, e.ExceptionSimpleToString());
+                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, e.ExceptionSimpleToString());
                 log.FatalFormat("Unhandled Exception in {0}: {1}", System.Reflection.MethodBase.GetCurrentMethod().Name, e.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", e.StackTrace);
             }

@@ -118,7 +118,7 @@ namespace AAMHelper.XferData
                     if (dataList == null || dataList.Count == 0)
                     {
                         // No data: Delete everything on the remote
-                        if (option != OmegaRestoreOption.RemoteOverride)
+                        if (option != OmegaRestoreOption.OVERWRITE)
                         {
                             // Do nothing
                             return true;
@@ -128,7 +128,7 @@ namespace AAMHelper.XferData
                         {
                             db.Database.ExecuteSqlCommand($"DELETE FROM {GetSqlTableName()}");
                         }
-                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Delete, "*** ALL RECORDS ***", null);
+                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, "*** ALL RECORDS ***", null);
                     }
                     else
                     {
@@ -153,13 +153,13 @@ namespace AAMHelper.XferData
                             if (local == null)
                             {
                                 // Does not exist locally, remove it.  However, can only do this when in remote override mode
-                                deleteRemote = (option == OmegaRestoreOption.RemoteOverride);
+                                deleteRemote = (option == OmegaRestoreOption.OVERWRITE);
                             }
                             else
                             {
                                 if (local.record_header.modify_time_utc != remote.record_header.modify_time_utc)
                                 {
-                                    if (option == OmegaRestoreOption.KeepBoth)
+                                    if (option == OmegaRestoreOption.RENAME)
                                     {
                                         // Clash. Need to rename local because of "Keep Both" option
                                         Int32 nAttach = 1;
@@ -184,14 +184,14 @@ namespace AAMHelper.XferData
                                 else
                                 {
                                     // no change detected between the two entities
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Unchange, local.name, null);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, local.name, null);
                                     dataList.Remove(local);
                                 }
                             }
 
                             if (deleteRemote)
                             {
-                                if (!renameDict.ContainsKey(remote.name.ToUpper())) funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Delete, remote.name, null);
+                                if (!renameDict.ContainsKey(remote.name.ToUpper())) funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, remote.name, null);
                                 if (!bSimulate)
                                 {
                                     db.macroeventids.Remove(remote);
@@ -213,7 +213,7 @@ namespace AAMHelper.XferData
 
                         foreach (MacroEventIDTable local in dataList)
                         {
-                            if (option != OmegaRestoreOption.RemoteOverride)
+                            if (option != OmegaRestoreOption.OVERWRITE)
                             {
                                 // A new GUID for imported the entities
                                 local.uuid = Guid.NewGuid();
@@ -228,17 +228,17 @@ namespace AAMHelper.XferData
                                     String oldName = renameDict[local.name.ToUpper()];
                                     if (String.IsNullOrEmpty(oldName))
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Add, local.name, null);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, local.name, null);
                                     }
                                     else
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Rename, local.name, oldName);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, local.name, oldName);
                                     }
                                 }
                                 catch
                                 {
                                     // Name is not found in renameDict which means it is a pure add operation
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Clone, local.name, null);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, local.name, null);
                                 }
                             }
 
@@ -263,7 +263,7 @@ namespace AAMHelper.XferData
             }
             catch (Exception exc)
             {
-                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Error, exc.ExceptionSimpleToString(), null);
+                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, exc.ExceptionSimpleToString(), null);
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, exc.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", exc.StackTrace);
             }

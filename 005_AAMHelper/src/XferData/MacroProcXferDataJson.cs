@@ -125,7 +125,7 @@ namespace AAMHelper.XferData
                             if (once == null) {
                                 delTotal = (option == OmegaRestoreOption.OVERWRITE);
                             } else if (once.record_header.modify_time_utc != entity.record_header.modify_time_utc) {
-                                if (option == OmegaRestoreOption.MERGE_RENAME_OLD) {
+                                if (option == OmegaRestoreOption.RENAME) {
                                     int newIndex = 1;
                                     while (true) {
                                         var newName = $"{once.name}_{newIndex}";
@@ -141,7 +141,7 @@ namespace AAMHelper.XferData
                                     delTotal = true;
                                 }
                             } else {
-                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.NOTHING, once.name, null);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, once.name, null);
                                 dataList.Remove(once);
                             }
 

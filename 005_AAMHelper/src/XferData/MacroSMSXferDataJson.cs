@@ -141,7 +141,7 @@ namespace AAMHelper.XferData
 					var items = ctx.macrosmss.ToList();
 					if ((dataList == null) || (dataList.Count <= 0))
 					{
-						if (option != OmegaRestoreOption.ClearAndInsert)
+						if (option != OmegaRestoreOption.OVERWRITE)
 						{
 							return true;
 						}
@@ -151,7 +151,7 @@ namespace AAMHelper.XferData
 						}
 						if (funcLogger != null)
 						{
-							funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Delete, "*** ALL RECORDS ***", null);
+							funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, "*** ALL RECORDS ***", null);
 						}
 					}
 					else
@@ -170,11 +170,11 @@ namespace AAMHelper.XferData
 							var dupEntity = dataList.Where(m => string.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
 							if (dupEntity == null)
 							{
-								bDelete = (option == OmegaRestoreOption.ClearAndInsert);
+								bDelete = (option == OmegaRestoreOption.OVERWRITE);
 							}
 							else if (dupEntity.record_header.modify_time_utc != entity.record_header.modify_time_utc)
 							{
-								if (option == OmegaRestoreOption.CopyAsNewRecord)
+								if (option == OmegaRestoreOption.RENAME)
 								{
 									int no = 1;
 									for (; ; no++)
@@ -198,7 +198,7 @@ namespace AAMHelper.XferData
 							{
 								if (funcLogger != null)
 								{
-									funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Keep, dupEntity.name, null);
+									funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, dupEntity.name, null);
 								}
 								dataList.Remove(dupEntity);
 							}
@@ -208,7 +208,7 @@ namespace AAMHelper.XferData
 								{
 									if (funcLogger != null)
 									{
-										funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Delete, entity.name, null);
+										funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name, null);
 									}
 								}
 								if (!bSimulate)
@@ -231,7 +231,7 @@ namespace AAMHelper.XferData
 						}
 						foreach (var data in dataList)
 						{
-							if (option != OmegaRestoreOption.ClearAndInsert)
+							if (option != OmegaRestoreOption.OVERWRITE)
 							{
 								data.uuid = Guid.NewGuid();
 								data.macrosmsitems?.ToList().ForEach(m => {
@@ -250,14 +250,14 @@ namespace AAMHelper.XferData
 									{
 										if (funcLogger != null)
 										{
-											funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Insert, data.name, null);
+											funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name, null);
 										}
 									}
 									else
 									{
 										if (funcLogger != null)
 										{
-											funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Rename, data.name, key);
+											funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, data.name, key);
 										}
 									}
 								}
@@ -265,7 +265,7 @@ namespace AAMHelper.XferData
 								{
 									if (funcLogger != null)
 									{
-										funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Add, data.name, null);
+										funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name, null);
 									}
 								}
 							}
@@ -293,7 +293,7 @@ namespace AAMHelper.XferData
 			{
 				if (funcLogger != null)
 				{
-					funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Exception, e.ExceptionSimpleToString(), null);
+					funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, e.ExceptionSimpleToString(), null);
 				}
 				log.FatalFormat("Unhandled Exception in {0}: {1}", MethodInfo.GetCurrentMethod().Name, e.ExceptionToString());
 				log.FatalFormat("Exception Trace: {0}", e.StackTrace);

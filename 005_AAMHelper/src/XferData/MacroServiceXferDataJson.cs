@@ -131,7 +131,7 @@ namespace AAMHelper.XferData
 
                     if (dataList == null || dataList.Count <= 0)
                     {
-                        if (option != OmegaRestoreOption.PURGE)
+                        if (option != OmegaRestoreOption.OVERWRITE)
                         {
                             return true;
                         }
@@ -164,11 +164,11 @@ namespace AAMHelper.XferData
                             if (match == null)
                             {
                                 // no match = missing record in input list
-                                bRemoveFromDb = (option == OmegaRestoreOption.PURGE);
+                                bRemoveFromDb = (option == OmegaRestoreOption.OVERWRITE);
                             }
                             else if (match.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                             {
-                                if (option == OmegaRestoreOption.COPY)
+                                if (option == OmegaRestoreOption.RENAME)
                                 {
                                     int i = 1;
                                     string newKey;
@@ -194,7 +194,7 @@ namespace AAMHelper.XferData
                             }
                             else
                             {
-                                funcLogger?.Invoke(taskUuid, this.GetCategory(), OmegaRestoreOperation.SKIP_SAME, match.name, null);
+                                funcLogger?.Invoke(taskUuid, this.GetCategory(), OmegaRestoreOperation.SKIPPED, match.name, null);
                                 dataList.Remove(match);
                             }
 
@@ -227,7 +227,7 @@ namespace AAMHelper.XferData
 
                         foreach (var data in dataList)
                         {
-                            if (option != OmegaRestoreOption.PURGE)
+                            if (option != OmegaRestoreOption.OVERWRITE)
                             {
                                 data.uuid = Guid.NewGuid();
                                 data.macroserviceitems?.ToList().ForEach(m => { m.uuid = Guid.NewGuid(); m.mother_uuid = data.uuid; });
@@ -244,18 +244,18 @@ namespace AAMHelper.XferData
                                     if (string.IsNullOrEmpty(s))
                                     {
                                         // ADD
-                                        funcLogger?.Invoke(taskUuid, this.GetCategory(), OmegaRestoreOperation.ADD, data.name, null);
+                                        funcLogger?.Invoke(taskUuid, this.GetCategory(), OmegaRestoreOperation.INSERT, data.name, null);
                                     }
                                     else
                                     {
                                         // ADD.COPY
-                                        funcLogger?.Invoke(taskUuid, this.GetCategory(), OmegaRestoreOperation.ADD_COPY, data.name, s);
+                                        funcLogger?.Invoke(taskUuid, this.GetCategory(), OmegaRestoreOperation.INSERT, data.name, s);
                                     }
                                 }
                                 catch
                                 {
                                     // PROCESS.ADD
-                                    funcLogger?.Invoke(taskUuid, this.GetCategory(), OmegaRestoreOperation.PROCESS_ADD, data.name, null);
+                                    funcLogger?.Invoke(taskUuid, this.GetCategory(), OmegaRestoreOperation.INSERT, data.name, null);
                                 }
                             }
 
@@ -281,7 +281,7 @@ namespace AAMHelper.XferData
             }
             catch (Exception excp)
             {
-                funcLogger?.Invoke(taskUuid, this.GetCategory(), OmegaRestoreOperation.EXCEPTION, excp.ExceptionSimpleToString(), null);
+                funcLogger?.Invoke(taskUuid, this.GetCategory(), OmegaRestoreOperation.ERROR, excp.ExceptionSimpleToString(), null);
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, excp.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", excp.StackTrace);
             }

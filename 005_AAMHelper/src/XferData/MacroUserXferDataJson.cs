@@ -123,7 +123,7 @@ namespace AAMHelper.XferData
           var entityList = db.macrousers.ToList();
           if (dataList == null || dataList.Count <= 0)
           {
-            if (option != OmegaRestoreOption.ReplaceAll)
+            if (option != OmegaRestoreOption.OVERWRITE)
             {
               return true;
             }
@@ -132,7 +132,7 @@ namespace AAMHelper.XferData
             {
               db.Database.ExecuteSqlCommand($"DELETE FROM {GetSqlTableName()}");
             }
-            funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Removed, "*** ALL RECORDS ***", null);
+            funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, "*** ALL RECORDS ***", null);
           }
           else
           {
@@ -154,11 +154,11 @@ namespace AAMHelper.XferData
               MacroUserTable data = qry.FirstOrDefault();
               if (data == null)
               {
-                bRestore = (option == OmegaRestoreOption.ReplaceAll);
+                bRestore = (option == OmegaRestoreOption.OVERWRITE);
               }
               else if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
               {
-                if (option == OmegaRestoreOption.KeepAll)
+                if (option == OmegaRestoreOption.RESTORE)
                 {
                   for (int i = 1; ; i++)
                   {
@@ -182,7 +182,7 @@ namespace AAMHelper.XferData
               {
                 if (funcLogger != null)
                 {
-                  funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Skipped, data.name, null);
+                  funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, data.name, null);
                 }
                 dataList.Remove(data);
               }
@@ -191,7 +191,7 @@ namespace AAMHelper.XferData
               {
                 if (!newNameDict.ContainsKey(entity.name))
                 {
-                  funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Removed, entity.name, null);
+                  funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name, null);
                 }
 
                 if (!bSimulate)
@@ -216,7 +216,7 @@ namespace AAMHelper.XferData
 
             foreach (var data in dataList)
             {
-              if (option != OmegaRestoreOption.ReplaceAll)
+              if (option != OmegaRestoreOption.OVERWRITE)
               {
                 data.uuid = Guid.NewGuid();
               }
@@ -230,16 +230,16 @@ namespace AAMHelper.XferData
                   var newName = newNameDict[data.name];
                   if (string.IsNullOrEmpty(newName))
                   {
-                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Added, data.name, null);
+                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name, null);
                   }
                   else
                   {
-                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Renamed, data.name, newName);
+                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, data.name, newName);
                   }
                 }
                 catch
                 {
-                  funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Logic, data.name, null);
+                  funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, data.name, null);
                 }
               }
 
@@ -266,7 +266,7 @@ namespace AAMHelper.XferData
       }
       catch (Exception ex)
       {
-        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Error, ex.ExceptionSimpleToString(), null);
+        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, ex.ExceptionSimpleToString(), null);
 
         // Handle Exception
         log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());

@@ -1,13 +1,9 @@
-using AAM_COMMON.DataModels;
-using AAM_COMMON.Objects;
 using AAM_DATA;
-using AAM_DATA.Helper.WinServiceObjects;
 using AAM_DATA.Models;
 using AAM_DAL;
 using DrareVel;
 using BrireVia;
 using RalriTor;
-using AutomationXferJson;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -17,10 +13,6 @@ using System.Runtime.InteropServices;
 using System.Reflection;
 using log4net;
 using System.Data.Entity;
-using AAM_DATA.Helper;
-using TSL.FDM.CommonObjects;
-using BrireVia.Models;
-using AAMHelper.Utility;
 
 namespace AAMHelper.XferData
 {
@@ -190,7 +182,7 @@ namespace AAMHelper.XferData
                     int count = 0;
                     if (dataList == null || dataList.Count <= 0)
                     {
-                        if (option != OmegaRestoreOption.PURGE_AND_RESTORE)
+                        if (option != OmegaRestoreOption.OVERWRITE)
                         {
                             return true;
                         }
@@ -199,7 +191,7 @@ namespace AAMHelper.XferData
                         {
                             if (funcLogger != null)
                             {
-                                funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Deleting, entity.name, null);
+                                funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name, null);
                             }
                             if (!bSimulate)
                             {
@@ -235,7 +227,7 @@ namespace AAMHelper.XferData
                         bool bDelete = false;
                         if (otherData == null)
                         {
-                            bDelete = (option == OmegaRestoreOption.PURGE_AND_RESTORE);
+                            bDelete = (option == OmegaRestoreOption.OVERWRITE);
                         }
                         else if (otherData.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                         {
@@ -262,7 +254,7 @@ namespace AAMHelper.XferData
                         {
                             if (funcLogger != null)
                             {
-                                funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Skipping, otherData.name, null);
+                                funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, otherData.name, null);
                             }
                             dataList.Remove(otherData);
                         }
@@ -272,7 +264,7 @@ namespace AAMHelper.XferData
                             {
                                 if (funcLogger != null)
                                 {
-                                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Deleting, entity.name, null);
+                                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name, null);
                                 }
                             }
                             if (!bSimulate)
@@ -295,7 +287,7 @@ namespace AAMHelper.XferData
                     }
                     foreach (var data in dataList)
                     {
-                        if (option != OmegaRestoreOption.PURGE_AND_RESTORE)
+                        if (option != OmegaRestoreOption.OVERWRITE)
                         {
                             data.uuid = Guid.NewGuid();
                             data.mapdots?.ToList().ForEach(m =>
@@ -333,14 +325,14 @@ namespace AAMHelper.XferData
                                 {
                                     if (funcLogger != null)
                                     {
-                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Creating, data.name, null);
+                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name, null);
                                     }
                                 }
                                 else
                                 {
                                     if (funcLogger != null)
                                     {
-                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Renaming, data.name, otherName);
+                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, data.name, otherName);
                                     }
                                 }
                             }
@@ -348,7 +340,7 @@ namespace AAMHelper.XferData
                             {
                                 if (funcLogger != null)
                                 {
-                                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Restoring, data.name, null);
+                                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name, null);
                                 }
                             }
                         }
@@ -375,7 +367,7 @@ namespace AAMHelper.XferData
             {
                 if (funcLogger != null)
                 {
-                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Error, ex.ExceptionSimpleToString(), null);
+                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, ex.ExceptionSimpleToString(), null);
                 }
                 log.FatalFormat("Unhandled Exception in {0}: {1}", System.Reflection.MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);

@@ -130,12 +130,12 @@ namespace AAMHelper.XferData
                     var entities = db.maps.OfType<AAM_DATA.Models.TopologyMapTable>().ToList();
                     if (dataList == null || dataList.Count <= 0)
                     {
-                        if (option==OmegaRestoreOption.Overwrite)
+                        if (option==OmegaRestoreOption.OVERWRITE)
                         {
                             int batched = 0;
                             foreach (var item in entities)
                             {
-                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Delete, item.name);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, item.name);
                                 if (!bSimulate)
                                 {
                                     db.maps.Remove(item);
@@ -172,11 +172,11 @@ namespace AAMHelper.XferData
                             var data = dataList.Where(m => string.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
                             if (data == null)
                             {
-                                bRemove = (option == OmegaRestoreOption.Overwrite);
+                                bRemove = (option == OmegaRestoreOption.OVERWRITE);
                             }
                             else if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                             {
-                                if (option == OmegaRestoreOption.ImportAsNew)
+                                if (option == OmegaRestoreOption.RENAME)
                                 {
                                     int num = 1;
                                     while (true)
@@ -198,13 +198,13 @@ namespace AAMHelper.XferData
                             }
                             else
                             {
-                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Same, data.name);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, data.name);
                                 dataList.Remove(data);
                             }
                             if (bRemove)
                             {
                                 if (!duplicateList.ContainsKey(entity.name.ToUpper()))
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Delete, entity.name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name);
                                 if (!bSimulate)
                                 {
                                     db.maps.Remove(entity);
@@ -225,7 +225,7 @@ namespace AAMHelper.XferData
                         }
                         foreach (var data in dataList)
                         {
-                            if (option != OmegaRestoreOption.Overwrite)
+                            if (option != OmegaRestoreOption.OVERWRITE)
                             {
                                 data.uuid = Guid.NewGuid();
                                 data.mapdots?.ToList().ForEach( m =>
@@ -261,16 +261,16 @@ namespace AAMHelper.XferData
                                     var entityName = duplicateList[data.name.ToUpper()];
                                     if (string.IsNullOrEmpty(entityName))
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Create, data.name);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name);
                                     }
                                     else
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Rename, data.name, entityName);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, data.name, entityName);
                                     }
                                 }
                                 catch
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Update, data.name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name);
                                 }
                             }
                             if (!bSimulate)
@@ -294,7 +294,7 @@ namespace AAMHelper.XferData
             }
             catch (Exception ex)
             {
-                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Error, ex.ExceptionSimpleToString());
+                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, ex.ExceptionSimpleToString());
                 log.FatalFormat("Unhandled Exception in {0}: {1}", System.Reflection.MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
             }

@@ -11,8 +11,8 @@ using DrareVel;
 using RalriTor;
 using RalriTor.Helper;
 
-using PelvatraGSO_DATA;
-using PelvatraGSO_DATA.Models;
+using ArgentGSO_DATA;
+using ArgentGSO_DATA.Models;
 using ZalriLix;
 
 namespace DaldeMex.XferData
@@ -52,7 +52,7 @@ namespace DaldeMex.XferData
         {
             try
             {
-                using (PelvatraGSO_DataContext Context = PelvatraGSO_COPIA.GetDbContext())
+                using (ArgentGSO_DataContext Context = PelvatraGSO_COPIA.GetDbContext())
                 {
                     List<OmegaLocationTable> odslist;
 
@@ -144,13 +144,13 @@ namespace DaldeMex.XferData
                 // Avoid duplicate modify files
                 dataList?.ForEach(m => m.RowVersion = null);
 
-                using (PelvatraGSO_DataContext Context = PelvatraGSO_COPIA.GetDbContext())
+                using (ArgentGSO_DataContext Context = PelvatraGSO_COPIA.GetDbContext())
                 {
                     List<OmegaLocationTable> allOdsList = Context.omegalocations.ToList();
 
                     if (dataList == null || dataList.Count <= 0)
                     {
-                        if (option != OmegaRestoreOption.MergeOverwrite)
+                        if (option != OmegaRestoreOption.OVERWRITE)
                         {
                             return true;
                         }
@@ -161,7 +161,7 @@ namespace DaldeMex.XferData
                         }
 
                         // Notify deletion of all
-                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Deleted, "*** ALL RECORDS ***");
+                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, "*** ALL RECORDS ***");
                     }
 
                     else
@@ -189,7 +189,7 @@ namespace DaldeMex.XferData
                             {
                                 // Not found: Scenario #1
 
-                                bRemoveAll = (option == OmegaRestoreOption.MergeOverwrite);
+                                bRemoveAll = (option == OmegaRestoreOption.OVERWRITE);
                             }
 
                             // Different source time
@@ -198,7 +198,7 @@ namespace DaldeMex.XferData
                                 // Found, Different: Scenario #2
 
                                 // In case of merge rename, rename incoming names in dataList 
-                                if (option == OmegaRestoreOption.MergeRename)
+                                if (option == OmegaRestoreOption.RENAME)
                                 {
                                     // Find a replacement name
                                     int idx = 1;
@@ -237,7 +237,7 @@ namespace DaldeMex.XferData
                                 // Delete the same ones in original dataList: Scenario #3
 
                                 // No change, Notify audit log
-                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Skipped, entity.name);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, entity.name);
 
                                 // Don't need to overwrite
                                 dataList.Remove(entity);
@@ -248,7 +248,7 @@ namespace DaldeMex.XferData
                                 // Notify audit log
                                 if (!renameMapper.ContainsKey(template.name.ToUpper()))
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Deleted, template.name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, template.name);
                                 }
 
                                 if (!bSimulate)
@@ -278,7 +278,7 @@ namespace DaldeMex.XferData
                         foreach (OmegaLocationTable data in dataList)
                         {
                             // Need to assign new database entity
-                            if (option != OmegaRestoreOption.MergeOverwrite)
+                            if (option != OmegaRestoreOption.OVERWRITE)
                             {
                                 // Assign new uuid to avoid overwrite --- will override the existing entity in duplication mode
                                 data.uuid = Guid.NewGuid();
@@ -308,18 +308,18 @@ namespace DaldeMex.XferData
                                     if (string.IsNullOrEmpty(oldName))
                                     {
                                         // New one
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Created, data.name);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name);
                                     }
                                     else
                                     {
                                         // Rename
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Renamed, data.name, oldName);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, data.name, oldName);
                                     }
                                 }
                                 catch
                                 {
                                     // Forced New
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Forced, data.name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name);
                                 }
                             }
 
@@ -348,7 +348,7 @@ namespace DaldeMex.XferData
             }
             catch (Exception e)
             {
-                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Error, e.ExceptionSimpleToString());
+                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, e.ExceptionSimpleToString());
 
                 log.FatalFormat("Unhandled Exception in {0}: {1}", System.Reflection.MethodBase.GetCurrentMethod().Name, e.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", e.StackTrace);

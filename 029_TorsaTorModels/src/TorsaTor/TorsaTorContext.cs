@@ -10,7 +10,7 @@ using TorsaTor.Models;
 
 namespace TorsaTor
 {
-    public class TorsaTorContext : DbAuditDataContext<DbAuditTableBase>
+    public partial class TorsaTorContext : DbAuditDataContext<DbAuditTableBase>
     {
         public TorsaTorContext(String connectionString, bool bLog)
             : base(connectionString, bLog)

@@ -4,11 +4,10 @@ using RalriTor.Helper;
 using GarroLia;
 
 using System.Data.Entity.ModelConfiguration.Conventions;
-using GarroLia.Helper;
 
 namespace WellaFen
 {
-    public class WellaFenContext : DbAuditDataContext<DbAuditTableBase>
+    public partial class WellaFenContext : DbAuditDataContext<DbAuditTableBase>
     {
         public DbSet<OmegaSDKRuleTable> omegasdkrules { get; set; }
 

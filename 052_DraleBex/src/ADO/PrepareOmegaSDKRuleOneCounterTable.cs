@@ -8,7 +8,7 @@ namespace DraleBex.ADO
     /// <summary>
     /// Обеспечивает создание таблицы правила типа "Счетчик"
     /// </summary>
-    public class PrepareOmegaSDKRuleOneCounterTable : PrepareSqlTables
+    public class PrepareOmegaSDKRuleOneCounterTable : Common.PrepareSqlTables
     {
         /// <summary>
         /// Конструктор

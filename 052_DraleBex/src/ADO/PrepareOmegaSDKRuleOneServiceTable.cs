@@ -8,7 +8,7 @@ namespace DraleBex.ADO
     /// <summary>
     /// Обеспечивает создание таблицы правила типа "Сервисы"
     /// </summary>
-    public class PrepareOmegaSDKRuleOneServiceTable : PrepareSqlTables
+    public class PrepareOmegaSDKRuleOneServiceTable : Common.PrepareSqlTables
     {
         /// <summary>
         /// Конструктор

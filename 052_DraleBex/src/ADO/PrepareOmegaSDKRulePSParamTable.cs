@@ -8,7 +8,7 @@ namespace DraleBex.ADO
     /// <summary>
     /// Обеспечивает создание таблицы параметра для правила типа "Скрипт Powershell"
     /// </summary>
-    public class PrepareOmegaSDKRulePSParamTable : PrepareSqlTables
+    public class PrepareOmegaSDKRulePSParamTable : Common.PrepareSqlTables
     {
         /// <summary>
         /// Конструктор

@@ -9,7 +9,7 @@ namespace DraleBex.ADO
     /// <summary>
     /// Обеспечивает создание таблицы параметра для правила типа "Код SQL запроса"
     /// </summary>
-    public class PrepareOmegaSDKRuleQueryParamTable : PrepareSqlTables
+    public class PrepareOmegaSDKRuleQueryParamTable : Common.PrepareSqlTables
     {
         /// <summary>
         /// Конструктор

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace DraleBex.ADO
 {
-    public class PrepareOmegaSDKRuleTable : PrepareSqlTables
+    public class PrepareOmegaSDKRuleTable : Common.PrepareSqlTables
     {
         public PrepareOmegaSDKRuleTable(string connectionString) :
             base(connectionString, null, "VALNEVO_OMEGA_ORACLE_RULE") { }

@@ -6,7 +6,7 @@ using RalriTor;
 using RalriTor.Helper;
 
 namespace AOF_DATA {
-    public class AOF_DataContext:DbAuditDataContext<DbAuditTableBase> {
+    public partial class AOF_DataContext:DbAuditDataContext<DbAuditTableBase> {
         /**************************** UI specific tables **************************/
         public DbSet<DataStoreTable> datastores { get; set; }
         public DbSet<ConfigTable> configs { get; set; }

@@ -7,7 +7,7 @@ using System.Data.Entity.Migrations;
 namespace AAM_DATA
 {
     // prepend table name with plural letter 's'
-    public class AAM_DataContext : DbAuditDataContext<DbAuditTableBase>
+    public partial class AAM_DataContext : DbAuditDataContext<DbAuditTableBase>
     {
         public AAM_DataContext(string connectionString, bool bLog) : base(connectionString, bLog)
         {

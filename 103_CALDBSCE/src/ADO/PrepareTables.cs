@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace CAL_DB_SCE.ADO
 {
-    public class PrepareCalendarTable : PrepareSqlTables
+    public class PrepareCalendarTable : Common.PrepareSqlTables
     {
         public PrepareCalendarTable(string connectionString)
           : base(connectionString, null, "VALNEVO_CALENDAR")
@@ -98,7 +98,7 @@ CREATE UNIQUE INDEX [IX_NAME] ON [VALNEVO_CALENDAR] ([NAME] ASC)
         }
     }
 
-    public class PrepareHolidayTable : PrepareSqlTables
+    public class PrepareHolidayTable : Common.PrepareSqlTables
     {
         public PrepareHolidayTable(string connectionString)
           : base(connectionString, null, "VALNEVO_HOLIDAY")

@@ -1,5 +1,4 @@
 using System.Linq;
-using EntityFramework.IndexingExtensions;
 using System.Data.Entity;
 using System.Data;
 using System.Data.Common;

@@ -21,7 +21,7 @@ namespace RalriTor.MSSQL
 
         public string MakeConnectionString()
         {
-            return Utilities.MakeConnectionString(SQLType.msserver, sql_server, database, sqlmi, sql_logon, sql_password,
+            return Utilities.MakeConnectionString(SQLType.SQLServer, sql_server, database, sqlmi, sql_logon, sql_password,
                                                     TrustServerCertificate, Encrypt, connectStringExtra);
         }
     }

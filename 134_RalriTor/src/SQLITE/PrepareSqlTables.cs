@@ -5,7 +5,6 @@ namespace RalriTor.SQLITE
     using System.Linq;
     using System.Data.SQLite;
     using System.Data;
-    using DrareVel.Json;
     using DrareVel;
     using System.Reflection;
     using log4net;

@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Security.Principal;
-using RalriTor.Data;
 using System.Collections.Generic;
 
 using AOF_DB_SQLITE.Common;
@@ -11,7 +10,7 @@ namespace AOF_DB_SQLITE.ADO
 {
     public class PrepareBookmarkTable : PrepareSqlTables
     {
-        public PrepareBookmarkTable(string connectionString) : base(connectionString, null, "ARGENT_FORECASTER_CONSOLE_BOOKMARK")
+        public PrepareBookmarkTable(string connectionString) : base(connectionString, null, "PELVATRA_FORECASTER_CONSOLE_BOOKMARK")
         {
         }
 
@@ -34,7 +33,7 @@ namespace AOF_DB_SQLITE.ADO
         #region Create Bookmark Table
         string SqlCreatePart1 =
             @"
-CREATE TABLE [ARGENT_FORECASTER_CONSOLE_BOOKMARK](
+CREATE TABLE [PELVATRA_FORECASTER_CONSOLE_BOOKMARK](
     [UUID] [uniqueidentifier] PRIMARY KEY NOT NULL,
 	[CREATE_TIME_UTC] [datetime] NOT NULL,
 	[CREATE_USER] [nvarchar](256) NULL,
@@ -154,7 +153,7 @@ CREATE TABLE [ARGENT_FORECASTER_CONSOLE_BOOKMARK](
 
         string SqlCreatePart2 =
             @"
-CREATE UNIQUE INDEX [IX_NAME_9E4D4413-CE3F-4092-971C-1F275E85B3A1] ON [ARGENT_FORECASTER_CONSOLE_BOOKMARK] ([NAME] ASC)
+CREATE UNIQUE INDEX [IX_NAME_9E4D4413-CE3F-4092-971C-1F275E85B3A1] ON [PELVATRA_FORECASTER_CONSOLE_BOOKMARK] ([NAME] ASC)
 ";
         #endregion
     }
@@ -164,7 +163,7 @@ namespace AOF_DB_SQLITE.ADO
 {
     public class PrepareBookmarkWidgetTable : PrepareSqlTables
     {
-        public PrepareBookmarkWidgetTable(string connectionString) : base(connectionString, null, "ARGENT_FORECASTER_DASHBOARD_BOOKMARK_WIDGET")
+        public PrepareBookmarkWidgetTable(string connectionString) : base(connectionString, null, "PELVATRA_FORECASTER_DASHBOARD_BOOKMARK_WIDGET")
         {
         }
 
@@ -187,7 +186,7 @@ namespace AOF_DB_SQLITE.ADO
         #region Create Dashboard Bookmark Widget Table
         string SqlCreatePart1 =
             @"
-CREATE TABLE [ARGENT_FORECASTER_DASHBOARD_BOOKMARK_WIDGET](
+CREATE TABLE [PELVATRA_FORECASTER_DASHBOARD_BOOKMARK_WIDGET](
     [UUID] [uniqueidentifier] PRIMARY KEY NOT NULL,
 	[MOTHER_UUID] [uniqueidentifier] NOT NULL,
 	[WIDTH] [int] NOT NULL,
@@ -296,14 +295,14 @@ CREATE TABLE [ARGENT_FORECASTER_DASHBOARD_BOOKMARK_WIDGET](
 	[LAST_X] [int] NULL,
 
 	CONSTRAINT [FK_AOF_BOOKMARKWIDGET_BOOKMARK_MOTHER_UUID] FOREIGN KEY([MOTHER_UUID])
-	REFERENCES [ARGENT_FORECASTER_CONSOLE_BOOKMARK] ([UUID])
+	REFERENCES [PELVATRA_FORECASTER_CONSOLE_BOOKMARK] ([UUID])
 	ON DELETE CASCADE
 )
 ";
 
         string SqlCreatePart2 =
             @"
-CREATE INDEX [MOTHER_UUID_5A223161-2CCE-46BD-AF7F-3D46EC04209C] ON [ARGENT_FORECASTER_DASHBOARD_BOOKMARK_WIDGET] ([MOTHER_UUID] ASC)
+CREATE INDEX [MOTHER_UUID_5A223161-2CCE-46BD-AF7F-3D46EC04209C] ON [PELVATRA_FORECASTER_DASHBOARD_BOOKMARK_WIDGET] ([MOTHER_UUID] ASC)
 ";
         #endregion
     }
@@ -313,7 +312,7 @@ namespace AOF_DB_SQLITE.ADO
 {
     public class PrepareBookmarkLogViewerOtherTable : PrepareSqlTables
     {
-        public PrepareBookmarkLogViewerOtherTable(string connectionString) : base(connectionString, null, "ARGENT_FORECASTER_LOG_VIEWER_BOOKMARK_OTHER")
+        public PrepareBookmarkLogViewerOtherTable(string connectionString) : base(connectionString, null, "PELVATRA_FORECASTER_LOG_VIEWER_BOOKMARK_OTHER")
         {
         }
 
@@ -336,7 +335,7 @@ namespace AOF_DB_SQLITE.ADO
         #region Create Log Viewer (Other) Table
         string SqlCreatePart1 =
             @"
-CREATE TABLE [ARGENT_FORECASTER_LOG_VIEWER_BOOKMARK_OTHER](
+CREATE TABLE [PELVATRA_FORECASTER_LOG_VIEWER_BOOKMARK_OTHER](
     [UUID] [uniqueidentifier] PRIMARY KEY NOT NULL,
 	[MOTHER_UUID] [uniqueidentifier] NOT NULL,
 	[NAME] [nvarchar](256) NOT NULL,
@@ -346,14 +345,14 @@ CREATE TABLE [ARGENT_FORECASTER_LOG_VIEWER_BOOKMARK_OTHER](
 	[MATCH_WHOLE_WORDS] [bit] NOT NULL,
 
 	CONSTRAINT [FK_AOF_BOOKMARKLOGVIEWEROTHER_BOOKMARK_MOTHER_UUID] FOREIGN KEY([MOTHER_UUID])
-	REFERENCES [ARGENT_FORECASTER_CONSOLE_BOOKMARK] ([UUID])
+	REFERENCES [PELVATRA_FORECASTER_CONSOLE_BOOKMARK] ([UUID])
 	ON DELETE CASCADE
 )
 ";
 
         string SqlCreatePart2 =
             @"
-CREATE INDEX [MOTHER_UUID_0B57F975-48F7-40A4-8408-C373DC4601A7] ON [ARGENT_FORECASTER_LOG_VIEWER_BOOKMARK_OTHER] ([MOTHER_UUID] ASC)
+CREATE INDEX [MOTHER_UUID_0B57F975-48F7-40A4-8408-C373DC4601A7] ON [PELVATRA_FORECASTER_LOG_VIEWER_BOOKMARK_OTHER] ([MOTHER_UUID] ASC)
 ";
         #endregion
     }

@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Security.Principal;
-using RalriTor.Data;
 using System.Collections.Generic;
 
 using AOF_DB_SQLITE.Common;
@@ -14,7 +13,7 @@ namespace AOF_DB_SQLITE.ADO
     /// </summary>
     public class PrepareDataStoreTable : PrepareSqlTables
     {
-        public PrepareDataStoreTable(string connectionString) : base(connectionString,null, "ARGENT_FORECASTER_DATASTORE")
+        public PrepareDataStoreTable(string connectionString) : base(connectionString,null, "PELVATRA_FORECASTER_DATASTORE")
         {
         }
 
@@ -37,7 +36,7 @@ namespace AOF_DB_SQLITE.ADO
         #region Create Datastore Table
         string SqlCreatePart1 =
             @"
-CREATE TABLE [ARGENT_FORECASTER_DATASTORE](
+CREATE TABLE [PELVATRA_FORECASTER_DATASTORE](
     [UUID] [uniqueidentifier] PRIMARY KEY NOT NULL,
 	[CREATE_TIME_UTC] [datetime] NOT NULL,
 	[CREATE_USER] [nvarchar](256) NULL,
@@ -83,7 +82,7 @@ CREATE TABLE [ARGENT_FORECASTER_DATASTORE](
 
         string SqlCreatePart2 =
             @"
-CREATE UNIQUE INDEX [IX_NAME_2BB59E85-88E6-40B1-8BB5-BF71D8BA7B1F] ON [ARGENT_FORECASTER_DATASTORE] ([NAME] ASC)
+CREATE UNIQUE INDEX [IX_NAME_2BB59E85-88E6-40B1-8BB5-BF71D8BA7B1F] ON [PELVATRA_FORECASTER_DATASTORE] ([NAME] ASC)
 ";
         #endregion
     }
@@ -96,7 +95,7 @@ namespace AOF_DB_SQLITE.ADO
     /// </summary>
     public class PrepareDataStoreCustomIntervalTable : PrepareSqlTables
     {
-        public PrepareDataStoreCustomIntervalTable(string connectionString) : base(connectionString, null, "ARGENT_FORECASTER_DATASTORE_CUSTOM_INTERVAL")
+        public PrepareDataStoreCustomIntervalTable(string connectionString) : base(connectionString, null, "PELVATRA_FORECASTER_DATASTORE_CUSTOM_INTERVAL")
         {
         }
 
@@ -119,7 +118,7 @@ namespace AOF_DB_SQLITE.ADO
         #region Create Datastore Custom Interval Table
         string SqlCreatePart1 =
             @"
-CREATE TABLE [ARGENT_FORECASTER_DATASTORE_CUSTOM_INTERVAL](
+CREATE TABLE [PELVATRA_FORECASTER_DATASTORE_CUSTOM_INTERVAL](
     [UUID] [uniqueidentifier] PRIMARY KEY NOT NULL,
 	[MOTHER_UUID] [uniqueidentifier] NOT NULL,
 	[INTERVAL] [int] NOT NULL,
@@ -127,14 +126,14 @@ CREATE TABLE [ARGENT_FORECASTER_DATASTORE_CUSTOM_INTERVAL](
 	[KEEP_SHARDING] [int] NOT NULL,
 
 	CONSTRAINT [FK_AOF_DATASTORECUSTOMINTERVAL_DATASTORE_MOTHER_UUID] FOREIGN KEY([MOTHER_UUID])
-	REFERENCES [ARGENT_FORECASTER_DATASTORE] ([UUID])
+	REFERENCES [PELVATRA_FORECASTER_DATASTORE] ([UUID])
 	ON DELETE CASCADE
 )
 ";
 
         string SqlCreatePart2 =
             @"
-CREATE INDEX [MOTHER_UUID_1A115D20-5869-4A5D-ABFC-7DDFD7F7A79D] ON [ARGENT_FORECASTER_DATASTORE_CUSTOM_INTERVAL] ([MOTHER_UUID] ASC)
+CREATE INDEX [MOTHER_UUID_1A115D20-5869-4A5D-ABFC-7DDFD7F7A79D] ON [PELVATRA_FORECASTER_DATASTORE_CUSTOM_INTERVAL] ([MOTHER_UUID] ASC)
 ";
         #endregion
     }
@@ -144,7 +143,7 @@ namespace AOF_DB_SQLITE.ADO
 {
     public class PrepareConfigTable : PrepareSqlTables
     {
-        public PrepareConfigTable(string connectionString) : base(connectionString, null, "ARGENT_FORECASTER_CONFIGURATION")
+        public PrepareConfigTable(string connectionString) : base(connectionString, null, "PELVATRA_FORECASTER_CONFIGURATION")
         {
         }
 
@@ -167,7 +166,7 @@ namespace AOF_DB_SQLITE.ADO
         #region Create Configuration Table
         string SqlCreatePart1 =
             @"
-CREATE TABLE [ARGENT_FORECASTER_CONFIGURATION](
+CREATE TABLE [PELVATRA_FORECASTER_CONFIGURATION](
     [UUID] [uniqueidentifier] PRIMARY KEY NOT NULL,
 	[CREATE_TIME_UTC] [datetime] NOT NULL,
 	[CREATE_USER] [nvarchar](256) NULL,
@@ -187,7 +186,7 @@ CREATE TABLE [ARGENT_FORECASTER_CONFIGURATION](
 
         string SqlCreatePart2 =
             @"
-CREATE UNIQUE INDEX [IX_NAME_A40103A0-30A1-4B59-BA29-ADAC60309231] ON [ARGENT_FORECASTER_CONFIGURATION] ([KEY_NAME] ASC)
+CREATE UNIQUE INDEX [IX_NAME_A40103A0-30A1-4B59-BA29-ADAC60309231] ON [PELVATRA_FORECASTER_CONFIGURATION] ([KEY_NAME] ASC)
 ";
         #endregion
     }

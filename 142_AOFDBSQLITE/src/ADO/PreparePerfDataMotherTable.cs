@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Security.Principal;
-using RalriTor.Data;
 using System.Collections.Generic;
 
 using AOF_DB_SQLITE.Common;
@@ -11,7 +10,7 @@ namespace AOF_DB_SQLITE.ADO
 {
     public class PreparePerfDataMotherTable : PrepareSqlTables
     {
-        public PreparePerfDataMotherTable(string connectionString) : base(connectionString, null, "ARGENT_FORECASTER_PRD_MOTHER")
+        public PreparePerfDataMotherTable(string connectionString) : base(connectionString, null, "PELVATRA_FORECASTER_PRD_MOTHER")
         {
         }
 
@@ -34,7 +33,7 @@ namespace AOF_DB_SQLITE.ADO
         #region Create Performance Data Table
         string SqlCreatePart1 =
             @"
-CREATE TABLE [ARGENT_FORECASTER_PRD_MOTHER](
+CREATE TABLE [PELVATRA_FORECASTER_PRD_MOTHER](
     [UUID] [uniqueidentifier] PRIMARY KEY NOT NULL,
 	[MACHINE] [nvarchar](256) NOT NULL,
 	[PORT] [nvarchar](256) NULL,
@@ -55,7 +54,7 @@ CREATE TABLE [ARGENT_FORECASTER_PRD_MOTHER](
 
         string SqlCreatePart2 =
             @"
-CREATE INDEX [IX_NAME_AE7E4E30-B90E-44F8-9835-E68C03FBAAD5] ON [ARGENT_FORECASTER_PRD_MOTHER] ([MACHINE] ASC)
+CREATE INDEX [IX_NAME_AE7E4E30-B90E-44F8-9835-E68C03FBAAD5] ON [PELVATRA_FORECASTER_PRD_MOTHER] ([MACHINE] ASC)
 ";
         #endregion
     }

@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Security.Principal;
-using RalriTor.Data;
 using System.Collections.Generic;
 
 using AOF_DB_SQLITE.Common;
@@ -11,7 +10,7 @@ namespace AOF_DB_SQLITE.ADO
 {
     public class PreparePerfViewLayoutTable : PrepareSqlTables
     {
-        public PreparePerfViewLayoutTable(string connectionString) : base(connectionString, null, "ARGENT_FORECASTER_PERFVIEW_LAYOUT")
+        public PreparePerfViewLayoutTable(string connectionString) : base(connectionString, null, "PELVATRA_FORECASTER_PERFVIEW_LAYOUT")
         {
         }
 
@@ -34,7 +33,7 @@ namespace AOF_DB_SQLITE.ADO
         #region Create Performance View Layout Table
         string SqlCreatePart1 =
             @"
-CREATE TABLE [ARGENT_FORECASTER_PERFVIEW_LAYOUT](
+CREATE TABLE [PELVATRA_FORECASTER_PERFVIEW_LAYOUT](
     [UUID] [uniqueidentifier] PRIMARY KEY NOT NULL,
 	[CREATE_TIME_UTC] [datetime] NOT NULL,
 	[CREATE_USER] [nvarchar](256) NULL,
@@ -53,7 +52,7 @@ CREATE TABLE [ARGENT_FORECASTER_PERFVIEW_LAYOUT](
 
         string SqlCreatePart2 =
             @"
-CREATE UNIQUE INDEX [IX_NAME_6D33391E-4EEB-4BBD-9EE8-48B2F2A662C0] ON [ARGENT_FORECASTER_PERFVIEW_LAYOUT] ([KEY_NAME] ASC)
+CREATE UNIQUE INDEX [IX_NAME_6D33391E-4EEB-4BBD-9EE8-48B2F2A662C0] ON [PELVATRA_FORECASTER_PERFVIEW_LAYOUT] ([KEY_NAME] ASC)
 ";
         #endregion
     }

@@ -18,7 +18,7 @@ namespace MelvaVik.ADO
         /// </summary>
         public override string GetSchemaCheckObjectName()
         {
-            return typeof ( PelvatraGSO_DATA.Models.OmegaLocationTable ).Name;
+            return typeof ( ArgentGSO_DATA.Models.OmegaLocationTable ).Name;
         }
 
         /// <summary>

@@ -7,7 +7,6 @@ using System.Data.SqlClient;
 
 using RalriTor;
 using RalriTor.MSSQL;
-using RalriTor.ADO;
 
 using WellaFen.Common;
 

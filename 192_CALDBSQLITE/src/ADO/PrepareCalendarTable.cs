@@ -7,7 +7,7 @@ using CAL_DB_SQLITE.Common;
 
 namespace CAL_DB_SQLITE.ADO
 {
-    public class PrepareCalendarTable : PrepareSqlTables
+    public class PrepareCalendarTable : Common.PrepareSqlTables
     {
         public PrepareCalendarTable(string connectionString)
             : base(connectionString, null, "VALNEVO_CALENDAR")

@@ -6,7 +6,7 @@ using CAL_DB_SQLITE.Common;
 
 namespace CAL_DB_SQLITE.ADO
 {
-    public class PrepareHolidayTable : PrepareSqlTables
+    public class PrepareHolidayTable : Common.PrepareSqlTables
     {
         public PrepareHolidayTable(string connectionString)
             : base(connectionString, null, "VALNEVO_HOLIDAY")

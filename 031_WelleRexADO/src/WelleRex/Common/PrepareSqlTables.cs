@@ -10,6 +10,11 @@ namespace WelleRex.Common
         {
         }
 
+        public PrepareSqlTables(String connectionString, String tableName)
+            : this(connectionString, null, tableName)
+        {
+        }
+
         public Boolean TestSqlTable(RalriTor.UpdateProgressMessage updateProgressMessage)
         {
             if (updateProgressMessage != null)

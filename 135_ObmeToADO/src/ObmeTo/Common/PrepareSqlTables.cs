@@ -29,7 +29,7 @@ namespace ObmeTo.Common
             }
             if (columns != null)
             {
-                using (ArgentGSO_DataContext argentGSO_DataContext = new ArgentGSO_DataContext(connectionString, false))
+                using (PelvatraGSO_DataContext argentGSO_DataContext = new PelvatraGSO_DataContext(connectionString, false))
                 {
                     return CheckTableStructure(argentGSO_DataContext, columns);
                 }

@@ -1,0 +1,42 @@
+using WelleRex.Common;
+using TorsaTor.Models;
+using System.Collections.Generic;
+
+namespace WelleRex.ADO
+{
+    public class PrepareOmegaRuleUnixParamTable : PrepareSqlTables
+    {
+        public PrepareOmegaRuleUnixParamTable(string connectionString) : base(connectionString, null, "VALNEVO_OMEGA_BASELINE_RULE_UNIX_PARAM")
+        {
+        }
+
+        public override string GetSchemaCheckObjectName()
+        {
+            return typeof(OmegaRuleUnixParamTable).Name;
+        }
+
+        protected override string[] GetCreationScript()
+        {
+            return new List<string>()
+            {
+                @"
+CREATE TABLE [VALNEVO_OMEGA_BASELINE_RULE_UNIX_PARAM](
+    [UUID] [uniqueidentifier] PRIMARY KEY NOT NULL,
+	[MOTHER_UUID] [uniqueidentifier] NOT NULL,
+	[NAME] [nvarchar](256) NULL,
+	[TYPE] [int] NOT NULL,
+	[VALUE] [nvarchar](256) NULL
+)
+",
+                @"
+ALTER TABLE [VALNEVO_OMEGA_BASELINE_RULE_UNIX_PARAM] ADD CONSTRAINT [FK_ARGENTOMEGA_OMEGARULEUNIXPARAM_OMEGABASELINERULE_MOTHER_UUID] FOREIGN KEY([MOTHER_UUID])
+REFERENCES [VALNEVO_OMEGA_BASELINE_RULE] ([UUID])
+ON DELETE CASCADE
+",
+                @"
+CREATE INDEX [MOTHER_UUID] ON [VALNEVO_OMEGA_BASELINE_RULE_UNIX_PARAM] ([MOTHER_UUID] ASC)
+"
+            }.ToArray();
+        }
+    }
+}

@@ -1,0 +1,349 @@
+/*
+ * AAMMainDll.ProgramDll: the alert manager's main process (AAMMain.exe, kept running by AAMSvc).
+ * It opens the AAM database on the back end that SQLConfig.xml (or the registry hive) of its home names,
+ * then reads the work orders dropped into <home>\WO (fire / resolve / reset occurrence / answer event)
+ * into the AAM event tables and fires the alerts of each posted event. An e-mail alert leaves a mail work
+ * order in <home>\MAIL_WO\<engine> for the mail generator. Args: /ENGINE_ALIAS:name, /HOME:dir.
+ */
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using AAM_DAL;
+using AAM_DATA.Models;
+using AAMCommon;
+using AAMWO;
+using DrareVel;
+using log4net;
+using RalriTor;
+
+namespace AAMMainDll
+{
+    public static class ProgramDll
+    {
+        private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+
+        public static string g_EngineAlias = string.Empty;
+        public static string g_HomeDir = Utilities.GetCurrentAssemblyDirectory();
+        public static string EngineName => string.IsNullOrEmpty(g_EngineAlias) ? Environment.MachineName : g_EngineAlias;
+        public static string WODir => Path.Combine(g_HomeDir, "WO");
+        public static string MailWODir => Path.Combine(g_HomeDir, AAMCommon.Constants.MailWorkFolder, EngineName);
+
+        public static int MainHelper(string[] args)
+        {
+            foreach (string arg in args)
+            {
+                if (arg.ToUpper().StartsWith("/ENGINE_ALIAS:"))
+                    g_EngineAlias = arg.Substring("/ENGINE_ALIAS:".Length).ToUpper();
+                else if (arg.ToUpper().StartsWith("/HOME:"))
+                    g_HomeDir = arg.Substring("/HOME:".Length);
+            }
+
+            log4net.Config.BasicConfigurator.Configure();
+            try
+            {
+                if (!OpenDatabase(g_HomeDir))
+                    return 1;
+
+                // AAMSvc signals this event to stop its daughter
+                var stop = new EventWaitHandle(false, EventResetMode.ManualReset, AAMCommon.Constants.AAMWebApiEventName + "@" + EngineName);
+                Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
+                log.InfoFormat("AAMMain {0} reads work orders from {1}", EngineName, WODir);
+
+                do
+                {
+                    ProcessWorkOrders();
+                }
+                while (!stop.WaitOne(1000));
+                return 0;
+            }
+            catch (Exception ex)
+            {
+                log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
+                return 1;
+            }
+        }
+
+        public static bool OpenDatabase(string home)
+        {
+            if (!SQLConfigInfo.GetSqlSettings(out SQLType sqlType, out string server, out string database, out SQLMILogonOption? sqlmi, out string logon,
+                    out string password, out bool trust, out bool encrypt, out string extra, AAMCommon.Constants.AAMRegHive, home))
+            {
+                log.Error("No SQL configuration for the alert manager");
+                return false;
+            }
+
+            bool bOK;
+            switch (sqlType)
+            {
+                case SQLType.SQLite:
+                    bOK = AAM_COPIA.Initialize(AAM_DBType.SQLite, AAM_COPIA.GetSqliteJson(database), extra);
+                    break;
+                case SQLType.SQLServerCompact:
+                    bOK = AAM_COPIA.Initialize(AAM_DBType.SQLServerCompact, AAM_COPIA.GetSqlServerCompactJson(database), extra);
+                    break;
+                default:
+                    bOK = AAM_COPIA.Initialize(AAM_DBType.SQLServer, AAM_COPIA.GetSqlServerJson(server, database,
+                        sqlmi.HasValue ? Utilities.GetEnumDescription(sqlmi.Value) : null, logon, password, trust, encrypt), extra);
+                    break;
+            }
+            return bOK && AAM_COPIA.CheckDatabase();
+        }
+
+        /// <summary>Reads every work order in the WO folder once; returns the number of requests handled.</summary>
+        public static int ProcessWorkOrders()
+        {
+            if (!Directory.Exists(WODir))
+                Directory.CreateDirectory(WODir);
+
+            int count = 0;
+            foreach (string wo in Directory.GetFiles(WODir, "*.WO"))
+            {
+                // A work order that can't be read is set aside as <name>.BAD by ReadWO
+                if (!AAMWorkOrder.ReadWO(wo, true, AAMWorkOrder.AAMWorkOrderType.MIXED_REQ, out string vendor, out string reqUser, out string reqServer,
+                        out List<WOBase> reqList, out string err, out _))
+                {
+                    log.ErrorFormat("Failed to read WO: {0} ({1})", wo, err);
+                    continue;
+                }
+
+                foreach (WOBase req in reqList)
+                {
+                    try
+                    {
+                        if (req is FireEventReq fire)
+                            FireEvent(fire, req.GetVendor(vendor), reqUser, reqServer);
+                        else if (req is ResolveEventReq resolve)
+                            ResolveEvent(resolve, reqUser);
+                        else if (req is ResetEventOccurReq reset)
+                            ResetOccur(reset.Machine, reset.Relator, reset.Rule, reset.GetOccurKeyword());
+                        else if (req is AnswerEventReq answer)
+                            AnswerEvent(answer, reqUser);
+                        else
+                        {
+                            log.WarnFormat("Work order {0} of {1} is not handled here", req.GetType().Name, wo);
+                            continue;
+                        }
+                        count++;
+                    }
+                    catch (Exception ex)
+                    {
+                        log.ErrorFormat("Failed to handle {0} {1} of {2}: {3}", req.GetType().Name, req.Uuid, wo, ex.ExceptionToString());
+                    }
+                }
+            }
+            return count;
+        }
+
+        static void FireEvent(FireEventReq req, string vendor, string reqUser, string reqServer)
+        {
+            DateTime now = DateTime.UtcNow;
+            string keyword = req.GetOccurKeyword() ?? string.Empty;
+            string relator = req.Relator ?? string.Empty;
+
+            using (var ctx = AAM_COPIA.GetDbContext())
+            {
+                // Occurrences are counted per machine/relator/rule/keyword; the event is posted from the n-th one on
+                var occur = ctx.eventoccurs.FirstOrDefault(o => o.Machine == req.Machine && o.Relator == relator && o.Rule == req.Rule && o.Keyword == keyword);
+                if (occur == null)
+                {
+                    occur = new EventOccurTable { uuid = Guid.NewGuid(), Machine = req.Machine, Relator = relator, Rule = req.Rule, RuleCategory = req.RuleCategory,
+                                                  Vendor = vendor, Keyword = keyword, Keywords = string.Join("\n", req.Keywords) };
+                    ctx.eventoccurs.Add(occur);
+                }
+                occur.Occurrence++;
+                if (occur.Occurrence < (req.AlertAfterOccurTimes ?? 0))
+                {
+                    ctx.SaveChanges();
+                    log.InfoFormat("Event {0}/{1} occurrence {2} of {3}: not posted", req.Machine, req.Rule, occur.Occurrence, req.AlertAfterOccurTimes);
+                    return;
+                }
+                if (req.ResetOccur == AAM_Console_Event_ResetOccur.AFTER_POST)
+                    occur.Occurrence = 0;
+                ctx.SaveChanges();
+
+                int resolved = (int)AAM_Console_Event_Status.RESOLVED;
+                var open = ctx.eventconsoles.FirstOrDefault(e => e.Machine == req.Machine && e.Relator == relator && e.Rule == req.Rule && e.Keyword == keyword && e.Status != resolved);
+                if (open == null)
+                {
+                    var ev = new EventConsoleTable
+                    {
+                        Machine = req.Machine, Relator = relator, Rule = req.Rule, Keyword = keyword, Fire_Individual = req.Fire_Individual,
+                        TZ = req.TZ, bNoDST = req.bNoDST, TZUtcDiff = req.TZUtcDiff, RuleCategory = req.RuleCategory, RuleDescription = req.RuleDescription,
+                        Category = req.Category, Subategory = req.Subcategory, Port = req.Port, Service = req.Service, Application = req.Application,
+                        Vendor = vendor, LatestIssueTimeUtc = now,
+                        eventkeywords = new List<EventKeywordTable>(), eventinstances = new List<EventInstanceTable>(), eventusermemos = new List<EventUserMemoTable>()
+                    };
+                    var inst = PostEvent(ev, req, now, reqUser, reqServer);
+                    AAM_COPIA.Add(ctx, ev);     // gives the event its uuid, which the alerts carry
+                    AAM_COPIA.Update<EventConsoleTable>(ctx, (c, e) => FireAlerts(c, req, e, inst, now), e => e.uuid == ev.uuid);
+                }
+                else
+                {
+                    AAM_COPIA.Update<EventConsoleTable>(ctx, (c, ev) => FireAlerts(c, req, ev, PostEvent(ev, req, now, reqUser, reqServer), now), e => e.uuid == open.uuid);
+                }
+            }
+        }
+
+        // Posts one instance of the event
+        static EventInstanceTable PostEvent(EventConsoleTable ev, FireEventReq req, DateTime now, string reqUser, string reqServer)
+        {
+            DateTime alertTime = req.EventTime == default(DateTime) ? now : req.EventTime;
+            ev.Status = (int)AAM_Console_Event_Status.PENDING;
+            ev.Priority = (int)req.Priority;
+            ev.CustomPriorityText = req.CustomPriorityText;
+            ev.ShortDescription = req.Summary;
+            ev.LongDescription = req.Message;
+            ev.Severity = req.Severity;
+            ev.ConsoleComment = req.ConsoleComment;
+            ev.Url = req.Url;
+            ev.Runbook = req.Runbook;
+            ev.Scheduler = req.Scheduler;
+            ev.Executor = req.Engine;
+            ev.AGScheduleTimezone = req.AGScheduleTimezone;
+            ev.AGMonitoringGroup = req.AGMonitoringGroup;
+            ev.ResetOccurWhenAnswer = req.ResetOccur == AAM_Console_Event_ResetOccur.AFTER_ANSWERRED;
+            ev.LatestAlertTimeUtc = alertTime;
+            ev.LatestRecordTimeUtc = now;
+            ev.LatestStatusChangeTimeUtc = now;
+            ev.PendingInstanceCount++;
+
+            foreach (string kw in req.Keywords.Where(k => !string.IsNullOrEmpty(k)).Distinct())
+            {
+                var known = ev.eventkeywords.FirstOrDefault(k => k.Keyword == kw);
+                if (known == null)
+                    ev.eventkeywords.Add(new EventKeywordTable { uuid = Guid.NewGuid(), Keyword = kw });
+                else
+                    known.Resolved = false;
+            }
+
+            var inst = new EventInstanceTable
+            {
+                uuid = Guid.NewGuid(), Scheduler = req.Scheduler, Engine = req.Engine, Priority = (int)req.Priority, CustomPriorityText = req.CustomPriorityText,
+                AlertTimeUtc = alertTime, RecordTimeUtc = now, ShortDescription = req.Summary, LongDescription = req.Message, Severity = req.Severity,
+                ConsoleComment = req.ConsoleComment, Correlation = req.Correlation, DataStore = req.DataStore, RootCause = req.RootCause,
+                DefaultNodeEmail = req.DefaultNodeEmail, DefaultNodeSMS = req.DefaultNodeSMS, RequestServer = reqServer, RequestAccount = reqUser,
+                eventalertmemos = new List<EventAlertMemoTable>()
+            };
+            ev.eventinstances.Add(inst);
+            return inst;
+        }
+
+        // Fires the alerts of the work order for one posted instance
+        static void FireAlerts(AAM_DATA.AAM_DataContext ctx, FireEventReq req, EventConsoleTable ev, EventInstanceTable inst, DateTime now)
+        {
+            foreach (AAM_Alert_Request alert in req.Alert_Collection)
+                inst.eventalertmemos.Add(FireAlert(ctx, alert, ev, inst, now));
+            if (inst.eventalertmemos.Count > 0)
+            {
+                inst.AlertFireTimeUtc = now;
+                ev.LatestAlertFireTimeUtc = now;
+            }
+        }
+
+        // Fires one alert of a posted event and returns its memo
+        static EventAlertMemoTable FireAlert(AAM_DATA.AAM_DataContext ctx, AAM_Alert_Request request, EventConsoleTable ev, EventInstanceTable inst, DateTime now)
+        {
+            var memo = new EventAlertMemoTable { uuid = Guid.NewGuid(), AlertName = request.Name, AlertSubmitTimeUtc = now, AlertFireTimeUtc = now };
+            var alert = ctx.alerts.FirstOrDefault(a => a.name == request.Name);
+            try
+            {
+                if (alert is AlertEmailTable email)
+                {
+                    string file = WriteMailWO(email, ev, inst);
+                    memo.AlertFireStatus = (int)AAM_Console_Alert_Status.SUCCESS;
+                    memo.Memo = "Mail work order " + Path.GetFileName(file);
+                }
+                else
+                {
+                    memo.AlertFireStatus = (int)AAM_Console_Alert_Status.FAILURE;
+                    memo.Memo = alert == null ? "Unknown alert " + request.Name : "No alert action for " + alert.GetType().Name + " in this build";
+                }
+            }
+            catch (Exception ex)
+            {
+                memo.AlertFireStatus = (int)AAM_Console_Alert_Status.FAILURE;
+                memo.Memo = ex.Message;
+            }
+            log.InfoFormat("Alert {0} of event {1}/{2}: {3}", request.Name, ev.Machine, ev.Rule, memo.Memo);
+            return memo;
+        }
+
+        static string WriteMailWO(AlertEmailTable email, EventConsoleTable ev, EventInstanceTable inst)
+        {
+            Directory.CreateDirectory(MailWODir);
+            var wo = new AAMWorkOrder { Vendor = ev.Vendor };
+            wo.Collection.Add(new MailWOReq
+            {
+                Uuid = Guid.NewGuid(), bNoResponseRequired = true, Vendor = ev.Vendor, AlertName = email.name, RelatorName = ev.Relator,
+                Type = (MailType)email.EmailType, Importance = email.Importance, Recipients = email.To, Cc = email.Cc,
+                Subject = string.IsNullOrEmpty(email.Subject) ? inst.ShortDescription : email.Subject,
+                Message = string.IsNullOrEmpty(email.MessageText) ? inst.LongDescription : email.MessageText,
+                EventUUID = ev.uuid, InstanceUUID = inst.uuid
+            });
+            string file = Path.Combine(MailWODir, "{" + Guid.NewGuid() + "}.WO");
+            if (!wo.WriteWO(file, true, out string err))
+                throw new IOException(err);
+            return file;
+        }
+
+        static void ResolveEvent(ResolveEventReq req, string reqUser)
+        {
+            DateTime now = DateTime.UtcNow;
+            int resolved = (int)AAM_Console_Event_Status.RESOLVED;
+            string[] keywords = req.Keywords ?? new string[0];
+            using (var ctx = AAM_COPIA.GetDbContext())
+            {
+                AAM_COPIA.Update<EventConsoleTable>(ctx, (c, ev) =>
+                {
+                    if (keywords.Length > 0 && !keywords.Contains(ev.Keyword) && !ev.eventkeywords.Any(k => keywords.Contains(k.Keyword)))
+                        return;
+                    ev.Status = resolved;
+                    ev.PendingInstanceCount = 0;
+                    ev.LatestStatusChangeTimeUtc = now;
+                    foreach (var k in ev.eventkeywords)
+                        k.Resolved = true;
+                    ev.eventusermemos.Add(new EventUserMemoTable { uuid = Guid.NewGuid(), AnswerTimeUtc = now, AnswerStatus = resolved,
+                                                                   Memo = string.IsNullOrEmpty(req.Memo) ? req.OKDetail : req.Memo, Operator = reqUser });
+                }, e => e.Machine == req.Machine && e.Rule == req.Rule && e.Status != resolved);
+            }
+        }
+
+        static void AnswerEvent(AnswerEventReq req, string reqUser)
+        {
+            DateTime now = DateTime.UtcNow;
+            int status = (int)(req.bResolve ? AAM_Console_Event_Status.RESOLVED : AAM_Console_Event_Status.ANSWERED);
+            EventConsoleTable answered = null;
+            using (var ctx = AAM_COPIA.GetDbContext())
+            {
+                AAM_COPIA.Update<EventConsoleTable>(ctx, (c, ev) =>
+                {
+                    ev.Status = status;
+                    ev.AnswerTimeUtc = now;
+                    ev.MaintenanceUntilTimeUtc = req.MaintenanceUntilTimeUtc;
+                    ev.LatestStatusChangeTimeUtc = now;
+                    ev.eventusermemos.Add(new EventUserMemoTable { uuid = Guid.NewGuid(), AnswerTimeUtc = now, AnswerStatus = status, Memo = req.Memo, Operator = reqUser });
+                    answered = ev;
+                }, e => e.uuid == req.EventUuid);
+            }
+            if (answered == null)
+                throw new MyUserException("Event {0} not found", req.EventUuid);
+            if (answered.ResetOccurWhenAnswer)
+                ResetOccur(answered.Machine, answered.Relator, answered.Rule, answered.Keyword);
+        }
+
+        static void ResetOccur(string machine, string relator, string rule, string keyword)
+        {
+            relator = relator ?? string.Empty;
+            keyword = keyword ?? string.Empty;
+            using (var ctx = AAM_COPIA.GetDbContext())
+            {
+                foreach (var occur in ctx.eventoccurs.Where(o => o.Machine == machine && o.Relator == relator && o.Rule == rule && o.Keyword == keyword))
+                    occur.Occurrence = 0;
+                ctx.SaveChanges();
+            }
+        }
+    }
+}

@@ -1,0 +1,41 @@
+// Stand-in for the nsoftware IPWorks Zip component (library not served here): only the members that 020_DrareVel
+// calls (compress a list of files into an archive), done by System.IO.Compression.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+
+namespace nsoftware.IPWorksZip
+{
+    public class ZIPFile
+    {
+        public string CompressedName { get; set; }
+        public string DecompressedName { get; set; }
+    }
+
+    public class Zip : IDisposable
+    {
+        private readonly List<ZIPFile> files = new List<ZIPFile>();
+
+        public string RuntimeLicense { get; set; }
+        public string ArchiveFile { get; set; }
+        public List<ZIPFile> Files { get { return files; } }
+
+        // Writes every entry of Files into ArchiveFile (a new archive).
+        public void Compress()
+        {
+            using (var archive = ZipFile.Open(ArchiveFile, ZipArchiveMode.Create))
+            {
+                foreach (ZIPFile file in files)
+                {
+                    string name = String.IsNullOrEmpty(file.CompressedName) ? Path.GetFileName(file.DecompressedName) : file.CompressedName;
+                    archive.CreateEntryFromFile(file.DecompressedName, name);
+                }
+            }
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+}

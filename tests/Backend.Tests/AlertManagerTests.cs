@@ -1,0 +1,216 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Collections.Generic;
+using AAM_DAL;
+using AAM_DATA.Models;
+using AAMCommon;
+using AAMHelper;
+using AAMHelper.XferData;
+using AAMMainDll;
+using RalriTor;
+using AAMWO;
+using Xunit;
+
+namespace Backend.Tests
+{
+    // The alert manager (AAM): 001 AAM_COPIA over 003 (SQLite), 005 helper, 175 AAMMain and 130 AAMSvc.
+    // AAM_COPIA keeps its settings in statics: one test at a time.
+    [Collection("AAM_COPIA")]
+    public class AlertManagerTests : IDisposable
+    {
+        readonly string dir = Path.Combine(Path.GetTempPath(), "aam-" + Guid.NewGuid().ToString("N"));
+
+        public AlertManagerTests() { Directory.CreateDirectory(dir); }
+
+        public void Dispose()
+        {
+            try { Directory.Delete(dir, true); } catch { }
+        }
+
+        string NewSqlite(string name)
+        {
+            string path = Path.Combine(dir, name);
+            Assert.True(AAM_COPIA.Initialize(AAM_DBType.SQLite, AAM_COPIA.GetSqliteJson(path), null));
+            Assert.True(AAM_COPIA.CheckDatabase());
+            return path;
+        }
+
+        static AlertEmailTable EmailAlert(string name, string to) => new AlertEmailTable
+        {
+            name = name, alert_type = "EMAIL", To = to, Subject = "$SUMMARY$", MessageText = "$MESSAGE$"
+        };
+
+        [Fact]
+        public void SqliteCheckDatabaseCreatesTablesAndKeepsAnAlert()
+        {
+            NewSqlite("aam.db");
+            using (var context = AAM_COPIA.GetDbContext())
+            {
+                var tables = context.Database.SqlQuery<string>("SELECT name FROM sqlite_master WHERE type = 'table'").ToList();
+                Assert.Equal(36, tables.Count(t => t.StartsWith("VALNEVO_AAM_")));
+            }
+
+            Assert.Equal(1, AAM_COPIA.Add(EmailAlert("Mail Ops", "ops@example.com")));
+            var read = AAM_COPIA.Get<AlertTable>(a => a.name == "Mail Ops");
+            var mail = Assert.IsType<AlertEmailTable>(read);
+            Assert.Equal("ops@example.com", mail.To);
+            Assert.False(string.IsNullOrEmpty(mail.record_header.md5_checksum));
+        }
+    
+        // AAMMain's work-order loop, on a home folder of its own
+        void DropWorkOrder(string name, params WOBase[] reqs)
+        {
+            ProgramDll.g_HomeDir = dir;
+            ProgramDll.g_EngineAlias = "ENG1";
+            Directory.CreateDirectory(ProgramDll.WODir);
+            var wo = new AAMWorkOrder { Vendor = "Tests" };
+            wo.Collection.AddRange(reqs);
+            Assert.True(wo.WriteWO(Path.Combine(ProgramDll.WODir, name), true, out string err), err);
+        }
+
+        static FireEventReq Fire(string rule, params string[] alerts) => new FireEventReq
+        {
+            Uuid = Guid.NewGuid(), Machine = "SRV1", Relator = "Monitor", Rule = rule, Summary = rule + " broken", Message = rule + " detail",
+            Alert_Collection = alerts.Select(a => new AAM_Alert_Request { Name = a }).ToList()
+        };
+
+        static EventConsoleTable Event(string rule)
+        {
+            using (var ctx = AAM_COPIA.GetDbContext())
+                return ctx.eventconsoles.Include("eventinstances.eventalertmemos").Include("eventusermemos").Single(e => e.Rule == rule);
+        }
+
+        [Fact]
+        public void FireWorkOrderPostsEventAndLeavesMailWorkOrder()
+        {
+            NewSqlite("aam.db");
+            AAM_COPIA.Add(EmailAlert("Mail Ops", "ops@example.com"));
+            DropWorkOrder("fire.WO", Fire("CPU", "Mail Ops", "Nowhere"));
+
+            Assert.Equal(1, ProgramDll.ProcessWorkOrders());
+            Assert.Empty(Directory.GetFiles(ProgramDll.WODir));
+
+            var ev = Event("CPU");
+            Assert.Equal((int)AAM_Console_Event_Status.PENDING, ev.Status);
+            var memos = ev.eventinstances.Single().eventalertmemos.ToDictionary(m => m.AlertName);
+            Assert.Equal((int)AAM_Console_Alert_Status.SUCCESS, memos["Mail Ops"].AlertFireStatus);
+            Assert.Equal((int)AAM_Console_Alert_Status.FAILURE, memos["Nowhere"].AlertFireStatus);
+
+            // the mail generator's own reader takes the mail work order
+            string mailWo = Assert.Single(Directory.GetFiles(ProgramDll.MailWODir, "*.WO"));
+            Assert.True(AAMWorkOrder.ReadWO(mailWo, false, AAMWorkOrder.AAMWorkOrderType.MIXED_REQ, out _, out _, out _, out List<WOBase> reqs, out string err, out _), err);
+            var mail = Assert.IsType<MailWOReq>(Assert.Single(reqs));
+            Assert.Equal("ops@example.com", mail.Recipients);
+            Assert.Equal(ev.uuid, mail.EventUUID);
+        }
+
+        [Fact]
+        public void ResolveAndAnswerWorkOrdersChangeTheirEvents()
+        {
+            NewSqlite("aam.db");
+            DropWorkOrder("fire.WO", Fire("CPU"), Fire("DISK"));
+            Assert.Equal(2, ProgramDll.ProcessWorkOrders());
+            Guid disk = Event("DISK").uuid;
+
+            DropWorkOrder("answer.WO", new AnswerEventReq { Uuid = Guid.NewGuid(), EventUuid = disk, Memo = "on it" },
+                                       new ResolveEventReq { Uuid = Guid.NewGuid(), Machine = "SRV1", Rule = "CPU", OKDetail = "back to normal" });
+            Assert.Equal(2, ProgramDll.ProcessWorkOrders());
+
+            var answered = Event("DISK");
+            Assert.Equal((int)AAM_Console_Event_Status.ANSWERED, answered.Status);
+            Assert.NotNull(answered.AnswerTimeUtc);
+            Assert.Equal("on it", answered.eventusermemos.Single().Memo);
+            var resolved = Event("CPU");
+            Assert.Equal((int)AAM_Console_Event_Status.RESOLVED, resolved.Status);
+            Assert.Equal("back to normal", resolved.eventusermemos.Single().Memo);
+
+            // a new occurrence of a resolved event opens a new console event; one of a pending event adds an instance
+            DropWorkOrder("again.WO", Fire("CPU"), Fire("DISK"));
+            Assert.Equal(2, ProgramDll.ProcessWorkOrders());
+            using (var ctx = AAM_COPIA.GetDbContext())
+            {
+                Assert.Equal(2, ctx.eventconsoles.Count(e => e.Rule == "CPU"));
+                Assert.Equal(2, ctx.eventconsoles.Include("eventinstances").Single(e => e.Rule == "DISK").eventinstances.Count);
+            }
+        }
+
+        [Fact]
+        public void MalformedWorkOrderIsSetAsideAndOccurrenceThresholdHoldsThePost()
+        {
+            NewSqlite("aam.db");
+            ProgramDll.g_HomeDir = dir;
+            Directory.CreateDirectory(ProgramDll.WODir);
+            File.WriteAllText(Path.Combine(ProgramDll.WODir, "broken.WO"), "<AAM_WORKORDERS><WORKORDERS>");
+            Assert.Equal(0, ProgramDll.ProcessWorkOrders());
+            Assert.True(File.Exists(Path.Combine(ProgramDll.WODir, "broken.WO.BAD")));
+
+            var twice = Fire("MEM");
+            twice.AlertAfterOccurTimes = 2;
+            DropWorkOrder("first.WO", twice);
+            ProgramDll.ProcessWorkOrders();
+            using (var ctx = AAM_COPIA.GetDbContext())
+                Assert.Empty(ctx.eventconsoles.Where(e => e.Rule == "MEM"));
+            DropWorkOrder("second.WO", twice);
+            ProgramDll.ProcessWorkOrders();
+            Assert.Equal((int)AAM_Console_Event_Status.PENDING, Event("MEM").Status);
+        }
+    
+        [Fact]
+        public void EmailMacroExpandsByTierWithFallbackAndNesting()
+        {
+            NewSqlite("aam.db");
+            var oncall = new MacroEmailTable { name = "&RM_ONCALL", macroemailitems = new List<MacroEmailItemTable>
+            {
+                new MacroEmailItemTable { uuid = Guid.NewGuid(), EmailAddress = "first@example.com", option = (int)EmailMacroItemOption.EQUAL_TIER_AS, value_1 = 1, importance = 3, Rank = 1 },
+                new MacroEmailItemTable { uuid = Guid.NewGuid(), EmailAddress = "boss@example.com", option = (int)EmailMacroItemOption.LOWER_TIER_THAN, value_1 = 1, importance = 1, Rank = 2 },
+                new MacroEmailItemTable { uuid = Guid.NewGuid(), EmailAddress = "desk@example.com", option = (int)EmailMacroItemOption.FALLBACK, Rank = 3 },
+            }};
+            AAM_COPIA.Add(oncall);
+            AAM_COPIA.Add(new MacroEmailTable { name = "&RM_TEAM", macroemailitems = new List<MacroEmailItemTable>
+            {
+                new MacroEmailItemTable { uuid = Guid.NewGuid(), EmailAddress = "&RM_ONCALL", Rank = 1 },
+                new MacroEmailItemTable { uuid = Guid.NewGuid(), EmailAddress = "team@example.com", Rank = 2 },
+            }});
+
+            string Expand(string recipients, int tier, out int importance)
+            {
+                importance = 0;
+                Helper.ReplaceEmailAddressMacro(ref recipients, ref importance, tier);
+                return recipients;
+            }
+
+            Assert.Equal("ops@example.com,first@example.com", Expand("ops@example.com; &RM_ONCALL", 1, out int imp1));
+            Assert.Equal(3, imp1);
+            Assert.Equal("boss@example.com", Expand("&RM_ONCALL", 2, out int imp2));
+            Assert.Equal(1, imp2);
+            // no tier item applies without a tier: the fallback address
+            Assert.Equal("desk@example.com", Expand("&RM_ONCALL", 0, out _));
+            // a macro inside a macro is expanded too
+            Assert.Equal("team@example.com,first@example.com", string.Join(",", Expand("&RM_TEAM", 1, out _).Split(',').OrderByDescending(a => a.StartsWith("team"))));
+        }
+
+        [Fact]
+        public void AlertsExportToJsonAndImportIntoEmptyDatabase()
+        {
+            NewSqlite("source.db");
+            AAM_COPIA.Add(EmailAlert("Mail Ops", "ops@example.com"));
+            AAM_COPIA.Add(new AlertCommandTable { name = "Restart", alert_type = "COMMANDS", Command = "restart.sh", Timeout = 30 });
+
+            var metadata = new Dictionary<string, OmegaXferDataInfo>();
+            Assert.True(OmegaXferDataJson.ExportOneSqlTable<AlertXferDataJson>(dir, true, metadata));
+            string json = File.ReadAllText(dir + "\\" + "VALNEVO_AAM_ALERT.json");
+            Assert.Contains("\"Mail Ops\"", json);
+
+            NewSqlite("target.db");
+            Assert.Empty(AAM_COPIA.Query<AlertTable>());
+            Assert.True(OmegaXferDataJson.ImportOneSqlTable<AlertXferDataJson>(dir, true, OmegaRestoreOption.RESTORE,
+                null, Guid.NewGuid(), false, false, null, null, metadata));
+
+            var restored = AAM_COPIA.Query<AlertTable>().OrderBy(a => a.name).ToList();
+            Assert.Equal(new[] { "Mail Ops", "Restart" }, restored.Select(a => a.name));
+            Assert.Equal("ops@example.com", Assert.IsType<AlertEmailTable>(restored[0]).To);
+            Assert.Equal("restart.sh", Assert.IsType<AlertCommandTable>(restored[1]).Command);
+        }
+    }
+}
