@@ -158,6 +158,7 @@ namespace AAMHelper
                         if (m.option == (int)EmailMacroItemOption.FALLBACK)
                         {
                             fallback = m.EmailAddress;
+                            continue;
                         }
                         else if (m.option > 0)
                         {
@@ -370,6 +371,7 @@ namespace AAMHelper
                                     if (m.option == (int)EmailMacroItemOption.FALLBACK)
                                     {
                                         fallback = m.PhoneNumber;
+                                        continue;
                                     }
                                     else if (m.option > 0)
                                     {

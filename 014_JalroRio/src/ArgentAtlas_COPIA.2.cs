@@ -10,9 +10,11 @@ using CalleDex;
 using GarroLia;
 using log4net;
 
+using QuaroViaContext = QuaroVia.QuaroViaContext;
+
 namespace JalroRio
 {
-    public static partial class ArgentAtlas_COPIA 
+    public static partial class PelvatraAtlas_COPIA 
     {
 
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);

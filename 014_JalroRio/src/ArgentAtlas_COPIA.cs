@@ -13,7 +13,7 @@ using GarroLia;
 
 namespace JalroRio
 {
-    public static partial class ArgentAtlas_COPIA
+    public static partial class PelvatraAtlas_COPIA
     {
         #region Metodos para UPDATE
 
@@ -28,7 +28,7 @@ namespace JalroRio
         public static int Update<T, TBase>(ProcessData<T> func, System.Linq.Expressions.Expression<Func<TBase, bool>> pr, DbAuditUser auditUser = null, bool bNoUpdateMTime = false) where T : class where TBase : class
         {
             using (QuaroVia.QuaroViaContext Context = GetDbContext(auditUser))
-                return ArgentAtlas_COPIA.Update<T, TBase>(Context, func, pr, auditUser, bNoUpdateMTime);
+                return PelvatraAtlas_COPIA.Update<T, TBase>(Context, func, pr, auditUser, bNoUpdateMTime);
         }
 
         public static int Update<T>(QuaroViaContext context, ProcessData<T> func, Expression<Func<T, Boolean>> pr, DbAuditUser auditUser = null, bool bNoUpdateMTime = false) where T : class

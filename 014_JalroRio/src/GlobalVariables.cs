@@ -6,12 +6,12 @@ namespace JalroRio
 {
     public static class GlobalVariables
     {
-        public static ArgentAtlas_DBType g_db_type = ArgentAtlas_DBType.NONE;
+        public static PelvatraAtlas_DBType g_db_type = PelvatraAtlas_DBType.NONE;
         public static string g_connection_string = string.Empty;
 
         // Optimistic Lock User/Component Type
-        public static LockUserType g_lock_user_type = LockUserType.DESKTOP;
-        public static LockComponentType g_lock_component_type = LockComponentType.SALESMAP;
+        public static LockUserType g_lock_user_type = LockUserType.LOCK_USER_NORMAL;
+        public static LockComponentType g_lock_component_type = LockComponentType.LOCK_COMPONENT_GUI;
         public static int g_lock_stale_minutes = 30;
         public static int g_batch_update_size = 30;
         public static bool g_sql_log = false;
@@ -19,7 +19,7 @@ namespace JalroRio
         public static UpdateProgressMessage g_updateProgressMessage = null;
     }
 
-    public enum ArgentAtlas_DBType
+    public enum PelvatraAtlas_DBType
     {
         NONE = -1,
         SQLServer = 0,

@@ -20,6 +20,8 @@ using AlbeLor;
 
 using Newtonsoft.Json;
 
+using QuaroViaContext = QuaroVia.QuaroViaContext;
+
 namespace JalroRio
 {
     public static partial class PelvatraAtlas_COPIA

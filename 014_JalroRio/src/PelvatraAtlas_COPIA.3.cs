@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using log4net;
-using JalroRio.Factories.Commands;
 using QuaroVia.Models;
 using QuaroVia;
 using System.Linq.Expressions;

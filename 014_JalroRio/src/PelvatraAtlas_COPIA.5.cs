@@ -9,7 +9,6 @@ using DrareVel;
 using QuaroVia;
 using QuaroVia.Models;
 
-using dbAudit = GarroLia.DbAudit;
 using GarroLia;
 
 using log4net;
@@ -39,7 +38,7 @@ namespace JalroRio
 					{
 					func(context, member as T);
 
-					DM.Headers.record_header hder = member.record_header;
+					RalriTor.Helper.STHeader hder = member.record_header;
 
 					hder.Initialize(false, auditUser, bNoUpdateMTime);
 
@@ -57,7 +56,7 @@ namespace JalroRio
 					{
 					func(context, member as T);
 
-					DM.Headers.record_header hder = member.record_header;
+					RalriTor.Helper.STHeader hder = member.record_header;
 
 					hder.Initialize(false, auditUser, bNoUpdateMTime);
 
@@ -75,7 +74,7 @@ namespace JalroRio
 					{
 					func(context, member as T);
 
-					DM.Headers.record_header hder = member.record_header;
+					RalriTor.Helper.STHeader hder = member.record_header;
 
 					hder.Initialize(false, auditUser, bNoUpdateMTime);
 
@@ -93,7 +92,7 @@ namespace JalroRio
 					{
 					func(context, member as T);
 
-					DM.Headers.record_header hder = member.record_header;
+					RalriTor.Helper.STHeader hder = member.record_header;
 
 					hder.Initialize(false, auditUser, bNoUpdateMTime);
 
@@ -140,7 +139,7 @@ namespace JalroRio
 					{
 					func(context, member as T);
 
-					DM.Headers.record_header hder = member.record_header;
+					RalriTor.Helper.STHeader hder = member.record_header;
 
 					hder.Initialize(false, auditUser, bNoUpdateMTime);
 
@@ -159,7 +158,7 @@ namespace JalroRio
 					{
 					func(context, member as T);
 
-					DM.Headers.record_header hder = member.record_header;
+					RalriTor.Helper.STHeader hder = member.record_header;
 
 					hder.Initialize(false, auditUser, bNoUpdateMTime);
 
@@ -178,7 +177,7 @@ namespace JalroRio
 					{
 					func(context, member as T);
 
-					DM.Headers.record_header hder = member.record_header;
+					RalriTor.Helper.STHeader hder = member.record_header;
 
 					hder.Initialize(false, auditUser, bNoUpdateMTime);
 
@@ -196,7 +195,7 @@ namespace JalroRio
 					{
 					func(context, member as T);
 
-					DM.Headers.record_header hder = member.record_header;
+					RalriTor.Helper.STHeader hder = member.record_header;
 
 					hder.Initialize(false, auditUser, bNoUpdateMTime);
 
@@ -214,7 +213,7 @@ namespace JalroRio
 					{
 					func(context, member as T);
 
-					DM.Headers.record_header hder = member.record_header;
+					RalriTor.Helper.STHeader hder = member.record_header;
 
 					hder.Initialize(false, auditUser, bNoUpdateMTime);
 
@@ -232,7 +231,7 @@ namespace JalroRio
 					{
 					func(context, member as T);
 
-					DM.Headers.record_header hder = member.record_header;
+					RalriTor.Helper.STHeader hder = member.record_header;
 
 					hder.Initialize(false, auditUser, bNoUpdateMTime);
 
@@ -250,7 +249,7 @@ namespace JalroRio
 					{
 					func(context, member as T);
 
-					DM.Headers.record_header hder = member.record_header;
+					RalriTor.Helper.STHeader hder = member.record_header;
 
 					hder.Initialize(false, auditUser, bNoUpdateMTime);
 
@@ -268,7 +267,7 @@ namespace JalroRio
 					{
 					func(context, member as T);
 
-					DM.Headers.record_header hder = member.record_header;
+					RalriTor.Helper.STHeader hder = member.record_header;
 
 					hder.Initialize(false, auditUser, bNoUpdateMTime);
 
@@ -286,7 +285,7 @@ namespace JalroRio
 					{
 					func(context, member as T);
 
-					DM.Headers.record_header hder = member.record_header;
+					RalriTor.Helper.STHeader hder = member.record_header;
 
 					hder.Initialize(false, auditUser, bNoUpdateMTime);
 
@@ -304,7 +303,7 @@ namespace JalroRio
 					{
 					func(context, member as T);
 
-					DM.Headers.record_header hder = member.record_header;
+					RalriTor.Helper.STHeader hder = member.record_header;
 
 					hder.Initialize(false, auditUser, bNoUpdateMTime);
 
@@ -322,7 +321,7 @@ namespace JalroRio
 					{
 					func(context, member as T);
 
-					DM.Headers.record_header hder = member.record_header;
+					RalriTor.Helper.STHeader hder = member.record_header;
 
 					hder.Initialize(false, auditUser, bNoUpdateMTime);
 
@@ -340,7 +339,7 @@ namespace JalroRio
 					{
 					func(context, member as T);
 
-					DM.Headers.record_header hder = member.record_header;
+					RalriTor.Helper.STHeader hder = member.record_header;
 
 					hder.Initialize(false, auditUser, bNoUpdateMTime);
 
@@ -358,7 +357,7 @@ namespace JalroRio
 					{
 					func(context, member as T);
 
-					DM.Headers.record_header hder = member.record_header;
+					RalriTor.Helper.STHeader hder = member.record_header;
 
 					hder.Initialize(false, auditUser, bNoUpdateMTime);
 
@@ -376,7 +375,7 @@ namespace JalroRio
 					{
 					func(context, member as T);
 
-					DM.Headers.record_header hder = member.record_header;
+					RalriTor.Helper.STHeader hder = member.record_header;
 
 					hder.Initialize(false, auditUser, bNoUpdateMTime);
 
@@ -408,7 +407,7 @@ namespace JalroRio
 					{
 					func(context, member as T);
 
-					DM.Headers.record_header hder = member.record_header;
+					RalriTor.Helper.STHeader hder = member.record_header;
 
 					hder.Initialize(false, auditUser, bNoUpdateMTime);
 
@@ -437,7 +436,7 @@ namespace JalroRio
 					{
 					func(context, member as T);
 
-					DM.Headers.record_header hder = member.record_header;
+					RalriTor.Helper.STHeader hder = member.record_header;
 
 					hder.Initialize(false, auditUser, bNoUpdateMTime);
 
@@ -455,7 +454,7 @@ namespace JalroRio
 					{
 					func(context, member as T);
 
-					DM.Headers.record_header hder = member.record_header;
+					RalriTor.Helper.STHeader hder = member.record_header;
 
 					hder.Initialize(false, auditUser, bNoUpdateMTime);
 
@@ -473,7 +472,7 @@ namespace JalroRio
 					{
 					func(context, member as T);
 
-					DM.Headers.record_header hder = member.record_header;
+					RalriTor.Helper.STHeader hder = member.record_header;
 
 					hder.Initialize(false, auditUser, bNoUpdateMTime);
 
@@ -491,7 +490,7 @@ namespace JalroRio
 					{
 					func(context, member as T);
 
-					DM.Headers.record_header hder = member.record_header;
+					RalriTor.Helper.STHeader hder = member.record_header;
 
 					hder.Initialize(false, auditUser, bNoUpdateMTime);
 
@@ -509,7 +508,7 @@ namespace JalroRio
 					{
 					func(context, member as T);
 
-					DM.Headers.record_header hder = member.record_header;
+					RalriTor.Helper.STHeader hder = member.record_header;
 
 					hder.Initialize(false, auditUser, bNoUpdateMTime);
 
@@ -527,7 +526,7 @@ namespace JalroRio
 					{
 					func(context, member as T);
 
-					DM.Headers.record_header hder = member.record_header;
+					RalriTor.Helper.STHeader hder = member.record_header;
 
 					hder.Initialize(false, auditUser, bNoUpdateMTime);
 

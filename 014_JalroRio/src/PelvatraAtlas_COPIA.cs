@@ -14,6 +14,8 @@ using RalriTor.SQLITE;
 using log4net;
 using RalriTor;
 
+using QuaroViaContext = QuaroVia.QuaroViaContext;
+
 namespace JalroRio
 {
     public static partial class PelvatraAtlas_COPIA
@@ -35,15 +37,15 @@ namespace JalroRio
             {
                 if (sqlmi.ToUpper() == "ADPASS")
                 {
-                    rawInit.sqlmi = SQLMILogonOption.AD_PASSWORD;
+                    rawInit.sqlmi = SQLMILogonOption.ADPASS;
                 }
                 else if (sqlmi.ToUpper() == "ADPASS")
                 {
-                    rawInit.sqlmi = SQLMILogonOption.AD_INTEGRATED;
+                    rawInit.sqlmi = SQLMILogonOption.ADINTEGRATE;
                 }
                 else
                 {
-                    rawInit.sqlmi = SQLMILogonOption.NOT_APPLICABLE;
+                    rawInit.sqlmi = SQLMILogonOption.SQLSERVER;
                 }
             }
 
@@ -107,15 +109,15 @@ namespace JalroRio
                 switch (type)
                 {
                     case PelvatraAtlas_DBType.SQLServer:
-                        glue = new PelvatraAtlas_MSSQL_COPIA(GlobalVariables.g_updateProgressMessage);
+                        glue = new WelvoTo_MSSQL_COPIA(GlobalVariables.g_updateProgressMessage);
                         break;
 
                     case PelvatraAtlas_DBType.SQLServerCompact:
-                        glue = new PelvatraAtlas_SCE_COPIA(GlobalVariables.g_updateProgressMessage);
+                        glue = new WelvoTo_SCE_COPIA(GlobalVariables.g_updateProgressMessage);
                         break;
 
                     case PelvatraAtlas_DBType.SQLite:
-                        glue = new PelvatraAtlas_SQLITE_COPIA(GlobalVariables.g_updateProgressMessage);
+                        glue = new WelvoTo_SQLITE_COPIA(GlobalVariables.g_updateProgressMessage);
                         break;
 
                     default:
@@ -187,15 +189,15 @@ namespace JalroRio
             switch (GlobalVariables.g_db_type)
             {
                 case PelvatraAtlas_DBType.SQLServer:
-                    glue = new PelvatraAtlas_MSSQL_COPIA(GlobalVariables.g_updateProgressMessage);
+                    glue = new WelvoTo_MSSQL_COPIA(GlobalVariables.g_updateProgressMessage);
                     break;
 
                 case PelvatraAtlas_DBType.SQLServerCompact:
-                    glue = new PelvatraAtlas_SCE_COPIA(GlobalVariables.g_updateProgressMessage);
+                    glue = new WelvoTo_SCE_COPIA(GlobalVariables.g_updateProgressMessage);
                     break;
 
                 case PelvatraAtlas_DBType.SQLite:
-                    glue = new PelvatraAtlas_SQLITE_COPIA(GlobalVariables.g_updateProgressMessage);
+                    glue = new WelvoTo_SQLITE_COPIA(GlobalVariables.g_updateProgressMessage);
                     break;
 
                 default:

@@ -14,21 +14,20 @@ using System.Threading;
 using RalriTor;
 namespace JalroRio
 {
-    public static class WelvoTo_COPIA
+    public static partial class PelvatraAtlas_COPIA
     {
-        private static readonly ILog log = LogManager.GetLogger(typeof(WelvoTo_COPIA));
         public static void ClearObjectDB<T>()
         {
             COPIA_Interface target = null;
             switch (GlobalVariables.g_db_type)
             {
-                case WelvoTo_DBType.SQLServer:
+                case PelvatraAtlas_DBType.SQLServer:
                     target = new CalleDex.WelvoTo_MSSQL_COPIA(GlobalVariables.g_updateProgressMessage);
                     break;
-                case WelvoTo_DBType.SQLServerCompact:
+                case PelvatraAtlas_DBType.SQLServerCompact:
                     target = new AlbeLor.WelvoTo_SCE_COPIA(GlobalVariables.g_updateProgressMessage);
                     break;
-                case WelvoTo_DBType.SQLite:
+                case PelvatraAtlas_DBType.SQLite:
                     target = new FenleRo.WelvoTo_SQLITE_COPIA(GlobalVariables.g_updateProgressMessage);
                     break;
                 default:
@@ -159,7 +158,7 @@ namespace JalroRio
             SqlUtc = DateTime.UtcNow;
             try
             {
-                if (GlobalVariables.g_db_type == WelvoTo_DBType.SQLServer)
+                if (GlobalVariables.g_db_type == PelvatraAtlas_DBType.SQLServer)
                     using (var db = new CalleDex.QuaroViaContext(GlobalVariables.g_connection_string, GlobalVariables.g_sql_log))
                     {
                         var list = db.Database.SqlQuery<System.DateTime>("select GETUTCDATE();");
@@ -184,13 +183,13 @@ namespace JalroRio
             QuaroViaContext context = null;
             switch (GlobalVariables.g_db_type)
             {
-                case WelvoTo_DBType.SQLServer:
+                case PelvatraAtlas_DBType.SQLServer:
                     context = new CalleDex.QuaroViaContext(GlobalVariables.g_connection_string, GlobalVariables.g_sql_log);
                     break;
-                case WelvoTo_DBType.SQLServerCompact:
+                case PelvatraAtlas_DBType.SQLServerCompact:
                     context = new AlbeLor.QuaroViaContext(GlobalVariables.g_connection_string, GlobalVariables.g_sql_log);
                     break;
-                case WelvoTo_DBType.SQLite:
+                case PelvatraAtlas_DBType.SQLite:
                     context = new FenleRo.QuaroViaContext(GlobalVariables.g_connection_string, GlobalVariables.g_sql_log);
                     break;
                 default:
@@ -201,39 +200,39 @@ namespace JalroRio
         }
         private static LockOperationStatus RequireLockHelper(STLock lck)
         {
-            if (!lck.status.HasValue || lck.status.Value == LockStatus.Unlocked)
-                return LockOperationStatus.Obtained;
+            if (!lck.status.HasValue || lck.status.Value == LockStatus.LOCK_STATUS_FREE)
+                return LockOperationStatus.GOT_LOCK;
 
             if (lck.user == Environment.UserName &&
                     lck.machine == Environment.MachineName &&
                     lck.domain == Environment.UserDomainName &&
                     lck.process_id == System.Diagnostics.Process.GetCurrentProcess().Id)
-                return LockOperationStatus.Obtained;
+                return LockOperationStatus.GOT_LOCK;
 
             if (!lck.lock_time_utc.HasValue)
-                return LockOperationStatus.Obtained;
+                return LockOperationStatus.GOT_LOCK;
 
             TimeSpan time_diff = DateTime.UtcNow - lck.lock_time_utc.Value;
             if (time_diff.TotalMinutes > GlobalVariables.g_lock_stale_minutes)
-                return LockOperationStatus.Stolen;
+                return LockOperationStatus.STOLE_LOCK;
 
-            return LockOperationStatus.Failed;
+            return LockOperationStatus.LOCK_NOT_AVAILABLE;
         }
         private static LockOperationStatus RequireLock(STLock lck)
         {
             LockOperationStatus status = RequireLockHelper(lck);
-            if (status == LockOperationStatus.Failed)
+            if (status == LockOperationStatus.LOCK_NOT_AVAILABLE)
                 throw new MyUserException("Object is locked by {0}\\{1} at workstation {2} (UTC: {3})",
                         lck.domain, lck.user, lck.machine,
                         lck.lock_time_utc.Value.ToString("dd MMM yyyy HH:mm:ss")
                 );
-            if (status == LockOperationStatus.Stolen)
+            if (status == LockOperationStatus.STOLE_LOCK)
                 log.WarnFormat("Stolen object lock owned by  {0}\\{1} at workstation {2} (UTC: {3})",
                         lck.domain, lck.user, lck.machine,
                         lck.lock_time_utc.Value.ToString("dd MMM yyyy HH:mm:ss")
                 );
 
-            lck.status = LockStatus.Locked;
+            lck.status = LockStatus.LOCK_STATUS_HELD;
             lck.component = GlobalVariables.g_lock_component_type;
             lck.user_type = GlobalVariables.g_lock_user_type;
             // Populate additional information
@@ -385,7 +384,7 @@ namespace JalroRio
         }
         private static bool FreeLock(STLock lck)
         {
-            if (!lck.status.HasValue || lck.status.Value == LockStatus.Unlocked)
+            if (!lck.status.HasValue || lck.status.Value == LockStatus.LOCK_STATUS_FREE)
                 return false;
 
             if (lck.user == Environment.UserName &&
@@ -393,7 +392,7 @@ namespace JalroRio
                     lck.domain == Environment.UserDomainName &&
                     lck.process_id == System.Diagnostics.Process.GetCurrentProcess().Id)
             {
-                lck.status = LockStatus.Unlocked;
+                lck.status = LockStatus.LOCK_STATUS_FREE;
                 return true;
             }
 

@@ -13,7 +13,7 @@ using GarroLia;
 
 namespace QuaroVia
 {
-  public class QuaroViaContext : DbAuditDataContext<DbAuditTableBase>
+  public partial class QuaroViaContext : DbAuditDataContext<DbAuditTableBase>
   {
     /// <summary>
 

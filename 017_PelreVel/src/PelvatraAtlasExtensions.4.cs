@@ -1,6 +1,5 @@
 using QuaroVia;
 using QuaroVia.Models;
-using QuaroVia.ModelsX;
 using JalroRio;
 using ValroVan;
 using NorviRa;
@@ -12,9 +11,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using DrareVel.CustomFields;
 using System.Collections.Concurrent;
 using LinqKit;
+using LinqKit.Core;
 using ATMCommon;
 
 namespace PelreVel

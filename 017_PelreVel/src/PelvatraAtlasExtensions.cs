@@ -13,7 +13,7 @@ using QuaroVia.Models;
 
 namespace PelreVel
 {
-    public static class PelvatraAtlasExtensions
+    public static partial class PelvatraAtlasExtensions
     {
         public static PSCredential GetOmegaCredential(this string cred)
         {

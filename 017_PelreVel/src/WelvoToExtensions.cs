@@ -55,7 +55,7 @@ namespace PelreVel
             {
                 machineNamesFromTag = new List<string>();
 
-                using (var db = WelvoTo_COPIA.GetDbContext())
+                using (var db = PelvatraAtlas_COPIA.GetDbContext())
                 {
                     var machines2 = licensed == null || licensed.Length <= 0 ?
                             db.entitys
@@ -131,7 +131,7 @@ namespace PelreVel
             }
             else if (licensed != null && licensed.Length > 0)
             {
-                using (var db = WelvoTo_COPIA.GetDbContext())
+                using (var db = PelvatraAtlas_COPIA.GetDbContext())
                 {
                     if (licensed.Any(x => x == "*"))
                     {
@@ -165,7 +165,7 @@ namespace PelreVel
 
                 Regex regex = new Regex(realMachine, RegexOptions.IgnoreCase);
 
-                using (var db = WelvoTo_COPIA.GetDbContext())
+                using (var db = PelvatraAtlas_COPIA.GetDbContext())
                 {
                     var machines2 = machineNamesFromTag == null ?
                         (
@@ -200,7 +200,7 @@ namespace PelreVel
                 }
                 if(regexs.Count > 0)
                 {
-                    using (var dbContext = WelvoTo_COPIA.GetDbContext())
+                    using (var dbContext = PelvatraAtlas_COPIA.GetDbContext())
                     {
                         var machines2 = dbContext.monitoringgroups.Select(m => m.name).ToList();
                         var machines3 = machines2.Where(m => regexs.Any(x => x.Match(m)?.Success ?? false)).ToList();
@@ -208,7 +208,7 @@ namespace PelreVel
                      }
                 }
                 monitoringgroups = monitoringgroups.Distinct().ToList();
-                using (var dbContext = WelvoTo_COPIA.GetDbContext())
+                using (var dbContext = PelvatraAtlas_COPIA.GetDbContext())
                 {
                     foreach (string monitoringgroupName in monitoringgroups)
                     {
@@ -240,7 +240,7 @@ namespace PelreVel
 
                 if(regexs.Count > 0)
                 {
-                    using (var dbContext = WelvoTo_COPIA.GetDbContext())
+                    using (var dbContext = PelvatraAtlas_COPIA.GetDbContext())
                     {
                         var machines2 = machineNamesFromTag == null ?
                             (

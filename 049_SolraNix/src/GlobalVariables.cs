@@ -24,12 +24,12 @@ namespace SolraNix
         /// <summary>
         /// Tipo di utente per funzioni di lock
         /// </summary>
-        public static LockUserType g_lock_user_type = LockUserType.LOCK_USER_SYSTEM;
+        public static LockUserType g_lock_user_type = LockUserType.LOCK_USER_NORMAL;
 
         /// <summary>
         /// Tipo di componente per funzioni di lock
         /// </summary>
-        public static LockComponentType g_lock_component_type = LockComponentType.LOCK_COMP_SYNCHRO_ORACLE;
+        public static LockComponentType g_lock_component_type = LockComponentType.LOCK_COMPONENT_SERVICE;
 
         /// <summary>
         /// Numero di minuti per il blocco

@@ -25,20 +25,20 @@ namespace SolraNix
         /// <param name="lck"></param>
         private static LockOperationStatus RequireLockHelper(STLock lck)
         {
-            if (lck.status == null || lck.status.Value == LockStatus.NOT_LOCKED) return LockOperationStatus.SUCCESS;
+            if (lck.status == null || lck.status.Value == LockStatus.LOCK_STATUS_FREE) return LockOperationStatus.GOT_LOCK;
             if (lck.user == Environment.UserName &&
                 lck.machine == Environment.MachineName &&
                 lck.domain == Environment.UserDomainName &&
                 lck.process_id == System.Diagnostics.Process.GetCurrentProcess().Id)
             {
-                return LockOperationStatus.SUCCESS;
+                return LockOperationStatus.GOT_LOCK;
             }
 
-            if (lck.lock_time_utc == null) return LockOperationStatus.SUCCESS;
+            if (lck.lock_time_utc == null) return LockOperationStatus.GOT_LOCK;
 
             TimeSpan ts = DateTime.UtcNow - lck.lock_time_utc.Value;
-            if (ts.TotalMinutes > GlobalVariables.g_lock_stale_minutes) return LockOperationStatus.SUCCESS;
-            return LockOperationStatus.FAILED_LOCK_EXISTS;
+            if (ts.TotalMinutes > GlobalVariables.g_lock_stale_minutes) return LockOperationStatus.GOT_LOCK;
+            return LockOperationStatus.LOCK_NOT_AVAILABLE;
         }
 
         /// <summary>
@@ -49,18 +49,18 @@ namespace SolraNix
         private static LockOperationStatus RequireLock(STLock lck)
         {
             LockOperationStatus locStatus = RequireLockHelper(lck);
-            if (locStatus == LockOperationStatus.FAILED_LOCK_EXISTS)
+            if (locStatus == LockOperationStatus.LOCK_NOT_AVAILABLE)
             {
                 throw new MyUserException("Object is locked by {0}\\{1} at workstation {2} (UTC: {3})",
                     lck.domain, lck.user, lck.machine, lck.lock_time_utc.Value.ToString("dd MMM yyyy HH:mm:ss"));
             }
 
-            if (locStatus == LockOperationStatus.STOLEN_LOCK_OBJECT)
+            if (locStatus == LockOperationStatus.STOLE_LOCK)
             {
                 log.WarnFormat("Stolen object lock owned by  {0}\\{1} at workstation {2} (UTC: {3})",
                  lck.domain, lck.user, lck.machine, lck.lock_time_utc.Value.ToString("dd MMM yyyy HH:mm:ss"));
             }
-            lck.status = LockStatus.LOCKED;
+            lck.status = LockStatus.LOCK_STATUS_HELD;
             lck.component = GlobalVariables.g_lock_component_type;
             lck.user_type = GlobalVariables.g_lock_user_type;
             lck.user = Environment.UserName;
@@ -125,7 +125,7 @@ namespace SolraNix
         /// <returns>Lock object was updated and is locked or not </returns>
         private static bool FreeLock(STLock lck)
         {
-            if (lck.status == null || lck.status.Value == LockStatus.NOT_LOCKED)
+            if (lck.status == null || lck.status.Value == LockStatus.LOCK_STATUS_FREE)
             {
                 return false;
             }
@@ -135,7 +135,7 @@ namespace SolraNix
                 lck.domain == Environment.UserDomainName &&
                 lck.process_id == System.Diagnostics.Process.GetCurrentProcess().Id)
             {
-                lck.status = LockStatus.NOT_LOCKED;
+                lck.status = LockStatus.LOCK_STATUS_FREE;
                 return true;
             }
 

@@ -10,7 +10,7 @@ using WellaFen;
 using WellaFen.Models;
 namespace SolraNix
 {
-	public static class PelvatraOmegaforOracle_COPIA
+	public static partial class PelvatraOmegaforOracle_COPIA
 	{
 		public static ICollection<T> Query<T, TBase>(WellaFenContext context, Expression<Func<TBase, bool>> pr = null) where T : class
         {

@@ -1,24 +1,20 @@
 using System;
 using System.Collections.Generic;
 using WellaFen;
-using WellaFen.Rows;
-using WellaFenCommon.Rows;
+using WellaFenContext = WellaFen.WellaFenContext;
 using FenroTro;
 using GarroLia;
-using Language.NET;
 using log4net;
 using System.Linq.Expressions;
 using System.Security.AccessControl;
 using System.Security.Principal;
 using DrareVel;
 using Newtonsoft.Json;
-using FenroTro.DB.Feedback;
 using DraleBex;
 using DraraNor;
 
 using uLong = System.UInt32;
 using System.Data.Common;
-using WellaFenCommon;
 
 
 namespace SolraNix

@@ -8,10 +8,10 @@ using System.Data.SqlClient;
 using System.Data.SQLite;
 
 
-using System.Data.SQLite.Linq;
 using RalriTor;
 using GarroLia;
 using WellaFen;
+using WellaFenContext = WellaFen.WellaFenContext;
 using WellaFen.Models;
 using FenroTro;
 using DraraNor;
@@ -26,7 +26,7 @@ namespace SolraNix
     public static partial class PelvatraOmegaforOracle_COPIA
     {
         public static int Add<T>(
-            WellaFenContext context,
+            this WellaFenContext context,
             T data,
             DbAuditUser auditUser = null)
         {

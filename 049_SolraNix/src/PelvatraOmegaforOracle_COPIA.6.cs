@@ -1,5 +1,4 @@
 using WellaFen;
-using WellaFen.DataModel;
 using System;
 using System.Transactions;
 using System.Xml.Serialization;

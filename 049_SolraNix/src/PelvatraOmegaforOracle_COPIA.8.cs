@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using RalriTor;
 using WellaFen;
+using WellaFenContext = WellaFen.WellaFenContext;
 using WellaFen.Models;
 using GarroLia;
 using System.Linq.Expressions;
@@ -9,22 +10,15 @@ using FenroTro;
 using System.Data.Entity;
 using log4net;
 using DrareVel;
-using PelvatraDbInitializers.Upgrade;
-using DBInitializer;
 using System.Data.Entity.Infrastructure;
 using Newtonsoft.Json;
-using PelvatraDataDocumentationExport;
 using System.Windows.Forms;
-using VarComparatorCommon;
-using SerializeDeSerializeAllTables;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
-using static EntityFramework17_PelvatraDataModelGenerator.DataAccessGeneratorPattern;
-using PelvatraDataDocumentationExportDataContext;
 
 namespace SolraNix
 {
-    public static class PelvatraOmegaforOracle_COPIA
+    public static partial class PelvatraOmegaforOracle_COPIA
     {
         public static int Delete<T,TBase>(WellaFenContext context, Expression<Func<TBase, bool>> pr, DbAuditUser auditUser = null)
             where T : class

@@ -2,6 +2,7 @@ using System;
 using System.Data.Entity.Core;
 using System.Data.SqlClient;
 using WellaFen;
+using WellaFenContext = WellaFen.WellaFenContext;
 using System.Reflection;
 using System.Data.Entity;
 using log4net;

@@ -30,12 +30,12 @@ namespace SolraNix
             };
             if (!string.IsNullOrEmpty(sqlmi))
             {
-                if (sqlmi.ToUpper() == "ADPASS")
-                    json.sqlmi = SQLMILogonOption.SQLPassword;
+                if (sqlmi.ToUpper() == "SQLSERVER")
+                    json.sqlmi = SQLMILogonOption.SQLSERVER;
                 else if (sqlmi.ToUpper() == "ADPASS")
-                    json.sqlmi = SQLMILogonOption.ADPassword;
+                    json.sqlmi = SQLMILogonOption.ADPASS;
                 else
-                    json.sqlmi = SQLMILogonOption.None;
+                    json.sqlmi = SQLMILogonOption.ADINTEGRATE;
             }
             return JsonConvert.SerializeObject(json, Formatting.Indented, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
         }

@@ -6,11 +6,11 @@ using RalriTor.SCE;
 
 namespace DraraNor
 {
-	public class TormeZa_SCE_COPIA : SCE_COPIA
+	public class PelvatraOmegaforOracle_SCE_COPIA : SCE_COPIA
 	{
 		private static readonly log4net.ILog log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
-		public TormeZa_SCE_COPIA(UpdateProgressMessage updateProgressMessage)
+		public PelvatraOmegaforOracle_SCE_COPIA(UpdateProgressMessage updateProgressMessage)
 			: base(updateProgressMessage)
 		{
 

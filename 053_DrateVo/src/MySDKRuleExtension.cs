@@ -1,6 +1,5 @@
 using RalriTor;
 using WellaFen.Models;
-using DrateVo.Updater.MySDKTablesUpdater;
 
 namespace DrateVo
 {
@@ -83,6 +82,22 @@ namespace DrateVo
         }
 
 
+
+        // Stamps a rule read from the seed JSON as a new record with its checksum.
+        public static void InitializeWithDefaults<T>(this T rule, bool bAddNew) where T : OmegaSDKRuleTable
+        {
+            if (rule.uuid == System.Guid.Empty)
+                rule.uuid = System.Guid.NewGuid();
+            rule.record_header.Initialize(bAddNew);
+            rule.record_header.md5_checksum = rule.calculateCheckSum();
+        }
+
+        // Fills the rule type name (not stored) of a rule read from the database.
+        public static void FillInfoAfterGet<T>(this T rule) where T : OmegaSDKRuleTable
+        {
+            string name = rule.GetType().Name;
+            rule.rule_type_name = name.EndsWith("Table") ? name.Substring(0, name.Length - 5) : name;
+        }
     }
 
 }

@@ -7,7 +7,7 @@ using WellaFen;
 
 namespace DrateVo
 {
-    public class OmegaRuleXferDataJson : OmegaXferDataJson
+    public partial class OmegaRuleXferDataJson : OmegaXferDataJson
     {
         public override void SyncToDatabase(bool bForced, OmegaRestoreOption option, OmegaXferLogger funcLogger, System.Guid taskUuid, Boolean bSimulate, List<String> names_to_restore)
         {
@@ -365,7 +365,7 @@ namespace DrateVo
         {
             connectionString = SolraNix.PelvatraOmegaforOracle_COPIA.GetConnectionString();
             SQLType sqlType = DrareVel.Int2EnumExtension.Int2Enum<SQLType>(SolraNix.PelvatraOmegaforOracle_COPIA.GetDBType(), default(SQLType));
-            if (sqlType == SQLType.SyBase || sqlType == SQLType.OracleSql)
+            if (sqlType == SQLType.SQLServerCompact || sqlType == SQLType.SQLite)
                 this.schema = string.Empty;
             else
                 this.schema = "dbo";

@@ -113,7 +113,7 @@ namespace DrateVo
                 cx = 0;
                 foreach (T entity in source)
                 {
-                    if (option != OmegaRestoreOption.DEFAULT)
+                    if (option != OmegaRestoreOption.RESTORE)
                     {
                         if (names_to_restore?.Any(x => string.Compare(x, entity.name, true) == 0) == true)
                         {
@@ -168,11 +168,11 @@ namespace DrateVo
                     T data = dataList.Where(m => string.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
                     if (data == null)
                     {
-                        bFlag = option == OmegaRestoreOption.DEFAULT;
+                        bFlag = option == OmegaRestoreOption.RESTORE;
                     }
                     else if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                     {
-                        if (option == OmegaRestoreOption.RENAME_CHANGED)
+                        if (option == OmegaRestoreOption.RENAME)
                         {
                             int i = 1;
                             for (;; i++)
@@ -194,7 +194,7 @@ namespace DrateVo
                     }
                     else
                     {
-                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.KEEP, data.name);
+                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, data.name);
                         dataList.Remove(data);
                     }
                     if (bFlag)
@@ -223,7 +223,7 @@ namespace DrateVo
                 }
                 foreach (var data in dataList)
                 {
-                    if (option != OmegaRestoreOption.DEFAULT)
+                    if (option != OmegaRestoreOption.RESTORE)
                     {
                         data.uuid = Guid.NewGuid();
                         if (data is OmegaSDKRuleServiceTable)
@@ -263,7 +263,7 @@ namespace DrateVo
                             string old_name = record_to_name[data.name.ToUpper()];
                             if (string.IsNullOrEmpty(old_name))
                             {
-                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ADD, data.name);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name);
                             }
                             else
                             {
@@ -273,7 +273,7 @@ namespace DrateVo
                         }
                         catch
                         {
-                            funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.REPLACE, data.name);
+                            funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name);
                         }
                     }
                     if (!bSimulate)

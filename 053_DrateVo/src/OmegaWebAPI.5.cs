@@ -150,7 +150,7 @@ namespace DrateVo
                     p.folderPath = null;
                 else
                     p.folderPath = group;
-                p.record_header.Initialize();
+                p.record_header.Initialize(false);
                 p.record_header.md5_checksum = p.calculateCheckSum();
                 context.SaveChanges();
 
@@ -205,7 +205,7 @@ namespace DrateVo
                         context.omegasdkrules.AddRange(list);
                         context.SaveChanges();
 
-                        _host?.DoLogWebApiMessage(OmegaErrLevel.Information, string.Format("Successfully inserted sample {0} Rules (record count: {1})", name, list.Count()));
+                        _host?.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted sample {0} Rules (record count: {1})", name, list.Count()));
                     }
 
                 }
@@ -230,9 +230,9 @@ namespace DrateVo
                                 }
 
                                 if (status > 0)
-                                    _host?.DoLogWebApiMessage(OmegaErrLevel.Information, string.Format("Added sample Rule: {0}", entry.name));
+                                    _host?.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Added sample Rule: {0}", entry.name));
                                 else
-                                    _host?.DoLogWebApiMessage(OmegaErrLevel.Warning, string.Format("Failed to add sample Rule: {0}", entry.name));
+                                    _host?.DoLogWebApiMessage(OmegaErrLevel.WARNING, string.Format("Failed to add sample Rule: {0}", entry.name));
                             }
                             else
                             {
@@ -246,11 +246,11 @@ namespace DrateVo
                                     catch
                                     {
                                     }
-                                    _host?.DoLogWebApiMessage(OmegaErrLevel.Information, string.Format("Flagged sample Rule: {0}", entry.name));
+                                    _host?.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Flagged sample Rule: {0}", entry.name));
                                 }
                                 else
                                 {
-                                    _host?.DoLogWebApiMessage(OmegaErrLevel.Information, string.Format("SKIPPED sample Rule: {0}", entry.name));
+                                    _host?.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("SKIPPED sample Rule: {0}", entry.name));
                                 }
                             }
                         }
@@ -259,7 +259,7 @@ namespace DrateVo
             }
             catch
             {
-                _host?.DoLogWebApiMessage(OmegaErrLevel.Warning, string.Format("Failed to read sample Rules: {0}", name));
+                _host?.DoLogWebApiMessage(OmegaErrLevel.WARNING, string.Format("Failed to read sample Rules: {0}", name));
             }
         }
 

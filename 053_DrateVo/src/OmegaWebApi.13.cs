@@ -6,7 +6,6 @@ using System.Linq.Expressions;
 using System.Security.Policy;
 using Newtonsoft.Json;
 using BrireVia;
-using JalreTec_BAL;
 
 namespace DrateVo
 {

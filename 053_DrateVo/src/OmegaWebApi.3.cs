@@ -10,7 +10,7 @@ using TellaVo;
 
 using WellaFen;
 using SolraNix;
-using ArgentOmegaforOracleMarshal;
+using PelvatraOmegaforOracleMarshal;
 
 namespace DrateVo
 {
@@ -27,7 +27,7 @@ namespace DrateVo
         public OmegaRuleBase GetByName(string name)
         {
             // Get DbContext wrapping connection.
-            using (WellaFenContext context = ArgentOmegaforOracle_COPIA.GetDbContext())
+            using (WellaFenContext context = PelvatraOmegaforOracle_COPIA.GetDbContext())
             {
                 // Get the DbObject
                 OmegaSDKRuleTable dbObject = context.GetRuleByName(name);
@@ -49,7 +49,7 @@ namespace DrateVo
         public bool Delete(string name, OmegaDbAuditUser auditUser)
         {
             // Get DbContext wrapping connection.
-            using (WellaFenContext context = ArgentOmegaforOracle_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
+            using (WellaFenContext context = PelvatraOmegaforOracle_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 // Retreive the rule
                 OmegaSDKRuleTable table = context.GetRuleByName(name);
@@ -69,7 +69,7 @@ namespace DrateVo
         public bool Delete(string[] names, OmegaDbAuditUser auditUser)
         {
             // Get DbContext wrapping connection.
-            using (WellaFenContext context = ArgentOmegaforOracle_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
+            using (WellaFenContext context = PelvatraOmegaforOracle_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 foreach (string name in names)
                 {
@@ -93,7 +93,7 @@ namespace DrateVo
         public Guid Rename(string old_name, string new_name, OmegaDbAuditUser auditUser)
         {
             // Get DbContext wrapping connection.
-            using (WellaFenContext context = ArgentOmegaforOracle_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
+            using (WellaFenContext context = PelvatraOmegaforOracle_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 // Get the existing rule.
                 OmegaSDKRuleTable dataObject = context.GetRuleByName(old_name);

@@ -1512,7 +1512,7 @@ namespace DrateVo
               ++bku.failed;
               ++nCount;
               log.ErrorFormat(" *** FAILED *** - {0} ({1})", name, ex.ExceptionSimpleToString());
-              Utilities.ResetContext(ctx);
+              RalriTor.Helper.Utilities.ResetContext(ctx);
               continue;
             }
 
@@ -1550,7 +1550,7 @@ namespace DrateVo
               }
               else
               {
-                atRule.record_header.Initialize();
+                atRule.record_header.Initialize(bNew);
                 atRule.record_header.md5_checksum = atRule.calculateCheckSum();
                 ctx.SaveChanges();
                 if (bNew) { ++bku.added; log.InfoFormat("ADDED - {0}", name); } else { ++bku.updated; log.InfoFormat("UPDATED - {0}", name); }
@@ -1559,7 +1559,7 @@ namespace DrateVo
             catch (Exception ex)
             {
               log.ErrorFormat(" *** FAILED *** - {0} ({1})", name, ex.ExceptionSimpleToString());
-              Utilities.ResetContext(ctx);
+              RalriTor.Helper.Utilities.ResetContext(ctx);
             }
             ++nCount;
           }

@@ -9,9 +9,8 @@ using DrareVel;
 using BrireVia;
 using RalriTor;
 using GarroLia;
-using ArgentOmega;
 using WellaFen.Models;
-using ArgentOmegaforOracleMarshal;
+using PelvatraOmegaforOracleMarshal;
 using JalreTec;
 using Newtonsoft.Json;
 
@@ -24,7 +23,7 @@ namespace DrateVo
 
         private Guid SaveServiceRule(OmegaBaselineRuleService rule, bool insert, OmegaDbAuditUser auditUser)
         {
-            using (var context = SolraNix.ArgentOmegaforOracle_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
+            using (var context = SolraNix.PelvatraOmegaforOracle_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 OmegaSDKRuleTable oldRule;
                 try
@@ -47,7 +46,7 @@ namespace DrateVo
                 {
                     if (!(oldRule is OmegaSDKRuleServiceTable))
                         throw new MyUserException("Rule type does not match existing record");
-                    if (SolraNix.ArgentOmegaforOracle_COPIA.Update<OmegaSDKRuleServiceTable, OmegaSDKRuleTable>(context,
+                    if (SolraNix.PelvatraOmegaforOracle_COPIA.Update<OmegaSDKRuleServiceTable, OmegaSDKRuleTable>(context,
                         (ctx, rc) =>
                         {
                             rc.AssignOmegaRuleBaseTable(rule);
@@ -131,7 +130,7 @@ namespace DrateVo
                             row.omegasdkruleoneservices.Add(t);
                         }
                     }
-                    if (SolraNix.ArgentOmegaforOracle_COPIA.Add(context, row, GetDbAuditUser(auditUser)) <= 0)
+                    if (SolraNix.PelvatraOmegaforOracle_COPIA.Add(context, row, GetDbAuditUser(auditUser)) <= 0)
                         throw new MyUserException("Failed to insert new rule definition");
                     return row.uuid;
                 }
@@ -141,7 +140,7 @@ namespace DrateVo
 
         private Guid SavePSRule(OmegaBaselineRulePS rule, bool insert, OmegaDbAuditUser auditUser)
         {
-            using (var context = SolraNix.ArgentOmegaforOracle_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
+            using (var context = SolraNix.PelvatraOmegaforOracle_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 OmegaSDKRuleTable oldRule;
                 try
@@ -164,7 +163,7 @@ namespace DrateVo
                 {
                     if (!(oldRule is OmegaSDKRulePSTable))
                         throw new MyUserException("Rule type does not match existing record");
-                    if (SolraNix.ArgentOmegaforOracle_COPIA.Update<OmegaSDKRulePSTable, OmegaSDKRuleTable>(context,
+                    if (SolraNix.PelvatraOmegaforOracle_COPIA.Update<OmegaSDKRulePSTable, OmegaSDKRuleTable>(context,
                         (ctx, rc) =>
                         {
                             rc.AssignOmegaRuleBaseTable(rule);
@@ -226,7 +225,7 @@ namespace DrateVo
                             row.omegasdkrulepsparams.Add(t);
                         }
                     }
-                    if (SolraNix.ArgentOmegaforOracle_COPIA.Add(context, row, GetDbAuditUser(auditUser)) <= 0)
+                    if (SolraNix.PelvatraOmegaforOracle_COPIA.Add(context, row, GetDbAuditUser(auditUser)) <= 0)
                         throw new MyUserException("Failed to insert new rule definition");
                     return row.uuid;
                 }
@@ -235,7 +234,7 @@ namespace DrateVo
 
         private Guid SaveDataFileRule(OmegaSDKRuleDataFile rule, bool insert, OmegaDbAuditUser auditUser)
         {
-            using (var context = SolraNix.ArgentOmegaforOracle_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
+            using (var context = SolraNix.PelvatraOmegaforOracle_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 OmegaSDKRuleTable oldRule;
                 try
@@ -258,7 +257,7 @@ namespace DrateVo
                 {
                     if (!(oldRule is OmegaSDKRuleDataFileTable))
                         throw new MyUserException("Rule type does not match existing record");
-                    if (SolraNix.ArgentOmegaforOracle_COPIA.Update<OmegaSDKRuleDataFileTable, OmegaSDKRuleTable>(context,
+                    if (SolraNix.PelvatraOmegaforOracle_COPIA.Update<OmegaSDKRuleDataFileTable, OmegaSDKRuleTable>(context,
                         (ctx, rc) =>
                         {
                             rc.AssignOmegaRuleBaseTable(rule);
@@ -288,7 +287,7 @@ namespace DrateVo
                     row.BreakRuleWhenOracleNotAvailable = rule.BreakRuleWhenOracleNotAvailable;
 #pragma warning restore 612, 618
                     row.BreakRuleWhenAnyErrorOccured = rule.BreakRuleWhenAnyErrorOccured;
-                    if (SolraNix.ArgentOmegaforOracle_COPIA.Add(context, row, GetDbAuditUser(auditUser)) <= 0)
+                    if (SolraNix.PelvatraOmegaforOracle_COPIA.Add(context, row, GetDbAuditUser(auditUser)) <= 0)
                         throw new MyUserException("Failed to insert new rule definition");
                     return row.uuid;
                 }
@@ -297,7 +296,7 @@ namespace DrateVo
 
         private Guid SaveDataFileSizeByFileNameRule(OmegaSDKRuleDataFileSizeByFileName rule, bool insert, OmegaDbAuditUser auditUser)
         {
-            using (var context = SolraNix.ArgentOmegaforOracle_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
+            using (var context = SolraNix.PelvatraOmegaforOracle_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 OmegaSDKRuleTable oldRule;
                 try
@@ -320,7 +319,7 @@ namespace DrateVo
                 {
                     if (!(oldRule is OmegaSDKRuleDataFileSizeByFileNameTable))
                         throw new MyUserException("Rule type does not match existing record");
-                    if (SolraNix.ArgentOmegaforOracle_COPIA.Update<OmegaSDKRuleDataFileSizeByFileNameTable, OmegaSDKRuleTable>(context,
+                    if (SolraNix.PelvatraOmegaforOracle_COPIA.Update<OmegaSDKRuleDataFileSizeByFileNameTable, OmegaSDKRuleTable>(context,
                         (ctx, rc) =>
                         {
                             rc.AssignOmegaRuleBaseTable(rule);
@@ -360,7 +359,7 @@ namespace DrateVo
                     row.BreakRuleWhenOracleNotAvailable = rule.BreakRuleWhenOracleNotAvailable;
 #pragma warning restore 612, 618
                     row.BreakRuleWhenAnyErrorOccured = rule.BreakRuleWhenAnyErrorOccured;
-                    if (SolraNix.ArgentOmegaforOracle_COPIA.Add(context, row, GetDbAuditUser(auditUser)) <= 0)
+                    if (SolraNix.PelvatraOmegaforOracle_COPIA.Add(context, row, GetDbAuditUser(auditUser)) <= 0)
                         throw new MyUserException("Failed to insert new rule definition");
                     return row.uuid;
                 }
@@ -369,7 +368,7 @@ namespace DrateVo
 
         private Guid SaveDataFileSizeByTablespaceRule(OmegaSDKRuleDataFileSizeByTablespace rule, bool insert, OmegaDbAuditUser auditUser)
         {
-            using (var context = SolraNix.ArgentOmegaforOracle_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
+            using (var context = SolraNix.PelvatraOmegaforOracle_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 OmegaSDKRuleTable oldRule;
                 try
@@ -392,7 +391,7 @@ namespace DrateVo
                 {
                     if (!(oldRule is OmegaSDKRuleDataFileSizeByTablespaceTable))
                         throw new MyUserException("Rule type does not match existing record");
-                    if (SolraNix.ArgentOmegaforOracle_COPIA.Update<OmegaSDKRuleDataFileSizeByTablespaceTable, OmegaSDKRuleTable>(context,
+                    if (SolraNix.PelvatraOmegaforOracle_COPIA.Update<OmegaSDKRuleDataFileSizeByTablespaceTable, OmegaSDKRuleTable>(context,
                         (ctx, rc) =>
                         {
                             rc.AssignOmegaRuleBaseTable(rule);
@@ -430,7 +429,7 @@ namespace DrateVo
                     row.BreakRuleWhenOracleNotAvailable = rule.BreakRuleWhenOracleNotAvailable;
 #pragma warning restore 612, 618
                     row.BreakRuleWhenAnyErrorOccured = rule.BreakRuleWhenAnyErrorOccured;
-                    if (SolraNix.ArgentOmegaforOracle_COPIA.Add(context, row, GetDbAuditUser(auditUser)) <= 0)
+                    if (SolraNix.PelvatraOmegaforOracle_COPIA.Add(context, row, GetDbAuditUser(auditUser)) <= 0)
                         throw new MyUserException("Failed to insert new rule definition");
                     return row.uuid;
                 }

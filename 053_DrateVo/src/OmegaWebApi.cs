@@ -24,8 +24,7 @@ using static SolraNix.PelvatraOmegaforOracle_COPIA;
 
 namespace DrateVo
 {
-    [Serializable]
-    public class OmegaWebApi : MyMarshalByRefObject, OmegaWebApiInterface
+    public partial class OmegaWebApi : MyMarshalByRefObject, OmegaWebApiInterface
     {
         private DomainHost _host = null;
 
@@ -47,7 +46,7 @@ namespace DrateVo
 
         void updateProgressMessage(string message)
         {
-            _host?.DoLogWebApiMessage(OmegaErrLevel.OE_UIMessage, message);
+            _host?.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, message);
         }
 
         public List<OmegaDbObject> Search(string pattern, bool bPartial)

@@ -2,7 +2,7 @@ using System;
 using TellaVo;
 using BrireVia;
 using JalreTec;
-using ArgentOmegaforOracleMarshal;
+using PelvatraOmegaforOracleMarshal;
 
 namespace DrateVo
 {
@@ -20,7 +20,7 @@ namespace DrateVo
 			// So, just keep this unique. It is the same for its derived classes
 			//
 
-			var db = SolraNix.ArgentOmegaforOracle_COPIA.GetDbContext(this.GetDbAuditUser(auditUser));
+			var db = SolraNix.PelvatraOmegaforOracle_COPIA.GetDbContext(this.GetDbAuditUser(auditUser));
 			try
 			{
 				Guid saveGuidId;
@@ -37,7 +37,7 @@ namespace DrateVo
 					if (!(existingRule is WellaFen.Models.OmegaSDKRuleSystemGlobalAreaDBBufferTable))	// existing rule type should match
 						throw new DrareVel.MyUserException("Rule type does not match existing record");
 
-					if (SolraNix.ArgentOmegaforOracle_COPIA.Update(db, (SolraNix.ArgentOmegaforOracle_COPIA.ProcessData<WellaFen.Models.OmegaSDKRuleSystemGlobalAreaDBBufferTable>)((ctx, rc) =>
+					if (SolraNix.PelvatraOmegaforOracle_COPIA.Update(db, (SolraNix.PelvatraOmegaforOracle_COPIA.ProcessData<WellaFen.Models.OmegaSDKRuleSystemGlobalAreaDBBufferTable>)((ctx, rc) =>
 					{
 						rc.AssignOmegaRuleBaseTable(rule);
 						rc.low = rule.low;
@@ -65,7 +65,7 @@ namespace DrateVo
 					newRule.BreakRuleWhenOracleNotAvailable = rule.BreakRuleWhenOracleNotAvailable;
 					newRule.BreakRuleWhenAnyErrorOccured = rule.BreakRuleWhenAnyErrorOccured;
 
-					if (SolraNix.ArgentOmegaforOracle_COPIA.Add(db, newRule, GetDbAuditUser(auditUser)) <= 0)
+					if (SolraNix.PelvatraOmegaforOracle_COPIA.Add(db, newRule, GetDbAuditUser(auditUser)) <= 0)
 						throw new DrareVel.MyUserException("Failed to insert new rule definition");
 
 					saveGuidId = newRule.uuid;
@@ -82,7 +82,7 @@ namespace DrateVo
 
 		private Guid SaveSystemGlobalAreaRedoBufferRule(OmegaSDKRuleSystemGlobalAreaRedoBuffer rule, bool insert, OmegaDbAuditUser auditUser)
 		{
-			var db = SolraNix.ArgentOmegaforOracle_COPIA.GetDbContext(this.GetDbAuditUser(auditUser));
+			var db = SolraNix.PelvatraOmegaforOracle_COPIA.GetDbContext(this.GetDbAuditUser(auditUser));
 			try
 			{
 				Guid saveGuidId;
@@ -99,7 +99,7 @@ namespace DrateVo
 					if (!(existingRule is WellaFen.Models.OmegaSDKRuleSystemGlobalAreaRedoBufferTable))	// existing rule type should match
 						throw new DrareVel.MyUserException("Rule type does not match existing record");
 
-					if (SolraNix.ArgentOmegaforOracle_COPIA.Update(db, (SolraNix.ArgentOmegaforOracle_COPIA.ProcessData<WellaFen.Models.OmegaSDKRuleSystemGlobalAreaRedoBufferTable>)((ctx, rc) =>
+					if (SolraNix.PelvatraOmegaforOracle_COPIA.Update(db, (SolraNix.PelvatraOmegaforOracle_COPIA.ProcessData<WellaFen.Models.OmegaSDKRuleSystemGlobalAreaRedoBufferTable>)((ctx, rc) =>
 					{
 						rc.AssignOmegaRuleBaseTable(rule);
 						rc.low = rule.low;
@@ -127,7 +127,7 @@ namespace DrateVo
 					newRule.BreakRuleWhenOracleNotAvailable = rule.BreakRuleWhenOracleNotAvailable;
 					newRule.BreakRuleWhenAnyErrorOccured = rule.BreakRuleWhenAnyErrorOccured;
 
-					if (SolraNix.ArgentOmegaforOracle_COPIA.Add(db, newRule, GetDbAuditUser(auditUser)) <= 0)
+					if (SolraNix.PelvatraOmegaforOracle_COPIA.Add(db, newRule, GetDbAuditUser(auditUser)) <= 0)
 						throw new DrareVel.MyUserException("Failed to insert new rule definition");
 
 					saveGuidId = newRule.uuid;
@@ -143,7 +143,7 @@ namespace DrateVo
 
 		private Guid SaveSystemGlobalAreaVariableRule(OmegaSDKRuleSystemGlobalAreaVariable rule, bool insert, OmegaDbAuditUser auditUser)
 		{
-			var db = SolraNix.ArgentOmegaforOracle_COPIA.GetDbContext(this.GetDbAuditUser(auditUser));
+			var db = SolraNix.PelvatraOmegaforOracle_COPIA.GetDbContext(this.GetDbAuditUser(auditUser));
 			try
 			{
 				Guid saveGuidId = Guid.Empty;
@@ -160,7 +160,7 @@ namespace DrateVo
 					if (!(existingRule is WellaFen.Models.OmegaSDKRuleSystemGlobalAreaVariableTable))	// existing rule type should match
 						throw new DrareVel.MyUserException("Rule type does not match existing record");
 
-					if (SolraNix.ArgentOmegaforOracle_COPIA.Update(db, (SolraNix.ArgentOmegaforOracle_COPIA.ProcessData<WellaFen.Models.OmegaSDKRuleSystemGlobalAreaVariableTable>)((ctx, rc) =>
+					if (SolraNix.PelvatraOmegaforOracle_COPIA.Update(db, (SolraNix.PelvatraOmegaforOracle_COPIA.ProcessData<WellaFen.Models.OmegaSDKRuleSystemGlobalAreaVariableTable>)((ctx, rc) =>
 					{
 						rc.AssignOmegaRuleBaseTable(rule);
 						rc.low = rule.low;
@@ -188,7 +188,7 @@ namespace DrateVo
 					newRule.BreakRuleWhenOracleNotAvailable = rule.BreakRuleWhenOracleNotAvailable;
 					newRule.BreakRuleWhenAnyErrorOccured = rule.BreakRuleWhenAnyErrorOccured;
 
-					if (SolraNix.ArgentOmegaforOracle_COPIA.Add(db, newRule, GetDbAuditUser(auditUser)) <= 0)
+					if (SolraNix.PelvatraOmegaforOracle_COPIA.Add(db, newRule, GetDbAuditUser(auditUser)) <= 0)
 						throw new DrareVel.MyUserException("Failed to insert new rule definition");
 
 					saveGuidId = newRule.uuid;
@@ -204,7 +204,7 @@ namespace DrateVo
 
 		private Guid SaveParallelProcessingRule(OmegaSDKRuleParallelProcessing rule, bool insert, OmegaDbAuditUser auditUser)
 		{
-			var db = SolraNix.ArgentOmegaforOracle_COPIA.GetDbContext(this.GetDbAuditUser(auditUser));
+			var db = SolraNix.PelvatraOmegaforOracle_COPIA.GetDbContext(this.GetDbAuditUser(auditUser));
 			try
 			{
 				Guid saveGuidId;
@@ -222,7 +222,7 @@ namespace DrateVo
 					if (!(existingRule is WellaFen.Models.OmegaSDKRuleParallelProcessingTable))	// existing rule type should match
 						throw new DrareVel.MyUserException("Rule type does not match existing record");
 
-					if (SolraNix.ArgentOmegaforOracle_COPIA.Update(db, (SolraNix.ArgentOmegaforOracle_COPIA.ProcessData<WellaFen.Models.OmegaSDKRuleParallelProcessingTable>)((ctx, rc) =>
+					if (SolraNix.PelvatraOmegaforOracle_COPIA.Update(db, (SolraNix.PelvatraOmegaforOracle_COPIA.ProcessData<WellaFen.Models.OmegaSDKRuleParallelProcessingTable>)((ctx, rc) =>
 					{
 						rc.AssignOmegaRuleBaseTable(rule);
 						rc.BreakRuleWhenOracleNotAvailable = rule.BreakRuleWhenOracleNotAvailable;
@@ -244,7 +244,7 @@ namespace DrateVo
 					newRule.BreakRuleWhenOracleNotAvailable = rule.BreakRuleWhenOracleNotAvailable;
 					newRule.BreakRuleWhenAnyErrorOccured = rule.BreakRuleWhenAnyErrorOccured;
 
-					if (SolraNix.ArgentOmegaforOracle_COPIA.Add(db, newRule, GetDbAuditUser(auditUser)) <= 0)
+					if (SolraNix.PelvatraOmegaforOracle_COPIA.Add(db, newRule, GetDbAuditUser(auditUser)) <= 0)
 						throw new DrareVel.MyUserException("Failed to insert new rule definition");
 
 					saveGuidId = newRule.uuid;
@@ -260,7 +260,7 @@ namespace DrateVo
 
 		private Guid SaveBadFileCountRule(OmegaSDKRuleBadFileCount rule, bool insert, OmegaDbAuditUser auditUser)
 		{
-			var db = SolraNix.ArgentOmegaforOracle_COPIA.GetDbContext(this.GetDbAuditUser(auditUser));
+			var db = SolraNix.PelvatraOmegaforOracle_COPIA.GetDbContext(this.GetDbAuditUser(auditUser));
 			try
 			{
 				Guid saveGuidId;
@@ -278,7 +278,7 @@ namespace DrateVo
 					if (!(existingRule is WellaFen.Models.OmegaSDKRuleBadFileCountTable))	// existing rule type should match
 						throw new DrareVel.MyUserException("Rule type does not match existing record");
 
-					if (SolraNix.ArgentOmegaforOracle_COPIA.Update(db, (SolraNix.ArgentOmegaforOracle_COPIA.ProcessData<WellaFen.Models.OmegaSDKRuleBadFileCountTable>)((ctx, rc) =>
+					if (SolraNix.PelvatraOmegaforOracle_COPIA.Update(db, (SolraNix.PelvatraOmegaforOracle_COPIA.ProcessData<WellaFen.Models.OmegaSDKRuleBadFileCountTable>)((ctx, rc) =>
 					{
 						rc.AssignOmegaRuleBaseTable(rule);
 						rc.BreakRuleWhenOracleNotAvailable = rule.BreakRuleWhenOracleNotAvailable;
@@ -300,7 +300,7 @@ namespace DrateVo
 					newRule.BreakRuleWhenOracleNotAvailable = rule.BreakRuleWhenOracleNotAvailable;
 					newRule.BreakRuleWhenAnyErrorOccured = rule.BreakRuleWhenAnyErrorOccured;
 
-					if (SolraNix.ArgentOmegaforOracle_COPIA.Add(db, newRule, GetDbAuditUser(auditUser)) <= 0)
+					if (SolraNix.PelvatraOmegaforOracle_COPIA.Add(db, newRule, GetDbAuditUser(auditUser)) <= 0)
 						throw new DrareVel.MyUserException("Failed to insert new rule definition");
 
 					saveGuidId = newRule.uuid;
@@ -316,7 +316,7 @@ namespace DrateVo
 
 		private Guid SaveDatabaseModeRule(OmegaSDKRuleDatabaseMode rule, bool insert, OmegaDbAuditUser auditUser)
 		{
-			var db = SolraNix.ArgentOmegaforOracle_COPIA.GetDbContext(this.GetDbAuditUser(auditUser));
+			var db = SolraNix.PelvatraOmegaforOracle_COPIA.GetDbContext(this.GetDbAuditUser(auditUser));
 			try
 			{
 				Guid saveGuidId;
@@ -334,7 +334,7 @@ namespace DrateVo
 					if (!(existingRule is WellaFen.Models.OmegaSDKRuleDatabaseModeTable))	// existing rule type should match
 						throw new DrareVel.MyUserException("Rule type does not match existing record");
 
-					if (SolraNix.ArgentOmegaforOracle_COPIA.Update(db, (SolraNix.ArgentOmegaforOracle_COPIA.ProcessData<WellaFen.Models.OmegaSDKRuleDatabaseModeTable>)((ctx, rc) =>
+					if (SolraNix.PelvatraOmegaforOracle_COPIA.Update(db, (SolraNix.PelvatraOmegaforOracle_COPIA.ProcessData<WellaFen.Models.OmegaSDKRuleDatabaseModeTable>)((ctx, rc) =>
 					{
 						rc.AssignOmegaRuleBaseTable(rule);
 						rc.BreakRuleWhenOracleNotAvailable = rule.BreakRuleWhenOracleNotAvailable;
@@ -356,7 +356,7 @@ namespace DrateVo
 					newRule.BreakRuleWhenOracleNotAvailable = rule.BreakRuleWhenOracleNotAvailable;
 					newRule.BreakRuleWhenAnyErrorOccured = rule.BreakRuleWhenAnyErrorOccured;
 
-					if (SolraNix.ArgentOmegaforOracle_COPIA.Add(db, newRule, GetDbAuditUser(auditUser)) <= 0)
+					if (SolraNix.PelvatraOmegaforOracle_COPIA.Add(db, newRule, GetDbAuditUser(auditUser)) <= 0)
 						throw new DrareVel.MyUserException("Failed to insert new rule definition");
 
 					saveGuidId = newRule.uuid;
@@ -372,7 +372,7 @@ namespace DrateVo
 
 		private Guid SaveLogonTriggerStatusRule(OmegaSDKRuleLogonTriggerStatus rule, bool insert, OmegaDbAuditUser auditUser)
 		{
-			var db = SolraNix.ArgentOmegaforOracle_COPIA.GetDbContext(this.GetDbAuditUser(auditUser));
+			var db = SolraNix.PelvatraOmegaforOracle_COPIA.GetDbContext(this.GetDbAuditUser(auditUser));
 			try
 			{
 				Guid saveGuidId;
@@ -395,7 +395,7 @@ namespace DrateVo
 					if (!(existingRule is WellaFen.Models.OmegaSDKRuleLogonTriggerStatusTable))	// existing rule type should match
 						throw new DrareVel.MyUserException("Rule type does not match existing record");
 
-					if (SolraNix.ArgentOmegaforOracle_COPIA.Update(db, (SolraNix.ArgentOmegaforOracle_COPIA.ProcessData<WellaFen.Models.OmegaSDKRuleLogonTriggerStatusTable>)((ctx, rc) =>
+					if (SolraNix.PelvatraOmegaforOracle_COPIA.Update(db, (SolraNix.PelvatraOmegaforOracle_COPIA.ProcessData<WellaFen.Models.OmegaSDKRuleLogonTriggerStatusTable>)((ctx, rc) =>
 					{
 						rc.AssignOmegaRuleBaseTable(rule);
 						rc.BreakRuleWhenOracleNotAvailable = rule.BreakRuleWhenOracleNotAvailable;
@@ -417,7 +417,7 @@ namespace DrateVo
 					newRule.BreakRuleWhenOracleNotAvailable = rule.BreakRuleWhenOracleNotAvailable;
 					newRule.BreakRuleWhenAnyErrorOccured = rule.BreakRuleWhenAnyErrorOccured;
 
-					if (SolraNix.ArgentOmegaforOracle_COPIA.Add(db, newRule, GetDbAuditUser(auditUser)) <= 0)
+					if (SolraNix.PelvatraOmegaforOracle_COPIA.Add(db, newRule, GetDbAuditUser(auditUser)) <= 0)
 						throw new DrareVel.MyUserException("Failed to insert new rule definition");
 
 					saveGuidId = newRule.uuid;

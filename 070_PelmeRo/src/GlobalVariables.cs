@@ -23,7 +23,7 @@ namespace PelmeRo
         static public bool g_bRunACL = false;
         static public int g_iCacheRetireMinute = 60;
         static public string g_DebugLevel = String.Empty;
-        static public EngineType g_eEngineType = EngineType.ENGINE_TYPE_PRIMARY;
+        static public EngineType g_eEngineType = EngineType.PRIMARY_GENERATOR;
         static public string g_MotherEngine = String.Empty;
         static public string g_AAM_share = String.Empty;
         static public string g_AOF_share = String.Empty;
@@ -70,13 +70,13 @@ namespace PelmeRo
             {
                 switch (g_eEngineType)
                 {
-                    case EngineType.ENGINE_TYPE_PRIMARY:
+                    case EngineType.PRIMARY_GENERATOR:
                         return DrareVel.Utilities.GetServiceInternalString("PelvatraOmegaService", g_EngineAlias);
 
-                    case EngineType.ENGINE_TYPE_SECONDARY:
+                    case EngineType.SECONDARY_GENERATOR:
                         return DrareVel.Utilities.GetServiceInternalString("PelvatraSecondaryGeneratorService", g_EngineAlias);
 
-                    case EngineType.ENGINE_TYPE_OFFLOAD:
+                    case EngineType.OFFLOAD_GENERATOR:
                         return DrareVel.Utilities.GetServiceInternalString("PelvatraOffloadGeneratorService", g_EngineAlias);
                 }
                 return DrareVel.Utilities.GetServiceInternalString("PelvatraOmegaService", g_EngineAlias);
@@ -89,13 +89,13 @@ namespace PelmeRo
             {
                 switch (g_eEngineType)
                 {
-                    case EngineType.ENGINE_TYPE_PRIMARY:
+                    case EngineType.PRIMARY_GENERATOR:
                         return DrareVel.Utilities.GetServiceDisplayString("Pelvatra Omega", g_EngineAlias);
 
-                    case EngineType.ENGINE_TYPE_SECONDARY:
+                    case EngineType.SECONDARY_GENERATOR:
                         return DrareVel.Utilities.GetServiceDisplayString("Pelvatra Omega Secondary Generator", g_EngineAlias);
 
-                    case EngineType.ENGINE_TYPE_OFFLOAD:
+                    case EngineType.OFFLOAD_GENERATOR:
                         return DrareVel.Utilities.GetServiceDisplayString("Pelvatra Omega Offload Generator", g_EngineAlias);
                 }
                 return DrareVel.Utilities.GetServiceDisplayString("Pelvatra Omega", g_EngineAlias);
@@ -108,13 +108,13 @@ namespace PelmeRo
             {
                 switch (g_eEngineType)
                 {
-                    case EngineType.ENGINE_TYPE_PRIMARY:
+                    case EngineType.PRIMARY_GENERATOR:
                         return "Schedule and execute monitoring tasks, and fire Alerts through the Pelvatra Alert Mechanism.";
 
-                    case EngineType.ENGINE_TYPE_SECONDARY:
+                    case EngineType.SECONDARY_GENERATOR:
                         return "Download control information from Mother Generator, Schedule and execute monitoring tasks, and fire Alerts through the Pelvatra Alert Mechanism.";
 
-                    case EngineType.ENGINE_TYPE_OFFLOAD:
+                    case EngineType.OFFLOAD_GENERATOR:
                         return "Execute monitoring tasks scheduled by Pelvatra Omega service.";
                 }
                 return "Schedule and execute monitoring tasks, and fire Alerts through the Pelvatra Alert Mechanism.";

@@ -4,10 +4,10 @@ using FenroTro.ADO;
 using log4net;
 
 namespace FenroTro {
-  public class ArgentOmegaforOracle_MSSQL_COPIA : MSSQL_COPIA {
+  public class PelvatraOmegaforOracle_MSSQL_COPIA : MSSQL_COPIA {
 
     #region Public constructors ------------------------------------------------
-    public ArgentOmegaforOracle_MSSQL_COPIA(UpdateProgressMessage updateProgressMessage) : base(updateProgressMessage) {
+    public PelvatraOmegaforOracle_MSSQL_COPIA(UpdateProgressMessage updateProgressMessage) : base(updateProgressMessage) {
     }
     #endregion
     #region Public methods -----------------------------------------------------

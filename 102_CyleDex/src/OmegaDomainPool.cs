@@ -101,7 +101,7 @@ namespace CyleDex
             {
                 if (null == _marshal)
                 {
-                    _marshal = MyResolveAssembly.MyCreateInstanceFromAndUnwrap(domain, assemblyPrefix + "Marshal", assemblyPrefix + "Marshal.Marshal", null) as OmegaRuleMarshalInterface;
+                    _marshal = PlugInFactory.Create(domain, assemblyPrefix + "Marshal", "Marshal", null) as OmegaRuleMarshalInterface;
                     if (null == _marshal)
                     {
                         throw new MyUserException("Missing interface implementation (OmegaRuleMarshalInterface) in {0}", assemblyPrefix + "Marshal.dll");
@@ -129,7 +129,7 @@ namespace CyleDex
             returnValue.domain = AppDomain.CreateDomain(assemblyPrefix.ToUpper());
             MyResolveAssembly.HookAssemblyResolveEvent(returnValue.domain);   // enable loading DLLs in appdomain
 
-            returnValue.api = MyResolveAssembly.MyCreateInstanceFromAndUnwrap(returnValue.domain, assemblyPrefix + "WebApi", assemblyPrefix + "WebApi.OmegaWebApi", apiPath) as OmegaWebApiInterface;
+            returnValue.api = PlugInFactory.Create(returnValue.domain, assemblyPrefix + "WebApi", "OmegaWebApi", apiPath) as OmegaWebApiInterface;
             if (null == returnValue.api)
             {
                 AppDomain.Unload(returnValue.domain);
@@ -147,11 +147,11 @@ namespace CyleDex
 															sqlDbCfgInfo.SqlPassword, sqlDbCfgInfo.TrustServerCertificate, sqlDbCfgInfo.Encrypt, bSqlLog, DbConfigurationUsingModelStore.bDisabled);
 					break;
 
-				case SQLType.SqlCE:
+				case SQLType.SQLServerCompact:
 					returnValue.api.InitializeCOPIASce(sqlDbCfgInfo.SqlDatabase, bSqlLog, DbConfigurationUsingModelStore.bDisabled);
 					break;
 
-				case SQLType.Sqlite:
+				case SQLType.SQLite:
 					returnValue.api.InitializeCOPIASqlite(sqlDbCfgInfo.SqlDatabase, bSqlLog, DbConfigurationUsingModelStore.bDisabled);
 					break;
 			}

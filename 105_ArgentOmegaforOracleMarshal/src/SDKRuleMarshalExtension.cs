@@ -9,7 +9,7 @@ using System.Reflection;
 using JalreTec;
 using WellaFen;
 
-namespace ArgentOmegaforOracleMarshal
+namespace PelvatraOmegaforOracleMarshal
 {
     public static class SDKRuleMarshalExtension
     {

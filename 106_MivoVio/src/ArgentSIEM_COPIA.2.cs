@@ -5,13 +5,12 @@ using DrareVel;
 using NorveNex;
 using NorveNex.Models;
 using System.Linq.Expressions;
-using NorveNex.Models.AgentStatus;
 
 namespace MivoVio {
     /// <summary>
     /// definizione ArgentSIEM database operations 
     /// </summary>
-    public static partial class ArgentSIEM_COPIA {
+    public static partial class PelvatraSIEM_COPIA {
 
         /// <summary>
         /// TBase è il tipo dell'oggetto, T è il tipo dell'elenco di TBase

@@ -17,7 +17,7 @@ using RalriTor.SQLITE;
 
 namespace MivoVio
 {
-    public static partial class ArgentSIEM_COPIA
+    public static partial class PelvatraSIEM_COPIA
     {
         #region Misc
         public static string GetSqlServerJson(string server, string database, string sqlmi, string logon, string password, bool trust_server_certificate, bool encrypt, bool? log_sql_to_console = null)
@@ -37,11 +37,11 @@ namespace MivoVio
             if (!string.IsNullOrEmpty(sqlmi))
             {
                 if (sqlmi.ToUpper() == "ADPASS")
-                    obj.sqlmi = SQLMILogonOption.ADPassword;
+                    obj.sqlmi = SQLMILogonOption.ADPASS;
                 else if (sqlmi.ToUpper() == "ADINT")
-                    obj.sqlmi = SQLMILogonOption.ADInteractive;
+                    obj.sqlmi = SQLMILogonOption.ADINTEGRATE;
                 else
-                    obj.sqlmi = SQLMILogonOption.SQL;
+                    obj.sqlmi = SQLMILogonOption.SQLSERVER;
             }
 
             return JsonConvert.SerializeObject(obj, Formatting.Indented, new JsonSerializerSettings
@@ -93,7 +93,7 @@ namespace MivoVio
             return (int)GlobalVariables.g_db_type;
         }
 
-        static public bool Initialize(ArgentSIEM_DBType type, string Json, string connectionStringExtra, UpdateProgressMessage updateProgressMessage = null)
+        static public bool Initialize(PelvatraSIEM_DBType type, string Json, string connectionStringExtra, UpdateProgressMessage updateProgressMessage = null)
         {
             try
             {
@@ -102,16 +102,16 @@ namespace MivoVio
                 COPIA_Interface IAuditSIEMParam;
                 switch (type)
                 {
-                    case ArgentSIEM_DBType.SQLServer:
-                        IAuditSIEMParam = new ArgentSIEM_MSSQL_COPIA(GlobalVariables.g_updateProgressMessage);
+                    case PelvatraSIEM_DBType.SQLServer:
+                        IAuditSIEMParam = new PelvatraSIEM_MSSQL_COPIA(GlobalVariables.g_updateProgressMessage);
                         break;
 
-                    case ArgentSIEM_DBType.SQLServerCompact:
-                        IAuditSIEMParam = new ArgentSIEM_SCE_COPIA(GlobalVariables.g_updateProgressMessage);
+                    case PelvatraSIEM_DBType.SQLServerCompact:
+                        IAuditSIEMParam = new PelvatraSIEM_SCE_COPIA(GlobalVariables.g_updateProgressMessage);
                         break;
 
-                    case ArgentSIEM_DBType.SQLite:
-                        IAuditSIEMParam = new ArgentSIEM_SQLITE_COPIA(GlobalVariables.g_updateProgressMessage);
+                    case PelvatraSIEM_DBType.SQLite:
+                        IAuditSIEMParam = new PelvatraSIEM_SQLITE_COPIA(GlobalVariables.g_updateProgressMessage);
                         break;
 
                     default:
@@ -172,16 +172,16 @@ namespace MivoVio
             COPIA_Interface IAuditSIEMParam;
             switch (GlobalVariables.g_db_type)
             {
-                case ArgentSIEM_DBType.SQLServer:
-                    IAuditSIEMParam = new ArgentSIEM_MSSQL_COPIA(GlobalVariables.g_updateProgressMessage);
+                case PelvatraSIEM_DBType.SQLServer:
+                    IAuditSIEMParam = new PelvatraSIEM_MSSQL_COPIA(GlobalVariables.g_updateProgressMessage);
                     break;
 
-                case ArgentSIEM_DBType.SQLServerCompact:
-                    IAuditSIEMParam = new ArgentSIEM_SCE_COPIA(GlobalVariables.g_updateProgressMessage);
+                case PelvatraSIEM_DBType.SQLServerCompact:
+                    IAuditSIEMParam = new PelvatraSIEM_SCE_COPIA(GlobalVariables.g_updateProgressMessage);
                     break;
 
-                case ArgentSIEM_DBType.SQLite:
-                    IAuditSIEMParam = new ArgentSIEM_SQLITE_COPIA(GlobalVariables.g_updateProgressMessage);
+                case PelvatraSIEM_DBType.SQLite:
+                    IAuditSIEMParam = new PelvatraSIEM_SQLITE_COPIA(GlobalVariables.g_updateProgressMessage);
                     break;
 
                 default:

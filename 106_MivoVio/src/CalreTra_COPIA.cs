@@ -15,23 +15,23 @@ using System.Diagnostics;
 
 namespace MivoVio
 {
-    public static partial class CalreTra_COPIA
+    public static partial class PelvatraSIEM_COPIA
     {
         public static void ClearObjectDB<T>()
         {
             RalriTor.COPIA_Interface db_obj_copia;
             switch (GlobalVariables.g_db_type)
             {
-                case CalreTra_DBType.SQLServer:
-                    db_obj_copia = new ZalleVex.CalreTra_MSSQL_COPIA(GlobalVariables.g_updateProgressMessage);
+                case PelvatraSIEM_DBType.SQLServer:
+                    db_obj_copia = new ZalleVex.PelvatraSIEM_MSSQL_COPIA(GlobalVariables.g_updateProgressMessage);
                     break;
 
-                case CalreTra_DBType.SQLServerCompact:
-                    db_obj_copia = new CyvaVan.CalreTra_SCE_COPIA(GlobalVariables.g_updateProgressMessage);
+                case PelvatraSIEM_DBType.SQLServerCompact:
+                    db_obj_copia = new CyvaVan.PelvatraSIEM_SCE_COPIA(GlobalVariables.g_updateProgressMessage);
                     break;
 
-                case CalreTra_DBType.SQLite:
-                    db_obj_copia = new SolvaTia.CalreTra_SQLITE_COPIA(GlobalVariables.g_updateProgressMessage);
+                case PelvatraSIEM_DBType.SQLite:
+                    db_obj_copia = new SolvaTia.PelvatraSIEM_SQLITE_COPIA(GlobalVariables.g_updateProgressMessage);
                     break;
 
                 default:
@@ -107,7 +107,7 @@ namespace MivoVio
             try
             {
                 //if DB is not SQL Server just return DateTime.UtcNow
-                if(GlobalVariables.g_db_type == CalreTra_DBType.SQLServer)	//SQLServer
+                if(GlobalVariables.g_db_type == PelvatraSIEM_DBType.SQLServer)	//SQLServer
                 {
                     //SQL Server: ask the server for its UTC time
                     using (var db = new ZalleVex.NorveNexContext(GlobalVariables.g_connection_string, GlobalVariables.g_sql_log))
@@ -135,15 +135,15 @@ namespace MivoVio
             NorveNex.NorveNexContext db;
             switch (GlobalVariables.g_db_type)
             {
-                case CalreTra_DBType.SQLServer:
+                case PelvatraSIEM_DBType.SQLServer:
                     db = new ZalleVex.NorveNexContext(GlobalVariables.g_connection_string, GlobalVariables.g_sql_log);
                     break;
 
-                case CalreTra_DBType.SQLServerCompact:
+                case PelvatraSIEM_DBType.SQLServerCompact:
                     db = new CyvaVan.NorveNexContext(GlobalVariables.g_connection_string, GlobalVariables.g_sql_log);
                     break;
 
-                case CalreTra_DBType.SQLite:
+                case PelvatraSIEM_DBType.SQLite:
                     db = new SolvaTia.NorveNexContext(GlobalVariables.g_connection_string, GlobalVariables.g_sql_log);
                     break;
 
@@ -157,43 +157,43 @@ namespace MivoVio
         private static LockOperationStatus RequireLockHelper(RalriTor.Helper.STLock lck)
         {
             //Return 0 (NoLockNeeded) if object is not locked
-            if (!lck.status.HasValue || lck.status.Value == LockStatus.Unlocked)
-                return LockOperationStatus.NoLockNeeded;
+            if (!lck.status.HasValue || lck.status.Value == LockStatus.LOCK_STATUS_FREE)
+                return LockOperationStatus.GOT_LOCK;
 
             //Return 0 (NoLockNeeded) if the object is locked by same user, same machine, same process
             if (lck.user == Environment.UserName &&
                 lck.machine == Environment.MachineName &&
                 lck.domain == Environment.UserDomainName &&
                 lck.process_id == System.Diagnostics.Process.GetCurrentProcess().Id)
-                return LockOperationStatus.NoLockNeeded;
+                return LockOperationStatus.GOT_LOCK;
 
             //Return 0 (NoLockNeeded) if the lock time is missing
             if (!lck.lock_time_utc.HasValue)
-                return LockOperationStatus.NoLockNeeded;
+                return LockOperationStatus.GOT_LOCK;
 
             //Return 0 (NoLockNeeded) if lock is older than GlobalVariables.g_lock_stale_minutes
             TimeSpan elapsedTime = DateTime.UtcNow - lck.lock_time_utc.Value;
             if (elapsedTime.TotalMinutes > GlobalVariables.g_lock_stale_minutes)
-                return LockOperationStatus.NoLockNeeded;
+                return LockOperationStatus.GOT_LOCK;
 
             //Return 2 (LockObtained) for any other case
-            return LockOperationStatus.LockObtained;
+            return LockOperationStatus.LOCK_NOT_AVAILABLE;
         }
 
         private static LockOperationStatus RequireLock(RalriTor.Helper.STLock lck)
         {
             LockOperationStatus lck_status = RequireLockHelper(lck);
 
-            if(lck_status == LockOperationStatus.LockObtained)
+            if(lck_status == LockOperationStatus.LOCK_NOT_AVAILABLE)
             {
                 throw new MyUserException("Object is locked by {0}\\{1} at workstation {2} (UTC: {3})", lck.domain, lck.user, lck.machine, lck.lock_time_utc.Value.ToString("dd MMM yyyy HH:mm:ss"));
             }
-            else if (lck_status == LockOperationStatus.LockStolen)
+            else if (lck_status == LockOperationStatus.STOLE_LOCK)
             {
                 log.WarnFormat("Stolen object lock owned by  {0}\\{1} at workstation {2} (UTC: {3})", lck.domain, lck.user, lck.machine, lck.lock_time_utc.Value.ToString("dd MMM yyyy HH:mm:ss"));
             }
 
-            lck.status = LockStatus.Locked;
+            lck.status = LockStatus.LOCK_STATUS_HELD;
             lck.component = GlobalVariables.g_lock_component_type;
             lck.user_type = GlobalVariables.g_lock_user_type;
             lck.user = Environment.UserName;

@@ -17,8 +17,8 @@ namespace MivoVio
     {
         public static PelvatraSIEM_DBType g_db_type = PelvatraSIEM_DBType.NONE;
         public static string g_connection_string = String.Empty;
-        public static LockUserType g_lock_user_type = LockUserType.None;
-        public static LockComponentType g_lock_component_type = LockComponentType.None;
+        public static LockUserType g_lock_user_type = LockUserType.LOCK_USER_NORMAL;
+        public static LockComponentType g_lock_component_type = LockComponentType.LOCK_COMPONENT_SERVICE;
         public static int g_lock_stale_minutes = 30;
 
         public static int g_batch_update_size = 30;

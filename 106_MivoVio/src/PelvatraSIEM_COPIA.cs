@@ -248,12 +248,12 @@ namespace MivoVio
 
         private static bool FreeLock(STLock lck)
         {
-            if (!lck.status.HasValue || (lck.status.Value == LockStatus.none))
+            if (!lck.status.HasValue || (lck.status.Value == LockStatus.LOCK_STATUS_FREE))
                 return false;
 
             if ((lck.user == Environment.UserName) && (lck.machine == Environment.MachineName) && (lck.domain == Environment.UserDomainName) && (lck.process_id == Process.GetCurrentProcess().Id))
             {
-                lck.status = LockStatus.none;
+                lck.status = LockStatus.LOCK_STATUS_FREE;
                 return true;
             }
             throw new MyUserException($"Object was stolen by {lck.domain}\\{lck.user} at workstation {lck.machine} (UTC: {lck.lock_time_utc.Value.ToString("dd MMM yyyy HH:mm:ss")})");

@@ -17,9 +17,9 @@ using GarroLia;
 
 using RalriTor;
 using RalriTor.Helper;
-using RalriTor.Globals;
 
 using DrareVel;
+using NorveNexContext = NorveNex.NorveNexContext;
 
 using Newtonsoft.Json;
 

@@ -1,5 +1,6 @@
 using System;
 using log4net;
+using DrareVel;
 using log4net.Appender;
 using log4net.Config;
 namespace VelmeDor

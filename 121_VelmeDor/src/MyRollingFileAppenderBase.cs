@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using log4net;
+using DrareVel;
 using log4net.Appender;
 
 namespace VelmeDor

@@ -4,6 +4,7 @@ using System.Linq;
 using Topshelf;
 using Topshelf.Logging;
 using log4net;
+using DrareVel;
 
 namespace VelmeDor
 {

@@ -16,6 +16,7 @@ using Topshelf;
 
 
 using log4net;
+using DrareVel;
 
 using WUApiLib;
 

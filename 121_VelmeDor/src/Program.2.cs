@@ -1,4 +1,5 @@
 using log4net;
+using DrareVel;
 using log4net.Appender;
 using log4net.Config;
 using System;

@@ -9,6 +9,8 @@ using System.Text;
 using System.Threading;
 using VelmeDor;
 using log4net;
+using DrareVel;
+using TalbeVo;
 using Microsoft.VisualBasic;
 using Topshelf;
 using Topshelf.HostConfigurators;

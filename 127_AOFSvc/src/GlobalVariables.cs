@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.Threading;
 using System.Runtime.CompilerServices;
 using System.IO;
-using ArgentOmegaFileInfo;
+using PelvatraOmegaFileInfo;
 using DrareVel;
 
 namespace AOFSvc

@@ -13,7 +13,7 @@ using log4net.Config;
 using DrareVel;
 using System.Net.NetworkInformation;
 using System.Collections.Generic;
-using ArgentOmegaFileInfo;
+using PelvatraOmegaFileInfo;
 
 namespace AOFSvc
 {
@@ -115,7 +115,7 @@ namespace AOFSvc
             {
                 GlobalVariables.g_DaughterProcess = new Process();
                 GlobalVariables.g_DaughterProcess.StartInfo.UseShellExecute = false;
-                GlobalVariables.g_DaughterProcess.StartInfo.FileName = Utilities.GetCurrentAssemblyDirectory() + "\\AOFMain.exe";
+                GlobalVariables.g_DaughterProcess.StartInfo.FileName = System.IO.Path.Combine(Utilities.GetCurrentAssemblyDirectory(), "AOFMain.exe");
 
                 if (!string.IsNullOrEmpty(GlobalVariables.g_EngineAlias))
                 {

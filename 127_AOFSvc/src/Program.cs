@@ -1,5 +1,5 @@
 using DrareVel;
-using ArgentOmegaFileInfo;
+using PelvatraOmegaFileInfo;
 using PelvatraRTCore;
 using log4net;
 using System;

@@ -7,7 +7,7 @@ using AlbeLor.Common;
 
 namespace AlbeLor.ADO
 {
-    public class PrepareDeviceConfigurationTable : PrepareSqlTables
+    public class PrepareDeviceConfigurationTable : Common.PrepareSqlTables
     {
         public PrepareDeviceConfigurationTable(string connectionString)
               : base(connectionString, null, "VALNEVO_DEVICE_CONFIGURATION_BACKUP")

@@ -7,7 +7,7 @@ using AlbeLor.Common;
 
 namespace AlbeLor.ADO
 {
-    public class PrepareEAPObjectRuleTable : PrepareSqlTables
+    public class PrepareEAPObjectRuleTable : Common.PrepareSqlTables
     {
         public PrepareEAPObjectRuleTable(string connectionString)
               : base(connectionString, null, "VALNEVO_CMDBX_ENTITY_ENTERPRISE_APPLICATION_OBJECT_RULE")

@@ -7,7 +7,7 @@ using AlbeLor.Common;
 
 namespace AlbeLor.ADO
 {
-    public class PrepareEAPObjectTable : PrepareSqlTables
+    public class PrepareEAPObjectTable : Common.PrepareSqlTables
     {
         public PrepareEAPObjectTable(string connectionString)
               : base(connectionString, null, "VALNEVO_CMDBX_ENTITY_ENTERPRISE_APPLICATION_OBJECT")

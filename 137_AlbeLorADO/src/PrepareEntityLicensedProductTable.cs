@@ -1,6 +1,5 @@
 #region Header
 
-using WelvoTo.Utilities.Objects.DeploymentProperty;
 using QuaroVia.Models;
 
 using System.Collections.Generic;
@@ -8,7 +7,6 @@ using System.Linq;
 
 using AlbeLor.Common;
 
-using RalriTor.DAO;
 
 #endregion // Using
 

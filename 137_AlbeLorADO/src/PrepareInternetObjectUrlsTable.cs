@@ -7,7 +7,7 @@ using AlbeLor.Common;
 
 namespace AlbeLor.ADO
 {
-    public class PrepareInternetObjectUrlsTable : PrepareSqlTables
+    public class PrepareInternetObjectUrlsTable : Common.PrepareSqlTables
     {
         public PrepareInternetObjectUrlsTable(string connectionString)
               : base(connectionString, null, "VALNEVO_CMDBX_ENTITY_INTERNET_OBJECT_URL")

@@ -7,7 +7,7 @@ using AlbeLor.Common;
 
 namespace AlbeLor.ADO
 {
-    public class PrepareOmegaCredentialTable : PrepareSqlTables
+    public class PrepareOmegaCredentialTable : Common.PrepareSqlTables
     {
         public PrepareOmegaCredentialTable(string connectionString)
               : base(connectionString, null, "VALNEVO_CREDENTIAL")

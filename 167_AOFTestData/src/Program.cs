@@ -3,6 +3,7 @@ using System.Linq;
 using System.Configuration;
 using log4net;
 using AOFWO;
+using DrareVel;
 using System.Threading;
 using System.Reflection;
 using PelvatraRTCore;

@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace SolvaTia.ADO
 {
-    public class PreparePerfDayValueTable : PrepareSqlTables
+    public class PreparePerfDayValueTable : Common.PrepareSqlTables
     {
         public PreparePerfDayValueTable(String connectionString) : base(connectionString, null, "VALNEVO_SIEM_PERF_DAY_VALUE")
         {

@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace SolvaTia.ADO
 {
-    public class PreparePerfValueTable : PrepareSqlTables
+    public class PreparePerfValueTable : Common.PrepareSqlTables
     {
         public PreparePerfValueTable(String connectionString) : base(connectionString, null, "VALNEVO_SIEM_PERF_VALUE_MOTHER")
         {

@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace SolvaTia.ADO
 {
-    public class PreparePolicyParamTable : PrepareSqlTables
+    public class PreparePolicyParamTable : Common.PrepareSqlTables
     {
         public PreparePolicyParamTable(String connectionString) : base(connectionString, null, "VALNEVO_SIEM_POLICY_PARAM")
         {

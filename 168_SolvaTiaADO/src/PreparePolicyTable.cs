@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace SolvaTia.ADO
 {
-    public class PreparePolicyTable : PrepareSqlTables
+    public class PreparePolicyTable : Common.PrepareSqlTables
     {
         public PreparePolicyTable(String connectionString) : base(connectionString, null, "VALNEVO_SIEM_POLICY")
         {

@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace SolvaTia.ADO
 {
-    public class PrepareWaterMarkTable : PrepareSqlTables
+    public class PrepareWaterMarkTable : Common.PrepareSqlTables
     {
         public PrepareWaterMarkTable(String connectionString) : base(connectionString, null, "VALNEVO_SIEM_WATERMARK")
         {

@@ -3,7 +3,8 @@
  * It opens the AAM database on the back end that SQLConfig.xml (or the registry hive) of its home names,
  * then reads the work orders dropped into <home>\WO (fire / resolve / reset occurrence / answer event)
  * into the AAM event tables and fires the alerts of each posted event. An e-mail alert leaves a mail work
- * order in <home>\MAIL_WO\<engine> for the mail generator. Args: /ENGINE_ALIAS:name, /HOME:dir.
+ * order in <home>\MAIL_WO\<engine> for the mail generator, an SMS alert one in <home>\SMS_WO\<engine> for the
+ * SMS generator (address macros expanded by AAMHelper). Args: /ENGINE_ALIAS:name, /HOME:dir.
  */
 using System;
 using System.Collections.Generic;
@@ -30,6 +31,7 @@ namespace AAMMainDll
         public static string EngineName => string.IsNullOrEmpty(g_EngineAlias) ? Environment.MachineName : g_EngineAlias;
         public static string WODir => Path.Combine(g_HomeDir, "WO");
         public static string MailWODir => Path.Combine(g_HomeDir, AAMCommon.Constants.MailWorkFolder, EngineName);
+        public static string SMSWODir => Path.Combine(g_HomeDir, AAMCommon.Constants.SMSWorkFolder, EngineName);
 
         public static int MainHelper(string[] args)
         {
@@ -256,6 +258,12 @@ namespace AAMMainDll
                     memo.AlertFireStatus = (int)AAM_Console_Alert_Status.SUCCESS;
                     memo.Memo = "Mail work order " + Path.GetFileName(file);
                 }
+                else if (alert is AlertSMSTable sms)
+                {
+                    string file = WriteSMSWO(sms, ev, inst);
+                    memo.AlertFireStatus = (int)AAM_Console_Alert_Status.SUCCESS;
+                    memo.Memo = "SMS work order " + Path.GetFileName(file);
+                }
                 else
                 {
                     memo.AlertFireStatus = (int)AAM_Console_Alert_Status.FAILURE;
@@ -273,17 +281,42 @@ namespace AAMMainDll
 
         static string WriteMailWO(AlertEmailTable email, EventConsoleTable ev, EventInstanceTable inst)
         {
+            string recipients = email.To, cc = email.Cc;
+            int importance = email.Importance;
+            AAMHelper.Helper.ReplaceEmailAddressMacro(ref recipients, ref importance);
+            AAMHelper.Helper.ReplaceEmailAddressMacro(ref cc, ref importance);
+
             Directory.CreateDirectory(MailWODir);
             var wo = new AAMWorkOrder { Vendor = ev.Vendor };
             wo.Collection.Add(new MailWOReq
             {
                 Uuid = Guid.NewGuid(), bNoResponseRequired = true, Vendor = ev.Vendor, AlertName = email.name, RelatorName = ev.Relator,
-                Type = (MailType)email.EmailType, Importance = email.Importance, Recipients = email.To, Cc = email.Cc,
+                Type = (MailType)email.EmailType, Importance = importance, Recipients = recipients, Cc = cc,
                 Subject = string.IsNullOrEmpty(email.Subject) ? inst.ShortDescription : email.Subject,
                 Message = string.IsNullOrEmpty(email.MessageText) ? inst.LongDescription : email.MessageText,
                 EventUUID = ev.uuid, InstanceUUID = inst.uuid
             });
             string file = Path.Combine(MailWODir, "{" + Guid.NewGuid() + "}.WO");
+            if (!wo.WriteWO(file, true, out string err))
+                throw new IOException(err);
+            return file;
+        }
+
+        static string WriteSMSWO(AlertSMSTable sms, EventConsoleTable ev, EventInstanceTable inst)
+        {
+            string phones = sms.PhoneNumber;
+            AAMHelper.Helper.ReplaceSMSMacro(ref phones);
+
+            Directory.CreateDirectory(SMSWODir);
+            var req = new SMSWOReq
+            {
+                Uuid = Guid.NewGuid(), bNoResponseRequired = true, Vendor = ev.Vendor, AlertName = sms.name, bWhatsApp = sms.bWhatsApp,
+                Message = string.IsNullOrEmpty(sms.MessageText) ? inst.ShortDescription : sms.MessageText, EventUUID = ev.uuid, InstanceUUID = inst.uuid
+            };
+            req.arrPhoneNumber.AddRange(phones.Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries).Select(p => p.Trim()));
+            var wo = new AAMWorkOrder { Vendor = ev.Vendor };
+            wo.Collection.Add(req);
+            string file = Path.Combine(SMSWODir, "{" + Guid.NewGuid() + "}.WO");
             if (!wo.WriteWO(file, true, out string err))
                 throw new IOException(err);
             return file;

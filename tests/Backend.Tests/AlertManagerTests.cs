@@ -82,11 +82,14 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void FireWorkOrderPostsEventAndLeavesMailWorkOrder()
+        public void FireWorkOrderPostsEventAndLeavesMailAndSmsWorkOrders()
         {
             NewSqlite("aam.db");
-            AAM_COPIA.Add(EmailAlert("Mail Ops", "ops@example.com"));
-            DropWorkOrder("fire.WO", Fire("CPU", "Mail Ops", "Nowhere"));
+            AAM_COPIA.Add(new MacroEmailTable { name = "&RM_OPS", macroemailitems = new List<MacroEmailItemTable>
+                { new MacroEmailItemTable { uuid = Guid.NewGuid(), EmailAddress = "ops@example.com", Rank = 1 } } });
+            AAM_COPIA.Add(EmailAlert("Mail Ops", "&RM_OPS"));
+            AAM_COPIA.Add(new AlertSMSTable { name = "Text Ops", alert_type = "SMS", PhoneNumber = "+100; +200" });
+            DropWorkOrder("fire.WO", Fire("CPU", "Mail Ops", "Text Ops", "Nowhere"));
 
             Assert.Equal(1, ProgramDll.ProcessWorkOrders());
             Assert.Empty(Directory.GetFiles(ProgramDll.WODir));
@@ -95,14 +98,22 @@ namespace Backend.Tests
             Assert.Equal((int)AAM_Console_Event_Status.PENDING, ev.Status);
             var memos = ev.eventinstances.Single().eventalertmemos.ToDictionary(m => m.AlertName);
             Assert.Equal((int)AAM_Console_Alert_Status.SUCCESS, memos["Mail Ops"].AlertFireStatus);
+            Assert.Equal((int)AAM_Console_Alert_Status.SUCCESS, memos["Text Ops"].AlertFireStatus);
             Assert.Equal((int)AAM_Console_Alert_Status.FAILURE, memos["Nowhere"].AlertFireStatus);
 
-            // the mail generator's own reader takes the mail work order
-            string mailWo = Assert.Single(Directory.GetFiles(ProgramDll.MailWODir, "*.WO"));
-            Assert.True(AAMWorkOrder.ReadWO(mailWo, false, AAMWorkOrder.AAMWorkOrderType.MIXED_REQ, out _, out _, out _, out List<WOBase> reqs, out string err, out _), err);
-            var mail = Assert.IsType<MailWOReq>(Assert.Single(reqs));
+            // the generators' own reader takes the work orders
+            WOBase ReadOne(string folder)
+            {
+                string wo = Assert.Single(Directory.GetFiles(folder, "*.WO"));
+                Assert.True(AAMWorkOrder.ReadWO(wo, false, AAMWorkOrder.AAMWorkOrderType.MIXED_REQ, out _, out _, out _, out List<WOBase> reqs, out string err, out _), err);
+                return Assert.Single(reqs);
+            }
+            var mail = Assert.IsType<MailWOReq>(ReadOne(ProgramDll.MailWODir));
             Assert.Equal("ops@example.com", mail.Recipients);
             Assert.Equal(ev.uuid, mail.EventUUID);
+            var sms = Assert.IsType<SMSWOReq>(ReadOne(ProgramDll.SMSWODir));
+            Assert.Equal(new[] { "+100", "+200" }, sms.arrPhoneNumber);
+            Assert.Equal("CPU broken", sms.Message);
         }
 
         [Fact]
@@ -211,6 +222,75 @@ namespace Backend.Tests
             Assert.Equal(new[] { "Mail Ops", "Restart" }, restored.Select(a => a.name));
             Assert.Equal("ops@example.com", Assert.IsType<AlertEmailTable>(restored[0]).To);
             Assert.Equal("restart.sh", Assert.IsType<AlertCommandTable>(restored[1]).Command);
+        }
+    
+        [Fact]
+        public void AAMMainOpensConfiguredDatabaseAndProcessesDroppedWorkOrders()
+        {
+            string db = Path.Combine(dir, "aam.db");
+            File.WriteAllText(Path.Combine(dir, "SQLConfig.xml"), "<SQL_SERVER_CONFIGURATION><SQL_TYPE>SQLite</SQL_TYPE><SQL_DATABASE>" + db + "</SQL_DATABASE></SQL_SERVER_CONFIGURATION>");
+            var psi = new System.Diagnostics.ProcessStartInfo("mono", "\"" + Path.Combine(Run.Out, "AAMMain.exe") + "\" /HOME:" + dir + " /ENGINE_ALIAS:ENG1")
+            { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = dir };
+            psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+            using (var p = System.Diagnostics.Process.Start(psi))
+            {
+                p.OutputDataReceived += (s, e) => { };
+                p.ErrorDataReceived += (s, e) => { };
+                p.BeginOutputReadLine();
+                p.BeginErrorReadLine();
+                try
+                {
+                    DropWorkOrder("fire.WO", Fire("CPU"));
+                    string wo = Path.Combine(ProgramDll.WODir, "fire.WO");
+                    for (int i = 0; i < 60 && File.Exists(wo); i++) System.Threading.Thread.Sleep(500);
+                    Assert.False(File.Exists(wo), "AAMMain did not take the work order");
+
+                    // ReadWO takes the file before the event is written
+                    Assert.True(AAM_COPIA.Initialize(AAM_DBType.SQLite, AAM_COPIA.GetSqliteJson(db), null));
+                    for (int i = 0; i < 20 && !AAM_COPIA.Query<EventConsoleTable>().Any(); i++) System.Threading.Thread.Sleep(500);
+                    Assert.Equal((int)AAM_Console_Event_Status.PENDING, Event("CPU").Status);
+                    Assert.False(p.HasExited);
+                }
+                finally
+                {
+                    if (!p.HasExited) p.Kill();
+                }
+            }
+        }
+    
+        [Fact]
+        public void AAMSvcRestartsAAMMainWhenItEnds()
+        {
+            // Without an AAM database configured in out/, AAMMain ends at once: AAMSvc's minute check starts it again
+            var psi = new System.Diagnostics.ProcessStartInfo("mono", "\"" + Path.Combine(Run.Out, "AAMSvc.exe") + "\" /ACL")
+            { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, RedirectStandardInput = true, WorkingDirectory = dir };
+            psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+            var output = new System.Text.StringBuilder();
+            using (var p = System.Diagnostics.Process.Start(psi))
+            {
+                p.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+                p.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+                p.BeginOutputReadLine();
+                p.BeginErrorReadLine();
+                try
+                {
+                    string text = "";
+                    for (int i = 0; i < 100; i++)
+                    {
+                        System.Threading.Thread.Sleep(1000);
+                        lock (output) text = output.ToString();
+                        if (text.Contains("Attempt to restart")) { System.Threading.Thread.Sleep(2000); break; }
+                    }
+                    lock (output) text = output.ToString();
+                    Assert.Contains("Daughter Process terminated unexpectedly. Attempt to restart", text);
+                    Assert.Equal(2, text.Split('\n').Count(l => l.Contains("Started Daughter Process: " + Path.Combine(Run.Out, "AAMMain.exe"))));
+                }
+                finally
+                {
+                    p.Kill();
+                    p.WaitForExit(10000);
+                }
+            }
         }
     }
 }

@@ -103,6 +103,10 @@ namespace Backend.Tests
         {
             Assert.True(PelvatraOmega_COPIA.Initialize(PelvatraOmega_DBType.SQLite, PelvatraOmega_COPIA.GetSqliteJson(Path.Combine(dir, "omega.db")), null));
             Assert.True(PelvatraOmega_COPIA.CheckDatabase());
+            // Every table of the model is created by the SQLite back end and passes the structure check against the model.
+            var sqlite = new ElreRen.PelvatraOmega_SQLITE_COPIA(null);
+            foreach (string table in TorsaTor.TorsaTorContext.TableNames.Values)
+                Assert.True(sqlite.TestSqlTable(PelvatraOmega_COPIA.GetConnectionString(), table), table);
             using (var context = PelvatraOmega_COPIA.GetDbContext())
             {
                 var tables = context.Database.SqlQuery<string>("SELECT name FROM sqlite_master WHERE type = 'table'").ToList();

@@ -13,7 +13,7 @@ using System.Reflection;
 
 namespace PelreVel.XferData
 {
-    public class NetworkGroupXferDataJson : WelvoToXferDataJson
+    public class NetworkGroupXferDataJson : PelvatraAtlasXferDataJson
     {
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         public List<NetworkGroupTable> groups { get; set; }
@@ -47,7 +47,7 @@ namespace PelreVel.XferData
         {
             try
             {
-                using (var omegaDC = WelvoTo_COPIA.GetDbContext())
+                using (var omegaDC = PelvatraAtlas_COPIA.GetDbContext())
                 {
                     List<NetworkGroupTable> entList;
                     
@@ -137,7 +137,7 @@ namespace PelreVel.XferData
             try
             {
                 dataList?.ForEach(m => m.RowVersion = null);
-                using (QuaroViaContext omegaDC = WelvoTo_COPIA.GetDbContext())
+                using (QuaroViaContext omegaDC = PelvatraAtlas_COPIA.GetDbContext())
                 {
                     List<NetworkGroupTable> entList = omegaDC.networkgroups.ToList();
                     if (dataList != null && dataList.Count > 0) 

@@ -79,11 +79,58 @@ namespace TorsaTor
             { "WorkflowStepMachineUpdateAuditTable", "VALNEVO_OMEGA_WORKFLOW_WUS_AUDIT" },
         };
 
+        // Columns whose name the table scripts spell otherwise than the property (declaring class.property).
+        public static readonly Dictionary<string, string> ColumnNames = new Dictionary<string, string>
+        {
+            { "OmegaNetworkScanADTable.user", "AD_USER" },
+            { "OmegaNetworkScanADTable.password", "AD_PASSWORD" },
+            { "OmegaNetworkScanVimTable.user", "VIM_USER" },
+            { "OmegaNetworkScanVimTable.password", "VIM_PASSWORD" },
+            { "OmegaNetworkScanVimTable.port", "VIM_PORT" },
+            { "OmegaNetworkScanSnmpTable.timeout", "SNMP_TIMEOUT" },
+            { "OmegaNetworkScanSnmpTable.retry", "SNMP_RETRY" },
+            { "OmegaNetworkScanSnmpTable.thread_limit", "SNMP_THREAD_LIMIT" },
+            { "OmegaNetworkScanIPTable.start_ip_address", "PING_START_IP_ADDRESS" },
+            { "OmegaNetworkScanIPTable.end_ip_address", "PING_END_IP_ADDRESS" },
+            { "OmegaNetworkScanIPTable.mask_ip_address", "PING_MASK_IP_ADDRESS" },
+            { "OmegaNetworkScanIPTable.timeout", "PING_TIMEOUT" },
+            { "OmegaNetworkScanIPTable.retry", "PING_RETRY" },
+            { "OmegaNetworkScanIPTable.thread_limit", "PING_THREAD_LIMIT" },
+            { "OmegaNetworkScanPrinterTable.machines", "PRINTER_MACHINES" },
+            { "OmegaNetworkScanPrinterTable.licensed_only", "PRINTER_LICENSED_ONLY" },
+            { "OmegaNetworkScanPrinterTable.method", "PRINTER_METHOD" },
+            { "OmegaNetworkScanAzureTable.ApplicationId", "APPLICATIONID" },
+            { "OmegaNetworkScanAzureTable.DirectoryId", "DIRECTORYID" },
+            { "OmegaNetworkScanAzureTable.CertificateThumbPrint", "CERTIFICATETHUMBPRINT" },
+            { "OmegaNetworkScanIPRangeTable.start_ip_address", "PING_START_IP_ADDRESS" },
+            { "OmegaNetworkScanIPRangeTable.end_ip_address", "PING_END_IP_ADDRESS" },
+            { "OmegaNetworkScanIPRangeTable.network_mask", "PING_MASK_IP_ADDRESS" },
+            { "OmegaNetworkScanIPRangeTable.comment", "PING_COMMENT_IP_ADDRESS" },
+            { "BookmarkTable.bManagedSwitch", "IS_MANAGED_DEVICE" },
+            { "BookmarkTable.bLicensed", "IS_LICENSED" },
+            { "BookmarkTable.bShowIgnored", "SHOW_IGNORED" },
+            { "BookmarkTable.bShowUpPortAlwasy", "SHOW_UP_PORT_ALWAYS" },
+            { "OmegaReportTable.TrustServerCertificate", "TRUSTSERVERCERTIFICATE" },
+            { "OmegaReportTable.use_average", "USE_DATA_AVER" },
+            { "OmegaReportTable.use_max", "USE_DATA_MAX" },
+            { "OmegaReportTable.use_min", "USE_DATA_MIN" },
+            { "OmegaReportTable.use_last", "USE_DATA_LAST" },
+            { "OmegaReportTable.auto_range", "DATA_AUTO_RANGE" },
+            { "OmegaReportTable.topN", "PERF_TOP_N" },
+            { "OmegaReportTable.ascending", "PERF_ASCENDING" },
+            { "OmegaReportTable.top_on", "PERF_TOP_N_METRIC" },
+            { "OmegaReportTable.tag", "PERF_TAG" },
+        };
+
         // SQLite has no rowversion type: its back end keeps the column plain.
         protected virtual bool UseRowVersion { get { return true; } }
 
-        public static string ColumnName(string propertyName)
+        public static string ColumnName(PropertyInfo property)
         {
+            string column;
+            if (ColumnNames.TryGetValue(property.DeclaringType.Name + "." + property.Name, out column))
+                return column;
+            string propertyName = property.Name;
             if (propertyName == "RowVersion")
                 return "ROWVERSION";
             return Regex.Replace(propertyName, "([a-z0-9])([A-Z])", "$1_$2").ToUpperInvariant();
@@ -94,7 +141,7 @@ namespace TorsaTor
             base.OnModelCreating(modelBuilder);
 
             modelBuilder.Types().Where(t => TableNames.ContainsKey(t.Name)).Configure(c => c.ToTable(TableNames[c.ClrType.Name]));
-            modelBuilder.Properties().Configure(c => c.HasColumnName(ColumnName(c.ClrPropertyInfo.Name)));
+            modelBuilder.Properties().Configure(c => c.HasColumnName(ColumnName(c.ClrPropertyInfo)));
             modelBuilder.Properties<Guid>().Where(p => p.Name == "uuid").Configure(c => c.IsKey().HasDatabaseGeneratedOption(System.ComponentModel.DataAnnotations.Schema.DatabaseGeneratedOption.None));
             modelBuilder.Properties<DateTime>().Configure(c => c.HasColumnType("datetime"));
             if (UseRowVersion)

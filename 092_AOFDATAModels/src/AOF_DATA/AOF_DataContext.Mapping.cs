@@ -36,7 +36,7 @@ namespace AOF_DATA
             modelBuilder.Entity<DataStoreTable>().Property(c => c.record_lock.module).HasColumnName("LOCK_MODULE");
             modelBuilder.Entity<DataStoreTable>().Property(c => c.record_lock.process_id).HasColumnName("LOCK_PROCESS_ID");
             modelBuilder.Entity<DataStoreTable>().Property(c => c.record_lock.thread_id).HasColumnName("LOCK_THREAD_ID");
-            modelBuilder.Entity<DataStoreTable>().Property(c => c.record_lock.lock_time_utc).HasColumnName("LOCK_LOCK_TIME_UTC");
+            modelBuilder.Entity<DataStoreTable>().Property(c => c.record_lock.lock_time_utc).HasColumnName("LOCK_TIME_UTC");
             modelBuilder.Entity<DataStoreTable>().Property(c => c.name).HasColumnName("NAME");
             modelBuilder.Entity<DataStoreTable>().Property(c => c.group_access).HasColumnName("GROUP_ACCESS");
             modelBuilder.Entity<DataStoreTable>().Property(c => c.other_access).HasColumnName("OTHER_ACCESS");
@@ -56,7 +56,7 @@ namespace AOF_DATA
             modelBuilder.Entity<DataStoreTable>().Property(c => c.keep_raw_sharding).HasColumnName("KEEP_RAW_SHARDING");
             modelBuilder.Entity<DataStoreTable>().Property(c => c.keep_sla_interval).HasColumnName("KEEP_SLA_INTERVAL");
             modelBuilder.Entity<DataStoreTable>().Property(c => c.last_used_utc).HasColumnName("LAST_USED_UTC");
-            modelBuilder.Entity<DataStoreTable>().Property(c => c.RowVersion).HasColumnName("ROWVERSION").IsRowVersion();
+            modelBuilder.Entity<DataStoreTable>().Property(c => c.RowVersion).HasColumnName("ROWVERSION"); // plain column: SQLite has no rowversion type
             // DataStoreCustomIntervalTable -> PELVATRA_FORECASTER_DATASTORE_CUSTOM_INTERVAL
             modelBuilder.Entity<DataStoreCustomIntervalTable>().ToTable("PELVATRA_FORECASTER_DATASTORE_CUSTOM_INTERVAL").HasKey(c => c.uuid);
             modelBuilder.Entity<DataStoreCustomIntervalTable>().Property(c => c.uuid).HasColumnName("UUID").HasDatabaseGeneratedOption(DatabaseGeneratedOption.None);
@@ -79,7 +79,7 @@ namespace AOF_DATA
             modelBuilder.Entity<ConfigTable>().Property(c => c.key_name).HasColumnName("KEY_NAME");
             modelBuilder.Entity<ConfigTable>().Property(c => c.key_value).HasColumnName("KEY_VALUE");
             modelBuilder.Entity<ConfigTable>().Property(c => c.key_type).HasColumnName("KEY_TYPE");
-            modelBuilder.Entity<ConfigTable>().Property(c => c.RowVersion).HasColumnName("ROWVERSION").IsRowVersion();
+            modelBuilder.Entity<ConfigTable>().Property(c => c.RowVersion).HasColumnName("ROWVERSION"); // plain column: SQLite has no rowversion type
             // PerfViewLayoutTable -> PELVATRA_FORECASTER_PERFVIEW_LAYOUT
             modelBuilder.Entity<PerfViewLayoutTable>().ToTable("PELVATRA_FORECASTER_PERFVIEW_LAYOUT").HasKey(c => c.uuid);
             modelBuilder.Entity<PerfViewLayoutTable>().Property(c => c.uuid).HasColumnName("UUID").HasDatabaseGeneratedOption(DatabaseGeneratedOption.None);
@@ -94,9 +94,9 @@ namespace AOF_DATA
             modelBuilder.Entity<PerfViewLayoutTable>().Property(c => c.record_header.md5_checksum).HasColumnName("MD5_CHECKSUM");
             modelBuilder.Entity<PerfViewLayoutTable>().Property(c => c.key_name).HasColumnName("KEY_NAME");
             modelBuilder.Entity<PerfViewLayoutTable>().Property(c => c.key_value).HasColumnName("KEY_VALUE");
-            modelBuilder.Entity<PerfViewLayoutTable>().Property(c => c.RowVersion).HasColumnName("ROWVERSION").IsRowVersion();
+            modelBuilder.Entity<PerfViewLayoutTable>().Property(c => c.RowVersion).HasColumnName("ROWVERSION"); // plain column: SQLite has no rowversion type
             // BookmarkTable -> PELVATRA_FORECASTER_CONSOLE_BOOKMARK
-            modelBuilder.Entity<BookmarkTable>().ToTable("PELVATRA_FORECASTER_CONSOLE_BOOKMARK").HasKey(c => c.uuid);
+            modelBuilder.Entity<BookmarkTable>().HasKey(c => c.uuid).Map(m => { m.ToTable("PELVATRA_FORECASTER_CONSOLE_BOOKMARK"); m.Requires("DISCRIMINATOR").HasValue(typeof(BookmarkTable).Name); });
             modelBuilder.Entity<BookmarkTable>().Property(c => c.uuid).HasColumnName("UUID").HasDatabaseGeneratedOption(DatabaseGeneratedOption.None);
             modelBuilder.Entity<BookmarkTable>().Property(c => c.record_header.create_time_utc).HasColumnName("CREATE_TIME_UTC");
             modelBuilder.Entity<BookmarkTable>().Property(c => c.record_header.create_user).HasColumnName("CREATE_USER");
@@ -116,7 +116,7 @@ namespace AOF_DATA
             modelBuilder.Entity<BookmarkTable>().Property(c => c.record_lock.module).HasColumnName("LOCK_MODULE");
             modelBuilder.Entity<BookmarkTable>().Property(c => c.record_lock.process_id).HasColumnName("LOCK_PROCESS_ID");
             modelBuilder.Entity<BookmarkTable>().Property(c => c.record_lock.thread_id).HasColumnName("LOCK_THREAD_ID");
-            modelBuilder.Entity<BookmarkTable>().Property(c => c.record_lock.lock_time_utc).HasColumnName("LOCK_LOCK_TIME_UTC");
+            modelBuilder.Entity<BookmarkTable>().Property(c => c.record_lock.lock_time_utc).HasColumnName("LOCK_TIME_UTC");
             modelBuilder.Entity<BookmarkTable>().Property(c => c.name).HasColumnName("NAME");
             modelBuilder.Entity<BookmarkTable>().Property(c => c.group_access).HasColumnName("GROUP_ACCESS");
             modelBuilder.Entity<BookmarkTable>().Property(c => c.other_access).HasColumnName("OTHER_ACCESS");
@@ -137,7 +137,7 @@ namespace AOF_DATA
             modelBuilder.Entity<BookmarkTable>().Property(c => c.subtitle).HasColumnName("SUBTITLE");
             modelBuilder.Entity<BookmarkTable>().Property(c => c.color_scheme).HasColumnName("COLOR_SCHEME");
             modelBuilder.Entity<BookmarkTable>().Property(c => c.refresh_interval).HasColumnName("REFRESH_INTERVAL");
-            modelBuilder.Entity<BookmarkTable>().Property(c => c.RowVersion).HasColumnName("ROWVERSION").IsRowVersion();
+            modelBuilder.Entity<BookmarkTable>().Property(c => c.RowVersion).HasColumnName("ROWVERSION"); // plain column: SQLite has no rowversion type
             // BookmarkPerfGraphTable (DISCRIMINATOR)
             modelBuilder.Entity<BookmarkPerfGraphTable>().Property(c => c.machine).HasColumnName("MACHINE");
             modelBuilder.Entity<BookmarkPerfGraphTable>().Property(c => c.tag).HasColumnName("PERF_TAG");
@@ -405,7 +405,6 @@ namespace AOF_DATA
             modelBuilder.Entity<PerfDataAdhocTable>().Property(c => c.column_name).HasColumnName("COLUMN_NAME");
             modelBuilder.Entity<PerfDataAdhocTable>().Property(c => c.column_value).HasColumnName("COLUMN_VALUE");
             modelBuilder.Entity<PerfDataAdhocTable>().Property(c => c.column_hint).HasColumnName("COLUMN_HINT");
-            modelBuilder.Entity<BookmarkTable>().Map(m => m.Requires("DISCRIMINATOR").HasValue(typeof(BookmarkTable).Name));
             modelBuilder.Entity<BookmarkPerfGraphTable>().Map(m => m.Requires("DISCRIMINATOR").HasValue(typeof(BookmarkPerfGraphTable).Name));
             modelBuilder.Entity<BookmarkSLATable>().Map(m => m.Requires("DISCRIMINATOR").HasValue(typeof(BookmarkSLATable).Name));
             modelBuilder.Entity<BookmarkDashboardTable>().Map(m => m.Requires("DISCRIMINATOR").HasValue(typeof(BookmarkDashboardTable).Name));

@@ -15,7 +15,7 @@ namespace FenroTro.Common
         {
             updateProgressMessage?.Invoke("Prepared SQL table: " + FullSqlTable);
             List<ColumnInfo> columnInfos;
-            if (CreateTable(out columnInfos, prepareTrigger: false, grantDefaultSynonymForUser: false))
+            if (CreateTable(out columnInfos, false, false))
             {
                 if (columnInfos != null)
                 {
