@@ -15,7 +15,7 @@ using System.Runtime.CompilerServices;
 
 namespace PelreVel
 {
-    public static partial class ArgentAtlasExtensions
+    public static partial class PelvatraAtlasExtensions
     {
         #region helpers called from this module only
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
@@ -93,7 +93,7 @@ namespace PelreVel
 
             env = node.HostingEnv;
 
-            if (env == HostingEnvironment.HostingEnv_VMware)
+            if (env == HostingEnvironment.VMWARE)
             {
                 if (node.vmware == null)
                 {
@@ -113,7 +113,7 @@ namespace PelreVel
                     throw new MyUserException("vCenter or ESX Host is not specified in VMware Parameters");
                 }
             }
-            else if (env == HostingEnvironment.HostingEnv_Xen)
+            else if (env == HostingEnvironment.XENSERVER)
             {
                 if (node.xenhost == null)
                 {
@@ -138,7 +138,7 @@ namespace PelreVel
                     throw new MyUserException("Logon or Password is not specified in XenServer Parameters");
                 }
             }
-            else if (env == HostingEnvironment.HostingEnv_HyperV)
+            else if (env == HostingEnvironment.HYPERV)
             {
                 if (node.hyperv == null)
                 {
@@ -158,7 +158,7 @@ namespace PelreVel
                     throw new MyUserException("Host is not specified in Hyper-V Parameters");
                 }
             }
-            else if (env == HostingEnvironment.HostingEnv_Azure)
+            else if (env == HostingEnvironment.AZURE)
             {
                 if (node.azure == null)
                 {
@@ -211,19 +211,19 @@ namespace PelreVel
                 HostingEnvironment env;
 
                 env = node.HostingEnv;
-                if (env == HostingEnvironment.HostingEnv_VMware)
+                if (env == HostingEnvironment.VMWARE)
                 {
                     return CreateVMwareSnapshot(node, snapshot, out reason);
                 }
-                if (env == HostingEnvironment.HostingEnv_Xen)
+                if (env == HostingEnvironment.XENSERVER)
                 {
                     return CreateXenSnapshot(node, snapshot, out reason);
                 }
-                if (env == HostingEnvironment.HostingEnv_HyperV)
+                if (env == HostingEnvironment.HYPERV)
                 {
                     return CreateHyperVSnapshot(node, snapshot, out reason);
                 }
-                if (env == HostingEnvironment.HostingEnv_Azure)
+                if (env == HostingEnvironment.AZURE)
                 {
                     return CreateAzureSnapshot(node, snapshot, out reason);
                 }
@@ -348,7 +348,7 @@ Checkpoint-VM -Name $VMname -SnapshotName $Snapshotname", EscapePSDoubleQuoted(v
                                                   azureCred.azure.ApplicationId,
                                                   azureCred.azure.DirectoryId,
                                                   azureCred.azure.CertificateThumbPrint,
-                                                  azureCred.azure.AzureCloudInstance.Int2Enum<AzureCloudInstanceType>(AzureCloudInstanceType.AzureCloud));
+                                                  azureCred.azure.AzureCloudInstance.Int2Enum<AzureCloudInstanceType>(AzureCloudInstanceType.PUBLIC));
                     connected = true;
 
                     if (!string.IsNullOrEmpty(node.azure.subscription))
@@ -455,20 +455,20 @@ Invoke-XenVM -Uuid $VM.uuid -XenAction Snapshot -NewName $Snapshotname", EscapeP
                 HostingEnvironment env;
 
                 env = node.HostingEnv;
-                if (env == HostingEnvironment.HostingEnv_VMware)
+                if (env == HostingEnvironment.VMWARE)
                 {
                     return StartStopVMwareVM(node, op, out reason);
                 }
 
-                if (env == HostingEnvironment.HostingEnv_Xen)
+                if (env == HostingEnvironment.XENSERVER)
                 {
                     return StartStopXenVM(node, op, out reason);
                 }
-                if (env == HostingEnvironment.HostingEnv_HyperV)
+                if (env == HostingEnvironment.HYPERV)
                 {
                     return StartStopHyperVVM(node, op, out reason);
                 }
-                if (env == HostingEnvironment.HostingEnv_Azure)
+                if (env == HostingEnvironment.AZURE)
                 {
                     return StartStopAzureVM(node, op, out reason);
                 }
@@ -512,7 +512,7 @@ Invoke-XenVM -Uuid $VM.uuid -XenAction Snapshot -NewName $Snapshotname", EscapeP
 
                     switch (op)
                     {
-                        case StartStopOperation.Start:
+                        case StartStopOperation.START:
                             psScript = string.Format(@"$VMname = ""{0}""
 
 $vm = get-vm -name $VMname
@@ -520,7 +520,7 @@ $vm = get-vm -name $VMname
 start-vm -vm $vm", EscapePSDoubleQuoted(vmName));
                             break;
 
-                        case StartStopOperation.Shutdown:
+                        case StartStopOperation.STOP:
                             psScript = string.Format(@"$VMname = ""{0}""
 
 $vm = get-vm -name $VMname
@@ -528,7 +528,7 @@ $vm = get-vm -name $VMname
 stop-vm -vm $vm", EscapePSDoubleQuoted(vmName));
                             break;
 
-                        case StartStopOperation.Reboot:
+                        case StartStopOperation.RESTART:
                             psScript = string.Format(@"$VMname = ""{0}""
 
 $vm = get-vm -name $VMname
@@ -583,7 +583,7 @@ restart-vm -vm $vm", EscapePSDoubleQuoted(vmName));
 
                     switch (op)
                     {
-                        case StartStopOperation.Start:
+                        case StartStopOperation.START:
                             psScript = string.Format(@"$VMname = ""{0}""
 
 $VM = Get-XenVM -Name $VMname
@@ -591,7 +591,7 @@ $VM = Get-XenVM -Name $VMname
 Invoke-XenVM -Uuid $VM.uuid -XenAction Start", EscapePSDoubleQuoted(vmName));
                             break;
 
-                        case StartStopOperation.Shutdown:
+                        case StartStopOperation.STOP:
                             psScript = string.Format(@"$VMname = ""{0}""
 
 $VM = Get-XenVM -Name $VMname
@@ -599,7 +599,7 @@ $VM = Get-XenVM -Name $VMname
 Invoke-XenVM -Uuid $VM.uuid -XenAction Shutdown", EscapePSDoubleQuoted(vmName));
                             break;
 
-                        case StartStopOperation.Reboot:
+                        case StartStopOperation.RESTART:
                             psScript = string.Format(@"$VMname = ""{0}""
 
 $VM = Get-XenVM -Name $VMname
@@ -657,19 +657,19 @@ Invoke-XenVM -Uuid $VM.uuid -XenAction CleanReboot", EscapePSDoubleQuoted(vmName
 
                 switch (op)
                 {
-                    case StartStopOperation.Start:
+                    case StartStopOperation.START:
                         psScript = string.Format(@"$VMname = ""{0}""
 
 Start-VM -Name $VMname", EscapePSDoubleQuoted(vmName));
                         break;
 
-                    case StartStopOperation.Shutdown:
+                    case StartStopOperation.STOP:
                         psScript = string.Format(@"$VMname = ""{0}""
 
 Stop-VM -Name $VMname", EscapePSDoubleQuoted(vmName));
                         break;
 
-                    case StartStopOperation.Reboot:
+                    case StartStopOperation.RESTART:
                         psScript = string.Format(@"$VMname = ""{0}""
 
 Restart-VM -Name $VMname", EscapePSDoubleQuoted(vmName));
@@ -707,7 +707,7 @@ Restart-VM -Name $VMname", EscapePSDoubleQuoted(vmName));
                                                   azureCred.azure.ApplicationId, 
                                                   azureCred.azure.DirectoryId, 
                                                   azureCred.azure.CertificateThumbPrint,
-                                                  azureCred.azure.AzureCloudInstance.Int2Enum<AzureCloudInstanceType>(AzureCloudInstanceType.AzureCloud));
+                                                  azureCred.azure.AzureCloudInstance.Int2Enum<AzureCloudInstanceType>(AzureCloudInstanceType.PUBLIC));
                     connected = true;
 
                     if (!string.IsNullOrEmpty(node.azure.subscription))
@@ -727,7 +727,7 @@ Restart-VM -Name $VMname", EscapePSDoubleQuoted(vmName));
 
                     switch (op)
                     {
-                        case StartStopOperation.Start:
+                        case StartStopOperation.START:
                             psScript = string.Format(@"$VMname = ""{0}""
 
 $vm = get-azvm -name $VMname
@@ -737,7 +737,7 @@ $resourceGroupName = $vm.ResourceGroupName
 start-azvm -name $VMname -ResourceGroupName $resourceGroupName", EscapePSDoubleQuoted(vmName));
                             break;
 
-                        case StartStopOperation.Shutdown:
+                        case StartStopOperation.STOP:
                             psScript = string.Format(@"$VMname = ""{0}""
 
 $vm = get-azvm -name $VMname
@@ -747,7 +747,7 @@ $resourceGroupName = $vm.ResourceGroupName
 stop-azvm -name $VMname -ResourceGroupName $resourceGroupName -force", EscapePSDoubleQuoted(vmName));
                             break;
 
-                        case StartStopOperation.Reboot:
+                        case StartStopOperation.RESTART:
                             psScript = string.Format(@"$VMname = ""{0}""
 
 $vm = get-azvm -name $VMname

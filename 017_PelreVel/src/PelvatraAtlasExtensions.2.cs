@@ -57,7 +57,7 @@ namespace PelreVel
                 networkgroup = server.network_group,
                 datastore = server.datastore,
                 archive_repository = server.archive_repository,
-                monitor_level = Int2EnumExtension.Int2Enum<MonitorLevel>(server.monitor_level, MonitorLevel.standard),
+                monitor_level = Int2EnumExtension.Int2Enum<MonitorLevel>(server.monitor_level, MonitorLevel.NORMAL),
                 tier = server.tier,
                 tag_1 = server.tag_1,
                 tag_2 = server.tag_2,
@@ -112,8 +112,8 @@ namespace PelreVel
 
             entity.Timeout = server.Timeout;
             entity.Retry = server.Retry;
-            entity.HostingEnv = Int2EnumExtension.Int2Enum< HostingEnvironment>(server.HostingEnv, HostingEnvironment.none);
-            if (entity.HostingEnv == HostingEnvironment.azure || server is Office365Table || server is AzureSQLMITable)
+            entity.HostingEnv = Int2EnumExtension.Int2Enum< HostingEnvironment>(server.HostingEnv, HostingEnvironment.NONE);
+            if (entity.HostingEnv == HostingEnvironment.AZURE || server is Office365Table || server is AzureSQLMITable)
             {
                 entity.azure = new OmegaCMDBXEntityPropAzure
                 {
@@ -148,7 +148,7 @@ namespace PelreVel
                         }
                     }
                 }
-            } else if (entity.HostingEnv == HostingEnvironment.vmware)
+            } else if (entity.HostingEnv == HostingEnvironment.VMWARE)
             {
                 entity.vmware = new OmegaCMDBXEntityPropVMware
                 {
@@ -184,7 +184,7 @@ namespace PelreVel
                         }
                     }
                 }
-            }else if (entity.HostingEnv == HostingEnvironment.xen)
+            }else if (entity.HostingEnv == HostingEnvironment.XENSERVER)
             {
                 entity.xenhost = new OmegaCMDBXEntityPropXenHost
                 {
@@ -215,7 +215,7 @@ namespace PelreVel
                     }
                 }
             }
-            else if (entity.HostingEnv == HostingEnvironment.hyperv)
+            else if (entity.HostingEnv == HostingEnvironment.HYPERV)
             {
                 entity.hyperv = new OmegaCMDBXEntityPropHyperVHost
                 {
@@ -785,7 +785,7 @@ namespace PelreVel
                     {
                         case 0:
                             entity.subtype = "esx";
-                            entity.vmware_object.type = VMwareObjectType.esx;
+                            entity.vmware_object.type = VMwareObjectType.ESX;
                             entity.vmware_object.domain = vm.domain;
                             entity.vmware_object.alternative_ipaddress = vm.alternative_ipaddress;
                             entity.vmware_object.os = vm.OS;
@@ -804,15 +804,15 @@ namespace PelreVel
                             break;
                         case 1:
                             entity.subtype = "vm_datacenter";
-                            entity.vmware_object.type = VMwareObjectType.datacenter;
+                            entity.vmware_object.type = VMwareObjectType.Datacenter;
                             break;
                         case 2:
                             entity.subtype = "vm_cluster";
-                            entity.vmware_object.type = VMwareObjectType.cluster;
+                            entity.vmware_object.type = VMwareObjectType.Cluster;
                             break;
                         case 3:
                             entity.subtype = "vm_rspl";
-                            entity.vmware_object.type = VMwareObjectType.rps;
+                            entity.vmware_object.type = VMwareObjectType.ResourcePool;
                             break;
                     }
                 }
@@ -901,7 +901,7 @@ namespace PelreVel
                 entity.type = "office365";
                 Office365Table office365 = (server as Office365Table);
                 {
-                    entity.HostingEnv = HostingEnvironment.azure;
+                    entity.HostingEnv = HostingEnvironment.AZURE;
                     entity.office365 = new OmegaCMDBXEntityPropOffice365
                     {
                         GlobalAdmin = office365.GlobalAdmin,
@@ -919,7 +919,7 @@ namespace PelreVel
                 entity.type = "sqlmi";
                 AzureSQLMITable sqlmi = (server as AzureSQLMITable);
                 {
-                    entity.HostingEnv = HostingEnvironment.azure;
+                    entity.HostingEnv = HostingEnvironment.AZURE;
                     entity.sqlmi = new OmegaCMDBXEntityPropSQLMI
                     {
                         Hosting = sqlmi.Hosting,

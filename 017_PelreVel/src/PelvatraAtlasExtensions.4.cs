@@ -31,7 +31,7 @@ namespace PelreVel
 				return list.Select(m => m.name).ToList();
 			}
 
-			var filter = new StringFilter(mgroup.node_name, mgroup.node_name_if_condition.IntOrNull2Enum(TextCondition.Exactly), mgroup.node_name_match_case, mgroup.node_name_match_whole_word);
+			var filter = new StringFilter(mgroup.node_name, mgroup.node_name_if_condition.IntOrNull2Enum(TextCondition.MATCH), mgroup.node_name_match_case, mgroup.node_name_match_whole_word);
 
 			if (mgroup.node_name_type == (int) FilterNode4.Name)			// Name
 				return list.Where(m => !string.IsNullOrEmpty(m.name) && filter.Test(m.name)).Select(m => m.name).ToList();
@@ -44,7 +44,7 @@ namespace PelreVel
 				Regex regStr = new Regex(@"\b((25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?)(\.|$)){4}\b");
 				var conditionX = (TextCondition?)mgroup.node_name_if_condition;
 				IPFilter filterIP;
-				if (conditionX == TextCondition.Exactly || conditionX == TextCondition.NotExactly)
+				if (conditionX == TextCondition.MATCH || conditionX == TextCondition.NOT_MATCH)
 				{
 					filterIP = new IPFilter(mgroup.node_name);
 				}
@@ -71,7 +71,7 @@ namespace PelreVel
 						else if (filterIP?.segments.Count > 0)
 						{
 							var match = filterIP.Test(ip);
-							if ((conditionX == TextCondition.Exactly && match) || (conditionX == TextCondition.NotExactly && !match))
+							if ((conditionX == TextCondition.MATCH && match) || (conditionX == TextCondition.NOT_MATCH && !match))
 							{
 								items.Add(item.name);
 							}

@@ -41,13 +41,13 @@ namespace PelreVel
                     switch (node.subtype)
                     {
                         case "vm_datacenter":
-                            vmObjectType = VMObjectType.DATACENTER;
+                            vmObjectType = VMObjectType.DataCenter;
                             break;
                         case "vm_cluster":
-                            vmObjectType = VMObjectType.CLUSTER;
+                            vmObjectType = VMObjectType.Cluster;
                             break;
                         case "vm_rspl":
-                            vmObjectType = VMObjectType.RESOURCEPOOL;
+                            vmObjectType = VMObjectType.ResourcePool;
                             break;
                         case "esx":
                         default:

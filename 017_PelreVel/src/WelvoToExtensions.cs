@@ -8,7 +8,7 @@ using System.Text.RegularExpressions;
 
 namespace PelreVel
 {
-    public static partial class WelvoToExtensions
+    public static partial class PelvatraAtlasExtensions
     {
         /// <summary>
         /// returns a list of machine names that match the given filter for a licensed node

@@ -18,7 +18,7 @@ namespace TelbeTia
 
         public bool IsValid()
         {
-            return (condition == TextCondition.Exists || condition == TextCondition.DoesNotExist || (!String.IsNullOrEmpty(this.value) && this.value != "*"));
+            return (condition == TextCondition.IS_NOT_EMPTY || condition == TextCondition.IS_EMPTY || (!String.IsNullOrEmpty(this.value) && this.value != "*"));
         }
 
         public StringFilter GetFilter()
@@ -176,9 +176,9 @@ namespace TelbeTia
             string db = this.db_location?.ToLower();
             switch (db)
             {
-                case "data store": return RunSqlDatabase.DataStore;
-                case "archive repository": return RunSqlDatabase.ArchiveDatabase;
-                default: return RunSqlDatabase.ConfigurationDatabase;
+                case "data store": return RunSqlDatabase.AOF;
+                case "archive repository": return RunSqlDatabase.SIEM;
+                default: return RunSqlDatabase.LOCAL;
             }
         }
 
@@ -187,10 +187,10 @@ namespace TelbeTia
             string vt = this.value_type?.ToLower();
             switch (vt)
             {
-                case "scalar": return RunSqlType.Scalar;
-                case "scalar/group": return RunSqlType.ScalarWithGroup;
-                case "timeline": return RunSqlType.Timeline;
-                default: return RunSqlType.Unknown;
+                case "scalar": return RunSqlType.SCALAR;
+                case "scalar/group": return RunSqlType.SCALAR_BY_GROUP;
+                case "timeline": return RunSqlType.TIMELINE;
+                default: return RunSqlType.UNKNOWN;
             }
         }
 
@@ -199,12 +199,12 @@ namespace TelbeTia
             string dtf = this.datetime_format?.ToLower();
             switch (dtf)
             {
-                case "year": return RunSqlDateTime.Year;
-                case "month": return RunSqlDateTime.Month;
-                case "day": return RunSqlDateTime.Day;
-                case "hour": return RunSqlDateTime.Hour;
-                case "minute": return RunSqlDateTime.Minute;
-                default: return RunSqlDateTime.Unknown;
+                case "year": return RunSqlDateTime.YEAR;
+                case "month": return RunSqlDateTime.MONTH;
+                case "day": return RunSqlDateTime.DAY;
+                case "hour": return RunSqlDateTime.HOUR;
+                case "minute": return RunSqlDateTime.MINUTE;
+                default: return RunSqlDateTime.FREE;
             }
         }
     }

@@ -215,34 +215,34 @@ namespace TelbeTia
             {
                 var unixRule = (rule as OmegaBaselineRuleUnix);
 
-                switch (unixRule.category.Int2Enum(RuleUnixType.Linux))
+                switch (unixRule.category.Int2Enum(RuleUnixType.LINUX))
                 {
-                    case RuleUnixType.Linux:
+                    case RuleUnixType.LINUX:
                     default:
                         {
                             marshal.ruleType = "LINUX";
                             break;
                         }
 
-                    case RuleUnixType.Aix:
+                    case RuleUnixType.AIX:
                         {
                             marshal.ruleType = "AIX";
                             break;
                         }
 
-                    case RuleUnixType.Hpux:
+                    case RuleUnixType.HPUX:
                         {
                             marshal.ruleType = "HPUX";
                             break;
                         }
 
-                    case RuleUnixType.Sco:
+                    case RuleUnixType.SCO:
                         {
                             marshal.ruleType = "SCO";
                             break;
                         }
 
-                    case RuleUnixType.Sunos:
+                    case RuleUnixType.SUNOS:
                         {
                             marshal.ruleType = "SUNOS";
                             break;

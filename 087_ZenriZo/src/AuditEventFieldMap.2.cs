@@ -1,7 +1,4 @@
-using DrareVel.LinqHelper;
-using DrareVel.SCM2.Services;
 using ObleDor;
-using DrareVel.Common;
 
 namespace ZenriZo
 {

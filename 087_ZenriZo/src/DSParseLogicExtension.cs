@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using ObleDor;
-using DrareVel.Common;
 
 namespace ZenriZo
 {

@@ -19,6 +19,14 @@ namespace ZenriZo {
 			dwAction;
 
 		public bool? bFolderType = null;
+		// dwAction as a directory-change notification reports it
+		public enum FileStatus {
+			FILE_CREATED = 1,
+			FILE_DELETED = 2,
+			FILE_REPLACED = 3,
+			FILE_OLD_NAME_FOR_RENAME = 4,
+			FILE_NEW_NAME_FOR_RENAME = 5
+		}
 
 		public void ParseUNCPath( string szFullPath, string szEngine ) {
 			if( !szFullPath.StartsWith( @"\\" ) ) {

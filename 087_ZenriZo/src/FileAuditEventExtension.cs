@@ -74,7 +74,7 @@ namespace ZenriZo
                 {
                     if (lpfnNotify_FileDelete != null)
                     {
-                        lpfnNotify_FileDelete(enumNotifyEventType.NOTIFY_DELETE,
+                        lpfnNotify_FileDelete(enumNotifyEventType.EVENT_DELETE_FILE,
                             string.Format("{0} '{1} is deleted", pEvent.m_object_type, pEvent.m_object_name), pData);
                     }
                 }
@@ -172,8 +172,8 @@ namespace ZenriZo
                 string csProcessId562 = p.UserData[2];
                 FileAuditEvent evt562 = PartialFileAuditEvents.Where<FileAuditEvent>(m => ((m.m_handle_id == csHandleId562) && (m.m_process_id == csProcessId562))).FirstOrDefault();
                 if (evt562 == null) return true;
-                if ((evt562.m_enumFileAuditStep == EnumFileAuditStep.STEP_NONE)
-                    || (evt562.m_enumOperation == EnumOperation.OPER_NONE))
+                if ((evt562.m_enumFileAuditStep == EnumFileAuditStep.STEP_OPEN)
+                    || (evt562.m_enumOperation == EnumOperation.OPER_UNKNOWN))
                 {
                     PartialFileAuditEvents.Remove(evt562);
                 }
@@ -218,7 +218,7 @@ namespace ZenriZo
                     }
                     if (s567.Contains("WRITEDATA") || s567.Contains("ADDFILE") || s567.Contains("APPENDDATA"))
                     {
-                        if ((operation567 != EnumOperation.OPER_NONE)
+                        if ((operation567 != EnumOperation.OPER_UNKNOWN)
                             && (operation567 != EnumOperation.OPER_ATTRIB)
                             && (operation567 != EnumOperation.OPER_READ))
                             continue;
@@ -227,17 +227,17 @@ namespace ZenriZo
                     }
                     if (s567.Contains("WRITEATTRIBUTES") || s567.Contains("WRITE_DAC"))
                     {
-                        if ((operation567 == EnumOperation.OPER_NONE)
+                        if ((operation567 == EnumOperation.OPER_UNKNOWN)
                             || (operation567 == EnumOperation.OPER_READ))
                             operation567 = EnumOperation.OPER_ATTRIB;
                         continue;
                     }
                 }
-                if (operation567 == EnumOperation.OPER_NONE) return true;
+                if (operation567 == EnumOperation.OPER_UNKNOWN) return true;
                 FileAuditEvent evt567 = PartialFileAuditEvents.Where<FileAuditEvent>(m => ((m.m_handle_id == csHandleId567) && (m.m_process_id == csProcessId567))).FirstOrDefault();
                 if (evt567 == null) return true;
                 evt567.m_enumFileAuditStep = EnumFileAuditStep.STEP_ACCESS;
-                if (evt567.m_enumOperation == EnumOperation.OPER_NONE) evt567.m_enumOperation = operation567;
+                if (evt567.m_enumOperation == EnumOperation.OPER_UNKNOWN) evt567.m_enumOperation = operation567;
                 return true;
              case 4656 :
             FileAuditEvent evt4656;
@@ -413,8 +413,8 @@ namespace ZenriZo
             string csProcessId4658 = p.UserData[6];
             FileAuditEvent evt4658 = PartialFileAuditEvents.Where<FileAuditEvent>(m => ((m.m_handle_id == csHandleId4658) && (m.m_process_id == csProcessId4658))).FirstOrDefault();
             if (evt4658 == null) return true;
-            if ((evt4658.m_enumFileAuditStep == EnumFileAuditStep.STEP_NONE)
-                || (evt4658.m_enumOperation == EnumOperation.OPER_NONE))
+            if ((evt4658.m_enumFileAuditStep == EnumFileAuditStep.STEP_OPEN)
+                || (evt4658.m_enumOperation == EnumOperation.OPER_UNKNOWN))
             {
                 PartialFileAuditEvents.Remove(evt4658);
             }
@@ -462,13 +462,13 @@ namespace ZenriZo
                 }
                 if (s4663.Contains("WRITEDATA") || s4663.Contains("ADDFILE") || s4663.Contains("APPENDDATA"))
                 {
-                    if ((operation4663 != EnumOperation.OPER_NONE) && (operation4663 != EnumOperation.OPER_ATTRIB)) continue;
+                    if ((operation4663 != EnumOperation.OPER_UNKNOWN) && (operation4663 != EnumOperation.OPER_ATTRIB)) continue;
                     operation4663 = EnumOperation.OPER_MODIFY;
                     continue;
                 }
                 if (s4663.Contains("WRITEATTRIBUTES") || s4663.Contains("WRITE_DAC"))
                 {
-                    if (operation4663 == EnumOperation.OPER_NONE) operation4663 = EnumOperation.OPER_ATTRIB;
+                    if (operation4663 == EnumOperation.OPER_UNKNOWN) operation4663 = EnumOperation.OPER_ATTRIB;
                     continue;
                 }
                 if ((s4663 == "READATTRIBUTES") || (s4663 == "ReadData (or ListDirectory)"))
@@ -481,7 +481,7 @@ namespace ZenriZo
                     bHasReadRight = true;
                 }
             }
-            if ((operation4663 == EnumOperation.OPER_NONE) && (!bHasReadAttributesRight))
+            if ((operation4663 == EnumOperation.OPER_UNKNOWN) && (!bHasReadAttributesRight))
             {
                 if (bHasReadRight)
                 {
@@ -497,14 +497,14 @@ namespace ZenriZo
             if (evt4663 == null) return true;
 
             evt4663.m_enumFileAuditStep = EnumFileAuditStep.STEP_ACCESS;
-            if ((evt4663.m_enumOperation == EnumOperation.OPER_NONE)
+            if ((evt4663.m_enumOperation == EnumOperation.OPER_UNKNOWN)
                 || (evt4663.m_enumOperation == EnumOperation.OPER_READ)
                 || ((evt4663.m_enumOperation == EnumOperation.OPER_DELETE)
                   && (evt4663.m_bConfirmed == false)
                   && (evt4663.IsFileExplorerOrSystemProcess())))
             {
                 strAccess4663 = Array.ConvertAll<string, string>(evt4663.m_accesses.Split('\n'), m => { return m.Trim(); }).ToArray();
-                if (operation4663 == EnumOperation.OPER_NONE)
+                if (operation4663 == EnumOperation.OPER_UNKNOWN)
                 {
                     for (int i = 0; i < strAccess4663.Length; i++)
                     {
@@ -516,7 +516,7 @@ namespace ZenriZo
                             break;
                         }
                     }
-                    if ((evt4663.m_enumOperation == EnumOperation.OPER_NONE) 
+                    if ((evt4663.m_enumOperation == EnumOperation.OPER_UNKNOWN) 
                         && (!evt4663.m_primary_user_name.EndsWith("$")))
                     {
                         string[] szPatterns1 = new string[] {
@@ -528,7 +528,7 @@ namespace ZenriZo
                             evt4663.m_enumOperation = EnumOperation.OPER_READ;
                         }
                     }
-                    if ((evt4663.m_enumOperation == EnumOperation.OPER_NONE)
+                    if ((evt4663.m_enumOperation == EnumOperation.OPER_UNKNOWN)
                         || ((evt4663.m_enumOperation == EnumOperation.OPER_READ)
                           && (evt4663.IsFileExplorerOrSystemProcess())))
                     {
@@ -557,7 +557,7 @@ namespace ZenriZo
             }
             else if (evt4663.m_enumOperation == EnumOperation.OPER_NEW_FILE)
             {
-                if (operation4663 == EnumOperation.OPER_NONE)
+                if (operation4663 == EnumOperation.OPER_UNKNOWN)
                 {
                     evt4663.m_bConfirmed = true;
                     return true;
@@ -604,8 +604,8 @@ namespace ZenriZo
             foreach (FileAuditEvent m in PartialFileAuditEvents)
             {
                 if (m.m_event_time > dtCutoff) continue;
-                if ((m.m_enumFileAuditStep == EnumFileAuditStep.STEP_NONE)
-                    || (m.m_enumOperation == EnumOperation.OPER_NONE))
+                if ((m.m_enumFileAuditStep == EnumFileAuditStep.STEP_OPEN)
+                    || (m.m_enumOperation == EnumOperation.OPER_UNKNOWN))
                 {
                     log.DebugFormat(
                         "Ignore unmatched file audit event '{0}' ({1}, {2})",

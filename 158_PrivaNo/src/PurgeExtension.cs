@@ -165,15 +165,15 @@ namespace PrivaNo
          SQLMILogonOption? szLogonOption = (szServer == GlobalVariables.g_SQLDbCfgInfo.SqlServer) ? GlobalVariables.g_SQLDbCfgInfo.LogonOption : null;
          if (string.IsNullOrEmpty(stor.sql_logon_user))
          {
-            if (szLogonOption == null || szLogonOption == SQLMILogonOption.MSSQL)
-               return Utilities.MakeConnectionString(SQLType.MSSQL, szServer, szDatabase, szLogonOption, null, null, stor.TrustServerCertificate, stor.Encrypt);
+            if (szLogonOption == null || szLogonOption == SQLMILogonOption.SQLSERVER)
+               return Utilities.MakeConnectionString(SQLType.SQLServer, szServer, szDatabase, szLogonOption, null, null, stor.TrustServerCertificate, stor.Encrypt);
             else
-               return Utilities.MakeConnectionString(SQLType.MSSQL, szServer, szDatabase, szLogonOption, GlobalVariables.g_SQLDbCfgInfo.SqlLogon, GlobalVariables.g_SQLDbCfgInfo.SqlPassword, stor.TrustServerCertificate, stor.Encrypt);
+               return Utilities.MakeConnectionString(SQLType.SQLServer, szServer, szDatabase, szLogonOption, GlobalVariables.g_SQLDbCfgInfo.SqlLogon, GlobalVariables.g_SQLDbCfgInfo.SqlPassword, stor.TrustServerCertificate, stor.Encrypt);
          }
 
          // SQL Logon User with encode password
          string szPassword = Utilities.EncryptOrDecryptPassword(stor.sql_logon_user, stor.sql_logon_password, false);
-         return Utilities.MakeConnectionString(SQLType.MSSQL, szServer, szDatabase, szLogonOption, stor.sql_logon_user, szPassword, stor.TrustServerCertificate, stor.Encrypt);
+         return Utilities.MakeConnectionString(SQLType.SQLServer, szServer, szDatabase, szLogonOption, stor.sql_logon_user, szPassword, stor.TrustServerCertificate, stor.Encrypt);
       }
 
       public static string GetPurgeSql(this string sqltable, int retainDays)
@@ -231,6 +231,12 @@ END;", retainDays, GlobalVariables.g_PurgeBatchSize, slowStr, tableIdentifier, t
          {
             try
             {
+               if (PelvatraSIEM_COPIA.GetDBType() == (int)PelvatraSIEM_DBType.SQLite)
+               {
+                  PurgeSqliteCompliance(sqlBaseTable, iDefaultRetain);
+                  continue;
+               }
+
                using (SqlConnection sqlConnection = new SqlConnection(connectionString))
                {
                   sqlConnection.InfoMessage += SqlInfoMessage;
@@ -249,6 +255,18 @@ END;", retainDays, GlobalVariables.g_PurgeBatchSize, slowStr, tableIdentifier, t
             {
                log.ErrorFormat("*** Failed to Purge Compliance Table '{0}'. Exception: {1}", sqlBaseTable, ex.ExceptionSimpleToString());
             }
+         }
+      }
+
+      // The SIEM database on SQLite (a back end of PelvatraSIEM_COPIA) has no T-SQL batch: the same cut-off as one DELETE.
+      static void PurgeSqliteCompliance(string sqlTable, int retainDays)
+      {
+         using (NorveNexContext siemDbContext = PelvatraSIEM_COPIA.GetDbContext())
+         {
+            int deletedRows = siemDbContext.Database.ExecuteSqlCommand(
+               string.Format("DELETE FROM [{0}] WHERE EVENT_TIME_UTC < @p0", sqlTable.Replace("]", "]]")), DateTime.UtcNow.AddDays(-retainDays));
+            if (deletedRows > 0)
+               log.InfoFormat("PURGED {0:n0} rows ({1})", deletedRows, sqlTable);
          }
       }
 

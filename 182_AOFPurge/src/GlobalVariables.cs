@@ -54,10 +54,10 @@ namespace AOFPurge
         {
             switch (g_SQLDbCfgInfo.SqlType)
             {
-                case SQLType.SqlServer:
+                case SQLType.SQLServer:
                     return "dbo";
-                case SQLType.SqlCompact:
-                case SQLType.Sqlite:
+                case SQLType.SQLServerCompact:
+                case SQLType.SQLite:
                     return String.Empty;
             }
             return "dbo";

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using AOF_DATA;
 using AOF_DAL;
+using RalriTor;
 using log4net;
 using DrareVel;
 using System.Linq;
@@ -180,6 +181,12 @@ namespace AOFPurge
 
 						DateTime keepDate = DateTime.UtcNow.Date.Subtract(TimeSpan.FromDays(keepDays));
 
+						if (GlobalVariables.g_SQLDbCfgInfo.SqlType == SQLType.SQLite)
+						{
+							dsinfo.PurgeSqlite(sqltable, time, keepDays);
+							continue;
+						}
+
 						using (SqlConnection connection = new SqlConnection(dsinfo.connectionString))
 						{
 							connection.InfoMessage += new SqlInfoMessageEventHandler(SqlInfoMessage);
@@ -262,7 +269,7 @@ namespace AOFPurge
 
 			switch(sqlDbCfgInfo.SqlType)
 			{
-				case SQLType.SqlServer:
+				case SQLType.SQLServer:
 				default:
 					strJson = AOF_DAL.AOF_COPIA.GetSqlServerJson(sqlDbCfgInfo.SqlServer, sqlDbCfgInfo.SqlDatabase, 
 						sqlDbCfgInfo.LogonOption?.GetEnumDescription(), 
@@ -270,11 +277,11 @@ namespace AOFPurge
 
 					bRet = AOF_DAL.AOF_COPIA.Initialize(AOF_DAL.AOF_DBType.SQLServer, strJson, Path);
 					break;
-				case SQLType.SqlCompact:
+				case SQLType.SQLServerCompact:
 					strJson = AOF_DAL.AOF_COPIA.GetSqlServerCompactJson(sqlDbCfgInfo.SqlDatabase, bSqlLog);
 					bRet = AOF_DAL.AOF_COPIA.Initialize(AOF_DAL.AOF_DBType.SQLServerCompact, strJson, Path);
 					break;
-				case SQLType.Sqlite:
+				case SQLType.SQLite:
 					strJson = AOF_DAL.AOF_COPIA.GetSqliteJson(sqlDbCfgInfo.SqlDatabase, bSqlLog);
 					bRet = AOF_DAL.AOF_COPIA.Initialize(AOF_DAL.AOF_DBType.SQLite, strJson, Path);
 					break;
@@ -382,11 +389,11 @@ namespace AOFPurge
 
 			if (ds.useTrustedConnection())
 			{
-				return Utilities.MakeConnectionString(SQLType.SqlServer, server, database, null, null, null, ds.TrustServerCertificate, ds.Encrypt);
+				return Utilities.MakeConnectionString(SQLType.SQLServer, server, database, null, null, null, ds.TrustServerCertificate, ds.Encrypt);
 			}
 
 			string password = Utilities.EncryptOrDecryptPassword(ds.sql_logon_user, ds.sql_logon_password, false);			
-			return Utilities.MakeConnectionString(SQLType.SqlServer, server, database, null, ds.sql_logon_user, password, ds.TrustServerCertificate, ds.Encrypt);
+			return Utilities.MakeConnectionString(SQLType.SQLServer, server, database, null, ds.sql_logon_user, password, ds.TrustServerCertificate, ds.Encrypt);
 		}
 
 		static public string AggrSqlTable(this AOF_DATA.Models.DataStoreCustomIntervalTable ds_interval)
@@ -553,10 +560,10 @@ END;", retainDays, GlobalVariables.g_PurgeBatchSize, sqltable.QuoteSqlName(), ti
 			DateTime t = default(DateTime);
 			Dictionary<string, DateTime?> tables = new Dictionary<string, DateTime?>();
 
-			using (SqlConnection connection = new SqlConnection(connectionString))
+			using (var connection = GlobalVariables.g_SQLDbCfgInfo.SqlType == SQLType.SQLite ? (System.Data.Common.DbConnection)new System.Data.SQLite.SQLiteConnection(connectionString) : new SqlConnection(connectionString))
 			{
 				connection.Open();
-				DataTable dt = connection.GetSchema("Tables");
+				DataTable dt = connection is SqlConnection ? connection.GetSchema("Tables") : SqliteTables(connection);
 
 				foreach (DataRow row in dt.Rows)
 				{
@@ -573,7 +580,7 @@ END;", retainDays, GlobalVariables.g_PurgeBatchSize, sqltable.QuoteSqlName(), ti
 							DateTime? dtSharding = null;
 							if (suffix.Length == 8)
 							{
-								bShard = Utilities.ParseShardingSufix(suffix, ref t);
+								bShard = Utilities.ParseShardingSufix(suffix, out t);
 								if (bShard)
 									dtSharding = t;
 							}
@@ -594,6 +601,46 @@ END;", retainDays, GlobalVariables.g_PurgeBatchSize, sqltable.QuoteSqlName(), ti
 			}
 
 			return tables;
+		}
+
+		// SQLite has no schemas and no GetSchema("Tables") of this form: its tables, listed under the data store's schema
+		DataTable SqliteTables(System.Data.Common.DbConnection connection)
+		{
+			DataTable dt = new DataTable();
+			dt.Columns.Add("table_schema");
+			dt.Columns.Add("table_name");
+			using (var cmd = connection.CreateCommand())
+			{
+				cmd.CommandText = "SELECT name FROM sqlite_master WHERE type = 'table'";
+				using (var reader = cmd.ExecuteReader())
+					while (reader.Read())
+						dt.Rows.Add(string.IsNullOrEmpty(this.schema) ? "dbo" : this.schema, reader.GetString(0));
+			}
+			return dt;
+		}
+
+		// The SQLite form of GetPurgeDSSql and of dropping an expired sharding table
+		public void PurgeSqlite(string sqltable, DateTime? time, int keepDays)
+		{
+			using (var connection = new System.Data.SQLite.SQLiteConnection(connectionString))
+			using (var cmd = connection.CreateCommand())
+			{
+				connection.Open();
+				if (time == null)
+				{
+					string timeCol = sqltable.ToUpper().StartsWith("PELVATRA_FORECASTER_PRD_DAUGHTER_RAW") ? "SNAP_TIME_UTC"
+						: sqltable.ToUpper().StartsWith("PELVATRA_FORECASTER_PRD_SLA_INTERVAL") ? "UP_TIME_UTC" : "START_SNAP_TIME_UTC";
+					cmd.CommandText = String.Format("DELETE FROM [{0}] WHERE [{1}] < @cutoff", sqltable.QuoteSqlName(), timeCol);
+					cmd.Parameters.AddWithValue("@cutoff", DateTime.UtcNow.AddDays(-keepDays));
+					log.InfoFormat("PURGED {0} rows ({1})", cmd.ExecuteNonQuery(), sqltable);
+				}
+				else if (time < DateTime.UtcNow.Date.Subtract(TimeSpan.FromDays(keepDays)))
+				{
+					cmd.CommandText = String.Format("DROP TABLE [{0}]", sqltable.QuoteSqlName());
+					cmd.ExecuteNonQuery();
+					log.InfoFormat("PURGED AND DROPPED table [{0}]", sqltable);
+				}
+			}
 		}
 
 		private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);

@@ -287,7 +287,7 @@ namespace Backend.Tests
                 }
                 finally
                 {
-                    p.Kill();
+                    if (!p.HasExited) p.Kill();
                     p.WaitForExit(10000);
                 }
             }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using JalroRio;
@@ -35,11 +36,13 @@ namespace Backend.Tests
                 Assert.Contains("VALNEVO_NETWORK_GROUP", tables);
             }
 
-            Assert.Equal(1, PelvatraAtlas_COPIA.Add(new NetworkGroupTable { uuid = Guid.NewGuid(), name = "LAN", location = "HQ" }));
+            var engines = new List<NetworkGroupPreferredEngineTable> { new NetworkGroupPreferredEngineTable { uuid = Guid.NewGuid(), engine = "ENGINE1", rank = 1 } };
+            Assert.Equal(2, PelvatraAtlas_COPIA.Add(new NetworkGroupTable { uuid = Guid.NewGuid(), name = "LAN", location = "HQ", networkgrouppreferredengines = engines }));
             Assert.True(PelvatraAtlas_COPIA.Add(new WindowServerTable { uuid = Guid.NewGuid(), name = "SRV1", entity_type = "windows", domain = "CORP", NETBIOS = "SRV1" }) >= 1);
 
             var group = PelvatraAtlas_COPIA.Get<NetworkGroupTable>(g => g.name == "LAN");
             Assert.Equal("HQ", group.location);
+            Assert.Equal("ENGINE1", Assert.Single(group.networkgrouppreferredengines).engine);
             using (var context = PelvatraAtlas_COPIA.GetDbContext())
             {
                 var server = PelvatraAtlas_COPIA.Get<EntityTable>(context, e => e.name == "SRV1");

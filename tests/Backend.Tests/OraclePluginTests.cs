@@ -19,16 +19,21 @@ namespace Backend.Tests
 
         public void Dispose()
         {
-            try { foreach (var f in Directory.GetFiles(dir)) File.Copy(f, "/tmp/oracle_last_" + Path.GetFileName(f), true); Directory.Delete(dir, true); } catch { }
+            try { Directory.Delete(dir, true); } catch { }
+        }
+
+        OmegaDomain NewDomain(OmegaDomainPool pool)
+        {
+            Utilities.ConfigureSDKLogger(Path.Combine(dir, "oracle.log"), "TEST");   // the pool hands this log file to the plug-ins
+            var cfg = new SQLDbCfgInfo { SqlType = SQLType.SQLite, SqlDatabase = Path.Combine(dir, "oracle.db") };
+            return pool.Get("PelvatraOmegaforOracle", cfg, "TEST", false);
         }
 
         [Fact]
         public void PluginDomainSavesListsReadsAndWrapsOracleRules()
         {
-            Utilities.ConfigureSDKLogger(Path.Combine(dir, "oracle.log"), "TEST");   // the pool hands this log file to the plug-ins
             var pool = new OmegaDomainPool();
-            var cfg = new SQLDbCfgInfo { SqlType = SQLType.SQLite, SqlDatabase = Path.Combine(dir, "oracle.db") };
-            OmegaDomain domain = pool.Get("PelvatraOmegaforOracle", cfg, "TEST", false);
+            OmegaDomain domain = NewDomain(pool);
             Assert.NotSame(AppDomain.CurrentDomain.FriendlyName, domain.domain.FriendlyName);
             var user = new OmegaDbAuditUser { user = "tester", workstation = "ws1" };
 
@@ -37,8 +42,14 @@ namespace Backend.Tests
             Assert.NotEqual(Guid.Empty, uuid);
             domain.api.Save(new OmegaSDKRuleSortToDiskRatio { name = "STDR1", low = 1, medium = 2, critical = 3 }, true, user);
             // a new rule under a name already used is refused
-            var dup = Assert.ThrowsAny<Exception>(() => domain.api.Save(new OmegaSDKRuleSortToDiskRatio { name = "df1", critical = 5 }, true, user));
+            var dup = Assert.ThrowsAny<Exception>(() => domain.api.Save(new OmegaSDKRuleSortToDiskRatio { name = "DF1", critical = 5 }, true, user));
             Assert.Contains("Duplicated rule name", dup.Message);
+
+            // saving over an existing rule updates it in place; a rule of another type under its name is refused
+            Assert.NotEqual(Guid.Empty, domain.api.Save(new OmegaSDKRuleSortToDiskRatio { name = "STDR1", low = 1, medium = 2, critical = 30 }, false, user));
+            Assert.Equal(30, Assert.IsType<OmegaSDKRuleSortToDiskRatio>(domain.api.GetByName("STDR1")).critical);
+            var wrong = Assert.ThrowsAny<Exception>(() => domain.api.Save(new OmegaSDKRuleDataFile { name = "STDR1", critical = 9 }, false, user));
+            Assert.Contains("Rule type does not match", wrong.Message);
 
             var list = domain.api.GetList("*");
             Assert.Equal(new[] { "DF1", "STDR1" }, list.Select(m => m.name).OrderBy(m => m).ToArray());

@@ -120,10 +120,10 @@ namespace PelreVel.XferData
                             bool bNotFoundOrChanged = false;
                             var m = dataList.Where(x => string.Compare(x.name, entity.name, true) == 0).FirstOrDefault();
                             if (m == null)
-                                bNotFoundOrChanged = (option == OmegaRestoreOption.BlindMerge);
+                                bNotFoundOrChanged = (option == OmegaRestoreOption.OVERWRITE);
                             else if (m.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                             {
-                                if (option == OmegaRestoreOption.MergeWithNameChanges)
+                                if (option == OmegaRestoreOption.RENAME)
                                 {
                                     for (int ix = 1; true; ix++)
                                     {
@@ -144,13 +144,13 @@ namespace PelreVel.XferData
                             }
                             else
                             {
-                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Unchanged, m.name, null);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, m.name, null);
                                 dataList.Remove(m);
                             }
                             if (bNotFoundOrChanged)
                             {
                                 if (!rename_by_uuid_dict.ContainsKey(entity.name.ToUpper()))
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Removed, entity.name, null);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name, null);
                                 if (!bSimulate)
                                 {
                                     context.omegacredentials.Remove(entity);
@@ -172,7 +172,7 @@ namespace PelreVel.XferData
 
                         foreach (var m in dataList)
                         {
-                            if (option != OmegaRestoreOption.BlindMerge)
+                            if (option != OmegaRestoreOption.OVERWRITE)
                             {
                                 m.uuid = Guid.NewGuid();
                             }
@@ -185,16 +185,16 @@ namespace PelreVel.XferData
                                     var until = rename_by_uuid_dict[m.name.ToUpper()];
                                     if (string.IsNullOrEmpty(until))
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Updated, m.name, null);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, m.name, null);
                                     }
                                     else
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Renamed, m.name, until);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, m.name, until);
                                     }
                                 }
                                 catch
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Added, m.name, null);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, m.name, null);
                                 }
                             }
 
@@ -218,13 +218,13 @@ namespace PelreVel.XferData
                     else
                     {
                         int cntr = 0;
-                        if (option != OmegaRestoreOption.BlindMerge)
+                        if (option != OmegaRestoreOption.OVERWRITE)
                         {
                             if (names_to_restore != null)
                             {
                                 laList.Where(m => names_to_restore.Any(x => string.Compare(x, m.name, true) == 0)).ToList().ForEach(m =>
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Removed, m.name + " *** TYPE CHANGED ***", null);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, m.name + " *** TYPE CHANGED ***", null);
                                     if (!bSimulate)
                                     {
                                         context.omegacredentials.Remove(m);
@@ -248,7 +248,7 @@ namespace PelreVel.XferData
                         {
                             foreach (var entity in laList)
                             {
-                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Removed, entity.name, null);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name, null);
                                 if (!bSimulate)
                                 {
                                     context.omegacredentials.Remove(entity);
@@ -271,7 +271,7 @@ namespace PelreVel.XferData
             }
             catch (Exception ex)
             {
-                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Exception, ex.ExceptionSimpleToString(), null);
+                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, ex.ExceptionSimpleToString(), null);
 
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);

@@ -464,7 +464,7 @@ namespace PelreVel.XferData
                     List<T> entitys = aargDC.entitys.OfType<T>().ToList();
                     if (dataList == null || dataList.Count <= 0)
                     {
-                        if (option != OmegaRestoreOption.DELETE_ALL)
+                        if (option != OmegaRestoreOption.OVERWRITE)
                         {
                             if (names_to_restore != null)
                             {
@@ -534,7 +534,7 @@ namespace PelreVel.XferData
                             var data = dataList.Where(m => string.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
                             if (data == null)
                             {
-                                delete = option == OmegaRestoreOption.DELETE_ALL;
+                                delete = option == OmegaRestoreOption.OVERWRITE;
                             }
                             else if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                             {
@@ -561,7 +561,7 @@ namespace PelreVel.XferData
                             {
                                 if (funcLogger != null)
                                 {
-                                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.UNCHANGED, data.name);
+                                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, data.name);
                                 }
                                 dataList.Remove(data);
                             }
@@ -594,7 +594,7 @@ namespace PelreVel.XferData
                         }
                         foreach (var data in dataList)
                         {
-                            if (option != OmegaRestoreOption.DELETE_ALL)
+                            if (option != OmegaRestoreOption.OVERWRITE)
                             {
                                 data.uuid = Guid.NewGuid();
                                 if (data.entitysnmp != null)
@@ -709,14 +709,14 @@ namespace PelreVel.XferData
                                     {
                                         if (funcLogger != null)
                                         {
-                                            funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.RESTORE, data.name);
+                                            funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name);
                                         }
                                     }
                                     else
                                     {
                                         if (funcLogger != null)
                                         {
-                                            funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.RENAMED, data.name, old_name);
+                                            funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, data.name, old_name);
                                         }
                                     }
                                 }
@@ -724,7 +724,7 @@ namespace PelreVel.XferData
                                 {
                                     if (funcLogger != null)
                                     {
-                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.NEW, data.name);
+                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name);
                                     }
                                 }
                             }
@@ -749,7 +749,7 @@ namespace PelreVel.XferData
             }
             catch (Exception ex)
             {
-                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR_EXCEPTION, ex.ExceptionSimpleToString());
+                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, ex.ExceptionSimpleToString());
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
             }

@@ -156,13 +156,13 @@ namespace PelreVel.XferData
                             var data = dataList.Where(m => string.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
                             if (data == null)
                             {
-                                bRemove = option == OmegaRestoreOption.Override;
+                                bRemove = option == OmegaRestoreOption.OVERWRITE;
                             }
                             else
                             {
                                 if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                                 {
-                                    if (option == OmegaRestoreOption.Rename)
+                                    if (option == OmegaRestoreOption.RENAME)
                                     {
                                         int idx = 1;
                                         while (true)
@@ -185,7 +185,7 @@ namespace PelreVel.XferData
                                 }
                                 else
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Skipped, data.name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, data.name);
                                     dataList.Remove(data);
                                 }
                             }
@@ -193,7 +193,7 @@ namespace PelreVel.XferData
                             {
                                 if (!dictParentInfo.ContainsKey(entity.name.ToUpper()))
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Removed, entity.name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name);
                                 }
                                 if (!bSimulate)
                                 {
@@ -218,7 +218,7 @@ namespace PelreVel.XferData
                         }
                         foreach (var data in dataList)
                         {
-                            if (option != OmegaRestoreOption.Override)
+                            if (option != OmegaRestoreOption.OVERWRITE)
                             {
                                 data.uuid = System.Guid.NewGuid();
                                 data.networkgrouppreferredengines?.ToList().ForEach(m => { m.uuid = System.Guid.NewGuid(); m.mother_uuid = data.uuid; });
@@ -233,16 +233,16 @@ namespace PelreVel.XferData
                                     string parentInfo = dictParentInfo[data.name.ToUpper()];
                                     if (string.IsNullOrEmpty(parentInfo))
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Replaced, data.name);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name);
                                     }
                                     else
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Rename, data.name, parentInfo);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, data.name, parentInfo);
                                     }
                                 }
                                 catch 
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Created, data.name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name);
                                 }
                             }
                             if (!bSimulate)
@@ -264,7 +264,7 @@ namespace PelreVel.XferData
                     }
                     else
                     {
-                        if (option != OmegaRestoreOption.Override)
+                        if (option != OmegaRestoreOption.OVERWRITE)
                         {
                             return true;
                         }
@@ -272,13 +272,13 @@ namespace PelreVel.XferData
                         {
                             omegaDC.Database.ExecuteSqlCommand(string.Format("DELETE FROM {0}", GetSqlTableName()));
                         }
-                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Removed, "*** ALL RECORDS ***");
+                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, "*** ALL RECORDS ***");
                     }
                 }
             }
             catch(Exception ex)
             {
-                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Exception, ex.ExceptionSimpleToString());
+                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, ex.ExceptionSimpleToString());
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
             }

@@ -11,7 +11,7 @@ namespace PelreVel.XferData
         {
             connectionString = PelvatraAtlas_COPIA.GetConnectionString();
             DrareVel.SQLType sqlType = DrareVel.Int2EnumExtension.Int2Enum(PelvatraAtlas_COPIA.GetDBType(), DrareVel.SQLType.SQL2005);
-            if (sqlType == DrareVel.SQLType.MYSQL || sqlType == DrareVel.SQLType.SQLITE)
+            if (sqlType == DrareVel.SQLType.MYSQL || sqlType == DrareVel.SQLType.SQLite)
             {
                 this.schema = string.Empty;
             }

@@ -10,5 +10,7 @@ namespace SolvaTia
         {
             Database.SetInitializer<NorveNexContext>(null);
         }      
+
+        protected override bool UseRowVersion { get { return false; } }
     }
 }

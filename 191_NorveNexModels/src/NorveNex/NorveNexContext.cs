@@ -4,7 +4,7 @@ using System.Data.Entity;
 
 namespace NorveNex
 {
-    public class NorveNexContext : DbAuditDataContext<DbAuditTableBase>
+    public partial class NorveNexContext : DbAuditDataContext<DbAuditTableBase>
     {
         public NorveNexContext(string connectionString, bool bLog)
             : base(connectionString, bLog)
