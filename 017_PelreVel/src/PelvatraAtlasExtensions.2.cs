@@ -429,8 +429,8 @@ namespace PelreVel
 
                     EventLogAPI = windowsServerTable.EventLogAPI,
 
-                    FileAuditPaths = string.IsNullOrEmpty(windowsServerTable.FileAuditPaths) ? null : windowsServerTable.FileAuditPaths.ParseStringByNewLine().ToList(),
-                    ShareAuditPaths = string.IsNullOrEmpty(windowsServerTable.ShareAuditPaths) ? null : windowsServerTable.ShareAuditPaths.ParseStringByNewLine().ToList(),
+                    FileAuditPaths = string.IsNullOrEmpty(windowsServerTable.FileAuditPaths) ? null : windowsServerTable.FileAuditPaths.ParseStringByNewLine().ToArray(),
+                    ShareAuditPaths = string.IsNullOrEmpty(windowsServerTable.ShareAuditPaths) ? null : windowsServerTable.ShareAuditPaths.ParseStringByNewLine().ToArray(),
                     CorrelateShareAuditEvent = windowsServerTable.CorrelateShareAuditEvent,
 
 
@@ -850,7 +850,7 @@ namespace PelreVel
                 {
                     case 0:
                     default:
-                        entity.internet_object.type = InternetObjectType.url;
+                        entity.internet_object.type = InternetObjectType.URL;
                         entity.internet_object.UrlProxyServer = io.UrlProxyServer;
                         entity.internet_object.UrlProxyPort = io.UrlProxyPort;
                         entity.internet_object.UrlProxyUser = io.UrlProxyUser;
@@ -869,7 +869,7 @@ namespace PelreVel
                         }
                         break;
                     case 1:
-                        entity.internet_object.type = InternetObjectType.mailbox;
+                        entity.internet_object.type = InternetObjectType.Mail;
                         entity.internet_object.DestinationEmailAddress = io.DestinationEmailAddress;
                         if (!string.IsNullOrEmpty(entity.AssociateEntity))
                         {

@@ -340,7 +340,7 @@ namespace PelreVel
 							SnmpEncryptPassword = Utilities.EncryptOrDecryptPassword(found.SnmpCredential.user, found.SnmpCredential.encrypt_password),
 						};
 
-						snmpFound.record_header.Initialize(true, auditUser, dontModify: false);
+						snmpFound.record_header.Initialize(true, auditUser, bNoUpdateMTime: false);
 						snmpFound.record_header.md5_checksum = snmpFound.calculateCheckSum();
 						context.omegacredentials.Add(snmpFound);
 						snmps.Add(snmpFound);
@@ -363,7 +363,7 @@ namespace PelreVel
 							Community = found.SnmpCredential.community,
 						};
 
-						snmpFound.record_header.Initialize(true, auditUser, dontModify: false);
+						snmpFound.record_header.Initialize(true, auditUser, bNoUpdateMTime: false);
 						snmpFound.record_header.md5_checksum = snmpFound.calculateCheckSum();
 						context.omegacredentials.Add(snmpFound);
 						snmps.Add(snmpFound);

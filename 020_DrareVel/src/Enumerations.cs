@@ -251,7 +251,8 @@ namespace DrareVel
     {
         LOGON_PSWD,     // logon by userID/password
         KB_INTERACTIVE, // logon by userID/password, with "Keyboard Interactive" logon ability
-        PPK             // logon by public/private key pair
+        PPK,            // logon by public/private key pair
+        uid, manual, noshell  // CMDB-X logon options
     }
 #endregion Daughter Control enum
 
@@ -264,7 +265,9 @@ namespace DrareVel
         [Description("ADPASS")]
         ADPASS,                    
         [Description("ADINTEGRATE")]
-        ADINTEGRATE
+        ADINTEGRATE,
+        [Description("MSI")]
+        msi
     }
 
 #endregion SQL logon enum
@@ -365,6 +368,7 @@ namespace DrareVel
         SQLServer,
         SQLServerCompact,
         SQLite,
+        MYSQL,
     };
 
 #endregion SystemSetting Related Enums

@@ -2,7 +2,6 @@ using AAMCommon;
 using BelvaNix;
 using NorviRa;
 using DrareVel;
-using DrareVel.WCFExtensions;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -15,7 +14,7 @@ using System.Threading.Tasks;
 
 namespace BrabeNor
 {
-    public class PS : ArgentAlert
+    public class PS : PelvatraAlert
     {
         static readonly log4net.ILog log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         const int LongRunningTimeout = 30;
@@ -43,16 +42,16 @@ namespace BrabeNor
             messages.Add(message);
             switch (severity)
             {
-                case OmegaErrLevel.Fatal:
+                case OmegaErrLevel.CRITICAL:
                     log.Fatal(message);
                     break;
-                case OmegaErrLevel.Error:
+                case OmegaErrLevel.ERROR:
                     log.Error(message);
                     break;
-                case OmegaErrLevel.Warning:
+                case OmegaErrLevel.WARNING:
                     log.Warn(message);
                     break;
-                case OmegaErrLevel.Info:
+                case OmegaErrLevel.INFORMATIONAL:
                 default:
                     log.Info(message);
                     break;
@@ -86,7 +85,7 @@ namespace BrabeNor
                         OmegaCredential cred = node.GetCredential("hyperv");
                         if (string.IsNullOrEmpty(cred?.hyperv?.HyperVHost))
                         {
-                            Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.Error, $"Invalid Hyper-V Hosting Settings");
+                            Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.ERROR, $"Invalid Hyper-V Hosting Settings");
                             return false;
                         }
                         runspace = DrareVel.PSExtensions.GetPSRemotingRunspace(
@@ -107,7 +106,7 @@ namespace BrabeNor
                     bPSRemoting = true;
                     if (string.Compare(Environment.MachineName, node.GetNetbios(), true) == 0)
                     {
-                        Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.Info, $"PowerShell Remoting is not used for local machine");
+                        Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.INFORMATIONAL, $"PowerShell Remoting is not used for local machine");
                         runspace = RunspaceFactory.CreateRunspace();
                     }
                     else
@@ -116,7 +115,7 @@ namespace BrabeNor
                         bool bSSL = node.windows?.bPSHttps ?? false;
                         string logon = node.windows?.Logon;
                         string password = Utilities.EncryptOrDecryptPassword(logon, node.windows?.Password, false);
-                        Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.Info, "About to PS Remoting to {0} (User: {1})...", netbios, logon);
+                        Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.INFORMATIONAL, "About to PS Remoting to {0} (User: {1})...", netbios, logon);
                         runspace = DrareVel.PSExtensions.GetPSRemotingRunspace(
                             netbios,
                             logon,
@@ -135,14 +134,14 @@ namespace BrabeNor
                     runspace.Open();
                     if (use_ps_remoting)
                     {
-                        Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.Info, "Connected");
+                        Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.INFORMATIONAL, "Connected");
                     }
                 }
                 catch
                 {
                     if (use_ps_remoting)
                     {
-                        Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.Info, "*** Failed ***");
+                        Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.INFORMATIONAL, "*** Failed ***");
                     }
                     throw;
                 }
@@ -165,7 +164,7 @@ namespace BrabeNor
                         {
                             if (node.exchange == null)
                             {
-                                Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.Error, "{0} is not an Exchange Server", ((BrireVia.OmegaDbObject)node).name);
+                                Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.ERROR, "{0} is not an Exchange Server", ((BrireVia.OmegaDbObject)node).name);
                                 return false;
                             }
                             string exchangeHost = node.GetNetbios();
@@ -184,7 +183,7 @@ namespace BrabeNor
                                 ref errMsg);
                             if (!bExchangeSession)
                             {
-                                Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.Error, "Failed to connect Exchange Server. Error: {0}", errMsg);
+                                Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.ERROR, "Failed to connect Exchange Server. Error: {0}", errMsg);
                                 return false;
                             }
                         }
@@ -192,13 +191,13 @@ namespace BrabeNor
                         {
                             if (!node.TestMicrosoft365Node(out errMsg))
                             {
-                                Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.Error, "Failed to connect Exchange Online. Error: {0}", errMsg);
+                                Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.ERROR, "Failed to connect Exchange Online. Error: {0}", errMsg);
                                 return false;
                             }
                             bExchangeOnline = runspace.ConnectExchangeOnline(node, ref errMsg);
                             if (!bExchangeOnline)
                             {
-                                Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.Error, "Failed to connect Exchange Online. Error: {0}", errMsg);
+                                Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.ERROR, "Failed to connect Exchange Online. Error: {0}", errMsg);
                                 return false;
                             }
                         }
@@ -206,13 +205,13 @@ namespace BrabeNor
                         {
                             if (!node.TestMicrosoft365Node(out errMsg))
                             {
-                                Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.Error, "Failed to connect SharePoint Online. Error: {0}", errMsg);
+                                Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.ERROR, "Failed to connect SharePoint Online. Error: {0}", errMsg);
                                 return false;
                             }
                             bSharePointOnline = runspace.ConnectSharePointOnline(node, node.office365.SPUrl, ref errMsg);
                             if (!bSharePointOnline)
                             {
-                                Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.Error, "Failed to connect SharePoint Online. Error: {0}", errMsg);
+                                Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.ERROR, "Failed to connect SharePoint Online. Error: {0}", errMsg);
                                 return false;
                             }
                         }
@@ -220,13 +219,13 @@ namespace BrabeNor
                         {
                             if (!node.TestMicrosoft365Node(out errMsg))
                             {
-                                Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.Error, "Failed to connect Azure AD. Error: {0}", errMsg);
+                                Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.ERROR, "Failed to connect Azure AD. Error: {0}", errMsg);
                                 return false;
                             }
                             bAzureAD = runspace.ConnectAzureAD(node, ref errMsg);
                             if (!bAzureAD)
                             {
-                                Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.Error, "Failed to connect Azure AD. Error: {0}", errMsg);
+                                Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.ERROR, "Failed to connect Azure AD. Error: {0}", errMsg);
                                 return false;
                             }
                         }
@@ -234,13 +233,13 @@ namespace BrabeNor
                         {
                             if (!node.TestMicrosoft365Node(out errMsg))
                             {
-                                Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.Error, "Failed to connect Microsoft Team. Error: {0}", errMsg);
+                                Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.ERROR, "Failed to connect Microsoft Team. Error: {0}", errMsg);
                                 return false;
                             }
                             bMicrosoftTeam = runspace.ConnectMicrosoftTeam(node, ref errMsg);
                             if (!bMicrosoftTeam)
                             {
-                                Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.Error, "Failed to connect Microsoft Team. Error: {0}", errMsg);
+                                Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.ERROR, "Failed to connect Microsoft Team. Error: {0}", errMsg);
                                 return false;
                             }
                         }
@@ -248,7 +247,7 @@ namespace BrabeNor
                         {
                             if (!runspace.GetMicrosoft365ScriptVariables(node, ref errMsg))
                             {
-                                Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.Error, "Failed to initialize Microsoft 365 environment variables. Error: {0}", errMsg);
+                                Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.ERROR, "Failed to initialize Microsoft 365 environment variables. Error: {0}", errMsg);
                                 return false;
                             }
                         }
@@ -257,7 +256,7 @@ namespace BrabeNor
                             OmegaCredential credVM = node.GetCredential("vmware");
                             if (credVM?.vmware == null)
                             {
-                                Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.Error, $"Invalid VMware Hosting Settings");
+                                Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.ERROR, $"Invalid VMware Hosting Settings");
                                 return false;
                             }
                             try
@@ -272,7 +271,7 @@ namespace BrabeNor
                             }
                             catch (Exception ex)
                             {
-                                Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.Error, "Failed to connect VI Server. Error: {0}", ex.ExceptionSimpleToString());
+                                Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.ERROR, "Failed to connect VI Server. Error: {0}", ex.ExceptionSimpleToString());
                                 return false;
                             }
                         }
@@ -281,7 +280,7 @@ namespace BrabeNor
                             OmegaCredential credXen = node.GetCredential("xen");
                             if (credXen?.xen == null)
                             {
-                                Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.Error, $"Invalid XenServer Hosting Settings");
+                                Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.ERROR, $"Invalid XenServer Hosting Settings");
                                 return false;
                             }
                             try
@@ -294,7 +293,7 @@ namespace BrabeNor
                             }
                             catch (Exception ex)
                             {
-                                Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.Error, "Failed to connect XenServer. Error: {0}", ex.ExceptionSimpleToString());
+                                Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.ERROR, "Failed to connect XenServer. Error: {0}", ex.ExceptionSimpleToString());
                                 return false;
                             }
                         }
@@ -303,7 +302,7 @@ namespace BrabeNor
                             OmegaCredential credAzure = node.GetCredential("azure");
                             if (credAzure?.azure == null)
                             {
-                                Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.Error, $"Invalid Azure Hosting Settings");
+                                Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.ERROR, $"Invalid Azure Hosting Settings");
                                 return false;
                             }
                             try
@@ -318,20 +317,20 @@ namespace BrabeNor
                                 if (!string.IsNullOrEmpty(node.azure.subscription))
                                 {
                                     DrareVel.PSExtensions.SelectAzureSubscription(runspace, node.azure.subscription, out string name);
-                                    Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.Info, "*** Select Azure Subscription: {0} ({1})", name, node.azure.subscription);
+                                    Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.INFORMATIONAL, "*** Select Azure Subscription: {0} ({1})", name, node.azure.subscription);
                                 }
 
                                 bAzAccount = true;
                             }
                             catch (Exception ex)
                             {
-                                Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.Error, "Failed to connect Azure Account. Error: {0}", ex.ExceptionSimpleToString());
+                                Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.ERROR, "Failed to connect Azure Account. Error: {0}", ex.ExceptionSimpleToString());
                                 return false;
                             }
                         }
                         else
                         {
-                            Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.Error, "Unknown pre-script action: {0}", pre_script);
+                            Logger.LogMessageFormat(logger ?? PSLogger, data, OmegaErrLevel.ERROR, "Unknown pre-script action: {0}", pre_script);
                             return false;
                         }
                     }
@@ -353,19 +352,19 @@ namespace BrabeNor
                             try
                             {
                                 Collection<PSObject> results = pipeline.Invoke();
-                                Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.Info, "Executed");
+                                Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.INFORMATIONAL, "Executed");
 
                                 foreach (var p in results)
                                 {
                                     try
                                     {
                                         string msg = p.ToString();
-                                        Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.Info, msg);
+                                        Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.INFORMATIONAL, msg);
                                         hasSomeOutput = true;
                                     }
                                     catch (Exception)
                                     {
-                                        Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.Info, "(Format Error) Failed to convert PSObject to string");
+                                        Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.INFORMATIONAL, "(Format Error) Failed to convert PSObject to string");
                                         hasSomeOutput = true;
                                     }
                                 }
@@ -379,19 +378,19 @@ namespace BrabeNor
                         }
                         catch (RuntimeException ex)
                         {
-                            Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.Info, string.Format("PS Runtime Exception: {0}", ex.Message));
+                            Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.INFORMATIONAL, string.Format("PS Runtime Exception: {0}", ex.Message));
                             state = PipelineState.Failed;
                             hasSomeOutput = true;
                         }
                         catch (ThreadAbortException)
                         {
                             state = PipelineState.Failed;
-                            Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.Info, "Cancelled");
+                            Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.INFORMATIONAL, "Cancelled");
                             hasSomeOutput = true;
                         }
                         catch (Exception ex)
                         {
-                            Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.Info, string.Format("Unhandled Exception: {0}", ex.Message));
+                            Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.INFORMATIONAL, string.Format("Unhandled Exception: {0}", ex.Message));
                             state = PipelineState.Failed;
                             hasSomeOutput = true;
                         }
@@ -406,7 +405,7 @@ namespace BrabeNor
                             state = pipeline.PipelineStateInfo.State;
                             if (state == PipelineState.Failed)
                             {
-                                Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.Info, string.Format("PS Runtime Exception: Script throws a terminating error"));
+                                Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.INFORMATIONAL, string.Format("PS Runtime Exception: Script throws a terminating error"));
                                 hasSomeOutput = true;
                             }
                             break;
@@ -418,7 +417,7 @@ namespace BrabeNor
                             TimeSpan ts = t2.Subtract(t1);
                             if (ts.TotalSeconds >= Timeout)
                             {
-                                Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.Info, "Cancelling PS script because of timeout...");
+                                Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.INFORMATIONAL, "Cancelling PS script because of timeout...");
                                 hasSomeOutput = true;
                                 cts.Cancel();
                                 // wait until everything is terminted properly
@@ -430,27 +429,27 @@ namespace BrabeNor
 
                     if (pipeline.Error.Count > 0)
                     {
-                        Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.Info, "---------------- PS Error ----------------");
+                        Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.INFORMATIONAL, "---------------- PS Error ----------------");
                         while (!pipeline.Error.EndOfPipeline)
                         {
                             object result = pipeline.Error.Read();
-                            Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.Info, result.ToString());
+                            Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.INFORMATIONAL, result.ToString());
                             hasSomeOutput = true;
                         }
                     }
 
                     if (!hasSomeOutput)
                     {
-                        Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.Info, "None");
+                        Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.INFORMATIONAL, "None");
                     }
 
                     if (pipeline.Error.Count > 0)
                     {
-                        Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.Info, "---------------- PS Error ----------------");
+                        Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.INFORMATIONAL, "---------------- PS Error ----------------");
                         while (!pipeline.Error.EndOfPipeline)
                         {
                             object result = pipeline.Error.Read();
-                            Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.Error, "[PS Error] " + result.ToString());
+                            Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.ERROR, "[PS Error] " + result.ToString());
                         }
                         return false;
                     }
@@ -506,7 +505,7 @@ namespace BrabeNor
             {
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodInfo.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
-                logger?.Invoke(OmegaErrLevel.Fatal, ex.ExceptionToString(), data);
+                logger?.Invoke(OmegaErrLevel.CRITICAL, ex.ExceptionToString(), data);
             }
             return false;
         }

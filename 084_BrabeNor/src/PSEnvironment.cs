@@ -110,7 +110,7 @@ namespace BrabeNor
         public void WriteStatus(string message)
         {
             if (logger != null)
-                logger(OmegaErrLevel.Info, message, data);
+                logger(OmegaErrLevel.INFORMATIONAL, message, data);
             else
             {
                 this.messages.Add("(WriteStatus) " + message);
@@ -120,7 +120,7 @@ namespace BrabeNor
         public void DoMessage(string message)
         {
             if (logger != null)
-                logger(OmegaErrLevel.Info, message, data);
+                logger(OmegaErrLevel.INFORMATIONAL, message, data);
             else
                 this.messages.Add("(DoMessage) " + message);
             using (System.Diagnostics.Process process = new System.Diagnostics.Process())
@@ -161,17 +161,17 @@ namespace BrabeNor
             fnReplaceRecipientMacro?.Invoke(ref recipients);
             if (fnSendEmail == null)
             {
-                Log(OmegaErrLevel.Error, "Failed to run SendEmail. Error: PS interface for Email is not configured");
+                Log(OmegaErrLevel.ERROR, "Failed to run SendEmail. Error: PS interface for Email is not configured");
                 return;
             }
             try
             {
                 fnSendEmail(recipients, subject, message);
-                Log(OmegaErrLevel.Info, "Sent Email to {0}: {1}", recipients, subject);
+                Log(OmegaErrLevel.INFORMATIONAL, "Sent Email to {0}: {1}", recipients, subject);
             }
             catch(Exception e)
             {
-                Log(OmegaErrLevel.Error, "Failed to run SendEmail. Exception: {0}", e.ExceptionSimpleToString());
+                Log(OmegaErrLevel.ERROR, "Failed to run SendEmail. Exception: {0}", e.ExceptionSimpleToString());
             }
         }
         public PSCredential GetUserCredential(string credential)
@@ -206,10 +206,10 @@ namespace BrabeNor
             {
                 if (string.IsNullOrEmpty(user))
                     user = RDPUserName;
-                Log(OmegaErrLevel.Info, "Test live RDP session (user: {0})", user);
+                Log(OmegaErrLevel.INFORMATIONAL, "Test live RDP session (user: {0})", user);
                 string lines;
                 bool v = global::TalbeVo.RDPExtension.TestRDPSessLive(node.GetNetbios(), user, out lines);
-                Log(OmegaErrLevel.Info, lines);
+                Log(OmegaErrLevel.INFORMATIONAL, lines);
                 if (v)
                     return string.IsNullOrEmpty(state) || state == "*" ? true : lines.IndexOf(" - " + state) >= 0;
             }
@@ -254,29 +254,29 @@ namespace BrabeNor
                     try
                     {
                         if (global::TalbeVo.RDPExtension.TestRDPSessLive(node.GetNetbios(), user, out string s))
-                            Log(OmegaErrLevel.Info, "Successfully RDP Terminal into machine");
+                            Log(OmegaErrLevel.INFORMATIONAL, "Successfully RDP Terminal into machine");
                         else
                         {
-                            Log(OmegaErrLevel.Error, "*** Successfully RDP Terminal into machine but RDP session did not stay");
+                            Log(OmegaErrLevel.ERROR, "*** Successfully RDP Terminal into machine but RDP session did not stay");
                             if (i >= 1)
                                 break;
-                            Log(OmegaErrLevel.Info, "Try again...");
+                            Log(OmegaErrLevel.INFORMATIONAL, "Try again...");
                             continue;
                         }
                     }
                     catch
                     {
-                        Log(OmegaErrLevel.Error, "Could not determine live RDP sessions. Assumed RDP Terminal into machine successfully");
+                        Log(OmegaErrLevel.ERROR, "Could not determine live RDP sessions. Assumed RDP Terminal into machine successfully");
                     }
                 }
                 catch (Exception ex)
                 {
                     if (lines != null && lines.Length > 0)
-                        Log(OmegaErrLevel.Info, "------------------------------------------" + Environment.NewLine + string.Join(Environment.NewLine, lines));
+                        Log(OmegaErrLevel.INFORMATIONAL, "------------------------------------------" + Environment.NewLine + string.Join(Environment.NewLine, lines));
                     throw new MyUserException("*** Failed to RDP Terminal into machine. Exception: {0}", ex.ExceptionSimpleToString());
                 }
                 if (lines != null && lines.Length > 0)
-                    Log(OmegaErrLevel.Info, "------------------------------------------" + Environment.NewLine + string.Join(Environment.NewLine, lines));
+                    Log(OmegaErrLevel.INFORMATIONAL, "------------------------------------------" + Environment.NewLine + string.Join(Environment.NewLine, lines));
                 break;
             }
         }
@@ -388,15 +388,15 @@ namespace BrabeNor
             string logon = node.windows?.Logon;
             string password = Utilities.EncryptOrDecryptPassword(logon, node.windows?.Password, false);
             Runspace runspace = global::DrareVel.PSExtensions.GetPSRemotingRunspace(ip, logon, password, node.windows?.PSPort, https, false);
-            Log(OmegaErrLevel.Info, "About to PS Remoting to {0} (User: {1}) ...", ip, logon);
+            Log(OmegaErrLevel.INFORMATIONAL, "About to PS Remoting to {0} (User: {1}) ...", ip, logon);
             try
             {
                 runspace.Open();
-                Log(OmegaErrLevel.Info, "Connected");
+                Log(OmegaErrLevel.INFORMATIONAL, "Connected");
             }
             catch(Exception)
             {
-                Log(OmegaErrLevel.Warning, "*** Failed ***");
+                Log(OmegaErrLevel.WARNING, "*** Failed ***");
                 throw;
             }
             return RunPS(runspace, script, args);
@@ -420,7 +420,7 @@ namespace BrabeNor
             bool b = true;
             try
             {
-                Log(OmegaErrLevel.Info, "About to SSH to {0} (Logon: {1}...", ip, logonInfo.Logon);
+                Log(OmegaErrLevel.INFORMATIONAL, "About to SSH to {0} (Logon: {1}...", ip, logonInfo.Logon);
                 return new SSHContext(ip, logonInfo, port, timeout);
             }
             catch(Exception)
@@ -430,7 +430,7 @@ namespace BrabeNor
             }
             finally
             {
-                Log(OmegaErrLevel.Info, b ? "Connected" : "*** Failed ***");
+                Log(OmegaErrLevel.INFORMATIONAL, b ? "Connected" : "*** Failed ***");
             }
         }
         public SSHContext GetSSHContext(string host, System.Management.Automation.PSCredential cred,
@@ -450,7 +450,7 @@ namespace BrabeNor
             bool b = true;
             try
             {
-                Log(OmegaErrLevel.Info, "About to SSH to {0} (Logon: {1}...", host, logonInfo.Logon);
+                Log(OmegaErrLevel.INFORMATIONAL, "About to SSH to {0} (Logon: {1}...", host, logonInfo.Logon);
                 return new SSHContext(host, logonInfo, port, timeout);
             }
             catch (Exception)
@@ -460,7 +460,7 @@ namespace BrabeNor
             }
             finally
             {
-                Log(OmegaErrLevel.Info, b ? "Connected" : "*** Failed ***");
+                Log(OmegaErrLevel.INFORMATIONAL, b ? "Connected" : "*** Failed ***");
             }
         }
         public SSHContext GetSSHContext(string host, string logon, string password,
@@ -480,7 +480,7 @@ namespace BrabeNor
             bool b = true;
             try
             {
-                Log(OmegaErrLevel.Info, "About to SSH to {0} (Logon: {1}...", host, logonInfo.Logon);
+                Log(OmegaErrLevel.INFORMATIONAL, "About to SSH to {0} (Logon: {1}...", host, logonInfo.Logon);
                 return new SSHContext(host, logonInfo, port, timeout);
             }
             catch (Exception)
@@ -490,12 +490,12 @@ namespace BrabeNor
             }
             finally
             {
-                Log(OmegaErrLevel.Info, b ? "Connected" : "*** Failed ***");
+                Log(OmegaErrLevel.INFORMATIONAL, b ? "Connected" : "*** Failed ***");
             }
         }
         public string[] ExecuteSSH(SSHContext ctx, string command, int? timeout, string passwordPrompt = null)
         {
-            Log(OmegaErrLevel.Info, "Execute: {0}", command);
+            Log(OmegaErrLevel.INFORMATIONAL, "Execute: {0}", command);
             return ctx.Execute(command, timeout, passwordPrompt).ToArray();
         }
         public SFTPContext GetSFTPContext(int? timeout = null)
@@ -517,7 +517,7 @@ namespace BrabeNor
             bool b = true;
             try
             {
-                Log(OmegaErrLevel.Info, "About to SSH to {0} (Logon: {1}...", ip, logonInfo.Logon);
+                Log(OmegaErrLevel.INFORMATIONAL, "About to SSH to {0} (Logon: {1}...", ip, logonInfo.Logon);
                 return new SFTPContext(ip, logonInfo, port, timeout);
             }
             catch(Exception)
@@ -527,7 +527,7 @@ namespace BrabeNor
             }
             finally
             {
-                Log(OmegaErrLevel.Info, b ? "Connected" : "*** Failed ***");
+                Log(OmegaErrLevel.INFORMATIONAL, b ? "Connected" : "*** Failed ***");
             }
         }
         public SFTPContext GetSFTPContext(string host, string logon, string password,
@@ -547,7 +547,7 @@ namespace BrabeNor
             bool b = true;
             try
             {
-                Log(OmegaErrLevel.Info, "About to SSH to {0} (Logon: {1}...", host, logonInfo.Logon);
+                Log(OmegaErrLevel.INFORMATIONAL, "About to SSH to {0} (Logon: {1}...", host, logonInfo.Logon);
                 return new SFTPContext(host, logonInfo, port, timeout);
             }
             catch (Exception)
@@ -557,7 +557,7 @@ namespace BrabeNor
             }
             finally
             {
-                Log(OmegaErrLevel.Info, b ? "Connected" : "*** Failed ***");
+                Log(OmegaErrLevel.INFORMATIONAL, b ? "Connected" : "*** Failed ***");
             }
         }
         public bool Download(SFTPContext ctx, string remoteFile, string saveAs, string remotePath = null)
@@ -565,12 +565,12 @@ namespace BrabeNor
             try
             {
                 ctx.Download(remoteFile, saveAs, remotePath);
-                Log(OmegaErrLevel.Info, "Downloaded {0} and saved as {1}", remoteFile, saveAs);
+                Log(OmegaErrLevel.INFORMATIONAL, "Downloaded {0} and saved as {1}", remoteFile, saveAs);
                 return true;
             }
             catch(Exception e)
             {
-                Log(OmegaErrLevel.Error, "Failed to download {0} ({1})", remoteFile, e.ExceptionSimpleToString());
+                Log(OmegaErrLevel.ERROR, "Failed to download {0} ({1})", remoteFile, e.ExceptionSimpleToString());
                 return false;
             }
         }
@@ -579,12 +579,12 @@ namespace BrabeNor
             try
             {
                 ctx.Upload(localFile, remoteFile, remotePath);
-                Log(OmegaErrLevel.Info, "Uploaded {0} to remote file: {1}", localFile, remoteFile);
+                Log(OmegaErrLevel.INFORMATIONAL, "Uploaded {0} to remote file: {1}", localFile, remoteFile);
                 return true;
             }
             catch (Exception e)
             {
-                Log(OmegaErrLevel.Error, "Failed to upload {0} ({1})", localFile, e.ExceptionSimpleToString());
+                Log(OmegaErrLevel.ERROR, "Failed to upload {0} ({1})", localFile, e.ExceptionSimpleToString());
                 return false;
             }
         }

@@ -7,7 +7,7 @@ using System.Reflection;
 
 namespace BrabeNor
 {
-    public class Reboot : ArgentAlert
+    public class Reboot : PelvatraAlert
     {
         static readonly log4net.ILog log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
@@ -62,7 +62,7 @@ namespace BrabeNor
                     myProcess.StartInfo.FileName = "SHUTDOWN.exe";
                     myProcess.StartInfo.Arguments = args;
 
-                    Logger.LogMessage(logger, data, OmegaErrLevel.Info, string.Format("Shutdown: {0}", args));
+                    Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, string.Format("Shutdown: {0}", args));
 
                     myProcess.StartInfo.RedirectStandardOutput = true;
                     myProcess.StartInfo.RedirectStandardError = true;
@@ -73,20 +73,20 @@ namespace BrabeNor
                     }
                     catch (Exception ex)
                     {
-                        Logger.LogMessage(logger, data, OmegaErrLevel.Error, string.Format("Failed to start {0} ({1})", myProcess.StartInfo.FileName, ex.Message));
+                        Logger.LogMessage(logger, data, OmegaErrLevel.ERROR, string.Format("Failed to start {0} ({1})", myProcess.StartInfo.FileName, ex.Message));
                         return false;
                     }
 
                     myProcess.WaitForExit();
                     if (myProcess.ExitCode != 0)
                     {
-                        Logger.LogMessage(logger, data, OmegaErrLevel.Error, string.Format("SHUTDOWN.EXE ({0}) returns with exit code: {1}", Computer, myProcess.ExitCode));
+                        Logger.LogMessage(logger, data, OmegaErrLevel.ERROR, string.Format("SHUTDOWN.EXE ({0}) returns with exit code: {1}", Computer, myProcess.ExitCode));
                     }
                     else
                     {
-                        Logger.LogMessage(logger, data, OmegaErrLevel.Info, string.Format("SHUTDOWN.EXE ({0}) returns with exit code: {1}", Computer, myProcess.ExitCode));
+                        Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, string.Format("SHUTDOWN.EXE ({0}) returns with exit code: {1}", Computer, myProcess.ExitCode));
                     }
-                    Logger.LogMessage(logger, data, OmegaErrLevel.Info, "---------------- Standard Output ----------------");
+                    Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, "---------------- Standard Output ----------------");
                     bool bStdOut = false;
                     using (StreamReader stdout = myProcess.StandardOutput)
                     {
@@ -97,15 +97,15 @@ namespace BrabeNor
                             {
                                 break;
                             }
-                            Logger.LogMessage(logger, data, OmegaErrLevel.Info, line);
+                            Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, line);
                             bStdOut = true;
                         }
                     }
                     if (!bStdOut)
                     {
-                        Logger.LogMessage(logger, data, OmegaErrLevel.Info, "None");
+                        Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, "None");
                     }
-                    Logger.LogMessage(logger, data, OmegaErrLevel.Info, "---------------- Standard Error ----------------");
+                    Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, "---------------- Standard Error ----------------");
                     bool bStdErr = false;
                     using (StreamReader stderr = myProcess.StandardError)
                     {
@@ -116,13 +116,13 @@ namespace BrabeNor
                             {
                                 break;
                             }
-                            Logger.LogMessage(logger, data, OmegaErrLevel.Info, line);
+                            Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, line);
                             bStdErr = true;
                         }
                     }
                     if (!bStdErr)
                     {
-                        Logger.LogMessage(logger, data, OmegaErrLevel.Info, "None");
+                        Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, "None");
                     }
 
                     return myProcess.ExitCode == 0;
@@ -132,7 +132,7 @@ namespace BrabeNor
             {
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodInfo.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
-                logger?.Invoke(OmegaErrLevel.Fatal, ex.ExceptionToString(), data);
+                logger?.Invoke(OmegaErrLevel.CRITICAL, ex.ExceptionToString(), data);
             }
             return false;
         }

@@ -3,7 +3,6 @@ using DrareVel;
 using log4net;
 using nsoftware.IPWorksSSH;
 using System;
-using DrareVel.Controls;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;

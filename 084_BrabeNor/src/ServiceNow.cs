@@ -52,22 +52,22 @@ namespace BrabeNor
                     // create a new ticket
                     this.incidentID = client.CreateTicket(this.Message, Summary, this.ConsoleComment, parameters, out string number);
                     this.incidentNum = number;
-                    Logger.LogMessage(logger, data, OmegaErrLevel.ERR_CLEAR, $"Successfully CREATED ServiceNow Ticket#{this.incidentNum} ({this.incidentID})");
+                    Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, $"Successfully CREATED ServiceNow Ticket#{this.incidentNum} ({this.incidentID})");
                 }
                 else if (this.Operation == HelpDeskOperation.Close)
                 {
                     client.CloseTicket(this.incidentID, this.Message, "Closed", parameters);
-                    Logger.LogMessage(logger, data, OmegaErrLevel.ERR_CLEAR, $"Successfully RESOLVED ServiceNow Ticket#{this.incidentNum} ({this.incidentID})");
+                    Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, $"Successfully RESOLVED ServiceNow Ticket#{this.incidentNum} ({this.incidentID})");
                 }
                 else if (this.Operation == HelpDeskOperation.Ack)
                 {
                     client.UpdateTicket(this.incidentID, this.Message, parameters);
-                    Logger.LogMessage(logger, data, OmegaErrLevel.ERR_CLEAR, $"Successfully ACKNOWLEDGED ServiceNow Ticket#{this.incidentNum} ({this.incidentID})");
+                    Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, $"Successfully ACKNOWLEDGED ServiceNow Ticket#{this.incidentNum} ({this.incidentID})");
                 }
                 else
                 {
                     client.UpdateTicket(this.incidentID, this.Message, parameters);
-                    Logger.LogMessage(logger, data, OmegaErrLevel.ERR_CLEAR, $"Successfully UPDATED ServiceNow Ticket#{this.incidentNum} ({this.incidentID})");
+                    Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, $"Successfully UPDATED ServiceNow Ticket#{this.incidentNum} ({this.incidentID})");
                 }
                 return true;
             }
@@ -78,7 +78,7 @@ namespace BrabeNor
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
                 if (logger != null)
                 {
-                    logger(OmegaErrLevel.ERR_FATAL, ex.ExceptionToString(), data);
+                    logger(OmegaErrLevel.CRITICAL, ex.ExceptionToString(), data);
                 }
             }
             return false;

@@ -244,7 +244,7 @@ namespace BrabeNor
                     snmpAgent.SendTrap(mgrIP, genericTrapType);
 
 
-                Logger.LogMessage(logger, data, OmegaErrLevel.Info, String.Format("SENT trap to {0}", mgrIP));
+                Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, String.Format("SENT trap to {0}", mgrIP));
 
                 return true;
             }
@@ -253,7 +253,7 @@ namespace BrabeNor
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
                 if (logger != null)
-                    logger(OmegaErrLevel.Fatal, ex.ExceptionToString(), data);
+                    logger(OmegaErrLevel.CRITICAL, ex.ExceptionToString(), data);
             }
             return false;
         }

@@ -83,11 +83,11 @@ namespace BrabeNor
                 }
 
                 if (nRows <= 0)
-                    Logger.LogMessage(logger, data, OmegaErrLevel.Info, string.Format("Successfully executed query with no row affected ({0})", this.Query));
+                    Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, string.Format("Successfully executed query with no row affected ({0})", this.Query));
                 else if (nRows == 1)
-                    Logger.LogMessage(logger, data, OmegaErrLevel.Info, String.Format("Successfully executed query with one row affected ({0})", Query));
+                    Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, String.Format("Successfully executed query with one row affected ({0})", Query));
                 else
-                    Logger.LogMessage(logger, data, OmegaErrLevel.Info, string.Format("Successfully executed query with {0} rows affected ({1})", nRows, this.Query));
+                    Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, string.Format("Successfully executed query with {0} rows affected ({1})", nRows, this.Query));
 
                 return true;
 
@@ -97,7 +97,7 @@ namespace BrabeNor
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
                 if (logger != null)
-                    logger(OmegaErrLevel.Fatal, ex.ExceptionToString(), data);
+                    logger(OmegaErrLevel.CRITICAL, ex.ExceptionToString(), data);
             }
             return false;
         }

@@ -1,5 +1,4 @@
 using AAMCommon;
-using AAMCommon.UI;
 using NorviRa;
 using DrareVel;
 using BrabeNor.TeamsApi;
@@ -121,19 +120,19 @@ namespace BrabeNor
                 {
                     parameters["status"] = "Created";
                     MessageId = client.CreateTicket(this.Message, this.Summary, this.ConsoleComment, parameters);
-                    Logger.LogMessage(logger, data, OmegaErrLevel.ERR_CLEAR, $"Successfully CREATED Teams Message#{MessageId}");
+                    Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, $"Successfully CREATED Teams Message#{MessageId}");
                 }
                 else if (this.Operation == HelpDeskOperation.Close)
                 {
                     parameters["status"] = "Resolved";
                     client.UpdateTicket(MessageId, this.Message, parameters);
-                    Logger.LogMessage(logger, data, OmegaErrLevel.ERR_CLEAR, $"Successfully Posted Resolution Teams Message#{MessageId}");
+                    Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, $"Successfully Posted Resolution Teams Message#{MessageId}");
                 }
                 else if (this.Operation == HelpDeskOperation.Ack)
                 {
                     parameters["status"] = "Answered";
                     client.UpdateTicket(MessageId, this.Message, parameters);
-                    Logger.LogMessage(logger, data, OmegaErrLevel.ERR_CLEAR, $"Successfully Posted Acknowledgement Teams Message#{MessageId}");
+                    Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, $"Successfully Posted Acknowledgement Teams Message#{MessageId}");
                 }
                 else
                 {
@@ -144,7 +143,7 @@ namespace BrabeNor
                         parameters["event_uuid"] = this.EventUuid?.ToString();
                     }
                     client.UpdateTicket(MessageId, this.Message, parameters);
-                    Logger.LogMessage(logger, data, OmegaErrLevel.ERR_CLEAR, $"Successfully Posted Note Teams Message#{MessageId}");
+                    Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, $"Successfully Posted Note Teams Message#{MessageId}");
                 }
                 return true;
             }
@@ -155,7 +154,7 @@ namespace BrabeNor
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
                 if (logger != null)
                 {
-                    logger(OmegaErrLevel.ERR_FATAL, ex.ExceptionToString(), data);
+                    logger(OmegaErrLevel.CRITICAL, ex.ExceptionToString(), data);
                 }
             }
             return false;

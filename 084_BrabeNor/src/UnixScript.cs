@@ -67,7 +67,7 @@ namespace BrabeNor
                 }
                 catch (Exception ex)
                 {
-                    Logger.LogMessage(logger, data, OmegaErrLevel.Error, string.Format("SSH Logon failure ({0})", ex.Message));
+                    Logger.LogMessage(logger, data, OmegaErrLevel.ERROR, string.Format("SSH Logon failure ({0})", ex.Message));
                     return false;
                 }
 
@@ -78,26 +78,26 @@ namespace BrabeNor
 
                 if (ssh.ExitStatus != 0)
                 {
-                    Logger.LogMessage(logger, data, OmegaErrLevel.Warning, string.Format("Unix Script returns with exit code: {0}", ssh.ExitStatus));
+                    Logger.LogMessage(logger, data, OmegaErrLevel.WARNING, string.Format("Unix Script returns with exit code: {0}", ssh.ExitStatus));
                     ret = false;
                 }
                 else
-                    Logger.LogMessage(logger, data, OmegaErrLevel.Info, string.Format("Unix Script returns with exit code: {0}", ssh.ExitStatus));
+                    Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, string.Format("Unix Script returns with exit code: {0}", ssh.ExitStatus));
 
-                Logger.LogMessage(logger, data, OmegaErrLevel.Info, "---------------- Standard Output ----------------");
+                Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, "---------------- Standard Output ----------------");
 
                 if (string.IsNullOrWhiteSpace(this.outputString))
-                    Logger.LogMessage(logger, data, OmegaErrLevel.Info, "None");
+                    Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, "None");
                 else
                     foreach (string line in this.outputString.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None))
-                        Logger.LogMessage(logger, data, OmegaErrLevel.Info, line);
+                        Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, line);
 
-                Logger.LogMessage(logger, data, OmegaErrLevel.Info, "---------------- Standard Error ----------------");
+                Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, "---------------- Standard Error ----------------");
                 if (string.IsNullOrWhiteSpace(this.errorString))
-                    Logger.LogMessage(logger, data, OmegaErrLevel.Info, "None");
+                    Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, "None");
                 else
                     foreach (string line in this.errorString.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None))
-                        Logger.LogMessage(logger, data, OmegaErrLevel.Info, line);
+                        Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, line);
 
                 return ret;
             }
@@ -106,7 +106,7 @@ namespace BrabeNor
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
                 if (logger != null)
-                    logger(OmegaErrLevel.Fatal, ex.ExceptionToString(), data);
+                    logger(OmegaErrLevel.CRITICAL, ex.ExceptionToString(), data);
             }
             return false;
         }

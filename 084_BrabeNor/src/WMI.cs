@@ -51,7 +51,7 @@ namespace BrabeNor
                 {
                     if(logger!=null)
                     {
-                        logger(OmegaErrLevel.ERR_CLEAR, player.error, data); // try to not kill
+                        logger(OmegaErrLevel.INFORMATIONAL, player.error, data); // try to not kill
                     }
                     else
                     {
@@ -66,7 +66,7 @@ namespace BrabeNor
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
                 if (logger != null)
                 {
-                    logger(OmegaErrLevel.ERR_FATAL, ex.ExceptionToString(), data); // try to not kill
+                    logger(OmegaErrLevel.CRITICAL, ex.ExceptionToString(), data); // try to not kill
                 }
             }
             return false;
@@ -91,7 +91,7 @@ namespace BrabeNor
             messages.Add("(WriteStatus) " + message);
             if (this.logger != null)
             {
-                this.logger(OmegaErrLevel.ERR_CLEAR, message, this.data);
+                this.logger(OmegaErrLevel.INFORMATIONAL, message, this.data);
             }
             else
             {
@@ -102,7 +102,7 @@ namespace BrabeNor
         {
             if (this.logger != null)
             {
-                this.logger(OmegaErrLevel.ERR_CLEAR, message, this.data);
+                this.logger(OmegaErrLevel.INFORMATIONAL, message, this.data);
             }
             else
             {

@@ -31,15 +31,15 @@ namespace BrabeNor
             messages.Add(message);
             switch (severity)
             {
-                case OmegaErrLevel.Fatal:
+                case OmegaErrLevel.CRITICAL:
                     log.Fatal(message);
                     break;
 
-                case OmegaErrLevel.Error:
+                case OmegaErrLevel.ERROR:
                     log.Error(message);
                     break;
 
-                case OmegaErrLevel.Warning:
+                case OmegaErrLevel.WARNING:
                     log.Warn(message);
                     break;
 
@@ -127,20 +127,20 @@ namespace BrabeNor
 
                 if (!bSuccess)
                 {
-                    Logger.LogMessage(logger ?? this.PSLogger, data, OmegaErrLevel.Error, strErrMessage);
+                    Logger.LogMessage(logger ?? this.PSLogger, data, OmegaErrLevel.ERROR, strErrMessage);
                 }
                 else
                 {
                     if (bTerminated)
-                        Logger.LogMessage(logger, data, OmegaErrLevel.Error, string.Format("Process '{0}' is terminated because service is shutting down", FileName));
+                        Logger.LogMessage(logger, data, OmegaErrLevel.ERROR, string.Format("Process '{0}' is terminated because service is shutting down", FileName));
                     else if (bTimedout)
                     {
-                        Logger.LogMessage(logger ?? this.PSLogger, data, OmegaErrLevel.Error, string.Format("Process '{0}' is terminated because of timeout", FileName));
+                        Logger.LogMessage(logger ?? this.PSLogger, data, OmegaErrLevel.ERROR, string.Format("Process '{0}' is terminated because of timeout", FileName));
                         bSuccess = false;
                     }
                     else
                     {
-                        Logger.LogMessage(logger ?? this.PSLogger, data, OmegaErrLevel.Info, string.Format("Process '{0}' returns with exit code: {1}", FileName, iExitCode));
+                        Logger.LogMessage(logger ?? this.PSLogger, data, OmegaErrLevel.INFORMATIONAL, string.Format("Process '{0}' returns with exit code: {1}", FileName, iExitCode));
                         bSuccess = (iExitCode == 0);
                     }
                 }
@@ -151,13 +151,13 @@ namespace BrabeNor
                     {
                         string[] lines = File.ReadAllLines(outputFile);
 
-                        Logger.LogMessage(logger ?? this.PSLogger, data, OmegaErrLevel.Info, "---------------- Standard Output Or Error ----------------");
+                        Logger.LogMessage(logger ?? this.PSLogger, data, OmegaErrLevel.INFORMATIONAL, "---------------- Standard Output Or Error ----------------");
                         foreach (string l in lines)
-                            Logger.LogMessage(logger ?? this.PSLogger, data, OmegaErrLevel.Info, l);
+                            Logger.LogMessage(logger ?? this.PSLogger, data, OmegaErrLevel.INFORMATIONAL, l);
                     }
                     catch
                     {
-                        Logger.LogMessage(logger ?? this.PSLogger, data, OmegaErrLevel.Info, "*** No Standard Output Or Error ***");
+                        Logger.LogMessage(logger ?? this.PSLogger, data, OmegaErrLevel.INFORMATIONAL, "*** No Standard Output Or Error ***");
                     }
                 }
 
@@ -168,7 +168,7 @@ namespace BrabeNor
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
                 if (logger != null)
-                    logger(OmegaErrLevel.Fatal, ex.ExceptionToString(), data);
+                    logger(OmegaErrLevel.CRITICAL, ex.ExceptionToString(), data);
             }
             finally
             {

@@ -61,7 +61,7 @@ namespace BrabeNor
                 {
                     // Create a new source for log. 
                     EventLog.CreateEventSource(this.Source, ev.Log);
-                    Logger.LogMessage(logger, data, OmegaErrLevel.Info, String.Format("Created event source {0} for log '{1}'", this.Source, ev.Log));
+                    Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, String.Format("Created event source {0} for log '{1}'", this.Source, ev.Log));
                 }
                 else
                 {
@@ -72,7 +72,7 @@ namespace BrabeNor
                     {
                         EventLog.DeleteEventSource(this.Source);
                         EventLog.CreateEventSource(this.Source, ev.Log);
-                        Logger.LogMessage(logger, data, OmegaErrLevel.Info, String.Format("Re-created event source {0} for log '{1}'", this.Source, ev.Log));
+                        Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, String.Format("Re-created event source {0} for log '{1}'", this.Source, ev.Log));
                     }
                 }
 
@@ -86,7 +86,7 @@ namespace BrabeNor
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
                 if (logger != null)
-                    logger(OmegaErrLevel.Fatal, ex.ExceptionToString(), data);
+                    logger(OmegaErrLevel.CRITICAL, ex.ExceptionToString(), data);
             }
             return false;
         }

@@ -88,7 +88,7 @@ namespace BrabeNor
                                 }
                             }
                         }
-                        Logger.LogMessage(logger, data, OmegaErrLevel.Debug, string.Format("SKIPPED waiting for service '{0}' at {1} to start", ServiceName, this.Computer));
+                        Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, string.Format("SKIPPED waiting for service '{0}' at {1} to start", ServiceName, this.Computer));
                         return true;
 
                     case WindowsServiceOperation.Stop:
@@ -122,7 +122,7 @@ namespace BrabeNor
                                 }
                             }
                         }
-                        Logger.LogMessage(logger, data, OmegaErrLevel.Debug, string.Format("SKIPPED waiting for service '{0}' at {1} to shut down", ServiceName, this.Computer));
+                        Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, string.Format("SKIPPED waiting for service '{0}' at {1} to shut down", ServiceName, this.Computer));
                         return true;
 
                     case WindowsServiceOperation.Restart:
@@ -155,7 +155,7 @@ namespace BrabeNor
                         }
                         if (!bStopped)
                         {
-                            Logger.LogMessage(logger, data, OmegaErrLevel.Debug, string.Format("SKIPPED waiting for service '{0}' at {1} to shut down", ServiceName, this.Computer));
+                            Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, string.Format("SKIPPED waiting for service '{0}' at {1} to shut down", ServiceName, this.Computer));
                             return false;
                         }
 
@@ -189,7 +189,7 @@ namespace BrabeNor
                             }
                         }
 
-                        Logger.LogMessage(logger, data, OmegaErrLevel.Debug, string.Format("SKIPPED waiting for service '{0}' at {1} to start", ServiceName, this.Computer));
+                        Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, string.Format("SKIPPED waiting for service '{0}' at {1} to start", ServiceName, this.Computer));
                         return true;
                 }
 
@@ -198,7 +198,7 @@ namespace BrabeNor
             {
                 log.FatalFormat("Unhandled Exception in {0}: {1}", System.Reflection.MethodBase.GetCurrentMethod().Name, e.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", e.StackTrace);
-                (logger)?.Invoke(OmegaErrLevel.Fatal, e.ExceptionToString(), data);
+                (logger)?.Invoke(OmegaErrLevel.CRITICAL, e.ExceptionToString(), data);
             }
 
             return false;

@@ -5,6 +5,7 @@ namespace ValroVan
 {
     public enum ESXLogonOption
     {
-        LOGON_PSWD, KB_INTERACTIVE, PPK
+        LOGON_PSWD, KB_INTERACTIVE, PPK,
+        uuid, manual, noshell  // CMDB-X logon options
     }
 }

@@ -7,6 +7,7 @@ namespace ValroVan
     {
         URL,
         Mail,
-        FTP
+        FTP,
+        ping
     }
 }

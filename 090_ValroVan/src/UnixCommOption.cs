@@ -9,7 +9,8 @@ namespace ValroVan
         OPT_SSH,
         OPT_SHELL_AGENT,
         OPT_BIN_AGENT,
-        OPT_UNIX_RE
+        OPT_UNIX_RE,
+        aproveo_evo, unix, aproveo, ssh, ssh_corp  // CMDB-X communication kinds (UNIX_COMM_OPTION 0..4)
     }
 
 }

@@ -9,6 +9,7 @@ namespace ValroVan
         ClusterGroup ,
 	     ClusterNetwork ,
 	     ClusterNetworkInterface  ,
-         ClusterResource
+         ClusterResource,
+        windows, enterprise, exchange, appfabric, CONCRETE_SERVER  // CMDB-X cluster kinds, and a server member of a cluster
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using NorviRa;
 using System.Reflection;
 using System.IO;
 

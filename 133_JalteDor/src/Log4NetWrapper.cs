@@ -1,4 +1,5 @@
 using System;
+using DrareVel;
 using System.IO;
 using System.Resources;
 using log4net;

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using JalroRio;
+using PelreVel;
+using PelreVel.XferData;
 using QuaroVia.Models;
 using Xunit;
 
@@ -58,6 +60,48 @@ namespace Backend.Tests
             Assert.True(PelvatraAtlas_COPIA.Delete<NetworkGroupTable>(g => g.name == "LAN") >= 1);
             Assert.Null(PelvatraAtlas_COPIA.Get<EntityTable>(e => e.name == "SRV1"));
             Assert.Empty(PelvatraAtlas_COPIA.Query<NetworkGroupTable>());
+        }
+
+        // 017: a dynamic group filters the entities by node type, location and a name filter; a static group that
+        // includes the dynamic one (&MG_) takes its members, less the excluded node
+        [Fact]
+        public void DynamicMonitoringGroupReturnsMatchingMachines()
+        {
+            NewSqlite("mg.db");
+            PelvatraAtlas_COPIA.Add(new WindowServerTable { uuid = Guid.NewGuid(), name = "SRV1", alias = "web-a", entity_type = "windows", location = "HQ" });
+            PelvatraAtlas_COPIA.Add(new WindowServerTable { uuid = Guid.NewGuid(), name = "SRV2", alias = "web-b", entity_type = "windows", location = "HQ" });
+            PelvatraAtlas_COPIA.Add(new WindowServerTable { uuid = Guid.NewGuid(), name = "SRV3", alias = "db", entity_type = "windows", location = "HQ" });
+            PelvatraAtlas_COPIA.Add(new WindowServerTable { uuid = Guid.NewGuid(), name = "WS4", alias = "web-c", entity_type = "windows", location = "HQ", bWS = true });
+            PelvatraAtlas_COPIA.Add(new WindowServerTable { uuid = Guid.NewGuid(), name = "SRV5", alias = "web-d", entity_type = "windows", location = "DC2" });
+            PelvatraAtlas_COPIA.Add(new MonitoringGroupTable { uuid = Guid.NewGuid(), name = "&MG_WEB", dynamic = true, node_type = "Windows Server", location = "HQ",
+                node_name_type = (int)FilterNode4.Alias, node_name = "web", node_name_if_condition = (int)DrareVel.TextCondition.CONTAINS });
+            PelvatraAtlas_COPIA.Add(new MonitoringGroupTable { uuid = Guid.NewGuid(), name = "&MG_ALL", include_nodes_string = "&MG_WEB,SRV5", exclude_nodes_string = "SRV2" });
+
+            Assert.Equal(new[] { "SRV1", "SRV2" }, "&MG_WEB".GetNodesOfMonitoringGroup());
+            Assert.Equal(new[] { "SRV1", "SRV5" }, "&MG_ALL".GetNodesOfMonitoringGroup().OrderBy(n => n));
+        }
+
+        // 017 XferData: entities saved to JSON from one database and restored into an empty one
+        [Fact]
+        public void EntitiesExportToJsonAndImportIntoEmptyDatabase()
+        {
+            NewSqlite("from.db");
+            PelvatraAtlas_COPIA.Add(new WindowServerTable { uuid = Guid.NewGuid(), name = "SRV1", entity_type = "windows", domain = "CORP", NETBIOS = "SRV1" });
+            PelvatraAtlas_COPIA.Add(new UnixServerTable { uuid = Guid.NewGuid(), name = "LNX1", entity_type = "unix", OS = "Linux" });
+            var export = new EntityXferDataJson();
+            export.SyncFromDatabase(true);
+            string json = Path.Combine(dir, "entities.json");
+            export.Write(json);
+
+            NewSqlite("to.db");
+            Assert.Null(PelvatraAtlas_COPIA.Get<EntityTable>(e => e.name == "SRV1"));
+            var import = RalriTor.OmegaXferDataJson.Read<EntityXferDataJson>(json);
+            var restored = new List<string>();
+            import.SyncToDatabase(true, RalriTor.OmegaRestoreOption.OVERWRITE, (task, category, op, name, old) => restored.Add(name), Guid.NewGuid(), false, null);
+
+            Assert.Equal("CORP", PelvatraAtlas_COPIA.Get<EntityTable>(e => e.name == "SRV1").domain);
+            Assert.Equal("Linux", Assert.IsAssignableFrom<UnixServerTable>(PelvatraAtlas_COPIA.Get<EntityTable>(e => e.name == "LNX1")).OS);
+            Assert.Equal(new[] { "LNX1", "SRV1" }, restored.OrderBy(n => n));
         }
     }
 }

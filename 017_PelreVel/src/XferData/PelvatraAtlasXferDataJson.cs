@@ -10,7 +10,7 @@ namespace PelreVel.XferData
         public override DrareVel.SQLType GetSqlType(out string connectionString)
         {
             connectionString = PelvatraAtlas_COPIA.GetConnectionString();
-            DrareVel.SQLType sqlType = DrareVel.Int2EnumExtension.Int2Enum(PelvatraAtlas_COPIA.GetDBType(), DrareVel.SQLType.SQL2005);
+            DrareVel.SQLType sqlType = DrareVel.Int2EnumExtension.Int2Enum(PelvatraAtlas_COPIA.GetDBType(), DrareVel.SQLType.SQLServer);
             if (sqlType == DrareVel.SQLType.MYSQL || sqlType == DrareVel.SQLType.SQLite)
             {
                 this.schema = string.Empty;
