@@ -312,7 +312,7 @@ namespace BrabeNor
                                     credAzure.azure.ApplicationId,
                                     credAzure.azure.DirectoryId,
                                     credAzure.azure.CertificateThumbPrint,
-                                    credAzure.azure.AzureCloudInstance.Int2Enum(AzureCloudInstanceType.Public));
+                                    credAzure.azure.AzureCloudInstance.Int2Enum(AzureCloudInstanceType.PUBLIC));
 
                                 if (!string.IsNullOrEmpty(node.azure.subscription))
                                 {

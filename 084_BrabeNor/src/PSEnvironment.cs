@@ -440,7 +440,7 @@ namespace BrabeNor
             {
                 Logon = cred.UserName,
                 Password = cred.GetNetworkCredential().Password,
-                LogonOption = bKBInteractive ? UnixLogonOption.PwdTwoFactor : UnixLogonOption.PwdorPPKFile,
+                LogonOption = bKBInteractive ? UnixLogonOption.KB_INTERACTIVE : UnixLogonOption.LOGON_PSWD,
                 SSHTimeout = timeout,
                 ElevatePassword = ElevatePassword,
                 RequireDismissBanner = RequireDismissBanner
@@ -470,7 +470,7 @@ namespace BrabeNor
             {
                 Logon = logon,
                 Password = password,
-                LogonOption = bKBInteractive ? UnixLogonOption.PwdTwoFactor : UnixLogonOption.PwdorPPKFile,
+                LogonOption = bKBInteractive ? UnixLogonOption.KB_INTERACTIVE : UnixLogonOption.LOGON_PSWD,
                 SSHTimeout = timeout,
                 ElevatePassword = ElevatePassword,
                 RequireDismissBanner = RequireDismissBanner
@@ -537,7 +537,7 @@ namespace BrabeNor
             {
                 Logon = logon,
                 Password = password,
-                LogonOption = bKBInteractive ? UnixLogonOption.PwdTwoFactor : UnixLogonOption.PwdorPPKFile,
+                LogonOption = bKBInteractive ? UnixLogonOption.KB_INTERACTIVE : UnixLogonOption.LOGON_PSWD,
                 SSHTimeout = node.unix.SSHTimeout,
                 ElevatePassword = node.unix.ElevatePassword,
                 RequireDismissBanner = node.unix.RequireDismissBanner

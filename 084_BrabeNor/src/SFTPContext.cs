@@ -68,7 +68,7 @@ namespace BrabeNor
             }
             if (string.IsNullOrEmpty(logonInfo.PPK))
             {
-                if (logonInfo.LogonOption == UnixLogonOption.RequestPassword)
+                if (logonInfo.LogonOption == UnixLogonOption.KB_INTERACTIVE)
                 {
                     // also known as Keyboard-Interactive
                     ftp.SSHAuthMode = SftpSSHAuthModes.amKeyboardInteractive;

@@ -37,7 +37,7 @@ namespace BrabeNor
             }
             if (string.IsNullOrEmpty(logonInfo.PPK))
             {
-                if (logonInfo.LogonOption == UnixLogonOption.RequestPassword)
+                if (logonInfo.LogonOption == UnixLogonOption.KB_INTERACTIVE)
                 {
                     // also known as Keyboard-Interactive
                     shell.SSHAuthMode = SshellSSHAuthModes.amKeyboardInteractive;

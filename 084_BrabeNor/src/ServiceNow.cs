@@ -54,12 +54,12 @@ namespace BrabeNor
                     this.incidentNum = number;
                     Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, $"Successfully CREATED ServiceNow Ticket#{this.incidentNum} ({this.incidentID})");
                 }
-                else if (this.Operation == HelpDeskOperation.Close)
+                else if (this.Operation == HelpDeskOperation.RESOLVE)
                 {
                     client.CloseTicket(this.incidentID, this.Message, "Closed", parameters);
                     Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, $"Successfully RESOLVED ServiceNow Ticket#{this.incidentNum} ({this.incidentID})");
                 }
-                else if (this.Operation == HelpDeskOperation.Ack)
+                else if (this.Operation == HelpDeskOperation.ACKNOWLEDGE)
                 {
                     client.UpdateTicket(this.incidentID, this.Message, parameters);
                     Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, $"Successfully ACKNOWLEDGED ServiceNow Ticket#{this.incidentNum} ({this.incidentID})");

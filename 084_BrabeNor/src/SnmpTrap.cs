@@ -72,16 +72,16 @@ namespace BrabeNor
 
                 switch (Version)
                 {
-                    case SnmpVersion.v1:
+                    case SnmpVersion.SNMPv1:
                     default:
                         snmpAgent.SNMPVersion = SnmpagentSNMPVersions.snmpverV1;
                         break;
 
-                    case SnmpVersion.v2c:
+                    case SnmpVersion.SNMPv2c:
                         snmpAgent.SNMPVersion = SnmpagentSNMPVersions.snmpverV2c;
                         break;
 
-                    case SnmpVersion.v3:
+                    case SnmpVersion.SNMPv3:
                         bIgnoreCommunity = true;
 
                         // Initialize v3 settings
@@ -121,7 +121,7 @@ namespace BrabeNor
 
                 SNMPObject newObject;
 
-                if (Version != SnmpVersion.v1)
+                if (Version != SnmpVersion.SNMPv1)
                 {
                     // Generic version 2 props
                     newObject = new SNMPObject(SNMPV2_OID_SYSUPTIME);
@@ -189,7 +189,7 @@ namespace BrabeNor
                 // Set up generic options
                 string genericTrapType;
 
-                if (Version == SnmpVersion.v1)
+                if (Version == SnmpVersion.SNMPv1)
                     genericTrapType = String.Format("{0}.{1}", (int)this.GenericTrap, this.EnterpriseSpecific);
                 else
                     switch (this.GenericTrap)
@@ -234,7 +234,7 @@ namespace BrabeNor
 
                 // Send the packet finally... 
                 // Note: For now assume the same auth and encryption protocol
-                if (Version == SnmpVersion.v3)
+                if (Version == SnmpVersion.SNMPv3)
                     snmpAgent.SendSecureTrap(mgrIP, genericTrapType, this.User,
                         (int)this.AuthenticationProtocol,
                         this.AuthenticationPassword,

@@ -69,21 +69,21 @@ namespace BrabeNor
                 else
                 {
                     // Define the client configuration
-                    switch ((AzureCloudInstanceType)AzureCloudInstance.Int2Enum(AzureCloudInstanceType.AzurePublic))
+                    switch ((AzureCloudInstanceType)AzureCloudInstance.Int2Enum(AzureCloudInstanceType.PUBLIC))
                     {
-                        case AzureCloudInstanceType.AzurePublic:
-                        case AzureCloudInstanceType.AzureChina:
-                        case AzureCloudInstanceType.AzureDeprecatedNationalGovernment:
+                        case AzureCloudInstanceType.PUBLIC:
+                        case AzureCloudInstanceType.CHINA:
+                        case AzureCloudInstanceType.US:
                         default:
                             clientConfig.Scope = "https://service.flow.microsoft.com//.default";
                             break;
-                        case AzureCloudInstanceType.AzureDepartmentDefense:
+                        case AzureCloudInstanceType.DOD:
                             clientConfig.Scope = "https://gov.service.flow.microsoft.us/.default";
                             break;
-                        case AzureCloudInstanceType.AzureDepartmentDefenseHigh:
+                        case AzureCloudInstanceType.GCCHIGH:
                             clientConfig.Scope = "https://high.service.flow.microsoft.us/.default";
                             break;
-                        case AzureCloudInstanceType.AzureGermany:
+                        case AzureCloudInstanceType.GERMANY:
                             clientConfig.Scope = "https://service.flow.appsplatform.us/.default";
                             break;
                     }
@@ -122,13 +122,13 @@ namespace BrabeNor
                     MessageId = client.CreateTicket(this.Message, this.Summary, this.ConsoleComment, parameters);
                     Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, $"Successfully CREATED Teams Message#{MessageId}");
                 }
-                else if (this.Operation == HelpDeskOperation.Close)
+                else if (this.Operation == HelpDeskOperation.RESOLVE)
                 {
                     parameters["status"] = "Resolved";
                     client.UpdateTicket(MessageId, this.Message, parameters);
                     Logger.LogMessage(logger, data, OmegaErrLevel.INFORMATIONAL, $"Successfully Posted Resolution Teams Message#{MessageId}");
                 }
-                else if (this.Operation == HelpDeskOperation.Ack)
+                else if (this.Operation == HelpDeskOperation.ACKNOWLEDGE)
                 {
                     parameters["status"] = "Answered";
                     client.UpdateTicket(MessageId, this.Message, parameters);
