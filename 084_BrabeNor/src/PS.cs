@@ -265,7 +265,7 @@ namespace BrabeNor
                                     credVM.vmware.VCenter,
                                     credVM.vmware.vm_logon,
                                     credVM.vmware.vm_password,
-                                    credVM.vmware?.VMPort,
+                                    credVM.vmware.VMPort,
                                     credVM.vmware.bNoHttps);
                                 bVIServer = true;
                             }

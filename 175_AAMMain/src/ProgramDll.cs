@@ -264,6 +264,13 @@ namespace AAMMainDll
                     memo.AlertFireStatus = (int)AAM_Console_Alert_Status.SUCCESS;
                     memo.Memo = "SMS work order " + Path.GetFileName(file);
                 }
+                else if (NewAlertAction(alert, ev) is PelvatraAlert action)
+                {
+                    var lines = new List<string>();
+                    bool ok = action.FireAlert(null, null, null, null, (level, message, data) => lines.Add(message), null);
+                    memo.AlertFireStatus = (int)(ok ? AAM_Console_Alert_Status.SUCCESS : AAM_Console_Alert_Status.FAILURE);
+                    memo.Memo = string.Join(Environment.NewLine, lines);
+                }
                 else
                 {
                     memo.AlertFireStatus = (int)AAM_Console_Alert_Status.FAILURE;
@@ -277,6 +284,32 @@ namespace AAMMainDll
             }
             log.InfoFormat("Alert {0} of event {1}/{2}: {3}", request.Name, ev.Machine, ev.Rule, memo.Memo);
             return memo;
+        }
+
+        // The BrabeNor alert action (AAMCommon.PelvatraAlert) that fires an alert of this kind for the event
+        static PelvatraAlert NewAlertAction(AlertTable alert, EventConsoleTable ev)
+        {
+            switch (alert)
+            {
+                case AlertCommandTable c:
+                    return new BrabeNor.WindowsCommand { FileName = c.Command, Arguments = c.Arguments, Timeout = c.Timeout, bNoLog = c.bNoLog };
+                case AlertSnmpTable s:
+                    return new BrabeNor.SnmpTrap
+                    {
+                        Version = (SnmpVersion)s.SnmpVersion, ManagerIPAddress = s.SnmpManagerIpAddress, Community = s.Community,
+                        EnterpriseOID = s.EnterpriseOid, EnterpriseSpecific = s.EnterpriseSpecific, GenericTrap = BrabeNor.SSNMPGenericTrap.enterpriseSpecific,
+                        TrapMessage = s.TrapMessage, Machine = ev.Machine, Rule = ev.Rule, Relator = ev.Relator, Application = ev.Application,
+                        User = s.SnmpUser, AuthenticationPassword = s.SnmpAuthPassword, EncryptionPassword = s.SnmpEncryptPassword,
+                        AuthenticationProtocol = (nsoftware.IPWorksSNMP.SnmpmgrAuthenticationProtocols)s.AuthenticationProtocol,
+                        EncryptionAlgorithm = (nsoftware.IPWorksSNMP.SnmpmgrEncryptionAlgorithms)s.EncryptionAlgorithm,
+                        EngineStartTime = System.Diagnostics.Process.GetCurrentProcess().StartTime
+                    };
+                case AlertWMIActionTable w:
+                    return new BrabeNor.WMI { AGNodeName = ev.Machine, Script = w.Script, Timeout = w.Timeout };
+                case AlertPSTable p:
+                    return new BrabeNor.PS { name = p.name, Script = p.Script, Timeout = p.Timeout, use_ps_remoting = p.use_ps_remoting, pre_script = p.pre_script };
+            }
+            return null;
         }
 
         static string WriteMailWO(AlertEmailTable email, EventConsoleTable ev, EventInstanceTable inst)

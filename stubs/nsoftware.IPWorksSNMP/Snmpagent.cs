@@ -1,6 +1,7 @@
 // Stand-in for the nsoftware IPWorks SNMP agent (library not served here): only the members that 084_BrabeNor's
 // SnmpTrap calls. SendTrap encodes an SNMPv1 or v2c trap (BER, RFC 1157 / RFC 3416) and sends it by UDP to the
-// manager at the port that the appSettings key "SnmpTrapPort" gives (default 162). SNMPv3 is not implemented here.
+// manager at the port that the appSettings key "SnmpTrapPort" (else the environment variable SNMP_TRAP_PORT) gives
+// (default 162). SNMPv3 is not implemented here.
 // RuntimeLicense is kept as given: this stand-in has no licence of its own to check.
 using System;
 using System.Collections.Generic;
@@ -68,7 +69,7 @@ namespace nsoftware.IPWorksSNMP
                 throw new NotSupportedException("SNMPv3 traps need SendSecureTrap");
             byte[] packet = EncodeTrap(trapOID);
             int port = 162;
-            string setting = ConfigurationManager.AppSettings["SnmpTrapPort"];
+            string setting = ConfigurationManager.AppSettings["SnmpTrapPort"] ?? Environment.GetEnvironmentVariable("SNMP_TRAP_PORT");
             if (!string.IsNullOrEmpty(setting)) port = int.Parse(setting);
             Active = true;
             udp.Send(packet, packet.Length, new IPEndPoint(ResolveHost(sendTo), port));
