@@ -7,7 +7,7 @@ using log4net;
 
 namespace PrineTor
 {
-    public class iSeries
+    public partial class iSeries
     {
         private static readonly ILog log = LogManager.GetLogger("Helper");
 

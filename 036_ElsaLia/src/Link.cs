@@ -74,17 +74,17 @@ namespace ElsaLia
             string json = AAM_DAL.AAM_COPIA.GetSqliteJson(sqlDbCfgInfo.SqlDatabase, bSqlLog);
             AAM_DAL.AAM_COPIA.Initialize(AAM_DBType.SQLite, json, null, null);
             CAL_DAL.CAL_COPIA.Initialize(CAL_DAL.CAL_DBType.SQLite, json, null, null);
-            ArgentAtlas_COPIA.Initialize(ArgentAtlas_DBType.SQLite, json, null, null);
-            ArgentGSO_COPIA.Initialize(ArgentGSO_DBType.SQLite, json, null, null);
+            PelvatraAtlas_COPIA.Initialize(PelvatraAtlas_DBType.SQLite, json, null, null);
+            PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.SQLite, json, null, null);
 
             json = AOF_DAL.AOF_COPIA.GetSqliteJson(sqlDbCfgInfo.SqlDatabase, bSqlLog);
             AOF_COPIA.Initialize(AOF_DBType.SQLite, json, null, null);
 
-            json = ArgentSIEM_COPIA.GetSqliteJson(sqlDbCfgInfo.SqlDatabase, bSqlLog);
-            ArgentSIEM_COPIA.Initialize(ArgentSIEM_DBType.SQLite, json, null, null);
+            json = PelvatraSIEM_COPIA.GetSqliteJson(sqlDbCfgInfo.SqlDatabase, bSqlLog);
+            PelvatraSIEM_COPIA.Initialize(PelvatraSIEM_DBType.SQLite, json, null, null);
 
-            json = ArgentOmega_COPIA.GetSqliteJson(sqlDbCfgInfo.SqlDatabase, false);
-            if (!ArgentOmega_COPIA.Initialize(ArgentOmega_DBType.SQLite, json, null, null))
+            json = PelvatraOmega_COPIA.GetSqliteJson(sqlDbCfgInfo.SqlDatabase, false);
+            if (!PelvatraOmega_COPIA.Initialize(PelvatraOmega_DBType.SQLite, json, null, null))
             {
                 throw new MyUserException("Failed to initialize Argent Omega COPIA library");
             }
@@ -136,7 +136,7 @@ namespace ElsaLia
                 case SQLType.SQLServer:
                 default:
                     {
-                        string json = ArgentOmega_COPIA.GetSqlServerJson(
+                        string json = PelvatraOmega_COPIA.GetSqlServerJson(
                             sqlDbCfgInfo.SqlServer,
                             sqlDbCfgInfo.SqlDatabase,
                             logonOption == null ? null : Utilities.GetEnumDescription(logonOption.Value),
@@ -145,20 +145,20 @@ namespace ElsaLia
                             sqlDbCfgInfo.TrustServerCertificate,
                             sqlDbCfgInfo.Encrypt,
                             bSqlLog);
-                        bRet = ArgentOmega_COPIA.Initialize(
-                            ArgentOmega_DBType.SQLServer,
+                        bRet = PelvatraOmega_COPIA.Initialize(
+                            PelvatraOmega_DBType.SQLServer,
                             json, connectionStringExtra, null);
                         break;
                     }
 
-                case SQLType.SQLServerCE:
+                case SQLType.SQLServerCompact:
                     {
-                        string json = ArgentOmega_COPIA.GetSqlServerCompactJson(
+                        string json = PelvatraOmega_COPIA.GetSqlServerCompactJson(
                             sqlDbCfgInfo.SqlDatabase,
                             bSqlLog
                             );
-                        bRet = ArgentOmega_COPIA.Initialize(
-                            ArgentOmega_DBType.SQLServerCompact,
+                        bRet = PelvatraOmega_COPIA.Initialize(
+                            PelvatraOmega_DBType.SQLServerCompact,
                             json, connectionStringExtra, null);
                         break;
                     }
@@ -166,10 +166,10 @@ namespace ElsaLia
                 case SQLType.SQLite:
                     {
                         //Omega
-                        string json = ArgentOmega_COPIA.GetSqliteJson(
+                        string json = PelvatraOmega_COPIA.GetSqliteJson(
                             sqlDbCfgInfo.SqlDatabase, bSqlLog);
-                        bRet = ArgentOmega_COPIA.Initialize(
-                            ArgentOmega_DBType.SQLite,
+                        bRet = PelvatraOmega_COPIA.Initialize(
+                            PelvatraOmega_DBType.SQLite,
                             json, connectionStringExtra, null);
                     }
                     break;
@@ -227,7 +227,7 @@ namespace ElsaLia
                 case SQLType.SQLServer:
                 default:
                     {
-                        string json = MivoVio.ArgentSIEM_COPIA.GetSqlServerJson(
+                        string json = MivoVio.PelvatraSIEM_COPIA.GetSqlServerJson(
                             sqlDbCfgInfo.SqlServer,
                             sqlDbCfgInfo.SqlDatabase,
                             sqlDbCfgInfo.LogonOption == null ? null : Utilities.GetEnumDescription(sqlDbCfgInfo.LogonOption.Value),
@@ -236,22 +236,22 @@ namespace ElsaLia
                             sqlDbCfgInfo.TrustServerCertificate,
                             sqlDbCfgInfo.Encrypt,
                             bSqlLog);
-                        bRet = MivoVio.ArgentSIEM_COPIA.Initialize(
-                            ArgentSIEM_DBType.SQLServer,
+                        bRet = MivoVio.PelvatraSIEM_COPIA.Initialize(
+                            PelvatraSIEM_DBType.SQLServer,
                             json, connectionStringExtra, null);
                         break;
                     }
 
-                case SQLType.SQLServerCE:
+                case SQLType.SQLServerCompact:
                     {
                         sqlDbCfgInfo.SqlDatabase = "ArgentSIEMComplete.sdf";
 
-                        string json = MivoVio.ArgentSIEM_COPIA.GetSqlServerCompactJson(
+                        string json = MivoVio.PelvatraSIEM_COPIA.GetSqlServerCompactJson(
                             sqlDbCfgInfo.SqlDatabase,
                             bSqlLog
                             );
-                        bRet = ArgentSIEM_COPIA.Initialize(
-                            ArgentSIEM_DBType.SQLServerCompact,
+                        bRet = PelvatraSIEM_COPIA.Initialize(
+                            PelvatraSIEM_DBType.SQLServerCompact,
                             json, connectionStringExtra, null);
                         break;
                     }
@@ -260,10 +260,10 @@ namespace ElsaLia
                     {
                         sqlDbCfgInfo.SqlDatabase = "ArgentSIEMComplete.db";
 
-                        string json = MivoVio.ArgentSIEM_COPIA.GetSqliteJson(
+                        string json = MivoVio.PelvatraSIEM_COPIA.GetSqliteJson(
                             sqlDbCfgInfo.SqlDatabase, bSqlLog);
-                        bRet = ArgentSIEM_COPIA.Initialize(
-                            ArgentSIEM_DBType.SQLite,
+                        bRet = PelvatraSIEM_COPIA.Initialize(
+                            PelvatraSIEM_DBType.SQLite,
                             json, connectionStringExtra, null);
                         break;
                     }
@@ -337,19 +337,19 @@ namespace ElsaLia
                             json, connectionStringExtra, null);
 
                         //CMDB-X
-                        ArgentAtlas_COPIA.Initialize(
-                            ArgentAtlas_DBType.SQLServer,
+                        PelvatraAtlas_COPIA.Initialize(
+                            PelvatraAtlas_DBType.SQLServer,
                             json, connectionStringExtra, null);
 
                         //PPIDE
-                        ArgentGSO_COPIA.Initialize(
-                            ArgentGSO_DBType.SQLServer,
+                        PelvatraGSO_COPIA.Initialize(
+                            PelvatraGSO_DBType.SQLServer,
                             json, connectionStringExtra, null);
 
                         break;
                     }
 
-                case SQLType.SQLServerCE:
+                case SQLType.SQLServerCompact:
                     {
                         string json = AAM_DAL.AAM_COPIA.GetSqlServerCompactJson(
                             sqlDbCfgInfo.SqlDatabase,
@@ -365,13 +365,13 @@ namespace ElsaLia
                             json, connectionStringExtra, null);
 
                         //CMDB-X
-                        ArgentAtlas_COPIA.Initialize(
-                            ArgentAtlas_DBType.SQLServerCompact,
+                        PelvatraAtlas_COPIA.Initialize(
+                            PelvatraAtlas_DBType.SQLServerCompact,
                             json, connectionStringExtra, null);
 
                         //PPIDE
-                        ArgentGSO_COPIA.Initialize(
-                            ArgentGSO_DBType.SQLServerCompact,
+                        PelvatraGSO_COPIA.Initialize(
+                            PelvatraGSO_DBType.SQLServerCompact,
                             json, connectionStringExtra, null);
 
                         break;
@@ -391,13 +391,13 @@ namespace ElsaLia
                             json, connectionStringExtra, null);
 
                         //CMDB-X
-                        ArgentAtlas_COPIA.Initialize(
-                            ArgentAtlas_DBType.SQLite,
+                        PelvatraAtlas_COPIA.Initialize(
+                            PelvatraAtlas_DBType.SQLite,
                             json, connectionStringExtra, null);
 
                         //PPIDE
-                        ArgentGSO_COPIA.Initialize(
-                            ArgentGSO_DBType.SQLite,
+                        PelvatraGSO_COPIA.Initialize(
+                            PelvatraGSO_DBType.SQLite,
                             json, connectionStringExtra, null);
                         break;
                     }
@@ -468,7 +468,7 @@ namespace ElsaLia
                         break;
                     }
 
-                case SQLType.SQLServerCE:
+                case SQLType.SQLServerCompact:
                     {
                         string json = AOF_DAL.AOF_COPIA.GetSqlServerCompactJson(
                             sqlDbCfgInfo.SqlDatabase,
@@ -529,19 +529,19 @@ namespace ElsaLia
                             json, connection_string_extra, null);
 
                         //CMDB-X
-                        JalroRio.ArgentAtlas_COPIA.Initialize(
-                            JalroRio.ArgentAtlas_DBType.SQLServer,
+                        JalroRio.PelvatraAtlas_COPIA.Initialize(
+                            JalroRio.PelvatraAtlas_DBType.SQLServer,
                             json, connection_string_extra, null);
 
                         //PPIDE
-                        ArgentGSO_COPIA.Initialize(
-                            ArgentGSO_DBType.SQLServer,
+                        PelvatraGSO_COPIA.Initialize(
+                            PelvatraGSO_DBType.SQLServer,
                             json, connection_string_extra, null);
 
                         break;
                     }
 
-                case SQLType.SQLServerCE:
+                case SQLType.SQLServerCompact:
                     {
                         string json = AAM_DAL.AAM_COPIA.GetSqlServerCompactJson(
                             sqlDbCfgInfo.SqlDatabase,
@@ -557,13 +557,13 @@ namespace ElsaLia
                             json, connection_string_extra, null);
 
                         //CMDB-X
-                        JalroRio.ArgentAtlas_COPIA.Initialize(
-                            JalroRio.ArgentAtlas_DBType.SQLServerCompact,
+                        JalroRio.PelvatraAtlas_COPIA.Initialize(
+                            JalroRio.PelvatraAtlas_DBType.SQLServerCompact,
                             json, connection_string_extra, null);
 
                         //PPIDE
-                        ArgentGSO_COPIA.Initialize(
-                            ArgentGSO_DBType.SQLServerCompact,
+                        PelvatraGSO_COPIA.Initialize(
+                            PelvatraGSO_DBType.SQLServerCompact,
                             json, connection_string_extra, null);
 
                         break;
@@ -583,13 +583,13 @@ namespace ElsaLia
                             json, connection_string_extra, null);
 
                         //CMDB-X
-                        JalroRio.ArgentAtlas_COPIA.Initialize(
-                            JalroRio.ArgentAtlas_DBType.SQLite,
+                        JalroRio.PelvatraAtlas_COPIA.Initialize(
+                            JalroRio.PelvatraAtlas_DBType.SQLite,
                             json, connection_string_extra, null);
 
                         //PPIDE
-                        ArgentGSO_COPIA.Initialize(
-                            ArgentGSO_DBType.SQLite,
+                        PelvatraGSO_COPIA.Initialize(
+                            PelvatraGSO_DBType.SQLite,
                             json, connection_string_extra, null);
 
                         break;
@@ -606,7 +606,7 @@ namespace ElsaLia
         {
             try
             {
-                var db = ArgentGSO_COPIA.Get<OmegaLocationTable>(m => m.name == location, false);
+                var db = PelvatraGSO_COPIA.Get<OmegaLocationTable>(m => m.name == location, false);
                 if (db == null)
                 {
                     return null;
@@ -637,7 +637,7 @@ namespace ElsaLia
         public static OmegaCMDBXEntity GetCMDBXEntity(string name)
         {
             OmegaCMDBXEntity entity;
-            using (QuaroVia.QuaroViaContext context = JalroRio.ArgentAtlas_COPIA.GetDbContext(null))
+            using (QuaroVia.QuaroViaContext context = JalroRio.PelvatraAtlas_COPIA.GetDbContext(null))
             {
                 entity = GetCMDBXEntity(context, name);
             }
@@ -645,7 +645,7 @@ namespace ElsaLia
             //for Unix, check xlat default DEFAULT_RELAY_AGENTS value, maybe overwrite unix.RelayAgents
             if (entity.unix != null && entity.unix.RelayHosts == "{default}")
             {
-                using (ArgentGSO_DATA.ArgentGSO_DataContext context = ZalriLix.ArgentGSO_COPIA.GetDbContext(null))
+                using (ArgentGSO_DATA.ArgentGSO_DataContext context = ZalriLix.PelvatraGSO_COPIA.GetDbContext(null))
                 {
                     var xlat_default = context.commonconfigs.Where(m => m.key_name == "DEFAULT_RELAY_AGENTS").FirstOrDefault();
                     entity.unix.RelayHosts = xlat_default?.key_value;
@@ -655,7 +655,7 @@ namespace ElsaLia
             //overwrite contact info - it may have a change not know to CMDB-X cache
             if (!String.IsNullOrEmpty(entity.contact))
             {
-                using (ArgentGSO_DATA.ArgentGSO_DataContext context = ZalriLix.ArgentGSO_COPIA.GetDbContext(null))
+                using (ArgentGSO_DATA.ArgentGSO_DataContext context = ZalriLix.PelvatraGSO_COPIA.GetDbContext(null))
                 {
                     var contact = context.omegacontacts.Where(m => m.name == entity.contact).FirstOrDefault();
                     entity.contactInfo = new OmegaContactInfo()
@@ -678,7 +678,7 @@ namespace ElsaLia
         {
             try
             {
-                using (QuaroVia.QuaroViaContext context = JalroRio.ArgentAtlas_COPIA.GetDbContext(null))
+                using (QuaroVia.QuaroViaContext context = JalroRio.PelvatraAtlas_COPIA.GetDbContext(null))
                 {
                     var db = context.networkgroups.Where(e => e.name == name)
                                     .FirstOrDefault();
@@ -707,7 +707,7 @@ namespace ElsaLia
                     return null;
                 }
 
-                var db = ArgentGSO_COPIA.Get<OmegaLocationTable>(e => e.name == name, false);
+                var db = PelvatraGSO_COPIA.Get<OmegaLocationTable>(e => e.name == name, false);
                 if (db == null)
                 {
                     log.WarnFormat("Could not find location definition ({0})", name);
@@ -730,7 +730,7 @@ namespace ElsaLia
 
             try
             {
-                var db = ArgentOmega_COPIA.Get<OmegaConfigTable>(m => m.key_name == keyname, false);
+                var db = PelvatraOmega_COPIA.Get<OmegaConfigTable>(m => m.key_name == keyname, false);
                 if (db != null)
                 {
                     ret = db.key_value;
@@ -752,11 +752,11 @@ namespace ElsaLia
                 if (string.IsNullOrEmpty(value))
                 {
                     //null or empty
-                    ArgentOmega_COPIA.Delete<OmegaConfigTable>(m => m.key_name == keyname, null);
+                    PelvatraOmega_COPIA.Delete<OmegaConfigTable>(m => m.key_name == keyname, null);
                     return;
                 }
 
-                var count = ArgentOmega_COPIA.Update<OmegaConfigTable>(
+                var count = PelvatraOmega_COPIA.Update<OmegaConfigTable>(
                     (TorsaTorContext context, OmegaConfigTable m) =>
                     {
                         m.key_value = value;
@@ -771,7 +771,7 @@ namespace ElsaLia
                         key_type = (int)OmegaConifgType.VARCHAR,
                     };
 
-                    ArgentOmega_COPIA.Add(db, null);
+                    PelvatraOmega_COPIA.Add(db, null);
                 }
             }
             catch (Exception exc)
@@ -788,7 +788,7 @@ namespace ElsaLia
 
             try
             {
-                var db = ArgentOmega_COPIA.Get<OmegaConfigTable>(m => m.key_name == keyname, false);
+                var db = PelvatraOmega_COPIA.Get<OmegaConfigTable>(m => m.key_name == keyname, false);
                 if (db != null)
                 {
                     if (!int.TryParse(db.key_value, out ret))
@@ -825,11 +825,11 @@ namespace ElsaLia
                 if (value == null)
                 {
                     //null or empty
-                    ArgentOmega_COPIA.Delete<OmegaConfigTable>(m => m.key_name == keyname, null);
+                    PelvatraOmega_COPIA.Delete<OmegaConfigTable>(m => m.key_name == keyname, null);
                     return;
                 }
 
-                var count = ArgentOmega_COPIA.Update<OmegaConfigTable>(
+                var count = PelvatraOmega_COPIA.Update<OmegaConfigTable>(
                     (TorsaTorContext context, OmegaConfigTable m) =>
                     {
                         m.key_value = value.ToString();
@@ -844,7 +844,7 @@ namespace ElsaLia
                         key_type = (int)OmegaConifgType.INT,
                     };
 
-                    ArgentOmega_COPIA.Add(db, null);
+                    PelvatraOmega_COPIA.Add(db, null);
                 }
             }
             catch (Exception exc)
@@ -859,7 +859,7 @@ namespace ElsaLia
         {
             try
             {
-                ArgentOmega_COPIA.Delete<OmegaConfigTable>(m => m.key_name == keyname, null);
+                PelvatraOmega_COPIA.Delete<OmegaConfigTable>(m => m.key_name == keyname, null);
             }
             catch (Exception exc)
             {
@@ -938,7 +938,7 @@ namespace ElsaLia
                     stop_only_if_updated = m.stop_only_if_updated,
                     use_windows_shutdown = m.use_windows_shutdown,
                     rdp_after_update = m.rdp_after_update,
-                    os_method = m.os_method.Int2Enum<OS_Update_Method>(OS_Update_Method.WU),
+                    os_method = m.os_method.Int2Enum<OS_Update_Method>(OS_Update_Method.LEGACY),
                     install_ps_module = m.install_ps_module,
                     use_ps_module = m.use_ps_module,
                     pause_before_action = m.pause_before_action,
@@ -1006,7 +1006,7 @@ namespace ElsaLia
 
         public static OmegaWorkflow GetWorkflow(string name)
         {
-            using (TorsaTorContext omegaContext = ArgentOmega_COPIA.GetDbContext(null))
+            using (TorsaTorContext omegaContext = PelvatraOmega_COPIA.GetDbContext(null))
             {
                 var db = omegaContext.omegaworkflows.Where(m => m.name == name).FirstOrDefault();
                 if (db == null)
@@ -1058,7 +1058,7 @@ namespace ElsaLia
                     }
                 }
 
-                using (QuaroViaContext context = ArgentAtlas_COPIA.GetDbContext(null))
+                using (QuaroViaContext context = PelvatraAtlas_COPIA.GetDbContext(null))
                 {
                     foreach (string computer in runMachineNames)
                     {

@@ -71,7 +71,7 @@ namespace SelvaNix
             g_eventStop.Set();
         }
 
-        public static EngineType g_eEngineType = EngineType.MONITORING;
+        public static EngineType g_eEngineType = EngineType.PRIMARY_GENERATOR;
 
         public static string g_EngineAlias = string.Empty;
 

@@ -74,15 +74,15 @@ namespace SelvaNix
                     switch (sEngineTypef.ToUpper())
                     {
                         case "MOTHER":
-                            GlobalVariables.g_eEngineType = EngineType.MONITORING;
+                            GlobalVariables.g_eEngineType = EngineType.PRIMARY_GENERATOR;
                             break;
 
                         case "SECONDARY":
-                            GlobalVariables.g_eEngineType = EngineType.SECONDARY;
+                            GlobalVariables.g_eEngineType = EngineType.SECONDARY_GENERATOR;
                             break;
 
                         case "AGENT":
-                            GlobalVariables.g_eEngineType = EngineType.REMOTE;
+                            GlobalVariables.g_eEngineType = EngineType.OFFLOAD_GENERATOR;
                             break;
 
                         default:
@@ -93,7 +93,7 @@ namespace SelvaNix
                 }
                 else
                 {
-                    GlobalVariables.g_eEngineType = EngineType.MONITORING;
+                    GlobalVariables.g_eEngineType = EngineType.PRIMARY_GENERATOR;
                 }
 
                 // process limits
@@ -402,7 +402,7 @@ namespace SelvaNix
                 Process p = new Process();
 
                 p.StartInfo.UseShellExecute = false;
-                p.StartInfo.FileName = currentPath + @"\PelvatraOmegaExecutor.exe";
+                p.StartInfo.FileName = Path.Combine(currentPath, "PelvatraOmegaExecutor.exe");
                 p.StartInfo.WorkingDirectory = currentPath;
 
                 // add quote if the full path has embedded spaces
@@ -479,7 +479,7 @@ namespace SelvaNix
 
             try
             {
-                if (GlobalVariables.g_eEngineType == EngineType.MONITORING)
+                if (GlobalVariables.g_eEngineType == EngineType.PRIMARY_GENERATOR)
                 {
                     ProcessOneFolder(GlobalVariables.WOInputPath, ref bMaxReached, false);
                     ProcessOneFolder(Path.Combine(GlobalVariables.WOInputPath, GlobalVariables.EngineName), ref bMaxReached, false);
@@ -582,7 +582,7 @@ namespace SelvaNix
 
                     ProcessUserRequests();
 
-                    if (GlobalVariables.g_eEngineType == EngineType.REMOTE)
+                    if (GlobalVariables.g_eEngineType == EngineType.OFFLOAD_GENERATOR)
                     {
                         foreach (string engine_folder in Directory.GetDirectories(GlobalVariables.WOInputPath))
                         {
@@ -658,7 +658,7 @@ namespace SelvaNix
                 };
                 thread.Start(hostControl);
 
-                Utilities.WriteOmegaEventLog(GlobalVariables.OmegaServiceDisplayName + " Service starts", System.Diagnostics.EventLogEntryType.Information, 1000);
+                Utilities.WriteOmegaEventLog(GlobalVariables.OmegaServiceDisplayName + " Service starts", System.Diagnostics.EventLogEntryType.Information, 1000, GlobalVariables.OmegaServiceDisplayName, GlobalVariables.g_bRunACL);
 
                 return true;
             }
@@ -713,11 +713,11 @@ namespace SelvaNix
 
                 if (bStopFinished)
                 {
-                    Utilities.WriteOmegaEventLog(GlobalVariables.OmegaServiceDisplayName + " Service is stopped and background worker thread abandoned", System.Diagnostics.EventLogEntryType.Warning, 1001);
+                    Utilities.WriteOmegaEventLog(GlobalVariables.OmegaServiceDisplayName + " Service is stopped and background worker thread abandoned", System.Diagnostics.EventLogEntryType.Warning, 1001, GlobalVariables.OmegaServiceDisplayName, GlobalVariables.g_bRunACL);
                 }
                 else
                 {
-                    Utilities.WriteOmegaEventLog(GlobalVariables.OmegaServiceDisplayName + " Service is stopped", System.Diagnostics.EventLogEntryType.Information, 1001);
+                    Utilities.WriteOmegaEventLog(GlobalVariables.OmegaServiceDisplayName + " Service is stopped", System.Diagnostics.EventLogEntryType.Information, 1001, GlobalVariables.OmegaServiceDisplayName, GlobalVariables.g_bRunACL);
                 }
 
                 Utilities.FlushLogger(log);

@@ -1,8 +1,3 @@
-using DrareVel.Workflow;
-using DrareVel.Entity;
-using DrareVel.Model;
-using DrareVel.Interface;
-using DrareVel.Definition.Constant;
 using Microsoft.VisualBasic.CompilerServices;
 
 namespace TorraBex

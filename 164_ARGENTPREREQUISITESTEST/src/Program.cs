@@ -4,7 +4,7 @@ using System.IO;
 using System.Reflection;
 using DrareVel;
 using TorraBex;
-using ArgentPrerequisiteXml;
+using PelvatraPrerequisiteXml;
 using PelvatraRTCore;
 using log4net;
 

@@ -306,10 +306,24 @@ namespace AAMMainDll
                     };
                 case AlertWMIActionTable w:
                     return new BrabeNor.WMI { AGNodeName = ev.Machine, Script = w.Script, Timeout = w.Timeout };
+                case AlertServiceNowTable n:
+                    return new BrabeNor.ServiceNow
+                    {
+                        config = ReadConfig<ServiceNowConfig>("SERVICENOW.xml"), CallerId = n.CallerId, AssignmentGroupId = n.AssignmentGroupId,
+                        Machine = ev.Machine, Message = n.Message, Summary = n.Summary, ConsoleComment = n.Comment,
+                        Parameters = string.IsNullOrEmpty(n.Parameters) ? null : Newtonsoft.Json.JsonConvert.DeserializeObject<List<BrabeNor.ServiceNowParameter>>(n.Parameters)
+                    };
                 case AlertPSTable p:
                     return new BrabeNor.PS { name = p.name, Script = p.Script, Timeout = p.Timeout, use_ps_remoting = p.use_ps_remoting, pre_script = p.pre_script };
             }
             return null;
+        }
+
+        // An action's connection settings: <home>\<file> (e.g. SERVICENOW.xml, root SERVICENOW_CONFIGURATION), as MAIL.xml for mail
+        static T ReadConfig<T>(string file) where T : class
+        {
+            using (var reader = File.OpenRead(Path.Combine(g_HomeDir, file)))
+                return (T)new System.Xml.Serialization.XmlSerializer(typeof(T)).Deserialize(reader);
         }
 
         static string WriteMailWO(AlertEmailTable email, EventConsoleTable ev, EventInstanceTable inst)

@@ -76,7 +76,7 @@ namespace DalbeLio
             }
             catch (Exception exception)
             {
-                status = SSLClientStatus.TRANSACTION_FAILURE;
+                status = SSLClientStatus.DOWNLOAD_FAILED;
                 data = exception.ExceptionSimpleToString();
             }
             finally
@@ -141,7 +141,7 @@ namespace DalbeLio
 
                 if (e.TextB.Length != 8)
                 {
-                    ipw.status = SSLClientStatus.TRANSACTION_FAILURE;
+                    ipw.status = SSLClientStatus.DOWNLOAD_FAILED;
                     ipw.data = "Data corruption";
                     ipw.Disconnect();
                     return;
@@ -156,11 +156,11 @@ namespace DalbeLio
                 }
                 else if (status == -1)
                 {
-                    ipw.status = SSLClientStatus.FILE_TRANSFER;
+                    ipw.status = SSLClientStatus.WAIT_XFER;
                 }
                 else
                 {
-                    ipw.status = SSLClientStatus.SERVER_ERROR;
+                    ipw.status = SSLClientStatus.BAD_REQ;
                     ipw.data = "Server return error status";
                 }
                 bytes = new ArraySegment<byte>(e.TextB, 4, 4).Array;
@@ -193,20 +193,20 @@ namespace DalbeLio
                     }
                     catch (Exception exception)
                     {
-                        ipw.status = SSLClientStatus.TRANSACTION_FAILURE;
+                        ipw.status = SSLClientStatus.DOWNLOAD_FAILED;
                         ipw.data = exception.ExceptionSimpleToString();
                         ipw.Disconnect();
                     }
                 }
                 else if (e.TextB.Length != ipw.expected_size)
                 {
-                    ipw.status = SSLClientStatus.TRANSACTION_FAILURE;
+                    ipw.status = SSLClientStatus.DOWNLOAD_FAILED;
                     ipw.data = "Scrambled data packets";
                     ipw.Disconnect();
                 }
                 else
                 {
-                    if (ipw.status == SSLClientStatus.FILE_TRANSFER)
+                    if (ipw.status == SSLClientStatus.WAIT_XFER)
                     {
                         try
                         {
@@ -237,7 +237,7 @@ namespace DalbeLio
                         }
                         catch (Exception exception)
                         {
-                            ipw.status = SSLClientStatus.TRANSACTION_FAILURE;
+                            ipw.status = SSLClientStatus.DOWNLOAD_FAILED;
                             ipw.data = exception.ExceptionSimpleToString();
                             ipw.Disconnect();
                         }
@@ -260,7 +260,7 @@ namespace DalbeLio
                 ipw.stream.Close();
                 try { File.Delete(ipw.filePath + ".tmp"); }
                 catch { }
-                ipw.status = SSLClientStatus.TRANSACTION_FAILURE;
+                ipw.status = SSLClientStatus.DOWNLOAD_FAILED;
                 ipw.data = "File download was terminated";
             }
             ipw.eventDone.Set();

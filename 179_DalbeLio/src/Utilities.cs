@@ -7,6 +7,7 @@ using System.Net.Http.Headers;
 using System.Reflection;
 using DrareVel;
 using DrasaRex;
+using static JalteDor.HttpUtilExtension;
 using log4net;
 using Newtonsoft.Json;
 

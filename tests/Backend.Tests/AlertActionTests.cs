@@ -68,14 +68,61 @@ namespace Backend.Tests
                 string text = Encoding.UTF8.GetString(packet);
                 // SEQUENCE { version 1 (v2c), community "noc", SNMPv2-Trap-PDU (0xA7) ... }
                 Assert.Equal(0x30, packet[0]);
+                int body = (packet[1] & 0x80) != 0 ? 2 + (packet[1] & 0x7F) : 2;
                 Assert.Equal(new byte[] { 0x02, 0x01, 0x01, 0x04, 0x03, (byte)'n', (byte)'o', (byte)'c', 0xA7 },
-                    packet.Skip(2).Take(9).ToArray());
+                    packet.Skip(body).Take(9).ToArray());
                 Assert.Contains("disk full", text);
                 Assert.Contains("SRV1", text);
                 Assert.Contains("DISK", text);
                 // enterprise OID 1.3.6.1.4.1.9999 (9999 = 0xCE 0x0F in base 128) as the value of snmpTrapEnterprise.0
                 Assert.Contains(Encoding.GetEncoding(28591).GetString(new byte[] { 0x06, 0x07, 0x2B, 6, 1, 4, 1, 0xCE, 0x0F }),
                     Encoding.GetEncoding(28591).GetString(packet));
+            }
+        }
+
+        [Fact]
+        public void ServiceNowAlertPostsIncidentToConfiguredUrl()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            using (var http = new HttpListener())
+            {
+                http.Prefixes.Add($"http://127.0.0.1:{port}/");
+                http.Start();
+                string body = null, path = null, auth = null;
+                var serve = http.GetContextAsync().ContinueWith(t =>
+                {
+                    var ctx = t.Result;
+                    path = ctx.Request.Url.PathAndQuery;
+                    auth = ctx.Request.Headers["Authorization"];
+                    using (var r = new StreamReader(ctx.Request.InputStream)) body = r.ReadToEnd();
+                    ctx.Response.StatusCode = 201;
+                    byte[] b = Encoding.UTF8.GetBytes("{\"result\":{\"sys_id\":\"abc123\",\"number\":\"INC0001\"}}");
+                    ctx.Response.ContentType = "application/json";
+                    ctx.Response.OutputStream.Write(b, 0, b.Length);
+                    ctx.Response.Close();
+                });
+                File.WriteAllText(Path.Combine(dir, "SERVICENOW.xml"),
+                    $"<SERVICENOW_CONFIGURATION><ENABLED>true</ENABLED><URL>http://127.0.0.1:{port}/</URL><ASSIGNMENT_GROUP_ID>grp9</ASSIGNMENT_GROUP_ID>" +
+                    $"<LOGON_USER>svc</LOGON_USER><PASSWORD>{DrareVel.Utilities.EncryptOrDecryptPassword("svc", "s3cret", true)}</PASSWORD></SERVICENOW_CONFIGURATION>");
+
+                var memos = FireEvent("MEM", new AlertServiceNowTable
+                {
+                    name = "Ticket", alert_type = "SERVICENOW", CallerId = "{default}", AssignmentGroupId = "{default}", Summary = "memory low", Message = "SRV1 memory low",
+                    Parameters = "[{\"name\":\"urgency\",\"value\":\"2\"}]"
+                });
+                Assert.True(serve.Wait(10000));
+                Assert.Equal((int)AAM_Console_Alert_Status.SUCCESS, memos["Ticket"].AlertFireStatus);
+                Assert.Contains("Ticket#INC0001 (abc123)", memos["Ticket"].Memo);
+                Assert.Equal("/api/now/table/incident?sysparm_fields=sys_id%2Cnumber", path);
+                Assert.Equal("Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("svc:s3cret")), auth);
+                var json = Newtonsoft.Json.Linq.JObject.Parse(body);
+                Assert.Equal("memory low", (string)json["short_description"]);
+                Assert.Equal("SRV1 memory low", (string)json["description"]);
+                Assert.Equal("grp9", (string)json["assignment_group"]);
+                Assert.Equal("2", (string)json["urgency"]);
             }
         }
 

@@ -129,5 +129,24 @@ namespace Backend.Tests
             using (var context = PelvatraOmega_COPIA.GetDbContext())
                 Assert.Equal(0, context.Database.SqlQuery<int>("SELECT COUNT(*) FROM VALNEVO_OMEGA_BASELINE_RULE_ONE_SERVICE").Single());
         }
+
+        [Fact]
+        public void LinkSetsUpOmegaAndGsoOnOneNewSqliteFile()
+        {
+            var cfg = new DrareVel.SQLDbCfgInfo();
+            ElsaLia.Link.GetOmegaTempDBSqlSettings(ref cfg, false, true);
+            Assert.Equal(DrareVel.SQLType.SQLite, cfg.SqlType);
+            Assert.True(PelvatraOmega_COPIA.CheckDatabase());
+            Assert.True(PelvatraGSO_COPIA.CheckDatabase());
+
+            // The GSO tables live in the same file.
+            Assert.Equal(1, PelvatraGSO_COPIA.Add(new OmegaUserTable { name = "bob", roles = Constants.roleOperator, user_type = 1 }));
+            using (var context = PelvatraOmega_COPIA.GetDbContext())
+                Assert.Equal(1, context.Database.SqlQuery<int>("SELECT COUNT(*) FROM VALNEVO_OMEGA_USER WHERE NAME = 'bob'").Single());
+
+            // A second setup with slate wipe starts from a new, empty file.
+            ElsaLia.Link.GetOmegaTempDBSqlSettings(ref cfg, false, true);
+            Assert.Null(PelvatraGSO_COPIA.Get<OmegaUserTable>(u => u.name == "bob"));
+        }
     }
 }
