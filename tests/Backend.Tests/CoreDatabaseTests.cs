@@ -146,6 +146,7 @@ namespace Backend.Tests
 
             // A second setup with slate wipe starts from a new, empty file.
             ElsaLia.Link.GetOmegaTempDBSqlSettings(ref cfg, false, true);
+            Assert.True(PelvatraGSO_COPIA.CheckDatabase());
             Assert.Null(PelvatraGSO_COPIA.Get<OmegaUserTable>(u => u.name == "bob"));
         }
     }
