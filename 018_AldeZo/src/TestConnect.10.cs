@@ -15,7 +15,6 @@ using DrareVel;
 using TalbeVo;
 using TorraBex;
 using Microsoft.Win32;
-using PelvatraUnixCommon;
 using System.Management;
 
 

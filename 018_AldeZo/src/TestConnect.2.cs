@@ -24,9 +24,6 @@ using PelvatraOmegaHelperCPP;
 using ATMWebApiData;
 using TalbeVo;
 using TorraBex;
-using ATMDll;
-using PelvatraUnixCommon;
-using MerakiApi;
 
 namespace AldeZo
 {

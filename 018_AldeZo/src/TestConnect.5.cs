@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using DrareVel;
 using System.Net.NetworkInformation;
-using PelvatraUnixCommon;
 using NorviRa;
 using ValroVan;
 using System.Security;

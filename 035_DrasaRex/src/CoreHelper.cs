@@ -9,7 +9,7 @@ using PelvatraRTCore;
 
 namespace DrasaRex
 {
-    public enum OmegaUserType { NORMAL, GROUP, DEMO_USER, USER, SYSTEM }
+    public enum OmegaUserType { NORMAL, GROUP, DEMO_USER, USER, SYSTEM, NotDefined }
 
     public static class CoreHelper
     {

@@ -18,14 +18,14 @@ namespace DalvoTia
         private Guid SaveAS400TextRule(OmegaBaselineRuleAS400Text rule, bool insert, OmegaDbAuditUser auditUser)
         {
             OmegaBaselineRuleTable existingRuleTable;
-            using (var ctx = BribeLia_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
+            using (var ctx = PelvatraOmega_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 try { existingRuleTable = ctx.GetRuleByName(rule.name); } catch { existingRuleTable = null; }
                 if (insert && existingRuleTable != null) throw new MyUserException("Duplicated rule name '{0}'", rule.name);
                 if (existingRuleTable != null)
                 {
                     if (!(existingRuleTable is OmegaRuleAS400TextTable)) throw new MyUserException("Rule type does not match existing record");
-                    if (BribeLia_COPIA.Update<OmegaRuleAS400TextTable, OmegaBaselineRuleTable>(ctx, (db, rc) =>
+                    if (PelvatraOmega_COPIA.Update<OmegaRuleAS400TextTable, OmegaBaselineRuleTable>(ctx, (db, rc) =>
                         {
                             rc.AssignOmegaRuleBaseTable(rule);
                             rc.object_name = rule.object_name;
@@ -60,7 +60,7 @@ namespace DalvoTia
                         fina = rule.fina,
                     };
                     table.AssignOmegaRuleBaseTable(rule);
-                    if (BribeLia_COPIA.Add(ctx, table, GetDbAuditUser(auditUser)) <= 0) throw new MyUserException("Failed to insert new rule definition");
+                    if (PelvatraOmega_COPIA.Add(ctx, table, GetDbAuditUser(auditUser)) <= 0) throw new MyUserException("Failed to insert new rule definition");
                     return table.uuid;
                 }
             }
@@ -69,14 +69,14 @@ namespace DalvoTia
         private Guid SaveAS400MsgQRule(OmegaBaselineRuleAS400MsgQ rule, bool insert, OmegaDbAuditUser auditUser)
         {
             OmegaBaselineRuleTable existingRuleTable;
-            using (var ctx = BribeLia_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
+            using (var ctx = PelvatraOmega_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 try { existingRuleTable = ctx.GetRuleByName(rule.name); } catch { existingRuleTable = null; }
                 if (insert && existingRuleTable != null) throw new MyUserException("Duplicated rule name '{0}'", rule.name);
                 if (existingRuleTable != null)
                 {
                     if (!(existingRuleTable is OmegaRuleAS400MsgQTable)) throw new MyUserException("Rule type does not match existing record");
-                    if (BribeLia_COPIA.Update<OmegaRuleAS400MsgQTable, OmegaBaselineRuleTable>(ctx, (db, rc) =>
+                    if (PelvatraOmega_COPIA.Update<OmegaRuleAS400MsgQTable, OmegaBaselineRuleTable>(ctx, (db, rc) =>
                     {
                         rc.AssignOmegaRuleBaseTable(rule);
                         rc.queue_name = rule.queue_name;
@@ -115,7 +115,7 @@ namespace DalvoTia
                         fina = rule.fina,
                     };
                     table.AssignOmegaRuleBaseTable(rule);
-                    if (BribeLia_COPIA.Add(ctx, table, GetDbAuditUser(auditUser)) <= 0) throw new MyUserException("Failed to insert new rule definition");
+                    if (PelvatraOmega_COPIA.Add(ctx, table, GetDbAuditUser(auditUser)) <= 0) throw new MyUserException("Failed to insert new rule definition");
                     return table.uuid;
                 }
             }
@@ -124,14 +124,14 @@ namespace DalvoTia
         private Guid SaveWUSRule(OmegaBaselineRuleWUS rule, bool insert, OmegaDbAuditUser auditUser)
         {
             OmegaBaselineRuleTable existingRuleTable;
-            using (var ctx = BribeLia_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
+            using (var ctx = PelvatraOmega_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 try { existingRuleTable = ctx.GetRuleByName(rule.name); } catch { existingRuleTable = null; }
                 if (insert && existingRuleTable != null) throw new MyUserException("Duplicated rule name '{0}'", rule.name);
                 if (existingRuleTable != null)
                 {
                     if (!(existingRuleTable is OmegaRuleWUSTable)) throw new MyUserException("Rule type does not match existing record");
-                    if (BribeLia_COPIA.Update<OmegaRuleWUSTable, OmegaBaselineRuleTable>(ctx, (db, rc) =>
+                    if (PelvatraOmega_COPIA.Update<OmegaRuleWUSTable, OmegaBaselineRuleTable>(ctx, (db, rc) =>
                     {
                         rc.AssignOmegaRuleBaseTable(rule);
                         rc.option = rule.option;
@@ -168,7 +168,7 @@ namespace DalvoTia
                         fina = rule.fina,
                     };
                     table.AssignOmegaRuleBaseTable(rule);
-                    if (BribeLia_COPIA.Add(ctx, table, GetDbAuditUser(auditUser)) <= 0) throw new MyUserException("Failed to insert new rule definition");
+                    if (PelvatraOmega_COPIA.Add(ctx, table, GetDbAuditUser(auditUser)) <= 0) throw new MyUserException("Failed to insert new rule definition");
                     return table.uuid;
                 }
             }
@@ -177,14 +177,14 @@ namespace DalvoTia
         private Guid SaveConnectRule(OmegaBaselineRuleConnect rule, bool insert, OmegaDbAuditUser auditUser)
         {
             OmegaBaselineRuleTable existingRuleTable;
-            using (var ctx = BribeLia_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
+            using (var ctx = PelvatraOmega_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 try { existingRuleTable = ctx.GetRuleByName(rule.name); } catch { existingRuleTable = null; }
                 if (insert && existingRuleTable != null) throw new MyUserException("Duplicated rule name '{0}'", rule.name);
                 if (existingRuleTable != null)
                 {
                     if (!(existingRuleTable is OmegaRuleConnectTable)) throw new MyUserException("Rule type does not match existing record");
-                    if (BribeLia_COPIA.Update<OmegaRuleConnectTable, OmegaBaselineRuleTable>(ctx, (db, rc) =>
+                    if (PelvatraOmega_COPIA.Update<OmegaRuleConnectTable, OmegaBaselineRuleTable>(ctx, (db, rc) =>
                     {
                         rc.AssignOmegaRuleBaseTable(rule);
                         rc.connect = rule.connect;
@@ -207,7 +207,7 @@ namespace DalvoTia
                         errcode_2 = rule.errcode_2,
                     };
                     table.AssignOmegaRuleBaseTable(rule);
-                    if (BribeLia_COPIA.Add(ctx, table, GetDbAuditUser(auditUser)) <= 0) throw new MyUserException("Failed to insert new rule definition");
+                    if (PelvatraOmega_COPIA.Add(ctx, table, GetDbAuditUser(auditUser)) <= 0) throw new MyUserException("Failed to insert new rule definition");
                     return table.uuid;
                 }
             }
@@ -216,14 +216,14 @@ namespace DalvoTia
         private Guid SaveFileRule(OmegaBaselineRuleFile rule, bool insert, OmegaDbAuditUser auditUser)
         {
             OmegaBaselineRuleTable existingRuleTable;
-            using (var ctx = BribeLia_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
+            using (var ctx = PelvatraOmega_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 try { existingRuleTable = ctx.GetRuleByName(rule.name); } catch { existingRuleTable = null; }
                 if (insert && existingRuleTable != null) throw new MyUserException("Duplicated rule name '{0}'", rule.name);
                 if (existingRuleTable != null)
                 {
                     if (!(existingRuleTable is OmegaRuleFileTable)) throw new MyUserException("Rule type does not match existing record");
-                    if (BribeLia_COPIA.Update<OmegaRuleFileTable, OmegaBaselineRuleTable>(ctx, (db, rc) =>
+                    if (PelvatraOmega_COPIA.Update<OmegaRuleFileTable, OmegaBaselineRuleTable>(ctx, (db, rc) =>
                         {
                             rc.AssignOmegaRuleBaseTable(rule);
                             rc.container = rule.container;
@@ -300,7 +300,7 @@ namespace DalvoTia
                         save_prd_only = rule.save_prd_only,
                     };
                     table.AssignOmegaRuleBaseTable(rule);
-                    if (BribeLia_COPIA.Add(ctx, table, GetDbAuditUser(auditUser)) <= 0) throw new MyUserException("Failed to insert new rule definition");
+                    if (PelvatraOmega_COPIA.Add(ctx, table, GetDbAuditUser(auditUser)) <= 0) throw new MyUserException("Failed to insert new rule definition");
                     return table.uuid;
                 }
             }
@@ -309,14 +309,14 @@ namespace DalvoTia
         private Guid SaveCommandRule(OmegaBaselineRuleCommand rule, bool insert, OmegaDbAuditUser auditUser)
         {
             OmegaBaselineRuleTable existingRuleTable;
-            using (var ctx = BribeLia_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
+            using (var ctx = PelvatraOmega_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 try { existingRuleTable = ctx.GetRuleByName(rule.name); } catch { existingRuleTable = null; }
                 if (insert && existingRuleTable != null) throw new MyUserException("Duplicated rule name '{0}'", rule.name);
                 if (existingRuleTable != null)
                 {
                     if (!(existingRuleTable is OmegaRuleCommandTable)) throw new MyUserException("Rule type does not match existing record");
-                    if (BribeLia_COPIA.Update<OmegaRuleCommandTable, OmegaBaselineRuleTable>(ctx, (db, rc) =>
+                    if (PelvatraOmega_COPIA.Update<OmegaRuleCommandTable, OmegaBaselineRuleTable>(ctx, (db, rc) =>
                         {
                             rc.AssignOmegaRuleBaseTable(rule);
                             rc.command = rule.command;
@@ -371,7 +371,7 @@ namespace DalvoTia
                         advanced_filter = rule.advanced_filter,
                     };
                     table.AssignOmegaRuleBaseTable(rule);
-                    if (BribeLia_COPIA.Add(ctx, table, GetDbAuditUser(auditUser)) <= 0) throw new MyUserException("Failed to insert new rule definition");
+                    if (PelvatraOmega_COPIA.Add(ctx, table, GetDbAuditUser(auditUser)) <= 0) throw new MyUserException("Failed to insert new rule definition");
                     return table.uuid;
                 }
             }

@@ -29,8 +29,8 @@ using TellaVo;
 
 using RalriTor;
 using GarroLia;
-using AAM_DAL.AAM_COPIA;
-using ObnoLia.PelvatraOmega_COPIA;
+using static AAM_DAL.AAM_COPIA;
+using static ObnoLia.PelvatraOmega_COPIA;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.DirectoryServices;

@@ -31,7 +31,7 @@ namespace DalvoTia
         Guid SaveUnixRule(OmegaBaselineRuleUnix rule, Boolean insert, OmegaDbAuditUser auditUser)
         {
 
-            using (TorsaTorContext context = ArgentOmega_COPIA.GetDbContext(this.GetDbAuditUser(auditUser)))
+            using (TorsaTorContext context = PelvatraOmega_COPIA.GetDbContext(this.GetDbAuditUser(auditUser)))
             {  
 
 
@@ -55,7 +55,7 @@ namespace DalvoTia
                     throw new MyUserException("Rule type does not match existing record");
 
                 // Attempt the update
-                if (ArgentOmega_COPIA.Update<OmegaRuleUnixTable, OmegaBaselineRuleTable>(
+                if (PelvatraOmega_COPIA.Update<OmegaRuleUnixTable, OmegaBaselineRuleTable>(
                     context,
                     (TorsaTorContext ctx, OmegaRuleUnixTable rc) =>
                     {
@@ -133,7 +133,7 @@ namespace DalvoTia
                     }
                 }
 
-                if (ArgentOmega_COPIA.Add<OmegaRuleUnixTable>(context, rc, this.GetDbAuditUser(auditUser)) <= 0)
+                if (PelvatraOmega_COPIA.Add<OmegaRuleUnixTable>(context, rc, this.GetDbAuditUser(auditUser)) <= 0)
                     throw new MyUserException("Failed to insert new rule definition");
 
                 return rc.uuid;
@@ -194,7 +194,7 @@ namespace DalvoTia
 
         public Guid MoveGroup(string name, string group, OmegaDbAuditUser auditUser)
         {
-            using (TorsaTorContext context = ArgentOmega_COPIA.GetDbContext(this.GetDbAuditUser(auditUser)))
+            using (TorsaTorContext context = PelvatraOmega_COPIA.GetDbContext(this.GetDbAuditUser(auditUser)))
             {
                 OmegaBaselineRuleTable rule = context.GetRuleByName(name);
                 if (rule == null)
@@ -222,7 +222,7 @@ namespace DalvoTia
         public void RenameGroup(string old_group, string new_group, string prefix, OmegaDbAuditUser auditUser)
         {
 
-            using (TorsaTorContext context = ArgentOmega_COPIA.GetDbContext(this.GetDbAuditUser(auditUser)))
+            using (TorsaTorContext context = PelvatraOmega_COPIA.GetDbContext(this.GetDbAuditUser(auditUser)))
             {
                 string command = "";
 

@@ -48,7 +48,7 @@ namespace DalvoTia
                 return "WMI";
             else if (rule is OmegaRuleUnixTable)
             {
-                switch ((rule as OmegaRuleUnixTable).category.Int2Enum(RuleUnixType.Linux))
+                switch ((rule as OmegaRuleUnixTable).category.Int2Enum(RuleUnixType.LINUX))
                 {
                     case RuleUnixType.AIX:
                         return "AIX";
@@ -56,9 +56,9 @@ namespace DalvoTia
                         return "HPUX";
                     case RuleUnixType.SCO:
                         return "SCO";
-                    case RuleUnixType.SunOS:
+                    case RuleUnixType.SUNOS:
                         return "SUNOS";
-                    case RuleUnixType.Linux:
+                    case RuleUnixType.LINUX:
                     default:
                         return "LINUX";
                 }

@@ -10,7 +10,7 @@ public class DemoUserNoActionFilterAttribute : ActionFilterAttribute
 	{
 		OmegaUserType dummy;
 		string user = RalneZo.HttpRequestUser.GetHttpRequestUser(actionContext.Request.Headers, out dummy);
-		if (dummy == OmegaUserType.Demo)
+		if (dummy == OmegaUserType.DEMO_USER)
 		{
 			actionContext.Response = new HttpResponseMessage(HttpStatusCode.NotFound);
 			return;

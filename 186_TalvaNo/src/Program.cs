@@ -65,8 +65,8 @@ namespace TalvaNo
             ConfigureLogger();
 
             // Retrieve local database.
-            Link.GetOmegaSqlSettings(false, ref GlobalVariables.g_SQLDbCfgInfo);
-            Link.GetSIEMSqlSettings(false, ref GlobalVariables.g_SQLDbCfgInfo);
+            Link.GetOmegaSqlSettings(false, ref GlobalVariables.g_SQLDbCfgInfo, true);
+            Link.GetSIEMSqlSettings(false, ref GlobalVariables.g_SQLDbCfgInfo, true);
             Link.GetAAMSqlSettings(ref GlobalVariables.g_ACU_SQLDbCfgInfo, true, GlobalVariables.GetACUHomeDir());
 
             log.Info(Utilities.PairValues("SQL Connection String", Utilities.MaskConnectionString(PelvatraOmega_COPIA.GetConnectionString()), 40));

@@ -217,7 +217,7 @@ namespace DalbeVel
                             switch (v)
                             {
                                 case SnmpVersion.V3:
-                                    ipWorksSnmp.SNMPVersion = nsoftware.IPWorksSNMP.SnmpmgrSNMPVersions.snverV3;
+                                    ipWorksSnmp.SNMPVersion = nsoftware.IPWorksSNMP.SnmpmgrSNMPVersions.snmpverV3;
                                     ipWorksSnmp.User = cred.user;
 
                                     if (string.IsNullOrEmpty(cred.authenticate_password))
@@ -257,7 +257,7 @@ namespace DalbeVel
                                     break;
 
                                 case SnmpVersion.V2:
-                                    ipWorksSnmp.SNMPVersion = nsoftware.IPWorksSNMP.SnmpmgrSNMPVersions.snverV2c;
+                                    ipWorksSnmp.SNMPVersion = nsoftware.IPWorksSNMP.SnmpmgrSNMPVersions.snmpverV2c;
                                     if (string.IsNullOrEmpty(cred.community))
                                     {
                                         ipWorksSnmp.Community = "public";
@@ -269,7 +269,7 @@ namespace DalbeVel
                                     break;
 
                                 default:
-                                    ipWorksSnmp.SNMPVersion = nsoftware.IPWorksSNMP.SnmpmgrSNMPVersions.snverV1;
+                                    ipWorksSnmp.SNMPVersion = nsoftware.IPWorksSNMP.SnmpmgrSNMPVersions.snmpverV1;
 
                                     if (string.IsNullOrEmpty(cred.community))
                                     {

@@ -7,7 +7,7 @@ using System.Security.Principal;
 
 namespace PelvatraOmegaHelperCPP
 {
-    public class Helper
+    public partial class Helper
     {
         [StructLayout(LayoutKind.Sequential)]
         struct LSA_UNICODE_STRING { public ushort Length; public ushort MaximumLength; public IntPtr Buffer; }

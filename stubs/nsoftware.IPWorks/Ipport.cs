@@ -30,7 +30,7 @@ namespace nsoftware.IPWorks
         public string Status { get; internal set; }
     }
 
-    public class Ipport : IDisposable
+    public partial class Ipport : IDisposable
     {
         private TcpClient client;
         private Stream stream;

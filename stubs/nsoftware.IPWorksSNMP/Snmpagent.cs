@@ -20,10 +20,11 @@ namespace nsoftware.IPWorksSNMP
     public enum SNMPObjectTypes
     {
         otInteger = 2, otOctetString = 4, otNull = 5, otObjectID = 6,
-        otIPAddress = 64, otCounter32 = 65, otGauge32 = 66, otTimeTicks = 67, otOpaque = 68, otCounter64 = 70
+        otIPAddress = 64, otCounter32 = 65, otGauge32 = 66, otTimeTicks = 67, otOpaque = 68, otCounter64 = 70,
+        sotString = 4, sotObjectIdentifier = 6, sotOpaque = 68, sotNSAP = 69, sotNoSuchObject = 0x80, sotNoSuchInstance = 0x81, sotEndOfMibView = 0x82
     }
 
-    public class SNMPObject
+    public partial class SNMPObject
     {
         public SNMPObject(string oid) { Oid = oid; }
         public string Oid { get; set; }
@@ -82,7 +83,7 @@ namespace nsoftware.IPWorksSNMP
 
         public void Dispose() { Active = false; }
 
-        private static IPAddress ResolveHost(string host)
+        internal static IPAddress ResolveHost(string host)
         {
             if (IPAddress.TryParse(host, out IPAddress ip)) return ip;
             return Dns.GetHostAddresses(host).First(a => a.AddressFamily == AddressFamily.InterNetwork);
@@ -135,7 +136,7 @@ namespace nsoftware.IPWorksSNMP
             return Tlv(0x30, Oid(oid), v);
         }
 
-        private static byte[] Integer(long n)
+        internal static byte[] Integer(long n)
         {
             var bytes = new List<byte>();
             do { bytes.Insert(0, (byte)(n & 0xFF)); n >>= 8; }
@@ -143,7 +144,7 @@ namespace nsoftware.IPWorksSNMP
             return Tlv(0x02, bytes.ToArray());
         }
 
-        private static byte[] UnsignedBytes(long n)
+        internal static byte[] UnsignedBytes(long n)
         {
             var bytes = new List<byte>();
             do { bytes.Insert(0, (byte)(n & 0xFF)); n = (long)((ulong)n >> 8); } while (n != 0);
@@ -151,7 +152,7 @@ namespace nsoftware.IPWorksSNMP
             return bytes.ToArray();
         }
 
-        private static byte[] Oid(string oid)
+        internal static byte[] Oid(string oid)
         {
             uint[] arcs = oid.Trim('.').Split('.').Select(uint.Parse).ToArray();
             var body = new List<byte> { (byte)(arcs[0] * 40 + (arcs.Length > 1 ? arcs[1] : 0)) };
@@ -165,7 +166,7 @@ namespace nsoftware.IPWorksSNMP
             return Tlv(0x06, body.ToArray());
         }
 
-        private static byte[] Tlv(byte tag, params byte[][] contents)
+        internal static byte[] Tlv(byte tag, params byte[][] contents)
         {
             var ms = new MemoryStream();
             int len = contents.Sum(c => c.Length);

@@ -23,7 +23,7 @@ namespace RalneZo
 					{
 						try
 						{
-							return CoreHelper.ParseOmegaUserToken(h.Value.FirstOrDefault(), ref eDemoUserType);
+							return CoreHelper.ParseOmegaUserToken(h.Value.FirstOrDefault(), out eDemoUserType);
 						}
 						catch(Exception e)
 						{

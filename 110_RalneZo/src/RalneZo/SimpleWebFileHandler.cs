@@ -44,6 +44,10 @@ namespace RalneZo
             Task<HttpResponseMessage> rsp;
             if (IsTemporaryRedirected(request, relpath, out rsp))
                 return rsp;
+            bool bHealthCheck;
+            var healthRsp = HandleHealthCheck(request, out bHealthCheck);
+            if (bHealthCheck)
+                return Task.FromResult(healthRsp);
             if (relpath.StartsWith("/api/"))
             {
                 // Pass on
@@ -51,7 +55,9 @@ namespace RalneZo
             }
             return Task<HttpResponseMessage>.Factory.StartNew(() => {
                 Stream s;
-                if (false == StaticFiles.siteMapping.TryGetValue((relpath ?? "").ToLower(), out s))
+                bool bNoMatch;
+                s = GetStream(AdjustUrl((relpath ?? "").ToLower()), out bNoMatch);
+                if (bNoMatch || s == null)
                 {
                     // 404
                     return request.CreateResponse(HttpStatusCode.NotFound);
@@ -78,12 +84,12 @@ namespace RalneZo
                     case ".ttf":
                         DateTime lastWriteTimeUtc = GetLastWriteTimeUtc(Path.GetFileName(relpath));
                         retVal.Content.Headers.LastModified = lastWriteTimeUtc;
-                        retVal.Content.Headers.Add("ETag", getETag(s.Length, lastWriteTimeUtc));
+                        retVal.Headers.Add("ETag", getETag(s.Length, lastWriteTimeUtc));
                         var cacheMinutes = GetJSCacheMinutes();
                         if (cacheMinutes > 0)
                         {
                             retVal.Content.Headers.Expires = DateTime.UtcNow.AddMinutes(cacheMinutes);
-                            retVal.Content.Headers.Add("Cache-Control", String.Format("max-age={0}", cacheMinutes * 60));
+                            retVal.Headers.Add("Cache-Control", String.Format("max-age={0}", cacheMinutes * 60));
                         }
 
                         break;
