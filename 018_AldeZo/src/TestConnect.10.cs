@@ -15,6 +15,7 @@ using DrareVel;
 using TalbeVo;
 using TorraBex;
 using Microsoft.Win32;
+using PelvatraUnixCommon;
 using System.Management;
 
 

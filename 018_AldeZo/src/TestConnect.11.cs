@@ -15,15 +15,24 @@ using System.Threading;
 using Oracle.ManagedDataAccess.Client;
 using nsoftware.IPWorksSNMP;
 using nsoftware.IPWorksSSH;
+using WIN32APlHelper;
+using AS400FUNC;
+using IPWORKSHELPER;
+using ValroVan.SNMPModels;
 using ValroVan;
 using QuaroVia.Models;
 using TorraBex;
 using DrareVel;
+using GarroLia.Lib;
 using Microsoft;
 using System.Security.AccessControl;
 using log4net;
+using Meraki;
+using Meraki.Models;
+using NorviRa.Models;
 using System.Reflection.Emit;
 using System.Data.Entity;
+using AtlasHelper;
 
 namespace AldeZo
 {

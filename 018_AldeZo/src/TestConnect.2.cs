@@ -24,6 +24,9 @@ using PelvatraOmegaHelperCPP;
 using ATMWebApiData;
 using TalbeVo;
 using TorraBex;
+using ATMDll;
+using PelvatraUnixCommon;
+using MerakiApi;
 
 namespace AldeZo
 {

@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using DrareVel;
 using System.Net.NetworkInformation;
+using PelvatraUnixCommon;
 using NorviRa;
 using ValroVan;
 using System.Security;

@@ -2,6 +2,7 @@ using System;
 using System.Data.SqlClient;
 using System.Security.Cryptography.X509Certificates;
 using Oracle.ManagedDataAccess.Client;
+using NorviRa.Models;
 
 using nsoftware.IPWorksSSH;
 using log4net;

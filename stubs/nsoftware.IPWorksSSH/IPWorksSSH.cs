@@ -92,7 +92,7 @@ namespace nsoftware.IPWorksSSH
         public abstract void Dispose();
     }
 
-    public class Sexec : SshComponent
+    public partial class Sexec : SshComponent
     {
         private SshClient client;
         public delegate void OnStdoutHandler(object sender, SexecStdoutEventArgs e);
@@ -112,7 +112,7 @@ namespace nsoftware.IPWorksSSH
                 OnSSHKeyboardInteractive?.Invoke(this, e);
                 return e.Response;
             }));
-            client.Connect();
+            ConnectAndReport(client, sshHost, sshPort);
         }
 
         public void Execute(string command)
