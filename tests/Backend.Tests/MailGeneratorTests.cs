@@ -232,7 +232,8 @@ namespace Backend.Tests
                 home.Start();
 
                 string failed = home.Path2("MAIL_WO", "FAILED_TO_SEND", "alert2.WO");
-                Assert.True(home.WaitFor(() => File.Exists(failed)), home.Output);
+                // the work order is moved first, its response written after it
+                Assert.True(home.WaitFor(() => File.Exists(failed) && File.Exists(Path.ChangeExtension(wo, ".WR"))), home.Output);
                 Assert.False(File.Exists(wo));
                 Assert.Contains("<STATUS>false</STATUS>", File.ReadAllText(Path.ChangeExtension(wo, ".WR")));
                 Assert.Empty(server.Delivered);
