@@ -17,33 +17,6 @@ namespace AAMHelper
         {
             return string.Join("\\", kb.vendor, kb.application, kb.machine_type, kb.machine, kb.rule);
         }
-
-        // Runs a PowerShell script in the open runspace: its output, or false and the errors
-        public static bool RunScript(this Runspace runspace, string script, out Collection<PSObject> output, out string message)
-        {
-            message = string.Empty;
-            output = null;
-            try
-            {
-                using (var ps = PowerShell.Create())
-                {
-                    ps.Runspace = runspace;
-                    ps.AddScript(script);
-                    output = ps.Invoke();
-                    if (ps.HadErrors)
-                    {
-                        message = string.Join(Environment.NewLine, ps.Streams.Error.Select(e => e.ToString()));
-                        return false;
-                    }
-                    return true;
-                }
-            }
-            catch (Exception ex)
-            {
-                message = ex.Message;
-                return false;
-            }
-        }
     }
 
     // HTML of an alert message as plain text (HtmlAgilityPack)
