@@ -12,7 +12,7 @@ namespace RalriTor
         bool Initialize(string Json, out string connectionString, out COPIA_InitExtra parameters); // initialize the parameters - use JSON-formatted string
         // basic checks and utilities
         bool TestSqlTable(string connectionString, string sqlTable); // see if the supplied table exists in the supplied database
-        void ClearSqlTable(string connectionString, string sqlTable, bool bUseTruncate);
+        void ClearSqlTable(string connectionString, string sqlTable, bool bUseTruncate = true);
         UpdateProgressMessage updateProgressMessage { get; set; }  // called as updateProgressMessage(message); - where message = object being processed
         }
 
