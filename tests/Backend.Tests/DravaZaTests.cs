@@ -30,6 +30,7 @@ namespace Backend.Tests
             var psi = new ProcessStartInfo("script", "-qec \"timeout -s INT 8 mono DravaZa.exe " + args + "\" /dev/null")
             { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardInput = true, WorkingDirectory = dir };
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+            psi.EnvironmentVariables["TERM"] = "xterm";   // script's terminal; under a dumb one Mono has no Ctrl-C handler
             using (var p = Process.Start(psi))
             {
                 string output = p.StandardOutput.ReadToEnd();

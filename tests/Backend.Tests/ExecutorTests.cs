@@ -82,6 +82,7 @@ namespace Backend.Tests
                 UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = Run.Out,
             };
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+            psi.EnvironmentVariables["TERM"] = "xterm";   // script's terminal; under a dumb one Mono has no Ctrl-C handler
             string output;
             using (var p = Process.Start(psi)) { output = p.StandardOutput.ReadToEnd(); p.WaitForExit(); }
 

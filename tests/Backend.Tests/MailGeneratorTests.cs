@@ -54,6 +54,7 @@ namespace Backend.Tests
                 WorkingDirectory = Dir,
             };
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+            psi.EnvironmentVariables["TERM"] = "xterm";   // script's terminal; under a dumb one Mono has no Ctrl-C handler
             process = Process.Start(psi);
             process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
             process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
