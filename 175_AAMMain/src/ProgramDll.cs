@@ -264,7 +264,7 @@ namespace AAMMainDll
                     memo.AlertFireStatus = (int)AAM_Console_Alert_Status.SUCCESS;
                     memo.Memo = "SMS work order " + Path.GetFileName(file);
                 }
-                else if (NewAlertAction(alert, ev) is PelvatraAlert action)
+                else if (NewAlertAction(alert, ev, inst) is PelvatraAlert action)
                 {
                     var lines = new List<string>();
                     bool ok = action.FireAlert(null, null, null, null, (level, message, data) => lines.Add(message), null);
@@ -287,7 +287,7 @@ namespace AAMMainDll
         }
 
         // The BrabeNor alert action (AAMCommon.PelvatraAlert) that fires an alert of this kind for the event
-        static PelvatraAlert NewAlertAction(AlertTable alert, EventConsoleTable ev)
+        static PelvatraAlert NewAlertAction(AlertTable alert, EventConsoleTable ev, EventInstanceTable inst)
         {
             switch (alert)
             {
@@ -313,13 +313,29 @@ namespace AAMMainDll
                         Machine = ev.Machine, Message = n.Message, Summary = n.Summary, ConsoleComment = n.Comment,
                         Parameters = string.IsNullOrEmpty(n.Parameters) ? null : Newtonsoft.Json.JsonConvert.DeserializeObject<List<BrabeNor.ServiceNowParameter>>(n.Parameters)
                     };
+                case AlertOpsGenieTable o:
+                    return new BrabeNor.OpsGenie
+                    {
+                        config = ReadConfig<BrabeNor.OpsGenieApi.OpsGenieClientConfig>("OPSGENIE.xml"), Priority = o.Priority,
+                        Message = string.IsNullOrEmpty(o.Message) ? inst.ShortDescription : o.Message, Description = string.IsNullOrEmpty(o.DescText) ? inst.LongDescription : o.DescText, Note = o.Note,
+                        Teams = o.Teams, Recipients = o.Recipients, Actions = o.Actions, Tags = o.Tags, Machine = ev.Machine, EventUuid = ev.uuid,
+                        Parameters = string.IsNullOrEmpty(o.Parameters) ? null : Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(o.Parameters)
+                    };
+                case AlertTeamsTable t:
+                    return new BrabeNor.Teams
+                    {
+                        config = ReadConfig<TeamsConfig>("TEAMS.xml"), TeamId = t.TeamId, ChannelId = t.ChannelId, PowerAutomateUrl = t.PowerAutomateUrl,
+                        Importance = t.Importance ?? 0, Machine = ev.Machine, EventUuid = ev.uuid, Summary = inst.ShortDescription,
+                        Message = string.IsNullOrEmpty(t.MessageText) ? inst.LongDescription : t.MessageText
+                    };
                 case AlertPSTable p:
                     return new BrabeNor.PS { name = p.name, Script = p.Script, Timeout = p.Timeout, use_ps_remoting = p.use_ps_remoting, pre_script = p.pre_script };
             }
             return null;
         }
 
-        // An action's connection settings: <home>\<file> (e.g. SERVICENOW.xml, root SERVICENOW_CONFIGURATION), as MAIL.xml for mail
+        // An action's connection settings: <home>\<file> (e.g. SERVICENOW.xml, root SERVICENOW_CONFIGURATION; OPSGENIE.xml, root
+        // OpsGenieClientConfig with ApiKey and ApiBaseUrl), as MAIL.xml for mail
         static T ReadConfig<T>(string file) where T : class
         {
             using (var reader = File.OpenRead(Path.Combine(g_HomeDir, file)))

@@ -127,6 +127,53 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void OpsGenieAlertPostsAlertToConfiguredUrlAndTeamsFailsWithoutPowerShell()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            using (var http = new HttpListener())
+            {
+                http.Prefixes.Add($"http://127.0.0.1:{port}/");
+                http.Start();
+                string body = null, path = null, auth = null;
+                var serve = http.GetContextAsync().ContinueWith(t =>
+                {
+                    var ctx = t.Result;
+                    path = ctx.Request.Url.PathAndQuery;
+                    auth = ctx.Request.Headers["Authorization"];
+                    using (var r = new StreamReader(ctx.Request.InputStream)) body = r.ReadToEnd();
+                    ctx.Response.StatusCode = 202;
+                    byte[] b = Encoding.UTF8.GetBytes("{\"result\":\"Request will be processed\",\"took\":0.1,\"requestId\":\"req42\"}");
+                    ctx.Response.ContentType = "application/json";
+                    ctx.Response.OutputStream.Write(b, 0, b.Length);
+                    ctx.Response.Close();
+                });
+                File.WriteAllText(Path.Combine(dir, "OPSGENIE.xml"),
+                    $"<OpsGenieClientConfig><ApiBaseUrl>http://127.0.0.1:{port}/</ApiBaseUrl><ApiKey>key1</ApiKey></OpsGenieClientConfig>");
+                File.WriteAllText(Path.Combine(dir, "TEAMS.xml"), "<TEAMS_CONFIGURATION><ENABLED>true</ENABLED><TEAM_ID>t1</TEAM_ID><CHANNEL_ID>c1</CHANNEL_ID></TEAMS_CONFIGURATION>");
+
+                var memos = FireEvent("SWAP",
+                    new AlertOpsGenieTable { name = "Page", alert_type = "OPSGENIE", Priority = "P2", Teams = "ops, dba", Recipients = "ann@example.com", Tags = "swap", Parameters = "{\"site\":\"east\"}" },
+                    new AlertTeamsTable { name = "Chat", alert_type = "TEAMS", MessageText = "swap full" });
+                Assert.True(serve.Wait(10000));
+                Assert.Equal((int)AAM_Console_Alert_Status.SUCCESS, memos["Page"].AlertFireStatus);
+                Assert.Contains("(request req42)", memos["Page"].Memo);
+                Assert.Equal("/v2/alerts", path);
+                Assert.Equal("GenieKey key1", auth);
+                var json = Newtonsoft.Json.Linq.JObject.Parse(body);
+                Assert.Equal("SWAP broken", (string)json["message"]);
+                Assert.Equal("SRV1", (string)json["entity"]);
+                Assert.Equal("P2", (string)json["priority"]);
+                Assert.Equal("east", (string)json["details"]["site"]);
+                Assert.Equal(new[] { "ops/team", "dba/team", "ann@example.com/user" }, json["responders"].Select(m => m["name"] + "/" + m["type"]).ToArray());
+
+                Assert.Equal((int)AAM_Console_Alert_Status.FAILURE, memos["Chat"].AlertFireStatus);   // no PowerShell runspace under Mono
+            }
+        }
+
+        [Fact]
         public void CommandAlertReportsExitCodeAndWmiAlertFailsWithoutItsHost()
         {
             var memos = FireEvent("CPU",

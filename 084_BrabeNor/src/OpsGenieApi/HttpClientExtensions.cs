@@ -17,7 +17,7 @@ namespace BrabeNor.OpsGenieApi
     public class OpsGenieClientConfig
     {
 
-        public string ApiBaseUrl => "https://api.opsgenie.com/";
+        public string ApiBaseUrl { get; set; } = "https://api.opsgenie.com/";
 
         public string ApiKey { get; set; }
     }
