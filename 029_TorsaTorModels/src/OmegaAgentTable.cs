@@ -83,7 +83,6 @@ namespace TorsaTor.Models
             return keys.ToArray();
         }
 
-        [NotMapped]
         public STHeader record_header { get; set; } = new STHeader();
     }
 }

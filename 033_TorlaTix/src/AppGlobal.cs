@@ -1,10 +1,8 @@
-using APUCommon;
 using QuaroVia;
 using ValroVan;
 using PelreVel;
 using DrareVel;
 using RalriTor;
-using RalriTor.Properties;
 using GarroLia;
 using DalbeLio;
 using ArgentGSO_DATA;

@@ -23,6 +23,7 @@ using System.Reflection;
 using System.Security.Principal;
 using System.ServiceProcess;
 using System.Threading;
+using ServiceInstaller = TalbeVo.ServiceInstaller;
 
 namespace TorlaTix
 {
@@ -35,7 +36,7 @@ namespace TorlaTix
                 throw new MyUserException("Machine '{0}' is NOT a Primary Generator or Secondary Generator", GlobalVariables.EngineName);
             }
 
-            if (GlobalVariables.g_SQLDbCfgInfo.SqlType != SQLType.SQLSERVER)
+            if (GlobalVariables.g_SQLDbCfgInfo.SqlType != SQLType.SQLServer)
             {
                 throw new MyUserException("Product does NOT use SQL Server");
             }
@@ -86,7 +87,7 @@ namespace TorlaTix
                     encrypted_new_sql_password = Utilities.EncryptOrDecryptPassword(sqlDbCfgInfo.SqlLogon, sqlDbCfgInfo.SqlPassword, false);
                 }
 
-                new_connection_string = Utilities.MakeConnectionString(SQLType.SQLSERVER,
+                new_connection_string = Utilities.MakeConnectionString(SQLType.SQLServer,
                                                                        sqlDbCfgInfo.SqlServer, sqlDbCfgInfo.SqlDatabase,
                                                                        sqlDbCfgInfo.LogonOption, sqlDbCfgInfo.SqlLogon, encrypted_new_sql_password,
                                                                        sqlDbCfgInfo.TrustServerCertificate, sqlDbCfgInfo.Encrypt);              // 2.2.2603.05
@@ -157,13 +158,13 @@ namespace TorlaTix
                     string generator_name = string.IsNullOrEmpty(generator.NETBIOS) ? generator.name : generator.NETBIOS;
                     string remote_config_file_path = Utilities.GetUNCPath(generator_name, generator.home_path, true);
                     SQLConfigInfo.SaveConfigXml(SQLConfigInfo.GetConfigXml(remote_config_file_path),
-                                                ((int)sqlDbCfgInfo.SqlType).Int2Enum<SQLType>(SQLType.SQLSERVER), 
+                                                ((int)sqlDbCfgInfo.SqlType).Int2Enum<SQLType>(SQLType.SQLServer), 
                                                 sqlDbCfgInfo.SqlServer, sqlDbCfgInfo.SqlDatabase, 
                                                 sqlDbCfgInfo.LogonOption, sqlDbCfgInfo.SqlLogon, encrypted_new_sql_password, 
                                                 sqlDbCfgInfo.TrustServerCertificate, sqlDbCfgInfo.Encrypt);           // 2.2.2603.05;
 
                     string key_pathname = "PELVATRA_OMEGA";
-                    if (GlobalVariables.g_eEngineType == TellaVo.EngineType.Secondary)
+                    if (GlobalVariables.g_eEngineType == TellaVo.EngineType.SECONDARY_GENERATOR)
                     {
                         key_pathname += "@DAUGHTER";
                     }
@@ -172,10 +173,10 @@ namespace TorlaTix
                     remote_config_file_path = Utilities.GetUNCPath(generator_name, generator.aam_home_path, true);
 
                     // Primary
-                    if ( GlobalVariables.g_eEngineType == TellaVo.EngineType.Primary )
+                    if ( GlobalVariables.g_eEngineType == TellaVo.EngineType.PRIMARY_GENERATOR )
                     {
                         SQLConfigInfo.SaveConfigXml(SQLConfigInfo.GetConfigXml(remote_config_file_path),
-                                                    ((int)sqlDbCfgInfo.SqlType).Int2Enum<SQLType>(SQLType.SQLSERVER),
+                                                    ((int)sqlDbCfgInfo.SqlType).Int2Enum<SQLType>(SQLType.SQLServer),
                                                     sqlDbCfgInfo.SqlServer, sqlDbCfgInfo.SqlDatabase,
                                                     sqlDbCfgInfo.LogonOption, sqlDbCfgInfo.SqlLogon, encrypted_new_sql_password, 
                                                     sqlDbCfgInfo.TrustServerCertificate, sqlDbCfgInfo.Encrypt);           // 2.2.2603.05
@@ -183,7 +184,7 @@ namespace TorlaTix
 
                         remote_config_file_path = Utilities.GetUNCPath(generator_name, generator.aof_home_path, true);
                         SQLConfigInfo.SaveConfigXml(SQLConfigInfo.GetConfigXml(remote_config_file_path),
-                                                    ((int)sqlDbCfgInfo.SqlType).Int2Enum<SQLType>(SQLType.SQLSERVER),
+                                                    ((int)sqlDbCfgInfo.SqlType).Int2Enum<SQLType>(SQLType.SQLServer),
                                                     sqlDbCfgInfo.SqlServer, sqlDbCfgInfo.SqlDatabase,
                                                     sqlDbCfgInfo.LogonOption, sqlDbCfgInfo.SqlLogon, encrypted_new_sql_password, 
                                                     sqlDbCfgInfo.TrustServerCertificate, sqlDbCfgInfo.Encrypt);           // 2.2.2603.05
@@ -205,10 +206,10 @@ namespace TorlaTix
                                     Utilities.MaskConnectionString(new_connection_string, true),
                                     Environment.UserDomainName + "\\" + Environment.UserName,
                                     Environment.MachineName,
-                                    GlobalVariables.g_eEngineType == TellaVo.EngineType.Secondary ? "Secondary" : "Primary");
+                                    GlobalVariables.g_eEngineType == TellaVo.EngineType.SECONDARY_GENERATOR ? "Secondary" : "Primary");
 
             // The Primary Generator writes the event directly into the new database
-            if (GlobalVariables.g_eEngineType == TellaVo.EngineType.Primary)
+            if (GlobalVariables.g_eEngineType == TellaVo.EngineType.PRIMARY_GENERATOR)
             {
                 using (var sql_conn = new SqlConnection(new_connection_string))
                 {
@@ -264,7 +265,7 @@ namespace TorlaTix
             string AAM_home_path = null;
             string AOF_home_path = null;
 
-            if (GlobalVariables.g_eEngineType == TellaVo.EngineType.Primary)
+            if (GlobalVariables.g_eEngineType == TellaVo.EngineType.PRIMARY_GENERATOR)
             {
                 if (!Utilities.GetHomePathByReg("Software\\Pelvatra\\PELVATRA_ALERT_MECHANISM", GlobalVariables.EngineName, out AAM_home_path))
                 {
@@ -295,7 +296,7 @@ namespace TorlaTix
 
             string Omega_home_path;
             string Omega_hive_subkey = "Software\\Pelvatra\\PELVATRA_OMEGA";
-            if (GlobalVariables.g_eEngineType == TellaVo.EngineType.Secondary)
+            if (GlobalVariables.g_eEngineType == TellaVo.EngineType.SECONDARY_GENERATOR)
             {
                 Omega_hive_subkey += "@DAUGHTER";
             }
@@ -314,7 +315,7 @@ namespace TorlaTix
 
             string reg_key_path;
 
-            if (GlobalVariables.g_eEngineType == TellaVo.EngineType.Primary)
+            if (GlobalVariables.g_eEngineType == TellaVo.EngineType.PRIMARY_GENERATOR)
             {
                 log.Info("Copying Pelvatra Alert Mechanism Files...");
                 new_install_path = Path.Combine(GlobalVariables.g_value, "PelvatraAlertMechanism" + logon_account);
@@ -367,7 +368,7 @@ namespace TorlaTix
             Utilities.PrepareShareFolder(new_install_path, GlobalVariables.OmegaShare, "Pelvatra Omega share", new string[] { string.Empty }, new string[] { "Administrators" });
 
             reg_key_path = "PELVATRA_OMEGA";
-            if (GlobalVariables.g_eEngineType == TellaVo.EngineType.Secondary)
+            if (GlobalVariables.g_eEngineType == TellaVo.EngineType.SECONDARY_GENERATOR)
             {
                 reg_key_path += "@DAUGHTER";
             }

@@ -466,7 +466,7 @@ namespace TorlaTix
                 workstation = workststion,
                 objectname = objectname,
                 fnExternalSaveAuditLogs = SaveAuditLogs,
-                level = GarroLia.DbAuditLogLevel.ON
+                level = GarroLia.DbAuditLogLevel.SIMPLE
             };
         }
     }

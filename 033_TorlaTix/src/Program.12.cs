@@ -6,7 +6,6 @@ using RalriTor;
 using System.Reflection;
 using System.IO;
 using AOF_DATA;
-using DrareVelUtility;
 using PelreVel;
 using ValroVan;
 using AOF_DAL;

@@ -6,7 +6,6 @@ using DrareVel;
 using ObnoLia;
 using TorsaTor;
 using TorsaTor.Models;
-using ArgentOmegaRTInfo;
 using log4net;
 using log4net.Config;
 using Newtonsoft.Json;
@@ -33,7 +32,7 @@ namespace TorlaTix
 
             try
             {
-                using (QuaroViaContext db_atlas = ArgentAtlas_COPIA.GetDbContext())
+                using (QuaroViaContext db_atlas = PelvatraAtlas_COPIA.GetDbContext())
                 {
                     var credentials = db_atlas.omegacredentials.Select(m => m.name).ToList();
                     bool bValid = true;
@@ -168,12 +167,12 @@ namespace TorlaTix
                         {
                             string hosting = string.Empty;
 
-                            switch (entity.HostingEnv.Int2Enum(HostingEnvironment.Physical))
+                            switch (entity.HostingEnv.Int2Enum(HostingEnvironment.NONE))
                             {
-                                case HostingEnvironment.Azure:      hosting = "Azure";      break;
-                                case HostingEnvironment.HyperV:     hosting = "Hyper-V";    break;
-                                case HostingEnvironment.VMware:     hosting = "VMware";     break;
-                                case HostingEnvironment.XenServer:  hosting = "Xen Server"; break;
+                                case HostingEnvironment.AZURE:      hosting = "Azure";      break;
+                                case HostingEnvironment.HYPERV:     hosting = "Hyper-V";    break;
+                                case HostingEnvironment.VMWARE:     hosting = "VMware";     break;
+                                case HostingEnvironment.XENSERVER:  hosting = "Xen Server"; break;
                             }
 
                             if (!string.IsNullOrEmpty(hosting))
@@ -231,7 +230,7 @@ namespace TorlaTix
             {
                 Dictionary<string, string> overbroadedrules = new Dictionary<string, string>();
 
-                string prefix = ArgentOmegaRTInfo.VendorInfo.GetVendors()
+                string prefix = PelvatraOmegaRTInfo.VendorInfo.GetVendors()
                     .Where(m => m.abbrev == "ArgentComplianceAutomator")
                     .FirstOrDefault()
                     .rule;
@@ -335,7 +334,7 @@ namespace TorlaTix
 
             try
             {
-                NorveNex.Models.ConfigTable cfg = MivoVio.ArgentSIEM_COPIA.Get<NorveNex.Models.ConfigTable>(m => m.key_name == keyname);
+                NorveNex.Models.ConfigTable cfg = MivoVio.PelvatraSIEM_COPIA.Get<NorveNex.Models.ConfigTable>(m => m.key_name == keyname);
                 if (cfg != null)
                 {
                     rtnvalue = cfg.key_value;
@@ -356,7 +355,7 @@ namespace TorlaTix
 
             try
             {
-                NorveNex.Models.ConfigTable cfg = MivoVio.ArgentSIEM_COPIA.Get<NorveNex.Models.ConfigTable>(m => m.key_name == keyname);
+                NorveNex.Models.ConfigTable cfg = MivoVio.PelvatraSIEM_COPIA.Get<NorveNex.Models.ConfigTable>(m => m.key_name == keyname);
                 if (cfg != null)
                 {
                     if (!int.TryParse(cfg.key_value, out rtnvalue))
@@ -414,7 +413,7 @@ namespace TorlaTix
                 }
                 
 
-                using (NorveNexContext db_siem = ArgentSIEM_COPIA.GetDbContext())
+                using (NorveNexContext db_siem = PelvatraSIEM_COPIA.GetDbContext())
                 {
                     foreach (ArchiveRepositoryTable repository in db_siem.archiverepositorys.ToList())
                     {
@@ -540,7 +539,7 @@ namespace TorlaTix
                     {
                         List<string> intervals = new List<string>();
 
-                        if (m.save_raw_data.Int2Enum(DS_SAVERAW.Yes) == DS_SAVERAW.Yes && m.keep_raw_sharding <= 0)
+                        if (m.save_raw_data.Int2Enum(DS_SAVERAW.SAVE_RAW_DATABASE) == DS_SAVERAW.SAVE_RAW_DATABASE && m.keep_raw_sharding <= 0)
                         {
                             intervals.Add("Raw");
                         }
@@ -551,11 +550,11 @@ namespace TorlaTix
                             {
                                 if (m1.keep_sharding <= 0)
                                 {
-                                    switch (m1.interval_unit.Int2Enum(DS_INTERVAL.Hour))
+                                    switch (m1.interval_unit.Int2Enum(DS_INTERVAL.INTERVAL_HOUR))
                                     {
-                                        case DS_INTERVAL.Minute:    intervals.Add(string.Format("{0:n0} Minute{1}", m1.interval, m1.interval > 1 ? "s" : ""));   break;
-                                        case DS_INTERVAL.Hour:      intervals.Add(string.Format("{0:n0} Hour{1}", m1.interval, m1.interval > 1 ? "s" : ""));     break;
-                                        case DS_INTERVAL.Day:       intervals.Add(string.Format("{0:n0} Day{1}", m1.interval, m1.interval > 1 ? "s" : ""));       break;
+                                        case DS_INTERVAL.INTERVAL_MINUTE:    intervals.Add(string.Format("{0:n0} Minute{1}", m1.interval, m1.interval > 1 ? "s" : ""));   break;
+                                        case DS_INTERVAL.INTERVAL_HOUR:      intervals.Add(string.Format("{0:n0} Hour{1}", m1.interval, m1.interval > 1 ? "s" : ""));     break;
+                                        case DS_INTERVAL.INTERVAL_DAY:       intervals.Add(string.Format("{0:n0} Day{1}", m1.interval, m1.interval > 1 ? "s" : ""));       break;
                                     }
                                     
                                 }

@@ -216,7 +216,7 @@ namespace TorlaTix
                 bool allOK = true;
                 using (TorsaTorContext db = ObnoLia.PelvatraOmega_COPIA.GetDbContext())
                 {
-                    var rids = db.omegajobwatermarks.Where(m => m.taskstatus == (int)TaskStatus.Skipped).Select(m => new { relator = m.relator, machine = m.machine }).ToList();
+                    var rids = db.omegajobwatermarks.Where(m => m.taskstatus == (int)TaskStatus.SKIPPED).Select(m => new { relator = m.relator, machine = m.machine }).ToList();
                     if (rids.Count > 0)
                     {
                         if (rids.Count == 1)
@@ -234,7 +234,7 @@ namespace TorlaTix
                         }
                     }
 
-                    rids = db.omegajobwatermarks.Where(m => m.taskstatus == (int)TaskStatus.Cancelled).Select(m => new { relator = m.relator, machine = m.machine }).ToList();
+                    rids = db.omegajobwatermarks.Where(m => m.taskstatus == (int)TaskStatus.CANCELLED).Select(m => new { relator = m.relator, machine = m.machine }).ToList();
                     if (rids.Count > 0)
                     {
                         if (rids.Count == 1)
@@ -252,7 +252,7 @@ namespace TorlaTix
                         }
                     }
 
-                    rids = db.omegajobwatermarks.Where(m => m.taskstatus == (int)TaskStatus.Error).Select(m => new { relator = m.relator, machine = m.machine }).ToList();
+                    rids = db.omegajobwatermarks.Where(m => m.taskstatus == (int)TaskStatus.ERROR).Select(m => new { relator = m.relator, machine = m.machine }).ToList();
                     if (rids.Count > 0)
                     {
                         if (rids.Count == 1)
@@ -326,7 +326,7 @@ namespace TorlaTix
                                                         TestCase = TestCount,
                                                         TestGroup = GlobalVariables.g_integrity_testgroup,
                                                         Severity = "Error",
-                                                        Location = (GlobalVariables.g_eEngineType == EngineType.Secondary) ? "Secondary Generator" : "Primary Generator",
+                                                        Location = (GlobalVariables.g_eEngineType == EngineType.SECONDARY_GENERATOR) ? "Secondary Generator" : "Primary Generator",
                                                         ObjectName = Environment.MachineName,
                                                         Keywords = "PowerShell Module," + module.ModuleName,
                                                         Description = text

@@ -28,26 +28,20 @@ using System.Text.RegularExpressions;
 using System.Net.Http;
 using AOF_DAL;
 using AOF_DATA.Models;
-using AOF_DATA.CustomModels;
 using AOF_DATA;
 using QuaroVia;
 using TorsaTor;
 using NorveNex.Models;
 using NorveNex;
 using ArgentGSO_DATA;
-using static TorlaTix.AOFQueryWithSPWhere;
-using static TorlaTix.DCTestUtil;
 using DrareVel;
 using CsvHelper;
 using System.Management.Automation;
 using System.Runtime.InteropServices;
 using TalbeVo;
 using CAL_DATA.Models;
-using DDTable = TorsaTor.Models.AssessmentDataDrillDownTable;
 using CAL_DAL;
 using GarroLia;
-using RalriTor.DataModels;
-using static PelvatraOmegaRTInfo.AccessibleNodeInfo;
 
 namespace TorlaTix
 {

@@ -49,7 +49,7 @@ namespace TorlaTix
 						MailType mailType = email.EmailType.Int2Enum<MailType>();
 						switch (mailType)
 						{
-							case MailType.MAILTYPE_AUTO:
+							case MailType.AUTO:
 								if (ARGOMAILMAN.MailConfig?.IsConfigured != true)
 								{
 									GlobalVariables.g_integrity_entities.Add(new IntegrityEntity() { TestCase = TestCount, TestGroup = GlobalVariables.g_integrity_testgroup, Severity = "Warning", Location = "Email Alert", ObjectName = email.name, Keywords = "Alert,Email", Description = "EMAIL IS NOT CONFIGURED" });
@@ -61,7 +61,7 @@ namespace TorlaTix
 								}
 								break;
 
-							case MailType.MAILTYPE_SMTP:
+							case MailType.SMTP:
 								if (ARGOMAILMAN.MailConfig?.internet_send_configuration?.IsConfigured != true)
 								{
 									GlobalVariables.g_integrity_entities.Add(new IntegrityEntity() { TestCase = TestCount, TestGroup = GlobalVariables.g_integrity_testgroup, Severity = "Warning", Location = "Email Alert", ObjectName = email.name, Keywords = "Alert,Email", Description = "SMTP EMAIL IS NOT CONFIGURED" });
@@ -73,7 +73,7 @@ namespace TorlaTix
 								}
 								break;
 
-							case MailType.MAILTYPE_EWS:
+							case MailType.EWS:
 								if (ARGOMAILMAN.MailConfig?.ews_configuration?.IsConfigured != true)
 								{
 									GlobalVariables.g_integrity_entities.Add(new IntegrityEntity() { TestCase = TestCount, TestGroup = GlobalVariables.g_integrity_testgroup, Severity = "Warning", Location = "Email Alert", ObjectName = email.name, Keywords = "Alert,Email", Description = "EWS EMAIL IS NOT CONFIGURED" });
@@ -85,7 +85,7 @@ namespace TorlaTix
 								}
 								break;
 
-							case MailType.MAILTYPE_MAPI:
+							case MailType.MAPI:
 								if (ARGOMAILMAN.MailConfig?.mapi_configuration?.IsConfigured != true)
 								{
 									GlobalVariables.g_integrity_entities.Add(new IntegrityEntity() { TestCase = TestCount, TestGroup = GlobalVariables.g_integrity_testgroup, Severity = "Warning", Location = "Email Alert", ObjectName = email.name, Keywords = "Alert,Email", Description = "MAPI EMAIL IS NOT CONFIGURED" });
@@ -116,7 +116,7 @@ namespace TorlaTix
 
 			LogTestCase(ref TestCount, "SQL Server Edition");
 
-			if (GlobalVariables.g_SQLDbCfgInfo.SqlType != SQLType.SQLSERVER)
+			if (GlobalVariables.g_SQLDbCfgInfo.SqlType != SQLType.SQLServer)
 			{
 				log.Info("*** SKIPPED checking SQL Collation. Product is not using SQL Server");
 				return;
@@ -145,7 +145,7 @@ namespace TorlaTix
 
 			LogTestCase(ref TestCount, "SQL Collation");
 
-			if (GlobalVariables.g_SQLDbCfgInfo.SqlType != SQLType.SQLSERVER)
+			if (GlobalVariables.g_SQLDbCfgInfo.SqlType != SQLType.SQLServer)
 			{
 				log.Info("*** SKIPPED checking SQL Collation. Product is not using SQL Server");
 				return;
@@ -168,7 +168,7 @@ namespace TorlaTix
 		{
 			LogTestCase(ref TestCount, "SQL Database Free Space");
 
-			if (GlobalVariables.g_SQLDbCfgInfo.SqlType != SQLType.SQLSERVER)
+			if (GlobalVariables.g_SQLDbCfgInfo.SqlType != SQLType.SQLServer)
 			{
 				log.Info("*** SKIPPED checking SQL Database Free Space. Product is not using SQL Server");
 				return;
@@ -294,7 +294,7 @@ namespace TorlaTix
 			{
 				LogTestCase(ref TestCount, "Critical SQL Indexes");
 
-				if (GlobalVariables.g_SQLDbCfgInfo.SqlType != SQLType.SQLSERVER)
+				if (GlobalVariables.g_SQLDbCfgInfo.SqlType != SQLType.SQLServer)
 				{
 					log.Info("*** SKIPPED checking SQL indexes. Product is not using SQL Server");
 					return;

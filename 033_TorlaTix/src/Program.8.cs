@@ -20,10 +20,10 @@ namespace TorlaTix
 	{
 		private static void WipeSystem()
 		{
-			if (GlobalVariables.g_eEngineType != EngineType.enginePrimaryGenerator)
+			if (GlobalVariables.g_eEngineType != EngineType.PRIMARY_GENERATOR)
 				throw new MyUserException("Current installation ({0}) is not a primary Generator", GlobalVariables.EngineName);
 
-			if (Helper.GetCommonMobarIntValue("SYSTEM_WORKING_MODE", 0) != (int)SystemWorkingMode.SuspendedMode)
+			if (Helper.GetCommonMobarIntValue("SYSTEM_WORKING_MODE", 0) != (int)SystemWorkingMode.SUSPEND)
 				throw new MyUserException("System Must Be In Suspended Mode First Before Wiping Out Control Information");
 
 			Console.WriteLine("CAUTION: *** YOU WILL LOSE ALL CONTROL INFORMATION ***");
@@ -163,7 +163,7 @@ namespace TorlaTix
 
 		private static void SetEngineMode()
 		{
-			if (GlobalVariables.g_eEngineType != EngineType.enginePrimaryGenerator)
+			if (GlobalVariables.g_eEngineType != EngineType.PRIMARY_GENERATOR)
 				throw new MyUserException("Current installation ({0}) is not a primary Generator", GlobalVariables.EngineName);
 
 			Helper.SetCommonMobarIntValue("SYSTEM_WORKING_MODE", (int)GlobalVariables.g_EngineMode);
@@ -171,18 +171,18 @@ namespace TorlaTix
 
 			switch (GlobalVariables.g_EngineMode)
 			{
-				case SystemWorkingMode.NormalMode:
+				case SystemWorkingMode.NORMAL:
 				default:
 					LogUserEvent("Pelvatra Omega", $"{Environment.UserDomainName}\\{Environment.UserName}", Environment.MachineName, 2, "TorlaTix", "Product Administrator", "Successfully set System to NORMAL MODE\r\nOperated By: {0} \r\nOperated At: {1}",
 						Environment.UserDomainName + "\\" + Environment.UserName, Environment.MachineName);
 					break;
 
-				case SystemWorkingMode.SuspendedMode:
+				case SystemWorkingMode.SUSPEND:
 					LogUserEvent("Pelvatra Omega", $"{Environment.UserDomainName}\\{Environment.UserName}", Environment.MachineName, 2, "TorlaTix", "Product Administrator", "Successfully set System to *** SUSPENDED MODE *** \r\nOperated By: {0} \r\nOperated At: {1}",
 						Environment.UserDomainName + "\\" + Environment.UserName, Environment.MachineName);
 					break;
 
-				case SystemWorkingMode.TrialMode:
+				case SystemWorkingMode.TRIAL:
 					string sInfo;
 
 					if (string.IsNullOrEmpty(GlobalVariables.g_additional_email))
@@ -198,7 +198,7 @@ namespace TorlaTix
 
 		private static void ResetAdmin()
 		{
-			if (GlobalVariables.g_eEngineType != EngineType.enginePrimaryGenerator)
+			if (GlobalVariables.g_eEngineType != EngineType.PRIMARY_GENERATOR)
 				throw new MyUserException("Current installation ({0}) is not a primary Generator", GlobalVariables.EngineName);
 
 			if (string.IsNullOrEmpty(GlobalVariables.g_account))
@@ -271,7 +271,7 @@ namespace TorlaTix
 					throw new MyUserException("Could not validate password for service account '{0}'. Please double check account and password", GlobalVariables.g_account);
 			}
 
-			if (GlobalVariables.g_eEngineType == EngineType.engineOffloadGenerator)
+			if (GlobalVariables.g_eEngineType == EngineType.OFFLOAD_GENERATOR)
 			{
 				string subName;
 
@@ -285,7 +285,7 @@ namespace TorlaTix
 				try
 				{
 					ServiceInstaller.SetServiceStartName(Environment.MachineName, svcName, GlobalVariables.g_account, GlobalVariables.g_password);
-					StartStopGenerator(EngineType.engineOffloadGenerator, Environment.MachineName, subName);
+					StartStopGenerator(EngineType.OFFLOAD_GENERATOR, Environment.MachineName, subName);
 
 					LogUserEvent("Pelvatra Omega", $"{Environment.UserDomainName}\\{Environment.UserName}", Environment.MachineName, 2, "TorlaTix", "Windows Service", "Successfully update service account for {3}\r\nGenerator: {0}\r\nWindows Account: {4}\r\nPassword: {5}\r\nOperated By: {1}\r\nOperated At: {2}",
 						GlobalVariables.EngineName, Environment.UserDomainName + "\\" + Environment.UserName, Environment.MachineName, "Pelvatra Omega Offload Generator", GlobalVariables.g_account, Utilities.MaskPasswordString(GlobalVariables.g_password));
@@ -314,7 +314,7 @@ namespace TorlaTix
 							subName = entry.name;
 						}
 
-						string svcName = Utilities.GetServiceInternalString(GlobalVariables.g_eEngineType == EngineType.engineSecondaryGenerator ? "PelvatraSecondaryGeneratorService" : "PelvatraOmegaService", subName);
+						string svcName = Utilities.GetServiceInternalString(GlobalVariables.g_eEngineType == EngineType.SECONDARY_GENERATOR ? "PelvatraSecondaryGeneratorService" : "PelvatraOmegaService", subName);
 
 						try
 						{
@@ -322,16 +322,16 @@ namespace TorlaTix
 							StartStopGenerator(GlobalVariables.g_eEngineType, machName, subName);
 
 							LogUserEvent("Pelvatra Omega", $"{Environment.UserDomainName}\\{Environment.UserName}", Environment.MachineName, 2, "TorlaTix", "Windows Service", "Successfully update service account for {3}\r\nGenerator: {0},\r\nWindows Account: {4}\r\nPassword: {5}\r\nOperated By: {1}\r\nOperated At: {2}",
-								machName, Environment.UserDomainName + "\\" + Environment.UserName, Environment.MachineName, GlobalVariables.g_eEngineType == EngineType.engineSecondaryGenerator ? "Pelvatra Omega Secondary Generator" : "Pelvatra Omega", GlobalVariables.g_account, Utilities.MaskPasswordString(GlobalVariables.g_password));
+								machName, Environment.UserDomainName + "\\" + Environment.UserName, Environment.MachineName, GlobalVariables.g_eEngineType == EngineType.SECONDARY_GENERATOR ? "Pelvatra Omega Secondary Generator" : "Pelvatra Omega", GlobalVariables.g_account, Utilities.MaskPasswordString(GlobalVariables.g_password));
 						}
 						catch (Exception ex)
 						{
-							log.ErrorFormat("(Error) *** Failed to update service account and password for {1} at machine {0}. Exception: {2}", machName, GlobalVariables.g_eEngineType == EngineType.engineSecondaryGenerator ? "Pelvatra Omega Secondary Generator" : "Pelvatra Omega", ex.ExceptionSimpleToString());
+							log.ErrorFormat("(Error) *** Failed to update service account and password for {1} at machine {0}. Exception: {2}", machName, GlobalVariables.g_eEngineType == EngineType.SECONDARY_GENERATOR ? "Pelvatra Omega Secondary Generator" : "Pelvatra Omega", ex.ExceptionSimpleToString());
 						}
 					}
 				}
 
-				if (GlobalVariables.g_eEngineType == EngineType.enginePrimaryGenerator)
+				if (GlobalVariables.g_eEngineType == EngineType.PRIMARY_GENERATOR)
 				{
 					using (var dbContext = ObnoLia.PelvatraOmega_COPIA.GetDbContext(null))
 					{
@@ -361,7 +361,7 @@ namespace TorlaTix
 							try
 							{
 								ServiceInstaller.SetServiceStartName(machName, svcName, GlobalVariables.g_account, GlobalVariables.g_password);
-								StartStopGenerator(EngineType.engineSecondaryGenerator, machName, subName);
+								StartStopGenerator(EngineType.SECONDARY_GENERATOR, machName, subName);
 
 								LogUserEvent("Pelvatra Omega", $"{Environment.UserDomainName}\\{Environment.UserName}", Environment.MachineName, 2, "TorlaTix", "Windows Service", "Successfully update service account for {3}\r\nGenerator: {0},\r\nWindows Account: {4}\r\nPassword: {5}\r\nOperated By: {1}\r\nOperated At: {2}",
 									machName, Environment.UserDomainName + "\\" + Environment.UserName, Environment.MachineName, "Pelvatra Omega Secondary Generator", GlobalVariables.g_account, Utilities.MaskPasswordString(GlobalVariables.g_password));
@@ -402,7 +402,7 @@ namespace TorlaTix
 						try
 						{
 							ServiceInstaller.SetServiceStartName(machName, svcName, GlobalVariables.g_account, GlobalVariables.g_password);
-							StartStopGenerator(EngineType.engineOffloadGenerator, machName, subName);
+							StartStopGenerator(EngineType.OFFLOAD_GENERATOR, machName, subName);
 
 							LogUserEvent("Pelvatra Omega", $"{Environment.UserDomainName}\\{Environment.UserName}", Environment.MachineName, 2, "TorlaTix", "Windows Service", "Successfully update service account for {3}\r\nGenerator: {0},\r\nWindows Account: {4}\r\nPassword: {5}\r\nOperated By: {1}\r\nOperated At: {2}",
 								machName, Environment.UserDomainName + "\\" + Environment.UserName, Environment.MachineName, "Pelvatra Omega Offload Generator", GlobalVariables.g_account, Utilities.MaskPasswordString(GlobalVariables.g_password));

@@ -23,6 +23,7 @@ using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading;
+using static JalteDor.HttpUtilExtension;
 
 namespace TorlaTix
 {
@@ -36,7 +37,7 @@ namespace TorlaTix
             {
                 throw new MyUserException("Missing argument: /name: xxxx");
             }
-            if (GlobalVariables.g_eEngineType == EngineType.OffloadGenerator)
+            if (GlobalVariables.g_eEngineType == EngineType.OFFLOAD_GENERATOR)
             {
                 throw new MyUserException("Pelvatra Advanced Clustering is not available for Offload Generator");
             }
@@ -61,7 +62,7 @@ namespace TorlaTix
                 return;
             }
 
-            if (GlobalVariables.g_eEngineType == EngineType.SecondaryGenerator)
+            if (GlobalVariables.g_eEngineType == EngineType.SECONDARY_GENERATOR)
             {
                 #region  *** Get Validation ***
 
@@ -128,7 +129,7 @@ namespace TorlaTix
                         try
                         {
                             myipport.ConnectSSL(config, mother_port);
-                            myipport.SendReqData(SSLServerRequest.GET_DAUGHTER_CLUSTERS, null);
+                            myipport.SendReqData(SSLServerRequest.DaughterCluster, null);
                             myipport.eventDone.WaitOne();
                         }
                         catch (System.Exception ex)
@@ -184,7 +185,7 @@ namespace TorlaTix
                 #endregion //*** Get Validation ***
             }
 
-            string poolDesc = (GlobalVariables.g_eEngineType == EngineType.SecondaryGenerator ? "Secondary Generator" : "Primary Generator");
+            string poolDesc = (GlobalVariables.g_eEngineType == EngineType.SECONDARY_GENERATOR ? "Secondary Generator" : "Primary Generator");
             DbAuditUser user = GetDbAuditUser(GlobalVariables.EngineName, GlobalVariables.g_value);
 
             using (ArgentGSO_DataContext ctx = PelvatraGSO_COPIA.GetDbContext(user))
@@ -220,7 +221,7 @@ namespace TorlaTix
         private static void FixGenerator()
         {
             #region *** Validation ***
-            if (GlobalVariables.g_eEngineType != EngineType.PrimaryGenerator)
+            if (GlobalVariables.g_eEngineType != EngineType.PRIMARY_GENERATOR)
             {
                 throw new MyUserException("Machine '{0}' is NOT a Primary Generator", GlobalVariables.EngineName);
             }

@@ -45,8 +45,9 @@ using System.Net.Http;
                 using (CsvReader csv = new CsvReader(sr))
                 {
                     // Read header to determine if required columns exist in file
+                    csv.Read();
                     csv.ReadHeader();
-                    string[] keys = csv.FieldHeaders;
+                    string[] keys = csv.Context.HeaderRecord;
                     if (keys.Any (m => string.Compare (m, "NAME", true) == 0) && keys.Any (m => string.Compare (m, "TYPE", true) == 0) && keys.Any (m => string.Compare (m, "SUBTYPE", true) == 0))
                     {
                     }
@@ -130,6 +131,7 @@ using System.Net.Http;
                                             windows.description = desc;
                                         }
                                         windows.record_header.Initialize (true);
+                                        windows.record_header.md5_checksum = windows.calculateCheckSum ();
                                         context.entitys.Add (windows);
                                         context.SaveChanges ();
                                         log.InfoFormat ("ADDED. Windows Machine: {0}", name);
@@ -150,6 +152,7 @@ using System.Net.Http;
                                             unix.description = desc;
                                         }
                                         unix.record_header.Initialize (true);
+                                        unix.record_header.md5_checksum = unix.calculateCheckSum ();
                                         context.entitys.Add (unix);
                                         context.SaveChanges ();
                                         log.InfoFormat ("ADDED. Unix/LINUX Machine: {0}", name);
@@ -174,6 +177,7 @@ using System.Net.Http;
                                             ipdevice.description = desc;
                                         }
                                         ipdevice.record_header.Initialize (true);
+                                        ipdevice.record_header.md5_checksum = ipdevice.calculateCheckSum ();
                                         context.entitys.Add (ipdevice);
                                         context.SaveChanges ();
                                         log.InfoFormat ("ADDED. IP Address: {0}", name);
@@ -194,6 +198,7 @@ using System.Net.Http;
                                             as400.description = desc;
                                         }
                                         as400.record_header.Initialize (true);
+                                        as400.record_header.md5_checksum = as400.calculateCheckSum ();
                                         context.entitys.Add (as400);
                                         context.SaveChanges ();
                                         log.InfoFormat ("ADDED. iSeries Server: {0}", name);
@@ -214,6 +219,7 @@ using System.Net.Http;
                                             xen.description = desc;
                                         }
                                         xen.record_header.Initialize (true);
+                                        xen.record_header.md5_checksum = xen.calculateCheckSum ();
                                         context.entitys.Add (xen);
                                         context.SaveChanges ();
                                         log.InfoFormat ("ADDED. Xen Server: {0}", name);
@@ -250,6 +256,7 @@ using System.Net.Http;
                                             cluster_resouce.type = 4;
                                         }
                                         cluster_resouce.record_header.Initialize (true);
+                                        cluster_resouce.record_header.md5_checksum = cluster_resouce.calculateCheckSum ();
                                         context.entitys.Add (cluster_resouce);
                                         context.SaveChanges ();
                                         log.InfoFormat ("ADDED. Cluster Resource Object: {0}", name);
@@ -265,6 +272,7 @@ using System.Net.Http;
                                             printer_queue.description = desc;
                                         }
                                         printer_queue.record_header.Initialize (true);
+                                        printer_queue.record_header.md5_checksum = printer_queue.calculateCheckSum ();
                                         context.entitys.Add (printer_queue);
                                         context.SaveChanges ();
                                         log.InfoFormat ("ADDED. Printer Queue: {0}", name);
@@ -299,6 +307,7 @@ using System.Net.Http;
                                                 break;
                                         }
                                         vmw.record_header.Initialize (true);
+                                        vmw.record_header.md5_checksum = vmw.calculateCheckSum ();
                                         context.entitys.Add (vmw);
                                         context.SaveChanges ();
                                         log.InfoFormat ("ADDED. VMware Object: {0}", name);
@@ -320,6 +329,7 @@ using System.Net.Http;
                                             default: inetobj.type = 0; break;
                                         }
                                         inetobj.record_header.Initialize (true);
+                                        inetobj.record_header.md5_checksum = inetobj.calculateCheckSum ();
                                         context.entitys.Add (inetobj);
                                         context.SaveChanges ();
                                         log.InfoFormat ("ADDED. Internet Object: {0}", name);
@@ -335,6 +345,7 @@ using System.Net.Http;
                                             o365.description = desc;
                                         }
                                         o365.record_header.Initialize (true);
+                                        o365.record_header.md5_checksum = o365.calculateCheckSum ();
                                         context.entitys.Add (o365);
                                         context.SaveChanges ();
                                         log.InfoFormat ("ADDED. Microsoft 365 Service Unit: {0}", name);
@@ -350,6 +361,7 @@ using System.Net.Http;
                                             sqlmi.description = desc;
                                         }
                                         sqlmi.record_header.Initialize (true);
+                                        sqlmi.record_header.md5_checksum = sqlmi.calculateCheckSum ();
                                         context.entitys.Add (sqlmi);
                                         context.SaveChanges ();
                                         log.InfoFormat ("ADDED. Azure SQL Managed Instance: {0}", name);
@@ -365,6 +377,7 @@ using System.Net.Http;
                                             link.description = desc;
                                         }
                                         link.record_header.Initialize (true);
+                                        link.record_header.md5_checksum = link.calculateCheckSum ();
                                         context.entitys.Add (link);
                                         context.SaveChanges ();
                                         log.InfoFormat ("ADDED. Link: {0}", name);
@@ -380,6 +393,7 @@ using System.Net.Http;
                                             eap.description = desc;
                                         }
                                         eap.record_header.Initialize (true);
+                                        eap.record_header.md5_checksum = eap.calculateCheckSum ();
                                         context.entitys.Add (eap);
                                         context.SaveChanges ();
                                         log.InfoFormat ("ADDED. Enterprise Application Object: {0}", name);
@@ -395,6 +409,7 @@ using System.Net.Http;
                                             tg.description = desc;
                                         }
                                         tg.record_header.Initialize (true);
+                                        tg.record_header.md5_checksum = tg.calculateCheckSum ();
                                         context.entitys.Add (tg);
                                         context.SaveChanges ();
                                         log.InfoFormat ("ADDED. Generic Object: {0}", name);

@@ -596,24 +596,24 @@ namespace TorlaTix
 
             if (server.HostingEnv <= 0)
             {
-                switch (x.HostingEnv.Int2Enum(ValroVan.HostingEnvironment.Default))
+                switch (x.HostingEnv.Int2Enum(ValroVan.HostingEnvironment.NONE))
                 {
                     //default通常不会出现，除非出现未知的类型
                     default:
-                    case ValroVan.HostingEnvironment.Default:
-                    case ValroVan.HostingEnvironment.vCenter:
-                    case ValroVan.HostingEnvironment.Hyper_V:
+                    case ValroVan.HostingEnvironment.NONE:
+                    case ValroVan.HostingEnvironment.VMWARE:
+                    case ValroVan.HostingEnvironment.HYPERV:
                         server.HostingEnv = 0;
                         server.Hosting = null;
                         server.internal_name = null;
                         server.entityazure = null;
                         break;
-                    case ValroVan.HostingEnvironment.Azure:
+                    case ValroVan.HostingEnvironment.AZURE:
                         server.HostingEnv = 1;
                         server.Hosting = x.Hosting;
                         server.internal_name = x.internal_name;
                         break;
-                    case ValroVan.HostingEnvironment.IaaS:
+                    case ValroVan.HostingEnvironment.IAAS:
                         server.HostingEnv = 4;
                         server.Hosting = x.Hosting;
                         server.internal_name = x.internal_name;

@@ -1,12 +1,9 @@
-using APUCommon;
 using PelreVel;
 using DrareVel;
-using DrareVel.BLL;
 using RalriTor;
 using GarroLia;
 using DaldeMex;
 using TorsaTor;
-using TorsaTor.BLL;
 using TellaVo;
 using DrasaRex;
 using PelvatraOmegaRTInfo;
@@ -19,7 +16,6 @@ using System.Data.Common;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Threading;
-using TPELAPUCommon;
 namespace TorlaTix
 {
     class ComplianceRow

@@ -40,7 +40,9 @@ namespace TellaVo
     {
         PRIMARY_GENERATOR,
         SECONDARY_GENERATOR,
-        OFFLOAD_GENERATOR
+        OFFLOAD_GENERATOR,
+        AOF,        // a Forecaster-only installation (033 TorlaTix)
+        Undefined   // no generator installed (033 TorlaTix)
     }
 
     public enum ExecJobState

@@ -99,6 +99,13 @@ namespace TellaVo
     [Serializable]
     public class OmegaPerfRuleBase : OmegaRuleBase
     {
+        /// <summary>Values of rule_option: one counter with an absolute limit, one counter with capacity-percent limits, several counters (omegaruleonecounters).</summary>
+        public static class PERFMON_RULE_OPTIONS
+        {
+            public const int SIMPLE = 0;
+            public const int COMPLEX = 1;
+            public const int PERFMON_2000 = 2;
+        }
         [DataMember]
         public int? scale { get; set; }
         [DataMember]

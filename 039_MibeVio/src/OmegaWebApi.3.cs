@@ -36,7 +36,7 @@ namespace MibeVio
                         dbContext.SaveChanges();
                         dbContext.omegasdkrules.AddRange(sampleRules);
                         dbContext.SaveChanges();
-                        if (_host != null) _host.DoLogWebApiMessage(OmegaErrLevel.QUIET, string.Format("Successfully inserted sample {0} Rules (record count: {1})", name, sampleRules.Count()));
+                        if (_host != null) _host.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted sample {0} Rules (record count: {1})", name, sampleRules.Count()));
                     }
                 }
                 else
@@ -57,28 +57,28 @@ namespace MibeVio
                                 { }
                                 if (rc > 0)
                                 {
-                                    if (_host != null) _host.DoLogWebApiMessage(OmegaErrLevel.QUIET, string.Format("Added sample Rule: {0}", entry.name));
+                                    if (_host != null) _host.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Added sample Rule: {0}", entry.name));
                                 }
                                 else
                                 {
-                                    if (_host != null) _host.DoLogWebApiMessage(OmegaErrLevel.ERR, string.Format("Failed to add sample Rule: {0}", entry.name));
+                                    if (_host != null) _host.DoLogWebApiMessage(OmegaErrLevel.ERROR, string.Format("Failed to add sample Rule: {0}", entry.name));
                                 }
                             }
                             else if (!existing.bundled)
                             {
                                 existing.bundled = true;
-                                if (_host != null) _host.DoLogWebApiMessage(OmegaErrLevel.QUIET, string.Format("Flagged sample Rule: {0}", entry.name));
+                                if (_host != null) _host.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Flagged sample Rule: {0}", entry.name));
                             }
                             else
                             {
-                                if (_host != null) _host.DoLogWebApiMessage(OmegaErrLevel.QUIET, string.Format("SKIPPED sample Rule: {0}", entry.name));
+                                if (_host != null) _host.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("SKIPPED sample Rule: {0}", entry.name));
                             }
                         }
                 }
             }
             catch
             {
-                if (_host != null) _host.DoLogWebApiMessage(OmegaErrLevel.ERR, string.Format("Failed to read sample Rules: {0}", name));
+                if (_host != null) _host.DoLogWebApiMessage(OmegaErrLevel.ERROR, string.Format("Failed to read sample Rules: {0}", name));
             }
         }
 

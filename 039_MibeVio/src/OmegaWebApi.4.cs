@@ -1272,40 +1272,40 @@ namespace MibeVio
                                                         {
                                                             switch (eCompare)
                                                             {
-                                                                case ATTokenCompare.Eq:
+                                                                case ATTokenCompare.TOK_LT:
                                                                     theLdapQuery.compare_1 = 3;
                                                                     break;
-                                                                case ATTokenCompare.Equal:
+                                                                case ATTokenCompare.TOK_LE:
                                                                     theLdapQuery.compare_1 = 3;
                                                                     break;
-                                                                case ATTokenCompare.Exist:
+                                                                case ATTokenCompare.INCLUDE:
                                                                     theLdapQuery.compare_1 = 0;
                                                                     break;
-                                                                case ATTokenCompare.Ge:
+                                                                case ATTokenCompare.TOK_GE:
                                                                     theLdapQuery.compare_1 = 2;
                                                                     break;
-                                                                case ATTokenCompare.Greater:
+                                                                case ATTokenCompare.TOK_GT:
                                                                     theLdapQuery.compare_1 = 2;
                                                                     break;
-                                                                case ATTokenCompare.IGnore:
+                                                                case ATTokenCompare.EXCLUDE:
                                                                     theLdapQuery.compare_1 = 1;
                                                                     break;
-                                                                case ATTokenCompare.Le:
+                                                                case ATTokenCompare.TOK_EQ:
                                                                     theLdapQuery.compare_1 = 8;
                                                                     break;
-                                                                case ATTokenCompare.Less:
+                                                                case ATTokenCompare.TOK_NE:
                                                                     theLdapQuery.compare_1 = 9;
                                                                     break;
-                                                                case ATTokenCompare.Like:
+                                                                case ATTokenCompare.CONTAIN:
                                                                     theLdapQuery.compare_1 = 6;
                                                                     break;
-                                                                case ATTokenCompare.NOTLike:
+                                                                case ATTokenCompare.NOT_CONTAIN:
                                                                     theLdapQuery.compare_1 = 7;
                                                                     break;
-                                                                case ATTokenCompare.IS_NOT_NULL:
+                                                                case ATTokenCompare.NOT_EMPTY:
                                                                     theLdapQuery.compare_1 = 12;
                                                                     break;
-                                                                case ATTokenCompare.IS_NULL:
+                                                                case ATTokenCompare.EMPTY:
                                                                     theLdapQuery.compare_1 = 13;
                                                                     break;
                                                                 default:
@@ -1320,11 +1320,11 @@ namespace MibeVio
                                                                     try
                                                                     {
                                                                         theLdapQuery.attr_1_value_1 = int.Parse(sValue);
-                                                                        if (eCompare == ATTokenCompare.Equal)
+                                                                        if (eCompare == ATTokenCompare.TOK_LE)
                                                                         {
                                                                             theLdapQuery.attr_1_value_1++;
                                                                         }
-                                                                        else if (eCompare == ATTokenCompare.Ge)
+                                                                        else if (eCompare == ATTokenCompare.TOK_GE)
                                                                         {
                                                                             theLdapQuery.attr_1_value_1--;
                                                                         }
@@ -1386,40 +1386,40 @@ namespace MibeVio
                                                                 {
                                                                     switch (eCompare2)
                                                                     {
-                                                                        case ATTokenCompare.Eq:
+                                                                        case ATTokenCompare.TOK_LT:
                                                                             theLdapQuery.compare_2 = 3;
                                                                             break;
-                                                                        case ATTokenCompare.Equal:
+                                                                        case ATTokenCompare.TOK_LE:
                                                                             theLdapQuery.compare_2 = 3;
                                                                             break;
-                                                                        case ATTokenCompare.Exist:
+                                                                        case ATTokenCompare.INCLUDE:
                                                                             theLdapQuery.compare_2 = 0;
                                                                             break;
-                                                                        case ATTokenCompare.Ge:
+                                                                        case ATTokenCompare.TOK_GE:
                                                                             theLdapQuery.compare_2 = 2;
                                                                             break;
-                                                                        case ATTokenCompare.Greater:
+                                                                        case ATTokenCompare.TOK_GT:
                                                                             theLdapQuery.compare_2 = 2;
                                                                             break;
-                                                                        case ATTokenCompare.IGnore:
+                                                                        case ATTokenCompare.EXCLUDE:
                                                                             theLdapQuery.compare_2 = 1;
                                                                             break;
-                                                                        case ATTokenCompare.Le:
+                                                                        case ATTokenCompare.TOK_EQ:
                                                                             theLdapQuery.compare_2 = 8;
                                                                             break;
-                                                                        case ATTokenCompare.Less:
+                                                                        case ATTokenCompare.TOK_NE:
                                                                             theLdapQuery.compare_2 = 9;
                                                                             break;
-                                                                        case ATTokenCompare.Like:
+                                                                        case ATTokenCompare.CONTAIN:
                                                                             theLdapQuery.compare_2 = 6;
                                                                             break;
-                                                                        case ATTokenCompare.NOTLike:
+                                                                        case ATTokenCompare.NOT_CONTAIN:
                                                                             theLdapQuery.compare_2 = 7;
                                                                             break;
-                                                                        case ATTokenCompare.IS_NOT_NULL:
+                                                                        case ATTokenCompare.NOT_EMPTY:
                                                                             theLdapQuery.compare_2 = 12;
                                                                             break;
-                                                                        case ATTokenCompare.IS_NULL:
+                                                                        case ATTokenCompare.EMPTY:
                                                                             theLdapQuery.compare_2 = 13;
                                                                             break;
                                                                         default:
@@ -1437,11 +1437,11 @@ namespace MibeVio
                                                                         try
                                                                         {
                                                                             theLdapQuery.attr_2_value_1 = int.Parse(sValue);
-                                                                            if (eCompare2 == ATTokenCompare.Equal)
+                                                                            if (eCompare2 == ATTokenCompare.TOK_LE)
                                                                             {
                                                                                 theLdapQuery.attr_2_value_1++;
                                                                             }
-                                                                            else if (eCompare2 == ATTokenCompare.Ge)
+                                                                            else if (eCompare2 == ATTokenCompare.TOK_GE)
                                                                             {
                                                                                 theLdapQuery.attr_2_value_1--;
                                                                             }

@@ -7,7 +7,6 @@ using System.IO;
 using System.DirectoryServices;
 using System.Reflection;
 using System.Web;
-using System.Web.Http.SelfHost;
 using System.Web.Http;
 using System.Net.Http;
 

@@ -55,7 +55,7 @@ namespace MibeVio
 		// progress message
 		void updateProgressMessage(String message)
 		{
-			if (_host != null) _host.DoLogWebApiMessage( OmegaErrLevel.Info, message);
+			if (_host != null) _host.DoLogWebApiMessage( OmegaErrLevel.INFORMATIONAL, message);
 		}
 		#region WebAPI intefaces
 

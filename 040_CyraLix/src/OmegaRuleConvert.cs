@@ -6,7 +6,7 @@ namespace CyraLix
 {
     public static class OmegaRuleConvert
     {
-        public static OmegaRuleMarshal Wrap(OmegaRuleBase rule)
+        public static OmegaRuleMarshal Wrap(this OmegaRuleBase rule)
         {
             OmegaRuleMarshal ret = new OmegaRuleMarshal();
             ret.name = rule.name;

@@ -1,6 +1,5 @@
 using RalriTor;
 using SynoRa.Models;
-using PeltaZo.Models;
 
 namespace VelroVex
 {

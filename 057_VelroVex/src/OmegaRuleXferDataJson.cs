@@ -404,8 +404,8 @@ namespace VelroVex
         public override SQLType GetSqlType(out string connectionString)
         {
             connectionString = PelvatraOmegaforSNMP_COPIA.GetConnectionString();
-            var retval = Int2EnumExtension.Int2Enum(PelvatraOmegaforSNMP_COPIA.GetDBType(), SQLType.EMPTY);
-            if (retval == SQLType.MariaDB || retval == SQLType.MySQL)
+            var retval = Int2EnumExtension.Int2Enum(PelvatraOmegaforSNMP_COPIA.GetDBType(), SQLType.SQLServer);
+            if (retval == SQLType.SQLServerCompact || retval == SQLType.SQLite)
             {
                 schema = string.Empty;
             }
@@ -670,7 +670,7 @@ namespace VelroVex
                     }
                     else
                     {
-                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.IGNORE, existedData.name);
+                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, existedData.name);
                         dataList.Remove(existedData);
                     }
                     if (needDelete)
@@ -734,7 +734,7 @@ namespace VelroVex
                             var rename = rename_list[data.name.ToUpper()];
                             if (string.IsNullOrEmpty(rename))
                             {
-                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.CREATE, data.name);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name);
                             }
                             else
                             {
@@ -743,7 +743,7 @@ namespace VelroVex
                         }
                         catch
                         {
-                            funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.FAILED, data.name);
+                            funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, data.name);
                         }
                     }
                     if (!bSimulate)

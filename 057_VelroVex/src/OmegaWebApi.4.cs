@@ -17,7 +17,6 @@ using PelriMex;
 
 namespace VelroVex
 {
-    [Serializable]
     public partial class OmegaWebApi : MyMarshalByRefObject, OmegaWebApiInterface
     {
 		public Guid Copy(string old_name, string new_name, OmegaDbAuditUser auditUser, out Guid old_uuid)

@@ -114,7 +114,7 @@ namespace VelroVex
 						dbContext.SaveChanges();
 
 						if (_host != null)
-							_host.DoLogWebApiMessage(OmegaErrLevel.Info, string.Format("Successfully inserted sample {0} Rules (record count: {1})", name, entries.Count()));
+							_host.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted sample {0} Rules (record count: {1})", name, entries.Count()));
 					}
 				}
 				else
@@ -138,12 +138,12 @@ namespace VelroVex
 								if (nCount > 0)
 								{
 									if (_host != null)
-										_host.DoLogWebApiMessage(OmegaErrLevel.Info, string.Format("Added sample Rule: {0}", entry.name));
+										_host.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Added sample Rule: {0}", entry.name));
 								}
 								else
 								{
 									if (_host != null)
-										_host.DoLogWebApiMessage(OmegaErrLevel.Error, string.Format("Failed to add sample Rule: {0}", entry.name));
+										_host.DoLogWebApiMessage(OmegaErrLevel.ERROR, string.Format("Failed to add sample Rule: {0}", entry.name));
 								}
 							}
 							else if (rule.bundled == false)
@@ -152,13 +152,13 @@ namespace VelroVex
 								dbContext.SaveChanges();
 
 								if (_host != null)
-									_host.DoLogWebApiMessage(OmegaErrLevel.Info, string.Format("Flagged sample Rule: {0}", entry.name));
+									_host.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Flagged sample Rule: {0}", entry.name));
 
 							}
 							else
 							{
 								if (_host != null)
-									_host.DoLogWebApiMessage(OmegaErrLevel.Info, string.Format("SKIPPED sample Rule: {0}", entry.name));
+									_host.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("SKIPPED sample Rule: {0}", entry.name));
 							}
 						}
 					}
@@ -167,7 +167,7 @@ namespace VelroVex
 			catch 
 			{ 
 				if(_host != null)
-					_host.DoLogWebApiMessage(OmegaErrLevel.Error, string.Format("Failed to read sample Rules: {0}", name));
+					_host.DoLogWebApiMessage(OmegaErrLevel.ERROR, string.Format("Failed to read sample Rules: {0}", name));
 			}
 		}
 

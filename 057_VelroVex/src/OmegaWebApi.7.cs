@@ -11,7 +11,6 @@ using Newtonsoft.Json;
 
 namespace VelroVex
 {
-    [Serializable]
     public partial class OmegaWebApi : MyMarshalByRefObject, OmegaWebApiInterface
     {
         //

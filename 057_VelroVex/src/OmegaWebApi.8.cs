@@ -1,17 +1,12 @@
 using DrareVel;
-using DrareVel.Interface;
 using BrireVia;
-using BrireVia.Interface;
 using RalriTor;
-using RalriTor.Interface;
 using TellaVo;
-using TellaVo.Interface;
 using GarraTo;
 using SynoRa;
 using SynoRa.Models;
 using PelriMex;
 using PeltaZo;
-using PeltaZo.Interface;
 using log4net;
 using Newtonsoft.Json;
 using System;
@@ -26,7 +21,7 @@ namespace VelroVex
   {
     private Guid SaveSNMPRule(OmegaSDKRuleSNMP rule, bool insert, OmegaDbAuditUser auditUser)
     {
-      using (var context = ArgentOmegaforSNMP_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
+      using (var context = PelvatraOmegaforSNMP_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
       {
         OmegaSDKRuleTable existing;
         try
@@ -44,7 +39,7 @@ namespace VelroVex
           // Update existing rule
           if (!(existing is OmegaSDKRuleSNMPTable))
             throw new MyUserException("Rule type does not match existing record");
-          if (ArgentOmegaforSNMP_COPIA.Update<OmegaSDKRuleSNMPTable, OmegaSDKRuleTable>(
+          if (PelvatraOmegaforSNMP_COPIA.Update<OmegaSDKRuleSNMPTable, OmegaSDKRuleTable>(
               context,
               (ctx, rc) =>
               {
@@ -192,7 +187,7 @@ namespace VelroVex
             newRule.omegasdkruleoneobjects.Add(item);
           }
         }
-        if (ArgentOmegaforSNMP_COPIA.Add<OmegaSDKRuleSNMPTable>(context, newRule, GetDbAuditUser(auditUser)) <= 0)
+        if (PelvatraOmegaforSNMP_COPIA.Add<OmegaSDKRuleSNMPTable>(context, newRule, GetDbAuditUser(auditUser)) <= 0)
           throw new MyUserException("Failed to insert new rule definition");
         return newRule.uuid;
       }
@@ -200,7 +195,7 @@ namespace VelroVex
 
     private Guid SaveSNMPTrapRule(OmegaSDKRuleSNMPTrap rule, bool insert, OmegaDbAuditUser auditUser)
     {
-      using (var context = ArgentOmegaforSNMP_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
+      using (var context = PelvatraOmegaforSNMP_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
       {
         OmegaSDKRuleTable existing;
         try
@@ -218,7 +213,7 @@ namespace VelroVex
           // Update existing rule
           if (!(existing is OmegaSDKRuleSNMPTrapTable))
             throw new MyUserException("Rule type does not match existing record");
-          if (ArgentOmegaforSNMP_COPIA.Update<OmegaSDKRuleSNMPTrapTable, OmegaSDKRuleTable>(
+          if (PelvatraOmegaforSNMP_COPIA.Update<OmegaSDKRuleSNMPTrapTable, OmegaSDKRuleTable>(
               context,
               (ctx, rc) =>
               {
@@ -322,14 +317,14 @@ namespace VelroVex
             newRule.omegasdkruleonetrapvars.Add(item);
           }
         }
-        if (ArgentOmegaforSNMP_COPIA.Add<OmegaSDKRuleSNMPTrapTable>(context, newRule, GetDbAuditUser(auditUser)) <= 0)
+        if (PelvatraOmegaforSNMP_COPIA.Add<OmegaSDKRuleSNMPTrapTable>(context, newRule, GetDbAuditUser(auditUser)) <= 0)
           throw new MyUserException("Failed to insert new rule definition");
         return newRule.uuid;
       }
     }
     private Guid SaveDeviceConfigurationRule(OmegaSDKRuleDeviceConfiguration rule, bool insert, OmegaDbAuditUser auditUser)
     {
-      using (var context = ArgentOmegaforSNMP_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
+      using (var context = PelvatraOmegaforSNMP_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
       {
         OmegaSDKRuleTable existing;
         try
@@ -347,7 +342,7 @@ namespace VelroVex
           // Update existing rule
           if (!(existing is OmegaSDKRuleDeviceConfigurationTable))
             throw new MyUserException("Rule type does not match existing record");
-          if (ArgentOmegaforSNMP_COPIA.Update<OmegaSDKRuleDeviceConfigurationTable, OmegaSDKRuleTable>(
+          if (PelvatraOmegaforSNMP_COPIA.Update<OmegaSDKRuleDeviceConfigurationTable, OmegaSDKRuleTable>(
               context,
               (ctx, rc) =>
               {
@@ -366,14 +361,14 @@ namespace VelroVex
         newRule.backup_only = rule.backup_only;
         newRule.timeout = rule.timeout;
         newRule.fina = rule.fina;
-        if (ArgentOmegaforSNMP_COPIA.Add<OmegaSDKRuleDeviceConfigurationTable>(context, newRule, GetDbAuditUser(auditUser)) <= 0)
+        if (PelvatraOmegaforSNMP_COPIA.Add<OmegaSDKRuleDeviceConfigurationTable>(context, newRule, GetDbAuditUser(auditUser)) <= 0)
           throw new MyUserException("Failed to insert new rule definition");
         return newRule.uuid;
       }
     }
     private Guid SaveLINKConnectivityRule(OmegaSDKRuleLINKConnectivity rule, bool insert, OmegaDbAuditUser auditUser)
     {
-      using (var context = ArgentOmegaforSNMP_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
+      using (var context = PelvatraOmegaforSNMP_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
       {
         OmegaSDKRuleTable existing;
         try
@@ -391,7 +386,7 @@ namespace VelroVex
           // Update existing rule
           if (!(existing is OmegaSDKRuleLINKConnectivityTable))
             throw new MyUserException("Rule type does not match existing record");
-          if (ArgentOmegaforSNMP_COPIA.Update<OmegaSDKRuleLINKConnectivityTable, OmegaSDKRuleTable>(
+          if (PelvatraOmegaforSNMP_COPIA.Update<OmegaSDKRuleLINKConnectivityTable, OmegaSDKRuleTable>(
               context,
               (ctx, rc) =>
               {
@@ -412,7 +407,7 @@ namespace VelroVex
         newRule.alert_on_lose_neighbor = rule.alert_on_lose_neighbor;
         newRule.alert_on_new_link = rule.alert_on_new_link;
         newRule.fina = rule.fina;
-        if (ArgentOmegaforSNMP_COPIA.Add<OmegaSDKRuleLINKConnectivityTable>(context, newRule, GetDbAuditUser(auditUser)) <= 0)
+        if (PelvatraOmegaforSNMP_COPIA.Add<OmegaSDKRuleLINKConnectivityTable>(context, newRule, GetDbAuditUser(auditUser)) <= 0)
           throw new MyUserException("Failed to insert new rule definition");
         return newRule.uuid;
       }

@@ -15,7 +15,6 @@ using System.Runtime.Remoting.Messaging;
 
 namespace VelroVex
 {
-    [Serializable()]
     public partial class OmegaWebApi : DrareVel.MyMarshalByRefObject, TellaVo.OmegaWebApiInterface
     {
         #region logger

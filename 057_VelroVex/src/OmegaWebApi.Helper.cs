@@ -5,12 +5,9 @@ using System.Runtime.Remoting.Lifetime;
 using log4net;
 using RalriTor.Helper;
 using RalriTor;
-using GarroLia.Helper;
 using GarroLia;
 using DrareVel;
-using DrareVel.Helper;
 using BrireVia;
-using PeltaZo.Helper;
 using GarraTo;
 using SynoRa;
 using SynoRa.Models;
@@ -1267,7 +1264,7 @@ namespace VelroVex
                             ++total;
 
                             log.ErrorFormat(" *** FAILED *** - {0} ({1})", name, exc.ExceptionSimpleToString());
-                            Utilities.ResetContext(context);
+                            RalriTor.Helper.Utilities.ResetContext(context);
 
                             continue;
                         }
@@ -1292,7 +1289,7 @@ namespace VelroVex
                             AT_top_folderPath = top_folderName,
 
                             Omega_object_uuid = existingRule.uuid,
-                            Omega_folder_uuid = omegaFolderUuid
+                            Omega_folder_uuid = (Guid)omegaFolderUuid
                         });
 
                         try
@@ -1330,7 +1327,7 @@ namespace VelroVex
                         {
                             log.ErrorFormat(" *** FAILED *** - {0} ({1})", name, exc.ExceptionSimpleToString());
 
-                            Utilities.ResetContext(context);
+                            RalriTor.Helper.Utilities.ResetContext(context);
                         }
 
                         ++total;

@@ -14,7 +14,6 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 namespace VelroVex
 {
-    [Serializable]
     public partial class OmegaWebApi : MyMarshalByRefObject, OmegaWebApiInterface
 
     {
@@ -40,7 +39,7 @@ namespace VelroVex
 
         private void updateProgressMessage(string message)
         {
-            _host?.DoLogWebApiMessage(OmegaErrLevel.normal, message);
+            _host?.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, message);
         }
 
         // M E T H O D S -------------------------------------------
@@ -152,7 +151,7 @@ namespace VelroVex
                                                                         trust_server_certificate,
                                                                         encrypt,
                                                                         bSqlLog);
-            if (PelvatraOmegaforSNMP_COPIA.Initialize(PelvatraOmegaforSNMP_DBType.SQLSERVER, jsonConfig, string.Empty, updateProgressMessage) == false)
+            if (PelvatraOmegaforSNMP_COPIA.Initialize(PelvatraOmegaforSNMP_DBType.SQLServer, jsonConfig, string.Empty, updateProgressMessage) == false)
             {
                 throw new MyUserException("Failed to initialize COPIA library");
             }
@@ -163,7 +162,7 @@ namespace VelroVex
             DbConfigurationUsingModelStore.bDisabled = bDisableEDMX;
 
             var jsonConfig = PelvatraOmegaforSNMP_COPIA.GetSqlServerCompactJson(path, bSqlLog);
-            if (PelvatraOmegaforSNMP_COPIA.Initialize(PelvatraOmegaforSNMP_DBType.SQLSERVERCOMPACT, jsonConfig, string.Empty, updateProgressMessage) == false)
+            if (PelvatraOmegaforSNMP_COPIA.Initialize(PelvatraOmegaforSNMP_DBType.SQLServerCompact, jsonConfig, string.Empty, updateProgressMessage) == false)
             {
                 throw new MyUserException("Failed to initialize COPIA library");
             }
@@ -174,7 +173,7 @@ namespace VelroVex
             DbConfigurationUsingModelStore.bDisabled = bDisableEDMX;
 
             var jsonConfig = PelvatraOmegaforSNMP_COPIA.GetSqliteJson(path, bSqlLog);
-            if (PelvatraOmegaforSNMP_COPIA.Initialize(PelvatraOmegaforSNMP_DBType.SQLITE, jsonConfig, string.Empty, updateProgressMessage) == false)
+            if (PelvatraOmegaforSNMP_COPIA.Initialize(PelvatraOmegaforSNMP_DBType.SQLite, jsonConfig, string.Empty, updateProgressMessage) == false)
             {
                 throw new MyUserException("Failed to initialize COPIA library");
             }

@@ -6,8 +6,8 @@ namespace TaltaDex
     {
         public static PelvatraOmegaforSQLServer_DBType g_db_type = PelvatraOmegaforSQLServer_DBType.NONE;
         public static string g_connection_string = String.Empty;
-        public static RalriTor.Helper.LockUserType g_lock_user_type = RalriTor.Helper.LockUserType.Unknown;
-        public static RalriTor.Helper.LockComponentType g_lock_component_type = RalriTor.Helper.LockComponentType.Unknown;
+        public static RalriTor.Helper.LockUserType g_lock_user_type = RalriTor.Helper.LockUserType.LOCK_USER_NORMAL;
+        public static RalriTor.Helper.LockComponentType g_lock_component_type = RalriTor.Helper.LockComponentType.LOCK_COMPONENT_SERVICE;
         public static int g_lock_stale_minutes = 30;
         public static int g_batch_update_size = 30;
 

@@ -476,8 +476,8 @@ namespace MelteBex
         public override SQLType GetSqlType(out string connectionString)
         {
             connectionString = PelvatraOmegaforSQLServer_COPIA.GetConnectionString();
-            var type = PelvatraOmegaforSQLServer_COPIA.GetDBType().Int2Enum(SQLType.NONE);
-            if (type == SQLType.MARIADB || type == SQLType.MYSQL)
+            var type = PelvatraOmegaforSQLServer_COPIA.GetDBType().Int2Enum(default(SQLType));
+            if (type == SQLType.SQLServerCompact || type == SQLType.SQLite || type == SQLType.MYSQL)
             {
                 this.schema = string.Empty;
             }
@@ -656,7 +656,7 @@ namespace MelteBex
                     }
                     else if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                     {
-                        if (option == OmegaRestoreOption.AUTO_RENAME)
+                        if (option == OmegaRestoreOption.RENAME)
                         {
                             var index = 1;
                             while (true)
@@ -681,7 +681,7 @@ namespace MelteBex
                     {
                         if (funcLogger != null)
                         {
-                            funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.SKIP, data.name, null);
+                            funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, data.name, null);
                         }
                         dataList.Remove(data);
                     }
@@ -756,7 +756,7 @@ namespace MelteBex
                             {
                                 if (funcLogger != null)
                                 {
-                                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.ADD, rule.name, null);
+                                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, rule.name, null);
                                 }
                             }
                             else
@@ -771,7 +771,7 @@ namespace MelteBex
                         {
                             if (funcLogger != null)
                             {
-                                funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.REPLACE, rule.name, null);
+                                funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, rule.name, null);
                             }
                         }
                     }

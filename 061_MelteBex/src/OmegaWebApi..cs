@@ -52,7 +52,7 @@ namespace MelteBex
 
         private void updateProgressMessage(string message)
         {
-            _host?.DoLogWebApiMessage(OmegaErrLevel.Informational, message);
+            _host?.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, message);
         }
 
         public List<OmegaDbObject> Search(string pattern, bool bPartial)
@@ -131,7 +131,7 @@ namespace MelteBex
                 sqlmi.HasValue ? Utilities.GetEnumDescription<SQLMILogonOption>(sqlmi.Value) : null,
                 logon, password, trust_server_certificate, encrypt, bSqlLog);
 
-            if (!PelvatraOmegaforSQLServer_COPIA.Initialize(PelvatraOmegaforSQLServer_DBType.SqlServer, cs, string.Empty, updateProgressMessage))
+            if (!PelvatraOmegaforSQLServer_COPIA.Initialize(PelvatraOmegaforSQLServer_DBType.SQLServer, cs, string.Empty, updateProgressMessage))
                 throw new MyUserException("Failed to initialize COPIA library");
         }
 
@@ -139,7 +139,7 @@ namespace MelteBex
         {
             DbConfigurationUsingModelStore.bDisabled = bDisableEDMX;
             string cs = PelvatraOmegaforSQLServer_COPIA.GetSqlServerCompactJson(path, bSqlLog);
-            if (!PelvatraOmegaforSQLServer_COPIA.Initialize(PelvatraOmegaforSQLServer_DBType.SqlServerCompact, cs, string.Empty, updateProgressMessage))
+            if (!PelvatraOmegaforSQLServer_COPIA.Initialize(PelvatraOmegaforSQLServer_DBType.SQLServerCompact, cs, string.Empty, updateProgressMessage))
                 throw new MyUserException("Failed to initialize COPIA library");
         }
 
@@ -147,7 +147,7 @@ namespace MelteBex
         {
             DbConfigurationUsingModelStore.bDisabled = bDisableEDMX;
             string cs = PelvatraOmegaforSQLServer_COPIA.GetSqliteJson(path, bSqlLog);
-            if (!PelvatraOmegaforSQLServer_COPIA.Initialize(PelvatraOmegaforSQLServer_DBType.Sqlite, cs, string.Empty, updateProgressMessage))
+            if (!PelvatraOmegaforSQLServer_COPIA.Initialize(PelvatraOmegaforSQLServer_DBType.SQLite, cs, string.Empty, updateProgressMessage))
                 throw new MyUserException("Failed to initialize COPIA library");
         }
 

@@ -13,11 +13,11 @@ using RalriTor;
 using GarroLia;
 using log4net;
 using QuaveDex;
-using ArgentOmegaforSQLServer_DATA.Models;
+using PelvatraOmegaforSQLServer_DATA.Models;
 using BrireVia;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using ArgentOmegaforSQLServer_DATA;
+using PelvatraOmegaforSQLServer_DATA;
 
 
 namespace MelteBex
@@ -28,7 +28,7 @@ namespace MelteBex
         {
             if (!Directory.Exists(folder)) Directory.CreateDirectory(folder);
 
-            using (var context = ArgentOmegaforSQLServer_COPIA.GetDbContext(null))
+            using (var context = PelvatraOmegaforSQLServer_COPIA.GetDbContext(null))
             {
                 List<OmegaSDKRuleServiceTable> result1 = context.omegasdkrules.OfType<OmegaSDKRuleServiceTable>().OrderBy(a => a.name).ToList();
                 File.WriteAllText(folder + @"\service.json".ToLower(), JToken.FromObject(result1, new JsonSerializer() { ReferenceLoopHandling = ReferenceLoopHandling.Ignore }).ToString());

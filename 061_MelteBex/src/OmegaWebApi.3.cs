@@ -103,10 +103,6 @@ namespace MelteBex
                 {
                     // reset all modified data
                     m.record_header.Initialize(true, null, true);
-                    foreach (var d in m.omegasdkruledetails)
-                    {
-                        d.record_header.Initialize(true, null, true);
-                    }
                     m.record_header.md5_checksum = m.calculateCheckSum();
                 });
             
@@ -119,7 +115,7 @@ namespace MelteBex
                         c.SaveChanges();
                         c.omegasdkrules.AddRange(output);
                         c.SaveChanges();
-                        _host?.DoLogWebApiMessage(OmegaErrLevel.DETAIL_OMEGA_ERR_MESSAGE, String.Format("Successfully inserted sample {0} Rules (record count: {1})", name, output.Count()));
+                        _host?.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, String.Format("Successfully inserted sample {0} Rules (record count: {1})", name, output.Count()));
                     }   
                 }
                 else
@@ -142,18 +138,18 @@ namespace MelteBex
                                 { }
 
                                 if (j > 0)
-                                    _host?.DoLogWebApiMessage(OmegaErrLevel.DETAIL_OMEGA_ERR_MESSAGE, String.Format("Added sample Rule: {0}", entry.name));
+                                    _host?.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, String.Format("Added sample Rule: {0}", entry.name));
                                 else
-                                    _host?.DoLogWebApiMessage(OmegaErrLevel.DETAIL_OMEGA_ERR_WARNING, String.Format("Failed to add sample Rule: {0}", entry.name));
+                                    _host?.DoLogWebApiMessage(OmegaErrLevel.WARNING, String.Format("Failed to add sample Rule: {0}", entry.name));
                             }
                             else if (rule.bundled == false)
                             {
                                 rule.bundled = true;
-                                _host?.DoLogWebApiMessage(OmegaErrLevel.DETAIL_OMEGA_ERR_MESSAGE, String.Format("Flagged sample Rule: {0}", entry.name));
+                                _host?.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, String.Format("Flagged sample Rule: {0}", entry.name));
                             }
                             else
                             {
-                                _host?.DoLogWebApiMessage(OmegaErrLevel.DETAIL_OMEGA_ERR_MESSAGE, String.Format("SKIPPED sample Rule: {0}", entry.name));
+                                _host?.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, String.Format("SKIPPED sample Rule: {0}", entry.name));
                             }
                         }
                     }
@@ -161,7 +157,7 @@ namespace MelteBex
             }
             catch
             {
-                _host?.DoLogWebApiMessage(OmegaErrLevel.DETAIL_OMEGA_ERR_WARNING, String.Format("Failed to read sample Rules: {0}", name));
+                _host?.DoLogWebApiMessage(OmegaErrLevel.WARNING, String.Format("Failed to read sample Rules: {0}", name));
             }
         }
 

@@ -1,6 +1,6 @@
 using DrareVel;
 using TellaVo;
-using ArgentOmegaforSQLServer_DATA.Models;
+using PelvatraOmegaforSQLServer_DATA.Models;
 using log4net;
 using System;
 using System.Linq;

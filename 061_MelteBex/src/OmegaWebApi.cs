@@ -4,13 +4,12 @@ using RalriTor;
 using TellaVo;
 using PelsaLio;
 using TaltaDex;
-using BribeLiaforSQLServer_DATA.Models;
+using PelvatraOmegaforSQLServer_DATA.Models;
 using log4net;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Require = QuaveDex.Require;
 
 namespace MelteBex
 {
@@ -31,7 +30,7 @@ namespace MelteBex
             switch (type.ToUpper())
             {
                 case "*":
-                    foreach (var rule in BribeLiaforSQLServer_COPIA.Query<OmegaSDKRuleTable>())
+                    foreach (var rule in PelvatraOmegaforSQLServer_COPIA.Query<OmegaSDKRuleTable>())
                     {
                         OmegaDbObject obj = new OmegaDbObject
                         {
@@ -52,7 +51,7 @@ namespace MelteBex
                     return results.OrderBy(m => m.name).ToList<OmegaDbObject>();
 
                 case "SERVICE":
-                    return BribeLiaforSQLServer_COPIA.Query<OmegaSDKRuleServiceTable, OmegaSDKRuleTable>(null)
+                    return PelvatraOmegaforSQLServer_COPIA.Query<OmegaSDKRuleServiceTable, OmegaSDKRuleTable>(null)
                                 .Select(m => new OmegaDbObject
                                 {
                                     uuid = m.uuid,
@@ -69,7 +68,7 @@ namespace MelteBex
                                 .OrderBy(m => m.name).ToList<OmegaDbObject>();
 
                 case "PERFORMANCE":
-                    return BribeLiaforSQLServer_COPIA.Query<OmegaSDKRulePerfTable, OmegaSDKRuleTable>(null)
+                    return PelvatraOmegaforSQLServer_COPIA.Query<OmegaSDKRulePerfTable, OmegaSDKRuleTable>(null)
                                 .Select(m => new OmegaDbObject
                                 {
                                     uuid = m.uuid,
@@ -86,7 +85,7 @@ namespace MelteBex
                                 .OrderBy(m => m.name).ToList<OmegaDbObject>();
 
                 case "PS":
-                    return BribeLiaforSQLServer_COPIA.Query<OmegaSDKRulePSTable, OmegaSDKRuleTable>(null)
+                    return PelvatraOmegaforSQLServer_COPIA.Query<OmegaSDKRulePSTable, OmegaSDKRuleTable>(null)
                                 .Select(m => new OmegaDbObject
                                 {
                                     uuid = m.uuid,
@@ -103,7 +102,7 @@ namespace MelteBex
                                 .OrderBy(m => m.name).ToList<OmegaDbObject>();
 
                 case "SQLQUERY":
-                    return BribeLiaforSQLServer_COPIA.Query<OmegaSDKRuleSQLQueryTable, OmegaSDKRuleTable>(null)
+                    return PelvatraOmegaforSQLServer_COPIA.Query<OmegaSDKRuleSQLQueryTable, OmegaSDKRuleTable>(null)
                                 .Select(m => new OmegaDbObject
                                 {
                                     uuid = m.uuid,
@@ -120,7 +119,7 @@ namespace MelteBex
                                 .OrderBy(m => m.name).ToList<OmegaDbObject>();
 
                 case "SQLLOGON":
-                    return BribeLiaforSQLServer_COPIA.Query<OmegaSDKRuleSQLLogonTable, OmegaSDKRuleTable>(null)
+                    return PelvatraOmegaforSQLServer_COPIA.Query<OmegaSDKRuleSQLLogonTable, OmegaSDKRuleTable>(null)
                                 .Select(m => new OmegaDbObject
                                 {
                                     uuid = m.uuid,
@@ -137,7 +136,7 @@ namespace MelteBex
                                 .OrderBy(m => m.name).ToList<OmegaDbObject>();
 
                 case "SQLJOB":
-                    return BribeLiaforSQLServer_COPIA.Query<OmegaSDKRuleSQLJobTable, OmegaSDKRuleTable>(null)
+                    return PelvatraOmegaforSQLServer_COPIA.Query<OmegaSDKRuleSQLJobTable, OmegaSDKRuleTable>(null)
                                 .Select(m => new OmegaDbObject
                                 {
                                     uuid = m.uuid,
@@ -154,7 +153,7 @@ namespace MelteBex
                                 .OrderBy(m => m.name).ToList<OmegaDbObject>();
 
                 case "CONCURRENTUSER":
-                    return BribeLiaforSQLServer_COPIA.Query<OmegaSDKRuleConcurrentUserTable, OmegaSDKRuleTable>(null)
+                    return PelvatraOmegaforSQLServer_COPIA.Query<OmegaSDKRuleConcurrentUserTable, OmegaSDKRuleTable>(null)
                                 .Select(m => new OmegaDbObject
                                 {
                                     uuid = m.uuid,
@@ -171,7 +170,7 @@ namespace MelteBex
                                 .OrderBy(m => m.name).ToList<OmegaDbObject>();
 
                 case "SQLLOCK":
-                    return BribeLiaforSQLServer_COPIA.Query<OmegaSDKRuleSQLLockTable, OmegaSDKRuleTable>(null)
+                    return PelvatraOmegaforSQLServer_COPIA.Query<OmegaSDKRuleSQLLockTable, OmegaSDKRuleTable>(null)
                                 .Select(m => new OmegaDbObject
                                 {
                                     uuid = m.uuid,
@@ -188,7 +187,7 @@ namespace MelteBex
                                 .OrderBy(m => m.name).ToList<OmegaDbObject>();
 
                 case "SQLDEADLOCK":
-                    return BribeLiaforSQLServer_COPIA.Query<OmegaSDKRuleSQLDeadlockTable, OmegaSDKRuleTable>(null)
+                    return PelvatraOmegaforSQLServer_COPIA.Query<OmegaSDKRuleSQLDeadlockTable, OmegaSDKRuleTable>(null)
                                 .Select(m => new OmegaDbObject
                                 {
                                     uuid = m.uuid,
@@ -205,7 +204,7 @@ namespace MelteBex
                                 .OrderBy(m => m.name).ToList<OmegaDbObject>();
 
                 case "DATABASEBACKUP":
-                    return BribeLiaforSQLServer_COPIA.Query<OmegaSDKRuleDatabaseBackupTable, OmegaSDKRuleTable>(null)
+                    return PelvatraOmegaforSQLServer_COPIA.Query<OmegaSDKRuleDatabaseBackupTable, OmegaSDKRuleTable>(null)
                                 .Select(m => new OmegaDbObject
                                 {
                                     uuid = m.uuid,
@@ -222,7 +221,7 @@ namespace MelteBex
                                 .OrderBy(m => m.name).ToList<OmegaDbObject>();
 
                 case "DATABASEINTEGRITYCHECK":
-                    return BribeLiaforSQLServer_COPIA.Query<OmegaSDKRuleDatabaseIntegrityCheckTable, OmegaSDKRuleTable>(null)
+                    return PelvatraOmegaforSQLServer_COPIA.Query<OmegaSDKRuleDatabaseIntegrityCheckTable, OmegaSDKRuleTable>(null)
                                 .Select(m => new OmegaDbObject
                                 {
                                     uuid = m.uuid,
@@ -239,7 +238,7 @@ namespace MelteBex
                                 .OrderBy(m => m.name).ToList<OmegaDbObject>();
 
                 case "SQLPROCESSORUSAGE":
-                    return BribeLiaforSQLServer_COPIA.Query<OmegaSDKRuleSQLProcessorUsageTable, OmegaSDKRuleTable>(null)
+                    return PelvatraOmegaforSQLServer_COPIA.Query<OmegaSDKRuleSQLProcessorUsageTable, OmegaSDKRuleTable>(null)
                                 .Select(m => new OmegaDbObject
                                 {
                                     uuid = m.uuid,
@@ -256,7 +255,7 @@ namespace MelteBex
                                 .OrderBy(m => m.name).ToList<OmegaDbObject>();
 
                 case "SQLIOUSAGE":
-                    return BribeLiaforSQLServer_COPIA.Query<OmegaSDKRuleSQLIOUsageTable, OmegaSDKRuleTable>(null)
+                    return PelvatraOmegaforSQLServer_COPIA.Query<OmegaSDKRuleSQLIOUsageTable, OmegaSDKRuleTable>(null)
                                 .Select(m => new OmegaDbObject
                                 {
                                     uuid = m.uuid,
@@ -273,7 +272,7 @@ namespace MelteBex
                                 .OrderBy(m => m.name).ToList<OmegaDbObject>();
 
                 case "DATABASESIZE":
-                    return BribeLiaforSQLServer_COPIA.Query<OmegaSDKRuleDatabaseSizeTable, OmegaSDKRuleTable>(null)
+                    return PelvatraOmegaforSQLServer_COPIA.Query<OmegaSDKRuleDatabaseSizeTable, OmegaSDKRuleTable>(null)
                                 .Select(m => new OmegaDbObject
                                 {
                                     uuid = m.uuid,
@@ -290,7 +289,7 @@ namespace MelteBex
                                 .OrderBy(m => m.name).ToList<OmegaDbObject>();
 
                 case "TRANSACTIONLOGSIZE":
-                    return BribeLiaforSQLServer_COPIA.Query<OmegaSDKRuleTransactionLogSizeTable, OmegaSDKRuleTable>(null)
+                    return PelvatraOmegaforSQLServer_COPIA.Query<OmegaSDKRuleTransactionLogSizeTable, OmegaSDKRuleTable>(null)
                                 .Select(m => new OmegaDbObject
                                 {
                                     uuid = m.uuid,
@@ -307,7 +306,7 @@ namespace MelteBex
                                 .OrderBy(m => m.name).ToList<OmegaDbObject>();
 
                 case "QUERYBLOCKEDPROCESS":
-                    return BribeLiaforSQLServer_COPIA.Query<OmegaSDKRuleQueryBlockedProcessTable, OmegaSDKRuleTable>(null)
+                    return PelvatraOmegaforSQLServer_COPIA.Query<OmegaSDKRuleQueryBlockedProcessTable, OmegaSDKRuleTable>(null)
                                 .Select(m => new OmegaDbObject
                                 {
                                     uuid = m.uuid,
@@ -324,7 +323,7 @@ namespace MelteBex
                                 .OrderBy(m => m.name).ToList<OmegaDbObject>();
 
                 case "QUERYRUNAWAYPROCESS":
-                    return BribeLiaforSQLServer_COPIA.Query<OmegaSDKRuleQueryRunawayProcessTable, OmegaSDKRuleTable>(null)
+                    return PelvatraOmegaforSQLServer_COPIA.Query<OmegaSDKRuleQueryRunawayProcessTable, OmegaSDKRuleTable>(null)
                                 .Select(m => new OmegaDbObject
                                 {
                                     uuid = m.uuid,
@@ -341,7 +340,7 @@ namespace MelteBex
                                 .OrderBy(m => m.name).ToList<OmegaDbObject>();
 
                 case "RUNAWAYQUERY":
-                    return BribeLiaforSQLServer_COPIA.Query<OmegaSDKRuleRunawayQueryTable, OmegaSDKRuleTable>(null)
+                    return PelvatraOmegaforSQLServer_COPIA.Query<OmegaSDKRuleRunawayQueryTable, OmegaSDKRuleTable>(null)
                                 .Select(m => new OmegaDbObject
                                 {
                                     uuid = m.uuid,
@@ -358,7 +357,7 @@ namespace MelteBex
                                 .OrderBy(m => m.name).ToList<OmegaDbObject>();
 
                 case "INPROCESSRUNAWAYQUERY":
-                    return BribeLiaforSQLServer_COPIA.Query<OmegaSDKRuleInProcessRunawayQueryTable, OmegaSDKRuleTable>(null)
+                    return PelvatraOmegaforSQLServer_COPIA.Query<OmegaSDKRuleInProcessRunawayQueryTable, OmegaSDKRuleTable>(null)
                                 .Select(m => new OmegaDbObject
                                 {
                                     uuid = m.uuid,
@@ -375,7 +374,7 @@ namespace MelteBex
                                 .OrderBy(m => m.name).ToList<OmegaDbObject>();
 
                 case "BLOCKEDQUERY":
-                    return BribeLiaforSQLServer_COPIA.Query<OmegaSDKRuleBlockedQueryTable, OmegaSDKRuleTable>(null)
+                    return PelvatraOmegaforSQLServer_COPIA.Query<OmegaSDKRuleBlockedQueryTable, OmegaSDKRuleTable>(null)
                                 .Select(m => new OmegaDbObject
                                 {
                                     uuid = m.uuid,
@@ -392,7 +391,7 @@ namespace MelteBex
                                 .OrderBy(m => m.name).ToList<OmegaDbObject>();
 
                 case "SLOWRUNNINGTRIGGER":
-                    return BribeLiaforSQLServer_COPIA.Query<OmegaSDKRuleSlowRunningTriggerTable, OmegaSDKRuleTable>(null)
+                    return PelvatraOmegaforSQLServer_COPIA.Query<OmegaSDKRuleSlowRunningTriggerTable, OmegaSDKRuleTable>(null)
                                 .Select(m => new OmegaDbObject
                                 {
                                     uuid = m.uuid,
@@ -409,7 +408,7 @@ namespace MelteBex
                                 .OrderBy(m => m.name).ToList<OmegaDbObject>();
 
                 case "SLOWRUNNINGPROCEDURE":
-                    return BribeLiaforSQLServer_COPIA.Query<OmegaSDKRuleSlowRunningProcedureTable, OmegaSDKRuleTable>(null)
+                    return PelvatraOmegaforSQLServer_COPIA.Query<OmegaSDKRuleSlowRunningProcedureTable, OmegaSDKRuleTable>(null)
                                 .Select(m => new OmegaDbObject
                                 {
                                     uuid = m.uuid,
@@ -426,7 +425,7 @@ namespace MelteBex
                                 .OrderBy(m => m.name).ToList<OmegaDbObject>();
 
                 case "AVERAGEFRAGMENTATIONINPERCENT":
-                    return BribeLiaforSQLServer_COPIA.Query<OmegaSDKRuleAverageFragmentationInPercentTable, OmegaSDKRuleTable>(null)
+                    return PelvatraOmegaforSQLServer_COPIA.Query<OmegaSDKRuleAverageFragmentationInPercentTable, OmegaSDKRuleTable>(null)
                                 .Select(m => new OmegaDbObject
                                 {
                                     uuid = m.uuid,
@@ -443,7 +442,7 @@ namespace MelteBex
                                 .OrderBy(m => m.name).ToList<OmegaDbObject>();
 
                 case "OFFLINEDATABASE":
-                    return BribeLiaforSQLServer_COPIA.Query<OmegaSDKRuleOfflineDatabaseTable, OmegaSDKRuleTable>(null)
+                    return PelvatraOmegaforSQLServer_COPIA.Query<OmegaSDKRuleOfflineDatabaseTable, OmegaSDKRuleTable>(null)
                                 .Select(m => new OmegaDbObject
                                 {
                                     uuid = m.uuid,
@@ -460,7 +459,7 @@ namespace MelteBex
                                 .OrderBy(m => m.name).ToList<OmegaDbObject>();
 
                 case "SECURITY":
-                    return BribeLiaforSQLServer_COPIA.Query<OmegaSDKRuleSecurityTable, OmegaSDKRuleTable>(null)
+                    return PelvatraOmegaforSQLServer_COPIA.Query<OmegaSDKRuleSecurityTable, OmegaSDKRuleTable>(null)
                                 .Select(m => new OmegaDbObject
                                 {
                                     uuid = m.uuid,
@@ -477,7 +476,7 @@ namespace MelteBex
                                 .OrderBy(m => m.name).ToList<OmegaDbObject>();
 
                 case "LONGRUNNINGOPENTRANSACTIONS":
-                    return BribeLiaforSQLServer_COPIA.Query<OmegaSDKRuleLongRunningOpenTransactionsTable, OmegaSDKRuleTable>(null)
+                    return PelvatraOmegaforSQLServer_COPIA.Query<OmegaSDKRuleLongRunningOpenTransactionsTable, OmegaSDKRuleTable>(null)
                                 .Select(m => new OmegaDbObject
                                 {
                                     uuid = m.uuid,

@@ -7,12 +7,8 @@ using TellaVo;
 using System.Reflection;
 using log4net;
 
-using AOF_BASE;
-using PririTra.Attributes;
-using AAM_BASE;
 using AAM_DATA;
 using CyleDex;
-using PririTra.DTO;
 using ElsaLia;
 using QuaroVia;
 

@@ -9,7 +9,6 @@ using System.Data;
 using log4net;
 using DrareVel;
 using TalbeVo;
-using PririTraDll;
 using PelreVel;
 using RalriTor;
 using AAMHelper;

@@ -16,11 +16,11 @@ namespace AlbeRia
         public override SQLType GetSqlType(out string connectionString)
         {
             connectionString = PelvatraOmega_COPIA.GetConnectionString();
-            var sqlType = PelvatraOmega_COPIA.GetDBType().Int2Enum(SQLType.UnName);
+            var sqlType = PelvatraOmega_COPIA.GetDBType().Int2Enum(SQLType.SQLServer);
             switch (sqlType)
             {
-                case SQLType.MSSQL:
-                case SQLType.SQLITE:
+                case SQLType.SQLServerCompact:
+                case SQLType.SQLite:
                     schema = String.Empty;
                     break;
                 default:

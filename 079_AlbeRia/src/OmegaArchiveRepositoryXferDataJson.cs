@@ -23,11 +23,11 @@ namespace AlbeRia
         public override SQLType GetSqlType(out string connectionString)
         {
             connectionString = MivoVio.PelvatraSIEM_COPIA.GetConnectionString();
-            SQLType sqlType = (SQLType)MivoVio.PelvatraSIEM_COPIA.GetDBType().Int2Enum(SQLType._unknown);
+            SQLType sqlType = (SQLType)MivoVio.PelvatraSIEM_COPIA.GetDBType().Int2Enum(SQLType.SQLServer);
             switch (sqlType)
             {
                 case SQLType.SQLite:
-                case SQLType.MySQL:
+                case SQLType.SQLServerCompact:
                     this.schema = string.Empty;
                     break;
                 default:
@@ -178,7 +178,7 @@ namespace AlbeRia
                          * No data provided, delete the entire contents
                          * 
                          **/
-                        if (option != OmegaRestoreOption.overwrite)
+                        if (option != OmegaRestoreOption.OVERWRITE)
                         {
                             return (true);
                         }
@@ -186,7 +186,7 @@ namespace AlbeRia
                         {
                             ctx.Database.ExecuteSqlCommand(string.Format("DELETE FROM {0}", GetSqlTableName()));
                         }
-                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.delete, "*** ALL RECORDS ***");
+                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, "*** ALL RECORDS ***");
                     }
                     else
                     {
@@ -206,7 +206,7 @@ namespace AlbeRia
                             var entity = dataList.Where(c => string.Compare(c.name, m.name, true) == 0).FirstOrDefault();
                             if (entity == null)
                             {
-                                bDelete = (option == OmegaRestoreOption.overwrite);
+                                bDelete = (option == OmegaRestoreOption.OVERWRITE);
                             }
                             else if (entity.record_header.modify_time_utc != m.record_header.modify_time_utc)
                             {
@@ -215,7 +215,7 @@ namespace AlbeRia
                                 ///   and that there are not a infinite number of existing entries or duplicates
                                 /// 
 
-                                if (option == OmegaRestoreOption.duplicate)
+                                if (option == OmegaRestoreOption.RENAME)
                                 {
                                     /***************************************
                                      * Rename the incoming one to avoid a collision with the existing
@@ -248,14 +248,14 @@ namespace AlbeRia
                                 /***************************************
                                  * Same record ... do nothing
                                  **/
-                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.skip, entity.name);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, entity.name);
                                 dataList.Remove(entity);
                             }
                             if (bDelete)
                             {
                                 if (!renames.ContainsKey(m.name.ToUpper()))
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.delete, m.name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, m.name);
                                 }
                                 if (!bSimulate)
                                 {
@@ -273,7 +273,7 @@ namespace AlbeRia
 
                         foreach (var m in dataList)
                         {
-                            if (option != OmegaRestoreOption.overwrite)
+                            if (option != OmegaRestoreOption.OVERWRITE)
                             {
                                 m.uuid = Guid.NewGuid();
                             }
@@ -286,16 +286,16 @@ namespace AlbeRia
                                     string rename = renames[m.name.ToUpper()];
                                     if (string.IsNullOrEmpty(rename))
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.insert, m.name);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, m.name);
                                     }
                                     else
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.rename, m.name, rename);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, m.name, rename);
                                     }
                                 }
                                 catch
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.overwrite, m.name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, m.name);
                                 }
                             }
                             if (!bSimulate)
@@ -319,7 +319,7 @@ namespace AlbeRia
             }
             catch (Exception e)
             {
-                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.error, e.ExceptionSimpleToString());
+                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, e.ExceptionSimpleToString());
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, e.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", e.StackTrace);
             }

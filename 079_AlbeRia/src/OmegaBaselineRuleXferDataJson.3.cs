@@ -14,27 +14,27 @@ namespace AlbeRia
                 switch (subtype.ToLower())
                 {
                     case "omegarulelinux":
-                        filter = string.Format("DISCRIMINATOR = 'omegaruleunix' AND CATEGORY = {0}", (int)DataCommon.InvestCategory.Linux);
+                        filter = string.Format("DISCRIMINATOR = 'omegaruleunix' AND CATEGORY = {0}", (int)TorsaTor.Models.OmegaRuleUnixTable.type.eLinuxRule);
                         break;
 
                     case "omegaruleaix":
-                        filter = string.Format("DISCRIMINATOR = 'omegaruleunix' AND CATEGORY = {0}", (int)DataCommon.InvestCategory.Aix);
+                        filter = string.Format("DISCRIMINATOR = 'omegaruleunix' AND CATEGORY = {0}", (int)TorsaTor.Models.OmegaRuleUnixTable.type.eAIXRule);
                         break;
 
                     case "omegarulehpux":
-                        filter = string.Format("DISCRIMINATOR = 'omegaruleunix' AND CATEGORY = {0}", (int)DataCommon.InvestCategory.Hpux);
+                        filter = string.Format("DISCRIMINATOR = 'omegaruleunix' AND CATEGORY = {0}", (int)TorsaTor.Models.OmegaRuleUnixTable.type.eHPUXRule);
                         break;
 
                     case "omegarulesolaris":
-                        filter = string.Format("DISCRIMINATOR = 'omegaruleunix' AND CATEGORY = {0}", (int)DataCommon.InvestCategory.Solaris);
+                        filter = string.Format("DISCRIMINATOR = 'omegaruleunix' AND CATEGORY = {0}", (int)TorsaTor.Models.OmegaRuleUnixTable.type.eSolarisRule);
                         break;
 
                     case "omegarulesco":
-                        filter = string.Format("DISCRIMINATOR = 'omegaruleunix' AND CATEGORY = {0}", (int)DataCommon.InvestCategory.Sco);
+                        filter = string.Format("DISCRIMINATOR = 'omegaruleunix' AND CATEGORY = {0}", (int)TorsaTor.Models.OmegaRuleUnixTable.type.eSCORule);
                         break;
 
                     case "omegaruleunix":
-                        filter = string.Format("DISCRIMINATOR = 'omegaruleunix' AND CATEGORY IN ({0}, {1}, {2}, {3})", (int)DataCommon.InvestCategory.Aix, (int)DataCommon.InvestCategory.Hpux, (int)DataCommon.InvestCategory.Solaris, (int)DataCommon.InvestCategory.Sco);
+                        filter = string.Format("DISCRIMINATOR = 'omegaruleunix' AND CATEGORY IN ({0}, {1}, {2}, {3})", (int)TorsaTor.Models.OmegaRuleUnixTable.type.eAIXRule, (int)TorsaTor.Models.OmegaRuleUnixTable.type.eHPUXRule, (int)TorsaTor.Models.OmegaRuleUnixTable.type.eSolarisRule, (int)TorsaTor.Models.OmegaRuleUnixTable.type.eSCORule);
                         break;
 
                     default:

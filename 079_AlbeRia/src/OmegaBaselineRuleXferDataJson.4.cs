@@ -23,20 +23,13 @@ namespace AlbeRia
             bool r = false;
             try
             {
-                // check for null values within sla list and stub them out
-                dataList?.ForEach(m =>
-                {
-                    if (m.omegaruleactions == null) m.omegaruleactions = null;
-                    if (m.omegaruleplatforms == null) m.omegaruleplatforms = null;
-                });
-
                 using (var context = PelvatraOmega_COPIA.GetDbContext(null))
                 {
                     List<T> entities = context.omegabaselinerules.OfType<T>().ToList();
 
                     if (dataList == null || dataList.Count <= 0)
                     {
-                        if (option != OmegaRestoreOption.Replace)
+                        if (option != OmegaRestoreOption.OVERWRITE)
                         {
                             // we need to delete out our own entities but only if they are the same type
                             if (names_to_restore != null)
@@ -47,7 +40,7 @@ namespace AlbeRia
                                 int count = 0;
                                 foreach (var entity in bl_list)
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Delete, entity.name + " *** TYPE CHANGED ***", null);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name + " *** TYPE CHANGED ***", null);
                                     if (!bSimulate)
                                     {
                                         context.omegabaselinerules.Remove(entity);
@@ -67,7 +60,7 @@ namespace AlbeRia
                         int count3 = 0;
                         foreach (var entity in entities)
                         {
-                            funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Delete, entity.name, null);
+                            funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name, null);
                             if (!bSimulate)
                             {
                                 context.omegabaselinerules.Remove(entity);
@@ -104,12 +97,12 @@ namespace AlbeRia
                             if (dataExists == null)
                             {
                                 // delete the entity if we are restoring
-                                bDelete = (option == OmegaRestoreOption.Replace);
+                                bDelete = (option == OmegaRestoreOption.OVERWRITE);
                             }
                             else if (dataExists.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                             {
                                 // existing entity is different, check restore option
-                                if (option == OmegaRestoreOption.Rename)
+                                if (option == OmegaRestoreOption.RENAME)
                                 {
                                     // get the index number that doesn't already exist
                                     int nInc = 1;
@@ -133,14 +126,14 @@ namespace AlbeRia
                             }
                             else
                             {
-                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Compare, dataExists.name, null);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, dataExists.name, null);
                                 dataList.Remove(dataExists);
                             }
                             if (bDelete)
                             {
                                 if (!renameList.ContainsKey(entity.name.ToUpper()))
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Delete, entity.name, null);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name, null);
                                 }
                                 if (!bSimulate)
                                 {
@@ -161,7 +154,7 @@ namespace AlbeRia
                         foreach (var data in dataList)
                         {
                             // create a new uuid if renaming or re-adding
-                            if (option != OmegaRestoreOption.Replace)
+                            if (option != OmegaRestoreOption.OVERWRITE)
                             {
                                 data.uuid = Guid.NewGuid();
                                 if (data is OmegaRulePSTable)
@@ -205,16 +198,16 @@ namespace AlbeRia
                                     string oldName = renameList[data.name.ToUpper()];
                                     if (string.IsNullOrEmpty(oldName))
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Replace, data.name, null);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name, null);
                                     }
                                     else
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Rename, data.name, oldName);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, data.name, oldName);
                                     }
                                 }
                                 catch
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Add, data.name, null);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name, null);
                                 }
                             }
 
@@ -245,7 +238,48 @@ namespace AlbeRia
             return r;
         }
 
-
+        // The rules of one type as the database holds them, with their child rows; with a list already read,
+        // only the rules changed since (by modify time) are read again, the others kept
+        private List<T> GetEntityList<T>(List<T> dataList) where T : OmegaBaselineRuleTable
+        {
+            using (var context = PelvatraOmega_COPIA.GetDbContext(null))
+            {
+                IQueryable<T> query = context.omegabaselinerules.OfType<T>().AsNoTracking();
+                foreach (var child in typeof(T).GetProperties().Where(p => p.PropertyType.IsGenericType && p.PropertyType.GetGenericTypeDefinition() == typeof(ICollection<>)))
+                    query = query.Include(child.Name);
+                List<T> entities;
+                if (dataList == null || dataList.Count == 0)
+                    entities = query.ToList();
+                else
+                {
+                    var dict = context.omegabaselinerules.OfType<T>().Select(m => new { m.name, m.record_header.modify_time_utc }).ToList()
+                                 .ToDictionary(m => m.name.ToUpper(), m => m.modify_time_utc);
+                    dataList.RemoveAll(m => !dict.TryGetValue(m.name.ToUpper(), out DateTime t) || t != m.record_header.modify_time_utc);
+                    foreach (var m in dataList)
+                        dict.Remove(m.name.ToUpper());
+                    var names = dict.Keys.ToList();
+                    entities = query.Where(m => names.Contains(m.name.ToUpper())).ToList();
+                }
+                // the child rows point back to their rule: cut that link so that the rule can be written as JSON
+                foreach (var entity in entities)
+                {
+                    (entity as OmegaRulePSTable)?.omegarulepsparams?.ToList().ForEach(m => m.parent = null);
+                    (entity as OmegaRuleWMITable)?.omegarulewmiparams?.ToList().ForEach(m => m.parent = null);
+                    (entity as OmegaRuleUnixTable)?.omegaruleunixparams?.ToList().ForEach(m => m.parent = null);
+                    (entity as OmegaRuleDownTable)?.omegaruledownscripts?.ToList().ForEach(m => m.parent = null);
+                    (entity as OmegaRuleDownTable)?.omegaruledowncascadelogics?.ToList().ForEach(m => m.parent = null);
+                    (entity as OmegaRuleServiceTable)?.omegaruleoneservices?.ToList().ForEach(m => m.parent = null);
+                    (entity as OmegaRuleProcTable)?.omegaruleoneprocs?.ToList().ForEach(m => m.parent = null);
+                    (entity as OmegaRulePerfTable)?.omegaruleonecounters?.ToList().ForEach(m => m.parent = null);
+                }
+                if (dataList != null && dataList.Count > 0)
+                {
+                    entities.AddRange(dataList);
+                    entities.Sort((m1, m2) => string.Compare(m1.name, m2.name, true));
+                }
+                return entities.Count > 0 ? entities : null;
+            }
+        }
 
         // This is the main source of knowledge for what needs to be changed every time a new category is added. //
         public override void SyncFromDatabase(bool bForced)

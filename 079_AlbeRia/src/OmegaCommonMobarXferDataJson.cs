@@ -11,6 +11,7 @@ using ZalriLix;
 using ArgentGSO_DATA;
 using ArgentGSO_DATA.Models;
 using System.Data.Entity;
+using PelvatraGSO_DataContext = ArgentGSO_DATA.ArgentGSO_DataContext;
 
 namespace AlbeRia
 {
@@ -21,8 +22,8 @@ namespace AlbeRia
         public override SQLType GetSqlType(out string connectionString)
         {
             connectionString = PelvatraGSO_COPIA.GetConnectionString();
-            SQLType sqlType = PelvatraGSO_COPIA.GetDBType().Int2Enum(SQLType.SQL);
-            if ((sqlType == SQLType.OracleCP) || (sqlType == SQLType.OracleSQL))
+            SQLType sqlType = PelvatraGSO_COPIA.GetDBType().Int2Enum(SQLType.SQLServer);
+            if ((sqlType == SQLType.SQLServerCompact) || (sqlType == SQLType.SQLite))
             {
                 schema = String.Empty;
             }
@@ -217,14 +218,14 @@ namespace AlbeRia
                                 {
                                     if (funcLogger != null)
                                     {
-                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.ADD, ps.key_name, null);
+                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, ps.key_name, null);
                                     }
                                 }
                                 else
                                 {
                                     if (funcLogger != null)
                                     {
-                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.CONFLICT_UPDATE, ps.key_name, prefix);
+                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, ps.key_name, prefix);
                                     }
                                 }
                             }
@@ -232,7 +233,7 @@ namespace AlbeRia
                             {
                                 if (funcLogger != null)
                                 {
-                                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.CONFLICT_NEW, ps.key_name, null);
+                                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, ps.key_name, null);
                                 }
                             }
                         }
@@ -261,7 +262,7 @@ namespace AlbeRia
             {
                 if (funcLogger != null)
                 {
-                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.EXCEPTION, ex.ExceptionSimpleToString(), null);
+                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, ex.ExceptionSimpleToString(), null);
                 }
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);

@@ -145,7 +145,7 @@ namespace AlbeRia
                         }
                         if (!dict2.ContainsKey(entity.name.ToUpper()))
                         {
-                            funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Replace, entity.name);
+                            funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name);
                         }
                         if (!bSimulate)
                         {
@@ -163,7 +163,7 @@ namespace AlbeRia
                     //update to database
                     foreach (OmegaDaughterTable daughter in dataList)
                     {
-                        if (option != OmegaRestoreOption.Overwrite)
+                        if (option != OmegaRestoreOption.OVERWRITE)
                         {
                             daughter.uuid = Guid.NewGuid();
                         }
@@ -176,16 +176,16 @@ namespace AlbeRia
                                 string old_name = dict2[daughter.name.ToUpper()];
                                 if (string.IsNullOrEmpty(old_name))
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Add, daughter.name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, daughter.name);
                                 }
                                 else
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Rename, daughter.name, old_name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, daughter.name, old_name);
                                 }
                             }
                             catch
                             {
-                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Skip, daughter.name);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, daughter.name);
                             }
 
                         }
@@ -209,7 +209,7 @@ namespace AlbeRia
             }
             catch (Exception e)
             {
-                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Error, e.ExceptionSimpleToString());
+                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, e.ExceptionSimpleToString());
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, e.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", e.StackTrace);
             }

@@ -141,7 +141,7 @@ namespace AlbeRia
                     List<OmegaEasyAutomatorTable> entities = dbContext.omegaeasyautomators.ToList();
                     if (dataList == null || dataList.Count <= 0)
                     {
-                        if (option != OmegaRestoreOption.PURGE_AND_REPLACE)
+                        if (option != OmegaRestoreOption.OVERWRITE)
                         {
                             return true;
                         }
@@ -167,11 +167,11 @@ namespace AlbeRia
                             OmegaEasyAutomatorTable dataEntity = dataList.Where(m => string.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
                             if (dataEntity == null)
                             {
-                                bDelete = (option == OmegaRestoreOption.PURGE_AND_REPLACE);
+                                bDelete = (option == OmegaRestoreOption.OVERWRITE);
                             }
                             else if (dataEntity.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                             {
-                                if (option == OmegaRestoreOption.RENAME_AND_REPLACE)
+                                if (option == OmegaRestoreOption.RENAME)
                                 {
                                     int i = 1;
                                     while (true)
@@ -194,7 +194,7 @@ namespace AlbeRia
                             }
                             else
                             {
-                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.SKIP, dataEntity.name);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, dataEntity.name);
                                 dataList.Remove(dataEntity);
                             }
                             if (bDelete)
@@ -218,7 +218,7 @@ namespace AlbeRia
                         }
                         foreach (OmegaEasyAutomatorTable entity in dataList)
                         {
-                            if (option != OmegaRestoreOption.PURGE_AND_REPLACE)
+                            if (option != OmegaRestoreOption.OVERWRITE)
                             {
                                 entity.uuid = Guid.NewGuid();
                             }
@@ -231,7 +231,7 @@ namespace AlbeRia
                                     string name = dictRename[entity.name.ToUpper()];
                                     if (string.IsNullOrEmpty(name))
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSTALL, entity.name);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, entity.name);
                                     }
                                     else
                                     {
@@ -264,7 +264,7 @@ namespace AlbeRia
             }
             catch (Exception ex)
             {
-                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.FATAL, ex.ExceptionSimpleToString());
+                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, ex.ExceptionSimpleToString());
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
             }

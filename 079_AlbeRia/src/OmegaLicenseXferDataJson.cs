@@ -101,13 +101,13 @@ namespace AlbeRia
                             ctx.SaveChanges();
                         }
                     }
-                    if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.RESTORE, "*** LICENSE ***", null);
+                    if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, "*** LICENSE ***", null);
                     return true;
                 }
             }
             catch (Exception ex)
             {
-                if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.FAILURE, ex.ExceptionSimpleToString(), null);
+                if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, ex.ExceptionSimpleToString(), null);
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());                
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
             }

@@ -128,7 +128,7 @@ namespace AlbeRia
 								if (removeCurrent)
 								{
 									if (!entityNames.ContainsKey(entity.key_name.ToUpper()) && funcLogger != null)
-										funcLogger(taskUuid, GetCategory(), RalriTor.OmegaRestoreOperation.RemoveData, entity.key_name);
+										funcLogger(taskUuid, GetCategory(), RalriTor.OmegaRestoreOperation.DELETE, entity.key_name);
 
 									if (!bSimulate)
 									{
@@ -144,7 +144,7 @@ namespace AlbeRia
 
 							foreach (var entity in dataList)
 							{
-								if (option != RalriTor.OmegaRestoreOption.Replace) entity.uuid = Guid.NewGuid();
+								if (option != RalriTor.OmegaRestoreOption.OVERWRITE) entity.uuid = Guid.NewGuid();
 
 								entity.record_header.md5_checksum = entity.calculateCheckSum();
 								entity.RowVersion = null;
@@ -157,18 +157,18 @@ namespace AlbeRia
 										if (string.IsNullOrEmpty(removingEntityName))
 										{
 											if (funcLogger != null)
-												funcLogger(taskUuid, GetCategory(), RalriTor.OmegaRestoreOperation.AddData, entity.key_name);
+												funcLogger(taskUuid, GetCategory(), RalriTor.OmegaRestoreOperation.INSERT, entity.key_name);
 										}
 										else
 										{
 											if (funcLogger != null)
-												funcLogger(taskUuid, GetCategory(), RalriTor.OmegaRestoreOperation.BackupRemove, entity.key_name, removingEntityName);
+												funcLogger(taskUuid, GetCategory(), RalriTor.OmegaRestoreOperation.RENAME, entity.key_name, removingEntityName);
 										}
 									}
 									catch
 									{
 										if (funcLogger != null)
-											funcLogger(taskUuid, GetCategory(), RalriTor.OmegaRestoreOperation.NothingToDo, entity.key_name);
+											funcLogger(taskUuid, GetCategory(), RalriTor.OmegaRestoreOperation.UPDATE, entity.key_name);
 									}
 								}//log restore.
 								if (!bSimulate)
@@ -193,7 +193,7 @@ namespace AlbeRia
 					catch (Exception ex)
 					{
 						if (funcLogger != null)
-							funcLogger(taskUuid, GetCategory(), RalriTor.OmegaRestoreOperation.Error, ex.ExceptionSimpleToString());
+							funcLogger(taskUuid, GetCategory(), RalriTor.OmegaRestoreOperation.ERROR, ex.ExceptionSimpleToString());
 						log.FatalFormat("Unhandled Exception in {0}: {1}", System.Reflection.MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
 						log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
 					}

@@ -189,7 +189,7 @@ namespace AlbeRia
 
                     if (dataList == null || dataList.Count <= 0)
                     {
-                        if (option != OmegaRestoreOption.Overwrite)
+                        if (option != OmegaRestoreOption.OVERWRITE)
                         {
                             if (names_to_restore != null)
                             {
@@ -198,7 +198,7 @@ namespace AlbeRia
                                 var i = 0;
                                 foreach (var entity in changeList)
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Delete, entity.name + " *** TYPE CHANGED ***");
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name + " *** TYPE CHANGED ***");
                                     if (!bSimulate)
                                     {
                                         db.omeganetworkscans.Remove(entity);
@@ -221,7 +221,7 @@ namespace AlbeRia
                             var i = 0;
                             foreach (var entity in entityList)
                             {
-                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Delete, entity.name);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name);
                                 if (!bSimulate)
                                 {
                                     db.omeganetworkscans.Remove(entity);
@@ -255,12 +255,12 @@ namespace AlbeRia
                             var bRemoveOrg = false;
                             var data = dataList.Where(m => string.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
                             if (data == null)
-                                bRemoveOrg = option == OmegaRestoreOption.Overwrite;
+                                bRemoveOrg = option == OmegaRestoreOption.OVERWRITE;
                             else
                             {
                                 if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                                 {
-                                    if (option == OmegaRestoreOption.Duplicate)
+                                    if (option == OmegaRestoreOption.RENAME)
                                     {
                                         var j = 1;
                                         string name;
@@ -285,7 +285,7 @@ namespace AlbeRia
 
                                 else
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Skip, data.name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, data.name);
                                     if (dataList.Contains(data))
                                         dataList.Remove(data);
                                 }
@@ -294,7 +294,7 @@ namespace AlbeRia
                             if (bRemoveOrg)
                             {
                                 if (!dict2.ContainsKey(entity.name.ToUpper()))
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Delete, entity.name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name);
                                 if (!bSimulate)
                                 {
                                     db.omeganetworkscans.Remove(entity);
@@ -311,7 +311,7 @@ namespace AlbeRia
 
                         foreach (var data in dataList)
                         {
-                            if (option != OmegaRestoreOption.Overwrite)
+                            if (option != OmegaRestoreOption.OVERWRITE)
                             {
                                 data.uuid = Guid.NewGuid();
                                 if (data is OmegaNetworkScanSnmpTable)
@@ -330,13 +330,13 @@ namespace AlbeRia
                                 {
                                     var oldName = dict2[data.name.ToUpper()];
                                     if (string.IsNullOrEmpty(oldName))
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Add, data.name);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name);
                                     else
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Duplicate, data.name, oldName);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, data.name, oldName);
                                 }
                                 catch
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Update, data.name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name);
                                 }
                             }
                             if (!bSimulate)
@@ -359,7 +359,7 @@ namespace AlbeRia
             }
             catch (Exception ex)
             {
-                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Fail, ex.ExceptionSimpleToString());
+                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, ex.ExceptionSimpleToString());
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
             }

@@ -76,13 +76,13 @@ namespace AlbeRia
                             db.SaveChanges();
                         }
                     }
-                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Added, "*** RDL ***");
+                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, "*** RDL ***");
                     return true;
                 }
             }
             catch (Exception ex)
             {
-                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Exception, ex.ExceptionSimpleToString());
+                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, ex.ExceptionSimpleToString());
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
             }

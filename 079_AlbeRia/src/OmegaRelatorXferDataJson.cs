@@ -291,13 +291,13 @@ namespace AlbeRia
 
                             if (data == null)
                             {
-                                bool_delete = option == OmegaRestoreOption.OverwriteAll;
+                                bool_delete = option == OmegaRestoreOption.OVERWRITE;
                             }
                             else
                             {
                                 if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                                 {
-                                    if (option == OmegaRestoreOption.RetainBoth)
+                                    if (option == OmegaRestoreOption.RENAME)
                                     {
                                         int idx = 1;
 
@@ -328,7 +328,7 @@ namespace AlbeRia
                                     // Same, ignore
                                     if (funcLogger != null)
                                     {
-                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Ignore, data.name);
+                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, data.name);
                                     }
 
                                     dataList.Remove(data);
@@ -341,7 +341,7 @@ namespace AlbeRia
                                 {
                                     if (funcLogger != null)
                                     {
-                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Remove, entity.name);
+                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name);
                                     }
                                 }
 
@@ -362,7 +362,7 @@ namespace AlbeRia
 
                         foreach (var data in dataList)
                         {
-                            if (option != OmegaRestoreOption.OverwriteAll)
+                            if (option != OmegaRestoreOption.OVERWRITE)
                             {
                                 // We add a new instance here
                                 data.uuid = Guid.NewGuid();
@@ -421,14 +421,14 @@ namespace AlbeRia
                                 {
                                     if (funcLogger != null)
                                     {
-                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Add, data.name);
+                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name);
                                     }
                                 }
                                 else
                                 {
                                     if (funcLogger != null)
                                     {
-                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.RestoreToNewName, data.name, restore_from);
+                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, data.name, restore_from);
                                     }
                                 }
                             }
@@ -436,7 +436,7 @@ namespace AlbeRia
                             {
                                 if (funcLogger != null)
                                 {
-                                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Restore, data.name);
+                                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name);
                                 }
                             }
 
@@ -461,7 +461,7 @@ namespace AlbeRia
                     }
                     else
                     {
-                        if (option != OmegaRestoreOption.OverwriteAll)
+                        if (option != OmegaRestoreOption.OVERWRITE)
                         {
                             return true;
                         }
@@ -473,7 +473,7 @@ namespace AlbeRia
 
                         if (funcLogger != null)
                         {
-                            funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Remove, "*** ALL RECORDS ***");
+                            funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, "*** ALL RECORDS ***");
                         }
                     }
                 }
@@ -482,7 +482,7 @@ namespace AlbeRia
             {
                 if (funcLogger != null)
                 {
-                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Fail, ex.ExceptionSimpleToString());
+                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, ex.ExceptionSimpleToString());
                 }
 
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());

@@ -193,7 +193,7 @@ namespace AlbeRia
                     var result = pelvatra_db.omegareportgroups.ToList();
                     if (dataList == null || dataList.Count <= 0)
                     {
-                        if (option != OmegaRestoreOption.LeaveExisting)
+                        if (option != OmegaRestoreOption.OVERWRITE)
                         {
                             return true;
                         }
@@ -202,7 +202,7 @@ namespace AlbeRia
                             pelvatra_db.Database.ExecuteSqlCommand(String.Format("DELETE FROM {0}",
                                 GetSqlTableName()), new object[] { });
                         }
-                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Delete,
+                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE,
                             "*** ALL RECORDS ***", null);
 
                     }
@@ -224,13 +224,13 @@ namespace AlbeRia
                             var data = dataList.Where(m => String.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
                             if (data == null)
                             {
-                                bMustDelete = (option == OmegaRestoreOption.LeaveExisting);
+                                bMustDelete = (option == OmegaRestoreOption.OVERWRITE);
                             }
                             else
                             {
                                 if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                                 {
-                                    if (option == OmegaRestoreOption.CreateDuplicates)
+                                    if (option == OmegaRestoreOption.RENAME)
                                     {
                                         int next = 1;
                                         while (true)
@@ -253,7 +253,7 @@ namespace AlbeRia
                                 }
                                 else
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Replace, data.name, null);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, data.name, null);
                                     dataList.Remove(data);
                                 }
                             }
@@ -262,7 +262,7 @@ namespace AlbeRia
                             {
                                 if (!rename_dict.ContainsKey(entity.name.ToUpper()))
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Delete, entity.name, null);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name, null);
                                 }
 
                                 if (!bSimulate)
@@ -281,7 +281,7 @@ namespace AlbeRia
 
                         foreach (var data in dataList)
                         {
-                            if (option != OmegaRestoreOption.LeaveExisting)
+                            if (option != OmegaRestoreOption.OVERWRITE)
                             {
                                 data.uuid = Guid.NewGuid();
                                 data.omegareportgroupitems?.ToList().ForEach(m =>
@@ -301,16 +301,16 @@ namespace AlbeRia
                                     String newName = rename_dict[data.name.ToUpper()];
                                     if (String.IsNullOrEmpty(newName))
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Insert, data.name, null);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name, null);
                                     }
                                     else
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Rename, data.name, newName);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, data.name, newName);
                                     }
                                 }
                                 catch
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Add, data.name, null);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name, null);
                                 }
                             }
 
@@ -332,7 +332,7 @@ namespace AlbeRia
             }
             catch (Exception ex)
             { 
-                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Fault, ex.ExceptionSimpleToString(), null);
+                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, ex.ExceptionSimpleToString(), null);
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodInfo.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
             }

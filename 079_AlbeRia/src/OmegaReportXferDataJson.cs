@@ -188,9 +188,9 @@ namespace AlbeRia
                     List<OmegaReportTable> dbs = dbContext.omegareports.ToList();
                     if (dataList == null || dataList.Count <= 0)
                     {
-                        if (option != OmegaRestoreOption.Overwrite) return true;
+                        if (option != OmegaRestoreOption.OVERWRITE) return true;
                         if (!bSimulate) dbContext.Database.ExecuteSqlCommand(string.Format("DELETE FROM {0}", GetSqlTableName()));
-                        if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Remove, "*** ALL RECORDS ***");
+                        if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, "*** ALL RECORDS ***");
                     }
                     else
                     {
@@ -208,11 +208,11 @@ namespace AlbeRia
                             OmegaReportTable data = dataList.Where(m => string.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
                             if (data == null)
                             {
-                                remove = (option == OmegaRestoreOption.Overwrite);
+                                remove = (option == OmegaRestoreOption.OVERWRITE);
                             }
                             else if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                             {
-                                if (option == OmegaRestoreOption.Rename)
+                                if (option == OmegaRestoreOption.RENAME)
                                 {
                                     int nSequence = 1;
                                     while (true)
@@ -235,13 +235,13 @@ namespace AlbeRia
                             }
                             else
                             {
-                                if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Skip, data.name);
+                                if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, data.name);
                                 dataList.Remove(data);
                             }
 
                             if (remove)
                             {
-                                if (!renameAll.ContainsKey(entity.name.ToUpper()) && funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Remove, entity.name);
+                                if (!renameAll.ContainsKey(entity.name.ToUpper()) && funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name);
                                 if (!bSimulate)
                                 {
                                     dbContext.omegareports.Remove(entity);
@@ -257,7 +257,7 @@ namespace AlbeRia
 
                         foreach (OmegaReportTable data in dataList)
                         {
-                            if (option != OmegaRestoreOption.Overwrite)
+                            if (option != OmegaRestoreOption.OVERWRITE)
                             {
                                 data.uuid = Guid.NewGuid();
                                 data.omegareportnodes?.ToList().ForEach(m => { m.uuid = Guid.NewGuid(); m.mother_uuid = data.uuid; });
@@ -274,10 +274,10 @@ namespace AlbeRia
                                 try
                                 {
                                     string oldname = renameAll[data.name.ToUpper()];
-                                    if (string.IsNullOrEmpty(oldname)) { if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Add, data.name); }
-                                    else if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Rename, data.name, oldname);
+                                    if (string.IsNullOrEmpty(oldname)) { if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name); }
+                                    else if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, data.name, oldname);
                                 }
-                                catch { if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Overwrite, data.name); }
+                                catch { if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name); }
                             }
 
                             if (!bSimulate)
@@ -302,7 +302,7 @@ namespace AlbeRia
             }
             catch (Exception ex)
             {
-                if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Exception, ex.ExceptionSimpleToString());
+                if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, ex.ExceptionSimpleToString());
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
             }

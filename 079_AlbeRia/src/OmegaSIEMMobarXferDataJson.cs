@@ -22,8 +22,8 @@ namespace AlbeRia
         public override SQLType GetSqlType(out string connectionString)
         {
             connectionString = PelvatraSIEM_COPIA.GetConnectionString();
-            SQLType type = PelvatraSIEM_COPIA.GetDBType().Int2Enum(SQLType.Unknown);
-            if (type == SQLType.PostgresSQL || (type == SQLType.MySQL))
+            SQLType type = PelvatraSIEM_COPIA.GetDBType().Int2Enum(SQLType.SQLServer);
+            if (type == SQLType.SQLServerCompact || (type == SQLType.SQLite))
             {
                 schema = string.Empty;
             }
@@ -166,7 +166,7 @@ namespace AlbeRia
                         {
                             if (!deleteList.ContainsKey(entity.key_name.ToUpper()))
                             {
-                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Backup, entity.key_name);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.key_name);
                             }
                             if (!bSimulate)
                             {
@@ -183,7 +183,7 @@ namespace AlbeRia
                     }
                     foreach (var entity in dataList)
                     {
-                        if (option != OmegaRestoreOption.Overwrite)
+                        if (option != OmegaRestoreOption.OVERWRITE)
                         {
                             entity.uuid = Guid.NewGuid();
                         }
@@ -196,16 +196,16 @@ namespace AlbeRia
                                 string modificationTime = deleteList[entity.key_name.ToUpper()];
                                 if (string.IsNullOrEmpty(modificationTime))
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Added, entity.key_name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, entity.key_name);
                                 }
                                 else
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Modified, entity.key_name, modificationTime);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, entity.key_name, modificationTime);
                                 }
                             }
                             catch
                             {
-                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Unchanged, entity.key_name);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, entity.key_name);
                             }
                         }
                         if (!bSimulate)
@@ -228,7 +228,7 @@ namespace AlbeRia
             }
             catch (Exception ex)
             {
-                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Exception, ex.ExceptionSimpleToString());
+                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, ex.ExceptionSimpleToString());
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
             }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DrareVel;
 using MivoVio;
+using NorveNex;
 using NorveNex.Models;
 using RalriTor;
 using log4net;
@@ -31,7 +32,7 @@ namespace AlbeRia
             connectionString = PelvatraSIEM_COPIA.GetConnectionString();
             SQLType iDBType = ((int)PelvatraSIEM_COPIA.GetDBType()).Int2Enum<SQLType>(default(SQLType));
 
-            if ((iDBType == SQLType.POSTGRESQL) || (iDBType == SQLType.MYSQL)) schema = String.Empty;
+            if ((iDBType == SQLType.SQLServerCompact) || (iDBType == SQLType.SQLite)) schema = String.Empty;
             else schema = "dbo";
             return iDBType;
         }
@@ -201,7 +202,7 @@ namespace AlbeRia
 
                     if ((dataList == null) || (dataList.Count <= 0))        // Cancello tutti i dati
                     {
-                        if (option != OmegaRestoreOption.RestoreFull) return true;
+                        if (option != OmegaRestoreOption.OVERWRITE) return true;
                         if (!bSimulate) dbContext.Database.ExecuteSqlCommand(String.Format("DELETE FROM {0}", GetSqlTableName()));
                         if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, "*** ALL RECORDS ***");
                     }
@@ -224,11 +225,11 @@ namespace AlbeRia
 
                             if (data == null)       // Il dato non esiste in quelli ricevuti
                             {
-                                doUpdate = (option == OmegaRestoreOption.RestoreFull);
+                                doUpdate = (option == OmegaRestoreOption.OVERWRITE);
                             }
                             else if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)       // Dato presente, ma modificato su database
                             {
-                                if (option == OmegaRestoreOption.RestoreRenameDuplicates)
+                                if (option == OmegaRestoreOption.RENAME)
                                 {
                                     int index = 1;
 
@@ -254,7 +255,7 @@ namespace AlbeRia
                             }
                             else	// Dato presente ma non modificato
                             {
-                                if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.SKIP, data.name);
+                                if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, data.name);
                                 dataList.Remove(data);		// Rimuovo dalla lista dei dati da inserire
                             }
 
@@ -284,7 +285,7 @@ namespace AlbeRia
 
                         foreach (PolicyTable data in dataList)
                         {
-                            if (option != OmegaRestoreOption.RestoreFull)
+                            if (option != OmegaRestoreOption.OVERWRITE)
                             {
                                 data.uuid = Guid.NewGuid();
 
@@ -340,7 +341,7 @@ namespace AlbeRia
             }
             catch (Exception ex)
             {
-                if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.WARN, ex.ExceptionSimpleToString());
+                if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, ex.ExceptionSimpleToString());
                 log.FatalFormat("Unhandled Exception in {0}: {1}", System.Reflection.MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
             }

@@ -148,7 +148,7 @@ namespace AlbeRia
                     List<BookmarkTable> originalRecords = db.bookmarks.ToList();
                     if (dataList == null || dataList.Count <= 0)
                     {
-                        if (option != OmegaRestoreOption.ClearAndInsert)
+                        if (option != OmegaRestoreOption.OVERWRITE)
                         {
                             return true;
                         }
@@ -156,7 +156,7 @@ namespace AlbeRia
                         {
                             db.Database.ExecuteSqlCommand(string.Format("DELETE FROM {0}", GetSqlTableName()));
                         }
-                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Overwrite, "*** ALL RECORDS ***", null);
+                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, "*** ALL RECORDS ***", null);
                     }
                     else
                     {
@@ -177,11 +177,11 @@ namespace AlbeRia
                             BookmarkTable m2 = dataList.Where(m => string.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
                             if (m2 == null)
                             {
-                                bRemove = (option == OmegaRestoreOption.ClearAndInsert);
+                                bRemove = (option == OmegaRestoreOption.OVERWRITE);
                             }
                             else if (m2.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                             {
-                                if (option == OmegaRestoreOption.Rename)
+                                if (option == OmegaRestoreOption.RENAME)
                                 {
                                     for (int i = 1; ; i++)
                                     {
@@ -202,14 +202,14 @@ namespace AlbeRia
                             }
                             else
                             {
-                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Unchanged, m2.name, null);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, m2.name, null);
                                 dataList.Remove(m2);
                             }
                             if (bRemove)
                             {
                                 if (!renamedNameDict.ContainsKey(entity.name.ToUpper()))
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Overwrite, entity.name, null);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name, null);
                                 }
                                 if (!bSimulate)
                                 {
@@ -227,7 +227,7 @@ namespace AlbeRia
                         }
                         foreach (BookmarkTable entity in dataList)
                         {
-                            if (option != OmegaRestoreOption.ClearAndInsert)
+                            if (option != OmegaRestoreOption.OVERWRITE)
                             {
                                 entity.uuid = Guid.NewGuid();
                             }
@@ -241,16 +241,16 @@ namespace AlbeRia
                                     renamedNameDict.TryGetValue(entity.name.ToUpper(), out strRenamedName);
                                     if (string.IsNullOrEmpty(strRenamedName))
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Add, entity.name, null);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, entity.name, null);
                                     }
                                     else
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Rename, entity.name, strRenamedName);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, entity.name, strRenamedName);
                                     }
                                 }
                                 catch
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Error, entity.name, null);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, entity.name, null);
                                 }
                             }
                             if (!bSimulate)
@@ -274,7 +274,7 @@ namespace AlbeRia
             }
             catch (Exception x)
             {
-                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Exception, x.ExceptionSimpleToString(), null);
+                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, x.ExceptionSimpleToString(), null);
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, x.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", x.StackTrace);
             }

@@ -171,7 +171,7 @@ namespace AlbeRia
                         {
                             if (!pirce.ContainsKey(entity.title.ToUpper()) && (funcLogger != null))
                             {
-                                funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.OP_DELETE, entity.title, null);
+                                funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.title, null);
                             }
 
                             if (!bSimulate)
@@ -192,7 +192,7 @@ namespace AlbeRia
 
                     foreach (WindowsUpdateManagerTable m in dataList)
                     {
-                        if (option != OmegaRestoreOption.PRESERVE_ORIGINAL_ID)
+                        if (option != OmegaRestoreOption.OVERWRITE)
                         {
                             m.uuid = Guid.NewGuid();
                         }
@@ -209,18 +209,18 @@ namespace AlbeRia
                                 if (string.IsNullOrEmpty(xx))
                                 {
                                     if (funcLogger != null)
-                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.OP_ADD, m.title, null);
+                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, m.title, null);
                                 }
                                 else
                                 {
                                     if (funcLogger != null)
-                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.OP_UPDATE, m.title, xx);
+                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, m.title, xx);
                                 }
                             }
                             catch
                             {
                                 if (funcLogger != null)
-                                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.OP_FAIL, m.title, null);
+                                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, m.title, null);
                             }
                         }
 
@@ -249,7 +249,7 @@ namespace AlbeRia
             {
                 if (funcLogger != null)
                 {
-                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.OP_ERROR, ex.ExceptionSimpleToString(), null);
+                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, ex.ExceptionSimpleToString(), null);
                 }
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);

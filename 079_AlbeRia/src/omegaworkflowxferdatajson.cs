@@ -172,12 +172,12 @@ namespace AlbeRia
                     List<OmegaWorkflowTable> entityList = dbOmega.omegaworkflows.ToList();
                     if (dataList == null || dataList.Count == 0)
                     {
-                        if (option != OmegaRestoreOption.MergeCopy)
+                        if (option != OmegaRestoreOption.OVERWRITE)
                             return true;
                         if (!bSimulate)
                             dbOmega.Database.ExecuteSqlCommand(String.Format("DELETE FROM {0}", GetSqlTableName()));
                         if (funcLogger != null)
-                            funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Delete, "*** ALL RECORDS ***");
+                            funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, "*** ALL RECORDS ***");
                         return bRc;
                     }
                     if (names_to_restore != null)
@@ -191,10 +191,10 @@ namespace AlbeRia
                         bool bDelete = false;
                         OmegaWorkflowTable data = dataList.Where(m => String.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
                         if (data == null)
-                            bDelete = (option == OmegaRestoreOption.MergeCopy);
+                            bDelete = (option == OmegaRestoreOption.OVERWRITE);
                         else if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                         {
-                            if (option == OmegaRestoreOption.MergeKeep)
+                            if (option == OmegaRestoreOption.RENAME)
                             {
                                 for (int i = 1; ; i++)
                                 {
@@ -216,13 +216,13 @@ namespace AlbeRia
                         else
                         {
                             if (funcLogger != null)
-                                funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Compare, data.name);
+                                funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, data.name);
                             dataList.Remove(data);
                         }
                         if (bDelete)
                         {
                             if (!changeList.ContainsKey(entity.name.ToUpper()) && funcLogger != null)
-                                funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Delete, entity.name);
+                                funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name);
                             if (!bSimulate)
                             {
                                 dbOmega.omegaworkflows.Remove(entity);
@@ -242,7 +242,7 @@ namespace AlbeRia
                     }
                     foreach (OmegaWorkflowTable data in dataList)
                     {
-                        if (option != OmegaRestoreOption.MergeCopy)
+                        if (option != OmegaRestoreOption.OVERWRITE)
                         {
                             data.uuid = Guid.NewGuid();
                             var x = data.omegaworkflowsteps;
@@ -274,15 +274,15 @@ namespace AlbeRia
                                 if (String.IsNullOrEmpty(changeData))
                                 {
                                     if (funcLogger != null)
-                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Add, data.name);
+                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name);
                                 }
                                 else if (funcLogger != null)
-                                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Rename, data.name, changeData);
+                                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, data.name, changeData);
                             }
                             catch
                             {
                                 if (funcLogger != null)
-                                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Update, data.name);
+                                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name);
                             }
                         }
                         if (!bSimulate)
@@ -303,7 +303,7 @@ namespace AlbeRia
             catch (Exception ex)
             {
                 if (funcLogger != null)
-                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.Exception, ex.ExceptionSimpleToString());
+                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, ex.ExceptionSimpleToString());
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
             }

@@ -530,7 +530,7 @@ namespace AlriRio
                 bool bConnected = false;
                 try
                 {
-                    DrareVel.PSExtensions.ConnectVIServer(runspace, credential.vmware.VCenter, credential.vmware.vm_logon, credential.vmware.vm_password, credential.vmware?.VMPort, credential.vmware.bNoHttps);
+                    DrareVel.PSExtensions.ConnectVIServer(runspace, credential.vmware.VCenter, credential.vmware.vm_logon, credential.vmware.vm_password, credential.vmware.VMPort, credential.vmware.bNoHttps);
                     bConnected = true;
                 }
                 catch (Exception ex)

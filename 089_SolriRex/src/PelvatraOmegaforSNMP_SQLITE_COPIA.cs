@@ -3,7 +3,6 @@ using System.Reflection;
 using log4net;
 
 using RalriTor.SQLITE;
-using RalriTor.SQLITE.ADO;
 using RalriTor;
 
 namespace SolriRex

@@ -9,6 +9,7 @@ namespace ValroVan
         VMWARE,
         XENSERVER,
         HYPERV,
-        AZURE
+        AZURE,
+        IAAS        // a cloud machine of another provider (033 TorlaTix)
     }
 }

@@ -7,11 +7,9 @@ using System.Linq;
 using System.Diagnostics;
 using System.Collections.Concurrent;
 
-using PelvatraApexBase;
 
 using DrareVel;
 
-using PelvatraDbAccess;
 using GarroLia;
 
 using ObnoLia;
@@ -229,7 +227,7 @@ namespace NorsaRio
 
                 log.Info(Utilities.PairValues("SQL Connection String", Utilities.MaskConnectionString(PelvatraOmega_COPIA.GetConnectionString(), false), 40));
 
-                if (PelvatraOmega_COPIA.GetDBType() != Connection_DB_Type.SQL_DB)
+                if (PelvatraOmega_COPIA.GetDBType() != (int)PelvatraOmega_DBType.SQLServer)
                 {
                     log.FatalFormat("Only SQL Server is supported");
                     return 1;

@@ -9,8 +9,8 @@ namespace ObleNia
     {
         public static PelvatraOmegaforActiveDirectory_DBType g_db_type = PelvatraOmegaforActiveDirectory_DBType.NONE;
         public static string g_connection_string = String.Empty;
-        public static LockUserType g_lock_user_type = LockUserType.SystemUser;
-        public static LockComponentType g_lock_component_type = LockComponentType.Wrapper;
+        public static LockUserType g_lock_user_type = LockUserType.LOCK_USER_NORMAL;
+        public static LockComponentType g_lock_component_type = LockComponentType.LOCK_COMPONENT_SERVICE;
         public static int g_lock_stale_minutes = 30;
         public static int g_batch_update_size = 30;
         public static bool g_sql_log = false;

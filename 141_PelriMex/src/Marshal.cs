@@ -8,6 +8,7 @@ using TellaVo;
 using PeltaZo;
 using SynoRa;
 using GarraTo;
+using PelriMex.SDK_Helper;
 
 namespace PelriMex
 {
@@ -29,7 +30,7 @@ namespace PelriMex
 					throw new Exception(String.Format("Rule '{0}' does not exist", name));
 				}
 
-				var sdkRule = dc.TranslateDbObject(rule);
+				var sdkRule = rule.TranslateDbObject();
 				return OmegaRuleConvert.Wrap(sdkRule);
 			}
 		}
@@ -49,10 +50,9 @@ namespace PelriMex
 
 				switch (srule.rule_option)
 				{
-					case (int)RuleOption.Object:
+					case (int)OMEGA_SNMP_RULE_OPTION.COMBINED:
 						return srule.omegasdkruleoneobjects != null && srule.omegasdkruleoneobjects.Exists((OmegaSDKRuleOneObject m) => { return m.calculation != 0; });
-					case (int)RuleOption.Protocol:
-					case (int)RuleOption.File:
+					case (int)OMEGA_SNMP_RULE_OPTION.SIMPLE:
 					default:
 						return srule.calculation != 0;
 				}

@@ -21,17 +21,17 @@ namespace GalviLor
         {
             switch (sqlTable)
             {
-                case "ARGSOFT_OMEGA_VMWARE_RULE":
+                case "VALNEVO_OMEGA_VMWARE_RULE":
                   {
                     var temp = new PrepareOmegaSDKRuleTable(connectionString);
                     return temp.TestSqlTable(updateProgressMessage);
                   }
-                case "ARGSOFT_OMEGA_VMWARE_RULE_PS_PARAM":
+                case "VALNEVO_OMEGA_VMWARE_RULE_PS_PARAM":
                   {
                     var temp = new PrepareOmegaSDKRulePSParamTable(connectionString);
                     return temp.TestSqlTable(updateProgressMessage);
                   }
-                case "ARGSOFT_OMEGA_VMWARE_RULE_VMPERFORMANCE_ONE_COUNTER":
+                case "VALNEVO_OMEGA_VMWARE_RULE_VMPERFORMANCE_ONE_COUNTER":
                   {
                     var temp = new PrepareOmegaSDKRuleVMwarePerformanceOneCounterTable(connectionString);
                     return temp.TestSqlTable(updateProgressMessage);

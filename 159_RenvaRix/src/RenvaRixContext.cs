@@ -5,6 +5,7 @@ namespace RenvaRix
 {
     public class RenvaRixContext : DbAuditDataContext<DbAuditTableBase>
     {
+        public DbSet<RalriTor.OmegaSDKRuleTable> omegasdkrules { get; set; }
 
         #region Constructor   
 

@@ -4,7 +4,7 @@ using System.Data.Entity;
 
 namespace FenraBex
 {
-    public class FenraBexContext : DbAuditDataContext<DbAuditTableBase>
+    public partial class FenraBexContext : DbAuditDataContext<DbAuditTableBase>
 
     {
         public FenraBexContext(string connectionString, bool bLog)

@@ -11,17 +11,17 @@ namespace MiroNex
 		}
 		public override bool TestSqlTable(string connectionString, string sqlTable)
 		{
-			if (sqlTable == @"ARGSOFT_OMEGA_VMWARE_RULE")
+			if (sqlTable == @"VALNEVO_OMEGA_VMWARE_RULE")
 			{
 				ADO.PrepareOmegaSDKRuleTable prepareOmegaSDKRuleTable = new ADO.PrepareOmegaSDKRuleTable(connectionString);
 				return prepareOmegaSDKRuleTable.TestSqlTable(updateProgressMessage);
 			}
-			else if (sqlTable == @"ARGSOFT_OMEGA_VMWARE_RULE_PS_PARAM")
+			else if (sqlTable == @"VALNEVO_OMEGA_VMWARE_RULE_PS_PARAM")
 			{
 				ADO.PrepareOmegaSDKRulePSParamTable prepareOmegaSDKRulePSParamTable = new ADO.PrepareOmegaSDKRulePSParamTable(connectionString);
 				return prepareOmegaSDKRulePSParamTable.TestSqlTable(updateProgressMessage);
 			}
-			else if (sqlTable == @"ARGSOFT_OMEGA_VMWARE_RULE_VMPERFORMANCE_ONE_COUNTER")
+			else if (sqlTable == @"VALNEVO_OMEGA_VMWARE_RULE_VMPERFORMANCE_ONE_COUNTER")
 			{
 				ADO.PrepareOmegaSDKRuleVMwarePerformanceOneCounterTable prepareOmegaSDKRuleVMwarePerformanceOneCounterTable = new ADO.PrepareOmegaSDKRuleVMwarePerformanceOneCounterTable(connectionString);
 				return prepareOmegaSDKRuleVMwarePerformanceOneCounterTable.TestSqlTable(updateProgressMessage);

@@ -1,7 +1,5 @@
 using RalriTor;
 using RalriTor.SCE;
-using RalriTor.ErrorLog;
-using RalriTor.UIControl;
 
 namespace IxbeNia
 {
@@ -16,22 +14,22 @@ namespace IxbeNia
         {
             switch (sqlTable)
             {
-                case "ARGSOFT_OMEGA_SNMP_RULE":
+                case "VALNEVO_OMEGA_SNMP_RULE":
                     {
                         ADO.PrepareOmegaSDKRuleTable OmegaSDKRuleTable = new ADO.PrepareOmegaSDKRuleTable(connectionString);
                         return OmegaSDKRuleTable.TestSqlTable(updateProgressMessage);
                     }
-                case "ARGSOFT_OMEGA_SNMP_RULE_PS_PARAM":
+                case "VALNEVO_OMEGA_SNMP_RULE_PS_PARAM":
                     {
                         ADO.PrepareOmegaSDKRulePSParamTable OmegaSDKRulePSParamTable = new ADO.PrepareOmegaSDKRulePSParamTable(connectionString);
                         return OmegaSDKRulePSParamTable.TestSqlTable(updateProgressMessage);
                     }
-                case "ARGSOFT_OMEGA_SNMP_RULE_ONE_OBJECT":
+                case "VALNEVO_OMEGA_SNMP_RULE_ONE_OBJECT":
                     {
                         ADO.PrepareOmegaSDKRuleOneObjectTable OmegaSDKRuleOneObjectTable = new ADO.PrepareOmegaSDKRuleOneObjectTable(connectionString);
                         return OmegaSDKRuleOneObjectTable.TestSqlTable(updateProgressMessage);
                     }
-                case "ARGSOFT_OMEGA_SNMP_RULE_TRAP_ONE_VARIABLE":
+                case "VALNEVO_OMEGA_SNMP_RULE_TRAP_ONE_VARIABLE":
                     {
                         ADO.PrepareOmegaSDKRuleOneTrapVarTable OmegaSDKRuleOneTrapVarTable = new ADO.PrepareOmegaSDKRuleOneTrapVarTable(connectionString);
                         return OmegaSDKRuleOneTrapVarTable.TestSqlTable(updateProgressMessage);

@@ -13,19 +13,18 @@ using SynoRa.Models;
 namespace IxbeNia
 {
     [System.Data.Entity.DbConfigurationType("RalriTor.SqlServerCeDbConfiguration, RalriTor")]
-    public class SynoRaContext : SynoRa.SynoRaContext
+    public partial class SynoRaContext : SynoRa.SynoRaContext
     {
         public SynoRaContext(string connectionString, bool bLog) : base(connectionString, bLog)
         {
             System.Data.Entity.Database.SetInitializer<SynoRaContext>(null);
         }
 
-        protected override void OnModelCreating(System.Data.Entity.DbModelBuilder modelBuilder)
+        public static void MapSnmpRules(System.Data.Entity.DbModelBuilder modelBuilder)
         {
             modelBuilder.Ignore<OmegaSDKRulePerfTable>();
             modelBuilder.Ignore<OmegaSDKRuleServiceTable>();
 
-            base.OnModelCreating(modelBuilder);
 
             modelBuilder.Entity<OmegaSDKRuleTable>()
             .ToTable("VALNEVO_OMEGA_SNMP_RULE")

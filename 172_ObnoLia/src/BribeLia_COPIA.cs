@@ -58,5 +58,17 @@ namespace ObnoLia
         {
             return Update<T, T>(func, pr, auditUser, bNoUpdateMTime);
         }
+
+        /// <summary>
+        /// Updates a database entity on the given context, or on a context of its own when createContext is set
+        /// </summary>
+        public static int Update<T, TBase>(TorsaTorContext context, ProcessData<T> func, Expression<Func<TBase, bool>> pr, bool createContext, DbAuditUser auditUser = null, bool bNoUpdateMTime = false)
+             where T : class // => entity
+             where TBase : class // => context getter
+        {
+            if (createContext)
+                return Update<T, TBase>(func, pr, auditUser, bNoUpdateMTime);
+            return Update<T, TBase>(context, func, pr, auditUser, bNoUpdateMTime);
+        }
     }
 }

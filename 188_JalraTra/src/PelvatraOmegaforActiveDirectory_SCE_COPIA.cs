@@ -1,8 +1,6 @@
 using log4net;
 using log4net.Config;
 using RalriTor;
-using RalriTor.Login;
-using RalriTor.HTML;
 using RalriTor.SCE;
 
 namespace JalraTra

@@ -343,7 +343,7 @@ namespace NortaRel
                         dynamic = true,
                         start_time = "00:00:00",
                         repeat_every = g_iInterval,
-                        repeat_every_unit = (int)OmegaRelatorScheduleRepeatEveryUnit.Hour,
+                        repeat_every_unit = (int)TellaVo.RelatorSchedule.Interval_Unit.HOUR,
                         repeat_until = "23:59:59"
                     });
 
@@ -400,7 +400,7 @@ namespace NortaRel
                             ConsoleComment = "*** TEST ***",
                             ShortDescription = @"\Processor(_Total)\% Processor Time > 0...",
                             LongDescription = "\\\\testhost.example\\Processor(_Total)\\% Processor Time = 10.40 (> 0)\n\\\\testhost.example\\Processor(0)\\% Processor Time = 1.30 (> 0)\n\\\\testhost.example\\Processor(1)\\% Processor Time = 22.71 (> 0)\n\\\\testhost.example\\Processor(2)\\% Processor Time = 25.05 (> 0)\n\\\\testhost.example\\Processor(3)\\% Processor Time = 17.45 (> 0)\n\\\\testhost.example\\Processor(4)\\% Processor Time = 13.71 (> 0)\n\\\\testhost.example\\Processor(5)\\% Processor Time = 4.03 (> 0)\n\\\\testhost.example\\Processor(6)\\% Processor Time = 40.74 (> 0)\n\\\\testhost.example\\Processor(7)\\% Processor Time = 7.76 (> 0)",
-                            Status = (int)AAMEventStatus.Cleared,
+                            Status = (int)AAMCommon.AAM_Console_Event_Status.RESOLVED,
                             Scheduler = Environment.MachineName,
                             Executor = Environment.MachineName,
                             Vendor = "Pelvatra Omega Baseline",
@@ -430,7 +430,7 @@ namespace NortaRel
                                 ConsoleComment = "*** TEST ***",
                                 ShortDescription = @"\Processor(_Total)\% Processor Time > 0...",
                                 LongDescription = "\\\\testhost.example\\Processor(_Total)\\% Processor Time = 10.40 (> 0)\n\\\\testhost.example\\Processor(0)\\% Processor Time = 1.30 (> 0)\n\\\\testhost.example\\Processor(1)\\% Processor Time = 22.71 (> 0)\n\\\\testhost.example\\Processor(2)\\% Processor Time = 25.05 (> 0)\n\\\\testhost.example\\Processor(3)\\% Processor Time = 17.45 (> 0)\n\\\\testhost.example\\Processor(4)\\% Processor Time = 13.71 (> 0)\n\\\\testhost.example\\Processor(5)\\% Processor Time = 4.03 (> 0)\n\\\\testhost.example\\Processor(6)\\% Processor Time = 40.74 (> 0)\n\\\\testhost.example\\Processor(7)\\% Processor Time = 7.76 (> 0)",
-                                Priority = (int)AAMEventPriority.Advisory,
+                                Priority = (int)AAMCommon.AAM_Console_Event_Priority.LOW,
                                 bHandled = true,
                             };
                             {
@@ -442,7 +442,7 @@ namespace NortaRel
                                     AlertName = "ALARAM_DEMO",
                                     AlertFireTimeUtc = testtime,
                                     AlertSubmitTimeUtc = testtime,
-                                    AlertFireStatus = (int)AlertCondensePolicyyAlertFireStatus.AlertFired,
+                                    AlertFireStatus = (int)AAMCommon.AAM_Console_Alert_Status.SUCCESS,
                                     bEscalation = false,
                                     Memo = "Successfully Fired Beep Alarm"
                                 });

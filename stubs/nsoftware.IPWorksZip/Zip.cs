@@ -21,6 +21,14 @@ namespace nsoftware.IPWorksZip
         public string ArchiveFile { get; set; }
         public List<ZIPFile> Files { get { return files; } }
 
+        // Adds the files that a path with a wildcard file name (dir\*.txt) matches, under their file names.
+        public void IncludeFiles(string files)
+        {
+            string path = files.Replace('\\', Path.DirectorySeparatorChar);
+            foreach (string file in Directory.GetFiles(Path.GetDirectoryName(path), Path.GetFileName(path)))
+                this.files.Add(new ZIPFile { DecompressedName = file, CompressedName = Path.GetFileName(file) });
+        }
+
         // Writes every entry of Files into ArchiveFile (a new archive).
         public void Compress()
         {

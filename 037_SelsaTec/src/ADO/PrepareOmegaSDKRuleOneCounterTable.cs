@@ -6,7 +6,7 @@ namespace SelsaTec.ADO
 {
 
     #region PrepareOmegaSDKRuleOneCounterTable dbo.class
-    public class PrepareOmegaSDKRuleOneCounterTable : PrepareSqlTables
+    public class PrepareOmegaSDKRuleOneCounterTable : Common.PrepareSqlTables
     {
         public PrepareOmegaSDKRuleOneCounterTable(string connectionString)
            : base(connectionString, null, "VALNEVO_OMEGA_ACTIVEDIRECTORY_RULE_ONE_COUNTER")

@@ -6,7 +6,7 @@ namespace SelsaTec.ADO
 {
 
     #region PrepareOmegaSDKRuleOneServiceTable dbo.class
-    public class PrepareOmegaSDKRuleOneServiceTable : PrepareSqlTables
+    public class PrepareOmegaSDKRuleOneServiceTable : Common.PrepareSqlTables
     {
         public PrepareOmegaSDKRuleOneServiceTable(string connectionString)
            : base(connectionString, null, "VALNEVO_OMEGA_ACTIVEDIRECTORY_RULE_ONE_SERVICE")

@@ -6,7 +6,7 @@ namespace SelsaTec.ADO
 {
 
     #region PrepareOmegaSDKRulePSParamTable dbo.class
-    public class PrepareOmegaSDKRulePSParamTable : PrepareSqlTables
+    public class PrepareOmegaSDKRulePSParamTable : Common.PrepareSqlTables
     {
         public PrepareOmegaSDKRulePSParamTable(string connectionString)
            : base(connectionString, null, "VALNEVO_OMEGA_ACTIVEDIRECTORY_RULE_PS_PARAM")

@@ -6,7 +6,7 @@ namespace SelsaTec.ADO
 {
 
     #region PrepareOmegaSDKRuleTable dbo.class
-    public class PrepareOmegaSDKRuleTable : PrepareSqlTables
+    public class PrepareOmegaSDKRuleTable : Common.PrepareSqlTables
     {
         public PrepareOmegaSDKRuleTable(string connectionString)
            : base(connectionString, null, "VALNEVO_OMEGA_ACTIVEDIRECTORY_RULE")

@@ -4,7 +4,7 @@ using DorbeTia.Common;
 
 namespace DorbeTia.ADO
 {
-    public class PrepareOmegaSDKRuleOneCounterTable : PrepareSqlTables
+    public class PrepareOmegaSDKRuleOneCounterTable : Common.PrepareSqlTables
     {
         public PrepareOmegaSDKRuleOneCounterTable(string connectionString)
             : base(connectionString, "dbo", "VALNEVO_OMEGA_SQLSERVER_RULE_ONE_COUNTER")

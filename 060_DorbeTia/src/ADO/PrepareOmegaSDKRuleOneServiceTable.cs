@@ -4,7 +4,7 @@ using DorbeTia.Common;
 
 namespace DorbeTia.ADO
 {
-    public class PrepareOmegaSDKRuleOneServiceTable : PrepareSqlTables
+    public class PrepareOmegaSDKRuleOneServiceTable : Common.PrepareSqlTables
     {
         public PrepareOmegaSDKRuleOneServiceTable(string connectionString)
             : base(connectionString, "dbo", "VALNEVO_OMEGA_SQLSERVER_RULE_ONE_SERVICE")

@@ -4,7 +4,7 @@ using DorbeTia.Common;
 
 namespace DorbeTia.ADO
 {
-    public class PrepareOmegaSDKRulePSParamTable : PrepareSqlTables
+    public class PrepareOmegaSDKRulePSParamTable : Common.PrepareSqlTables
     {
         public PrepareOmegaSDKRulePSParamTable(string connectionString)
             : base(connectionString, "dbo", "VALNEVO_OMEGA_SQLSERVER_RULE_PS_PARAM")

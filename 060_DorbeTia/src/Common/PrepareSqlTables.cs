@@ -11,6 +11,9 @@ namespace DorbeTia.Common
         {
         }
 
+        // the table name without its schema, as the creation scripts of this back end format it
+        protected string SqlTable { get { return sqlTable; } }
+
         public bool TestSqlTable(UpdateProgressMessage updateProgressMessage)
         {
             if (updateProgressMessage != null)

@@ -5,7 +5,7 @@ using TelleFen.Common;
 
 namespace TelleFen.ADO
 {
-    public class PrepareOmegaSDKRulePSParamTable : PrepareSqlTables
+    public class PrepareOmegaSDKRulePSParamTable : Common.PrepareSqlTables
     {
         public PrepareOmegaSDKRulePSParamTable(string connectionString)
             :base(connectionString, "dbo", "VALNEVO_OMEGA_VMWARE_RULE_PS_PARAM")

@@ -5,7 +5,7 @@ using TelleFen.Common;
 
 namespace TelleFen.ADO
 {
-    public class PrepareOmegaSDKRuleTable : PrepareSqlTables
+    public class PrepareOmegaSDKRuleTable : Common.PrepareSqlTables
     {
         public PrepareOmegaSDKRuleTable(string connectionString)
             :base(connectionString, "dbo", "VALNEVO_OMEGA_VMWARE_RULE")

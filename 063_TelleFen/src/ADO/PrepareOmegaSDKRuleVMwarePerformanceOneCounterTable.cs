@@ -5,7 +5,7 @@ using TelleFen.Common;
 
 namespace TelleFen.ADO
 {
-    public class PrepareOmegaSDKRuleVMwarePerformanceOneCounterTable : PrepareSqlTables
+    public class PrepareOmegaSDKRuleVMwarePerformanceOneCounterTable : Common.PrepareSqlTables
     {
         public PrepareOmegaSDKRuleVMwarePerformanceOneCounterTable(string connectionString)
             :base(connectionString, "dbo", "VALNEVO_OMEGA_VMWARE_RULE_VMPERFORMANCE_ONE_COUNTER")

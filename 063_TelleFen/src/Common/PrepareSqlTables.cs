@@ -25,7 +25,7 @@ namespace TelleFen.Common
 
             List<ColumnInfo> columnInfoList;
 
-            if (!CreateTable(out columnInfoList, throwException: false, printableMessage: false))
+            if (!CreateTable(out columnInfoList, false, false))
             {
                 return false;
             }
@@ -35,7 +35,7 @@ namespace TelleFen.Common
                 Boolean retVal;
 
                 using (FenraBexContext dbcontext =
-                        new FenraBexContext(connectionString, overrideLog4net:false))
+                        new FenraBexContext(connectionString, false))
                 {
                     retVal = base.CheckTableStructure(dbcontext, columnInfoList);
                 }

@@ -9,7 +9,7 @@ namespace SolriRex.ADO
     /// <summary>
     /// Prepare OmegaSDKRuleOneObject Table
     /// </summary>
-    public class PrepareOmegaSDKRuleOneObjectTable : PrepareSqlTables
+    public class PrepareOmegaSDKRuleOneObjectTable : Common.PrepareSqlTables
     {
         /// <summary>
         /// initializing PrepareOmegaSDKRuleOneObjectTable

@@ -9,7 +9,7 @@ namespace SolriRex.ADO
     /// <summary>
     /// Prepare OmegaSDKRuleOneTrapVar Table
     /// </summary>
-    public class PrepareOmegaSDKRuleOneTrapVarTable : PrepareSqlTables
+    public class PrepareOmegaSDKRuleOneTrapVarTable : Common.PrepareSqlTables
     {
         /// <summary>
         /// initializing PrepareOmegaSDKRuleOneTrapVarTable

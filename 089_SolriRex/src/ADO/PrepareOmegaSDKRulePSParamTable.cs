@@ -8,7 +8,7 @@ namespace SolriRex.ADO
     /// <summary>
     /// Prepare OmegaSDKRulePSParam Table
     /// </summary>
-    public class PrepareOmegaSDKRulePSParamTable : PrepareSqlTables
+    public class PrepareOmegaSDKRulePSParamTable : Common.PrepareSqlTables
     {
         /// <summary>
         /// initializing PrepareOmegaSDKRulePSParamTable

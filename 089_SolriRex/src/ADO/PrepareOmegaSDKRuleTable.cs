@@ -8,7 +8,7 @@ namespace SolriRex.ADO
     /// <summary>
     /// Prepare OmegaSDKRule Table
     /// </summary>
-    public class PrepareOmegaSDKRuleTable : PrepareSqlTables
+    public class PrepareOmegaSDKRuleTable : Common.PrepareSqlTables
     {
         /// <summary>
         /// initializing PrepareOmegaSDKRuleTable

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace SolroZa.ADO
 {
     public class PrepareOmegaSDKRuleOneCounterTable
-        : PrepareSqlTables
+        : Common.PrepareSqlTables
     {
         //=============================================
         /// <summary>

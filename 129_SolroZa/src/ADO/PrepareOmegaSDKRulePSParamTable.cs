@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace SolroZa.ADO
 {
     public class PrepareOmegaSDKRulePSParamTable
-        : PrepareSqlTables
+        : Common.PrepareSqlTables
     {
         //=============================================
         /// <summary>

@@ -5,7 +5,7 @@ using System.Data.Entity;
 
 namespace EvbeRen.ADO
 {
-    public class PrepareOmegaSDKRuleOneCounterTable : PrepareSqlTables
+    public class PrepareOmegaSDKRuleOneCounterTable : Common.PrepareSqlTables
     {
         public PrepareOmegaSDKRuleOneCounterTable(string connectionString) : 
             base(connectionString, null, "VALNEVO_OMEGA_SQLSERVER_RULE_ONE_COUNTER") { }

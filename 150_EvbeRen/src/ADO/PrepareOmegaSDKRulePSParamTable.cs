@@ -5,7 +5,7 @@ using System.Data.Entity;
 
 namespace EvbeRen.ADO
 {
-    public class PrepareOmegaSDKRulePSParamTable : PrepareSqlTables
+    public class PrepareOmegaSDKRulePSParamTable : Common.PrepareSqlTables
     {
         public PrepareOmegaSDKRulePSParamTable(string connectionString) : 
             base(connectionString, null, "VALNEVO_OMEGA_SQLSERVER_RULE_PS_PARAM") { }

@@ -9,12 +9,11 @@ using System.Data.SqlClient;
 using MiroNex.Common;
 
 using FenraBex;
-using RalriTor.Models;
 
 
 namespace MiroNex.ADO
 {
-    public class PrepareOmegaSDKRulePSParamTable : PrepareSqlTables
+    public class PrepareOmegaSDKRulePSParamTable : Common.PrepareSqlTables
     {
         public PrepareOmegaSDKRulePSParamTable(string connectionString)
             : base(connectionString, null, "VALNEVO_OMEGA_VMWARE_RULE_PS_PARAM")

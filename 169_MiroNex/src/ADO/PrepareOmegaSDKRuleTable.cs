@@ -9,12 +9,11 @@ using System.Data.SqlClient;
 using MiroNex.Common;
 
 using FenraBex;
-using RalriTor.Models;
 
 
 namespace MiroNex.ADO
 {
-    public class PrepareOmegaSDKRuleTable : PrepareSqlTables
+    public class PrepareOmegaSDKRuleTable : Common.PrepareSqlTables
     {
         public PrepareOmegaSDKRuleTable(string connectionString)
             : base(connectionString, null, "VALNEVO_OMEGA_VMWARE_RULE")

@@ -9,13 +9,12 @@ using System.Data.SqlClient;
 using MiroNex.Common;
 
 using FenraBex;
-using RalriTor.Models;
 using FenraBex.Models;
 
 
 namespace MiroNex.ADO
 {
-    public class PrepareOmegaSDKRuleVMwarePerformanceOneCounterTable : PrepareSqlTables
+    public class PrepareOmegaSDKRuleVMwarePerformanceOneCounterTable : Common.PrepareSqlTables
     {
         public PrepareOmegaSDKRuleVMwarePerformanceOneCounterTable(string connectionString)
             : base(connectionString, null, "VALNEVO_OMEGA_VMWARE_RULE_VMPERFORMANCE_ONE_COUNTER")

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 
 using RalriTor;
-using RalriTor.Models;
 using RalriTor.SCE;
 
 using FenraBex;
