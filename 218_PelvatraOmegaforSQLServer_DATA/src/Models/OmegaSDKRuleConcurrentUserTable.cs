@@ -1,0 +1,29 @@
+using System;
+using System.Collections.Generic;
+using RalriTor.Helper;
+
+namespace PelvatraOmegaforSQLServer_DATA.Models
+{
+    public class OmegaSDKRuleConcurrentUserTable : RalriTor.OmegaSDKRuleTable
+    {
+        public Nullable<int> low { get; set; }
+        public Nullable<int> medium { get; set; }
+        public Nullable<int> critical { get; set; }
+        public bool BreakRuleWhenSQLServerNotAvailable { get; set; }
+        public bool BreakRuleWhenAnyErrorOccured { get; set; }
+        public Nullable<int> SQLTimeout { get; set; }
+        public string SQLDatabaseName { get; set; }
+        public string SQLServerInstanceName { get; set; }
+        public Nullable<int> DatabaseOption { get; set; }
+        public bool CheckIndividualDBSpace { get; set; }
+        public bool ExcludeSumOfDB { get; set; }
+        public bool SaveIndividualPerfData { get; set; }
+        public bool SavePredictorOnly { get; set; }
+        public bool ExcludeSpecificInstances { get; set; }
+
+        protected override string calculateCheckSumHelper(List<string> childCheckSums)
+        {
+            return Utilities.calculateCheckSum(this, childCheckSums);
+        }
+    }
+}

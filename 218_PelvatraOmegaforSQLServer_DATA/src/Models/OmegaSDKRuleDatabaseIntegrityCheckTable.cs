@@ -1,0 +1,25 @@
+using System;
+using System.Collections.Generic;
+using RalriTor.Helper;
+
+namespace PelvatraOmegaforSQLServer_DATA.Models
+{
+    public class OmegaSDKRuleDatabaseIntegrityCheckTable : RalriTor.OmegaSDKRuleTable
+    {
+        public bool BreakRuleWhenSQLServerNotAvailable { get; set; }
+        public bool BreakRuleWhenAnyErrorOccured { get; set; }
+        public int? SQLTimeout { get; set; }
+        public string SQLDatabaseName { get; set; }
+        public string SQLServerInstanceName { get; set; }
+        public int? CheckDays { get; set; }
+        public int? CheckHours { get; set; }
+        public int? CheckMinutes { get; set; }
+        public bool ExcludeSpecifiedDb { get; set; }
+        public bool ExcludeSpecificInstances { get; set; }
+
+        protected override string calculateCheckSumHelper(List<string> childCheckSums)
+        {
+            return Utilities.calculateCheckSum(this, childCheckSums);
+        }
+    }
+}

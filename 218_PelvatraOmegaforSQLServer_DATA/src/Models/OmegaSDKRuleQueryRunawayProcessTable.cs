@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+using RalriTor.Helper;
+
+namespace PelvatraOmegaforSQLServer_DATA.Models
+{
+    public class OmegaSDKRuleQueryRunawayProcessTable : RalriTor.OmegaSDKRuleTable
+    {
+        public bool BreakRuleWhenSQLServerNotAvailable { get; set; }
+        public bool BreakRuleWhenAnyErrorOccured { get; set; }
+        public int? SQLTimeout { get; set; }
+        public string SQLServerInstanceName { get; set; }
+        public string SQLDatabaseName { get; set; }
+        public bool BreakRuleWhenCPUExceedsThreshold { get; set; }
+        public bool BreakRuleWhenTimeExceedsThreshold { get; set; }
+        public int? CPUThreshold { get; set; }
+        public int? RunAwayThreshold { get; set; }
+        public int? RunAwayThresholdUnit { get; set; }
+        public bool ExcludeSpecificInstances { get; set; }
+
+        protected override string calculateCheckSumHelper(List<string> childCheckSums)
+        {
+            return Utilities.calculateCheckSum(this, childCheckSums);
+        }
+    }
+}

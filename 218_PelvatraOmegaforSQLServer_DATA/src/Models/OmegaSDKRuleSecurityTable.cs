@@ -1,0 +1,20 @@
+using System;
+using System.Collections.Generic;
+using RalriTor.Helper;
+
+namespace PelvatraOmegaforSQLServer_DATA.Models
+{
+    public class OmegaSDKRuleSecurityTable : RalriTor.OmegaSDKRuleTable
+    {
+        public string SQLServerInstanceName { get; set; }
+        public int? SQLTimeout { get; set; }
+        public bool ExcludeSpecificInstances { get; set; }
+        public bool BreakRuleWhenSQLServerNotAvailable { get; set; }
+        public bool BreakRuleWhenAnyErrorOccured { get; set; }
+
+        protected override string calculateCheckSumHelper(List<string> childCheckSums)
+        {
+            return Utilities.calculateCheckSum(this, childCheckSums);
+        }
+    }
+}
