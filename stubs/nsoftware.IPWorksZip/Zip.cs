@@ -42,6 +42,43 @@ namespace nsoftware.IPWorksZip
             }
         }
 
+        // Added for 085_QuameVio (unpacking MIB archives): an archive read from a stream instead of ArchiveFile,
+        // the folder ExtractAll writes to, and Scan, which lists the archive's entries in Files.
+        private Stream archiveInput;
+        public string ExtractToPath { get; set; }
+
+        public void SetArchiveInputStream(Stream stream)
+        {
+            archiveInput = stream;
+        }
+
+        public void Scan()
+        {
+            files.Clear();
+            using (ZipArchive archive = OpenArchive())
+                foreach (ZipArchiveEntry entry in archive.Entries)
+                    files.Add(new ZIPFile { CompressedName = entry.FullName, DecompressedName = entry.FullName });
+        }
+
+        // Writes every file entry under ExtractToPath, keeping the archive's folders; existing files are replaced.
+        public void ExtractAll()
+        {
+            using (ZipArchive archive = OpenArchive())
+                foreach (ZipArchiveEntry entry in archive.Entries)
+                {
+                    if (String.IsNullOrEmpty(entry.Name))
+                        continue;
+                    string target = Path.Combine(ExtractToPath, entry.FullName.Replace('/', Path.DirectorySeparatorChar));
+                    Directory.CreateDirectory(Path.GetDirectoryName(target));
+                    entry.ExtractToFile(target, true);
+                }
+        }
+
+        private ZipArchive OpenArchive()
+        {
+            return archiveInput != null ? new ZipArchive(archiveInput, ZipArchiveMode.Read, true) : ZipFile.OpenRead(ArchiveFile);
+        }
+
         public void Dispose()
         {
         }

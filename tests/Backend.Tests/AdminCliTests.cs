@@ -1,0 +1,186 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using JalroRio;
+using ObnoLia;
+using QuaroVia.Models;
+using Xunit;
+using ZalriLix;
+
+namespace Backend.Tests
+{
+    // The admin CLI 033 TorlaTix, started as a user would from an installation folder: a copy of out/ with
+    // SQLConfig.xml (one SQLite file for every database) and the generator's PelmeRo.exe.config (its type).
+    [Collection("GSO_COPIA")]
+    public class AdminCliTests : IDisposable
+    {
+        readonly string dir = Path.Combine(Path.GetTempPath(), "torlatix-" + Guid.NewGuid().ToString("N"));
+        readonly string db;
+        const string Password = "\"/Pelvatra_Password:Pelvatra Omega\"";
+
+        public AdminCliTests()
+        {
+            Directory.CreateDirectory(dir);
+            db = Path.Combine(dir, "omega.db");
+        }
+
+        public void Dispose() { try { Directory.Delete(dir, true); } catch { } }
+
+        void GeneratorType(string type) =>
+            File.WriteAllText(Path.Combine(dir, "PelmeRo.exe.config"), "<?xml version=\"1.0\"?><configuration><appSettings><add key=\"type\" value=\"" + type + "\" /></appSettings></configuration>");
+
+        void Install()
+        {
+            foreach (string f in Directory.GetFiles(Run.Out).Where(f => f.EndsWith(".dll") || Path.GetFileName(f).StartsWith("TorlaTix.exe")))
+                File.Copy(f, Path.Combine(dir, Path.GetFileName(f)), true);
+            File.WriteAllText(Path.Combine(dir, "SQLConfig.xml"), "<SQL_SERVER_CONFIGURATION><SQL_TYPE>SQLite</SQL_TYPE><SQL_DATABASE>" + db + "</SQL_DATABASE></SQL_SERVER_CONFIGURATION>");
+            GeneratorType("MOTHER");
+
+            Assert.True(PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.SQLite, PelvatraGSO_COPIA.GetSqliteJson(db), null));
+            Assert.True(PelvatraGSO_COPIA.CheckDatabase());
+            Assert.True(PelvatraAtlas_COPIA.Initialize(PelvatraAtlas_DBType.SQLite, PelvatraAtlas_COPIA.GetSqliteJson(db), null));
+            Assert.True(PelvatraAtlas_COPIA.CheckDatabase());
+            Assert.True(PelvatraOmega_COPIA.Initialize(PelvatraOmega_DBType.SQLite, PelvatraOmega_COPIA.GetSqliteJson(db), null));
+            Assert.True(PelvatraOmega_COPIA.CheckDatabase());
+        }
+
+        (int Code, string Output) TorlaTix(string args) => Run.Program(Path.Combine(dir, "TorlaTix.exe"), args, dir);
+
+        string Setting(string key)
+        {
+            using (var context = PelvatraGSO_COPIA.GetDbContext())
+                return context.Database.SqlQuery<string>("SELECT KEY_VALUE FROM DRAREVEL_CONFIGURATION WHERE KEY_NAME = @p0", key).SingleOrDefault();
+        }
+
+        [Fact]
+        public void UsageWithoutArgumentsAndUnknownCommandsAreRefused()
+        {
+            Install();
+            var usage = TorlaTix("");
+            Assert.Equal(0, usage.Code);
+            Assert.Contains("/change_generator_mode [/normal|/suspend|/trial]", usage.Output);
+
+            // listed in the usage but without a handler, and not listed at all
+            foreach (string args in new[] { "/certificate /thumbprint:AB " + Password, "/frobnicate " + Password })
+            {
+                var r = TorlaTix(args);
+                Assert.Equal(1, r.Code);
+                Assert.Contains("Unknown or unsupported command", r.Output);
+            }
+
+            var bad = TorlaTix("/cluster name:C1 " + Password);
+            Assert.Equal(1, bad.Code);
+            Assert.Contains("Invalid argument: name:C1", bad.Output);
+        }
+
+        [Fact]
+        public void ChangeGeneratorModeNeedsThePelvatraPassword()
+        {
+            Install();
+            var none = TorlaTix("/change_generator_mode /suspend");
+            Assert.Equal(1, none.Code);
+            Assert.Contains("Missing argument: /Pelvatra_Password", none.Output);
+            var wrong = TorlaTix("/change_generator_mode /suspend /Pelvatra_Password:guess");
+            Assert.Contains("Invalid Pelvatra Password", wrong.Output);
+            Assert.Null(Setting("SYSTEM_WORKING_MODE"));
+
+            var ok = TorlaTix("/change_generator_mode /suspend " + Password);
+            Assert.Equal(0, ok.Code);
+            Assert.Contains("Successfully set System to *** SUSPENDED MODE ***", ok.Output);
+            Assert.Equal(((int)DrareVel.SystemWorkingMode.SUSPEND).ToString(), Setting("SYSTEM_WORKING_MODE"));
+
+            var trial = TorlaTix("/change_generator_mode /trial /email:ops@example.com " + Password);
+            Assert.Contains("Redirect Email Alert to ops@example.com", trial.Output);
+            Assert.Equal(((int)DrareVel.SystemWorkingMode.TRIAL).ToString(), Setting("SYSTEM_WORKING_MODE"));
+            Assert.Equal("ops@example.com", Setting("TRAIL_MODE_EMAIL_REDIRECT"));
+        }
+
+        [Fact]
+        public void AConfiguredTestPasswordReplacesTheDefaultAndIgnoresCaseAndSpaces()
+        {
+            Install();
+            PelvatraGSO_COPIA.Add(new ArgentGSO_DATA.Models.CommonConfigTable { key_name = "TEST_PASSWORD", key_value = "Blue Moon", key_type = (int)ArgentGSO_DATA.Models.CommonConfigTable.CommonConfigType.STRING });
+            Assert.Contains("Invalid Pelvatra Password", TorlaTix("/change_generator_mode /suspend " + Password).Output);
+            var ok = TorlaTix("/change_generator_mode /suspend /Pelvatra_Password:BLUEMOON");
+            Assert.Equal(0, ok.Code);
+            Assert.Equal("1", Setting("SYSTEM_WORKING_MODE"));
+        }
+
+        [Fact]
+        public void OnlyAPrimaryGeneratorChangesTheModeOrWipesAndOnlyWhenSuspended()
+        {
+            Install();
+            GeneratorType("SECONDARY");
+            var secondary = TorlaTix("/change_generator_mode /suspend " + Password);
+            Assert.Equal(1, secondary.Code);
+            Assert.Contains("is not a primary Generator", secondary.Output);
+
+            GeneratorType("MOTHER");
+            var wipe = TorlaTix("/cmdbx /sync /bku:control.bku /wipe " + Password);
+            Assert.Contains("System Must Be In Suspended Mode First", wipe.Output);
+        }
+
+        [Fact]
+        public void CmdbxSyncCsvImportsNewMachinesIntoTheGroup()
+        {
+            Install();
+            PelvatraAtlas_COPIA.Add(new WindowServerTable { uuid = Guid.NewGuid(), name = "OLD1", entity_type = "windows" });
+            string csv = Path.Combine(dir, "machines.csv");
+            File.WriteAllText(csv, "NAME,TYPE,SUBTYPE,OS,DESCRIPTION\nSRV1,Windows,,Windows Server 2019,file server\nLNX1,unix,Linux,Ubuntu,web\nSRV1,Windows,,,again\nOLD1,Windows,,,\nBOX1,toaster,,,\n");
+
+            var r = TorlaTix("/cmdbx /sync /csv:machines.csv /group:LAB " + Password);
+            Assert.Contains("ADDED. Windows Machine: SRV1", r.Output);
+            Assert.Contains("IGNORED. OLD1 already exists", r.Output);
+            using (var context = PelvatraAtlas_COPIA.GetDbContext())
+            {
+                var srv = Assert.IsAssignableFrom<WindowServerTable>(PelvatraAtlas_COPIA.Get<EntityTable>(context, e => e.name == "SRV1"));
+                Assert.Equal("LAB", srv.network_group);
+                Assert.Equal("file server", srv.description);
+                Assert.Equal(32, srv.record_header.md5_checksum.Length);
+            }
+            Assert.IsAssignableFrom<UnixServerTable>(PelvatraAtlas_COPIA.Get<EntityTable>(e => e.name == "LNX1"));
+            Assert.Null(PelvatraAtlas_COPIA.Get<EntityTable>(e => e.name == "BOX1"));
+
+            File.WriteAllText(csv, "NAME,OS\nSRV2,Windows\n");
+            Assert.Contains("File content is invalid", TorlaTix("/cmdbx /sync /csv:machines.csv " + Password).Output);
+        }
+
+        [Fact]
+        public void CmdbxRedundantListsMachinesOfOneNetbiosNameAndMergesThem()
+        {
+            Install();
+            PelvatraAtlas_COPIA.Add(new WindowServerTable { uuid = Guid.NewGuid(), name = "WEB1", NETBIOS = "WEB1", entity_type = "windows", domain = "CORP" });
+            PelvatraAtlas_COPIA.Add(new WindowServerTable { uuid = Guid.NewGuid(), name = "WEB1.corp.local", NETBIOS = "WEB1", entity_type = "windows" });
+            PelvatraAtlas_COPIA.Add(new WindowServerTable { uuid = Guid.NewGuid(), name = "WEB2", NETBIOS = "WEB2", entity_type = "windows" });
+
+            TorlaTix("/cmdbx /redundant /list /csv:redundant.csv " + Password);
+            Assert.Equal(new[] { "Name,Redudant", "WEB1,\"WEB1,WEB1.corp.local\"" }, File.ReadAllLines(Path.Combine(dir, "redundant.csv")));
+            Assert.NotNull(PelvatraAtlas_COPIA.Get<EntityTable>(e => e.name == "WEB1.corp.local"));
+
+            Assert.Contains("Merged WEB1.corp.local into WEB1", TorlaTix("/cmdbx /redundant /merge " + Password).Output);
+            Assert.Null(PelvatraAtlas_COPIA.Get<EntityTable>(e => e.name == "WEB1.corp.local"));
+            Assert.Equal("CORP", PelvatraAtlas_COPIA.Get<EntityTable>(e => e.name == "WEB1").domain);
+            Assert.NotNull(PelvatraAtlas_COPIA.Get<EntityTable>(e => e.name == "WEB2"));
+        }
+
+        [Fact]
+        public void IntegrityWritesItsFindingsIntoAZip()
+        {
+            Install();
+            PelvatraAtlas_COPIA.Add(new NetworkGroupTable { uuid = Guid.NewGuid(), name = "LAN", azure = "AZ1" });
+
+            var r = TorlaTix("/integrity /exclude_runtime_data");
+            Assert.Equal(0, r.Code);
+            Assert.Contains("LAN - Network Group uses UNDEFINED Azure Credential: AZ1", r.Output);
+            string zip = Directory.GetFiles(Path.Combine(dir, "LOGS"), "*.Integrity.*.zip").Single();
+            using (var archive = ZipFile.OpenRead(zip))
+            using (var reader = new StreamReader(Assert.Single(archive.Entries).Open()))
+            {
+                string report = reader.ReadToEnd();
+                Assert.StartsWith("TestCase,TestGroup,Severity,Location,ObjectName,Keywords,Description", report);
+                Assert.Contains("Error,Network Group,LAN,\"CMDB-X,Network Group,Azure Credential\",Network Group use UNDEFINED Azure Credential: AZ1", report);
+            }
+        }
+    }
+}
