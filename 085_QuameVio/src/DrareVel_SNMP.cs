@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using nsoftware.IPWorksSNMP;
-using PelvatraSqlDatabase;
-using PelvatraPerformance;
 using System.IO.Compression;
 using System.Data.Metadata.Edm;
 using log4net;
