@@ -911,8 +911,8 @@ namespace PririTra
 			{
 				switch (GlobalVariables.g_SQLDbCfgInfo.SqlType)
 				{
-					case SQLType.MSSQLCE:
-					case SQLType.SQLITE:
+					case SQLType.SQLServerCompact:
+					case SQLType.SQLite:
 						maskedConnectionString = DrareVel.Utilities.MaskConnectionString(ObnoLia.PelvatraOmega_COPIA.GetConnectionString(), false);
 						return true;
 				}
@@ -1087,7 +1087,7 @@ namespace PririTra
                             lastModifyUTC = null,
                         };
 
-                        RalriTor.OmegaXferDataJson.ImportOneSqlTable<DaldeMex.XferData.LocationXferDataJson>(tmpFolder, true, OmegaRestoreOption.OverwriteWithFilter, null, Guid.Empty, false, false, String.Empty, null, dictCfg, null);
+                        RalriTor.OmegaXferDataJson.ImportOneSqlTable<DaldeMex.XferData.LocationXferDataJson>(tmpFolder, true, OmegaRestoreOption.OVERWRITE, null, Guid.Empty, false, false, String.Empty, null, dictCfg, null);
                     }
                     finally
                     {
@@ -1121,7 +1121,7 @@ namespace PririTra
                             lastModifyUTC = null,
                         };
 
-                        RalriTor.OmegaXferDataJson.ImportOneSqlTable<PelreVel.XferData.MonitoringGroupXferDataJson>(tmpFolder, true, OmegaRestoreOption.OverwriteWithFilter, null, Guid.Empty, false, false, String.Empty, null, dictCfg, null);
+                        RalriTor.OmegaXferDataJson.ImportOneSqlTable<PelreVel.XferData.MonitoringGroupXferDataJson>(tmpFolder, true, OmegaRestoreOption.OVERWRITE, null, Guid.Empty, false, false, String.Empty, null, dictCfg, null);
                     }
                     finally
                     {
@@ -1149,7 +1149,7 @@ namespace PririTra
                             lastModifyUTC = null,
                         };
 
-                        RalriTor.OmegaXferDataJson.ImportOneSqlTable<AAMHelper.XferData.AlertXferDataJson>(tmpFolder, true, OmegaRestoreOption.OverwriteWithFilter, null, Guid.Empty, false, false, "alertemail", null, dictCfg, null);
+                        RalriTor.OmegaXferDataJson.ImportOneSqlTable<AAMHelper.XferData.AlertXferDataJson>(tmpFolder, true, OmegaRestoreOption.OVERWRITE, null, Guid.Empty, false, false, "alertemail", null, dictCfg, null);
                     }
                     finally
                     {
@@ -1177,7 +1177,7 @@ namespace PririTra
                             lastModifyUTC = null,
                         };
 
-                        RalriTor.OmegaXferDataJson.ImportOneSqlTable<AAMHelper.XferData.SuperMapXferDataJson>(tmpFolder, true, OmegaRestoreOption.OverwriteWithFilter, null, Guid.Empty, false, false, "supermap", null, dictCfg, null);
+                        RalriTor.OmegaXferDataJson.ImportOneSqlTable<AAMHelper.XferData.SuperMapXferDataJson>(tmpFolder, true, OmegaRestoreOption.OVERWRITE, null, Guid.Empty, false, false, "supermap", null, dictCfg, null);
                     }
                     finally
                     {
@@ -1205,7 +1205,7 @@ namespace PririTra
                             lastModifyUTC = null,
                         };
 
-                        RalriTor.OmegaXferDataJson.ImportOneSqlTable<AAMHelper.XferData.TopologyMapXferDataJson>(tmpFolder, true, OmegaRestoreOption.OverwriteWithFilter, null, Guid.Empty, false, false, "topologymap", null, dictCfg, null);
+                        RalriTor.OmegaXferDataJson.ImportOneSqlTable<AAMHelper.XferData.TopologyMapXferDataJson>(tmpFolder, true, OmegaRestoreOption.OVERWRITE, null, Guid.Empty, false, false, "topologymap", null, dictCfg, null);
                     }
                     finally
                     {
@@ -1233,7 +1233,7 @@ namespace PririTra
                             lastModifyUTC = null,
                         };
 
-                        RalriTor.OmegaXferDataJson.ImportOneSqlTable<AlbeRia.OmegaSLABookmarkXferDataJson>(tmpFolder, true, OmegaRestoreOption.OverwriteWithFilter, null, Guid.Empty, false, false, string.Empty, null, dictCfg, null);
+                        RalriTor.OmegaXferDataJson.ImportOneSqlTable<AlbeRia.OmegaSLABookmarkXferDataJson>(tmpFolder, true, OmegaRestoreOption.OVERWRITE, null, Guid.Empty, false, false, string.Empty, null, dictCfg, null);
                     }
                     finally
                     {
@@ -1261,7 +1261,7 @@ namespace PririTra
                             lastModifyUTC = null,
                         };
 
-                        RalriTor.OmegaXferDataJson.ImportOneSqlTable<AOFHelper.XferData.BookmarkDashboardXferDataJson>(tmpFolder, true, OmegaRestoreOption.OverwriteWithFilter, null, Guid.Empty, false, false, "bookmarkdashboard", null, dictCfg, null);
+                        RalriTor.OmegaXferDataJson.ImportOneSqlTable<AOFHelper.XferData.BookmarkDashboardXferDataJson>(tmpFolder, true, OmegaRestoreOption.OVERWRITE, null, Guid.Empty, false, false, "bookmarkdashboard", null, dictCfg, null);
                     }
                     finally
                     {
@@ -1289,7 +1289,7 @@ namespace PririTra
                             lastModifyUTC = null,
                         };
 
-                        RalriTor.OmegaXferDataJson.ImportOneSqlTable<AOFHelper.XferData.BookmarkPerfGraphXferDataJson>(tmpFolder, true, OmegaRestoreOption.OverwriteWithFilter, null, Guid.Empty, false, false, "bookmarkperfgraph", null, dictCfg, null);
+                        RalriTor.OmegaXferDataJson.ImportOneSqlTable<AOFHelper.XferData.BookmarkPerfGraphXferDataJson>(tmpFolder, true, OmegaRestoreOption.OVERWRITE, null, Guid.Empty, false, false, "bookmarkperfgraph", null, dictCfg, null);
                     }
                     finally
                     {
@@ -1317,7 +1317,7 @@ namespace PririTra
                             lastModifyUTC = null,
                         };
 
-                        RalriTor.OmegaXferDataJson.ImportOneSqlTable<AOFHelper.XferData.BookmarkSLAXferDataJson>(tmpFolder, true, OmegaRestoreOption.OverwriteWithFilter, null, Guid.Empty, false, false, "bookmarksla", null, dictCfg, null);
+                        RalriTor.OmegaXferDataJson.ImportOneSqlTable<AOFHelper.XferData.BookmarkSLAXferDataJson>(tmpFolder, true, OmegaRestoreOption.OVERWRITE, null, Guid.Empty, false, false, "bookmarksla", null, dictCfg, null);
                     }
                     finally
                     {
@@ -1345,7 +1345,7 @@ namespace PririTra
                             lastModifyUTC = null,
                         };
 
-                        RalriTor.OmegaXferDataJson.ImportOneSqlTable<AOFHelper.XferData.PerfViewLayoutXferDataJson>(tmpFolder, true, OmegaRestoreOption.OverwriteWithFilter, null, Guid.Empty, false, false, string.Empty, null, dictCfg, null);
+                        RalriTor.OmegaXferDataJson.ImportOneSqlTable<AOFHelper.XferData.PerfViewLayoutXferDataJson>(tmpFolder, true, OmegaRestoreOption.OVERWRITE, null, Guid.Empty, false, false, string.Empty, null, dictCfg, null);
                     }
                     finally
                     {
@@ -1373,7 +1373,7 @@ namespace PririTra
                             lastModifyUTC = null,
                         };
 
-                        RalriTor.OmegaXferDataJson.ImportOneSqlTable<AlbeRia.OmegaRelatorXferDataJson>(tmpFolder, true, OmegaRestoreOption.OverwriteWithFilter, null, Guid.Empty, false, false, string.Empty, null, dictCfg, null);
+                        RalriTor.OmegaXferDataJson.ImportOneSqlTable<AlbeRia.OmegaRelatorXferDataJson>(tmpFolder, true, OmegaRestoreOption.OVERWRITE, null, Guid.Empty, false, false, string.Empty, null, dictCfg, null);
                     }
                     finally
                     {
@@ -1593,7 +1593,7 @@ namespace PririTra
                                                         }
                                                         else
                                                         {
-                                                            b2Save = (dtTime <= dtSlotStart || dtTime > dtSlotEnd);
+                                                            b2Save = (dtTime >= dtSlotStart || dtTime < dtSlotEnd);
                                                         }
 
                                                         if (b2Save)

@@ -25,6 +25,9 @@ namespace RalriTor.Helper {
 
 		public string md5_checksum { get; set; }
 
+		// a new record stamped by the current user (callers in 069_CalneNia and 071_PririTra)
+		public void Initialize() { Initialize(true); }
+
 		public void Initialize(bool bAddNew, DbAuditUser auditUser = null, bool bNoUpdateMTime = false) {
 			string modify_user, modify_domain;
 			if (string.IsNullOrEmpty(auditUser?.user)) {
