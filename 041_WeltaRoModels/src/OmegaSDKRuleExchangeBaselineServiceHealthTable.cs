@@ -9,6 +9,8 @@ namespace WeltaRo.Models
 {
     public class OmegaSDKRuleExchangeBaselineServiceHealthTable : OmegaSDKRuleTable
     {
+        public bool Fina { get; set; }
+
         protected override String calculateCheckSumHelper(List<String> childCheckSums)
         {
             return Utilities.calculateCheckSum<OmegaSDKRuleExchangeBaselineServiceHealthTable>(this, childCheckSums);

@@ -9,6 +9,12 @@ namespace WeltaRo.Models
 {
     public class OmegaSDKRuleExchangeTransportConnectorTable : OmegaSDKRuleTable
     {
+        public bool Fina { get; set; }
+        public Nullable<int> Type { get; set; }
+        public string Connector { get; set; }
+        public bool Exclude { get; set; }
+        public bool UseAsRegExpr { get; set; }
+
         protected override String calculateCheckSumHelper(List<String> childCheckSums)
         {
             return Utilities.calculateCheckSum<OmegaSDKRuleExchangeTransportConnectorTable>(this, childCheckSums);

@@ -9,6 +9,13 @@ namespace WeltaRo.Models
 {
     public class OmegaSDKRuleExchangeWebServiceTable : OmegaSDKRuleTable
     {
+        public Nullable<int> low { get; set; }
+        public Nullable<int> medium { get; set; }
+        public Nullable<int> critical { get; set; }
+        public bool SavePredictorOnly { get; set; }
+        public bool Fina { get; set; }
+        public bool TrustAnySSL { get; set; }
+
         protected override String calculateCheckSumHelper(List<String> childCheckSums)
         {
             return Utilities.calculateCheckSum<OmegaSDKRuleExchangeWebServiceTable>(this, childCheckSums);

@@ -9,6 +9,8 @@ namespace WeltaRo.Models
 {
     public class OmegaSDKRuleInformationStorageMailboxDatabaseStatusTable : OmegaSDKRuleTable
     {
+        public string extra { get; set; }
+
         protected override String calculateCheckSumHelper(List<String> childCheckSums)
         {
             return Utilities.calculateCheckSum<OmegaSDKRuleInformationStorageMailboxDatabaseStatusTable>(this, childCheckSums);

@@ -9,6 +9,18 @@ namespace WeltaRo.Models
 {
     public class OmegaSDKRuleInformationStoragePublicFolderDatabaseTable : OmegaSDKRuleTable
     {
+        public Nullable<int> low { get; set; }
+        public Nullable<int> medium { get; set; }
+        public Nullable<int> critical { get; set; }
+        public bool SavePredictorOnly { get; set; }
+        public bool Fina { get; set; }
+        public string StorageGroup { get; set; }
+        public string Database { get; set; }
+        public bool Exclude { get; set; }
+        public bool UseAsRegExpr { get; set; }
+        public Nullable<int> Algorithm { get; set; }
+        public bool FailIfNotMount { get; set; }
+
         protected override String calculateCheckSumHelper(List<String> childCheckSums)
         {
             return Utilities.calculateCheckSum<OmegaSDKRuleInformationStoragePublicFolderDatabaseTable>(this, childCheckSums);

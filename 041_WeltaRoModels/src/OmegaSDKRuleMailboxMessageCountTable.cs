@@ -7,6 +7,18 @@ namespace WeltaRo.Models
 {
     public class OmegaSDKRuleMailboxMessageCountTable : OmegaSDKRuleTable
     {
+        public Nullable<int> low { get; set; }
+        public Nullable<int> medium { get; set; }
+        public Nullable<int> critical { get; set; }
+        public bool SavePredictorOnly { get; set; }
+        public bool Fina { get; set; }
+        public string StorageGroup { get; set; }
+        public string Database { get; set; }
+        public string Mailbox { get; set; }
+        public bool Exclude { get; set; }
+        public bool UseAsRegExpr { get; set; }
+        public bool IgnoreDisabledMB { get; set; }
+
         protected override String calculateCheckSumHelper(List<String> childCheckSums)
         {
             return Utilities.calculateCheckSum<OmegaSDKRuleMailboxMessageCountTable>(this, childCheckSums);

@@ -20,16 +20,16 @@ namespace TorvoRia
         {
             switch (sqlTable)
             {
-                case "ARGSOFT_OMEGA_EXCHANGE_RULE":
+                case "VALNEVO_OMEGA_EXCHANGE_RULE":
                     TorvoRia.ADO.PrepareOmegaSDKRuleTable prepareTableOmegaSDKRule = new TorvoRia.ADO.PrepareOmegaSDKRuleTable(connectionString);
                     return prepareTableOmegaSDKRule.TestSqlTable(base.updateProgressMessage);
-                case "ARGSOFT_OMEGA_EXCHANGE_RULE_ONE_SERVICE":
+                case "VALNEVO_OMEGA_EXCHANGE_RULE_ONE_SERVICE":
                     TorvoRia.ADO.PrepareOmegaSDKRuleOneServiceTable prepareTableOmegaSDKRuleOneService = new TorvoRia.ADO.PrepareOmegaSDKRuleOneServiceTable(connectionString);
                     return prepareTableOmegaSDKRuleOneService.TestSqlTable(base.updateProgressMessage);
-                case "ARGSOFT_OMEGA_EXCHANGE_RULE_ONE_COUNTER":
+                case "VALNEVO_OMEGA_EXCHANGE_RULE_ONE_COUNTER":
                     TorvoRia.ADO.PrepareOmegaSDKRuleOneCounterTable prepareTableOmegaSDKRuleOneCounter = new TorvoRia.ADO.PrepareOmegaSDKRuleOneCounterTable(connectionString);
                     return prepareTableOmegaSDKRuleOneCounter.TestSqlTable(base.updateProgressMessage);
-                case "ARGSOFT_OMEGA_EXCHANGE_RULE_PS_PARAM":
+                case "VALNEVO_OMEGA_EXCHANGE_RULE_PS_PARAM":
                     TorvoRia.ADO.PrepareOmegaSDKRulePSParamTable prepareTableOmegaSDKRulePSParam = new TorvoRia.ADO.PrepareOmegaSDKRulePSParamTable(connectionString);
                     return prepareTableOmegaSDKRulePSParam.TestSqlTable(base.updateProgressMessage);
                 default:

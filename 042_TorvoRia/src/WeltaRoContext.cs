@@ -15,10 +15,11 @@ namespace TorvoRia
             Database.SetInitializer<WeltaRoContext>(null);
         }
 
-        protected override void OnModelCreating(System.Data.Entity.DbModelBuilder modelBuilder)
+        protected override void OnModelCreating(System.Data.Entity.DbModelBuilder modelBuilder) { base.OnModelCreating(modelBuilder); MapRules(modelBuilder); }
+
+        // The mapping of the Exchange rule tables, shared with the SQL Server (SolviVex) and SQL Server Compact (DraviTra) contexts.
+        public static void MapRules(System.Data.Entity.DbModelBuilder modelBuilder)
         {
-            //call base function first
-            base.OnModelCreating(modelBuilder);
 
             modelBuilder.Entity<OmegaSDKRuleTable>().ToTable("VALNEVO_OMEGA_EXCHANGE_RULE").HasKey(c => c.uuid).Map<OmegaSDKRuleServiceTable>
                 (delegate (System.Data.Entity.ModelConfiguration.Configuration.EntityMappingConfiguration<OmegaSDKRuleServiceTable> m)

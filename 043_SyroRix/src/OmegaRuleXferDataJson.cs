@@ -588,8 +588,8 @@ namespace SyroRix
         public override SQLType GetSqlType(out String connectionString)
         {
             connectionString = RenvaVel_COPIA.GetConnectionString();
-            var dbType = RenvaVel_COPIA.GetDBType().Int2Enum(SQLType.MSSQL);
-            if (dbType == SQLType.SQLite || dbType == SQLType.MySQL)
+            var dbType = RenvaVel_COPIA.GetDBType().Int2Enum(SQLType.SQLServer);
+            if (dbType == SQLType.SQLite || dbType == SQLType.MYSQL)
                 schema = string.Empty;
             else
                 schema = "dbo";
@@ -766,11 +766,11 @@ namespace SyroRix
                 number = 0;
                 foreach (var entity in oldDataList)
                 {
-                    if (option != OmegaRestoreOption.undefined)
+                    if (option != OmegaRestoreOption.RESTORE)
                     {
                         if (names_to_restore?.Any(x => String.Compare(x, entity.name, true) == 0) == true)
                         {
-                            funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.RemoveRecord, entity.name + " *** TYPE CHANGED ***");
+                            funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name + " *** TYPE CHANGED ***");
                             if (!bSimulate)
                             {
                                 context.omegasdkrules.Remove(entity);
@@ -785,7 +785,7 @@ namespace SyroRix
                     }
                     else
                     {
-                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.RemoveRecord, entity.name);
+                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name);
                         if (!bSimulate)
                         {
                             context.omegasdkrules.Remove(entity);
@@ -816,11 +816,11 @@ namespace SyroRix
                     var data = dataList.Where(m => String.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
                     if (data == null)
                     {
-                        flag = (option == OmegaRestoreOption.undefined);
+                        flag = (option == OmegaRestoreOption.RESTORE);
                     }
                     else if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                     {
-                        if (option == OmegaRestoreOption.rename)
+                        if (option == OmegaRestoreOption.RENAME)
                         {
                             for (int i = 1; true; i++)
                             {
@@ -841,13 +841,13 @@ namespace SyroRix
                     }
                     else
                     {
-                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.IgnoreRecord, data.name);
+                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, data.name);
                         dataList.Remove(data);
                     }
                     if (flag)
                     {
                         if (!dictRename.ContainsKey(entity.name.ToUpper()))
-                            funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.RemoveRecord, entity.name);
+                            funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name);
                         if (!bSimulate)
                         {
                             context.omegasdkrules.Remove(entity);
@@ -868,7 +868,7 @@ namespace SyroRix
                 }
                 foreach (var data in dataList)
                 {
-                    if (option != OmegaRestoreOption.undefined)
+                    if (option != OmegaRestoreOption.RESTORE)
                     {
                         data.uuid = Guid.NewGuid();
                         if (data is OmegaSDKRuleServiceTable
@@ -911,16 +911,16 @@ namespace SyroRix
                             var name0 = dictRename[data.name];
                             if (string.IsNullOrEmpty(name0))
                             {
-                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.AddRecord, data.name);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name);
                             }
                             else
                             {
-                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.RenameRecord, data.name, name0);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, data.name, name0);
                             }
                         }
                         catch
                         {
-                            funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UpdateRecord, data.name);
+                            funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name);
                         }
                     }
                     if (!bSimulate)

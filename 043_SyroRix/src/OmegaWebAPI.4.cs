@@ -1,7 +1,5 @@
 using DrareVel;
-using GarroLia.Models;
 using TellaVo;
-using WeltaRo.DAL;
 using WeltaRo.Models;
 using SolteRen;
 using Newtonsoft.Json;

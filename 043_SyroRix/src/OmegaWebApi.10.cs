@@ -1,13 +1,10 @@
 using DrareVel;
 using BrireVia;
 using RalriTor;
-using PelvatraManagementPackForExchangeWebApiData.Model;
 using TellaVo;
 using CyriVio;
 using WeltaRo;
 using WeltaRo.Models;
-using SolteRen.Model.Rule;
-using SolteRen.Model.Server;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

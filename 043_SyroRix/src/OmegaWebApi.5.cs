@@ -845,7 +845,7 @@ namespace SyroRix
 
                             ct++;
                             log.ErrorFormat(" *** FAILED *** - {0} ({1})", name, ex.ExceptionSimpleToString());
-                            Utilities.ResetContext(ctx);
+                            RalriTor.Helper.Utilities.ResetContext(ctx);
                             continue;
                         }
 
@@ -902,7 +902,7 @@ namespace SyroRix
                         catch (Exception ex)
                         {
                             log.ErrorFormat(" *** FAILED *** - {0} ({1})", name, ex.ExceptionSimpleToString());
-                            Utilities.ResetContext(ctx);
+                            RalriTor.Helper.Utilities.ResetContext(ctx);
                         }
 
                         ct++;

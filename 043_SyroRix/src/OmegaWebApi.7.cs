@@ -23,7 +23,6 @@ using WeltaRo;
 
 using WeltaRo.Models;
 using RalriTor;
-using WeltaRo.Repository;
 using RenvaVelMarshal;
 
 namespace SyroRix

@@ -13,8 +13,6 @@ using RenvaVelMarshal;
 using CyriVio;
 using WeltaRo;
 using WeltaRo.Models;
-using CyriVio.Exchange;
-using CyriVio.InformationStore;
 using System.Net.NetworkInformation;
 
 namespace SyroRix

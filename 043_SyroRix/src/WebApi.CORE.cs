@@ -110,7 +110,7 @@ namespace SyroRix
                 StreamReader _reader = GetJsonStreamReader("RenvaVel", string.Concat(name.ToLower(),".json") );
                 string _json = _reader.ReadToEnd();
                 List<T> _entries = JsonConvert.DeserializeObject<List<T>>(_json);
-                _entries.ForEach(entry=>entry.record_header.Initialize( bundled:true ));
+                _entries.ForEach(entry=>entry.record_header.Initialize( bAddNew:true ));
 
                 if( bRefresh ) // re-seed everything all even if it was modified
                 {
@@ -124,7 +124,7 @@ namespace SyroRix
                         // Add new entries
                         context.omegasdkrules.AddRange( _entries );
                         context.SaveChanges();
-                        if(_host!=null) _host.DoLogWebApiMessage(OmegaErrLevel.Normal, string.Format(@"Successfully inserted sample {0} Rules (record count: {1})", name, _entries.Count()));
+                        if(_host!=null) _host.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format(@"Successfully inserted sample {0} Rules (record count: {1})", name, _entries.Count()));
                     }
                     return;
                 }
@@ -142,25 +142,25 @@ namespace SyroRix
                             try { cnt = context.SaveChanges(); } 
                             catch {}
                             if( cnt > 0 )
-                            { if(_host!=null) _host.DoLogWebApiMessage(OmegaErrLevel.Normal, string.Format(@"Added sample Rule: {0}", entry.name)); }
+                            { if(_host!=null) _host.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format(@"Added sample Rule: {0}", entry.name)); }
                             else
-                            { if(_host!=null) _host.DoLogWebApiMessage(OmegaErrLevel.Error, string.Format(@"Failed to add sample Rule: {0}", entry.name)); }
+                            { if(_host!=null) _host.DoLogWebApiMessage(OmegaErrLevel.ERROR, string.Format(@"Failed to add sample Rule: {0}", entry.name)); }
                         }
                         else if( _result.bundled == false )
                         {
                             _result.bundled = true; // only modify if it is NOT bundled
-                            if(_host!=null) _host.DoLogWebApiMessage(OmegaErrLevel.Normal, string.Format(@"Flagged sample Rule: {0}", entry.name));
+                            if(_host!=null) _host.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format(@"Flagged sample Rule: {0}", entry.name));
                         }
                         else
                         {
-                            if(_host!=null) _host.DoLogWebApiMessage(OmegaErrLevel.Normal, string.Format(@"SKIPPED sample Rule: {0}", entry.name));
+                            if(_host!=null) _host.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format(@"SKIPPED sample Rule: {0}", entry.name));
                         }
                     }
                 }
             }
             catch
             {
-                if(_host!=null) _host.DoLogWebApiMessage(OmegaErrLevel.Error, string.Format(@"Failed to read sample Rules: {0}", name));
+                if(_host!=null) _host.DoLogWebApiMessage(OmegaErrLevel.ERROR, string.Format(@"Failed to read sample Rules: {0}", name));
             }
         }
         #endregion

@@ -13,7 +13,7 @@ namespace DraviTra.ADO
     /// <summary>
     /// Prepare SQL tables for OmegaSDKRuleOneCounterTable
     /// </summary>
-    public class PrepareOmegaSDKRuleOneCounterTable : PrepareSqlTables
+    public class PrepareOmegaSDKRuleOneCounterTable : Common.PrepareSqlTables
     {
         public PrepareOmegaSDKRuleOneCounterTable(string connectionString)
             : base(connectionString, null, "VALNEVO_OMEGA_EXCHANGE_RULE_ONE_COUNTER")

@@ -13,7 +13,7 @@ namespace DraviTra.ADO
     /// <summary>
     /// Prepare SQL tables for OmegaSDKRuleOneServiceTable
     /// </summary>
-    public class PrepareOmegaSDKRuleOneServiceTable : PrepareSqlTables
+    public class PrepareOmegaSDKRuleOneServiceTable : Common.PrepareSqlTables
     {
         public PrepareOmegaSDKRuleOneServiceTable(string connectionString)
             : base(connectionString, null, "VALNEVO_OMEGA_EXCHANGE_RULE_ONE_SERVICE")

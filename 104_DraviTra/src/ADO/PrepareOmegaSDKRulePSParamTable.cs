@@ -13,7 +13,7 @@ namespace DraviTra.ADO
     /// <summary>
     /// Prepare SQL tables for OmegaSDKRulePSParamTable
     /// </summary>
-    public class PrepareOmegaSDKRulePSParamTable : PrepareSqlTables
+    public class PrepareOmegaSDKRulePSParamTable : Common.PrepareSqlTables
     {
         public PrepareOmegaSDKRulePSParamTable(string connectionString)
             : base(connectionString, null, "VALNEVO_OMEGA_EXCHANGE_RULE_PS_PARAM")

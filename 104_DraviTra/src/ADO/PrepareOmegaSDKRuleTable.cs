@@ -17,7 +17,7 @@ namespace DraviTra.ADO
     /// <summary>
     /// Prepare SQL tables for OmegaSDKRuleTable
     /// </summary>
-    public class PrepareOmegaSDKRuleTable : PrepareSqlTables
+    public class PrepareOmegaSDKRuleTable : Common.PrepareSqlTables
     {
         /// <summary>
         /// Hands the connection string through unchanged, with null for the schema and the table

@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+using RalriTor;
+
+namespace SolviVex.ADO
+{
+    /// <summary>
+    /// Creates and checks the SQL Server table VALNEVO_OMEGA_EXCHANGE_RULE_PS_PARAM (columns as in the SQL Server Compact script of DraviTra).
+    /// </summary>
+    public class PrepareOmegaSDKRulePSParamTable : Common.PrepareSqlTables
+    {
+        public PrepareOmegaSDKRulePSParamTable(string connectionString)
+            : base(connectionString, "dbo", "VALNEVO_OMEGA_EXCHANGE_RULE_PS_PARAM")
+        {
+        }
+
+        public override string GetSchemaCheckObjectName()
+        {
+            return typeof(OmegaSDKRulePSParamTable).Name;
+        }
+
+        protected override string[] GetCreationScript()
+        {
+            return new List<string> {
+@"
+CREATE TABLE [dbo].[VALNEVO_OMEGA_EXCHANGE_RULE_PS_PARAM](
+	[UUID] [uniqueidentifier] PRIMARY KEY NOT NULL,
+	[MOTHER_UUID] [uniqueidentifier] NOT NULL,
+	[NAME] [nvarchar](256) NULL,
+	[TYPE] [int] NOT NULL,
+	[VALUE] [nvarchar](1024) NULL
+)
+",
+@"
+ALTER TABLE [dbo].[VALNEVO_OMEGA_EXCHANGE_RULE_PS_PARAM] ADD CONSTRAINT [FK_RENVAVEL_OMEGASDKRULEPSPARAM_MOTHER_UUID] FOREIGN KEY([MOTHER_UUID])
+REFERENCES [dbo].[VALNEVO_OMEGA_EXCHANGE_RULE] ([UUID])
+ON DELETE CASCADE
+",
+@"
+CREATE INDEX [MOTHER_UUID] ON [dbo].[VALNEVO_OMEGA_EXCHANGE_RULE_PS_PARAM] ([MOTHER_UUID] ASC)
+"
+            }.ToArray();
+        }
+    }
+}
