@@ -1,5 +1,6 @@
 using GarroLia;
 using System.Data.Entity;
+using RalriTor;
 
 namespace ObmeTo
 {
@@ -13,6 +14,8 @@ namespace ObmeTo
         {
         }
         
+        public DbSet<OmegaSDKRuleTable> omegasdkrules { get; set; }
+
         public override DbSet<DbAuditTableBase> GetAuditEntities()
         {
             return null;

@@ -1,6 +1,7 @@
 namespace RaldaDor
 {
     using DrareVel;
+    using static JalteDor.StringExtensions;
     using RalriTor;
     using TellaVo;
     using FenvoTor;

@@ -4,11 +4,9 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Xml.Linq;
 using DrareVel;
-using DrareVel.Helper;
 using BrireVia;
 using RalriTor;
 using RalriTor.Helper;
-using RalriTor.PelvatraOmegaDB;
 
 using ObmeTo;
 using ObmeTo.Models;
@@ -430,8 +428,8 @@ namespace FenvaNix
         public override SQLType GetSqlType(out string connectionString)
         {
             connectionString = PelvatraOmegaWebDefender_COPIA.GetConnectionString();
-            SQLType type = PelvatraOmegaWebDefender_COPIA.GetDBType().Int2Enum(SQLType.MSSQLSERVER);
-            if (type == SQLType.ORACLE || type == SQLType.POSTGRESQL)
+            SQLType type = PelvatraOmegaWebDefender_COPIA.GetDBType().Int2Enum(SQLType.SQLServer);
+            if (type == SQLType.SQLServerCompact || type == SQLType.SQLite)
             {
                 schema = String.Empty;
             }
@@ -578,11 +576,11 @@ namespace FenvaNix
                 int nBatch = 0;
                 foreach(var entity in entities)
                 {
-                    if (option != OmegaRestoreOption.Replace)
+                    if (option != OmegaRestoreOption.OVERWRITE)
                     {
                         if (names_to_restore?.Any(x => String.Compare(x, entity.name, true) == 0) ?? false)
                         {
-                            funcLogger?.Invoke(taskUuid, this.GetCategory(), OmegaRestoreOperation.Remove, entity.name + " *** TYPE CHANGED ***", null);
+                            funcLogger?.Invoke(taskUuid, this.GetCategory(), OmegaRestoreOperation.DELETE, entity.name + " *** TYPE CHANGED ***", null);
                             if (!bSimulate)
                             {
                                 context.omegasdkrules.Remove(entity);
@@ -596,7 +594,7 @@ namespace FenvaNix
                     }
                     else
                     {
-                        funcLogger?.Invoke(taskUuid, this.GetCategory(), OmegaRestoreOperation.Remove, entity.name, null);
+                        funcLogger?.Invoke(taskUuid, this.GetCategory(), OmegaRestoreOperation.DELETE, entity.name, null);
                         if (!bSimulate)
                         {
                             context.omegasdkrules.Remove(entity);
@@ -627,12 +625,12 @@ namespace FenvaNix
                     var data = dataList.Where(m => String.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
                     if (data == null)
                     {
-                        needRemove = (option == OmegaRestoreOption.Replace);
+                        needRemove = (option == OmegaRestoreOption.OVERWRITE);
                     }
                     else if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                     {
                         // renamed inplace to prevent losing
-                        if (option == OmegaRestoreOption.Rename)
+                        if (option == OmegaRestoreOption.RENAME)
                         {
                             int i = 1;
                             while (true)
@@ -655,13 +653,13 @@ namespace FenvaNix
                     }
                     else
                     {
-                        funcLogger?.Invoke(taskUuid, this.GetCategory(), OmegaRestoreOperation.Skip, data.name, null);
+                        funcLogger?.Invoke(taskUuid, this.GetCategory(), OmegaRestoreOperation.SKIPPED, data.name, null);
                         dataList.Remove(data);
                     }
                     if (needRemove)
                     {
                         if (!renames.ContainsKey(entity.name.ToUpper()))
-                            funcLogger?.Invoke(taskUuid, this.GetCategory(), OmegaRestoreOperation.Remove, entity.name, null);
+                            funcLogger?.Invoke(taskUuid, this.GetCategory(), OmegaRestoreOperation.DELETE, entity.name, null);
                         if (!bSimulate)
                         {
                             context.omegasdkrules.Remove(entity);
@@ -682,7 +680,7 @@ namespace FenvaNix
                 // add and update
                 foreach (T data in dataList)
                 {
-                    if (option != OmegaRestoreOption.Replace)
+                    if (option != OmegaRestoreOption.OVERWRITE)
                     {
                         data.uuid = Guid.NewGuid();
                         if (data is RalriTor.OmegaSDKRuleServiceTable)
@@ -698,13 +696,13 @@ namespace FenvaNix
                         {
                             String newName = renames[data.name.ToUpper()];
                             if (string.IsNullOrEmpty(newName))
-                                funcLogger?.Invoke(taskUuid, this.GetCategory(), OmegaRestoreOperation.Add, data.name, null);
+                                funcLogger?.Invoke(taskUuid, this.GetCategory(), OmegaRestoreOperation.INSERT, data.name, null);
                             else
-                                funcLogger?.Invoke(taskUuid, this.GetCategory(), OmegaRestoreOperation.AddAs, data.name, newName);
+                                funcLogger?.Invoke(taskUuid, this.GetCategory(), OmegaRestoreOperation.RENAME, data.name, newName);
                         }
                         catch (Exception ex)
                         {
-                            funcLogger?.Invoke(taskUuid, this.GetCategory(), OmegaRestoreOperation.AddAsNew, data.name, null);
+                            funcLogger?.Invoke(taskUuid, this.GetCategory(), OmegaRestoreOperation.INSERT, data.name, null);
                         }
                     }
                     if (!bSimulate)

@@ -160,7 +160,7 @@ namespace FenvaNix
 
                 objList.ForEach(m =>
                 {
-                    m.Initialize(true, null, true);
+                    m.record_header.Initialize(true, null, true);
                 });
 
                 if (bRefresh)
@@ -175,7 +175,7 @@ namespace FenvaNix
                         DbContext.SaveChanges();
 
                         if (_host != null)
-                            _host.DoLogWebApiMessage(OmegaErrLevel.Info, string.Format("Successfully inserted sample {0} Rules (record count: {1})", name, objList.Count()));
+                            _host.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted sample {0} Rules (record count: {1})", name, objList.Count()));
                     }
                     return;
                 }
@@ -196,12 +196,12 @@ namespace FenvaNix
                             if (ir > 0)
                             {
                                 if (_host != null)
-                                    _host.DoLogWebApiMessage(OmegaErrLevel.Info, string.Format("Added sample Rule: {0}", entry.name));
+                                    _host.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Added sample Rule: {0}", entry.name));
                             }
                             else
                             {
                                 if (_host != null)
-                                    _host.DoLogWebApiMessage(OmegaErrLevel.Error, string.Format("Failed to add sample Rule: {0}", entry.name));
+                                    _host.DoLogWebApiMessage(OmegaErrLevel.ERROR, string.Format("Failed to add sample Rule: {0}", entry.name));
                             }
                         }
                         else
@@ -210,12 +210,12 @@ namespace FenvaNix
                             {
                                 dbVal.bundled = true;
                                 if (_host != null)
-                                    _host.DoLogWebApiMessage(OmegaErrLevel.Info, string.Format("Flagged sample Rule: {0}", entry.name));
+                                    _host.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Flagged sample Rule: {0}", entry.name));
                             }
                             else
                             {
                                 if (_host != null)
-                                    _host.DoLogWebApiMessage(OmegaErrLevel.Info, string.Format("SKIPPED sample Rule: {0}", entry.name));
+                                    _host.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("SKIPPED sample Rule: {0}", entry.name));
                             }
                         }
                     }
@@ -224,7 +224,7 @@ namespace FenvaNix
             catch
             {
                 if (_host != null)
-                    _host.DoLogWebApiMessage(OmegaErrLevel.Error, string.Format("Failed to read sample Rules: {0}", name));
+                    _host.DoLogWebApiMessage(OmegaErrLevel.ERROR, string.Format("Failed to read sample Rules: {0}", name));
             }
         }
 

@@ -12,9 +12,7 @@ using System.Security.Cryptography;
 using GarroLia;
 using System.Linq.Expressions;
 
-using TellaVo.DataModel;
 using BrireVia;
-using SyvaVia.Models;
 using SyvaVia;
 
 

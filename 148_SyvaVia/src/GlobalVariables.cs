@@ -8,8 +8,8 @@ namespace SyvaVia
         public static PelvatraOmegaWebDefender_DBType g_db_type = PelvatraOmegaWebDefender_DBType.NONE;
         public static string g_connection_string = string.Empty;
 
-        public static LockUserType g_lock_user_type = LockUserType.NONE;
-        public static LockComponentType g_lock_component_type = LockComponentType.NONE;
+        public static LockUserType g_lock_user_type = LockUserType.LOCK_USER_NORMAL;
+        public static LockComponentType g_lock_component_type = LockComponentType.LOCK_COMPONENT_SERVICE;
         public static int g_lock_stale_minutes = 30;
 
         public static int g_batch_update_size = 30;

@@ -59,15 +59,15 @@ namespace SyvaVia
             {
                 if (sqlmi.ToUpper() == "ADPASS")
                 {
-                    ss.sqlmi = SQLMILogonOption.AD_PASSWORD;
+                    ss.sqlmi = SQLMILogonOption.ADPASS;
                 }
-                else if (sqlmi.ToUpper() == "ADPASS")
+                else if (sqlmi.ToUpper() == "ADINTEGRATE")
                 {
-                    ss.sqlmi = SQLMILogonOption.AD_INTEGRATED;
+                    ss.sqlmi = SQLMILogonOption.ADINTEGRATE;
                 }
                 else
                 {
-                    ss.sqlmi = SQLMILogonOption.sql_only;
+                    ss.sqlmi = SQLMILogonOption.SQLSERVER;
                 }
             }
 
@@ -139,7 +139,7 @@ namespace SyvaVia
                         return false;
                     case PelvatraOmegaWebDefender_DBType.SQLServer: copia = new PelvatraOmegaWebDefender_MSSQL_COPIA(GlobalVariables.g_updateProgressMessage); break;
                     case PelvatraOmegaWebDefender_DBType.SQLServerCompact: copia = new PelvatraOmegaWebDefender_SCE_COPIA(GlobalVariables.g_updateProgressMessage); break;
-                    case PelvatraOmegaWebDefender_DBType.SQLite: copia = new PelvatraOmegaWebDefender_SQLITE_COPIA(GlobalVariables.g_updateProgressMessage); break;
+                    case PelvatraOmegaWebDefender_DBType.SQLite: copia = new BribeLiaWebDefender_SQLITE_COPIA(GlobalVariables.g_updateProgressMessage); break;
                 }
 
                 GlobalVariables.g_db_type = type;
@@ -205,7 +205,7 @@ namespace SyvaVia
                     return false;
                 case PelvatraOmegaWebDefender_DBType.SQLServer: copia = new PelvatraOmegaWebDefender_MSSQL_COPIA(GlobalVariables.g_updateProgressMessage); break;
                 case PelvatraOmegaWebDefender_DBType.SQLServerCompact: copia = new PelvatraOmegaWebDefender_SCE_COPIA(GlobalVariables.g_updateProgressMessage); break;
-                case PelvatraOmegaWebDefender_DBType.SQLite: copia = new PelvatraOmegaWebDefender_SQLITE_COPIA(GlobalVariables.g_updateProgressMessage); break;
+                case PelvatraOmegaWebDefender_DBType.SQLite: copia = new BribeLiaWebDefender_SQLITE_COPIA(GlobalVariables.g_updateProgressMessage); break;
             }
 
             if (bNoChildTable)
@@ -283,7 +283,7 @@ namespace SyvaVia
                     throw new MyUserException("DAL library has not been initialized yet");
                 case PelvatraOmegaWebDefender_DBType.SQLServer: copia = new PelvatraOmegaWebDefender_MSSQL_COPIA(GlobalVariables.g_updateProgressMessage); break;
                 case PelvatraOmegaWebDefender_DBType.SQLServerCompact: copia = new PelvatraOmegaWebDefender_SCE_COPIA(GlobalVariables.g_updateProgressMessage); break;
-                case PelvatraOmegaWebDefender_DBType.SQLite: copia = new PelvatraOmegaWebDefender_SQLITE_COPIA(GlobalVariables.g_updateProgressMessage); break;
+                case PelvatraOmegaWebDefender_DBType.SQLite: copia = new BribeLiaWebDefender_SQLITE_COPIA(GlobalVariables.g_updateProgressMessage); break;
             }
 
             if (typeof(T) == typeof(OmegaSDKRuleServiceTable))
@@ -478,10 +478,10 @@ namespace SyvaVia
 
         private static RalriTor.Helper.LockOperationStatus RequireLockHelper(RalriTor.Helper.STLock lck)
         {
-            if (!lck.status.HasValue || lck.status == LockStatus.free)
+            if (!lck.status.HasValue || lck.status == LockStatus.LOCK_STATUS_FREE)
             {
                 //not locked
-                return RalriTor.Helper.LockOperationStatus.success;
+                return RalriTor.Helper.LockOperationStatus.GOT_LOCK;
             }
             else
             {
@@ -491,35 +491,35 @@ namespace SyvaVia
                     lck.process_id == System.Diagnostics.Process.GetCurrentProcess().Id)
                 {
                     //mine
-                    return RalriTor.Helper.LockOperationStatus.success;
+                    return RalriTor.Helper.LockOperationStatus.GOT_LOCK;
                 }
                 if (!lck.lock_time_utc.HasValue)
                 {
                     //lock is incomplete
-                    return RalriTor.Helper.LockOperationStatus.success;
+                    return RalriTor.Helper.LockOperationStatus.GOT_LOCK;
                 }
                 var timespan = DateTime.UtcNow - lck.lock_time_utc.Value;
                 if (timespan.TotalMinutes > GlobalVariables.g_lock_stale_minutes)
                 {
-                    return RalriTor.Helper.LockOperationStatus.success;
+                    return RalriTor.Helper.LockOperationStatus.GOT_LOCK;
                 }
-                return RalriTor.Helper.LockOperationStatus.failure;
+                return RalriTor.Helper.LockOperationStatus.LOCK_NOT_AVAILABLE;
             }
         }
         private static RalriTor.Helper.LockOperationStatus RequireLock(RalriTor.Helper.STLock lck)
         {
             var status = RequireLockHelper(lck);
-            if (status == RalriTor.Helper.LockOperationStatus.failure)
+            if (status == RalriTor.Helper.LockOperationStatus.LOCK_NOT_AVAILABLE)
             {
                 throw new MyUserException("Object is locked by {0}\\{1} at workstation {2} (UTC: {3})",
                     lck.domain, lck.user, lck.machine, lck.lock_time_utc.Value.ToString("dd MMM yyyy HH:mm:ss"));
             }
-            else if (status == RalriTor.Helper.LockOperationStatus.stolen)
+            else if (status == RalriTor.Helper.LockOperationStatus.STOLE_LOCK)
             {
                 log.WarnFormat("Stolen object lock owned by  {0}\\{1} at workstation {2} (UTC: {3})",
                      lck.domain, lck.user, lck.machine, lck.lock_time_utc.Value.ToString("dd MMM yyyy HH:mm:ss"));
             }
-            lck.status = RalriTor.Helper.LockStatus.locked;
+            lck.status = RalriTor.Helper.LockStatus.LOCK_STATUS_HELD;
             lck.component = GlobalVariables.g_lock_component_type;
             lck.user_type = GlobalVariables.g_lock_user_type;
             lck.user = Environment.UserName;
@@ -561,7 +561,7 @@ namespace SyvaVia
 
         private static Boolean FreeLock(RalriTor.Helper.STLock lck)
         {
-            if (!lck.status.HasValue || lck.status == LockStatus.free)
+            if (!lck.status.HasValue || lck.status == LockStatus.LOCK_STATUS_FREE)
             {
                 //not locked
                 return false;
@@ -574,7 +574,7 @@ namespace SyvaVia
                     lck.process_id == System.Diagnostics.Process.GetCurrentProcess().Id)
                 {
                     //mine
-                    lck.status = LockStatus.free;
+                    lck.status = LockStatus.LOCK_STATUS_FREE;
                     return true;
                 }
             }

@@ -20,7 +20,12 @@ namespace IxmeBex
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {
             base.OnModelCreating(modelBuilder);
+            MapWebDefenderRules(modelBuilder);
+        }
 
+        // The Web Defender rule tables' mapping, which the SQL Server (NorlaNia) and SQLite (RennoRa) contexts apply too.
+        public static void MapWebDefenderRules(DbModelBuilder modelBuilder)
+        {
             modelBuilder.Entity<OmegaSDKRuleTable>().ToTable("VALNEVO_OMEGA_WEBDEFENDER_RULE").HasKey(c => c.uuid)
                 .Map<OmegaSDKRuleServiceTable>(m => m.Requires("DISCRIMINATOR").HasValue("omegasdkruleservice"))
                 .Map<OmegaSDKRulePerfTable>(m => m.Requires("DISCRIMINATOR").HasValue("omegasdkruleperf"))

@@ -10,6 +10,8 @@ namespace ObmeTo.Models
     /// </summary>
     public class OmegaSDKRuleWebsiteAvailabilityTable : OmegaSDKRuleTable
     {
+        public bool BreakRuleWhenAnyErroroccurred { get; set; }
+
         protected override string calculateCheckSumHelper(List<string> childCheckSums)
         {
             return Utilities.calculateCheckSum(this, childCheckSums);
@@ -21,6 +23,15 @@ namespace ObmeTo.Models
     /// </summary>
     public class OmegaSDKRuleWebsiteResponseTimeTable : OmegaSDKRuleTable
     {
+        public bool BreakRuleWhenAnyErrorOccurred { get; set; }
+        public int? low { get; set; }
+        public int? medium { get; set; }
+        public int? critical { get; set; }
+        public bool IgnoreBaseURL { get; set; }
+        public bool SavePredictorOnly { get; set; }
+        public string AdditionalURLs { get; set; }
+        public string Filter { get; set; }
+
         protected override string calculateCheckSumHelper(List<string> childCheckSums)
         {
             return Utilities.calculateCheckSum(this, childCheckSums);
@@ -32,6 +43,13 @@ namespace ObmeTo.Models
     /// </summary>
     public class OmegaSDKRuleWebsiteReliabilityTable : OmegaSDKRuleTable
     {
+        public bool BreakRuleWhenAnyErrorOccurred { get; set; }
+        public int? MaxPages { get; set; }
+        public bool CheckOffsiteLinks { get; set; }
+        public bool CancelIfBrokenLinksFound { get; set; }
+        public string ExcludeURLs { get; set; }
+        public int? MaxLevels { get; set; }
+
         protected override string calculateCheckSumHelper(List<string> childCheckSums)
         {
             return Utilities.calculateCheckSum(this, childCheckSums);
@@ -43,6 +61,15 @@ namespace ObmeTo.Models
     /// </summary>
     public class OmegaSDKRuleEmailPerformanceTable : OmegaSDKRuleTable
     {
+        public bool BreakRuleWhenAnyErrorOccurred { get; set; }
+        public string EmailSubject { get; set; }
+        public string EmailAttachment { get; set; }
+        public string EmailMessage { get; set; }
+        public int? IncomingEmailInterval { get; set; }
+        public bool RoundTripAlert { get; set; }
+        public int? RoundTripAlertSeconds { get; set; }
+        public bool RetainMessage { get; set; }
+
         protected override string calculateCheckSumHelper(List<string> childCheckSums)
         {
             return Utilities.calculateCheckSum(this, childCheckSums);
@@ -54,6 +81,20 @@ namespace ObmeTo.Models
     /// </summary>
     public class OmegaSDKRuleFTPSiteTable : OmegaSDKRuleTable
     {
+        public bool BreakRuleWhenAnyErrorOccurred { get; set; }
+        public string FilesList { get; set; }
+        public bool CheckFileSize { get; set; }
+        public bool CheckFileExistence { get; set; }
+        public bool TraverseSubDirectories { get; set; }
+        public bool CheckFileTime { get; set; }
+        public int? CheckFileSizeOption { get; set; }
+        public int? CheckFileSizeValue { get; set; }
+        public int? CheckFileSizeUnit { get; set; }
+        public int? CheckFileTimeOption { get; set; }
+        public int? Days { get; set; }
+        public int? Hours { get; set; }
+        public int? Minutes { get; set; }
+
         protected override string calculateCheckSumHelper(List<string> childCheckSums)
         {
             return Utilities.calculateCheckSum(this, childCheckSums);
@@ -65,6 +106,32 @@ namespace ObmeTo.Models
     /// </summary>
     public class OmegaSDKRuleWebSessionTable : OmegaSDKRuleTable
     {
+        public string home_url { get; set; }
+        public string rtp { get; set; }
+        public string vbscript { get; set; }
+        public string parameters { get; set; }
+        public bool disable_new_window { get; set; }
+        public int re_run_script { get; set; }
+        public int timeout { get; set; }
+        public bool no_external_url { get; set; }
+        public int? slow_mo { get; set; }
+        public bool headless_off { get; set; }
+        public bool incognito { get; set; }
+        public string viewport { get; set; }
+        public string extra_arguments { get; set; }
+        public bool ping_first { get; set; }
+        public int? page_time_limit { get; set; }
+        public int? rtp_time_limit { get; set; }
+        public int? ping_limit { get; set; }
+        public int? hop_limit { get; set; }
+        public int? dns_limit { get; set; }
+        public string page_errors { get; set; }
+        public string exclude_urls { get; set; }
+        public bool attach_session_log { get; set; }
+        public bool ignore_external_errors { get; set; }
+        public bool ignore_exception_errors { get; set; }
+        public bool ignore_popup_errors { get; set; }
+
         protected override string calculateCheckSumHelper(List<string> childCheckSums)
         {
             return Utilities.calculateCheckSum(this, childCheckSums);
@@ -76,6 +143,10 @@ namespace ObmeTo.Models
     /// </summary>
     public class OmegaSDKRuleIISWebsiteAvailabilityTable : OmegaSDKRuleTable
     {
+        public bool BreakRuleWhenAnyErroroccurred { get; set; }
+        public string WebsiteName { get; set; }
+        public bool ExcludeWebsite { get; set; }
+
         protected override string calculateCheckSumHelper(List<string> childCheckSums)
         {
             return Utilities.calculateCheckSum(this, childCheckSums);
@@ -87,6 +158,13 @@ namespace ObmeTo.Models
     /// </summary>
     public class OmegaSDKRuleIISWebsiteResponseTimeTable : OmegaSDKRuleTable
     {
+        public bool BreakRuleWhenAnyErroroccurred { get; set; }
+        public string WebsiteName { get; set; }
+        public bool ExcludeWebsite { get; set; }
+        public int? low { get; set; }
+        public int? medium { get; set; }
+        public int? critical { get; set; }
+
         protected override string calculateCheckSumHelper(List<string> childCheckSums)
         {
             return Utilities.calculateCheckSum(this, childCheckSums);
@@ -98,6 +176,11 @@ namespace ObmeTo.Models
     /// </summary>
     public class OmegaSDKRuleIISWebsiteErrorCodeCheckTable : OmegaSDKRuleTable
     {
+        public bool BreakRuleWhenAnyErroroccurred { get; set; }
+        public string WebsiteName { get; set; }
+        public bool ExcludeWebsite { get; set; }
+        public int ErrorCode { get; set; }
+
         protected override string calculateCheckSumHelper(List<string> childCheckSums)
         {
             return Utilities.calculateCheckSum(this, childCheckSums);
@@ -109,6 +192,10 @@ namespace ObmeTo.Models
     /// </summary>
     public class OmegaSDKRuleIISApplicationPoolAvailabilityTable : OmegaSDKRuleTable
     {
+        public bool BreakRuleWhenAnyErroroccurred { get; set; }
+        public string AppPoolName { get; set; }
+        public bool ExcludeAppPool { get; set; }
+
         protected override string calculateCheckSumHelper(List<string> childCheckSums)
         {
             return Utilities.calculateCheckSum(this, childCheckSums);
@@ -120,6 +207,13 @@ namespace ObmeTo.Models
     /// </summary>
     public class OmegaSDKRuleIISWorkerProcessCPUUsageTable : OmegaSDKRuleTable
     {
+        public bool BreakRuleWhenAnyErroroccurred { get; set; }
+        public string AppPoolName { get; set; }
+        public bool ExcludeAppPool { get; set; }
+        public int? low { get; set; }
+        public int? medium { get; set; }
+        public int? critical { get; set; }
+
         protected override string calculateCheckSumHelper(List<string> childCheckSums)
         {
             return Utilities.calculateCheckSum(this, childCheckSums);
@@ -131,6 +225,11 @@ namespace ObmeTo.Models
     /// </summary>
     public class OmegaSDKRuleIISWorkerProcessCountTable : OmegaSDKRuleTable
     {
+        public bool BreakRuleWhenAnyErroroccurred { get; set; }
+        public int? low { get; set; }
+        public int? medium { get; set; }
+        public int? critical { get; set; }
+
         protected override string calculateCheckSumHelper(List<string> childCheckSums)
         {
             return Utilities.calculateCheckSum(this, childCheckSums);
@@ -142,6 +241,14 @@ namespace ObmeTo.Models
     /// </summary>
     public class OmegaSDKRuleIISWorkerProcessStatusTable : OmegaSDKRuleTable
     {
+        public bool BreakRuleWhenAnyErroroccurred { get; set; }
+        public string AppPoolName { get; set; }
+        public bool ExcludeAppPool { get; set; }
+        public bool CheckRunning { get; set; }
+        public bool CheckStarting { get; set; }
+        public bool CheckStopping { get; set; }
+        public bool CheckUnknown { get; set; }
+
         protected override string calculateCheckSumHelper(List<string> childCheckSums)
         {
             return Utilities.calculateCheckSum(this, childCheckSums);
@@ -153,6 +260,11 @@ namespace ObmeTo.Models
     /// </summary>
     public class OmegaSDKRuleServerUptimeTable : OmegaSDKRuleTable
     {
+        public bool BreakRuleWhenAnyErroroccurred { get; set; }
+        public int? low { get; set; }
+        public int? medium { get; set; }
+        public int? critical { get; set; }
+
         protected override string calculateCheckSumHelper(List<string> childCheckSums)
         {
             return Utilities.calculateCheckSum(this, childCheckSums);
@@ -164,6 +276,11 @@ namespace ObmeTo.Models
     /// </summary>
     public class OmegaSDKRuleIdleWorkersTable : OmegaSDKRuleTable
     {
+        public bool BreakRuleWhenAnyErroroccurred { get; set; }
+        public int? low { get; set; }
+        public int? medium { get; set; }
+        public int? critical { get; set; }
+
         protected override string calculateCheckSumHelper(List<string> childCheckSums)
         {
             return Utilities.calculateCheckSum(this, childCheckSums);
@@ -175,6 +292,11 @@ namespace ObmeTo.Models
     /// </summary>
     public class OmegaSDKRuleBusyWorkersTable : OmegaSDKRuleTable
     {
+        public bool BreakRuleWhenAnyErroroccurred { get; set; }
+        public int? low { get; set; }
+        public int? medium { get; set; }
+        public int? critical { get; set; }
+
         protected override string calculateCheckSumHelper(List<string> childCheckSums)
         {
             return Utilities.calculateCheckSum(this, childCheckSums);
@@ -186,6 +308,11 @@ namespace ObmeTo.Models
     /// </summary>
     public class OmegaSDKRuleTotalAccessTable : OmegaSDKRuleTable
     {
+        public bool BreakRuleWhenAnyErroroccurred { get; set; }
+        public int? low { get; set; }
+        public int? medium { get; set; }
+        public int? critical { get; set; }
+
         protected override string calculateCheckSumHelper(List<string> childCheckSums)
         {
             return Utilities.calculateCheckSum(this, childCheckSums);
@@ -197,6 +324,11 @@ namespace ObmeTo.Models
     /// </summary>
     public class OmegaSDKRuleRequestPerSecondTable : OmegaSDKRuleTable
     {
+        public bool BreakRuleWhenAnyErroroccurred { get; set; }
+        public int? low { get; set; }
+        public int? medium { get; set; }
+        public int? critical { get; set; }
+
         protected override string calculateCheckSumHelper(List<string> childCheckSums)
         {
             return Utilities.calculateCheckSum(this, childCheckSums);
@@ -208,6 +340,11 @@ namespace ObmeTo.Models
     /// </summary>
     public class OmegaSDKRuleBytesPerSecondTable : OmegaSDKRuleTable
     {
+        public bool BreakRuleWhenAnyErroroccurred { get; set; }
+        public int? low { get; set; }
+        public int? medium { get; set; }
+        public int? critical { get; set; }
+
         protected override string calculateCheckSumHelper(List<string> childCheckSums)
         {
             return Utilities.calculateCheckSum(this, childCheckSums);
