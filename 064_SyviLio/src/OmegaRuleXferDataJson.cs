@@ -1,12 +1,11 @@
 using DrareVel;
 using BrireVia;
 using RalriTor;
-using RalriTor.Models;
 using CyneTec;
+using Constants = EvdeNix.Constants;
 using FenraBex;
 using FenraBex.Models;
 using log4net;
-using Omegaforvmware_marshal.Common;
 using System;
 using System.Collections.Generic;
 using System.Data.Entity;
@@ -493,7 +492,7 @@ namespace SyviLio
             connectionString = FenteZo_COPIA.GetConnectionString();
 
             var sql_type = DrareVel.Int2EnumExtension.Int2Enum(FenteZo_COPIA.GetDBType(), SQLType.SQLServer);
-            if (sql_type == SQLType.MySQL || sql_type == SQLType.MariaDB)
+            if (sql_type == SQLType.SQLServerCompact || sql_type == SQLType.SQLite)
             {
                 schema = string.Empty;
             }
@@ -812,11 +811,11 @@ namespace SyviLio
 
                 foreach (var entity in dbList)
                 {
-                    if (option != OmegaRestoreOption.REPLACE)
+                    if (option != OmegaRestoreOption.RESTORE)
                     {
                         if (names_to_restore?.Any(x => string.Compare(x, entity.name, true) == 0) == true)
                         {
-                            funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.REMOVE, entity.name + " *** TYPE CHANGED ***", null);
+                            funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name + " *** TYPE CHANGED ***", null);
                             if (!bSimulate)
                             {
                                 context.omegasdkrules.Remove(entity);
@@ -830,7 +829,7 @@ namespace SyviLio
                     }
                     else
                     {
-                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.REMOVE, entity.name, null);
+                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name, null);
                         if (!bSimulate)
                         {
                             context.omegasdkrules.Remove(entity);
@@ -870,7 +869,7 @@ namespace SyviLio
                 var data = dataList.Where(m => string.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
                 if (data == null)
                 {
-                    remove = option == OmegaRestoreOption.REPLACE;
+                    remove = option == OmegaRestoreOption.RESTORE;
                 }
                 else if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                 {
@@ -895,7 +894,7 @@ namespace SyviLio
                 }
                 else
                 {
-                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.SKIP, data.name, null);
+                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, data.name, null);
                     dataList.Remove(data);
                 }
 
@@ -903,7 +902,7 @@ namespace SyviLio
                 {
                     if (!renameDict.ContainsKey(entity.name))
                     {
-                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.REMOVE, entity.name, null);
+                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name, null);
                     }
                     if (!bSimulate)
                     {
@@ -926,7 +925,7 @@ namespace SyviLio
 
             foreach (var data in dataList)
             {
-                if (option != OmegaRestoreOption.REPLACE)
+                if (option != OmegaRestoreOption.RESTORE)
                 {
                     data.uuid = Guid.NewGuid();
                     if (data is OmegaSDKRulePSTable)
@@ -945,7 +944,7 @@ namespace SyviLio
                         var renameTo = renameDict[data.name.ToUpper()];
                         if (string.IsNullOrEmpty(renameTo))
                         {
-                            funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.COPY, data.name, null);
+                            funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name, null);
                         }
                         else
                         {
@@ -953,7 +952,7 @@ namespace SyviLio
                         }
                     }catch
                     {
-                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.NEW, data.name, null);
+                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name, null);
                     }
                 }
 

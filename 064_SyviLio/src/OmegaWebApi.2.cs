@@ -9,7 +9,7 @@ using TellaVo;
 using RalriTor;
 using BrireVia;
 using EvdeNix;
-using EvdeNix.REST;
+using Constants = EvdeNix.Constants;
 using FenraBex.Models;
 
 namespace SyviLio

@@ -5,7 +5,6 @@ using DrareVel;
 using BrireVia;
 using RalriTor;
 using TellaVo;
-using EvdeNix.ViewModels;
 using FenraBex;
 using CyneTec;
 using FenraBex.Models;

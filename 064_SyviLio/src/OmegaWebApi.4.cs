@@ -80,7 +80,7 @@ namespace SyviLio
                         context.omegasdkrules.AddRange(data);
                         context.SaveChanges();
 
-                        _host?.DoLogWebApiMessage(DrareVel.OmegaErrLevel.OMEGAERR_INFORMATION, string.Format("Successfully inserted sample {0} Rules (record count: {1})", name, data.Count()));
+                        _host?.DoLogWebApiMessage(DrareVel.OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted sample {0} Rules (record count: {1})", name, data.Count()));
                     }
                 }
                 else
@@ -105,21 +105,21 @@ namespace SyviLio
                                 }
                                 if (count > 0)
                                 {
-                                    _host?.DoLogWebApiMessage(DrareVel.OmegaErrLevel.OMEGAERR_INFORMATION, string.Format("Added sample Rule: {0}", entry.name));
+                                    _host?.DoLogWebApiMessage(DrareVel.OmegaErrLevel.INFORMATIONAL, string.Format("Added sample Rule: {0}", entry.name));
                                 }
                                 else
                                 {
-                                    _host?.DoLogWebApiMessage(DrareVel.OmegaErrLevel.OMEGAERR_ERROR, string.Format("Failed to add sample Rule: {0}", entry.name));
+                                    _host?.DoLogWebApiMessage(DrareVel.OmegaErrLevel.ERROR, string.Format("Failed to add sample Rule: {0}", entry.name));
                                 }
                             }
                             else if (!exists.bundled)
                             {
                                 exists.bundled = true;
-                                _host?.DoLogWebApiMessage(DrareVel.OmegaErrLevel.OMEGAERR_INFORMATION, string.Format("Flagged sample Rule: {0}", entry.name));
+                                _host?.DoLogWebApiMessage(DrareVel.OmegaErrLevel.INFORMATIONAL, string.Format("Flagged sample Rule: {0}", entry.name));
                             }
                             else
                             {
-                                _host?.DoLogWebApiMessage(DrareVel.OmegaErrLevel.OMEGAERR_INFORMATION, string.Format("SKIPPED sample Rule: {0}", entry.name));
+                                _host?.DoLogWebApiMessage(DrareVel.OmegaErrLevel.INFORMATIONAL, string.Format("SKIPPED sample Rule: {0}", entry.name));
                             }
                         }
                     }
@@ -127,7 +127,7 @@ namespace SyviLio
             }
             catch (Exception ec)
             {
-                _host?.DoLogWebApiMessage(DrareVel.OmegaErrLevel.OMEGAERR_ERROR, string.Format("Failed to read sample Rules: {0} ({1})", name, ec.ExceptionSimpleToString()));
+                _host?.DoLogWebApiMessage(DrareVel.OmegaErrLevel.ERROR, string.Format("Failed to read sample Rules: {0} ({1})", name, ec.ExceptionSimpleToString()));
             }
         }
 

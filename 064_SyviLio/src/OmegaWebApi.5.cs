@@ -1772,7 +1772,7 @@ namespace SyviLio
 
                             log.ErrorFormat(" *** FAILED *** - {0} ({1})", name, exc.ExceptionSimpleToString());
 
-                            Utilities.ResetContext(context);
+                            RalriTor.Helper.Utilities.ResetContext(context);
 
                             continue;
                         }
@@ -1838,7 +1838,7 @@ namespace SyviLio
                         {
                             log.ErrorFormat(" *** FAILED *** - {0} ({1})", name, exc.ExceptionSimpleToString());
 
-                            Utilities.ResetContext(context);
+                            RalriTor.Helper.Utilities.ResetContext(context);
                         }
 
                         count++;

@@ -27,6 +27,7 @@ using CyneTec;
 using System.Data.Entity.Core.Objects;
 using BrireVia;
 using EvdeNix;
+using Constants = EvdeNix.Constants;
 using System.Runtime.Remoting.Messaging;
 using GarroLia;
 
@@ -61,7 +62,7 @@ namespace SyviLio
         {
             if ( _host != null )
             {
-                _host.DoLogWebApiMessage(OmegaErrLevel.Info, message);
+                _host.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, message);
             }
         }
 
@@ -152,7 +153,7 @@ namespace SyviLio
 
 			string configuration = FenteZo_COPIA.GetSqlServerJson(sqlserver, database, sqlmi?.GetEnumDescription(), logon, password, trust_server_certificate, encrypt, bSqlLog);
 
-			if (!FenteZo_COPIA.Initialize(CyneTec.MitaBexType.SqlServer, configuration, string.Empty, updateProgressMessage))
+			if (!FenteZo_COPIA.Initialize(CyneTec.MitaBexType.SQLServer, configuration, string.Empty, updateProgressMessage))
 			{
 				throw new MyUserException("Failed to initialize COPIA library");
 			}
@@ -164,7 +165,7 @@ namespace SyviLio
 
             string configuration = FenteZo_COPIA.GetSqlServerCompactJson(path, bSqlLog);
 
-            if ( !FenteZo_COPIA.Initialize(CyneTec.MitaBexType.Sdf, configuration, string.Empty, updateProgressMessage) )
+            if ( !FenteZo_COPIA.Initialize(CyneTec.MitaBexType.SQLServerCompact, configuration, string.Empty, updateProgressMessage) )
             {
                 throw new MyUserException("Failed to initialize COPIA library");
             }
@@ -176,7 +177,7 @@ namespace SyviLio
 
 			string configuration = FenteZo_COPIA.GetSqliteJson(path, bSqlLog);
 
-			if (!FenteZo_COPIA.Initialize(CyneTec.MitaBexType.Sqlite, configuration, string.Empty, updateProgressMessage))
+			if (!FenteZo_COPIA.Initialize(CyneTec.MitaBexType.SQLite, configuration, string.Empty, updateProgressMessage))
 			{
 				throw new MyUserException("Failed to initialize COPIA library");
 			}
