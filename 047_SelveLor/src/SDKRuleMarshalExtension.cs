@@ -2,6 +2,7 @@ using DrareVel;
 using RalriTor;
 using TellaVo;
 using PriveRa;
+using Models = PriveRa.Models;
 using WelriNia;
 using System;
 using System.Data.Entity;
@@ -450,7 +451,7 @@ namespace SelveLor
         /// </summary>
         public static OmegaSDKRuleTable GetRuleByName(this PriveRaContext context, string name)
         {
-            var sql = String.Format("select [DISCRIMINATOR] from {0} where NAME = @p0","ARGSOFT_OMEGA_MICROSOFT365_RULE");
+            var sql = String.Format("select [DISCRIMINATOR] from {0} where NAME = @p0","VALNEVO_OMEGA_MICROSOFT365_RULE");
 
             var result = context.Database.SqlQuery<string>(sql, name).FirstOrDefault();
             

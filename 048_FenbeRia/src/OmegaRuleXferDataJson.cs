@@ -334,8 +334,8 @@ namespace FenbeRia
         public override SQLType GetSqlType(out string connectionString)
         {
             connectionString = PelvatraOmegaforMicrosoft365_COPIA.GetConnectionString();
-            SQLType sqlType = PelvatraOmegaforMicrosoft365_COPIA.GetDBType().Int2Enum(SQLType.MSSQL);
-            if (sqlType == SQLType.SQLite || sqlType == SQLType.MySQL)
+            SQLType sqlType = PelvatraOmegaforMicrosoft365_COPIA.GetDBType().Int2Enum(SQLType.SQLServer);
+            if (sqlType == SQLType.SQLite || sqlType == SQLType.MYSQL)
                 schema = string.Empty;
             else
                 schema = @"dbo";
@@ -474,11 +474,11 @@ namespace FenbeRia
                 counter = 0;
                 foreach (var localEntity in localList)
                 {
-                    if (option != OmegaRestoreOption.None)
+                    if (option != OmegaRestoreOption.RESTORE)
                     {
                         if (names_to_restore?.Any(x => string.Compare(x, localEntity.name, true) == 0) == true)
                         {
-                            funcLogger?.Invoke(taskUuid, GetCategory(), global::RalriTor.OmegaRestoreOperation.Delete, localEntity.name + @" *** TYPE CHANGED ***", null);
+                            funcLogger?.Invoke(taskUuid, GetCategory(), global::RalriTor.OmegaRestoreOperation.DELETE, localEntity.name + @" *** TYPE CHANGED ***", null);
                             if (!bSimulate)
                             {
                                 context.omegasdkrules.Remove(localEntity);
@@ -492,7 +492,7 @@ namespace FenbeRia
                     }
                     else
                     {
-                        funcLogger?.Invoke(taskUuid, GetCategory(), global::RalriTor.OmegaRestoreOperation.Delete, localEntity.name, null);
+                        funcLogger?.Invoke(taskUuid, GetCategory(), global::RalriTor.OmegaRestoreOperation.DELETE, localEntity.name, null);
                         if (!bSimulate)
                         {
                             context.omegasdkrules.Remove(localEntity);
@@ -521,10 +521,10 @@ namespace FenbeRia
                     var remote_entity = dataList?.Where(m => string.Compare(m.name, localEntity.name, true) == 0).FirstOrDefault();
                     if (remote_entity == null)
                     {
-                        if (option == OmegaRestoreOption.None)
+                        if (option == OmegaRestoreOption.RESTORE)
                         {
                             if (!renameList.ContainsKey(localEntity.name.ToUpper()))
-                                funcLogger?.Invoke(taskUuid, GetCategory(), global::RalriTor.OmegaRestoreOperation.Delete, localEntity.name, null);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), global::RalriTor.OmegaRestoreOperation.DELETE, localEntity.name, null);
                             if (!bSimulate)
                             {
                                 context.omegasdkrules.Remove(localEntity);
@@ -541,7 +541,7 @@ namespace FenbeRia
                     {
                         if (remote_entity.record_header.modify_time_utc != localEntity.record_header.modify_time_utc)
                         {
-                            if (option == OmegaRestoreOption.Rename)
+                            if (option == OmegaRestoreOption.RENAME)
                             {
                                 for (var idx = 1; ; idx++)
                                 {
@@ -572,7 +572,7 @@ namespace FenbeRia
                         }
                         else // no change on item
                         {
-                            funcLogger?.Invoke(taskUuid, GetCategory(), global::RalriTor.OmegaRestoreOperation.Skip, remote_entity.name, null);
+                            funcLogger?.Invoke(taskUuid, GetCategory(), global::RalriTor.OmegaRestoreOperation.SKIPPED, remote_entity.name, null);
                             dataList.Remove(remote_entity);
                         }
                     }
@@ -585,7 +585,7 @@ namespace FenbeRia
 
                 foreach (var data in dataList)
                 {
-                    if (option != OmegaRestoreOption.None)
+                    if (option != OmegaRestoreOption.RESTORE)
                     {
                         data.uuid = Guid.NewGuid();
                         if (data is OmegaSDKRulePSTable)
@@ -606,13 +606,13 @@ namespace FenbeRia
                         {
                             var oldName = renameList[data.name.ToUpper()];
                             if (string.IsNullOrEmpty(oldName))
-                                funcLogger?.Invoke(taskUuid, GetCategory(), global::RalriTor.OmegaRestoreOperation.New, data.name, null);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), global::RalriTor.OmegaRestoreOperation.INSERT, data.name, null);
                             else
-                                funcLogger?.Invoke(taskUuid, GetCategory(), global::RalriTor.OmegaRestoreOperation.Rename, data.name, oldName);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), global::RalriTor.OmegaRestoreOperation.RENAME, data.name, oldName);
                         }
                         catch
                         {
-                            funcLogger?.Invoke(taskUuid, GetCategory(), global::RalriTor.OmegaRestoreOperation.Update, data.name, null);
+                            funcLogger?.Invoke(taskUuid, GetCategory(), global::RalriTor.OmegaRestoreOperation.UPDATE, data.name, null);
                         }
                     }
                     if (!bSimulate)

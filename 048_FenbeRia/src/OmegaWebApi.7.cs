@@ -48,7 +48,7 @@ namespace FenbeRia
                         //
                         d.omegasdkrules.AddRange(li);
                         d.SaveChanges();
-                        _host?.DoLogWebApiMessage(OmegaErrLevel.msgok,
+                        _host?.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL,
                             string.Format("Successfully inserted sample {0} Rules (record count: {1})", name, li.Count()));
                     }
                 }
@@ -72,12 +72,12 @@ namespace FenbeRia
                                 catch { }
                                 if ( rowsAffected > 0)
                                 {
-                                    _host?.DoLogWebApiMessage(OmegaErrLevel.msgok, 
+                                    _host?.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, 
                                         string.Format("Added sample Rule: {0}", entry.name));
                                 }
                                 else
                                 {
-                                    _host?.DoLogWebApiMessage(OmegaErrLevel.msgerr, string.Format("Failed to add sample Rule: {0}", entry.name));
+                                    _host?.DoLogWebApiMessage(OmegaErrLevel.ERROR, string.Format("Failed to add sample Rule: {0}", entry.name));
                                 }
                                 continue;
                             }
@@ -85,12 +85,12 @@ namespace FenbeRia
                             {
                                 row.bundled = true;
                                 d.SaveChanges();
-                                _host?.DoLogWebApiMessage(OmegaErrLevel.msgok,
+                                _host?.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL,
                                       string.Format("Flagged sample Rule: {0}", entry.name));
                             }
                             else
                             {
-                                _host?.DoLogWebApiMessage(OmegaErrLevel.msgok,
+                                _host?.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL,
                                     string.Format("SKIPPED sample Rule: {0}", entry.name));
                             }
                             continue;
@@ -100,7 +100,7 @@ namespace FenbeRia
             }
             catch
             {
-                _host?.DoLogWebApiMessage(OmegaErrLevel.msgerr, string.Format("Failed to read sample Rules: {0}", name));
+                _host?.DoLogWebApiMessage(OmegaErrLevel.ERROR, string.Format("Failed to read sample Rules: {0}", name));
             }
         }
         public void SeedDatabase(bool bFresh)

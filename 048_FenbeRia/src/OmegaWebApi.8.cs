@@ -9,8 +9,6 @@ using System.Net.Mail;
 using DrareVel;
 using RalriTor;
 using BrireVia;
-using DrareVelMarshal;
-using DrareVelMaps;
 using GarroLia;
 using TellaVo;
 using IxsaTo;

@@ -40,14 +40,14 @@ namespace FenbeRia
         }
         private void updateProgressMessage(string message)
         {
-            _host?.DoLogWebApiMessage(OmegaErrLevel.Normal, message);
+            _host?.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, message);
         }
-        public void InitializeCOPIASqlServer(string sqlserver, string database, DrareVel.SQLMILogonOption? sqlmi, string logon, string password, bool bSqlLog, bool trust_server_certificate, bool encrypt, bool bDisableEDMX)
+        public void InitializeCOPIASqlServer(string sqlserver, string database, DrareVel.SQLMILogonOption? sqlmi, string logon, string password, bool trust_server_certificate, bool encrypt, bool bSqlLog, bool bDisableEDMX)
         {
             DbConfigurationUsingModelStore.bDisabled = bDisableEDMX;
             string COPIA_Json = PelvatraOmegaforMicrosoft365_COPIA.GetSqlServerJson(sqlserver, database, sqlmi == null ? null : DrareVel.Utilities.GetEnumDescription(sqlmi.Value), logon, password,
                                                                             trust_server_certificate, encrypt, bSqlLog);
-            if (!PelvatraOmegaforMicrosoft365_COPIA.Initialize(PelvatraOmegaforMicrosoft365_DBType.MSSQLServer, COPIA_Json, string.Empty, updateProgressMessage))
+            if (!PelvatraOmegaforMicrosoft365_COPIA.Initialize(PelvatraOmegaforMicrosoft365_DBType.SQLServer, COPIA_Json, string.Empty, updateProgressMessage))
                 throw new DrareVel.MyUserException("Failed to initialize COPIA library");
         }
         public void InitializeCOPIASce(string path, bool bSqlLog, bool bDisableEDMX)

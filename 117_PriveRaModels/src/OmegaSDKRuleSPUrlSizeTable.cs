@@ -6,6 +6,17 @@ namespace PriveRa.Models
 {
     public class OmegaSDKRuleSPUrlSizeTable : OmegaSDKRuleTable
     {
+        public int? acceptable_operation { get; set; }
+        public int? approaching_limit { get; set; }
+        public int? at_limit { get; set; }
+        public int? exceed_limit { get; set; }
+        public int? major_overload { get; set; }
+        public int unit { get; set; }
+        public bool include_personal_sites { get; set; }
+        public bool url_include { get; set; }
+        public string site_url { get; set; }
+        public bool url_use_regexp { get; set; }
+
         protected override string calculateCheckSumHelper(List<string> childCheckSums)
         {
             return Utilities.calculateCheckSum(this, childCheckSums);

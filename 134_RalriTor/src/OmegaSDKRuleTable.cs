@@ -11,6 +11,10 @@ namespace RalriTor
 {
     public class OmegaSDKRuleTable : OmegaSDKRuleTableBase
     {
+        // The dependencies a product's seed file gives a rule, as JSON text: a field, so no column, checksum or empty export holds it.
+        [JsonProperty(NullValueHandling = NullValueHandling.Ignore)]
+        public string dependency;
+
         public string calculateCheckSum()
         {
             List<string> childCheckSums = new List<string>();

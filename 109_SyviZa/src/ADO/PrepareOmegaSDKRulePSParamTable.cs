@@ -7,7 +7,7 @@ namespace SyviZa.ADO
     /// <summary>
     /// To prepare the OMEGA_SDK_RULE_PS_PARAM table
     /// </summary>
-    public class PrepareOmegaSDKRulePSParamTable : PrepareSqlTables
+    public class PrepareOmegaSDKRulePSParamTable : Common.PrepareSqlTables
     {
         /// <summary>
         /// Constructor

@@ -7,7 +7,7 @@ namespace SyviZa.ADO
     /// <summary>
     /// To prepare the OMEGA_SDK_RULE SQLite table
     /// </summary>
-    public class PrepareOmegaSDKRuleTable : PrepareSqlTables
+    public class PrepareOmegaSDKRuleTable : Common.PrepareSqlTables
     {
         /// <summary>
         /// Constructor

@@ -7,8 +7,10 @@ namespace PriveRa
     /// <summary>
     /// Database context for PriveRaContext
     /// </summary>
-    public class PriveRaContext : DbAuditDataContext<DbAuditTableBase>
+    public partial class PriveRaContext : DbAuditDataContext<DbAuditTableBase>
     {
+        public DbSet<RalriTor.OmegaSDKRuleTable> omegasdkrules { get; set; }
+
         /// <summary>
         /// Constructor.
         /// </summary>

@@ -7,7 +7,7 @@ using PriveRa;
 
 namespace TorraRel.ADO
 {
-    public class PrepareOmegaSDKRulePSParamTable : PrepareSqlTables
+    public class PrepareOmegaSDKRulePSParamTable : Common.PrepareSqlTables
     {
         public PrepareOmegaSDKRulePSParamTable(string connectionString)
             : base(connectionString, null, "VALNEVO_OMEGA_MICROSOFT365_RULE_PS_PARAM")

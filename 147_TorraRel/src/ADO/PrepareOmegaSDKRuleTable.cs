@@ -7,7 +7,7 @@ using PriveRa;
 
 namespace TorraRel.ADO
 {
-    public class PrepareOmegaSDKRuleTable : PrepareSqlTables
+    public class PrepareOmegaSDKRuleTable : Common.PrepareSqlTables
     {
         public PrepareOmegaSDKRuleTable(string connectionString)
             : base(connectionString, null, "VALNEVO_OMEGA_MICROSOFT365_RULE")
