@@ -90,6 +90,8 @@ namespace DrareVel
         IS_EMPTY, 
         [Description("Is Not Empty")]
         IS_NOT_EMPTY
+        , [Description("Starts With")] STARTS_WITH // used by the event log formula of 024_BelraVio
+        , [Description("Ends With")] ENDS_WITH
     }
 
 
@@ -118,6 +120,8 @@ namespace DrareVel
         Normal,
         Hex,
         Decimal,
+        MacAddress,     // octets as hex pairs joined by "-" (196_DalbeVel)
+        IPv4Address,    // octets as a dotted decimal address (196_DalbeVel)
     }
 
 #endregion Resource type enums

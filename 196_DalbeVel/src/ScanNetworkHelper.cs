@@ -1971,7 +1971,7 @@ $result
                                             os = members["OS"].Value?.ToString(),
                                             type = "vmware",
                                             subtype = "esx",
-                                            HostingEnv = ValroVan.HostingEnvironment.VMware
+                                            HostingEnv = ValroVan.HostingEnvironment.VMWARE
                                         };
                                         items.Add(item_esx);
                                         UpdateScanResponse(reqUuid, "Found: {0}", item_esx.name);
@@ -1987,7 +1987,7 @@ $result
                                             name = name,
                                             type = "vmware",
                                             subtype = "vm_rspl",
-                                            HostingEnv = ValroVan.HostingEnvironment.VMware
+                                            HostingEnv = ValroVan.HostingEnvironment.VMWARE
                                         };
                                         items.Add(item_rspl);
                                         UpdateScanResponse(reqUuid, "Found: {0}", item_rspl.name);
@@ -2003,7 +2003,7 @@ $result
                                             name = name,
                                             type = "vmware",
                                             subtype = "vm_datacenter",
-                                            HostingEnv = ValroVan.HostingEnvironment.VMware
+                                            HostingEnv = ValroVan.HostingEnvironment.VMWARE
                                         };
                                         items.Add(item_dc);
                                         UpdateScanResponse(reqUuid, "Found: {0}", item_dc.name);
@@ -2019,7 +2019,7 @@ $result
                                             name = name,
                                             type = "vmware",
                                             subtype = "vm_cluster",
-                                            HostingEnv = ValroVan.HostingEnvironment.VMware
+                                            HostingEnv = ValroVan.HostingEnvironment.VMWARE
                                         };
                                         items.Add(item_cpl);
                                         UpdateScanResponse(reqUuid, "Found: {0}", item_cpl.name);
@@ -2061,7 +2061,7 @@ $result
                                     os = members["OS"].Value?.ToString(),
                                     internalName = string.IsNullOrEmpty(guest_host) ? string.Empty : name,
                                     alternative_ipaddress = alt_ip,
-                                    HostingEnv = ValroVan.HostingEnvironment.VMware,
+                                    HostingEnv = ValroVan.HostingEnvironment.VMWARE,
                                 };
 
                                 if (os.ToLower().IndexOf("windows") >= 0)
@@ -2192,7 +2192,7 @@ $result
                         os = members["OS"].Value?.ToString(),
                         internalName = string.IsNullOrEmpty(guest_host) ? string.Empty : name,
                         alternative_ipaddress = alt_ip,
-                        HostingEnv = ValroVan.HostingEnvironment.Azure,
+                        HostingEnv = ValroVan.HostingEnvironment.AZURE,
                         region = region,
                         resourceGroupName = resourceGroupName,
                         subscription = subscriptionId,
@@ -2282,7 +2282,7 @@ $result
                         type = "sqlmi",
                         internalName = name,
                         alternative_ipaddress = alt_ip,
-                        HostingEnv = ValroVan.HostingEnvironment.Azure,
+                        HostingEnv = ValroVan.HostingEnvironment.AZURE,
                         region = region,
                         resourceGroupName = resourceGroupName,
                         public_end_point_enabled = bPublicDataEndpointEnabled,
@@ -2323,7 +2323,7 @@ $result
                         runspace.UseTLS12();
 
                         UpdateScanResponse(reqUuid, "Azure logon with Enterprise Application: {0}", param.applicationId);
-                        runspace.ConnectAzAccount(param.applicationId, param.tenantId, param.thumbprint, param.AzureCloudInstance.Int2Enum(AzureCloudInstanceType.AzureCloud));
+                        runspace.ConnectAzAccount(param.applicationId, param.tenantId, param.thumbprint, param.AzureCloudInstance.Int2Enum(AzureCloudInstanceType.PUBLIC));
                         isAzureIdConnected = true;
                         UpdateScanResponse(reqUuid, "Connected");
 
@@ -2449,7 +2449,7 @@ $result
                     {
                         runspace.Open();
                         runspace.UseTLS12();
-                        runspace.ConnectAzAccount(param.applicationId, param.tenantId, param.thumbprint, param.AzureCloudInstance.Int2Enum(AzureCloudInstanceType.AzureCloud));
+                        runspace.ConnectAzAccount(param.applicationId, param.tenantId, param.thumbprint, param.AzureCloudInstance.Int2Enum(AzureCloudInstanceType.PUBLIC));
                         isAzureIdConnected = true;
                         string script = "get-azlocation | select-object Location, DisplayName";
                         if (!PSExtensions.RunScript(runspace, script, out var results, out var message))
@@ -2498,7 +2498,7 @@ $result
                     {
                         runspace.Open();
                         runspace.UseTLS12();
-                        runspace.ConnectAzAccount(param.applicationId, param.tenantId, param.thumbprint, param.AzureCloudInstance.Int2Enum(AzureCloudInstanceType.AzureCloud));
+                        runspace.ConnectAzAccount(param.applicationId, param.tenantId, param.thumbprint, param.AzureCloudInstance.Int2Enum(AzureCloudInstanceType.PUBLIC));
                         isAzureIdConnected = true;
                         string script = "Get-AzResourceGroup | select-object ResourceGroupName";
                         if (!PSExtensions.RunScript(runspace, script, out var results, out var message))

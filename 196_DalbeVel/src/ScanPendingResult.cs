@@ -213,10 +213,10 @@ namespace DalbeVel
                                 retry = result.retry;
                             }
 
-                            SnmpVersion v = (cred.snmpver).Int2Enum(SnmpVersion.V1);
+                            SnmpVersion v = (cred.snmpver).Int2Enum(SnmpVersion.SNMPv1);
                             switch (v)
                             {
-                                case SnmpVersion.V3:
+                                case SnmpVersion.SNMPv3:
                                     ipWorksSnmp.SNMPVersion = nsoftware.IPWorksSNMP.SnmpmgrSNMPVersions.snmpverV3;
                                     ipWorksSnmp.User = cred.user;
 
@@ -256,7 +256,7 @@ namespace DalbeVel
 
                                     break;
 
-                                case SnmpVersion.V2:
+                                case SnmpVersion.SNMPv2c:
                                     ipWorksSnmp.SNMPVersion = nsoftware.IPWorksSNMP.SnmpmgrSNMPVersions.snmpverV2c;
                                     if (string.IsNullOrEmpty(cred.community))
                                     {
@@ -351,11 +351,11 @@ namespace DalbeVel
                                 string index;
 
                                 nsoftware.IPWorksSNMP.SNMPObjectTypes type; 
-                                bool bSuccess = ipWorksSnmp.GetNextSingleValue(oid, false, 1, out index, out value, out type, DrareVel.SnmpValueDisplayFormat.Default);
+                                bool bSuccess = ipWorksSnmp.GetNextSingleValue(oid, false, 1, out index, out value, out type, DrareVel.SnmpValueDisplayFormat.Normal);
                                 if (bSuccess == false)
                                 {
                                     bool success;
-                                    bSuccess = ipWorksSnmp.GetSingleValue(oid, 1, out value, out type, out success, DrareVel.SnmpValueDisplayFormat.Default);
+                                    bSuccess = ipWorksSnmp.GetSingleValue(oid, 1, out value, out type, out success, DrareVel.SnmpValueDisplayFormat.Normal);
                                 }
 
                                 if (bSuccess)

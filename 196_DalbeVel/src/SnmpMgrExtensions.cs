@@ -45,7 +45,7 @@ namespace DalbeVel
         {
             switch (format)
             {
-                case SnmpValueDisplayFormat.Default:
+                case SnmpValueDisplayFormat.Normal:
                     return result.Value;
                 case SnmpValueDisplayFormat.MacAddress:
                     {
@@ -151,7 +151,7 @@ namespace DalbeVel
         /// <param name="retry"></param>
         /// <param name="value"></param>
         /// <returns></returns>
-        public static bool GetSingleValue(this Snmpmgr mgr, string oid, int retry, out string value, out SNMPObjectTypes type, out bool bNotExist, SnmpValueDisplayFormat format = SnmpValueDisplayFormat.Default)
+        public static bool GetSingleValue(this Snmpmgr mgr, string oid, int retry, out string value, out SNMPObjectTypes type, out bool bNotExist, SnmpValueDisplayFormat format = SnmpValueDisplayFormat.Normal)
         {
             #region Check
             bNotExist = false;
@@ -227,7 +227,7 @@ namespace DalbeVel
         /// <param name="retry"></param>
         /// <param name="value"></param>
         /// <returns></returns>
-        public static bool GetNextSingleValue(this Snmpmgr mgr, string oid, bool bLongWalk, int retry, out string next_oid, out string value, out SNMPObjectTypes type, SnmpValueDisplayFormat format = SnmpValueDisplayFormat.Default)
+        public static bool GetNextSingleValue(this Snmpmgr mgr, string oid, bool bLongWalk, int retry, out string next_oid, out string value, out SNMPObjectTypes type, SnmpValueDisplayFormat format = SnmpValueDisplayFormat.Normal)
         {
             #region Check
             next_oid = string.Empty;
@@ -358,7 +358,7 @@ namespace DalbeVel
                     // 2. MAC address
                     oid_2 = SnmpMgrExtensions.DOT1DBASEBRIDGEPORT_TABLE + ".1" + port_id_suffix;
                     string port_mac_addr;
-                    if (mgr.GetSingleValue(oid_2, retry, out port_mac_addr, out type, out bNotExists, SnmpValueDisplayFormat.Default))
+                    if (mgr.GetSingleValue(oid_2, retry, out port_mac_addr, out type, out bNotExists, SnmpValueDisplayFormat.Normal))
                     {
                         result[port_id] = port_mac_addr;
                     }
@@ -453,19 +453,19 @@ namespace DalbeVel
                     DevicePortStatus port_status;
                     if (oper_status == "1") // up
                     {
-                        port_status = DevicePortStatus.Normal;
+                        port_status = DevicePortStatus.PORT_UP;
                     }
                     else if (oper_status == "2") // down
                     {
-                        port_status = DevicePortStatus.Shutdown;
+                        port_status = DevicePortStatus.PORT_DOWN;
                     }
                     else if (oper_status == "3") // testing
                     {
-                        port_status = DevicePortStatus.Testing;
+                        port_status = DevicePortStatus.PORT_TESTING;
                     }
                     else
                     {
-                        port_status = DevicePortStatus.Unknown;
+                        port_status = DevicePortStatus.UNDETERMINED;
                     }
                     #endregion
 
@@ -633,7 +633,7 @@ namespace DalbeVel
                     SNMPObjectTypes type;
                     try
                     {
-                        if (!mgr.GetNextSingleValue(oid, true, retry, out next_oid, out sysname, out type, SnmpValueDisplayFormat.Default))
+                        if (!mgr.GetNextSingleValue(oid, true, retry, out next_oid, out sysname, out type, SnmpValueDisplayFormat.Normal))
                         {
                             // 無法運作或是已經抓完所有資料了
                             return false;
@@ -675,14 +675,14 @@ namespace DalbeVel
 
                     string device_name;
                     oid_2 = SnmpMgrExtensions.CDPCACHETABLE + ".17" + suffix;// device name
-                    if (!mgr.GetSingleValue(oid_2, retry, out device_name, out type, out bNotExits, SnmpValueDisplayFormat.Default) || string.IsNullOrEmpty(device_name))
+                    if (!mgr.GetSingleValue(oid_2, retry, out device_name, out type, out bNotExits, SnmpValueDisplayFormat.Normal) || string.IsNullOrEmpty(device_name))
                     {
                         device_name = sysname;// 沒有 DeviceName 就用 sysName 頂著
                     }
 
                     string port_id;
                     oid_2 = SnmpMgrExtensions.CDPCACHETABLE + ".7" + suffix;// port id
-                    if (!mgr.GetSingleValue(oid_2, retry, out port_id, out type, out bNotExits, SnmpValueDisplayFormat.Default))
+                    if (!mgr.GetSingleValue(oid_2, retry, out port_id, out type, out bNotExits, SnmpValueDisplayFormat.Normal))
                     {
                         port_id = string.Empty;
                     }
@@ -690,7 +690,7 @@ namespace DalbeVel
                     string dummy;
                     string ip;
                     oid_2 = SnmpMgrExtensions.CDPCACHETABLE + ".3" + suffix; // address type
-                    if (!mgr.GetSingleValue(oid_2, retry, out dummy, out type, out bNotExits, SnmpValueDisplayFormat.Default))
+                    if (!mgr.GetSingleValue(oid_2, retry, out dummy, out type, out bNotExits, SnmpValueDisplayFormat.Normal))
                     {
                         ip = string.Empty;
                     }
@@ -710,7 +710,7 @@ namespace DalbeVel
                     // 查詢本機 interface index 給 local 用
                     string ifindex;
                     oid_2 = SnmpMgrExtensions.CDPCACHETABLE + ".1" + suffix;
-                    if (!mgr.GetSingleValue(oid_2, retry, out ifindex, out type, out bNotExits, SnmpValueDisplayFormat.Default))
+                    if (!mgr.GetSingleValue(oid_2, retry, out ifindex, out type, out bNotExits, SnmpValueDisplayFormat.Normal))
                     {
                         ifindex = string.Empty;
                     }
@@ -765,7 +765,7 @@ namespace DalbeVel
                     SNMPObjectTypes type;
                     try
                     {
-                        if (!mgr.GetNextSingleValue(oid, true, retry, out next_oid, out sysname, out type, SnmpValueDisplayFormat.Default))
+                        if (!mgr.GetNextSingleValue(oid, true, retry, out next_oid, out sysname, out type, SnmpValueDisplayFormat.Normal))
                         {
                             // 無法運作或是已經抓完所有資料了
                             return false;
@@ -801,14 +801,14 @@ namespace DalbeVel
 
                     string mac_addr;
                     oid_2 = SnmpMgrExtensions.LLPDREMTABLE + ".5" + suffix;
-                    if (!mgr.GetSingleValue(oid_2, retry, out mac_addr, out type, out bNotExits, SnmpValueDisplayFormat.Default))
+                    if (!mgr.GetSingleValue(oid_2, retry, out mac_addr, out type, out bNotExits, SnmpValueDisplayFormat.Normal))
                     {
                         mac_addr = string.Empty;
                     }
 
                     string port_name;
                     oid_2 = SnmpMgrExtensions.LLPDREMTABLE + ".7" + suffix;
-                    if (!mgr.GetSingleValue(oid_2, retry, out port_name, out type, out bNotExits, SnmpValueDisplayFormat.Default))
+                    if (!mgr.GetSingleValue(oid_2, retry, out port_name, out type, out bNotExits, SnmpValueDisplayFormat.Normal))
                     {
                         port_name = string.Empty;
                     }

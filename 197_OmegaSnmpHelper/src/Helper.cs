@@ -112,19 +112,19 @@ namespace OmegaSnmpHelper
                     if (bRetVal)
                     {
                         rtt = (long)DateTime.UtcNow.Subtract(timestamp_start).TotalMilliseconds;
-                        result.LogTrace(engine, OmegaErrLevel.INFO, "Successfully connected and queried sysObjectId: " + sysoid);
+                        result.LogTrace(engine, OmegaErrLevel.INFORMATIONAL, "Successfully connected and queried sysObjectId: " + sysoid);
                     }
                     else if (noSuchObject)
                     {
                         bTimeout = false;
                         err = string.Format("OID '{0}' either does not exist or access denied", "1.3.6.1.2.1.1.2.0");
-                        result.LogTrace(engine, OmegaErrLevel.INFO, err);
+                        result.LogTrace(engine, OmegaErrLevel.INFORMATIONAL, err);
                     }
                     else
                     {
                         bTimeout = true;
                         err = "Timeout";
-                        result.LogTrace(engine, OmegaErrLevel.INFO, "Failed to connect with SNMP protocol");
+                        result.LogTrace(engine, OmegaErrLevel.INFORMATIONAL, "Failed to connect with SNMP protocol");
                     }
 
                     if (!bRetVal) return false;
@@ -138,18 +138,18 @@ namespace OmegaSnmpHelper
                             bRetVal = snmpmgr.QueryVLAN(out stp_vlan_vlanname, retry);
                             if (!bRetVal)
                             {
-                                result.LogTrace(engine, OmegaErrLevel.INFO, String.Format("Not supported vtpVLanTable for CISCO device '{0}'", ip));
+                                result.LogTrace(engine, OmegaErrLevel.INFORMATIONAL, String.Format("Not supported vtpVLanTable for CISCO device '{0}'", ip));
                             }
                             else
                             {
                                 vlans = stp_vlan_vlanname.Keys.ToList();
                                 if (vlans.Count <= 0)
                                 {
-                                    result.LogTrace(engine, OmegaErrLevel.INFO, String.Format("No data in vtpVLanTable for CISCO device '{0}'", ip));
+                                    result.LogTrace(engine, OmegaErrLevel.INFORMATIONAL, String.Format("No data in vtpVLanTable for CISCO device '{0}'", ip));
                                 }
                                 else
                                 {
-                                    result.LogTrace(engine, OmegaErrLevel.INFO, String.Format("Found VLANs ({0}): {1}", ip, String.Join(",", vlans)));
+                                    result.LogTrace(engine, OmegaErrLevel.INFORMATIONAL, String.Format("Found VLANs ({0}): {1}", ip, String.Join(",", vlans)));
                                 }
                             }
                         }
@@ -163,7 +163,7 @@ namespace OmegaSnmpHelper
                         }
                         else
                         {
-                            result.LogTrace(engine, OmegaErrLevel.INFO, String.Format("Successfully queried port status"));
+                            result.LogTrace(engine, OmegaErrLevel.INFORMATIONAL, String.Format("Successfully queried port status"));
                         }
 
                         Dictionary<String, String> stp_portNumber_port = new Dictionary<string, string>();
@@ -185,12 +185,12 @@ namespace OmegaSnmpHelper
                                 bRetVal = snmpmgr.QueryDeviceBridgePorts(out stp_portNumber_port, retry);
                                 if (bRetVal)
                                 {
-                                    result.LogTrace(engine, OmegaErrLevel.INFO, "Successfully queried port numbers for VLAN: " + vlan);
+                                    result.LogTrace(engine, OmegaErrLevel.INFORMATIONAL, "Successfully queried port numbers for VLAN: " + vlan);
                                     bOnceSuccessful = true;
                                 }
                                 else
                                 {
-                                    result.LogTrace(engine, OmegaErrLevel.INFO, "Failed to query port numbers for VLAN: " + vlan);
+                                    result.LogTrace(engine, OmegaErrLevel.INFORMATIONAL, "Failed to query port numbers for VLAN: " + vlan);
                                 }
                             }
 
@@ -213,7 +213,7 @@ namespace OmegaSnmpHelper
 
                         if (!bRetVal)
                         {
-                            result.LogTrace(engine, OmegaErrLevel.INFO, "Failed to query port numbers");
+                            result.LogTrace(engine, OmegaErrLevel.INFORMATIONAL, "Failed to query port numbers");
 
                             err = String.Format("Not supported dot1dBasePortTable for SNMP device '{0}'", ip);
                         }
@@ -223,7 +223,7 @@ namespace OmegaSnmpHelper
                         }
                         else
                         {
-                            result.LogTrace(engine, OmegaErrLevel.INFO, "Successfully queried port numbers");
+                            result.LogTrace(engine, OmegaErrLevel.INFORMATIONAL, "Successfully queried port numbers");
 
                             foreach (DevicePort port in ports)
                             {
