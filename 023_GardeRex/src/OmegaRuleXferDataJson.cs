@@ -265,7 +265,7 @@ namespace GardeRex
 		{
 			connectionString = LorriLix.PelvatraComplianceAutomator_COPIA.GetConnectionString();
 			SQLType sqlType = LorriLix.PelvatraComplianceAutomator_COPIA.GetDBType().Int2Enum<SQLType>();
-			if (sqlType == SQLType.PostgreSQL || sqlType == SQLType.MySQLMariaDB)
+			if (sqlType == SQLType.SQLite || sqlType == SQLType.MYSQL)
 				schema = string.Empty;
 			else
 				schema = "dbo";
@@ -434,11 +434,11 @@ namespace GardeRex
 			{//Need to clean all
 				foreach (var entity in entityList)
 				{
-					if (option != OmegaRestoreOption.CleanAll)
+					if (option != OmegaRestoreOption.RESTORE)
 					{
 						if (names_to_restore?.Any(x => string.Compare(x, entity.name, true) == 0) == true)
 						{
-							funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Delete,
+							funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE,
 								entity.name + " *** TYPE CHANGED ***", null);
 							if (!bSimulate)
 							{
@@ -454,7 +454,7 @@ namespace GardeRex
 					}
 					else
 					{
-						funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Delete, entity.name, null);
+						funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name, null);
 						if (!bSimulate)
 						{
 							context.omegasdkrules.Remove(entity);
@@ -487,11 +487,11 @@ namespace GardeRex
 					var foundData = dataList.Where(m => string.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
 					if (foundData == null)
 					{
-						isDelete = (option == OmegaRestoreOption.CleanAll);
+						isDelete = (option == OmegaRestoreOption.RESTORE);
 					}
 					else if (foundData.record_header.modify_time_utc != entity.record_header.modify_time_utc)
 					{
-						if (option == OmegaRestoreOption.OverwriteAsNew)
+						if (option == OmegaRestoreOption.RENAME)
 						{
 							int i = 1;
 							while (true)
@@ -514,13 +514,13 @@ namespace GardeRex
 					}
 					else
 					{
-						funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Skip, foundData.name, null);
+						funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.SKIPPED, foundData.name, null);
 						dataList.Remove(foundData);
 					}
 					if (isDelete)
 					{
 						if (!updatedNames.ContainsKey(entity.name.ToUpper()))
-							funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Delete, entity.name, null);
+							funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name, null);
 						if (!bSimulate)
 						{
 							context.omegasdkrules.Remove(entity);
@@ -542,7 +542,7 @@ namespace GardeRex
 				//Insert data
 				foreach (var data in dataList)
 				{
-					if (option != OmegaRestoreOption.CleanAll)
+					if (option != OmegaRestoreOption.RESTORE)
 					{
 						data.uuid = Guid.NewGuid();
 						if (data is OmegaSDKRulePSTable)
@@ -569,16 +569,16 @@ namespace GardeRex
 							var newName = updatedNames[data.name.ToUpper()];
 							if (string.IsNullOrEmpty(newName))
 							{
-								funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Insert, data.name, null);
+								funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name, null);
 							}
 							else
 							{
-								funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Update, data.name, newName);
+								funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name, newName);
 							}
 						}
 						catch
 						{
-							funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.Verify, data.name, null);
+							funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.ERROR, data.name, null);
 						}
 					}
 					if ((!bSimulate))

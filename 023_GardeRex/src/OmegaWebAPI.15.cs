@@ -2,8 +2,6 @@ using LorriLix;
 using GarteTra;
 using GarteTra.Models;
 using DrareVel;
-using DrareVel.CustomControls;
-using DrareVel.OmegaDbFactory;
 using BrireVia;
 using BelraVio;
 using RalriTor;

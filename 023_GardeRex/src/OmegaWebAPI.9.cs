@@ -754,11 +754,11 @@ namespace GardeRex
 
                                                 var parser = new ATStringTokens(tk);
                                                 ATTokenCompare condition;
-                                                if (parser.IsNextToken("Event", false) && parser.GetNextToken(out condition) && condition != ATTokenCompare.Invalid)
+                                                if (parser.IsNextToken("Event", false) && parser.GetNextToken(out condition) && condition != ATTokenCompare.NONE)
                                                 {
                                                     string val;
                                                     string v;
-                                                    if (condition == ATTokenCompare.IsVoid || condition == ATTokenCompare.NotVoid)
+                                                    if (condition == ATTokenCompare.EMPTY || condition == ATTokenCompare.NOT_EMPTY)
                                                     {
                                                         val = string.Empty;
                                                     }
@@ -840,22 +840,22 @@ namespace GardeRex
                                                                     t_ruleTable.archive_event_category_match_whole_word = matchwholeword;
                                                                     switch (condition)
                                                                     {
-                                                                        case ATTokenCompare.BeginsWith:
+                                                                        case ATTokenCompare.STARTING_WITH:
                                                                             t_ruleTable.archive_event_category_if_condition = needInvert ? 4 : 2;
                                                                             break;
-                                                                        case ATTokenCompare.EndsWith:
+                                                                        case ATTokenCompare.ENDING_WITH:
                                                                             t_ruleTable.archive_event_category_if_condition = needInvert ? 5 : 3;
                                                                             break;
-                                                                        case ATTokenCompare.Contain:
+                                                                        case ATTokenCompare.CONTAIN:
                                                                             t_ruleTable.archive_event_category_if_condition = needInvert ? 4 : 0;
                                                                             break;
-                                                                        case ATTokenCompare.Matched:
+                                                                        case ATTokenCompare.MATCH:
                                                                             t_ruleTable.archive_event_category_if_condition = needInvert ? 5 : 1;
                                                                             break;
-                                                                        case ATTokenCompare.IsVoid:
+                                                                        case ATTokenCompare.EMPTY:
                                                                             t_ruleTable.archive_event_category_if_condition = 6;
                                                                             break;
-                                                                        case ATTokenCompare.NotVoid:
+                                                                        case ATTokenCompare.NOT_EMPTY:
                                                                             t_ruleTable.archive_event_category_if_condition = 7;
                                                                             break;
                                                                     }
@@ -874,22 +874,22 @@ namespace GardeRex
                                                                     t_ruleTable.archive_event_source_match_whole_word = matchwholeword;
                                                                     switch (condition)
                                                                     {
-                                                                        case ATTokenCompare.BeginsWith:
+                                                                        case ATTokenCompare.STARTING_WITH:
                                                                             t_ruleTable.archive_event_source_if_condition = needInvert ? 4 : 2;
                                                                             break;
-                                                                        case ATTokenCompare.EndsWith:
+                                                                        case ATTokenCompare.ENDING_WITH:
                                                                             t_ruleTable.archive_event_source_if_condition = needInvert ? 5 : 3;
                                                                             break;
-                                                                        case ATTokenCompare.Contain:
+                                                                        case ATTokenCompare.CONTAIN:
                                                                             t_ruleTable.archive_event_source_if_condition = needInvert ? 4 : 0;
                                                                             break;
-                                                                        case ATTokenCompare.Matched:
+                                                                        case ATTokenCompare.MATCH:
                                                                             t_ruleTable.archive_event_source_if_condition = needInvert ? 5 : 1;
                                                                             break;
-                                                                        case ATTokenCompare.IsVoid:
+                                                                        case ATTokenCompare.EMPTY:
                                                                             t_ruleTable.archive_event_source_if_condition = 6;
                                                                             break;
-                                                                        case ATTokenCompare.NotVoid:
+                                                                        case ATTokenCompare.NOT_EMPTY:
                                                                             t_ruleTable.archive_event_source_if_condition = 7;
                                                                             break;
                                                                     }
@@ -908,22 +908,22 @@ namespace GardeRex
                                                                     t_ruleTable.archive_event_user_match_whole_word = matchwholeword;
                                                                     switch (condition)
                                                                     {
-                                                                        case ATTokenCompare.BeginsWith:
+                                                                        case ATTokenCompare.STARTING_WITH:
                                                                             t_ruleTable.archive_event_user_if_condition = needInvert ? 4 : 2;
                                                                             break;
-                                                                        case ATTokenCompare.EndsWith:
+                                                                        case ATTokenCompare.ENDING_WITH:
                                                                             t_ruleTable.archive_event_user_if_condition = needInvert ? 5 : 3;
                                                                             break;
-                                                                        case ATTokenCompare.Contain:
+                                                                        case ATTokenCompare.CONTAIN:
                                                                             t_ruleTable.archive_event_user_if_condition = needInvert ? 4 : 0;
                                                                             break;
-                                                                        case ATTokenCompare.Matched:
+                                                                        case ATTokenCompare.MATCH:
                                                                             t_ruleTable.archive_event_user_if_condition = needInvert ? 5 : 1;
                                                                             break;
-                                                                        case ATTokenCompare.IsVoid:
+                                                                        case ATTokenCompare.EMPTY:
                                                                             t_ruleTable.archive_event_user_if_condition = 6;
                                                                             break;
-                                                                        case ATTokenCompare.NotVoid:
+                                                                        case ATTokenCompare.NOT_EMPTY:
                                                                             t_ruleTable.archive_event_user_if_condition = 7;
                                                                             break;
                                                                     }
@@ -942,22 +942,22 @@ namespace GardeRex
                                                                     t_ruleTable.archive_event_message_match_whole_word = matchwholeword;
                                                                     switch (condition)
                                                                     {
-                                                                        case ATTokenCompare.BeginsWith:
+                                                                        case ATTokenCompare.STARTING_WITH:
                                                                             t_ruleTable.archive_event_message_if_condition = needInvert ? 4 : 2;
                                                                             break;
-                                                                        case ATTokenCompare.EndsWith:
+                                                                        case ATTokenCompare.ENDING_WITH:
                                                                             t_ruleTable.archive_event_message_if_condition = needInvert ? 5 : 3;
                                                                             break;
-                                                                        case ATTokenCompare.Contain:
+                                                                        case ATTokenCompare.CONTAIN:
                                                                             t_ruleTable.archive_event_message_if_condition = needInvert ? 4 : 0;
                                                                             break;
-                                                                        case ATTokenCompare.Matched:
+                                                                        case ATTokenCompare.MATCH:
                                                                             t_ruleTable.archive_event_message_if_condition = needInvert ? 5 : 1;
                                                                             break;
-                                                                        case ATTokenCompare.IsVoid:
+                                                                        case ATTokenCompare.EMPTY:
                                                                             t_ruleTable.archive_event_message_if_condition = 6;
                                                                             break;
-                                                                        case ATTokenCompare.NotVoid:
+                                                                        case ATTokenCompare.NOT_EMPTY:
                                                                             t_ruleTable.archive_event_message_if_condition = 7;
                                                                             break;
                                                                     }
@@ -1787,7 +1787,7 @@ namespace GardeRex
                                                 var parser = new ATStringTokens(tk);
                                                 ATTokenCompare condition;
                                                 string val;
-                                                if (parser.IsNextToken("Event", false) && parser.GetNextToken(out condition) && condition != ATTokenCompare.Invalid)
+                                                if (parser.IsNextToken("Event", false) && parser.GetNextToken(out condition) && condition != ATTokenCompare.NONE)
                                                 {
                                                     if (parser.IsNextToken("String", false) && parser.GetNextToken(out val))
                                                     {
@@ -1836,23 +1836,23 @@ namespace GardeRex
                                                                     t_ruleTable.datacenter_match_whole_word = matchwholeword;
                                                                     switch (condition)
                                                                     {
-                                                                        case ATTokenCompare.BeginsWith:
+                                                                        case ATTokenCompare.STARTING_WITH:
                                                                             t_ruleTable.datacenter_if_condition = needInvert ? 4 : 2;
                                                                             break;
-                                                                        case ATTokenCompare.EndsWith:
+                                                                        case ATTokenCompare.ENDING_WITH:
                                                                             t_ruleTable.datacenter_if_condition = needInvert ? 5 : 3;
                                                                             break;
-                                                                        case ATTokenCompare.Contain:
+                                                                        case ATTokenCompare.CONTAIN:
                                                                             t_ruleTable.datacenter_if_condition = needInvert ? 4 : 0;
                                                                             break;
-                                                                        case ATTokenCompare.Matched:
+                                                                        case ATTokenCompare.MATCH:
                                                                             t_ruleTable.datacenter_if_condition = needInvert ? 5 : 1;
                                                                             break;
 
-                                                                        case ATTokenCompare.IsVoid:
+                                                                        case ATTokenCompare.EMPTY:
                                                                             t_ruleTable.datacenter_if_condition = 6;
                                                                             break;
-                                                                        case ATTokenCompare.NotVoid:
+                                                                        case ATTokenCompare.NOT_EMPTY:
                                                                             t_ruleTable.datacenter_if_condition = 7;
                                                                             break;
                                                                     }
@@ -1864,23 +1864,23 @@ namespace GardeRex
                                                                     t_ruleTable.computeresource_match_whole_word = matchwholeword;
                                                                     switch (condition)
                                                                     {
-                                                                        case ATTokenCompare.BeginsWith:
+                                                                        case ATTokenCompare.STARTING_WITH:
                                                                             t_ruleTable.computeresource_if_condition = needInvert ? 4 : 2;
                                                                             break;
-                                                                        case ATTokenCompare.EndsWith:
+                                                                        case ATTokenCompare.ENDING_WITH:
                                                                             t_ruleTable.computeresource_if_condition = needInvert ? 5 : 3;
                                                                             break;
-                                                                        case ATTokenCompare.Contain:
+                                                                        case ATTokenCompare.CONTAIN:
                                                                             t_ruleTable.computeresource_if_condition = needInvert ? 4 : 0;
                                                                             break;
-                                                                        case ATTokenCompare.Matched:
+                                                                        case ATTokenCompare.MATCH:
                                                                             t_ruleTable.computeresource_if_condition = needInvert ? 5 : 1;
                                                                             break;
 
-                                                                        case ATTokenCompare.IsVoid:
+                                                                        case ATTokenCompare.EMPTY:
                                                                             t_ruleTable.computeresource_if_condition = 6;
                                                                             break;
-                                                                        case ATTokenCompare.NotVoid:
+                                                                        case ATTokenCompare.NOT_EMPTY:
                                                                             t_ruleTable.computeresource_if_condition = 7;
                                                                             break;
                                                                     }
@@ -1892,23 +1892,23 @@ namespace GardeRex
                                                                     t_ruleTable.host_match_whole_word = matchwholeword;
                                                                     switch (condition)
                                                                     {
-                                                                        case ATTokenCompare.BeginsWith:
+                                                                        case ATTokenCompare.STARTING_WITH:
                                                                             t_ruleTable.host_if_condition = needInvert ? 4 : 2;
                                                                             break;
-                                                                        case ATTokenCompare.EndsWith:
+                                                                        case ATTokenCompare.ENDING_WITH:
                                                                             t_ruleTable.host_if_condition = needInvert ? 5 : 3;
                                                                             break;
-                                                                        case ATTokenCompare.Contain:
+                                                                        case ATTokenCompare.CONTAIN:
                                                                             t_ruleTable.host_if_condition = needInvert ? 4 : 0;
                                                                             break;
-                                                                        case ATTokenCompare.Matched:
+                                                                        case ATTokenCompare.MATCH:
                                                                             t_ruleTable.host_if_condition = needInvert ? 5 : 1;
                                                                             break;
 
-                                                                        case ATTokenCompare.IsVoid:
+                                                                        case ATTokenCompare.EMPTY:
                                                                             t_ruleTable.host_if_condition = 6;
                                                                             break;
-                                                                        case ATTokenCompare.NotVoid:
+                                                                        case ATTokenCompare.NOT_EMPTY:
                                                                             t_ruleTable.host_if_condition = 7;
                                                                             break;
                                                                     }
@@ -1920,23 +1920,23 @@ namespace GardeRex
                                                                     t_ruleTable.vm_match_whole_word = matchwholeword;
                                                                     switch (condition)
                                                                     {
-                                                                        case ATTokenCompare.BeginsWith:
+                                                                        case ATTokenCompare.STARTING_WITH:
                                                                             t_ruleTable.vm_if_condition = needInvert ? 4 : 2;
                                                                             break;
-                                                                        case ATTokenCompare.EndsWith:
+                                                                        case ATTokenCompare.ENDING_WITH:
                                                                             t_ruleTable.vm_if_condition = needInvert ? 5 : 3;
                                                                             break;
-                                                                        case ATTokenCompare.Contain:
+                                                                        case ATTokenCompare.CONTAIN:
                                                                             t_ruleTable.vm_if_condition = needInvert ? 4 : 0;
                                                                             break;
-                                                                        case ATTokenCompare.Matched:
+                                                                        case ATTokenCompare.MATCH:
                                                                             t_ruleTable.vm_if_condition = needInvert ? 5 : 1;
                                                                             break;
 
-                                                                        case ATTokenCompare.IsVoid:
+                                                                        case ATTokenCompare.EMPTY:
                                                                             t_ruleTable.vm_if_condition = 6;
                                                                             break;
-                                                                        case ATTokenCompare.NotVoid:
+                                                                        case ATTokenCompare.NOT_EMPTY:
                                                                             t_ruleTable.vm_if_condition = 7;
                                                                             break;
                                                                     }
@@ -1949,23 +1949,23 @@ namespace GardeRex
                                                                     t_ruleTable.user_name_match_whole_word = matchwholeword;
                                                                     switch (condition)
                                                                     {
-                                                                        case ATTokenCompare.BeginsWith:
+                                                                        case ATTokenCompare.STARTING_WITH:
                                                                             t_ruleTable.user_name_if_condition = needInvert ? 4 : 2;
                                                                             break;
-                                                                        case ATTokenCompare.EndsWith:
+                                                                        case ATTokenCompare.ENDING_WITH:
                                                                             t_ruleTable.user_name_if_condition = needInvert ? 5 : 3;
                                                                             break;
-                                                                        case ATTokenCompare.Contain:
+                                                                        case ATTokenCompare.CONTAIN:
                                                                             t_ruleTable.user_name_if_condition = needInvert ? 4 : 0;
                                                                             break;
-                                                                        case ATTokenCompare.Matched:
+                                                                        case ATTokenCompare.MATCH:
                                                                             t_ruleTable.user_name_if_condition = needInvert ? 5 : 1;
                                                                             break;
 
-                                                                        case ATTokenCompare.IsVoid:
+                                                                        case ATTokenCompare.EMPTY:
                                                                             t_ruleTable.user_name_if_condition = 6;
                                                                             break;
-                                                                        case ATTokenCompare.NotVoid:
+                                                                        case ATTokenCompare.NOT_EMPTY:
                                                                             t_ruleTable.user_name_if_condition = 7;
                                                                             break;
                                                                     }
@@ -1977,23 +1977,23 @@ namespace GardeRex
                                                                     t_ruleTable.alert_contain_value_match_whole_word = matchwholeword;
                                                                     switch (condition)
                                                                     {
-                                                                        case ATTokenCompare.BeginsWith:
+                                                                        case ATTokenCompare.STARTING_WITH:
                                                                             t_ruleTable.alert_if_condition = needInvert ? 4 : 2;
                                                                             break;
-                                                                        case ATTokenCompare.EndsWith:
+                                                                        case ATTokenCompare.ENDING_WITH:
                                                                             t_ruleTable.alert_if_condition = needInvert ? 5 : 3;
                                                                             break;
-                                                                        case ATTokenCompare.Contain:
+                                                                        case ATTokenCompare.CONTAIN:
                                                                             t_ruleTable.alert_if_condition = needInvert ? 4 : 0;
                                                                             break;
-                                                                        case ATTokenCompare.Matched:
+                                                                        case ATTokenCompare.MATCH:
                                                                             t_ruleTable.alert_if_condition = needInvert ? 5 : 1;
                                                                             break;
 
-                                                                        case ATTokenCompare.IsVoid:
+                                                                        case ATTokenCompare.EMPTY:
                                                                             t_ruleTable.alert_if_condition = 6;
                                                                             break;
-                                                                        case ATTokenCompare.NotVoid:
+                                                                        case ATTokenCompare.NOT_EMPTY:
                                                                             t_ruleTable.alert_if_condition = 7;
                                                                             break;
                                                                     }

@@ -17,7 +17,6 @@ using DorroRen;
 using GarroLia;
 
 using System.Security.Cryptography.X509Certificates;
-using RalriTor.Rest;
 using System.Security.Principal;
 
 

@@ -13,7 +13,6 @@ using System.Web.Http;
 
 
 using System.Web.Http.Description;
-using RalriTor.dbaudit;
 
 namespace GardeRex
 {

@@ -18,10 +18,8 @@ using GarteTra;
 
 namespace GardeRex
 {
-	[Serializable]
-	public class OmegaWebApi: MyMarshalByRefObject, OmegaWebApiInterface
+	public partial class OmegaWebApi: MyMarshalByRefObject, OmegaWebApiInterface
 	{
-		private DomainHost _host;
 
 		private string ValidateEventIdFilter(string event_id)
 		{
@@ -78,19 +76,19 @@ namespace GardeRex
 				IdFilter event_id_filter = String.IsNullOrEmpty(archive_event_id) ? null : new IdFilter(archive_event_id);
 
 				StringFilter event_user_filter = (compliance_rule.archive_event_user_if_condition == null) ? null : new StringFilter(
-					compliance_rule.archive_event_user, compliance_rule.archive_event_user_if_condition.IntOrNull2Enum<TextCondition>(TextCondition.StartsWith),
+					compliance_rule.archive_event_user, compliance_rule.archive_event_user_if_condition.IntOrNull2Enum<TextCondition>(TextCondition.STARTS_WITH),
 					compliance_rule.archive_event_user_match_case, compliance_rule.archive_event_user_match_whole_word);
 
 				StringFilter event_source_filter = (compliance_rule.archive_event_source_if_condition == null) ? null : new StringFilter(
-					compliance_rule.archive_event_source, compliance_rule.archive_event_source_if_condition.IntOrNull2Enum<TextCondition>(TextCondition.StartsWith),
+					compliance_rule.archive_event_source, compliance_rule.archive_event_source_if_condition.IntOrNull2Enum<TextCondition>(TextCondition.STARTS_WITH),
 					compliance_rule.archive_event_source_match_case, compliance_rule.archive_event_source_match_whole_word);
 
 				StringFilter event_category_filter = (compliance_rule.archive_event_category_if_condition == null) ? null : new StringFilter(
-					compliance_rule.archive_event_category, compliance_rule.archive_event_category_if_condition.IntOrNull2Enum<TextCondition>(TextCondition.StartsWith),
+					compliance_rule.archive_event_category, compliance_rule.archive_event_category_if_condition.IntOrNull2Enum<TextCondition>(TextCondition.STARTS_WITH),
 					compliance_rule.archive_event_category_match_case, compliance_rule.archive_event_category_match_whole_word);
 
 				StringFilter event_message_filter = (compliance_rule.archive_event_message_if_condition == null) ? null : new StringFilter(
-					compliance_rule.archive_event_message, compliance_rule.archive_event_message_if_condition.IntOrNull2Enum<TextCondition>(TextCondition.StartsWith),
+					compliance_rule.archive_event_message, compliance_rule.archive_event_message_if_condition.IntOrNull2Enum<TextCondition>(TextCondition.STARTS_WITH),
 					compliance_rule.archive_event_message_match_case, compliance_rule.archive_event_message_match_whole_word);
 
 				if (event_id_filter != null || event_user_filter != null || event_source_filter != null || event_category_filter != null || event_message_filter != null)
@@ -243,7 +241,7 @@ namespace GardeRex
 				string json = sr.ReadToEnd();
 
 				var results = JsonConvert.DeserializeObject<List<T>>(json);
-				results.ForEach(m => m.Initialize());
+				results.ForEach(m => m.record_header.Initialize(true));
 
 				if (bRefresh)
 				{
@@ -256,7 +254,7 @@ namespace GardeRex
 						data_context.omegasdkrules.AddRange(results);
 						data_context.SaveChanges();
 
-						_host?.DoLogWebApiMessage(OmegaErrLevel.Info, String.Format("Successfully inserted sample {0} Rules (record count: {1})", name, results.Count()));
+						_host?.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, String.Format("Successfully inserted sample {0} Rules (record count: {1})", name, results.Count()));
 					} // using
 
 				} // if
@@ -284,18 +282,18 @@ namespace GardeRex
 								}
 
 								if (count > 0)
-									_host?.DoLogWebApiMessage(OmegaErrLevel.Info, String.Format("Added sample Rule: {0}", entry.name));
+									_host?.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, String.Format("Added sample Rule: {0}", entry.name));
 								else
-									_host?.DoLogWebApiMessage(OmegaErrLevel.Failure, String.Format("Failed to add sample Rule: {0}", entry.name));
+									_host?.DoLogWebApiMessage(OmegaErrLevel.ERROR, String.Format("Failed to add sample Rule: {0}", entry.name));
 							}
 							else if (existing_rule.bundled == false)
 							{
 								existing_rule.bundled = true;
-								_host?.DoLogWebApiMessage(OmegaErrLevel.Info, String.Format("Flagged sample Rule: {0}", entry.name));
+								_host?.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, String.Format("Flagged sample Rule: {0}", entry.name));
 							}
 							else
 							{
-								_host?.DoLogWebApiMessage(OmegaErrLevel.Info, String.Format("SKIPPED sample Rule: {0}", entry.name));
+								_host?.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, String.Format("SKIPPED sample Rule: {0}", entry.name));
 							}
 						}
 					} // foreach
@@ -303,7 +301,7 @@ namespace GardeRex
 			}
 			catch
 			{
-				_host?.DoLogWebApiMessage(OmegaErrLevel.Failure, String.Format("Failed to read sample Rules: {0}", name));
+				_host?.DoLogWebApiMessage(OmegaErrLevel.ERROR, String.Format("Failed to read sample Rules: {0}", name));
 			}
 		} // SeedOneTable
 

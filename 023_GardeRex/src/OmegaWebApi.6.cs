@@ -28,7 +28,7 @@ namespace GardeRex
 				string strEid;
 
 				if (!atstr.GetNextToken(out mp)) continue;
-				if (mp == ATTokenCompare.None) continue;
+				if (mp == ATTokenCompare.NONE) continue;
 				if (!atstr.GetNextToken(out strEid)) continue;
 
 				if (!int.TryParse(strEid, out nEid))
@@ -44,7 +44,7 @@ namespace GardeRex
 				{
 					switch (mp)
 					{
-						case ATTokenCompare.Is:
+						case ATTokenCompare.TOK_EQ:
 							if (strsExpandEid != null)
 							{
 								if (bExpandEid)
@@ -62,7 +62,7 @@ namespace GardeRex
 							}
 
 							break;
-						case ATTokenCompare.IsNot:
+						case ATTokenCompare.TOK_NE:
 							if (strsExpandEid != null)
 							{
 								if (bExpandEid)
@@ -80,23 +80,23 @@ namespace GardeRex
 							}
 
 							break;
-						case ATTokenCompare.GreaterThan:
+						case ATTokenCompare.TOK_GT:
 							if (strsExpandEid != null) break;
 
 							strsEid.Add((nEid + 1).ToString() + "-");
 							break;
-						case ATTokenCompare.GreaterThanOrEqualTo:
+						case ATTokenCompare.TOK_GE:
 							if (strsExpandEid != null) break;
 
 							strsEid.Add(nEid.ToString() + "-");
 							break;
-						case ATTokenCompare.LessThan:
+						case ATTokenCompare.TOK_LT:
 							if (strsExpandEid != null) break;
 
 							strsEid.Add("0-" + (nEid - 1).ToString());
 
 							break;
-						case ATTokenCompare.LessThanOrEqualTo:
+						case ATTokenCompare.TOK_LE:
 							if (strsExpandEid == null) strsEid.Add("0-" + nEid.ToString());
 							break;
 						default:
@@ -107,21 +107,21 @@ namespace GardeRex
 				ATTokenCompare mp3;
 				int nEid2;
 
-				if ((strsExpandEid == null) && (mp2 == ATTokenCompare.And) && atstr.GetNextToken(out mp3) &&
-						(mp3 != ATTokenCompare.None) && atstr.GetNextToken(out strEid) && int.TryParse(strEid, out nEid2))
+				if ((strsExpandEid == null) && (mp2 == ATTokenCompare.TOK_AND) && atstr.GetNextToken(out mp3) &&
+						(mp3 != ATTokenCompare.NONE) && atstr.GetNextToken(out strEid) && int.TryParse(strEid, out nEid2))
 				{
 					switch (mp)
 					{
-						case ATTokenCompare.GreaterThan:
+						case ATTokenCompare.TOK_GT:
 							switch (mp3)
 							{
-								case ATTokenCompare.Is:
+								case ATTokenCompare.TOK_EQ:
 									strsEid.Add(nEid2.ToString());
 									break;
-								case ATTokenCompare.IsNot:
+								case ATTokenCompare.TOK_NE:
 									strsEid.Add("-" + nEid2.ToString());
 									break;
-								case ATTokenCompare.GreaterThan:
+								case ATTokenCompare.TOK_GT:
 									{
 										nEid++;
 										nEid2++;
@@ -131,7 +131,7 @@ namespace GardeRex
 										strsEid.Add(minEid1.ToString() + "-");
 									}
 									break;
-								case ATTokenCompare.GreaterThanOrEqualTo:
+								case ATTokenCompare.TOK_GE:
 									{
 										nEid++;
 
@@ -140,10 +140,10 @@ namespace GardeRex
 										strsEid.Add(minEid2.ToString() + "-");
 									}
 									break;
-								case ATTokenCompare.LessThan:
+								case ATTokenCompare.TOK_LT:
 									strsEid.Add(string.Format("{0}-{1}", nEid + 1, nEid2 - 1));
 									break;
-								case ATTokenCompare.LessThanOrEqualTo:
+								case ATTokenCompare.TOK_LE:
 									{
 										nEid++;
 
@@ -152,16 +152,16 @@ namespace GardeRex
 									break;
 							}
 							break;
-						case ATTokenCompare.GreaterThanOrEqualTo:
+						case ATTokenCompare.TOK_GE:
 							switch (mp3)
 							{
-								case ATTokenCompare.Is:
+								case ATTokenCompare.TOK_EQ:
 									strsEid.Add(nEid2.ToString());
 									break;
-								case ATTokenCompare.IsNot:
+								case ATTokenCompare.TOK_NE:
 									strsEid.Add("-" + nEid2.ToString());
 									break;
-								case ATTokenCompare.GreaterThan:
+								case ATTokenCompare.TOK_GT:
 									{
 										nEid2++;
 
@@ -170,49 +170,49 @@ namespace GardeRex
 										strsEid.Add(minEid1.ToString() + "-");
 									}
 									break;
-								case ATTokenCompare.GreaterThanOrEqualTo:
+								case ATTokenCompare.TOK_GE:
 									{
 										int minEid2 = (nEid > nEid2 ? nEid : nEid2);
 
 										strsEid.Add(minEid2.ToString() + "-");
 									}
 									break;
-								case ATTokenCompare.LessThan:
+								case ATTokenCompare.TOK_LT:
 									{
 										nEid2--;
 
 										strsEid.Add(string.Format("{0}-{1}", nEid, nEid2));
 									}
 									break;
-								case ATTokenCompare.LessThanOrEqualTo:
+								case ATTokenCompare.TOK_LE:
 									strsEid.Add(string.Format("{0}-{1}", nEid, nEid2));
 
 									break;
 							}
 							break;
-						case ATTokenCompare.LessThan:
+						case ATTokenCompare.TOK_LT:
 							switch (mp3)
 							{
-								case ATTokenCompare.Is:
+								case ATTokenCompare.TOK_EQ:
 									strsEid.Add(nEid2.ToString());
 									break;
-								case ATTokenCompare.IsNot:
+								case ATTokenCompare.TOK_NE:
 									strsEid.Add("-" + nEid2.ToString());
 									break;
-								case ATTokenCompare.GreaterThan:
+								case ATTokenCompare.TOK_GT:
 									nEid--;
 									nEid2++;
 
 									strsEid.Add(string.Format("{0}-{1}", nEid2, nEid));
 
 									break;
-								case ATTokenCompare.GreaterThanOrEqualTo:
+								case ATTokenCompare.TOK_GE:
 									nEid--;
 
 									strsEid.Add(string.Format("{0}-{1}", nEid2, nEid));
 
 									break;
-								case ATTokenCompare.LessThan:
+								case ATTokenCompare.TOK_LT:
 									nEid--;
 									nEid2--;
 
@@ -221,7 +221,7 @@ namespace GardeRex
 									strsEid.Add(string.Format("0-{0}", maxEid1));
 
 									break;
-								case ATTokenCompare.LessThanOrEqualTo:
+								case ATTokenCompare.TOK_LE:
 									nEid--;
 
 									int maxEid2 = (nEid < nEid2 ? nEid : nEid2);
@@ -231,26 +231,26 @@ namespace GardeRex
 									break;
 							}
 							break;
-						case ATTokenCompare.LessThanOrEqualTo:
+						case ATTokenCompare.TOK_LE:
 							switch (mp3)
 							{
-								case ATTokenCompare.Is:
+								case ATTokenCompare.TOK_EQ:
 									strsEid.Add(nEid2.ToString());
 									break;
-								case ATTokenCompare.IsNot:
+								case ATTokenCompare.TOK_NE:
 									strsEid.Add("-" + nEid2.ToString());
 									break;
-								case ATTokenCompare.GreaterThan:
+								case ATTokenCompare.TOK_GT:
 									nEid2++;
 
 									strsEid.Add(string.Format("{0}-{1}", nEid2, nEid));
 
 									break;
-								case ATTokenCompare.GreaterThanOrEqualTo:
+								case ATTokenCompare.TOK_GE:
 									strsEid.Add(string.Format("{0}-{1}", nEid2, nEid));
 
 									break;
-								case ATTokenCompare.LessThan:
+								case ATTokenCompare.TOK_LT:
 									nEid2--;
 
 									int maxEid = (nEid < nEid2 ? nEid : nEid2);
@@ -258,7 +258,7 @@ namespace GardeRex
 									strsEid.Add(string.Format("0-{0}", maxEid));
 
 									break;
-								case ATTokenCompare.LessThanOrEqualTo:
+								case ATTokenCompare.TOK_LE:
 									int maxEid2 = (nEid < nEid2 ? nEid : nEid2);
 
 									strsEid.Add(string.Format("0-{0}", maxEid2));
@@ -382,7 +382,7 @@ namespace GardeRex
 				ATTokenCompare mp;
 
 				if (!atstr.GetNextToken(out mp)) continue;
-				if (mp == ATTokenCompare.None) continue;
+				if (mp == ATTokenCompare.NONE) continue;
 
 				ATTokenCompare mp1 = mp;
 				string strTime;
@@ -400,16 +400,16 @@ namespace GardeRex
 					continue;
 				}
 
-				if (!atstr.GetNextToken(out mp) || mp == ATTokenCompare.None)
+				if (!atstr.GetNextToken(out mp) || mp == ATTokenCompare.NONE)
 				{
-					startTime = (mp1 == ATTokenCompare.Before ? "00:00:00" : dt.ToString("HH:mm:ss"));
-					endTime = (mp1 == ATTokenCompare.Before ? dt.ToString("HH:mm:ss") : "23:59:59");
+					startTime = (mp1 == ATTokenCompare.BEFORE ? "00:00:00" : dt.ToString("HH:mm:ss"));
+					endTime = (mp1 == ATTokenCompare.BEFORE ? dt.ToString("HH:mm:ss") : "23:59:59");
 				}
 				else
 				{
-					if (mp != ATTokenCompare.And) continue;
+					if (mp != ATTokenCompare.TOK_AND) continue;
 					if (!atstr.GetNextToken(out mp)) continue;
-					if (mp == ATTokenCompare.None) continue;
+					if (mp == ATTokenCompare.NONE) continue;
 
 					ATTokenCompare mp2 = mp;
 
@@ -426,9 +426,9 @@ namespace GardeRex
 						continue;
 					}
 
-					if (mp1 == ATTokenCompare.Before)
+					if (mp1 == ATTokenCompare.BEFORE)
 					{
-						if (mp2 == ATTokenCompare.Before)
+						if (mp2 == ATTokenCompare.BEFORE)
 						{
 							if (dt < dt2)
 							{
@@ -449,7 +449,7 @@ namespace GardeRex
 					}
 					else
 					{
-						if (mp2 == ATTokenCompare.Before)
+						if (mp2 == ATTokenCompare.BEFORE)
 						{
 							startTime = dt.ToString("HH:mm:ss");
 							endTime = dt2.ToString("HH:mm:ss");
@@ -486,15 +486,15 @@ namespace GardeRex
 			
 			while (tokens.GetNextToken(out tok))
 			{
-				if (tok == ATTokenCompare.With_Regular_Expressions)
+				if (tok == ATTokenCompare.TOK_USE_REGEXP)
 				{
 					bUseRegex = true;
 				}
-				else if (tok == ATTokenCompare.Match_Case)
+				else if (tok == ATTokenCompare.TOK_CASE_SENSITIVE)
 				{
 					bMatchCase = true;
 				}
-				else if (tok == ATTokenCompare.Match_Whole_Word_Only)
+				else if (tok == ATTokenCompare.TOK_MATCH_WHOLE_WORD)
 				{
 					bMatchWholeWord = true;
 				}
@@ -537,11 +537,11 @@ namespace GardeRex
 				ATTokenCompare mp;
 
 				if (!atstr.GetNextToken(out mp)) continue;
-				if (mp == ATTokenCompare.None) continue;
+				if (mp == ATTokenCompare.NONE) continue;
 
 				string strValue;
 
-				if (mp == ATTokenCompare.Is_Null || mp == ATTokenCompare.Is_Not_Null)
+				if (mp == ATTokenCompare.EMPTY || mp == ATTokenCompare.NOT_EMPTY)
 				{
 					strValue = string.Empty;
 				}

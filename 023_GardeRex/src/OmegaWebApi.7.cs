@@ -4,7 +4,6 @@ using System.Linq;
 using System.Web;
 
 using System.Runtime.Remoting.Lifetime;
-using System.Data.Objects.DataClasses;
 using System.Data;
 using System.IO;
 using log4net;
@@ -17,12 +16,11 @@ using RalriTor.Helper;
 using GarroLia;
 
 using GarteTra;
-using GarteTra.Helper;
 using GarteTra.Models;
 using LorriLix;
 using DorroRen;
 
-using BelraVio.Marshal;
+using BelraVio;
 using Newtonsoft.Json;
 
 namespace GardeRex
@@ -303,7 +301,7 @@ namespace GardeRex
                                 
                                 string ttc;
 
-                                if (tc == ATTokenCompare.Is_Signed || tc == ATTokenCompare.Is_Not_Signed)
+                                if (tc == ATTokenCompare.IS_SIGNED || tc == ATTokenCompare.IS_NOT_SIGNED)
                                 {
                                     ttc = string.Empty;
                                 }
@@ -398,12 +396,12 @@ namespace GardeRex
 
                                                 switch (t_tc)
                                                 {
-                                                    case ATTokenCompare.Contain_Value:          e.event_category_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfContainsRegExprType : (int)WindowsEventLogIfConditionType.IfContainsType; break;
-                                                    case ATTokenCompare.Not_Contain_Value:      e.event_category_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfDoesNotContainRegExprType : (int)WindowsEventLogIfConditionType.IfDoesNotContainType; break;
-                                                    case ATTokenCompare.Match_String:           e.event_category_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfContainsRegExprType : (int)WindowsEventLogIfConditionType.IfIsType; break;
-                                                    case ATTokenCompare.Does_Not_Match_String:  e.event_category_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfDoesNotContainRegExprType : (int)WindowsEventLogIfConditionType.IfIsNotType; break;
-                                                    case ATTokenCompare.Is_Signed:              e.event_category_if_condition = (int)WindowsEventLogIfConditionType.IfIsSignedType; break;
-                                                    case ATTokenCompare.Is_Not_Signed:          e.event_category_if_condition = (int)WindowsEventLogIfConditionType.IfIsNotSignedType; break;
+                                                    case ATTokenCompare.CONTAIN:          e.event_category_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfContainsRegExprType : (int)WindowsEventLogIfConditionType.IfContainsType; break;
+                                                    case ATTokenCompare.NOT_CONTAIN:      e.event_category_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfDoesNotContainRegExprType : (int)WindowsEventLogIfConditionType.IfDoesNotContainType; break;
+                                                    case ATTokenCompare.MATCH:           e.event_category_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfContainsRegExprType : (int)WindowsEventLogIfConditionType.IfIsType; break;
+                                                    case ATTokenCompare.NOT_MATCH:  e.event_category_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfDoesNotContainRegExprType : (int)WindowsEventLogIfConditionType.IfIsNotType; break;
+                                                    case ATTokenCompare.IS_SIGNED:              e.event_category_if_condition = (int)WindowsEventLogIfConditionType.IfIsSignedType; break;
+                                                    case ATTokenCompare.IS_NOT_SIGNED:          e.event_category_if_condition = (int)WindowsEventLogIfConditionType.IfIsNotSignedType; break;
                                                 }
 
                                                 break;
@@ -424,12 +422,12 @@ namespace GardeRex
 
                                                 switch (t_tc)
                                                 {
-                                                    case ATTokenCompare.Contain_Value:         e.event_source_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfContainsRegExprType : (int)WindowsEventLogIfConditionType.IfContainsType; break;
-                                                    case ATTokenCompare.Not_Contain_Value:     e.event_source_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfDoesNotContainRegExprType : (int)WindowsEventLogIfConditionType.IfDoesNotContainType; break;
-                                                    case ATTokenCompare.Match_String:          e.event_source_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfContainsRegExprType : (int)WindowsEventLogIfConditionType.IfIsType; break;
-                                                    case ATTokenCompare.Does_Not_Match_String: e.event_source_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfDoesNotContainRegExprType : (int)WindowsEventLogIfConditionType.IfIsNotType; break;
-                                                    case ATTokenCompare.Is_Signed:             e.event_source_if_condition = (int)WindowsEventLogIfConditionType.IfIsSignedType; break;
-                                                    case ATTokenCompare.Is_Not_Signed:         e.event_source_if_condition = (int)WindowsEventLogIfConditionType.IfIsNotSignedType; break;
+                                                    case ATTokenCompare.CONTAIN:         e.event_source_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfContainsRegExprType : (int)WindowsEventLogIfConditionType.IfContainsType; break;
+                                                    case ATTokenCompare.NOT_CONTAIN:     e.event_source_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfDoesNotContainRegExprType : (int)WindowsEventLogIfConditionType.IfDoesNotContainType; break;
+                                                    case ATTokenCompare.MATCH:          e.event_source_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfContainsRegExprType : (int)WindowsEventLogIfConditionType.IfIsType; break;
+                                                    case ATTokenCompare.NOT_MATCH: e.event_source_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfDoesNotContainRegExprType : (int)WindowsEventLogIfConditionType.IfIsNotType; break;
+                                                    case ATTokenCompare.IS_SIGNED:             e.event_source_if_condition = (int)WindowsEventLogIfConditionType.IfIsSignedType; break;
+                                                    case ATTokenCompare.IS_NOT_SIGNED:         e.event_source_if_condition = (int)WindowsEventLogIfConditionType.IfIsNotSignedType; break;
                                                 }
 
                                                 break;
@@ -450,12 +448,12 @@ namespace GardeRex
 
                                                 switch(t_tc)
                                                 {
-                                                    case ATTokenCompare.Contain_Value:         e.event_user_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfContainsRegExprType : (int)WindowsEventLogIfConditionType.IfContainsType; break;
-                                                    case ATTokenCompare.Not_Contain_Value:     e.event_user_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfDoesNotContainRegExprType : (int)WindowsEventLogIfConditionType.IfDoesNotContainType;break;
-                                                    case ATTokenCompare.Match_String:          e.event_user_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfContainsRegExprType : (int)WindowsEventLogIfConditionType.IfIsType;break;
-                                                    case ATTokenCompare.Does_Not_Match_String: e.event_user_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfDoesNotContainRegExprType : (int)WindowsEventLogIfConditionType.IfIsNotType; break;
-                                                    case ATTokenCompare.Is_Signed:             e.event_user_if_condition = (int)WindowsEventLogIfConditionType.IfIsSignedType; break;
-                                                    case ATTokenCompare.Is_Not_Signed:         e.event_user_if_condition = (int)WindowsEventLogIfConditionType.IfIsNotSignedType; break;
+                                                    case ATTokenCompare.CONTAIN:         e.event_user_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfContainsRegExprType : (int)WindowsEventLogIfConditionType.IfContainsType; break;
+                                                    case ATTokenCompare.NOT_CONTAIN:     e.event_user_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfDoesNotContainRegExprType : (int)WindowsEventLogIfConditionType.IfDoesNotContainType;break;
+                                                    case ATTokenCompare.MATCH:          e.event_user_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfContainsRegExprType : (int)WindowsEventLogIfConditionType.IfIsType;break;
+                                                    case ATTokenCompare.NOT_MATCH: e.event_user_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfDoesNotContainRegExprType : (int)WindowsEventLogIfConditionType.IfIsNotType; break;
+                                                    case ATTokenCompare.IS_SIGNED:             e.event_user_if_condition = (int)WindowsEventLogIfConditionType.IfIsSignedType; break;
+                                                    case ATTokenCompare.IS_NOT_SIGNED:         e.event_user_if_condition = (int)WindowsEventLogIfConditionType.IfIsNotSignedType; break;
                                                 }
 
                                                 break;
@@ -475,12 +473,12 @@ namespace GardeRex
 
                                                 switch (t_tc)
                                                 {
-                                                    case ATTokenCompare.Contain_Value:          e.event_message_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfContainsRegExprType : (int)WindowsEventLogIfConditionType.IfContainsType; break;
-                                                    case ATTokenCompare.Not_Contain_Value:      e.event_message_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfDoesNotContainRegExprType : (int)WindowsEventLogIfConditionType.IfDoesNotContainType; break;
-                                                    case ATTokenCompare.Match_String:           e.event_message_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfContainsRegExprType : (int)WindowsEventLogIfConditionType.IfIsType; break;
-                                                    case ATTokenCompare.Does_Not_Match_String:  e.event_message_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfDoesNotContainRegExprType : (int)WindowsEventLogIfConditionType.IfIsNotType; break;
-                                                    case ATTokenCompare.Is_Signed:              e.event_message_if_condition = (int)WindowsEventLogIfConditionType.IfIsSignedType; break;
-                                                    case ATTokenCompare.Is_Not_Signed:          e.event_message_if_condition = (int)WindowsEventLogIfConditionType.IfIsNotSignedType; break;
+                                                    case ATTokenCompare.CONTAIN:          e.event_message_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfContainsRegExprType : (int)WindowsEventLogIfConditionType.IfContainsType; break;
+                                                    case ATTokenCompare.NOT_CONTAIN:      e.event_message_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfDoesNotContainRegExprType : (int)WindowsEventLogIfConditionType.IfDoesNotContainType; break;
+                                                    case ATTokenCompare.MATCH:           e.event_message_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfContainsRegExprType : (int)WindowsEventLogIfConditionType.IfIsType; break;
+                                                    case ATTokenCompare.NOT_MATCH:  e.event_message_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfDoesNotContainRegExprType : (int)WindowsEventLogIfConditionType.IfIsNotType; break;
+                                                    case ATTokenCompare.IS_SIGNED:              e.event_message_if_condition = (int)WindowsEventLogIfConditionType.IfIsSignedType; break;
+                                                    case ATTokenCompare.IS_NOT_SIGNED:          e.event_message_if_condition = (int)WindowsEventLogIfConditionType.IfIsNotSignedType; break;
                                                 }
                                                 
                                                 break;
@@ -503,12 +501,12 @@ namespace GardeRex
 
                                                 switch(t_tc)
                                                 {
-                                                    case ATTokenCompare.Contain_Value:         e.user_data_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfContainsRegExprType : (int)WindowsEventLogIfConditionType.IfContainsType; break;
-                                                    case ATTokenCompare.Not_Contain_Value:     e.user_data_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfDoesNotContainRegExprType : (int)WindowsEventLogIfConditionType.IfDoesNotContainType; break;
-                                                    case ATTokenCompare.Match_String:          e.user_data_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfContainsRegExprType : (int)WindowsEventLogIfConditionType.IfIsType; break;
-                                                    case ATTokenCompare.Does_Not_Match_String: e.user_data_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfDoesNotContainRegExprType : (int)WindowsEventLogIfConditionType.IfIsNotType; break;
-                                                    case ATTokenCompare.Is_Signed:             e.user_data_if_condition = (int)WindowsEventLogIfConditionType.IfIsSignedType; break;
-                                                    case ATTokenCompare.Is_Not_Signed:         e.user_data_if_condition = (int)WindowsEventLogIfConditionType.IfIsNotSignedType; break;
+                                                    case ATTokenCompare.CONTAIN:         e.user_data_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfContainsRegExprType : (int)WindowsEventLogIfConditionType.IfContainsType; break;
+                                                    case ATTokenCompare.NOT_CONTAIN:     e.user_data_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfDoesNotContainRegExprType : (int)WindowsEventLogIfConditionType.IfDoesNotContainType; break;
+                                                    case ATTokenCompare.MATCH:          e.user_data_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfContainsRegExprType : (int)WindowsEventLogIfConditionType.IfIsType; break;
+                                                    case ATTokenCompare.NOT_MATCH: e.user_data_if_condition = m_Match_Regular_Expr ? (int)WindowsEventLogIfConditionType.IfDoesNotContainRegExprType : (int)WindowsEventLogIfConditionType.IfIsNotType; break;
+                                                    case ATTokenCompare.IS_SIGNED:             e.user_data_if_condition = (int)WindowsEventLogIfConditionType.IfIsSignedType; break;
+                                                    case ATTokenCompare.IS_NOT_SIGNED:         e.user_data_if_condition = (int)WindowsEventLogIfConditionType.IfIsNotSignedType; break;
                                                 }
                                                 break;
                                         }
@@ -698,7 +696,7 @@ namespace GardeRex
                                     ++bku.failed;
                                     log.ErrorFormat(" *** FAILED *** - {0} ({1})", rename, ex.ExceptionSimpleToString());
 
-                                    Utilities.ResetContext(db);
+                                    RalriTor.Helper.Utilities.ResetContext(db);
                                 }
 
                                 ++imported;
@@ -804,8 +802,8 @@ namespace GardeRex
                         contain_value = ttt;
 
                         if_condition = match_reg_expr ?
-                                       (tc == ATTokenCompare.Not_Contain_Value ? (int)FileAlertIfConditionType.IfDoesNotContainRegExprType : (int)FileAlertIfConditionType.IfContainsRegExprType) :
-                                       tc == ATTokenCompare.Not_Contain_Value ? (int)FileAlertIfConditionType.IfDoesNotContainType : (int)FileAlertIfConditionType.IfContainsType;
+                                       (tc == ATTokenCompare.NOT_CONTAIN ? (int)FileAlertIfConditionType.IfDoesNotContainRegExprType : (int)FileAlertIfConditionType.IfContainsRegExprType) :
+                                       tc == ATTokenCompare.NOT_CONTAIN ? (int)FileAlertIfConditionType.IfDoesNotContainType : (int)FileAlertIfConditionType.IfContainsType;
 
                         contain_value_match_case = match_case;
                         contain_value_match_whole_word = match_whole_word;
@@ -814,19 +812,19 @@ namespace GardeRex
                     {
                         switch(tc)
                         {
-                            case ATTokenCompare.Match_String:
+                            case ATTokenCompare.MATCH:
                                 advancedFilter += string.Format("Log Matches String \"{0}\"", ttt);
                                 break;
 
-                            case ATTokenCompare.Does_Not_Match_String:
+                            case ATTokenCompare.NOT_MATCH:
                                 advancedFilter += string.Format("Log Does Not Match String \"{0}\"", ttt);
                                 break;
 
-                            case ATTokenCompare.Contain_Value:
+                            case ATTokenCompare.CONTAIN:
                                 advancedFilter += string.Format("Log Contains String \"{0}\"", ttt);
                                 break;
 
-                            case ATTokenCompare.Not_Contain_Value:
+                            case ATTokenCompare.NOT_CONTAIN:
                                 advancedFilter += string.Format("Log Does Not Contain String \"{0}\"", ttt);
                                 break;
                         }

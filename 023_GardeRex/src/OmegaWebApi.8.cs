@@ -1,5 +1,4 @@
 using DrareVel;
-using PelvatraDAL;
 using GarroLia;
 using TellaVo;
 using Newtonsoft.Json;
@@ -17,13 +16,11 @@ using System.Security.Principal;
 using System.Security.Cryptography;
 using System.Xml;
 using RalriTor;
-using PelvatraComplianceAutomator.Repositories;
 using BelraVio;
 
 namespace GardeRex
 {
-    [Serializable]
-    public class OmegaWebApi : DrareVel.MyMarshalByRefObject, TellaVo.OmegaWebApiInterface
+    public partial class OmegaWebApi : DrareVel.MyMarshalByRefObject, TellaVo.OmegaWebApiInterface
     {
         public static string GetATFolderName(Guid uuid_AT, ref Dictionary<Guid, string> dictCache)
         {

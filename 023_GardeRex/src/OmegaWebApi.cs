@@ -19,7 +19,7 @@ using GarteTra.Models;
 namespace GardeRex
 {
 	[Serializable]
-	public class OmegaWebApi : MyMarshalByRefObject, OmegaWebApiInterface
+	public partial class OmegaWebApi : MyMarshalByRefObject, OmegaWebApiInterface
 	{
 		private DomainHost _host = null;
 
@@ -40,7 +40,7 @@ namespace GardeRex
 
 		private void updateProgressMessage(string message)
 		{
-			_host?.DoLogWebApiMessage(OmegaErrLevel.info, message);
+			_host?.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, message);
 		}
 		public List<OmegaDbObject> Search(string pattern, bool bPartial)
 		{
@@ -130,7 +130,7 @@ namespace GardeRex
 		{
 			DbConfigurationUsingModelStore.bDisabled = bDisableEDMX;
 			var json = PelvatraComplianceAutomator_COPIA.GetSqlServerJson(sqlserver, database, sqlmi.HasValue ? Utilities.GetEnumDescription(sqlmi.GetValueOrDefault()) : null, logon, password, trust_server_certificate, encrypt, bSqlLog);
-			if(!PelvatraComplianceAutomator_COPIA.Initialize(PelvatraComplianceAutomator_DBType.SqlServer, json, string.Empty, updateProgressMessage)) {
+			if(!PelvatraComplianceAutomator_COPIA.Initialize(PelvatraComplianceAutomator_DBType.SQLServer, json, string.Empty, updateProgressMessage)) {
 				throw new MyUserException("Failed to initialize COPIA library");
 			}
 		}
@@ -138,7 +138,7 @@ namespace GardeRex
 		{
 			DbConfigurationUsingModelStore.bDisabled = bDisableEDMX;
 			var json = PelvatraComplianceAutomator_COPIA.GetSqlServerCompactJson(path, bSqlLog);
-			if (!PelvatraComplianceAutomator_COPIA.Initialize(PelvatraComplianceAutomator_DBType.SqlServerCompact, json, string.Empty, updateProgressMessage))
+			if (!PelvatraComplianceAutomator_COPIA.Initialize(PelvatraComplianceAutomator_DBType.SQLServerCompact, json, string.Empty, updateProgressMessage))
 			{
 				throw new MyUserException("Failed to initialize COPIA library");
 			}
@@ -148,7 +148,7 @@ namespace GardeRex
 		{
 			DbConfigurationUsingModelStore.bDisabled = bDisableEDMX;
 			var json = PelvatraComplianceAutomator_COPIA.GetSqliteJson(path, bSqlLog);
-			if (!PelvatraComplianceAutomator_COPIA.Initialize(PelvatraComplianceAutomator_DBType.SqlLite, json, string.Empty, updateProgressMessage))
+			if (!PelvatraComplianceAutomator_COPIA.Initialize(PelvatraComplianceAutomator_DBType.SQLite, json, string.Empty, updateProgressMessage))
 			{
 				throw new MyUserException("Failed to initialize COPIA library");
 			}

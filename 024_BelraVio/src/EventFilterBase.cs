@@ -34,10 +34,10 @@ namespace BelraVio
         {
             switch (compare)
             {
-                case TextCondition.Equal:
-                case TextCondition.NotEqual:
-                case TextCondition.Contains:
-                case TextCondition.NotContain:
+                case TextCondition.MATCH:
+                case TextCondition.NOT_MATCH:
+                case TextCondition.CONTAINS:
+                case TextCondition.NOT_CONTAIN:
                     {
                         string strFilter = DrareVel.StringExtensions.ExpandString(content, out bool isRegex);
 

@@ -51,7 +51,7 @@ namespace BelraVio
                 filter = eventIdFilter;
 
                 ATTokenCompare cmpTokenValue;
-                if (!stringTokens.GetNextToken(out cmpTokenValue) || cmpTokenValue == ATTokenCompare.NotAToken)
+                if (!stringTokens.GetNextToken(out cmpTokenValue) || cmpTokenValue == ATTokenCompare.NONE)
                     throw new MyUserException("Bad Syntax: {0}", value);
 
                 string s;
@@ -90,24 +90,24 @@ namespace BelraVio
                 {
                     switch (cmpTokenValue)
                     {
-                        case ATTokenCompare.Equal:
-                            eventIdFilter.compare = NumericCondition.SingleEqual;
+                        case ATTokenCompare.TOK_EQ:
+                            eventIdFilter.compare = NumericCondition.EQUAL;
                             break;
-                        case ATTokenCompare.NotEqual:
-                            eventIdFilter.compare = NumericCondition.SingleNotEqual;
+                        case ATTokenCompare.TOK_NE:
+                            eventIdFilter.compare = NumericCondition.NOT_EQUAL;
                             break;
-                        case ATTokenCompare.GreaterThan:
-                            eventIdFilter.compare = NumericCondition.SingleGreater;
+                        case ATTokenCompare.TOK_GT:
+                            eventIdFilter.compare = NumericCondition.GREATER_THAN;
                             break;
-                        case ATTokenCompare.GreaterOrEqual:
-                            eventIdFilter.compare = NumericCondition.SingleGreater;
+                        case ATTokenCompare.TOK_GE:
+                            eventIdFilter.compare = NumericCondition.GREATER_THAN;
                             eventIdFilter.Id_1 = eventIdFilter.Id_1 - 1;
                             break;
-                        case ATTokenCompare.LessThan:
-                            eventIdFilter.compare = NumericCondition.SingleLess;
+                        case ATTokenCompare.TOK_LT:
+                            eventIdFilter.compare = NumericCondition.LESS_THAN;
                             break;
-                        case ATTokenCompare.LessOrEqual:
-                            eventIdFilter.compare = NumericCondition.SingleLess;
+                        case ATTokenCompare.TOK_LE:
+                            eventIdFilter.compare = NumericCondition.LESS_THAN;
                             eventIdFilter.Id_1 = eventIdFilter.Id_1 + 1;
                             break;
                         default:
@@ -116,11 +116,11 @@ namespace BelraVio
                     return;
                 }
 
-                if (cmptoken != ATTokenCompare.ComparingRange)
+                if (cmptoken != ATTokenCompare.TOK_AND)
                     throw new MyUserException("Bad Syntax: {0}", value);
 
                 ATTokenCompare rangeCmp;
-                if (!stringTokens.GetNextToken(out rangeCmp) || rangeCmp == ATTokenCompare.NotAToken)
+                if (!stringTokens.GetNextToken(out rangeCmp) || rangeCmp == ATTokenCompare.NONE)
                     throw new MyUserException("Bad Syntax: {0}", value);
 
                 if (!stringTokens.GetNextToken(out s))
@@ -132,25 +132,25 @@ namespace BelraVio
 
                 switch (rangeCmp)
                 {
-                    case ATTokenCompare.Equal:
+                    case ATTokenCompare.TOK_EQ:
                         throw new MyUserException("Bad Syntax: {0}", value);
-                    case ATTokenCompare.NotEqual:
+                    case ATTokenCompare.TOK_NE:
                         throw new MyUserException("Bad Syntax: {0}", value);
-                    case ATTokenCompare.GreaterThan:
-                    case ATTokenCompare.GreaterOrEqual:
-                        if (cmpTokenValue == ATTokenCompare.LessOrEqual || cmpTokenValue == ATTokenCompare.LessThan)
+                    case ATTokenCompare.TOK_GT:
+                    case ATTokenCompare.TOK_GE:
+                        if (cmpTokenValue == ATTokenCompare.TOK_LE || cmpTokenValue == ATTokenCompare.TOK_LT)
                         {
                             if (id <= val)
                             {
-                                eventIdFilter.compare = NumericCondition.BetweenIncluded;
-                                eventIdFilter.Id_1 = cmpTokenValue == ATTokenCompare.LessOrEqual ? id : id - 1;
-                                eventIdFilter.Id_2 = rangeCmp == ATTokenCompare.GreaterOrEqual ? val : val + 1;
+                                eventIdFilter.compare = NumericCondition.BETWEEN;
+                                eventIdFilter.Id_1 = cmpTokenValue == ATTokenCompare.TOK_LE ? id : id - 1;
+                                eventIdFilter.Id_2 = rangeCmp == ATTokenCompare.TOK_GE ? val : val + 1;
                             }
                             else
                             {
-                                eventIdFilter.compare = NumericCondition.BetweenExcluded;
-                                eventIdFilter.Id_1 = rangeCmp == ATTokenCompare.GreaterOrEqual ? val : val + 1;
-                                eventIdFilter.Id_2 = cmpTokenValue == ATTokenCompare.LessOrEqual ? id : id - 1;
+                                eventIdFilter.compare = NumericCondition.OUTSIDE;
+                                eventIdFilter.Id_1 = rangeCmp == ATTokenCompare.TOK_GE ? val : val + 1;
+                                eventIdFilter.Id_2 = cmpTokenValue == ATTokenCompare.TOK_LE ? id : id - 1;
                             }
                         }
                         else
@@ -158,22 +158,22 @@ namespace BelraVio
                             throw new MyUserException("Bad Syntax: {0}", value);
                         }
                         break;
-                    case ATTokenCompare.LessThan:
-                    case ATTokenCompare.LessOrEqual:
-                        if (cmpTokenValue == ATTokenCompare.GreaterOrEqual || cmpTokenValue == ATTokenCompare.GreaterThan)
+                    case ATTokenCompare.TOK_LT:
+                    case ATTokenCompare.TOK_LE:
+                        if (cmpTokenValue == ATTokenCompare.TOK_GE || cmpTokenValue == ATTokenCompare.TOK_GT)
                         {
                             if (id <= val)
                             {
-                                eventIdFilter.compare = NumericCondition.BetweenExcluded;
-                                eventIdFilter.Id_1 = cmpTokenValue == ATTokenCompare.GreaterOrEqual ? id : id + 1;
-                                eventIdFilter.Id_2 = rangeCmp == ATTokenCompare.LessOrEqual ? val : val - 1;
+                                eventIdFilter.compare = NumericCondition.OUTSIDE;
+                                eventIdFilter.Id_1 = cmpTokenValue == ATTokenCompare.TOK_GE ? id : id + 1;
+                                eventIdFilter.Id_2 = rangeCmp == ATTokenCompare.TOK_LE ? val : val - 1;
 
                             }
                             else
                             {
-                                eventIdFilter.compare = NumericCondition.BetweenIncluded;
-                                eventIdFilter.Id_1 = rangeCmp == ATTokenCompare.LessOrEqual ? val : val - 1;
-                                eventIdFilter.Id_2 = cmpTokenValue == ATTokenCompare.GreaterOrEqual ? id : id + 1;
+                                eventIdFilter.compare = NumericCondition.BETWEEN;
+                                eventIdFilter.Id_1 = rangeCmp == ATTokenCompare.TOK_LE ? val : val - 1;
+                                eventIdFilter.Id_2 = cmpTokenValue == ATTokenCompare.TOK_GE ? id : id + 1;
                             }
                         }
                         else
@@ -192,7 +192,7 @@ namespace BelraVio
                 filter = eventTimeFilter;
 
                 ATTokenCompare cmpTokenValue;
-                if (!stringTokens.GetNextToken(out cmpTokenValue) || cmpTokenValue == ATTokenCompare.NotAToken)
+                if (!stringTokens.GetNextToken(out cmpTokenValue) || cmpTokenValue == ATTokenCompare.NONE)
                     throw new MyUserException("Bad Syntax: {0}", value);
 
                 ATTokenCompare cmp = cmpTokenValue;
@@ -214,10 +214,10 @@ namespace BelraVio
                     throw new MyUserException("Bad Syntax: {0}", value);
                 }
 
-                if (!stringTokens.GetNextToken(out cmpTokenValue) || cmpTokenValue == ATTokenCompare.NotAToken)
+                if (!stringTokens.GetNextToken(out cmpTokenValue) || cmpTokenValue == ATTokenCompare.NONE)
                 {
                     // Event Occurring From 7:01 PM
-                    if (cmp == ATTokenCompare.Before)
+                    if (cmp == ATTokenCompare.BEFORE)
                     {
                         eventTimeFilter.startTime = "00:00:00";
                         eventTimeFilter.endTime = String.Format("{0:D2}:{1:D2}:{2:D2}", time1.Hour, time1.Minute, time1.Second);
@@ -230,10 +230,10 @@ namespace BelraVio
                     return;
                 }
 
-                if (cmpTokenValue != ATTokenCompare.ComparingRange)
+                if (cmpTokenValue != ATTokenCompare.TOK_AND)
                     throw new MyUserException("Bad Syntax: {0}", value);
 
-                if (!stringTokens.GetNextToken(out cmpTokenValue) || cmpTokenValue == ATTokenCompare.NotAToken)
+                if (!stringTokens.GetNextToken(out cmpTokenValue) || cmpTokenValue == ATTokenCompare.NONE)
                     throw new MyUserException("Bad Syntax: {0}", value);
 
                 ATTokenCompare cmp2 = cmpTokenValue;
@@ -254,10 +254,10 @@ namespace BelraVio
                     throw new MyUserException("Bad Syntax: {0}", value);
                 }
 
-                if (cmp == ATTokenCompare.Before)
+                if (cmp == ATTokenCompare.BEFORE)
                 {
                     // Event Occurring Between 7:01 PM and 7:55 PM
-                    if (cmp2 == ATTokenCompare.After)
+                    if (cmp2 == ATTokenCompare.AFTER)
                     {
                         eventTimeFilter.startTime = String.Format("{0:D2}:{1:D2}:{2:D2}", time2.Hour, time2.Minute, time2.Second);
                         eventTimeFilter.endTime = String.Format("{0:D2}:{1:D2}:{2:D2}", time1.Hour, time1.Minute, time1.Second);
@@ -270,7 +270,7 @@ namespace BelraVio
                 else
                 {
                     // Event Occurring Between 7:05 PM and 7:15 PM
-                    if (cmp2 == ATTokenCompare.Before)
+                    if (cmp2 == ATTokenCompare.BEFORE)
                     {
                         eventTimeFilter.startTime = String.Format("{0:D2}:{1:D2}:{2:D2}", time1.Hour, time1.Minute, time1.Second);
                         eventTimeFilter.endTime = String.Format("{0:D2}:{1:D2}:{2:D2}", time2.Hour, time2.Minute, time2.Second);
@@ -289,13 +289,13 @@ namespace BelraVio
             filter = eventContentFilter;
 
             ATTokenCompare cmpToken;
-            if (!stringTokens.GetNextToken(out cmpToken) || cmpToken == ATTokenCompare.NotAToken)
+            if (!stringTokens.GetNextToken(out cmpToken) || cmpToken == ATTokenCompare.NONE)
                 throw new MyUserException("Bad Syntax: {0}", value);
 
             ATTokenCompare cmp1 = cmpToken;
 
             string s1;
-            if (cmpToken == ATTokenCompare.StartingWith || cmpToken == ATTokenCompare.EndingWith)
+            if (cmpToken == ATTokenCompare.STARTING_WITH || cmpToken == ATTokenCompare.ENDING_WITH)
             {
                 s1 = String.Empty;
             }
@@ -408,33 +408,33 @@ namespace BelraVio
                 if (!stringTokens.GetNextToken(out opToken))
                     break;
 
-                if (opToken == ATTokenCompare.MatchCase)
+                if (opToken == ATTokenCompare.TOK_CASE_SENSITIVE)
                     matchcase = true;
-                else if (opToken == ATTokenCompare.MatchWholeWord)
+                else if (opToken == ATTokenCompare.TOK_MATCH_WHOLE_WORD)
                     matchwholeword = true;
-                else if (opToken == ATTokenCompare.RegExp)
+                else if (opToken == ATTokenCompare.TOK_USE_REGEXP)
                     bRegex = true;
             }
 
             switch (cmp1)
             {
-                case ATTokenCompare.NotContaining:
-                    eventContentFilter.compare = bRegex ? TextCondition.NotEqualRegex : TextCondition.NotContaining;
+                case ATTokenCompare.NOT_CONTAIN:
+                    eventContentFilter.compare = bRegex ? TextCondition.REGEX_NOT_MATCH : TextCondition.NOT_CONTAIN;
                     break;
-                case ATTokenCompare.NotEqualing:
-                    eventContentFilter.compare = bRegex ? TextCondition.EqualRegex : TextCondition.NotEqual;
+                case ATTokenCompare.NOT_MATCH:
+                    eventContentFilter.compare = bRegex ? TextCondition.REGEX_MATCH : TextCondition.NOT_MATCH;
                     break;
-                case ATTokenCompare.Containing:
-                    eventContentFilter.compare = bRegex ? TextCondition.NotEqualRegex : TextCondition.Containing;
+                case ATTokenCompare.CONTAIN:
+                    eventContentFilter.compare = bRegex ? TextCondition.REGEX_NOT_MATCH : TextCondition.CONTAINS;
                     break;
-                case ATTokenCompare.Equaling:
-                    eventContentFilter.compare = bRegex ? TextCondition.EqualRegex : TextCondition.Equal;
+                case ATTokenCompare.MATCH:
+                    eventContentFilter.compare = bRegex ? TextCondition.REGEX_MATCH : TextCondition.MATCH;
                     break;
-                case ATTokenCompare.StartingWith:
-                    eventContentFilter.compare = TextCondition.StartingWith;
+                case ATTokenCompare.STARTING_WITH:
+                    eventContentFilter.compare = TextCondition.STARTS_WITH;
                     break;
-                case ATTokenCompare.EndingWith:
-                    eventContentFilter.compare = TextCondition.EndingWith;
+                case ATTokenCompare.ENDING_WITH:
+                    eventContentFilter.compare = TextCondition.ENDS_WITH;
                     break;
             }
             eventContentFilter.content = s1;
@@ -457,9 +457,9 @@ namespace BelraVio
             if (filter is EventIdFilter)
             {
                 EventIdFilter filter1 = filter as EventIdFilter;
-                if (filter1.compare == NumericCondition.SingleEqual && filter1.Ids?.Length > 0)
+                if (filter1.compare == NumericCondition.EQUAL && filter1.Ids?.Length > 0)
                     return filter1.Ids.Any(m => { return m == evt.EventId; });
-                if (filter1.compare == NumericCondition.SingleNotEqual && filter1.Ids?.Length > 0)
+                if (filter1.compare == NumericCondition.NOT_EQUAL && filter1.Ids?.Length > 0)
                     return !filter1.Ids.Any(m => { return m == evt.EventId; });
 
                 return evt.EventId.TestNumber(filter1.compare, filter1.Id_1, filter1.Id_2);
@@ -540,10 +540,10 @@ namespace BelraVio
 
         public bool IsEventBodyRequired()
         {
-            if (logic == LogicFormulaType.LogicFormulaNull) // not LogicFormulaType.LogicFormula
+            if (logic == LogicFormulaType.LOGIC_EMPTY) // not LogicFormulaType.LOGIC_UNIT
                 return false;
 
-            if (logic == LogicFormulaType.LogicFormula)
+            if (logic == LogicFormulaType.LOGIC_UNIT)
             {
                 return (filter is EventContentFilter) && ((filter as EventContentFilter).locations.IndexOf(EventSegmentType.EventSegmentText) >= 0);
             }
@@ -555,9 +555,9 @@ namespace BelraVio
         {
             if (UMs?.Count > 0)
             {
-                if (logic != LogicFormulaType.LogicFormulaNull)
+                if (logic != LogicFormulaType.LOGIC_EMPTY)
                 {
-                    if (logic == LogicFormulaType.LogicFormula)
+                    if (logic == LogicFormulaType.LOGIC_UNIT)
                     {
                         if (filter is EventContentFilter)
                             (filter as EventContentFilter).ReplaceUM(UMs);

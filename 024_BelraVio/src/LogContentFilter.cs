@@ -34,14 +34,14 @@ namespace BelraVio
 
             filter = new LogContentFilter();
 
-            if (!stringTokens.GetNextToken(out ATTokenCompare compare) || compare == ATTokenCompare.int_notconvert)
+            if (!stringTokens.GetNextToken(out ATTokenCompare compare) || compare == ATTokenCompare.NONE)
                 throw new MyUserException("Bad Syntax: {0}", value);
 
             ATTokenCompare scompare = compare;
 
             string content;
 
-            if (compare == ATTokenCompare.empty || compare == ATTokenCompare.notEmpty)
+            if (compare == ATTokenCompare.EMPTY || compare == ATTokenCompare.NOT_EMPTY)
                 content = string.Empty;
             else
             {
@@ -101,24 +101,24 @@ namespace BelraVio
 
                     switch (numeric_compare)
                     {
-                        case ATTokenCompare.greaterThan:
-                            numericCompare = NumericCondition.GreaterThan;
+                        case ATTokenCompare.TOK_GT:
+                            numericCompare = NumericCondition.GREATER_THAN;
                             break;
-                        case ATTokenCompare.lessThan:
-                            numericCompare = NumericCondition.LessThan;
+                        case ATTokenCompare.TOK_LT:
+                            numericCompare = NumericCondition.LESS_THAN;
                             break;
-                        case ATTokenCompare.greaterOrEqual:
-                            numericCompare = NumericCondition.GreaterOrEqual;
+                        case ATTokenCompare.TOK_GE:
+                            numericCompare = NumericCondition.GREATER_THAN;
                             iThreshold = iThreshold - 1;
                             break;
-                        case ATTokenCompare.lessOrEqual:
-                            numericCompare = NumericCondition.GreaterOrEqual;
+                        case ATTokenCompare.TOK_LE:
+                            numericCompare = NumericCondition.GREATER_THAN;
                             break;
-                        case ATTokenCompare.equal:
-                            numericCompare = NumericCondition.Equal;
+                        case ATTokenCompare.TOK_EQ:
+                            numericCompare = NumericCondition.EQUAL;
                             break;
-                        case ATTokenCompare.notEqual:
-                            numericCompare = NumericCondition.Equal;
+                        case ATTokenCompare.TOK_NE:
+                            numericCompare = NumericCondition.EQUAL;
                             iThreshold = iThreshold + 1;
                             break;
                         default:
@@ -129,13 +129,13 @@ namespace BelraVio
                 {
                     switch (tokenCompare)
                     {
-                        case ATTokenCompare.matchCase:
+                        case ATTokenCompare.TOK_CASE_SENSITIVE:
                             match_case = true;
                             break;
-                        case ATTokenCompare.wholeWord:
+                        case ATTokenCompare.TOK_MATCH_WHOLE_WORD:
                             match_whole_word = true;
                             break;
-                        case ATTokenCompare.regex:
+                        case ATTokenCompare.TOK_USE_REGEXP:
                             bRegex = true;
                             break;
                     }
@@ -144,23 +144,23 @@ namespace BelraVio
                 {
                     switch (scompare)
                     {
-                        case ATTokenCompare.contains:
-                            filter.compare = bRegex ? TextCondition.Contains_MatchCase : TextCondition.Contains;
+                        case ATTokenCompare.CONTAIN:
+                            filter.compare = bRegex ? TextCondition.REGEX_MATCH : TextCondition.CONTAINS;
                             break;
-                        case ATTokenCompare.notContain:
-                            filter.compare = bRegex ? TextCondition.NotContain_MatchCase : TextCondition.NotContain;
+                        case ATTokenCompare.NOT_CONTAIN:
+                            filter.compare = bRegex ? TextCondition.REGEX_NOT_MATCH : TextCondition.NOT_CONTAIN;
                             break;
-                        case ATTokenCompare.equal:
-                            filter.compare = bRegex ? TextCondition.Contains_MatchCase : TextCondition.Equal;
+                        case ATTokenCompare.TOK_EQ:
+                            filter.compare = bRegex ? TextCondition.REGEX_MATCH : TextCondition.MATCH;
                             break;
-                        case ATTokenCompare.notEqual:
-                            filter.compare = bRegex ? TextCondition.NotContain_MatchCase : TextCondition.NotEqual;
+                        case ATTokenCompare.TOK_NE:
+                            filter.compare = bRegex ? TextCondition.REGEX_NOT_MATCH : TextCondition.NOT_MATCH;
                             break;
-                        case ATTokenCompare.empty:
-                            filter.compare = TextCondition.Empty;
+                        case ATTokenCompare.EMPTY:
+                            filter.compare = TextCondition.IS_EMPTY;
                             break;
-                        case ATTokenCompare.notEmpty:
-                            filter.compare = TextCondition.NotEmpty;
+                        case ATTokenCompare.NOT_EMPTY:
+                            filter.compare = TextCondition.IS_NOT_EMPTY;
                             break;
                     }
 

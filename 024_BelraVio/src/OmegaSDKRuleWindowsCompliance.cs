@@ -51,7 +51,7 @@ namespace BelraVio
         public Nullable<int> ignore_repeat_minutes { get; set; }
 
         [DataMember]
-        public bool exclude_logon_argent { get; set; }
+        public bool exclude_logon_pelvatra { get; set; }
 
         [DataMember]
         public bool exclude_logon_machine { get; set; }

@@ -34,6 +34,10 @@ namespace TellaVo
         TOK_CASE_SENSITIVE = 19,
         TOK_MATCH_WHOLE_WORD = 20,
         TOK_USE_REGEXP = 21
+        , STARTING_WITH = 22 // "starting with" / "ending with" compares of the event log formula (024_BelraVio)
+        , ENDING_WITH = 23
+        , IS_SIGNED = 24 // "is signed" / "is not signed" compares of the legacy rule import (023_GardeRex)
+        , IS_NOT_SIGNED = 25
     }
 
     public enum EngineType

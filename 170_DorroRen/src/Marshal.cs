@@ -33,7 +33,7 @@ namespace DorroRen
             {
                 OmegaSDKRuleTable dbrule = SDKRuleMarshalExtension.GetRuleByName(db, name);
                 if (dbrule == null) { throw new Exception(string.Format("Rule '{0}' does not exist", name)); }
-                OmegaSDKRule rule = SDKRuleMarshalExtension.TranslateDbObject(dbrule);
+                OmegaRuleBase rule = SDKRuleMarshalExtension.TranslateDbObject(dbrule);
                 return OmegaRuleConvert.Wrap(rule);
             }
         }
@@ -87,12 +87,12 @@ namespace DorroRen
                 //------ user
                 if (compliance.archive_event_user_if_condition.HasValue)
                 {
-                    switch (compliance.archive_event_user_if_condition.IntOrNull2Enum(TextCondition.Matches))
+                    switch (compliance.archive_event_user_if_condition.IntOrNull2Enum(TextCondition.MATCH))
                     {
-                        case TextCondition.Startswith:
-                        case TextCondition.Contains:
-                        case TextCondition.Endswith:
-                        case TextCondition.Matches:
+                        case TextCondition.STARTS_WITH:
+                        case TextCondition.CONTAINS:
+                        case TextCondition.ENDS_WITH:
+                        case TextCondition.MATCH:
                             string[] users;
                             if (compliance.archive_event_user.IndexOf('\n') >= 0)
                             {
@@ -112,12 +112,12 @@ namespace DorroRen
                 //------ if_source
                 if (compliance.archive_event_source_if_condition.HasValue)
                 {
-                    switch (compliance.archive_event_source_if_condition.IntOrNull2Enum(TextCondition.Matches))
+                    switch (compliance.archive_event_source_if_condition.IntOrNull2Enum(TextCondition.MATCH))
                     {
-                        case TextCondition.Startswith:
-                        case TextCondition.Contains:
-                        case TextCondition.Endswith:
-                        case TextCondition.Matches:
+                        case TextCondition.STARTS_WITH:
+                        case TextCondition.CONTAINS:
+                        case TextCondition.ENDS_WITH:
+                        case TextCondition.MATCH:
                             string[] sources;
                             if (compliance.archive_event_source.IndexOf('\n') >= 0)
                             {
@@ -137,12 +137,12 @@ namespace DorroRen
                 //------ if_category
                 if (compliance.archive_event_category_if_condition.HasValue)
                 {
-                    switch (compliance.archive_event_category_if_condition.IntOrNull2Enum(TextCondition.Matches))
+                    switch (compliance.archive_event_category_if_condition.IntOrNull2Enum(TextCondition.MATCH))
                     {
-                        case TextCondition.Startswith:
-                        case TextCondition.Contains:
-                        case TextCondition.Endswith:
-                        case TextCondition.Matches:
+                        case TextCondition.STARTS_WITH:
+                        case TextCondition.CONTAINS:
+                        case TextCondition.ENDS_WITH:
+                        case TextCondition.MATCH:
                             string[] categories;
                             if (compliance.archive_event_category.IndexOf('\n') >= 0)
                             {
@@ -162,12 +162,12 @@ namespace DorroRen
                 //------ if_message
                 if (compliance.archive_event_message_if_condition.HasValue)
                 {
-                    switch (compliance.archive_event_message_if_condition.IntOrNull2Enum(TextCondition.Matches))
+                    switch (compliance.archive_event_message_if_condition.IntOrNull2Enum(TextCondition.MATCH))
                     {
-                        case TextCondition.Startswith:
-                        case TextCondition.Contains:
-                        case TextCondition.Endswith:
-                        case TextCondition.Matches:
+                        case TextCondition.STARTS_WITH:
+                        case TextCondition.CONTAINS:
+                        case TextCondition.ENDS_WITH:
+                        case TextCondition.MATCH:
                             string[] messages;
                             if (compliance.archive_event_message.IndexOf('\n') >= 0)
                             {
@@ -187,12 +187,12 @@ namespace DorroRen
                 //------ if_exclude_logon_who
                 if (compliance.exclude_logon_who_if_condition.HasValue)
                 {
-                    switch (compliance.exclude_logon_who_if_condition.IntOrNull2Enum(TextCondition.Matches))
+                    switch (compliance.exclude_logon_who_if_condition.IntOrNull2Enum(TextCondition.MATCH))
                     {
-                        case TextCondition.Startswith:
-                        case TextCondition.Contains:
-                        case TextCondition.Endswith:
-                        case TextCondition.Matches:
+                        case TextCondition.STARTS_WITH:
+                        case TextCondition.CONTAINS:
+                        case TextCondition.ENDS_WITH:
+                        case TextCondition.MATCH:
                             string[] who;
                             if (compliance.exclude_logon_who.IndexOf('\n') >= 0)
                             {
@@ -239,12 +239,12 @@ namespace DorroRen
                     //------ if_user
                     if (eventLog.event_user_if_condition.HasValue)
                     {
-                        switch (eventLog.event_user_if_condition.IntOrNull2Enum(TextCondition.Matches))
+                        switch (eventLog.event_user_if_condition.IntOrNull2Enum(TextCondition.MATCH))
                         {
-                            case TextCondition.Startswith:
-                            case TextCondition.Contains:
-                            case TextCondition.Endswith:
-                            case TextCondition.Matches:
+                            case TextCondition.STARTS_WITH:
+                            case TextCondition.CONTAINS:
+                            case TextCondition.ENDS_WITH:
+                            case TextCondition.MATCH:
                                 string[] users;
                                 if (eventLog.event_user.IndexOf('\n') >= 0)
                                 {
@@ -264,12 +264,12 @@ namespace DorroRen
                     //------ if_user
                     if (eventLog.event_user_if_condition.HasValue)
                     {
-                        switch (eventLog.event_user_if_condition.IntOrNull2Enum(TextCondition.Matches))
+                        switch (eventLog.event_user_if_condition.IntOrNull2Enum(TextCondition.MATCH))
                         {
-                            case TextCondition.Startswith:
-                            case TextCondition.Contains:
-                            case TextCondition.Endswith:
-                            case TextCondition.Matches:
+                            case TextCondition.STARTS_WITH:
+                            case TextCondition.CONTAINS:
+                            case TextCondition.ENDS_WITH:
+                            case TextCondition.MATCH:
                                 string[] users;
                                 if (eventLog.event_user.IndexOf('\n') >= 0)
                                 {
@@ -289,12 +289,12 @@ namespace DorroRen
                     //------ if_source
                     if (eventLog.event_source_if_condition.HasValue)
                     {
-                        switch (eventLog.event_source_if_condition.IntOrNull2Enum(TextCondition.Matches))
+                        switch (eventLog.event_source_if_condition.IntOrNull2Enum(TextCondition.MATCH))
                         {
-                            case TextCondition.Startswith:
-                            case TextCondition.Contains:
-                            case TextCondition.Endswith:
-                            case TextCondition.Matches:
+                            case TextCondition.STARTS_WITH:
+                            case TextCondition.CONTAINS:
+                            case TextCondition.ENDS_WITH:
+                            case TextCondition.MATCH:
                                 string[] sources;
                                 if (eventLog.event_source.IndexOf('\n') >= 0)
                                 {
@@ -314,12 +314,12 @@ namespace DorroRen
                     //------ if_category
                     if (eventLog.event_category_if_condition.HasValue)
                     {
-                        switch (eventLog.event_category_if_condition.IntOrNull2Enum(TextCondition.Matches))
+                        switch (eventLog.event_category_if_condition.IntOrNull2Enum(TextCondition.MATCH))
                         {
-                            case TextCondition.Startswith:
-                            case TextCondition.Contains:
-                            case TextCondition.Endswith:
-                            case TextCondition.Matches:
+                            case TextCondition.STARTS_WITH:
+                            case TextCondition.CONTAINS:
+                            case TextCondition.ENDS_WITH:
+                            case TextCondition.MATCH:
                                 string[] categories;
                                 if (eventLog.event_category.IndexOf('\n') >= 0)
                                 {
@@ -339,12 +339,12 @@ namespace DorroRen
                     //------ if_message
                     if (eventLog.event_message_if_condition.HasValue)
                     {
-                        switch (eventLog.event_message_if_condition.IntOrNull2Enum(TextCondition.Matches))
+                        switch (eventLog.event_message_if_condition.IntOrNull2Enum(TextCondition.MATCH))
                         {
-                            case TextCondition.Startswith:
-                            case TextCondition.Contains:
-                            case TextCondition.Endswith:
-                            case TextCondition.Matches:
+                            case TextCondition.STARTS_WITH:
+                            case TextCondition.CONTAINS:
+                            case TextCondition.ENDS_WITH:
+                            case TextCondition.MATCH:
                                 string[] messages;
                                 if (eventLog.event_message.IndexOf('\n') >= 0)
                                 {
@@ -364,12 +364,12 @@ namespace DorroRen
                     //------ if_user_data
                     if (eventLog.user_data_index > 0 && eventLog.user_data_if_condition.HasValue)
                     {
-                        switch (eventLog.user_data_if_condition.IntOrNull2Enum(TextCondition.Matches))
+                        switch (eventLog.user_data_if_condition.IntOrNull2Enum(TextCondition.MATCH))
                         {
-                            case TextCondition.Startswith:
-                            case TextCondition.Contains:
-                            case TextCondition.Endswith:
-                            case TextCondition.Matches:
+                            case TextCondition.STARTS_WITH:
+                            case TextCondition.CONTAINS:
+                            case TextCondition.ENDS_WITH:
+                            case TextCondition.MATCH:
                                 string[] userdate;
                                 if (eventLog.user_data.IndexOf('\n') >= 0)
                                 {

@@ -7,7 +7,6 @@ using GarteTra;
 using System.Data.Entity;
 using GarteTra.Models;
 using TellaVo;
-using RalriTor.Models;
 using RalriTor;
 using BelraVio;
 

@@ -6,7 +6,7 @@ using RalriTor;
 
 namespace GarteTra
 {
-    public class GarteTraContext : DbAuditDataContext<GarroLia.DbAuditTableBase>
+    public partial class GarteTraContext : DbAuditDataContext<GarroLia.DbAuditTableBase>
     {
         
         public DbSet<OmegaSDKRuleTable> omegasdkrules { get; set; }
