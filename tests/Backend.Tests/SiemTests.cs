@@ -98,5 +98,46 @@ namespace Backend.Tests
             Assert.Equal("DC01$", read.CALLER_USER_NAME_VC256);
             Assert.Equal(1, read.LOGON_STATUS_INT);
         }
+            // A failed Kerberos pre-authentication (4771) through its ZenriZo map into VALNEVO_COMPLIANCE_AUDIT_KERBEROS_AUTH:
+        // the user data land in the columns the map names, and @KERBEROSCODE turns the status into its text.
+        [Fact]
+        public void KerberosPreAuthFailureParsedByFieldMapLandsInComplianceTable()
+        {
+            NewSiemDb(dir);
+            Assembly zenriZo = Assembly.LoadFrom(Path.Combine(Run.Out, "ZenriZo.dll"));
+            Type rawType = Assembly.LoadFrom(Path.Combine(Run.Out, "ObleDor.dll")).GetType("ObleDor.RawWinEvent");
+            object raw = Activator.CreateInstance(rawType);
+            rawType.GetProperty("EventId").SetValue(raw, 4771);
+            rawType.GetProperty("EventTimeUtc").SetValue(raw, new DateTime(2026, 3, 2, 9, 0, 0));
+            rawType.GetProperty("EventSource").SetValue(raw, "Microsoft-Windows-Security-Auditing");
+            var data = new[] { "bob", "S-1-5-21-1-2-3-1105", "krbtgt/CORP.LOCAL", "0x40810010", "0x18", "2", "::ffff:10.0.0.7", "49711", "", "", "" };
+            foreach (var (value, i) in data.Select((v, i) => (v, i)))
+                rawType.GetMethod("AddUserData").Invoke(raw, new object[] { "Data" + i, value });
+
+            var mapType = zenriZo.GetType("ZenriZo.AuditEventFieldMap");
+            var map = (Array)((System.Collections.IDictionary)zenriZo.GetType("ZenriZo.GlobalVariables").GetMethod("GetParsingLogic").Invoke(null, null))[4771];
+            var row = new ComplianceKerberosAuthTable { MACHINE_VC256 = "DC01" };
+            for (int i = 0; i < map.Length; i++)
+            {
+                string column = (string)mapType.GetField("szDBColumnName").GetValue(map.GetValue(i));
+                var args = new object[] { map, "KERBEROS_AUTH", column, raw, i, null };
+                PropertyInfo property = typeof(ComplianceKerberosAuthTable).GetProperty(column);
+                if (!(bool)mapType.GetMethod("GetEventFieldValue").Invoke(null, args) || property == null || args[5] == null) continue;
+                Type target = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+                property.SetValue(row, Convert.ChangeType(args[5], target));
+            }
+            Assert.True(PelvatraSIEM_COPIA.Add(row) > 0);
+
+            var read = PelvatraSIEM_COPIA.Query<ComplianceKerberosAuthTable>(r => r.USERNAME_VC256 == "bob").Single();
+            Assert.Equal(4771, read.EVENT_ID_INT);
+            Assert.Equal("S-1-5-21-1-2-3-1105", read.USER_ID_VC256);
+            Assert.Equal("krbtgt/CORP.LOCAL", read.SERVICE_NAME_VC256);
+            Assert.Equal("0x18", read.RESULT_CODE_VC256);
+            Assert.Equal("Pre-authentication information was invalid. Usually means bad password", read.RESULT_CODE_TEXT_VC256);
+            Assert.Equal("::ffff:10.0.0.7", read.CLIENT_ADDRESS_VC256);
+            Assert.Equal("49711", read.CLIENT_PORT_VC256);
+            Assert.Null(read.CERT_ISSUER_VC256);
+            Assert.StartsWith("Kerberos Pre-Authentication Failed", read.REMARKS_TX1024);
+        }
     }
 }
