@@ -193,6 +193,8 @@ namespace TellaVo
         public string newOwner { get; set; }
     }
 
+    // Its methods are virtual so that a plug-in's `_host?.X(...)` (a non-virtual `call`) reaches the host through the
+    // remoting proxy under Mono too.
     public class DomainHost : MyMarshalByRefObject
     {
         public GarroLia.ExternalSaveAuditLogs fnExternalSaveAuditLogs;
@@ -225,12 +227,12 @@ namespace TellaVo
             this.fnlogBM = fnlogBM;
         }
 
-        public void SaveAuditLogs(OmegaWebApiInterface sender, List<GarroLia.DbAuditLog> logs, Guid batchId, GarroLia.DbAuditUser auditUser)
+        public virtual void SaveAuditLogs(OmegaWebApiInterface sender, List<GarroLia.DbAuditLog> logs, Guid batchId, GarroLia.DbAuditUser auditUser)
         {
             fnExternalSaveAuditLogs?.Invoke(logs, batchId, auditUser);
         }
 
-        public bool DoLogWebApiMessage(OmegaErrLevel level, string message)
+        public virtual bool DoLogWebApiMessage(OmegaErrLevel level, string message)
         {
             if (fnLogWebApiMessage != null)
                 return fnLogWebApiMessage(level, message);
@@ -238,7 +240,7 @@ namespace TellaVo
             return true;
         }
 
-        public void DoSetXferDataInfo(string SqlTableName, int rowCount, DateTime? lastModifyUTC)
+        public virtual void DoSetXferDataInfo(string SqlTableName, int rowCount, DateTime? lastModifyUTC)
         {
             if (fnSetXferDataInfo != null)
                 fnSetXferDataInfo(SqlTableName, rowCount, lastModifyUTC);

@@ -8,6 +8,7 @@ using System.Data;
 using System.Data.Sql;
 using System.Data.OleDb;
 using TellaVo;
+using GlobalVariables = CalneNia.GlobalVariables;
 
 using log4net;
 using System.Reflection;
@@ -31,8 +32,8 @@ namespace SETUP
 
             if( string.IsNullOrEmpty(GlobalVariables.g_SqlServer) )
             {
-                string sqlRegKey = @"Software\Argent\ARGENT_OMEGA";
-                if( GlobalVariables.g_eOmegaServiceType == EngineType.eET_Daughter )
+                string sqlRegKey = @"Software\Pelvatra\PELVATRA_OMEGA";
+                if( GlobalVariables.g_eOmegaServiceType == EngineType.SECONDARY_GENERATOR )
                 {
                     sqlRegKey += "@DAUGHTER";
 
@@ -43,14 +44,14 @@ namespace SETUP
 
 					if( !OmegaSetupHelper.GetSqlSettings(sqlRegKey) )
                     {
-                        OmegaSetupHelper.GetSqlSettings(@"Software\Argent\ARGENT_ALERT_MECHANISM");
+                        OmegaSetupHelper.GetSqlSettings(@"Software\Pelvatra\PELVATRA_ALERT_MECHANISM");
                     }
                 }
             }
 
             switch( GlobalVariables.g_SqlType )
             {
-                case MySQLType.eMST_SQLServer:
+                case MySQLType.SQLServer:
                     cboType.SelectedIndex = 0;
                     if( String.IsNullOrEmpty(GlobalVariables.g_SqlLogon) )
                     {
@@ -81,21 +82,21 @@ namespace SETUP
                     cboSqlServer.Text = GlobalVariables.g_SqlServer;
                     break;
 
-                case MySQLType.eMST_SQLServerCE:
+                case MySQLType.SQLServerCompact:
                     cboType.SelectedIndex = 1;
                     break;
 
-                case MySQLType.eMST_SQLite:
+                case MySQLType.SQLite:
                     cboType.SelectedIndex = 2;
                     break;
 
-                case MySQLType.eMST_SQLMI:
+                case MySQLType.SQLMI:
                     cboType.SelectedIndex = 3;
-                    if(GlobalVariables.g_SMILogonOption == SQLMILogonOption.ACTIVE_DIRECTORY_PASSWORD)
+                    if(GlobalVariables.g_SMILogonOption == SQLMILogonOption.ADPASS)
                     {
                         cboSMIAuth.SelectedIndex = 1;
                     }
-                    else if (GlobalVariables.g_SMILogonOption == SQLMILogonOption.ACTIVE_DIRECTORY_INTEGRATE)
+                    else if (GlobalVariables.g_SMILogonOption == SQLMILogonOption.ADINTEGRATE)
                     {
                         cboSMIAuth.SelectedIndex = 2;
                     }
@@ -120,15 +121,15 @@ namespace SETUP
 
         private SQLMILogonOption? GetSMILogonOption()
         {
-            if( cboType.SelectedIndex != (int)MySQLType.eMST_SQLMI ) return null;
+            if( cboType.SelectedIndex != (int)MySQLType.SQLMI ) return null;
             switch (cboSMIAuth.SelectedIndex)
             {
                 case 1:
-                    return SQLMILogonOption.ACTIVE_DIRECTORY_PASSWORD;
+                    return SQLMILogonOption.ADPASS;
                 case 2:
-                    return SQLMILogonOption.ACTIVE_DIRECTORY_INTEGRATE;
+                    return SQLMILogonOption.ADINTEGRATE;
             }
-            return SQLMILogonOption.SERVER_AUTHENTICATION;
+            return SQLMILogonOption.SQLSERVER;
         }
 
         private void FillDatabases(string sql_server, string sql_database)
@@ -139,7 +140,7 @@ namespace SETUP
                 
                 if (!string.IsNullOrEmpty(sql_server))
                 {
-                    string conn_str = Utilities.MakeConnectionString(SQLType.eST_SQLServer, sql_server, null, GetSMILogonOption(), GlobalVariables.g_SqlLogon, GlobalVariables.g_SqlPassword, GlobalVariables.g_TrustServerCertificate, GlobalVariables.g_Encrypt);
+                    string conn_str = Utilities.MakeConnectionString(SQLType.SQLServer, sql_server, null, GetSMILogonOption(), GlobalVariables.g_SqlLogon, GlobalVariables.g_SqlPassword, GlobalVariables.g_TrustServerCertificate, GlobalVariables.g_Encrypt);
 
                     Cursor.Current = Cursors.WaitCursor;
 
@@ -214,19 +215,19 @@ namespace SETUP
 
             switch( GlobalVariables.g_eOmegaServiceType )
             {
-                case EngineType.eET_Daughter:
+                case EngineType.SECONDARY_GENERATOR:
                     {
                         DaughterConfiguration form0 = new DaughterConfiguration();
                         form0.Show();
                         break;
                     }
-                case EngineType.eET_Trusted:
+                case EngineType.OFFLOAD_GENERATOR:
                     {
                         TrustedEngineConfiguration form0 = new TrustedEngineConfiguration();
                         form0.Show();
                         break;
                     }
-                case EngineType.eET_Main:
+                case EngineType.PRIMARY_GENERATOR:
                 default:
                     {
                         MainConfiguration form0 = new MainConfiguration();
@@ -242,8 +243,8 @@ namespace SETUP
 
             switch (cboType.SelectedIndex)
             {
-                case (int)MySQLType.eMST_SQLServer:
-                case (int)MySQLType.eMST_SQLMI:
+                case (int)MySQLType.SQLServer:
+                case (int)MySQLType.SQLMI:
                 {
                     if (string.IsNullOrEmpty(cboSqlServer.Text))
                     {
@@ -263,24 +264,24 @@ namespace SETUP
                         return;
                     }
 
-                    GlobalVariables.g_SqlType = cboType.SelectedIndex == (int)MySQLType.eMST_SQLServer ? MySQLType.eMST_SQLServer : MySQLType.eMST_SQLMI;
+                    GlobalVariables.g_SqlType = cboType.SelectedIndex == (int)MySQLType.SQLServer ? MySQLType.SQLServer : MySQLType.SQLMI;
                     GlobalVariables.g_SqlServer = cboSqlServer.Text;
                     GlobalVariables.g_SqlDatabase = cboDatabase.Text;
                     bool b_YesCheck = false;
 
-                    if( GlobalVariables.g_SqlType == MySQLType.eMST_SQLMI)
+                    if( GlobalVariables.g_SqlType == MySQLType.SQLMI)
                     {
                         switch(cboSMIAuth.SelectedIndex)
                         {
                             case 1:
-                                GlobalVariables.g_SMILogonOption = SQLMILogonOption.ACTIVE_DIRECTORY_PASSWORD;
+                                GlobalVariables.g_SMILogonOption = SQLMILogonOption.ADPASS;
                                 b_YesCheck = true;
                                 break;
                             case 2:
-                                GlobalVariables.g_SMILogonOption = SQLMILogonOption.ACTIVE_DIRECTORY_INTEGRATE;
+                                GlobalVariables.g_SMILogonOption = SQLMILogonOption.ADINTEGRATE;
                                 break;
                             default:
-                                GlobalVariables.g_SMILogonOption = SQLMILogonOption.SERVER_AUTHENTICATION;
+                                GlobalVariables.g_SMILogonOption = SQLMILogonOption.SQLSERVER;
                                 b_YesCheck = true;
                                 break;
                         }
@@ -337,7 +338,7 @@ namespace SETUP
                     break;
                 }
 
-                case (int)MySQLType.eMST_SQLServerCE:
+                case (int)MySQLType.SQLServerCompact:
                     if( !OmegaSetupCore.TestSqlCEV40Installed() )
                     {
                         if (MessageBox.Show("SQL Server Compact 4.0 must be installed first. Would you like to install?", GlobalVariables.ProductName, MessageBoxButtons.OKCancel) == DialogResult.OK)
@@ -357,15 +358,15 @@ namespace SETUP
                         return;
                     }
 
-                    GlobalVariables.g_SqlType = MySQLType.eMST_SQLServerCE;
+                    GlobalVariables.g_SqlType = MySQLType.SQLServerCompact;
                     GlobalVariables.g_SqlServer = string.Empty;
                     GlobalVariables.g_SqlDatabase = string.Empty;
                     GlobalVariables.g_SqlLogon = string.Empty;
                     GlobalVariables.g_SqlPassword = string.Empty;
                     break;
 
-                case (int)MySQLType.eMST_SQLite:
-                    GlobalVariables.g_SqlType = MySQLType.eMST_SQLite;
+                case (int)MySQLType.SQLite:
+                    GlobalVariables.g_SqlType = MySQLType.SQLite;
                     GlobalVariables.g_SqlServer = string.Empty;
                     GlobalVariables.g_SqlDatabase = string.Empty;
                     GlobalVariables.g_SqlLogon = string.Empty;
@@ -377,7 +378,7 @@ namespace SETUP
             {
                 switch( GlobalVariables.g_SqlType )
                 {
-                    case MySQLType.eMST_SQLServer:
+                    case MySQLType.SQLServer:
                         try
                         {
                             Cursor.Current = Cursors.WaitCursor;
@@ -394,18 +395,18 @@ namespace SETUP
                         }
                         break;
 
-                    case MySQLType.eMST_SQLServerCE:
-                    case MySQLType.eMST_SQLite:
-                        if (GlobalVariables.g_operation == SetupOper.eSO_Remote && !string.IsNullOrEmpty(GlobalVariables.g_EngineAlias) && !GlobalVariables.g_relaxRequirement )
+                    case MySQLType.SQLServerCompact:
+                    case MySQLType.SQLite:
+                        if (GlobalVariables.g_operation == SetupOper.SETUP_INSTALL && !string.IsNullOrEmpty(GlobalVariables.g_EngineAlias) && !GlobalVariables.g_relaxRequirement )
                         {
-                            if (GlobalVariables.g_eOmegaServiceType != EngineType.eET_Daughter || !GlobalVariables.g_bFirstMotor)
+                            if (GlobalVariables.g_eOmegaServiceType != EngineType.SECONDARY_GENERATOR || !GlobalVariables.g_bFirstMotor)
                             {
-                                if (GlobalVariables.g_SqlType == MySQLType.eMST_SQLServerCE)
+                                if (GlobalVariables.g_SqlType == MySQLType.SQLServerCompact)
                                 {
                                     MessageBox.Show("Argent Advanced Clustering is not supported using SQL Server Compact", GlobalVariables.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                                     return;
                                 }
-                                else if (GlobalVariables.g_SqlType == MySQLType.eMST_SQLite)
+                                else if (GlobalVariables.g_SqlType == MySQLType.SQLite)
                                 {
                                     MessageBox.Show("Argent Advanced Clustering is not supported using SQLite", GlobalVariables.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                                     return;
@@ -415,7 +416,7 @@ namespace SETUP
                         break;
                 }
 
-                if (GlobalVariables.g_SqlType != MySQLType.eMST_SQLServerCE && GlobalVariables.g_SqlType != MySQLType.eMST_SQLite)
+                if (GlobalVariables.g_SqlType != MySQLType.SQLServerCompact && GlobalVariables.g_SqlType != MySQLType.SQLite)
                 {
                     if (GlobalVariables.g_bDoOmega)
                     {
@@ -466,7 +467,7 @@ namespace SETUP
 
         private void UpdateSQLLogonPassword()
         {
-            if (cboType.SelectedIndex == (int)MySQLType.eMST_SQLServer )
+            if (cboType.SelectedIndex == (int)MySQLType.SQLServer )
             {
                 if (chkUseTrust.Checked)
                 {
@@ -482,7 +483,7 @@ namespace SETUP
                 GlobalVariables.g_TrustServerCertificate = chkTrustServerCertificate.Checked;
                 GlobalVariables.g_Encrypt = chkEncrypt.Checked;
             }
-            else if(cboType.SelectedIndex == (int)MySQLType.eMST_SQLMI)
+            else if(cboType.SelectedIndex == (int)MySQLType.SQLMI)
             {
                 if (cboSMIAuth.SelectedIndex == 2)//Active Directory Integrated needs no username/password
                 {
@@ -505,7 +506,7 @@ namespace SETUP
 
         private void btnRefresh_Click(object sender, EventArgs e)
         {
-            if (cboType.SelectedIndex != (int)MySQLType.eMST_SQLServer && cboType.SelectedIndex != (int)MySQLType.eMST_SQLMI )
+            if (cboType.SelectedIndex != (int)MySQLType.SQLServer && cboType.SelectedIndex != (int)MySQLType.SQLMI )
             {
                 return;
             }
@@ -520,8 +521,8 @@ namespace SETUP
 
             switch (cboType.SelectedIndex)
             {
-                case (int)MySQLType.eMST_SQLMI:
-                case (int)MySQLType.eMST_SQLServer:
+                case (int)MySQLType.SQLMI:
+                case (int)MySQLType.SQLServer:
                     {                        
                         cboSqlServer.Visible = true;
                         cboDatabase.Visible = true;
@@ -529,7 +530,7 @@ namespace SETUP
                         txSqlPass.Visible = true;
                         txSqlConfirm.Visible = true;
 
-                        if (cboType.SelectedIndex == (int)MySQLType.eMST_SQLServer)
+                        if (cboType.SelectedIndex == (int)MySQLType.SQLServer)
                         {
                             chkUseTrust.Visible = true;
                             lbSMAuth.Visible = false;
@@ -563,8 +564,8 @@ namespace SETUP
                         break;
                     }
 
-                case (int)MySQLType.eMST_SQLServerCE:
-                case (int)MySQLType.eMST_SQLite:
+                case (int)MySQLType.SQLServerCompact:
+                case (int)MySQLType.SQLite:
                     {
                         cboSqlServer.Visible = false;
                         cboDatabase.Visible = false;
@@ -643,11 +644,11 @@ namespace SETUP
 
         private void cboType_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (cboType.SelectedIndex == (int)MySQLType.eMST_SQLServer)
+            if (cboType.SelectedIndex == (int)MySQLType.SQLServer)
             {
                 chkUseTrust.Checked = true;
             }
-            else if (cboType.SelectedIndex == (int)MySQLType.eMST_SQLMI)
+            else if (cboType.SelectedIndex == (int)MySQLType.SQLMI)
             {
                 cboSMIAuth.SelectedIndex = 0;
             }
@@ -663,7 +664,7 @@ namespace SETUP
 
         private void btnCreateDB_Click(object sender, EventArgs e)
         {
-            if (cboType.SelectedIndex != (int)MySQLType.eMST_SQLServer )
+            if (cboType.SelectedIndex != (int)MySQLType.SQLServer )
             {
                 return;
             }
@@ -687,7 +688,7 @@ namespace SETUP
 
         public void CreateNewDatabase(string sql_server, string db_name)
         {
-            string conn_str = Utilities.MakeConnectionString(SQLType.eST_SQLServer, sql_server, null, null, GlobalVariables.g_SqlLogon, GlobalVariables.g_SqlPassword, GlobalVariables.g_TrustServerCertificate, GlobalVariables.g_Encrypt );
+            string conn_str = Utilities.MakeConnectionString(SQLType.SQLServer, sql_server, null, null, GlobalVariables.g_SqlLogon, GlobalVariables.g_SqlPassword, GlobalVariables.g_TrustServerCertificate, GlobalVariables.g_Encrypt );
 
             try
             {

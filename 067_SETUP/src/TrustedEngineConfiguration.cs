@@ -278,7 +278,7 @@ namespace SETUP
                         CalneNia.OmegaSetupCore.TestOmegaMotherExist(CalneNia.GlobalVariables.g_Mother, CalneNia.GlobalVariables.g_MotherAlias,
                                                                                   CalneNia.GlobalVariables.Remote, CalneNia.GlobalVariables.UseHttp, out engineType);
 
-                        if (engineType == TellaVo.EngineType.Standby)
+                        if (engineType == TellaVo.EngineType.OFFLOAD_GENERATOR)
                         {
                             MessageBox.Show(string.Format("Machine '{0}' is not a Mother or Secondary Generator", DrareVel.Utilities.ComposeMotherAlias(CalneNia.GlobalVariables.g_Mother, CalneNia.GlobalVariables.g_MotherAlias)));
                             return;

@@ -8,6 +8,7 @@ using System.Threading;
 
 using NorriTix;
 using CalneNia;
+using PelvatraOmegaRTInfo;
 
 using DrareVel;
 using TellaVo;
@@ -88,8 +89,8 @@ namespace SETUP
                     if (arg.ToLower() == "/uninstall") { g_opSelect = 2; continue; }
                     if (arg.ToLower() == "/lite") { GlobalVariables.g_bLiteLicense = true; continue; }
                     if (arg.ToLower() == "/secondary" || arg.ToLower() == "/daughter")
-                    { g_eOmegaServiceTypeSpecified = GlobalVariables.g_eOmegaServiceType = EngineType.Secondary_Generator; continue; }
-                    if (arg.ToLower() == "/trusted" || arg.ToLower() == "/agent") { g_eOmegaServiceTypeSpecified = GlobalVariables.g_eOmegaServiceType = EngineType.Trusted_Agent_Generator; continue; }
+                    { g_eOmegaServiceTypeSpecified = GlobalVariables.g_eOmegaServiceType = EngineType.SECONDARY_GENERATOR; continue; }
+                    if (arg.ToLower() == "/trusted" || arg.ToLower() == "/agent") { g_eOmegaServiceTypeSpecified = GlobalVariables.g_eOmegaServiceType = EngineType.OFFLOAD_GENERATOR; continue; }
                     if (arg.ToLower() == "/nginx") { g_bInstallNGINX = true; continue; }
                     if (arg.ToLower().StartsWith("/license:")) { GlobalVariables.g_LicenseFileName = arg.Substring("/license:".Length); continue; }
                     if (arg.ToLower().StartsWith("/install_path:")) { GlobalVariables.g_InstallPath = arg.Substring("/install_path:".Length); continue; }
@@ -108,7 +109,7 @@ namespace SETUP
                     if (arg.ToLower().StartsWith("/sql_database:")) { g_bSqlTypeSpecified = true; GlobalVariables.g_SqlDatabase = arg.Substring("/sql_database:".Length); continue; }
                     if (arg.ToLower().StartsWith("/sql_logon:")) { g_bSqlTypeSpecified = true; GlobalVariables.g_SqlLogon = arg.Substring("/sql_logon:".Length); continue; }
                     if (arg.ToLower().StartsWith("/sql_password:")) { g_bSqlTypeSpecified = true; GlobalVariables.g_SqlPassword = arg.Substring("/sql_password:".Length); continue; }
-                    if (arg.ToLower() == "/ssce") { g_bSqlTypeSpecified = true; GlobalVariables.g_SqlType = MySQLType.SSCE; continue; }
+                    if (arg.ToLower() == "/ssce") { g_bSqlTypeSpecified = true; GlobalVariables.g_SqlType = MySQLType.SQLServerCompact; continue; }
                     if (arg.ToLower() == "/sqlite") { g_bSqlTypeSpecified = true; GlobalVariables.g_SqlType = MySQLType.SQLite; continue; }
                     if (arg.ToLower().StartsWith("/mother:")) { GlobalVariables.g_Mother = DrareVel.Utilities.ParseMotherAlias(arg.Substring("/mother:".Length), out GlobalVariables.g_MotherAlias); continue; }
                     if (arg.ToLower().StartsWith("/mother_alias:")) { GlobalVariables.g_MotherAlias = arg.Substring("/mother_alias:".Length); continue; }
@@ -186,18 +187,18 @@ namespace SETUP
                                 var msvcType = GlobalVariables.g_eOmegaServiceType;
                                 if (g_productSel == 0)
                                 {
-                                    if (msvcType == EngineType.Secondary_Generator) { g_productSel = 1; }
-                                    else if (msvcType == EngineType.Trusted_Agent_Generator) { g_productSel = 2; }
+                                    if (msvcType == EngineType.SECONDARY_GENERATOR) { g_productSel = 1; }
+                                    else if (msvcType == EngineType.OFFLOAD_GENERATOR) { g_productSel = 2; }
                                 }
                                 else if (g_productSel == 1)
                                 {
-                                    if (msvcType == EngineType.Trusted_Agent_Generator) { log.Error("Select product name does not match argument '/OFFLOAD_GENERATOR'"); return false; }
-                                    GlobalVariables.g_eOmegaServiceType = EngineType.Secondary_Generator;
+                                    if (msvcType == EngineType.OFFLOAD_GENERATOR) { log.Error("Select product name does not match argument '/OFFLOAD_GENERATOR'"); return false; }
+                                    GlobalVariables.g_eOmegaServiceType = EngineType.SECONDARY_GENERATOR;
                                 }
                                 else if (g_productSel == 2)
                                 {
-                                    if (msvcType == EngineType.Secondary_Generator) { log.Error("Select product name does not match argument '/daughter'"); return false; }
-                                    GlobalVariables.g_eOmegaServiceType = EngineType.Trusted_Agent_Generator;
+                                    if (msvcType == EngineType.SECONDARY_GENERATOR) { log.Error("Select product name does not match argument '/daughter'"); return false; }
+                                    GlobalVariables.g_eOmegaServiceType = EngineType.OFFLOAD_GENERATOR;
                                 }
                             }
                             break;
@@ -223,13 +224,13 @@ namespace SETUP
                             {
                                 switch (GlobalVariables.g_eOmegaServiceType)
                                 {
-                                    case EngineType.None:
+                                    case EngineType.PRIMARY_GENERATOR:
                                         g_productSel = 0;
                                         break;
-                                    case EngineType.Secondary_Generator:
+                                    case EngineType.SECONDARY_GENERATOR:
                                         g_productSel = 1;
                                         break;
-                                    case EngineType.Trusted_Agent_Generator:
+                                    case EngineType.OFFLOAD_GENERATOR:
                                         g_productSel = 2;
                                         break;
                                     default:
@@ -295,7 +296,7 @@ namespace SETUP
                             if (!GlobalVariables.g_bOmegaInstalled)
                             {
                                 g_opSelect = 0;
-                                GlobalVariables.g_operation = SetupOper.OPER_INSTALL;
+                                GlobalVariables.g_operation = SetupOper.SETUP_INSTALL;
                                 GlobalVariables.g_bDoAAM = !GlobalVariables.g_bAAMInstalled;
                                 GlobalVariables.g_bDoAOF = !GlobalVariables.g_bAOFInstalled;
                                 GlobalVariables.g_bDoOmega = !GlobalVariables.g_bOmegaInstalled;
@@ -303,7 +304,7 @@ namespace SETUP
                             else
                             {
                                 g_opSelect = 1;
-                                GlobalVariables.g_operation = SetupOper.OPER_UPGRADE;
+                                GlobalVariables.g_operation = SetupOper.SETUP_UPGRADE;
                                 GlobalVariables.g_bDoAAM = GlobalVariables.g_bAAMInstalled;
                                 GlobalVariables.g_bDoAOF = GlobalVariables.g_bAOFInstalled;
                                 GlobalVariables.g_bDoOmega = GlobalVariables.g_bOmegaInstalled;
@@ -315,13 +316,13 @@ namespace SETUP
                             if (!GlobalVariables.g_bAAMInstalled)
                             {
                                 g_opSelect = 0;
-                                GlobalVariables.g_operation = SetupOper.OPER_INSTALL;
+                                GlobalVariables.g_operation = SetupOper.SETUP_INSTALL;
                                 GlobalVariables.g_bDoAAM = !GlobalVariables.g_bAAMInstalled;
                             }
                             else
                             {
                                 g_opSelect = 1;
-                                GlobalVariables.g_operation = SetupOper.OPER_UPGRADE;
+                                GlobalVariables.g_operation = SetupOper.SETUP_UPGRADE;
                                 GlobalVariables.g_bDoAAM = GlobalVariables.g_bAAMInstalled;
                             }
                             break;
@@ -329,13 +330,13 @@ namespace SETUP
                             if (!GlobalVariables.g_bAAMInstalled)
                             {
                                 g_opSelect = 0;
-                                GlobalVariables.g_operation = SetupOper.OPER_INSTALL;
+                                GlobalVariables.g_operation = SetupOper.SETUP_INSTALL;
                                 GlobalVariables.g_bDoAOF = !GlobalVariables.g_bAOFInstalled;
                             }
                             else
                             {
                                 g_opSelect = 1;
-                                GlobalVariables.g_operation = SetupOper.OPER_UPGRADE;
+                                GlobalVariables.g_operation = SetupOper.SETUP_UPGRADE;
                                 GlobalVariables.g_bDoAOF = GlobalVariables.g_bAOFInstalled;
                             }
                             break;
@@ -344,8 +345,8 @@ namespace SETUP
                             if (!GlobalVariables.g_bOmegaInstalled)
                             {
                                 g_opSelect = 0;
-                                GlobalVariables.g_operation = SetupOper.OPER_INSTALL;
-                                if (GlobalVariables.g_eOmegaServiceType == EngineType.None)
+                                GlobalVariables.g_operation = SetupOper.SETUP_INSTALL;
+                                if (GlobalVariables.g_eOmegaServiceType == EngineType.PRIMARY_GENERATOR)
                                 {
                                     GlobalVariables.g_bDoAAM = !GlobalVariables.g_bAAMInstalled;
                                     GlobalVariables.g_bDoAOF = !GlobalVariables.g_bAOFInstalled;
@@ -359,9 +360,9 @@ namespace SETUP
                             }
                             else
                             {
-                                GlobalVariables.g_operation = SetupOper.OPER_UPGRADE;
+                                GlobalVariables.g_operation = SetupOper.SETUP_UPGRADE;
                                 g_opSelect = 1;
-                                if (GlobalVariables.g_eOmegaServiceType == EngineType.None)
+                                if (GlobalVariables.g_eOmegaServiceType == EngineType.PRIMARY_GENERATOR)
                                 {
                                     GlobalVariables.g_bDoAAM =  GlobalVariables.g_bAAMInstalled;
                                     GlobalVariables.g_bDoAOF = GlobalVariables.g_bAOFInstalled;
@@ -450,7 +451,7 @@ namespace SETUP
                 GlobalVariables.g_InstallPath = OmegaSetupCore.GetDefaultInstallPath();
             }
 
-            if (GlobalVariables.g_bUseLocalServiceAccount) { return true; }
+            if (GlobalVariables.g_bUseLocalServiceAccount) { return OmegaSetupCore.ConfigureInstallPath(GlobalVariables.g_InstallPath, out err); }
 
             if (GlobalVariables.g_ServiceAcct.EndsWith("$"))
             {
@@ -500,9 +501,9 @@ namespace SETUP
         {
             if (GlobalVariables.g_bDoOmega)
             {
-                return GlobalVariables.g_eOmegaServiceType == EngineType.Secondary_Generator || GlobalVariables.g_eOmegaServiceType == EngineType.Trusted_Agent_Generator;
+                return GlobalVariables.g_eOmegaServiceType == EngineType.SECONDARY_GENERATOR || GlobalVariables.g_eOmegaServiceType == EngineType.OFFLOAD_GENERATOR;
             }
-            return GlobalVariables.g_bDoAAM && (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.SecondaryAlerting || GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.ForwardingBackoff);
+            return GlobalVariables.g_bDoAAM && (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.MAIL_ENGINE || GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.SMS_ENGINE);
         }
 
 
@@ -619,19 +620,20 @@ namespace SETUP
                 RalriTor.DbConfigurationUsingModelStore.bDisabled = true;
                 OmegaSetupCore.Initialize(DisplayMessage, ShowProgress, ShowErrorMessage, true);
 
+                ConfigureLogger();
                 OmegaSetupCore.ParseArguments(args);
-                ParseACLArguments(args);
+                if (!ParseACLArguments(args)) { retCode = 9999; goto L_EXIT; }
 
                 switch (g_opSelect)
                 {
                     case 0:
-                        GlobalVariables.g_operation = SetupOper.OPER_INSTALL;
+                        GlobalVariables.g_operation = SetupOper.SETUP_INSTALL;
                         break;
                     case 1:
-                        GlobalVariables.g_operation = SetupOper.OPER_UPGRADE;
+                        GlobalVariables.g_operation = SetupOper.SETUP_UPGRADE;
                         break;
                     case 2:
-                        GlobalVariables.g_operation = SetupOper.OPER_UNINSTALL;
+                        GlobalVariables.g_operation = SetupOper.SETUP_UNINSTALL;
                         break;
                 }
                 ConfigureLogger();
@@ -718,7 +720,7 @@ namespace SETUP
                 ////////    No need for license file in following cases   ///////
                 switch (GlobalVariables.g_operation)
                 {
-                    case SetupOper.OPER_INSTALL:
+                    case SetupOper.SETUP_INSTALL:
                         OmegaSetupCore.TestRequireSql();
                         if (GlobalVariables.g_bDoOmega)
                         {
@@ -729,11 +731,11 @@ namespace SETUP
                             catch (Exception) { }
                         }
                         break;
-                    case SetupOper.OPER_UPGRADE:
+                    case SetupOper.SETUP_UPGRADE:
                         OmegaSetupCore.TestRequireSql();
                         retCode = Upgrade();
                         goto L_EXIT;
-                    case SetupOper.OPER_UNINSTALL:
+                    case SetupOper.SETUP_UNINSTALL:
                         retCode = Uninstall();
                         goto L_EXIT;
                 }
@@ -747,11 +749,11 @@ namespace SETUP
 
                 if (string.IsNullOrEmpty(GlobalVariables.g_ClusterName))
                 {
-                    if (GlobalVariables.g_eOmegaServiceType == EngineType.None)
+                    if (GlobalVariables.g_eOmegaServiceType == EngineType.PRIMARY_GENERATOR)
                     {
                         GlobalVariables.g_ClusterName = "Pelvatra Advanced Clustering";
                     }
-                    else if (GlobalVariables.g_eOmegaServiceType == EngineType.Secondary_Generator)
+                    else if (GlobalVariables.g_eOmegaServiceType == EngineType.SECONDARY_GENERATOR)
                     {
                         GlobalVariables.g_ClusterName = "Secondary_Generator_Pool_" + Guid.NewGuid().ToString("N").ToUpper();
                     }
@@ -802,7 +804,7 @@ namespace SETUP
                         retCode = 9999;
                         goto L_EXIT;
                     }
-                    NorriTix.GlobalVariables.g_SqlType = !logonOption.HasValue ? MySQLType.SSMS : MySQLType.SSMI;
+                    NorriTix.GlobalVariables.g_SqlType = !logonOption.HasValue ? MySQLType.SQLServer : MySQLType.SQLMI;
                     g_bSqlTypeSpecified = true;
                 }
 
@@ -849,16 +851,16 @@ namespace SETUP
                         {
                             EngineType serviceType;
                             OmegaSetupCore.TestOmegaMotherExist(GlobalVariables.g_Mother, GlobalVariables.g_MotherAlias, GlobalVariables.Remote, GlobalVariables.UseHttp, out serviceType);
-                            if (GlobalVariables.g_eOmegaServiceType == EngineType.Secondary_Generator)
+                            if (GlobalVariables.g_eOmegaServiceType == EngineType.SECONDARY_GENERATOR)
                             {
-                                if (serviceType != EngineType.None)
+                                if (serviceType != EngineType.PRIMARY_GENERATOR)
                                 {
                                     log.ErrorFormat("Machine '{0}' is not a Mother Generator", Utilities.ComposeMotherAlias(GlobalVariables.g_Mother, GlobalVariables.g_MotherAlias));
                                     retCode = 9999;
                                     goto L_EXIT;
                                 }
                             }
-                            else if (GlobalVariables.g_eOmegaServiceType == EngineType.Trusted_Agent_Generator && serviceType == EngineType.Trusted_Agent_Generator) 
+                            else if (GlobalVariables.g_eOmegaServiceType == EngineType.OFFLOAD_GENERATOR && serviceType == EngineType.OFFLOAD_GENERATOR) 
                             {
                                 log.ErrorFormat("Machine '{0}' is not a Mother or Secondary Generator", Utilities.ComposeMotherAlias(GlobalVariables.g_Mother, GlobalVariables.g_MotherAlias));
                                 retCode = 9999;
@@ -896,7 +898,7 @@ namespace SETUP
                     {
                         GlobalVariables.g_SqlDatabase = GlobalVariables.g_Omega_Database = GlobalVariables.g_OmegaInstallPath + "\\PelvatraOmega.db";
                     }
-                    else if (GlobalVariables.g_SqlType == MySQLType.SSCE)
+                    else if (GlobalVariables.g_SqlType == MySQLType.SQLServerCompact)
                     {
                         GlobalVariables.g_SqlDatabase = GlobalVariables.g_Omega_Database = GlobalVariables.g_OmegaInstallPath + "\\PelvatraOmega.sdf";
                     }
@@ -948,11 +950,11 @@ namespace SETUP
                         }
                     }
 
-                    if (GlobalVariables.g_operation == SetupOper.OPER_INSTALL && !string.IsNullOrEmpty(GlobalVariables.g_EngineAlias))
+                    if (GlobalVariables.g_operation == SetupOper.SETUP_INSTALL && !string.IsNullOrEmpty(GlobalVariables.g_EngineAlias))
                     {
-                        if (GlobalVariables.g_eOmegaServiceType != EngineType.Secondary_Generator || !GlobalVariables.g_bFirstMotor)
+                        if (GlobalVariables.g_eOmegaServiceType != EngineType.SECONDARY_GENERATOR || !GlobalVariables.g_bFirstMotor)
                         {
-                            if (GlobalVariables.g_SqlType == MySQLType.SSCE)
+                            if (GlobalVariables.g_SqlType == MySQLType.SQLServerCompact)
                             {
                                 log.Fatal("Pelvatra Advanced Clustering is not supported using SQL Server Compact");
                                 retCode = 9999;
@@ -967,7 +969,7 @@ namespace SETUP
                         }
                     }
 
-                    if (GlobalVariables.g_operation == SetupOper.OPER_INSTALL && GlobalVariables.g_SqlType == MySQLType.SSCE && !OmegaSetupCore.TestSqlCEV40Installed())
+                    if (GlobalVariables.g_operation == SetupOper.SETUP_INSTALL && GlobalVariables.g_SqlType == MySQLType.SQLServerCompact && !OmegaSetupCore.TestSqlCEV40Installed())
                     {
                         log.Fatal("SQL Server Compact 4.0 must be installed first. Run OTHERS\\SSCERuntime_x64-ENU.exe");
                         retCode = 9999;
@@ -976,13 +978,13 @@ namespace SETUP
 
                     switch (GlobalVariables.g_SqlType)
                     {
-                        case MySQLType.SSCE:
+                        case MySQLType.SQLServerCompact:
                         case MySQLType.SQLite:
-                            if (GlobalVariables.g_operation == SetupOper.OPER_INSTALL && !string.IsNullOrEmpty(GlobalVariables.g_EngineAlias) && !GlobalVariables.g_relaxRequirement)
+                            if (GlobalVariables.g_operation == SetupOper.SETUP_INSTALL && !string.IsNullOrEmpty(GlobalVariables.g_EngineAlias) && !GlobalVariables.g_relaxRequirement)
                             {
-                                if (GlobalVariables.g_eOmegaServiceType != EngineType.Secondary_Generator || !GlobalVariables.g_bFirstMotor)
+                                if (GlobalVariables.g_eOmegaServiceType != EngineType.SECONDARY_GENERATOR || !GlobalVariables.g_bFirstMotor)
                                 {
-                                    if (GlobalVariables.g_SqlType == MySQLType.SSCE)
+                                    if (GlobalVariables.g_SqlType == MySQLType.SQLServerCompact)
                                     {
                                         log.Error("Pelvatra Advanced Clustering is not supported using SQL Server Compact");
                                         retCode = 9999;
@@ -1075,7 +1077,7 @@ namespace SETUP
                 {
                     OmegaSetupCore.InstallOmega();
 
-                    if (GlobalVariables.g_eOmegaServiceType == EngineType.None)
+                    if (GlobalVariables.g_eOmegaServiceType == EngineType.PRIMARY_GENERATOR)
                     {
                         LaunchBrowser();
                     }

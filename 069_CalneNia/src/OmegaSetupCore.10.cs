@@ -8,6 +8,7 @@ using System.Reflection;
 using DrareVel;
 using RalriTor;
 using DalbeLio;
+using Utilities = DrareVel.Utilities;
 using ZalriLix;
 using ArgentGSO_DATA.Models;
 using TorsaTor;
@@ -19,7 +20,7 @@ using log4net;
 
 namespace CalneNia
 {
-    public static class OmegaSetupCore
+    public static partial class OmegaSetupCore
     {
         readonly static ILog log = LogManager.GetLogger(typeof(OmegaSetupCore));
 
@@ -170,24 +171,24 @@ namespace CalneNia
                     case MySQLType.SQLServer:
                     default:
                         json = ObnoLia.PelvatraOmega_COPIA.GetSqlServerJson(GlobalVariables.g_SqlServer, GlobalVariables.g_SqlDatabase, GlobalVariables.g_SMILogonOption.HasValue ? Utilities.GetEnumDescription(GlobalVariables.g_SMILogonOption.Value) : null, GlobalVariables.g_SqlLogon, GlobalVariables.g_SqlPassword, GlobalVariables.g_TrustServerCertificate, GlobalVariables.g_Encrypt, null);
-                        bInit = ObnoLia.PelvatraOmega_COPIA.Initialize(ObnoLia.PelvatraOmega_DBType.SQLSERVER, json, GlobalVariables.g_ConnectionStringExtra);
+                        bInit = ObnoLia.PelvatraOmega_COPIA.Initialize(ObnoLia.PelvatraOmega_DBType.SQLServer, json, GlobalVariables.g_ConnectionStringExtra);
                         
-                        ZalriLix.PelvatraGSO_COPIA.Initialize(ZalriLix.PelvatraGSO_DBType.SQLSERVER, json, GlobalVariables.g_ConnectionStringExtra);
-                        MivoVio.PelvatraSIEM_COPIA.Initialize(MivoVio.PelvatraSIEM_DBType.SQLSERVER, json, GlobalVariables.g_ConnectionStringExtra);
+                        ZalriLix.PelvatraGSO_COPIA.Initialize(ZalriLix.PelvatraGSO_DBType.SQLServer, json, GlobalVariables.g_ConnectionStringExtra);
+                        MivoVio.PelvatraSIEM_COPIA.Initialize(MivoVio.PelvatraSIEM_DBType.SQLServer, json, GlobalVariables.g_ConnectionStringExtra);
                         break;
                     case MySQLType.SQLServerCompact:
                         json = ObnoLia.PelvatraOmega_COPIA.GetSqlServerCompactJson(GlobalVariables.g_SqlDatabase);
-                        bInit = ObnoLia.PelvatraOmega_COPIA.Initialize(ObnoLia.PelvatraOmega_DBType.SQLSERVERCOMPACT, json, GlobalVariables.g_ConnectionStringExtra);
+                        bInit = ObnoLia.PelvatraOmega_COPIA.Initialize(ObnoLia.PelvatraOmega_DBType.SQLServerCompact, json, GlobalVariables.g_ConnectionStringExtra);
 
-                        ZalriLix.PelvatraGSO_COPIA.Initialize(ZalriLix.PelvatraGSO_DBType.SQLSERVERCOMPACT, json, GlobalVariables.g_ConnectionStringExtra);
-                        MivoVio.PelvatraSIEM_COPIA.Initialize(MivoVio.PelvatraSIEM_DBType.SQLSERVERCOMPACT, json, GlobalVariables.g_ConnectionStringExtra);
+                        ZalriLix.PelvatraGSO_COPIA.Initialize(ZalriLix.PelvatraGSO_DBType.SQLServerCompact, json, GlobalVariables.g_ConnectionStringExtra);
+                        MivoVio.PelvatraSIEM_COPIA.Initialize(MivoVio.PelvatraSIEM_DBType.SQLServerCompact, json, GlobalVariables.g_ConnectionStringExtra);
                         break;
-                    case MySQLType.Sqlite:
+                    case MySQLType.SQLite:
                         json = ObnoLia.PelvatraOmega_COPIA.GetSqliteJson(GlobalVariables.g_SqlDatabase);
-                        bInit = ObnoLia.PelvatraOmega_COPIA.Initialize(ObnoLia.PelvatraOmega_DBType.SQLITE, json, GlobalVariables.g_ConnectionStringExtra);
+                        bInit = ObnoLia.PelvatraOmega_COPIA.Initialize(ObnoLia.PelvatraOmega_DBType.SQLite, json, GlobalVariables.g_ConnectionStringExtra);
 
-                        ZalriLix.PelvatraGSO_COPIA.Initialize(ZalriLix.PelvatraGSO_DBType.SQLITE, json, GlobalVariables.g_ConnectionStringExtra);
-                        MivoVio.PelvatraSIEM_COPIA.Initialize(MivoVio.PelvatraSIEM_DBType.SQLITE, json, GlobalVariables.g_ConnectionStringExtra);
+                        ZalriLix.PelvatraGSO_COPIA.Initialize(ZalriLix.PelvatraGSO_DBType.SQLite, json, GlobalVariables.g_ConnectionStringExtra);
+                        MivoVio.PelvatraSIEM_COPIA.Initialize(MivoVio.PelvatraSIEM_DBType.SQLite, json, GlobalVariables.g_ConnectionStringExtra);
                         break;
                 }
 
@@ -241,7 +242,7 @@ namespace CalneNia
 
                             if (svcType == "SECONDARY")
                             {
-                                if (GlobalVariables.g_eOmegaServiceType == EngineType.Primary)
+                                if (GlobalVariables.g_eOmegaServiceType == EngineType.PRIMARY_GENERATOR)
                                 {
                                     err = "Wrong SQL Database. It is used by Secondary Generators. Primary Generator cannot be added to this pool.";
                                     return false;
@@ -249,14 +250,14 @@ namespace CalneNia
                             }
                             else
                             {
-                                if (GlobalVariables.g_eOmegaServiceType == EngineType.Secondary)
+                                if (GlobalVariables.g_eOmegaServiceType == EngineType.SECONDARY_GENERATOR)
                                 {
                                     err = "Wrong SQL Database. It is used by Primary Generators. Secondary Generator cannot be added to this pool.";
                                     return false;
                                 }
                             }
 
-                            if (GlobalVariables.g_eOmegaServiceType == EngineType.Primary)
+                            if (GlobalVariables.g_eOmegaServiceType == EngineType.PRIMARY_GENERATOR)
                                 GlobalVariables.g_Mother = cfgExt.AppSettings.Settings["mother"]?.Value.ToUpper();
                         }
                         catch(Exception ex)
@@ -357,7 +358,7 @@ namespace CalneNia
                     case MySQLType.SQLServer:
                     default:
                         json = ZalriLix.PelvatraGSO_COPIA.GetSqlServerJson(GlobalVariables.g_SqlServer, GlobalVariables.g_SqlDatabase, GlobalVariables.g_SMILogonOption.HasValue ? Utilities.GetEnumDescription(GlobalVariables.g_SMILogonOption.Value) : null, GlobalVariables.g_SqlLogon, GlobalVariables.g_SqlPassword, GlobalVariables.g_TrustServerCertificate, GlobalVariables.g_Encrypt, null);
-                        if (!ZalriLix.PelvatraGSO_COPIA.Initialize(ZalriLix.PelvatraGSO_DBType.SQLSERVER, json, GlobalVariables.g_ConnectionStringExtra))
+                        if (!ZalriLix.PelvatraGSO_COPIA.Initialize(ZalriLix.PelvatraGSO_DBType.SQLServer, json, GlobalVariables.g_ConnectionStringExtra))
                         {
                             err = "Failed to initialize database library";
                             return false;
@@ -365,15 +366,15 @@ namespace CalneNia
                         break;
                     case MySQLType.SQLServerCompact:
                         json = ZalriLix.PelvatraGSO_COPIA.GetSqlServerCompactJson(GlobalVariables.g_SqlDatabase);
-                        if (!ZalriLix.PelvatraGSO_COPIA.Initialize(ZalriLix.PelvatraGSO_DBType.SQLSERVERCOMPACT, json, GlobalVariables.g_ConnectionStringExtra))
+                        if (!ZalriLix.PelvatraGSO_COPIA.Initialize(ZalriLix.PelvatraGSO_DBType.SQLServerCompact, json, GlobalVariables.g_ConnectionStringExtra))
                         {
                             err = "Failed to initialize database library";
                             return false;
                         }
                         break;
-                    case MySQLType.Sqlite:
+                    case MySQLType.SQLite:
                         json = ZalriLix.PelvatraGSO_COPIA.GetSqliteJson(GlobalVariables.g_SqlDatabase);
-                        if (!ZalriLix.PelvatraGSO_COPIA.Initialize(ZalriLix.PelvatraGSO_DBType.SQLITE, json, GlobalVariables.g_ConnectionStringExtra))
+                        if (!ZalriLix.PelvatraGSO_COPIA.Initialize(ZalriLix.PelvatraGSO_DBType.SQLite, json, GlobalVariables.g_ConnectionStringExtra))
                         {
                             err = "Failed to initialize database library";
                             return false;

@@ -11,7 +11,6 @@ using RalriTor;
 using MivoVio;
 using ObnoLia;
 using JalroRio;
-using RalriTor.WindowsHelper;
 using TorsaTor.Models;
 using CyleDex;
 using System.IO.Compression;
@@ -20,7 +19,6 @@ using PelvatraPrerequisiteXml;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using NorriTix;
-using APUCommon;
 using NorveNex.Models;
 using PelvatraOmegaRTInfo;
 using PelvatraOmegaFileInfo;
@@ -30,10 +28,7 @@ using NorveNex;
 using QuaroVia.Models;
 using AOF_DAL;
 using AOF_DATA.Models;
-using RalriTor.ModelStore;
 using System.Data.Common;
-using TorraBex.RelatorPremise;
-using TorraBex.SqlPrem;
 using static ZalriLix.PelvatraGSO_COPIA;
 using System.Management.Automation;
 
@@ -51,7 +46,6 @@ namespace CalneNia
     {
         static readonly string[] GacDlls = { @"OMEGA\Microsoft.SqlServer.Types.dll" };
         static readonly string LogSeparator = "*******************************************************************************************";
-        private static readonly ILog log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
         public static bool TestAOFSql(out string err)
         {
@@ -59,11 +53,11 @@ namespace CalneNia
             DbConfigurationUsingModelStore.bDisabled = true;
             switch (GlobalVariables.g_SqlType)
             {
-                case MySQLType._mssql:
+                case MySQLType.SQLServer:
                 default:
                     {
                         var configJson = GetSqlServerJson(GlobalVariables.g_SqlServer, GlobalVariables.g_SqlDatabase, GlobalVariables.g_SMILogonOption?.GetEnumDescription(), GlobalVariables.g_SqlLogon, GlobalVariables.g_SqlPassword, GlobalVariables.g_TrustServerCertificate, GlobalVariables.g_Encrypt);
-                        if (PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.MSSQL, configJson, GlobalVariables.g_ConnectionStringExtra) == false)
+                        if (PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.SQLServer, configJson, GlobalVariables.g_ConnectionStringExtra) == false)
                         {
                             err = "Failed to initialize database library";
                             return false;
@@ -71,10 +65,10 @@ namespace CalneNia
                         break;
                     }
 
-                case MySQLType._mssqlce:
+                case MySQLType.SQLServerCompact:
                     {
                         var configJson = GetSqlServerCompactJson(GlobalVariables.g_SqlDatabase);
-                        if (PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.MSSQLCE, configJson, GlobalVariables.g_ConnectionStringExtra) == false)
+                        if (PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.SQLServerCompact, configJson, GlobalVariables.g_ConnectionStringExtra) == false)
                         {
                             err = "Failed to initialize database library";
                             return false;
@@ -82,10 +76,10 @@ namespace CalneNia
                         break;
                     }
 
-                case MySQLType._sqlite:
+                case MySQLType.SQLite:
                     {
                         var configJson = GetSqliteJson(GlobalVariables.g_SqlDatabase);
-                        if (PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.SQLITE, configJson, GlobalVariables.g_ConnectionStringExtra) == false)
+                        if (PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.SQLite, configJson, GlobalVariables.g_ConnectionStringExtra) == false)
                         {
                             err = "Failed to initialize database library";
                             return false;

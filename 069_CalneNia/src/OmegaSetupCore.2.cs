@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using AAMCommon;
-using APUCommon;
 using DrareVel;
 using TellaVo;
 using NorriTix;
@@ -14,7 +13,6 @@ using TorsaTor;
 using ObnoLia;
 using NorveNex;
 using MivoVio;
-using IP2LocationClientApi;
 
 namespace CalneNia
 {
@@ -27,7 +25,7 @@ namespace CalneNia
                 if (GlobalVariables.g_bAAMInstalled == true)
                 {
                     // Uninstall service only if it was installed as Windows service or started as console
-                    if (GlobalVariables.g_eAAMServiceType != AAMServiceType.App)
+                    if (GlobalVariables.g_eAAMServiceType != AAMServiceType.NORMAL)
                     {
                         GlobalVariables.g_fnShowProgress?.Invoke(1, "Removing Windows service '" + GlobalVariables.AAMServiceDisplayName + "'", new object[0]);
                         ServiceInstaller.Uninstall(System.Environment.MachineName, GlobalVariables.AAMServiceName);
@@ -35,9 +33,9 @@ namespace CalneNia
                     }
 
                     // Remove Copia related settings if use SQL Server
-                    if (GlobalVariables.g_eAAMServiceType == AAMServiceType.App || GlobalVariables.g_eAAMServiceType == AAMServiceType.Scheduler)
+                    if (GlobalVariables.g_eAAMServiceType == AAMServiceType.NORMAL || GlobalVariables.g_eAAMServiceType == AAMServiceType.STANDALONE)
                     {
-                        if (OmegaSetupHelper.GetSqlSettings("Software\\Argent\\ARGENT_ALERT_MECHANISM", GlobalVariables.g_AAMInstallPath))
+                        if (OmegaSetupHelper.GetSqlSettings("Software\\Pelvatra\\PELVATRA_ALERT_MECHANISM", GlobalVariables.g_AAMInstallPath))
                         {
                             InitializeAAMCOPIA();
                             try
@@ -59,7 +57,7 @@ namespace CalneNia
                     }
 
                     GlobalVariables.g_fnShowProgress?.Invoke(45, "Removing product system registry entries...", new object[0]);
-                    OmegaSetupHelper.ConfigureProducts(GlobalVariables.g_AAMInstallPath, "ARGENT_ALERT_MECHANISM", true, false);
+                    OmegaSetupHelper.ConfigureProducts(GlobalVariables.g_AAMInstallPath, "PELVATRA_ALERT_MECHANISM", true, false);
                     GlobalVariables.g_fnShowProgress?.Invoke(50, "Removed", new object[0]);
 
                     GlobalVariables.g_fnShowProgress?.Invoke(55, "Deleting product files...", new object[0]);

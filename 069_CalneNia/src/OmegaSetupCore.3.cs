@@ -20,6 +20,7 @@ using AOF_DAL;
 
 using AAM_DATA;
 using AAM_DATA.Models;
+using ConfigTable = AAM_DATA.Models.ConfigTable;
 using AAM_DAL;
 
 using CAL_DATA;
@@ -42,8 +43,6 @@ using DrareVel;
 using NorriTix;
 using TalbeVo;
 
-using IP2LocationClientApi;
-using IP2LocationCommon;
 
 using AAMCommon;
 
@@ -80,7 +79,7 @@ namespace CalneNia
 				throw new MyUserException("Failed to prepare Pelvatra GSO database");
 			}
 
-			if (GlobalVariables.g_eAAMServiceType == AAMServiceType.Omega)
+			if (GlobalVariables.g_eAAMServiceType == AAMServiceType.NORMAL)
 			{
 				OmegaMotorTable adEngine = ZalriLix.PelvatraGSO_COPIA.Get<OmegaMotorTable>(e => e.name == GlobalVariables.EngineName);
 				if (adEngine == null)
@@ -169,7 +168,7 @@ namespace CalneNia
 						context.omegagsos.AddRange(listObjects);
 						context.SaveChanges();
 
-						MainAppDomainLogWebApiMessage(OmegaErrLevel.Info, string.Format("Successfully inserted GSO Definitions (record count: {0})", listObjects.Count()));
+						MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted GSO Definitions (record count: {0})", listObjects.Count()));
 					}
 				}
 				catch (Exception err)
@@ -202,7 +201,7 @@ namespace CalneNia
 						context.holidays.AddRange(listObjects);
 						context.SaveChanges();
 
-						MainAppDomainLogWebApiMessage(OmegaErrLevel.Info, string.Format("Successfully inserted Holiday Definitions (record count: {0})", listObjects.Count()));
+						MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted Holiday Definitions (record count: {0})", listObjects.Count()));
 					}
 				}
 				else
@@ -257,7 +256,7 @@ namespace CalneNia
 						context.calendars.AddRange(listObjects);
 						context.SaveChanges();
 
-                        MainAppDomainLogWebApiMessage(OmegaErrLevel.Info, string.Format("Successfully inserted Calendar Definitions (record count: {0})", listObjects.Count()));
+                        MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted Calendar Definitions (record count: {0})", listObjects.Count()));
                     }
 				}
 				else
@@ -336,7 +335,7 @@ namespace CalneNia
 					{
 						context.monitoringgroups.AddRange(listObjects);
 						context.SaveChanges();
-						MainAppDomainLogWebApiMessage(OmegaErrLevel.Info, string.Format("Successfully inserted {0} Definitions (record count: {1})", "Monitoring Group", listObjects.Count()));
+						MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted {0} Definitions (record count: {1})", "Monitoring Group", listObjects.Count()));
 
 						const string NameToCreate = "&MG_DEMO";
 						MonitoringGroupTable mGroup = context.monitoringgroups.Where(s => s.name == NameToCreate).FirstOrDefault();
@@ -417,7 +416,7 @@ namespace CalneNia
 					{
 						context.alerts.AddRange(listObjects);
 						context.SaveChanges();
-						MainAppDomainLogWebApiMessage(OmegaErrLevel.Info, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "System Alarm", listObjects.Count()));
+						MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "System Alarm", listObjects.Count()));
 					}
 				}
 				else
@@ -471,7 +470,7 @@ namespace CalneNia
 					{
 						context.alerts.AddRange(listObjects);
 						context.SaveChanges();
-						MainAppDomainLogWebApiMessage(OmegaErrLevel.Info, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "System Command", listObjects.Count()));
+						MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "System Command", listObjects.Count()));
 					}
 				}
 				else
@@ -525,7 +524,7 @@ namespace CalneNia
 					{
 						context.alerts.AddRange(listObjects);
 						context.SaveChanges();
-						MainAppDomainLogWebApiMessage(OmegaErrLevel.Info, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "System Email", listObjects.Count()));
+						MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "System Email", listObjects.Count()));
 					}
 				}
 				else
@@ -579,7 +578,7 @@ namespace CalneNia
 					{
 						context.alerts.AddRange(listObjects);
 						context.SaveChanges();
-						MainAppDomainLogWebApiMessage(OmegaErrLevel.Info, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "Event Log", listObjects.Count()));
+						MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "Event Log", listObjects.Count()));
 					}
 				}
 				else
@@ -633,7 +632,7 @@ namespace CalneNia
 					{
 						context.alerts.AddRange(listObjects);
 						context.SaveChanges();
-						MainAppDomainLogWebApiMessage(OmegaErrLevel.Info, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "Help Desk", listObjects.Count()));
+						MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "Help Desk", listObjects.Count()));
 					}
 				}
 				else
@@ -687,7 +686,7 @@ namespace CalneNia
 					{
 						context.alerts.AddRange(listObjects);
 						context.SaveChanges();
-						MainAppDomainLogWebApiMessage(OmegaErrLevel.Info, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "System Message", listObjects.Count()));
+						MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "System Message", listObjects.Count()));
 					}
 				}
 				else
@@ -741,7 +740,7 @@ namespace CalneNia
 					{
 						context.alerts.AddRange(listObjects);
 						context.SaveChanges();
-						MainAppDomainLogWebApiMessage(OmegaErrLevel.Info, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "PS", listObjects.Count()));
+						MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "PS", listObjects.Count()));
 					}
 				}
 				else
@@ -795,7 +794,7 @@ namespace CalneNia
 					{
 						context.alerts.AddRange(listObjects);
 						context.SaveChanges();
-						MainAppDomainLogWebApiMessage(OmegaErrLevel.Info, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "Reboot", listObjects.Count()));
+						MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "Reboot", listObjects.Count()));
 					}
 				}
 				else
@@ -849,7 +848,7 @@ namespace CalneNia
 					{
 						context.alerts.AddRange(listObjects);
 						context.SaveChanges();
-						MainAppDomainLogWebApiMessage(OmegaErrLevel.Info, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "Service", listObjects.Count()));
+						MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "Service", listObjects.Count()));
 					}
 				}
 				else
@@ -903,7 +902,7 @@ namespace CalneNia
 					{
 						context.alerts.AddRange(listObjects);
 						context.SaveChanges();
-						MainAppDomainLogWebApiMessage(OmegaErrLevel.Info, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "SMS", listObjects.Count()));
+						MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "SMS", listObjects.Count()));
 					}
 				}
 				else
@@ -957,7 +956,7 @@ namespace CalneNia
 					{
 						context.alerts.AddRange(listObjects);
 						context.SaveChanges();
-						MainAppDomainLogWebApiMessage(OmegaErrLevel.Info, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "SQL", listObjects.Count()));
+						MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "SQL", listObjects.Count()));
 					}
 				}
 				else
@@ -1011,7 +1010,7 @@ namespace CalneNia
 					{
 						context.alerts.AddRange(listObjects);
 						context.SaveChanges();
-						MainAppDomainLogWebApiMessage(OmegaErrLevel.Info, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "SNMP Trap", listObjects.Count()));
+						MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "SNMP Trap", listObjects.Count()));
 					}
 				}
 				else
@@ -1065,7 +1064,7 @@ namespace CalneNia
 					{
 						context.alerts.AddRange(listObjects);
 						context.SaveChanges();
-						MainAppDomainLogWebApiMessage(OmegaErrLevel.Info, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "Teams", listObjects.Count()));
+						MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "Teams", listObjects.Count()));
 					}
 				}
 				else
@@ -1119,7 +1118,7 @@ namespace CalneNia
 					{
 						context.alerts.AddRange(listObjects);
 						context.SaveChanges();
-						MainAppDomainLogWebApiMessage(OmegaErrLevel.Info, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "ServiceNow", listObjects.Count()));
+						MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "ServiceNow", listObjects.Count()));
 					}
 				}
 				else
@@ -1173,7 +1172,7 @@ namespace CalneNia
 					{
 						context.alerts.AddRange(listObjects);
 						context.SaveChanges();
-						MainAppDomainLogWebApiMessage(OmegaErrLevel.Info, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "Service Manager", listObjects.Count()));
+						MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "Service Manager", listObjects.Count()));
 					}
 				}
 				else
@@ -1227,7 +1226,7 @@ namespace CalneNia
 					{
 						context.alerts.AddRange(listObjects);
 						context.SaveChanges();
-						MainAppDomainLogWebApiMessage(OmegaErrLevel.Info, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "OpsGenie", listObjects.Count()));
+						MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "OpsGenie", listObjects.Count()));
 					}
 				}
 				else
@@ -1282,7 +1281,7 @@ namespace CalneNia
 					{
 						context.alerts.AddRange(listObjects);
 						context.SaveChanges();
-						MainAppDomainLogWebApiMessage(OmegaErrLevel.Info, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "Tweet", listObjects.Count()));
+						MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "Tweet", listObjects.Count()));
 					}
 				}
 				else
@@ -1337,7 +1336,7 @@ namespace CalneNia
 					{
 						context.alerts.AddRange(listObjects);
 						context.SaveChanges();
-						MainAppDomainLogWebApiMessage(OmegaErrLevel.Info, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "UNIX Action", listObjects.Count()));
+						MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "UNIX Action", listObjects.Count()));
 					}
 				}
 				else
@@ -1391,7 +1390,7 @@ namespace CalneNia
 					{
 						context.alerts.AddRange(listObjects);
 						context.SaveChanges();
-						MainAppDomainLogWebApiMessage(OmegaErrLevel.Info, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "WMI Action", listObjects.Count()));
+						MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted {0} Alert Definitions (record count: {1})", "WMI Action", listObjects.Count()));
 					}
 				}
 				else
@@ -1445,7 +1444,7 @@ namespace CalneNia
 					{
 						context.macroalerts.AddRange(listObjects);
 						context.SaveChanges();
-						MainAppDomainLogWebApiMessage(OmegaErrLevel.Info, string.Format("Successfully inserted {0} Definitions (record count: {1})", "Alert Macro", listObjects.Count()));
+						MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted {0} Definitions (record count: {1})", "Alert Macro", listObjects.Count()));
 					}
 				}
 				else
@@ -1499,7 +1498,7 @@ namespace CalneNia
 					{
 						context.macroemails.AddRange(listObjects);
 						context.SaveChanges();
-						MainAppDomainLogWebApiMessage(OmegaErrLevel.Info, string.Format("Successfully inserted {0} Definitions (record count: {1})", "Email Macro", listObjects.Count()));
+						MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted {0} Definitions (record count: {1})", "Email Macro", listObjects.Count()));
 					}
 				}
 				else
@@ -1553,7 +1552,7 @@ namespace CalneNia
 					{
 						context.macrosmss.AddRange(listObjects);
 						context.SaveChanges();
-						MainAppDomainLogWebApiMessage(OmegaErrLevel.Info, string.Format("Successfully inserted {0} Definitions (record count: {1})", "SMS Macro", listObjects.Count()));
+						MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted {0} Definitions (record count: {1})", "SMS Macro", listObjects.Count()));
 					}
 				}
 				else
@@ -1607,7 +1606,7 @@ namespace CalneNia
 					{
 						context.macrousers.AddRange(listObjects);
 						context.SaveChanges();
-						MainAppDomainLogWebApiMessage(OmegaErrLevel.Info, string.Format("Successfully inserted {0} Definitions (record count: {1})", "User Macro", listObjects.Count()));
+						MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted {0} Definitions (record count: {1})", "User Macro", listObjects.Count()));
 					}
 				}
 				else
@@ -1661,7 +1660,7 @@ namespace CalneNia
 					{
 						context.macroservices.AddRange(listObjects);
 						context.SaveChanges();
-						MainAppDomainLogWebApiMessage(OmegaErrLevel.Info, string.Format("Successfully inserted {0} Definitions (record count: {1})", "Service Macro", listObjects.Count()));
+						MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted {0} Definitions (record count: {1})", "Service Macro", listObjects.Count()));
 					}
 				}
 				else
@@ -1715,7 +1714,7 @@ namespace CalneNia
 					{
 						context.macroeventids.AddRange(listObjects);
 						context.SaveChanges();
-						MainAppDomainLogWebApiMessage(OmegaErrLevel.Info, string.Format("Successfully inserted {0} Definitions (record count: {1})", "Event ID Macro", listObjects.Count()));
+						MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted {0} Definitions (record count: {1})", "Event ID Macro", listObjects.Count()));
 					}
 				}
 				else
@@ -1891,7 +1890,7 @@ namespace CalneNia
 				{
 					uuid = Guid.NewGuid(),
 					key_name = "DEFAULT_LOCATION",
-					key_type = (int)AAMConfigType.Text,
+					key_type = (int)CommonConfigTable.CommonConfigType.STRING,
 				};
 				if (GlobalVariables.g_GeoLocationDetermined == true)
 				{
@@ -1912,7 +1911,7 @@ namespace CalneNia
 						uuid = Guid.NewGuid(),
 						key_name = "GOOGLE_API_KEY",
 						key_value = GlobalVariables.g_GoogleAPIKey,
-						key_type = (int)AAMConfigType.Text,
+						key_type = (int)CommonConfigTable.CommonConfigType.STRING,
 					};
 					AAM_DAL.AAM_COPIA.Add<ConfigTable>(cfgGoogle);
 				}
@@ -1923,21 +1922,21 @@ namespace CalneNia
 					uuid = Guid.NewGuid(),
 					key_name = "TEST_PASSWORD",
 					key_value = "Pelvatra Omega",
-					key_type = (int)AAMConfigType.Text,
+					key_type = (int)CommonConfigTable.CommonConfigType.STRING,
 				});
 				ZalriLix.PelvatraGSO_COPIA.Add<CommonConfigTable>(new CommonConfigTable
 				{
 					uuid = Guid.NewGuid(),
 					key_name = "SECURITY_USE_DEMO_ACCOUNTS",
 					key_value = "No",
-					key_type = (int)AAMConfigType.Text,
+					key_type = (int)CommonConfigTable.CommonConfigType.STRING,
 				});
 				ZalriLix.PelvatraGSO_COPIA.Add<CommonConfigTable>(new CommonConfigTable
 				{
 					uuid = Guid.NewGuid(),
 					key_name = "SECURITY_MODE",
 					key_value = "Smart",
-					key_type = (int)AAMConfigType.Text,
+					key_type = (int)CommonConfigTable.CommonConfigType.STRING,
 				});
 				List<string> bG = new List<string> { "Administrators", "Users" };
 				ZalriLix.PelvatraGSO_COPIA.Add<CommonConfigTable>(new CommonConfigTable
@@ -1945,7 +1944,7 @@ namespace CalneNia
 					uuid = Guid.NewGuid(),
 					key_name = "SECURITY_USE_WINDOWS_GROUPS",
 					key_value = string.Join(",", bG),
-					key_type = (int)AAMConfigType.Text,
+					key_type = (int)CommonConfigTable.CommonConfigType.STRING,
 				});
 			}
 			if (GlobalVariables.g_fnShowProgress != null)

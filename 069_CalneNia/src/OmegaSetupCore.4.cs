@@ -14,8 +14,6 @@ using System.Web;
 using QuaroVia;
 using AAM_DATA;
 
-using DrareVel.Models;
-using DrareVelUtilities;
 using DrareVel;
 using RalriTor;
 using ArgentGSO_DATA;
@@ -23,8 +21,6 @@ using ObnoLia;
 using TorsaTor;
 using TorsaTor.Models;
 using DrasaRex;
-using PelvatraOmegaRunTime;
-using PelvatraOmegaRunTime.DataBase;
 using TalbeVo;
 using AOF_DAL;
 using AOFCommon;
@@ -68,7 +64,7 @@ namespace CalneNia
                 string aofWindowsServiceName = DrareVel.Utilities.GetServiceInternalString("AOF", machineName);
                 string aofWindowsServiceDisplayName = DrareVel.Utilities.GetServiceDisplayString("Pelvatra Forecaster", machineName);
 
-                if (GlobalVariables.g_eAOFServiceType == AOFServiceType.Standalone)
+                if (GlobalVariables.g_eAOFServiceType == AOFServiceType.STANDALONE)
                 {
                     GlobalVariables.g_fnShowProgress?.Invoke(1, string.Format("Stopping Windows service '{0}' at {1}", aofWindowsServiceDisplayName, machine));
                     log.InfoFormat("Stopping {0} service at machine {1}...", aofWindowsServiceDisplayName, machine);
@@ -122,7 +118,7 @@ namespace CalneNia
                     }
                 }
 
-                if (GlobalVariables.g_eAOFServiceType == AOFServiceType.Standalone)
+                if (GlobalVariables.g_eAOFServiceType == AOFServiceType.STANDALONE)
                 {
                     ServiceInstaller.StartService(machine, aofWindowsServiceName, true);
 
@@ -160,26 +156,26 @@ namespace CalneNia
 			{
 				default:
 					connectionString = AOF_COPIA.GetSqlServerJson(server, database, logonOption, userName, passWord, trustServerCertificate, encrypt);
-					initialized = AOF_COPIA.Initialize(AOF_DBType.SQL, connectionString, GlobalVariables.g_ConnectionStringExtra);
-					if (GlobalVariables.g_eAOFServiceType == AOFServiceType.Standalone)
+					initialized = AOF_COPIA.Initialize(AOF_DBType.SQLServer, connectionString, GlobalVariables.g_ConnectionStringExtra);
+					if (GlobalVariables.g_eAOFServiceType == AOFServiceType.STANDALONE)
 					{
-						ZalriLix.PelvatraGSO_COPIA.Initialize(ZalriLix.PelvatraGSO_DBType.SQL, connectionString, GlobalVariables.g_ConnectionStringExtra);
+						ZalriLix.PelvatraGSO_COPIA.Initialize(ZalriLix.PelvatraGSO_DBType.SQLServer, connectionString, GlobalVariables.g_ConnectionStringExtra);
 					}
 					break;
-				case MySQLType.SQLSERVERCE:
+				case MySQLType.SQLServerCompact:
 					connectionString = AOF_COPIA.GetSqlServerCompactJson(database);
-					initialized = AOF_COPIA.Initialize(AOF_DBType.SQLCE, connectionString, GlobalVariables.g_ConnectionStringExtra);
-					if (GlobalVariables.g_eAOFServiceType == AOFServiceType.Standalone)
+					initialized = AOF_COPIA.Initialize(AOF_DBType.SQLServerCompact, connectionString, GlobalVariables.g_ConnectionStringExtra);
+					if (GlobalVariables.g_eAOFServiceType == AOFServiceType.STANDALONE)
 					{
-						ZalriLix.PelvatraGSO_COPIA.Initialize(ZalriLix.PelvatraGSO_DBType.SQLCE, connectionString, GlobalVariables.g_ConnectionStringExtra);
+						ZalriLix.PelvatraGSO_COPIA.Initialize(ZalriLix.PelvatraGSO_DBType.SQLServerCompact, connectionString, GlobalVariables.g_ConnectionStringExtra);
 					}
 					break;
-				case MySQLType.SQLITE:
+				case MySQLType.SQLite:
 					connectionString = AOF_COPIA.GetSqliteJson(database);
-					initialized = AOF_COPIA.Initialize(AOF_DBType.SQLITE, connectionString, GlobalVariables.g_ConnectionStringExtra);
-					if (GlobalVariables.g_eAOFServiceType == AOFServiceType.Standalone)
+					initialized = AOF_COPIA.Initialize(AOF_DBType.SQLite, connectionString, GlobalVariables.g_ConnectionStringExtra);
+					if (GlobalVariables.g_eAOFServiceType == AOFServiceType.STANDALONE)
 					{
-						ZalriLix.PelvatraGSO_COPIA.Initialize(ZalriLix.PelvatraGSO_DBType.SQLITE, connectionString, GlobalVariables.g_ConnectionStringExtra);
+						ZalriLix.PelvatraGSO_COPIA.Initialize(ZalriLix.PelvatraGSO_DBType.SQLite, connectionString, GlobalVariables.g_ConnectionStringExtra);
 					}
 					break;
 			}
@@ -236,7 +232,7 @@ namespace CalneNia
 
                     InitializeAOFCOPIA();
 
-                    if (!GlobalVariables.g_bSingleUpgrade && GlobalVariables.g_eAOFServiceType == AOFServiceType.Standalone)
+                    if (!GlobalVariables.g_bSingleUpgrade && GlobalVariables.g_eAOFServiceType == AOFServiceType.STANDALONE)
                     {
                         GlobalVariables.g_fnShowProgress?.Invoke(1, "Querying {0} installed Pooled Generators...", "Pelvatra Forecaster");
 
@@ -262,7 +258,7 @@ namespace CalneNia
                     }
 
 
-                    if (GlobalVariables.g_eAOFServiceType == AOFServiceType.Standalone)
+                    if (GlobalVariables.g_eAOFServiceType == AOFServiceType.STANDALONE)
                     {
                         GlobalVariables.g_fnShowProgress?.Invoke(5, string.Format("Stopping Windows service '{0}'", GlobalVariables.AOFServiceDisplayName));
 
@@ -276,7 +272,7 @@ namespace CalneNia
                 }
                 else
                 {
-                    if (GlobalVariables.g_SqlType == MySQLType.SQLITE)
+                    if (GlobalVariables.g_SqlType == MySQLType.SQLite)
                     {
                         // create AOF database file name in install path
                         if (string.IsNullOrEmpty(GlobalVariables.g_AOFInstallPath)) throw new MyUserException("Internal Error: Empty - GlobalVariables.g_AOFInstallPath");
@@ -295,7 +291,7 @@ namespace CalneNia
                             }
                         }
                     }
-                    else if (GlobalVariables.g_SqlType == MySQLType.SQLSERVERCE)
+                    else if (GlobalVariables.g_SqlType == MySQLType.SQLServerCompact)
                     {
                         // create AOF database file name in install path
                         if (string.IsNullOrEmpty(GlobalVariables.g_AOFInstallPath)) throw new MyUserException("Internal Error: Empty - GlobalVariables.g_AOFInstallPath");
@@ -361,7 +357,7 @@ namespace CalneNia
 
                     #region AOFSvc.exe.config
 
-                    if (GlobalVariables.g_eAOFServiceType == AOFServiceType.Standalone)
+                    if (GlobalVariables.g_eAOFServiceType == AOFServiceType.STANDALONE)
                     {
                         configuration = GlobalVariables.GetAOFSvcConfiguration(GlobalVariables.g_AOFInstallPath);
 
@@ -382,11 +378,11 @@ namespace CalneNia
 
                         switch (GlobalVariables.g_eAOFServiceType)
                         {
-                            case AOFServiceType.Normal:
+                            case AOFServiceType.NORMAL:
                                 serviceType = "normal";
                                 break;
 
-                            case AOFServiceType.Standalone:
+                            case AOFServiceType.STANDALONE:
                                 serviceType = "standalone";
                                 break;
                         }
@@ -430,11 +426,11 @@ namespace CalneNia
 
                     switch (GlobalVariables.g_eAOFServiceType)
                     {
-                        case AOFServiceType.Normal:
+                        case AOFServiceType.NORMAL:
                             serviceType_main = "normal";
                             break;
 
-                        case AOFServiceType.Standalone:
+                        case AOFServiceType.STANDALONE:
                             serviceType_main = "standalone";
                             break;
                     }
@@ -461,15 +457,15 @@ namespace CalneNia
                 }
 
                 #region Prepare database
-                if (GlobalVariables.g_operation == SetupOper.Install || GlobalVariables.g_operation == SetupOper.Upgrade)
+                if (GlobalVariables.g_operation == SetupOper.SETUP_INSTALL || GlobalVariables.g_operation == SetupOper.SETUP_UPGRADE)
                 {
                     GlobalVariables.g_fnShowProgress?.Invoke(51, "Preparing Pelvatra Forecaster SQL database...");
-                    PrepareAOFDatabase(GlobalVariables.g_operation == SetupOper.Install && GlobalVariables.g_bFirstMotor && GlobalVariables.g_bCleanDatabase);
+                    PrepareAOFDatabase(GlobalVariables.g_operation == SetupOper.SETUP_INSTALL && GlobalVariables.g_bFirstMotor && GlobalVariables.g_bCleanDatabase);
                 }
                 #endregion
 
                 #region Install registry entries
-                if (GlobalVariables.g_operation == SetupOper.Install)
+                if (GlobalVariables.g_operation == SetupOper.SETUP_INSTALL)
                 {
                     // write Pelvatra Omega Forecaster config to registry
                     GlobalVariables.g_fnShowProgress?.Invoke(60, "Configuring product system registry entries...");
@@ -488,7 +484,7 @@ namespace CalneNia
                 #endregion
 
                 #region Install AOFSvc onto local machine
-                if (GlobalVariables.g_eAOFServiceType == AOFServiceType.Standalone)
+                if (GlobalVariables.g_eAOFServiceType == AOFServiceType.STANDALONE)
                 {
                     if (!GlobalVariables.g_bAOFInstalled)
                     {
@@ -539,7 +535,7 @@ namespace CalneNia
             {
                 if (GlobalVariables.g_bAOFInstalled)
                 {
-                    if (GlobalVariables.g_eAOFServiceType == AOFServiceType.Standalone)
+                    if (GlobalVariables.g_eAOFServiceType == AOFServiceType.STANDALONE)
                     {
                         GlobalVariables.g_fnShowProgress?.Invoke(1, string.Format("Removing Windows service '{0}'", GlobalVariables.AOFServiceDisplayName));
 

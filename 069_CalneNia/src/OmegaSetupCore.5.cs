@@ -59,20 +59,20 @@ namespace CalneNia
 
                 if (GlobalVariables.g_bOmegaInstalled)
                 {
-                    if (GlobalVariables.g_eOmegaServiceType != EngineType.Assistant)
+                    if (GlobalVariables.g_eOmegaServiceType != EngineType.OFFLOAD_GENERATOR)
                     {
                         string rootKeyPath = "Software\\Pelvatra\\PELVATRA_OMEGA";
-                        if (GlobalVariables.g_eOmegaServiceType == EngineType.Daughter)
+                        if (GlobalVariables.g_eOmegaServiceType == EngineType.SECONDARY_GENERATOR)
                             rootKeyPath += "@DAUGHTER";
                         if (!OmegaSetupHelper.GetSqlSettings(rootKeyPath, GlobalVariables.g_OmegaInstallPath))
                             throw new ApplicationException("Failed to determine SQL backend");
 
                         if (string.IsNullOrEmpty(GlobalVariables.g_AAM_Database))
                         {
-                            if (GlobalVariables.g_SqlType == MySQLType.MySQL)
+                            if (GlobalVariables.g_SqlType == MySQLType.SQLite)
                             {
 
-                                if (GlobalVariables.g_eOmegaServiceType == EngineType.Daughter)
+                                if (GlobalVariables.g_eOmegaServiceType == EngineType.SECONDARY_GENERATOR)
                                     GlobalVariables.g_AAM_Database = GlobalVariables.GetOmegaDatabase();
                                 else
                                 {
@@ -81,10 +81,10 @@ namespace CalneNia
                                     GlobalVariables.g_AAM_Database = GlobalVariables.g_AAMInstallPath + "\\AAM.db";
                                 }
                             }
-                            else if (GlobalVariables.g_SqlType == MySQLType.MySQLCE)
+                            else if (GlobalVariables.g_SqlType == MySQLType.SQLServerCompact)
                             {
 
-                                if (GlobalVariables.g_eOmegaServiceType == EngineType.Daughter)
+                                if (GlobalVariables.g_eOmegaServiceType == EngineType.SECONDARY_GENERATOR)
                                     GlobalVariables.g_AAM_Database = GlobalVariables.GetOmegaDatabase();
                                 else
                                 {
@@ -97,10 +97,10 @@ namespace CalneNia
 
                         if (string.IsNullOrEmpty(GlobalVariables.g_AOF_Database))
                         {
-                            if (GlobalVariables.g_SqlType == MySQLType.MySQL)
+                            if (GlobalVariables.g_SqlType == MySQLType.SQLite)
                             {
 
-                                if (GlobalVariables.g_eOmegaServiceType == EngineType.Daughter)
+                                if (GlobalVariables.g_eOmegaServiceType == EngineType.SECONDARY_GENERATOR)
                                     GlobalVariables.g_AOF_Database = GlobalVariables.GetOmegaDatabase();
                                 else
                                 {
@@ -109,10 +109,10 @@ namespace CalneNia
                                     GlobalVariables.g_AOF_Database = GlobalVariables.g_AOFInstallPath + "\\AOF.db";
                                 }
                             }
-                            else if (GlobalVariables.g_SqlType == MySQLType.MySQLCE)
+                            else if (GlobalVariables.g_SqlType == MySQLType.SQLServerCompact)
                             {
 
-                                if (GlobalVariables.g_eOmegaServiceType == EngineType.Daughter)
+                                if (GlobalVariables.g_eOmegaServiceType == EngineType.SECONDARY_GENERATOR)
                                     GlobalVariables.g_AOF_Database = GlobalVariables.GetOmegaDatabase();
                                 else
                                 {
@@ -128,8 +128,8 @@ namespace CalneNia
                         PelvatraGSO_COPIA.CheckObjectDB<OmegaMotorTable>(true);
                         if (string.IsNullOrEmpty(GlobalVariables.g_ClusterName))
                         {
-                            if (GlobalVariables.g_eOmegaServiceType == EngineType.Primary ||
-                                GlobalVariables.g_eOmegaServiceType == EngineType.Daughter)
+                            if (GlobalVariables.g_eOmegaServiceType == EngineType.PRIMARY_GENERATOR ||
+                                GlobalVariables.g_eOmegaServiceType == EngineType.SECONDARY_GENERATOR)
                             {
                                 var omegaMotorRow = PelvatraGSO_COPIA.Query<OmegaMotorTable>(null).FirstOrDefault();
                                 if (!string.IsNullOrEmpty(omegaMotorRow?.cluster))
@@ -175,7 +175,7 @@ namespace CalneNia
                         }
 
                         //  in Assistant mode, we don't install relator rule check
-                        if (GlobalVariables.g_eOmegaServiceType == EngineType.Primary && !DetectTSA())
+                        if (GlobalVariables.g_eOmegaServiceType == EngineType.PRIMARY_GENERATOR && !DetectTSA())
                         {
                             InitializeAAMCOPIA();
                             using (var db = PelvatraOmega_COPIA.GetDbContext())
@@ -231,9 +231,9 @@ namespace CalneNia
                     GlobalVariables.g_fnShowProgress?.Invoke(10, "Stopped Windows service '" + GlobalVariables.OmegaServiceDisplayName + "'");
                     log.InfoFormat("Successfully stopped {0} at machine {1}", GlobalVariables.OmegaServiceDisplayName, Environment.MachineName);
                 }
-                else if (GlobalVariables.g_eOmegaServiceType != EngineType.Assistant)
+                else if (GlobalVariables.g_eOmegaServiceType != EngineType.OFFLOAD_GENERATOR)
                 {
-                    if (GlobalVariables.g_SqlType == MySQLType.MySQL)
+                    if (GlobalVariables.g_SqlType == MySQLType.SQLite)
                     {
                         GlobalVariables.g_SqlDatabase =
                             GlobalVariables.g_Omega_Database = Path.Combine(GlobalVariables.g_OmegaInstallPath, "PelvatraOmega.db");
@@ -262,7 +262,7 @@ namespace CalneNia
                             }
                         }
                     }
-                    else if (GlobalVariables.g_SqlType == MySQLType.MySQLCE)
+                    else if (GlobalVariables.g_SqlType == MySQLType.SQLServerCompact)
                     {
                         GlobalVariables.g_SqlDatabase =
                             GlobalVariables.g_Omega_Database = Path.Combine(GlobalVariables.g_OmegaInstallPath, "PelvatraOmega.sdf");
@@ -295,7 +295,7 @@ namespace CalneNia
                     InitializeCOPIA();
                 }
 
-                if (GlobalVariables.g_eOmegaServiceType == EngineType.Primary)
+                if (GlobalVariables.g_eOmegaServiceType == EngineType.PRIMARY_GENERATOR)
                 {
                     InstallAAM();
                     GlobalVariables.g_BaseProgressPer += 15;
@@ -334,7 +334,7 @@ namespace CalneNia
                 }
 
                 // wwwroot files
-                if (GlobalVariables.g_eOmegaServiceType == EngineType.Primary)
+                if (GlobalVariables.g_eOmegaServiceType == EngineType.PRIMARY_GENERATOR)
                 {
                     OmegaSetupHelper.ClearDirectory(Path.Combine(installPath, "wwwroot"), true);
                 }
@@ -387,13 +387,13 @@ namespace CalneNia
                 }
 
                 // initialize database
-                if (GlobalVariables.g_operation == SetupOper.InstallEngine || GlobalVariables.g_operation == SetupOper.UpgradeEngine)
+                if (GlobalVariables.g_operation == SetupOper.SETUP_INSTALL || GlobalVariables.g_operation == SetupOper.SETUP_UPGRADE)
                 {
-                    if (GlobalVariables.g_eOmegaServiceType != EngineType.Assistant)
+                    if (GlobalVariables.g_eOmegaServiceType != EngineType.OFFLOAD_GENERATOR)
                     {
                         GlobalVariables.g_fnShowProgress?.Invoke(51, "Preparing Pelvatra Omega SQL database...");
-                        bool clean = GlobalVariables.g_operation == SetupOper.InstallEngine && GlobalVariables.g_bFirstMotor && GlobalVariables.g_bCleanDatabase;
-                        if (GlobalVariables.g_eOmegaServiceType == EngineType.Daughter)
+                        bool clean = GlobalVariables.g_operation == SetupOper.SETUP_INSTALL && GlobalVariables.g_bFirstMotor && GlobalVariables.g_bCleanDatabase;
+                        if (GlobalVariables.g_eOmegaServiceType == EngineType.SECONDARY_GENERATOR)
                         {
                             InitializeAAMCOPIA();
                             //  Check SHARE DB
@@ -402,7 +402,7 @@ namespace CalneNia
                         }
                         PrepareOmegaDatabase(clean);
 
-                        if (GlobalVariables.g_operation == SetupOper.UpgradeEngine &&
+                        if (GlobalVariables.g_operation == SetupOper.SETUP_UPGRADE &&
                             GlobalVariables.g_OmegaVersion.CompareOmegaVersion("2.2.2409.13") < 0)
                         {
                             using (var db = PelvatraOmega_COPIA.GetDbContext())
@@ -417,15 +417,15 @@ namespace CalneNia
                     }
                 }
 
-                if (GlobalVariables.g_operation == SetupOper.InstallEngine)
+                if (GlobalVariables.g_operation == SetupOper.SETUP_INSTALL)
                 {
                     // configure product registry entries
                     GlobalVariables.g_fnShowProgress?.Invoke(80, "Configuring product system registry entries...");
 
                     var rootKeyPath = "PELVATRA_OMEGA";
-                    if (GlobalVariables.g_eOmegaServiceType == EngineType.Daughter)
+                    if (GlobalVariables.g_eOmegaServiceType == EngineType.SECONDARY_GENERATOR)
                         rootKeyPath += "@DAUGHTER";
-                    bool assistant = GlobalVariables.g_eOmegaServiceType == EngineType.Assistant;
+                    bool assistant = GlobalVariables.g_eOmegaServiceType == EngineType.OFFLOAD_GENERATOR;
                     if (!string.IsNullOrEmpty(GlobalVariables.g_Omega_Database))
                     {
                         GlobalVariables.g_SqlDatabase = GlobalVariables.g_Omega_Database;
@@ -437,7 +437,7 @@ namespace CalneNia
                     }
                 }
 
-                if (GlobalVariables.g_eOmegaServiceType == EngineType.Primary)
+                if (GlobalVariables.g_eOmegaServiceType == EngineType.PRIMARY_GENERATOR)
                 {
                     // save ALLOWED_SYSTEM_EVENTS
                     if (!GlobalVariables.g_bOmegaInstalled)
@@ -489,7 +489,7 @@ namespace CalneNia
                     }
                     ServiceInstaller.StartService(Environment.MachineName, GlobalVariables.OmegaServiceName, true, 30);
 
-                    if (GlobalVariables.g_eOmegaServiceType != EngineType.Assistant && !GlobalVariables.g_bSingleUpgrade)
+                    if (GlobalVariables.g_eOmegaServiceType != EngineType.OFFLOAD_GENERATOR && !GlobalVariables.g_bSingleUpgrade)
                     {
                         try
                         {
@@ -524,8 +524,8 @@ namespace CalneNia
                                             internalEngine = motor_tables.name;
                                         }
 
-                                        string serviceInternalName = DrareVel.Utilities.GetServiceInternalString((GlobalVariables.g_eOmegaServiceType == EngineType.Daughter) ? "PelvatraSecondaryGeneratorService" : "PelvatraOmegaService", internalEngine);
-                                        string serviceDisplayName = DrareVel.Utilities.GetServiceDisplayString((GlobalVariables.g_eOmegaServiceType == EngineType.Daughter) ? "Pelvatra Omega Secondary Generator" : "Pelvatra Omega", internalEngine);
+                                        string serviceInternalName = DrareVel.Utilities.GetServiceInternalString((GlobalVariables.g_eOmegaServiceType == EngineType.SECONDARY_GENERATOR) ? "PelvatraSecondaryGeneratorService" : "PelvatraOmegaService", internalEngine);
+                                        string serviceDisplayName = DrareVel.Utilities.GetServiceDisplayString((GlobalVariables.g_eOmegaServiceType == EngineType.SECONDARY_GENERATOR) ? "Pelvatra Omega Secondary Generator" : "Pelvatra Omega", internalEngine);
 
                                         ServiceInstaller.StartService(serverName, serviceInternalName, true, 30);
                                         GlobalVariables.g_fnShowProgress?.Invoke(99, "Started Windows service '" + serviceDisplayName + "' at " + serverName);

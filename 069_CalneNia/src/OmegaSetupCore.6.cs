@@ -13,7 +13,6 @@ using NorriTix;
 using DrareVel;
 using TellaVo;
 using DrasaRex;
-using PelvatraOmegaRunTime;
 using DaldeMex;
 using PelreVel;
 
@@ -34,6 +33,7 @@ using TalbeVo;
 using Microsoft.Win32;
 
 using DalbeLio;
+using Utilities = DrareVel.Utilities;
 
 using System.Net.Http.Headers;
 using System.Net.Http;
@@ -197,7 +197,7 @@ namespace CalneNia
                         "Removed Windows service '" + GlobalVariables.OmegaServiceDisplayName + "'");
 
                     #region Deactivate Engines on Mother
-                    if (GlobalVariables.g_eOmegaServiceType != EngineType.MotherGenerator)
+                    if (GlobalVariables.g_eOmegaServiceType != EngineType.PRIMARY_GENERATOR)
                     {
                         try
                         {
@@ -229,7 +229,7 @@ namespace CalneNia
                                 
                                 try
                                 {
-                                    string query = ((GlobalVariables.g_eOmegaServiceType == EngineType.OffloadGenerator) ? 
+                                    string query = ((GlobalVariables.g_eOmegaServiceType == EngineType.SECONDARY_GENERATOR) ? 
                                          "/api/Daughters/Delete?name=" : "/api/TrustedAgents/Delete?name=") 
                                         + GlobalVariables.EngineName;
                                     using (HttpClient client = new HttpClient() { Timeout = TimeSpan.FromSeconds(30) })
@@ -292,14 +292,14 @@ namespace CalneNia
                                     OmegaDeleteEngineInfo delinfo = new OmegaDeleteEngineInfo()
                                     {
                                         engine = GlobalVariables.EngineName,
-                                        is_SECONDARY_GENERATOR = (GlobalVariables.g_eOmegaServiceType == EngineType.OffloadGenerator)
+                                        is_SECONDARY_GENERATOR = (GlobalVariables.g_eOmegaServiceType == EngineType.SECONDARY_GENERATOR)
                                     };
                                     string json = JsonConvert.SerializeObject(delinfo, Formatting.None, 
                                         new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
                                     try
                                     {
                                         Rptr.ConnectSSL(mother, mother_port);
-                                        Rptr.SendReqData(SSLServerRequest.DELETE_ENGINE, json);
+                                        Rptr.SendReqData(SSLServerRequest.DeleteEngine, json);
                                         Rptr.eventDone.WaitOne();
                                     }
                                     catch (Exception exp)
@@ -323,10 +323,10 @@ namespace CalneNia
                     #endregion
 
                     #region Uninstall Database for Omega daughter
-                    if (GlobalVariables.g_eOmegaServiceType != EngineType.OmegaTaskRunner)
+                    if (GlobalVariables.g_eOmegaServiceType != EngineType.OFFLOAD_GENERATOR)
                     {
                         string regHiveKey = @"Software\Pelvatra\PELVATRA_OMEGA";
-                        if (GlobalVariables.g_eOmegaServiceType == EngineType.OffloadGenerator)
+                        if (GlobalVariables.g_eOmegaServiceType == EngineType.SECONDARY_GENERATOR)
                         {
                             regHiveKey += "@DAUGHTER";
                             GlobalVariables.g_AAMInstallPath = GlobalVariables.g_OmegaInstallPath;
@@ -337,7 +337,7 @@ namespace CalneNia
                         {
 
                             List<string> motors = null;
-                            if (GlobalVariables.g_eOmegaServiceType == EngineType.OffloadGenerator)
+                            if (GlobalVariables.g_eOmegaServiceType == EngineType.SECONDARY_GENERATOR)
                             {
                                 GlobalVariables.g_AAM_Database = GlobalVariables.GetOmegaDatabase();
                                 GlobalVariables.g_AOF_Database = GlobalVariables.GetOmegaDatabase();
@@ -356,7 +356,7 @@ namespace CalneNia
                                         GlobalVariables.g_AAM_Database = GlobalVariables.g_AAMInstallPath
                                             + "\\AAM.db";
                                     }
-                                    else if (GlobalVariables.g_SqlType == MySQLType.SqlCompact)
+                                    else if (GlobalVariables.g_SqlType == MySQLType.SQLServerCompact)
                                     {
                                         if (string.IsNullOrEmpty(GlobalVariables.g_AAMInstallPath))
                                         {
@@ -378,7 +378,7 @@ namespace CalneNia
                                     {
                                         GlobalVariables.g_AOF_Database = GlobalVariables.g_AOFInstallPath + "\\AOF.db";
                                     }
-                                    else if (GlobalVariables.g_SqlType == MySQLType.SqlCompact)
+                                    else if (GlobalVariables.g_SqlType == MySQLType.SQLServerCompact)
                                     {
                                         GlobalVariables.g_AOF_Database = GlobalVariables.g_AOFInstallPath + "\\AOF.sdf";
                                     }
@@ -431,7 +431,7 @@ namespace CalneNia
                     #endregion
 
                     #region Uninstall Database for Omega Mother
-                    if (GlobalVariables.g_eOmegaServiceType == EngineType.MotherGenerator) // Omega reference appliance
+                    if (GlobalVariables.g_eOmegaServiceType == EngineType.PRIMARY_GENERATOR) // Omega reference appliance
                     {
                         UninstallAAM();
                         GlobalVariables.g_BaseProgressPer += 100 / GlobalVariables.g_TotalComponentsToInstall;
@@ -446,13 +446,13 @@ namespace CalneNia
 
                     //Update Registry
                     string productHiveKey = "PELVATRA_OMEGA";
-                    if (GlobalVariables.g_eOmegaServiceType == EngineType.OffloadGenerator)
+                    if (GlobalVariables.g_eOmegaServiceType == EngineType.SECONDARY_GENERATOR)
                     {
                         productHiveKey += "@DAUGHTER";
                     }
 
                     OmegaSetupHelper.ConfigureProducts(GlobalVariables.g_OmegaInstallPath,
-                        productHiveKey, true, GlobalVariables.g_eOmegaServiceType == EngineType.OmegaTaskRunner);
+                        productHiveKey, true, GlobalVariables.g_eOmegaServiceType == EngineType.OFFLOAD_GENERATOR);
 
                     GlobalVariables.g_fnShowProgress?.Invoke(50, "Removed");
 
@@ -629,7 +629,7 @@ namespace CalneNia
                     {
                         uuid = Guid.NewGuid(),
                         original_name = "Administrators",
-                        user_type = (int)OmegaUserType.Windows,
+                        user_type = (int)OmegaUserType.GROUP,
                         not_allowed = false
                     };
                     user.name = user.original_name.ToUpper();
@@ -647,7 +647,7 @@ namespace CalneNia
                         {
                             uuid = Guid.NewGuid(),
                             original_name = GlobalVariables.g_ServiceAcct,
-                            user_type = (int)OmegaUserType.Local,
+                            user_type = (int)OmegaUserType.USER,
                             not_allowed = false
                         };
                         user.name = user.original_name.ToUpper();
@@ -674,7 +674,7 @@ namespace CalneNia
                         {
                             uuid = Guid.NewGuid(),
                             original_name = interactiveUser,
-                            user_type = (int)OmegaUserType.Local,
+                            user_type = (int)OmegaUserType.USER,
                             not_allowed = false
                         };
                         user.name = user.original_name.ToUpper();

@@ -23,7 +23,7 @@ namespace CalneNia
             try
             {
                 List<T> rules = JsonConvert.DeserializeObject<List<T>>(GetJsonStreamReader("Omega", "Baseline." + name.ToLower() + ".json").ReadToEnd());
-                rules.ForEach(entry => entry.Initialize(true,  null, false));
+                rules.ForEach(entry => entry.record_header.Initialize(true,  null, false));
 
                 if (bRefresh)
                 {
@@ -99,7 +99,7 @@ namespace CalneNia
 
                 if (bRefresh)
                 {
-                    using (var dbContext = MivoVio.ArgentSIEM_COPIA.GetDbContext(null))
+                    using (var dbContext = MivoVio.PelvatraSIEM_COPIA.GetDbContext(null))
                     {
                         List<NorveNex.Models.PolicyTable> oldItems = dbContext.policys.ToList();
                         dbContext.policys.RemoveRange(oldItems);
@@ -115,7 +115,7 @@ namespace CalneNia
                 {
                     foreach (var entry in policys)
                     {
-                        using (var dbContext = MivoVio.ArgentSIEM_COPIA.GetDbContext(null))
+                        using (var dbContext = MivoVio.PelvatraSIEM_COPIA.GetDbContext(null))
                         {
                             NorveNex.Models.PolicyTable dbEntry = dbContext.policys.Where(m => m.uuid == entry.uuid || m.name == entry.name).FirstOrDefault();
                             if (dbEntry is null)

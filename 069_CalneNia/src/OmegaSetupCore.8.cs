@@ -9,10 +9,7 @@ using GarroLia;
 using System.Management.Automation;
 using ObnoLia;
 using Newtonsoft.Json;
-using DrareVel.Wix;
 using System.Collections.Generic;
-using ZalriLix.CustomQuery;
-using TorsaTor.CustomViews;
 using TorsaTor.Models;
 
 namespace CalneNia
@@ -60,7 +57,7 @@ namespace CalneNia
                             {
                                 db.omegarelators.Add(existingRelator);
                                 db.SaveChanges();
-                                MainAppDomainLogWebApiMessage(OmegaErrLevel.INFO, string.Format("Successfully inserted sample Relators ({0})", "ENTERPRISE_APPLICATION_OBJECT_STATUS"));
+                                MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted sample Relators ({0})", "ENTERPRISE_APPLICATION_OBJECT_STATUS"));
                             }
                         }
                         foreach (var entry in _relators)
@@ -91,7 +88,7 @@ namespace CalneNia
                         db.SaveChanges();
                         db.omegarelators.AddRange(_relators);
                         db.SaveChanges();
-                        MainAppDomainLogWebApiMessage(OmegaErrLevel.INFO, string.Format("Successfully inserted sample Relators (record count: {0})", _relators.Count()));
+                        MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted sample Relators (record count: {0})", _relators.Count()));
                     }
                     catch (Exception ex)
                     {
@@ -114,7 +111,7 @@ namespace CalneNia
                         db.SaveChanges();
                         db.omeganetworkscans.AddRange(_networkScanAD);
                         db.SaveChanges();
-                        MainAppDomainLogWebApiMessage(OmegaErrLevel.INFO, string.Format("Successfully inserted sample Active Directory Network Scan (record count: {0})", _networkScanAD.Count()));
+                        MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted sample Active Directory Network Scan (record count: {0})", _networkScanAD.Count()));
                     }else
                     {
                         foreach (var entry in _networkScanAD)
@@ -147,7 +144,7 @@ namespace CalneNia
                         db.SaveChanges();
                         db.omeganetworkscans.AddRange(_networkScanPrinter);
                         db.SaveChanges();
-                        MainAppDomainLogWebApiMessage(OmegaErrLevel.INFO, string.Format("Successfully inserted sample Printer Network Scan (record count: {0})", _networkScanPrinter.Count()));
+                        MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted sample Printer Network Scan (record count: {0})", _networkScanPrinter.Count()));
                     }
                     else
                     {
@@ -180,7 +177,7 @@ namespace CalneNia
                         db.SaveChanges();
                         db.omeganetworkscans.AddRange(_networkScanCluster);
                         db.SaveChanges();
-                        MainAppDomainLogWebApiMessage(OmegaErrLevel.INFO, string.Format("Successfully inserted sample Cluster Network Scan (record count: {0})", _networkScanCluster.Count()));
+                        MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted sample Cluster Network Scan (record count: {0})", _networkScanCluster.Count()));
                     }
                     else
                     {
@@ -213,7 +210,7 @@ namespace CalneNia
                         db.SaveChanges();
                         db.omeganetworkscans.AddRange(_networkScanIP);
                         db.SaveChanges();
-                        MainAppDomainLogWebApiMessage(OmegaErrLevel.INFO, string.Format("Successfully inserted sample IP Network Scan (record count: {0})", _networkScanIP.Count()));
+                        MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted sample IP Network Scan (record count: {0})", _networkScanIP.Count()));
                     }
                     else
                     {
@@ -246,7 +243,7 @@ namespace CalneNia
                         db.SaveChanges();
                         db.omeganetworkscans.AddRange(_networkScanSnmp);
                         db.SaveChanges();
-                        MainAppDomainLogWebApiMessage(OmegaErrLevel.INFO, string.Format("Successfully inserted sample SNMP Network Scan (record count: {0})", _networkScanSnmp.Count()));
+                        MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted sample SNMP Network Scan (record count: {0})", _networkScanSnmp.Count()));
                     }
                     else
                     {
@@ -279,7 +276,7 @@ namespace CalneNia
                         db.SaveChanges();
                         db.omeganetworkscans.AddRange(_networkScanV);
                         db.SaveChanges();
-                        MainAppDomainLogWebApiMessage(OmegaErrLevel.INFO, string.Format("Successfully inserted sample Vim Network Scan (record count: {0})", _networkScanV.Count()));
+                        MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted sample Vim Network Scan (record count: {0})", _networkScanV.Count()));
                     }
                     else
                     {

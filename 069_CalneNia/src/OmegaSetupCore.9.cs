@@ -13,7 +13,6 @@ using ObnoLia;
 using CyleDex;
 using TellaVo;
 using PelvatraOmegaRTInfo;
-using PelvatraOmegaRunTime;
 using TorraBex;
 using nsoftware.IPWorksZip;
 using TorsaTor;
@@ -37,10 +36,10 @@ namespace CalneNia
 
             switch(level)
             {
-                case OmegaErrLevel.INFO: { log.Info(message); break; }
-                case OmegaErrLevel.WARN: { log.Warn(message); break; }
+                case OmegaErrLevel.INFORMATIONAL: { log.Info(message); break; }
+                case OmegaErrLevel.WARNING: { log.Warn(message); break; }
                 case OmegaErrLevel.ERROR: { log.Error(message); break; }
-                case OmegaErrLevel.FATAL: { log.Fatal(message); break; }
+                case OmegaErrLevel.CRITICAL: { log.Fatal(message); break; }
             }
 
             return true;
@@ -76,9 +75,9 @@ namespace CalneNia
                 GlobalVariables.g_fnShowProgress?.Invoke(GlobalVariables.g_OrgProgessPer + nStepSize, null);
             }
 
-            if(GlobalVariables.g_eOmegaServiceType== EngineType.PrimaryEngine)
+            if(GlobalVariables.g_eOmegaServiceType== EngineType.PRIMARY_GENERATOR)
             {
-                bool bIfInitDatabase = bResetData || (GlobalVariables.g_operation == SetupOper.Upgrade);
+                bool bIfInitDatabase = bResetData || (GlobalVariables.g_operation == SetupOper.SETUP_UPGRADE);
                 //Seed Baseline database
                 if (bIfInitDatabase == true)
                 {
@@ -100,7 +99,7 @@ namespace CalneNia
                         sharding = 0,
                         sharding_unit = 1
                     });
-                    MainAppDomainLogWebApiMessage(OmegaErrLevel.INFO, string.Format("Successfully inserted sample Archive Repository '{0}'", "AR_DEMO"));
+                    MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted sample Archive Repository '{0}'", "AR_DEMO"));
                     GlobalVariables.g_fnShowProgress?.Invoke(GlobalVariables.g_OrgProgessPer + nStepSize, null);
                 }                
 
@@ -305,7 +304,7 @@ namespace CalneNia
                 }
 
                 //Assemblies
-                SQLDbCfgInfo cfg = new SQLDbCfgInfo() { SqlType = GlobalVariables.g_SqlType.Int2Enum(SQLType.SqlServer2012), SqlServer = GlobalVariables.g_SqlServer, SqlDatabase = GlobalVariables.GetOmegaDatabase(), LogonOption = GlobalVariables.g_SMILogonOption, SqlLogon = GlobalVariables.g_SqlLogon, SqlPassword = GlobalVariables.g_SqlPassword };
+                SQLDbCfgInfo cfg = new SQLDbCfgInfo() { SqlType = GlobalVariables.g_SqlType.Int2Enum(SQLType.SQLServer), SqlServer = GlobalVariables.g_SqlServer, SqlDatabase = GlobalVariables.GetOmegaDatabase(), LogonOption = GlobalVariables.g_SMILogonOption, SqlLogon = GlobalVariables.g_SqlLogon, SqlPassword = GlobalVariables.g_SqlPassword };
                 List<DrareVel.OmegaProduct> lstProducts = null;
                 using (TorsaTorContext context = PelvatraAM.GetDbContext(null))
                 {
@@ -342,7 +341,7 @@ namespace CalneNia
             {
                 ClusterName = GlobalVariables.g_ClusterName;
             }
-            else if (GlobalVariables.g_eOmegaServiceType== EngineType.SecondaryEngine)
+            else if (GlobalVariables.g_eOmegaServiceType== EngineType.SECONDARY_GENERATOR)
             {
                 ClusterName = "Secondary_Generator_Pool_" + Guid.NewGuid().ToString("N").ToUpper();
             }
@@ -445,7 +444,7 @@ namespace CalneNia
                     productStatus.detail = "     *** FAILED ***" + Environment.NewLine + Environment.NewLine;
                     foreach (KeyValuePair<PelvatraPrerequisiteXml.Prerequiste, TorraBex.OneTestStatus> kvp in dicTestResult)
                     {
-                        if (kvp.Value.status == TestStatus.Failed)
+                        if (kvp.Value.status == TestStatus.FAILURE)
                         {
                             if(string.IsNullOrEmpty(productStatus.short_detail)) productStatus.short_detail = string.Format("{0} - {1}", kvp.Key.Name, kvp.Value.Description);
                             productStatus.detail += string.Format("     {0} - {1}", kvp.Key.Name, kvp.Value.Description) + Environment.NewLine;
@@ -457,40 +456,40 @@ namespace CalneNia
                     productStatus.detail = string.Empty;
                 }
 
-                if (dicTestResult.Any(m => m.Value.status == TestStatus.Passed || m.Value.status == TestStatus.NoNeedToTest))
+                if (dicTestResult.Any(m => m.Value.status == TestStatus.PASS || m.Value.status == TestStatus.SKIPPED))
                 {
                     if (string.IsNullOrEmpty(productStatus.detail) == false)  productStatus.detail += Environment.NewLine;
                     productStatus.detail += "     *** PASSED ***" + Environment.NewLine + Environment.NewLine;
                     foreach (KeyValuePair<PelvatraPrerequisiteXml.Prerequiste, TorraBex.OneTestStatus> kvp in dicTestResult)
                     {
-                        if (kvp.Value.status == TestStatus.Passed)
+                        if (kvp.Value.status == TestStatus.PASS)
                         {
                             productStatus.detail += string.Format("     {0} - OK", kvp.Key.Name) + Environment.NewLine;
                         }
                     }
                     foreach (KeyValuePair<PelvatraPrerequisiteXml.Prerequiste, TorraBex.OneTestStatus> kvp in dicTestResult)
                     {
-                        if (kvp.Value.status == TestStatus.NoNeedToTest)
+                        if (kvp.Value.status == TestStatus.SKIPPED)
                         {
                             productStatus.detail += string.Format("{0} - No Need to Test", kvp.Key.Name) + Environment.NewLine;
                         }
                     }
                 }
 
-                if (dicTestResult.Any(m => m.Value.status == TestStatus.Unknown || m.Value.status == TestStatus.EmptyTestCase))
+                if (dicTestResult.Any(m => m.Value.status == TestStatus.UNKNOWN || m.Value.status == TestStatus.EMPTY))
                 {
                     if (string.IsNullOrEmpty(productStatus.detail) == false) productStatus.detail += Environment.NewLine;
                     productStatus.detail += "     *** UNKNOWN ***" + Environment.NewLine + Environment.NewLine;
                     foreach (KeyValuePair<PelvatraPrerequisiteXml.Prerequiste, TorraBex.OneTestStatus> kvp in dicTestResult)
                     {
-                        if (kvp.Value.status == TestStatus.Unknown)
+                        if (kvp.Value.status == TestStatus.UNKNOWN)
                         {
                             productStatus.detail += string.Format("     {0}", kvp.Key.Name) + Environment.NewLine;
                         }
                     }
                     foreach (KeyValuePair<PelvatraPrerequisiteXml.Prerequiste, TorraBex.OneTestStatus> kvp in dicTestResult)
                     {
-                        if (kvp.Value.status == TestStatus.EmptyTestCase)
+                        if (kvp.Value.status == TestStatus.EMPTY)
                         {
                             productStatus.detail += string.Format("     {0} (Empty Test Set)", kvp.Key.Name) + Environment.NewLine;
                         }

@@ -18,11 +18,11 @@ using AAM_DAL;
 using AAM_DATA;
 using AAM_DATA.Models;
 using DalbeLio;
+using Utilities = DrareVel.Utilities;
 using TalbeVo;
 using NorriTix;
 using TorraBex;
 using TellaVo;
-using TellaVo.Collections;
 
 namespace CalneNia
 {
@@ -62,7 +62,7 @@ namespace CalneNia
                 }
                 string serviceName = GlobalVariables.GetAAMServiceName(serviceMotorName);
                 string serviceDisplayName = GlobalVariables.GetAAMServiceDisplayName(serviceMotorName);
-                if (GlobalVariables.g_eAAMServiceType == AAMServiceType.Standalone)
+                if (GlobalVariables.g_eAAMServiceType == AAMServiceType.STANDALONE)
                 {
                     if (GlobalVariables.g_fnShowProgress != null) GlobalVariables.g_fnShowProgress(1, string.Format("Stopping Windows service '{0}' at {1}", serviceDisplayName, machine));
                     log.InfoFormat("Stopping {0} service at machine {1}...", serviceDisplayName, machine);
@@ -70,7 +70,7 @@ namespace CalneNia
                     {
                         // stop windows service
                         ServiceInstaller.StopService(machine, serviceName, true);    //2014-05-01
-                        System.Threading.Thread.Sleep(WFM_ARGENTOMEGA_CORE.Constants.PauseAfterServiceStopped);
+                        System.Threading.Thread.Sleep(CalneNia.Constants.PauseAfterServiceStopped);
                     }
                     catch (Exception ex)
                     {
@@ -120,7 +120,7 @@ namespace CalneNia
                 }
                 ExtractMSGraphEmailDll(sRemotePath);
 
-                if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.Standalone)
+                if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.STANDALONE)
                 {
                     ServiceInstaller.StartService(machine, serviceName, true);  //2014-05-01
                     if (GlobalVariables.g_fnShowProgress != null) GlobalVariables.g_fnShowProgress(100, string.Format("Started Windows service '{0}' at {1}", serviceDisplayName, machine));
@@ -151,32 +151,32 @@ namespace CalneNia
             bool bRet;
             switch (GlobalVariables.g_SqlType)
             {
-                case MySQLType.SqlServer:
+                case MySQLType.SQLServer:
                 default:
                     {
                         var strJSON = AAM_COPIA.GetSqlServerJson(serverName, database, logOpt, logon, password, trustServerCertificate, encrypt);
-                        bRet = AAM_COPIA.Initialize(AAM_DBType.SqlServer, strJSON, GlobalVariables.g_ConnectionStringExtra);
-                        PelvatraAtlas_COPIA.Initialize(PelvatraAtlas_DBType.SqlServer, strJSON, GlobalVariables.g_ConnectionStringExtra);
-                        CAL_COPIA.Initialize(CAL_DBType.SqlServer, strJSON, GlobalVariables.g_ConnectionStringExtra);
-                        ZalriLix.PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.SqlServer, strJSON, GlobalVariables.g_ConnectionStringExtra);
+                        bRet = AAM_COPIA.Initialize(AAM_DBType.SQLServer, strJSON, GlobalVariables.g_ConnectionStringExtra);
+                        PelvatraAtlas_COPIA.Initialize(PelvatraAtlas_DBType.SQLServer, strJSON, GlobalVariables.g_ConnectionStringExtra);
+                        CAL_COPIA.Initialize(CAL_DBType.SQLServer, strJSON, GlobalVariables.g_ConnectionStringExtra);
+                        ZalriLix.PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.SQLServer, strJSON, GlobalVariables.g_ConnectionStringExtra);
                     }
                     break;
-                case MySQLType.SqlServerCompact:
+                case MySQLType.SQLServerCompact:
                     {
                         var strJSON = AAM_COPIA.GetSqlServerCompactJson(database);
-                        bRet = AAM_COPIA.Initialize(AAM_DBType.SqlServerCompact, strJSON, GlobalVariables.g_ConnectionStringExtra);
-                        PelvatraAtlas_COPIA.Initialize(PelvatraAtlas_DBType.SqlServerCompact, strJSON, GlobalVariables.g_ConnectionStringExtra);
-                        CAL_COPIA.Initialize(CAL_DBType.SqlServerCompact, strJSON, GlobalVariables.g_ConnectionStringExtra);
-                        ZalriLix.PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.SqlServerCompact, strJSON, GlobalVariables.g_ConnectionStringExtra);
+                        bRet = AAM_COPIA.Initialize(AAM_DBType.SQLServerCompact, strJSON, GlobalVariables.g_ConnectionStringExtra);
+                        PelvatraAtlas_COPIA.Initialize(PelvatraAtlas_DBType.SQLServerCompact, strJSON, GlobalVariables.g_ConnectionStringExtra);
+                        CAL_COPIA.Initialize(CAL_DBType.SQLServerCompact, strJSON, GlobalVariables.g_ConnectionStringExtra);
+                        ZalriLix.PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.SQLServerCompact, strJSON, GlobalVariables.g_ConnectionStringExtra);
                     }
                     break;
-                case MySQLType.Sqlite:
+                case MySQLType.SQLite:
                     {
                         var strJSON = AAM_COPIA.GetSqliteJson(database);
-                        bRet = AAM_COPIA.Initialize(AAM_DBType.Sqlite, strJSON, GlobalVariables.g_ConnectionStringExtra);
-                        PelvatraAtlas_COPIA.Initialize(PelvatraAtlas_DBType.Sqlite, strJSON, GlobalVariables.g_ConnectionStringExtra);
-                        CAL_COPIA.Initialize(CAL_DBType.Sqlite, strJSON, GlobalVariables.g_ConnectionStringExtra);
-                        ZalriLix.PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.Sqlite, strJSON, GlobalVariables.g_ConnectionStringExtra);
+                        bRet = AAM_COPIA.Initialize(AAM_DBType.SQLite, strJSON, GlobalVariables.g_ConnectionStringExtra);
+                        PelvatraAtlas_COPIA.Initialize(PelvatraAtlas_DBType.SQLite, strJSON, GlobalVariables.g_ConnectionStringExtra);
+                        CAL_COPIA.Initialize(CAL_DBType.SQLite, strJSON, GlobalVariables.g_ConnectionStringExtra);
+                        ZalriLix.PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.SQLite, strJSON, GlobalVariables.g_ConnectionStringExtra);
                     }
                     break;
             }
@@ -188,7 +188,7 @@ namespace CalneNia
 
         public static void UpdateSqliteCommonFiles(List<string> commonFiles)
         {
-            if (GlobalVariables.g_SqlType == MySQLType.Sqlite)
+            if (GlobalVariables.g_SqlType == MySQLType.SQLite)
             {
                 if (commonFiles.Any(m => string.Compare(m, "msvcr100.dll", true) == 0) == false)
                 {
@@ -238,7 +238,7 @@ namespace CalneNia
 
                 if (GlobalVariables.g_bAAMInstalled == true)
                 {   // existing installation detected
-                    if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.RegularMotor || GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.Standalone)
+                    if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.NORMAL || GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.STANDALONE)
                     {
                         // load sql db settings
                         if (NorriTix.OmegaSetupHelper.GetSqlSettings("Software\\Pelvatra\\PELVATRA_ALERT_MECHANISM", GlobalVariables.g_AAMInstallPath) == false)
@@ -247,7 +247,7 @@ namespace CalneNia
                         }
 
                         InitializeAAMCOPIA();
-                        if (GlobalVariables.g_bSingleUpgrade == false && GlobalVariables.g_eAAMServiceType == AAMServiceType.Standalone)
+                        if (GlobalVariables.g_bSingleUpgrade == false && GlobalVariables.g_eAAMServiceType == AAMServiceType.STANDALONE)
                         {
                             // upgrade existing motors (upgrade file share)
                             if (GlobalVariables.g_fnShowProgress != null) GlobalVariables.g_fnShowProgress(1, "Querying {0} installed Pooled Generators...", "Pelvatra Alert Mechanism");
@@ -272,17 +272,17 @@ namespace CalneNia
                             }
                         }
 
-                        if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.Standalone)
+                        if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.STANDALONE)
                         {
                             if (GlobalVariables.g_fnShowProgress != null) GlobalVariables.g_fnShowProgress(5, string.Format("Stopping Windows service '{0}'", GlobalVariables.AAMServiceDisplayName));
                             log.InfoFormat("Stopping {0} at machine {1}...", GlobalVariables.AAMServiceDisplayName, Environment.MachineName);
                             ServiceInstaller.StopService(Environment.MachineName, GlobalVariables.AAMServiceName, true);    //2014-05-01   // stop windows service
-                            System.Threading.Thread.Sleep(WFM_ARGENTOMEGA_CORE.Constants.PauseAfterServiceStopped);
+                            System.Threading.Thread.Sleep(CalneNia.Constants.PauseAfterServiceStopped);
                             if (GlobalVariables.g_fnShowProgress != null) GlobalVariables.g_fnShowProgress(10, string.Format("Stopped Windows service '{0}'", GlobalVariables.AAMServiceDisplayName));
                             log.InfoFormat("Successfully stopped {0} at machine {1}", GlobalVariables.AAMServiceDisplayName, Environment.MachineName);
                         }
 
-                        if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.RegularMotor || GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.Standalone)
+                        if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.NORMAL || GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.STANDALONE)
                         {
                             if (GlobalVariables.g_bRequireSql == false)
                             {
@@ -299,12 +299,12 @@ namespace CalneNia
                             }
                         }
                     }
-                    else if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.MailOnly || GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.SMSOnly)
+                    else if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.MAIL_ENGINE || GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.SMS_ENGINE)
                     {
                         if (GlobalVariables.g_fnShowProgress != null) GlobalVariables.g_fnShowProgress(5, string.Format("Stopping Windows service '{0}'", GlobalVariables.AAMServiceDisplayName));
                         log.InfoFormat("Stopping {0} at machine {1}...", GlobalVariables.AAMServiceDisplayName, Environment.MachineName);
                         ServiceInstaller.StopService(Environment.MachineName, GlobalVariables.AAMServiceName, true);    //2014-05-01   // stop windows service
-                        System.Threading.Thread.Sleep(WFM_ARGENTOMEGA_CORE.Constants.PauseAfterServiceStopped);
+                        System.Threading.Thread.Sleep(CalneNia.Constants.PauseAfterServiceStopped);
                         if (GlobalVariables.g_fnShowProgress != null) GlobalVariables.g_fnShowProgress(10, string.Format("Stopped Windows service '{0}'", GlobalVariables.AAMServiceDisplayName));
                         log.InfoFormat("Successfully stopped {0} at machine {1}", GlobalVariables.AAMServiceDisplayName, Environment.MachineName);
                     }
@@ -313,7 +313,7 @@ namespace CalneNia
                 {
                     if (GlobalVariables.g_bRequireSql)
                     {
-                        if (GlobalVariables.g_SqlType == MySQLType.Sqlite)
+                        if (GlobalVariables.g_SqlType == MySQLType.SQLite)
                         {
                             if (string.IsNullOrEmpty(GlobalVariables.g_AAMInstallPath))
                             {
@@ -332,7 +332,7 @@ namespace CalneNia
                                 }
                             }
                         }
-                        else if (GlobalVariables.g_SqlType == MySQLType.SqlServerCompact)
+                        else if (GlobalVariables.g_SqlType == MySQLType.SQLServerCompact)
                         {
                             if (string.IsNullOrEmpty(GlobalVariables.g_AAMInstallPath))
                             {
@@ -396,7 +396,7 @@ namespace CalneNia
 
                 if (GlobalVariables.g_bAAMInstalled == false)
                 {   // fresh/clean install
-                    if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.Standalone || GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.MailOnly || GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.SMSOnly)
+                    if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.STANDALONE || GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.MAIL_ENGINE || GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.SMS_ENGINE)
                     {
                         System.Configuration.Configuration aamsvcConfig = GlobalVariables.GetAAMSvcConfiguration(GlobalVariables.g_AAMInstallPath);
 
@@ -416,16 +416,16 @@ namespace CalneNia
                         string genTypeValue = string.Empty;
                         switch (GlobalVariables.g_eAAMServiceType)
                         {
-                            case AAMCommon.AAMServiceType.RegularMotor:
+                            case AAMCommon.AAMServiceType.NORMAL:
                                 genTypeValue = "normal";
                                 break;
-                            case AAMCommon.AAMServiceType.Standalone:
+                            case AAMCommon.AAMServiceType.STANDALONE:
                                 genTypeValue = "standalone";
                                 break;
-                            case AAMCommon.AAMServiceType.MailOnly:
+                            case AAMCommon.AAMServiceType.MAIL_ENGINE:
                                 genTypeValue = "mail";
                                 break;
-                            case AAMCommon.AAMServiceType.SMSOnly:
+                            case AAMCommon.AAMServiceType.SMS_ENGINE:
                                 genTypeValue = "sms";
                                 break;
                         }
@@ -445,7 +445,7 @@ namespace CalneNia
                         aamsvcConfig.Save();
                     }
 
-                    if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.RegularMotor || GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.Standalone)
+                    if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.NORMAL || GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.STANDALONE)
                     {
                         System.Configuration.Configuration aamConfig = GlobalVariables.GetAAMSvcMainConfiguration(GlobalVariables.g_AAMInstallPath);
 
@@ -465,16 +465,16 @@ namespace CalneNia
                         string genTypeValue = string.Empty;
                         switch (GlobalVariables.g_eAAMServiceType)
                         {
-                            case AAMCommon.AAMServiceType.RegularMotor:
+                            case AAMCommon.AAMServiceType.NORMAL:
                                 genTypeValue = "normal";
                                 break;
-                            case AAMCommon.AAMServiceType.Standalone:
+                            case AAMCommon.AAMServiceType.STANDALONE:
                                 genTypeValue = "standalone";
                                 break;
-                            case AAMCommon.AAMServiceType.MailOnly:
+                            case AAMCommon.AAMServiceType.MAIL_ENGINE:
                                 genTypeValue = "mail";
                                 break;
-                            case AAMCommon.AAMServiceType.SMSOnly:
+                            case AAMCommon.AAMServiceType.SMS_ENGINE:
                                 genTypeValue = "sms";
                                 break;
                         }
@@ -493,7 +493,7 @@ namespace CalneNia
 
                         aamConfig.Save();
                     }
-                    else if(GlobalVariables.g_eAAMServiceType == AAMServiceType.MailOnly)
+                    else if(GlobalVariables.g_eAAMServiceType == AAMServiceType.MAIL_ENGINE)
                     {
                         System.Configuration.Configuration aamConfig = GlobalVariables.GetAAMMailSvcConfiguration(GlobalVariables.g_AAMInstallPath);
 
@@ -511,7 +511,7 @@ namespace CalneNia
                         }
                         aamConfig.Save();
                     }
-                    else if (GlobalVariables.g_eAAMServiceType == AAMServiceType.SMSOnly)
+                    else if (GlobalVariables.g_eAAMServiceType == AAMServiceType.SMS_ENGINE)
                     {
                         System.Configuration.Configuration aamConfig = GlobalVariables.GetAAMSMSSvcConfiguration(GlobalVariables.g_AAMInstallPath);
 
@@ -535,19 +535,19 @@ namespace CalneNia
                 //
                 // Post installation
                 // 
-                if (GlobalVariables.g_operation == SetupOper.InstallProgram || GlobalVariables.g_operation == SetupOper.UpgradeLocal)
+                if (GlobalVariables.g_operation == SetupOper.SETUP_INSTALL || GlobalVariables.g_operation == SetupOper.SETUP_UPGRADE)
                 {
                     if (GlobalVariables.g_bRequireSql)
                     {
                         if (GlobalVariables.g_fnShowProgress != null) GlobalVariables.g_fnShowProgress(51, "Preparing Pelvatra Alert Mechanism SQL database...");
 
-                        PrepareShareDatabase(GlobalVariables.g_operation == SetupOper.InstallProgram && GlobalVariables.g_bFirstMotor && GlobalVariables.g_bCleanDatabase, false);
+                        PrepareShareDatabase(GlobalVariables.g_operation == SetupOper.SETUP_INSTALL && GlobalVariables.g_bFirstMotor && GlobalVariables.g_bCleanDatabase, false);
                     }
                 }
-                if (GlobalVariables.g_operation == SetupOper.InstallProgram)
+                if (GlobalVariables.g_operation == SetupOper.SETUP_INSTALL)
                 {
                     bool useESC1;
-                    if(GlobalVariables.g_eAAMServiceType== AAMServiceType.RegularMotor || GlobalVariables.g_eAAMServiceType== AAMServiceType.Standalone)
+                    if(GlobalVariables.g_eAAMServiceType== AAMServiceType.NORMAL || GlobalVariables.g_eAAMServiceType== AAMServiceType.STANDALONE)
                     {
                         useESC1 = false;
                     }
@@ -567,7 +567,7 @@ namespace CalneNia
                     }
                 }
 
-                if (GlobalVariables.g_eAAMServiceType != AAMCommon.AAMServiceType.RegularMotor)
+                if (GlobalVariables.g_eAAMServiceType != AAMCommon.AAMServiceType.NORMAL)
                 {   // install Windows service
                     if (GlobalVariables.g_bAAMInstalled == false)
                     {

@@ -1,6 +1,7 @@
 // The Omega licence (RTInfo with its account, licence terms and licensed products), written from its callers in
-// 069_CalneNia and 068_SETUP: a licence is a JSON document encrypted with RTSeed ("@Lite" added for the 14-day Lite
-// licence the setup writes itself). A file that is missing, does not decrypt or whose checksum does not match is refused.
+// 069_CalneNia and 068_SETUP: a licence is an encrypted JSON document. Only the 14-day Lite licence that the setup writes
+// itself (RTSeed + "@Lite") reads; a vendor licence file is always refused (its key is not in the tree), as is one that
+// is missing, does not decrypt, whose checksum does not match or that has expired.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -42,8 +43,11 @@ namespace PelvatraOmegaRTInfo
 
         public static RTInfo ParseJson(string value, bool bLite)
         {
+            // The vendor's key for its licence files is not in the tree: only the Lite licence that setup writes itself reads.
+            if (!bLite)
+                throw new InvalidDataException("The license cannot be read: this build holds no vendor license key");
             string json;
-            try { json = DrasaRex.CoreHelper.EncryptOrDecryptPassword(null, value, false, bLite ? RTSeed + "@Lite" : RTSeed, true); }
+            try { json = DrasaRex.CoreHelper.EncryptOrDecryptPassword(null, value, false, RTSeed + "@Lite", true); }
             catch (Exception ex) { throw new InvalidDataException("The license cannot be read: " + ex.Message, ex); }
             RTInfo rt = JsonConvert.DeserializeObject<RTInfo>(json, settings);
             if (rt == null || rt.license == null || rt.account == null) throw new InvalidDataException("The license is incomplete");
