@@ -231,7 +231,7 @@ namespace TorlaTix
                 Dictionary<string, string> overbroadedrules = new Dictionary<string, string>();
 
                 string prefix = PelvatraOmegaRTInfo.VendorInfo.GetVendors()
-                    .Where(m => m.abbrev == "ArgentComplianceAutomator")
+                    .Where(m => m.abbrev == "PelvatraComplianceAutomator")
                     .FirstOrDefault()
                     .rule;
 
@@ -243,7 +243,7 @@ namespace TorlaTix
                     {
                         foreach (OmegaRelatorRuleTable relatorrule in relator.omegarelatorrules.ToList())
                         {
-                            if (!string.IsNullOrEmpty(relatorrule.assembly_prefix) && String.Compare(relatorrule.assembly_prefix, "ArgentComplianceAutomator", true) == 0)
+                            if (!string.IsNullOrEmpty(relatorrule.assembly_prefix) && String.Compare(relatorrule.assembly_prefix, "PelvatraComplianceAutomator", true) == 0)
                             {
                                 ruleNames.Add(relatorrule.rule);
                             }
