@@ -42,7 +42,7 @@ namespace AldeZo
             UpdateTestConnectStatus fnUpdateTestConnectStatus)
         {
             string Output = String.Format("{0} - Test {1}: Access of VMware Object (vCenter or ESX Host: {2}){3}", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount, vCenter, Environment.NewLine);
-            if (fnUpdateTestConnectStatus?.Invoke( WEBAPI_WO_Status.IN_PROGRESS, Output) ?? false) throw new MyUserException("User Cancelled");
+            if (fnUpdateTestConnectStatus?.Invoke( WEBAPI_WO_Status.PROCESSING, Output) ?? false) throw new MyUserException("User Cancelled");
             reason += Output;
 
             try
@@ -64,9 +64,9 @@ namespace AldeZo
 
                 if (!bAllGood)
                 {
-                    if (type == VMwareObjectType.Machine)
+                    if (type == VMwareObjectType.VM)
                         reason += String.Format("{0} - [VALID] Overall Status is offline{1}", DateTime.UtcNow.ToString("HH:mm:ss"), Environment.NewLine);
-                    else if (type == VMwareObjectType.Host)
+                    else if (type == VMwareObjectType.ESX)
                         reason += String.Format("{0} - *** Failed. Power State is {2}{1}", DateTime.UtcNow.ToString("HH:mm:ss"), Environment.NewLine, powerState);
                     else
                         reason += String.Format("{0} - *** Found But Having Some Issues *** Overall Status is {2}{1}", DateTime.UtcNow.ToString("HH:mm:ss"), Environment.NewLine, powerState);
@@ -74,9 +74,9 @@ namespace AldeZo
                 }
                 else
                 {
-                    if (type == VMwareObjectType.Machine)
+                    if (type == VMwareObjectType.VM)
                         reason += String.Format("{0} - [VALID] Overall Status is online{1}", DateTime.UtcNow.ToString("HH:mm:ss"), Environment.NewLine);
-                    else if (type == VMwareObjectType.Host)
+                    else if (type == VMwareObjectType.ESX)
                         reason += String.Format("{0} - [VALID] Power State is {2}{1}", DateTime.UtcNow.ToString("HH:mm:ss"), Environment.NewLine, powerState);
                     else
                         reason += String.Format("{0} - [VALID] Overall Status is {2}{1}", DateTime.UtcNow.ToString("HH:mm:ss"), Environment.NewLine, powerState);
@@ -98,7 +98,7 @@ namespace AldeZo
             UpdateTestConnectStatus fnUpdateTestConnectStatus)
         {
             string Output = String.Format("{0} - Test {1}: Access of VMware Hosting Environment{2}", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount, Environment.NewLine);
-            if (fnUpdateTestConnectStatus?.Invoke( WEBAPI_WO_Status.IN_PROGRESS, Output) ?? false) throw new MyUserException("User Cancelled");
+            if (fnUpdateTestConnectStatus?.Invoke( WEBAPI_WO_Status.PROCESSING, Output) ?? false) throw new MyUserException("User Cancelled");
             reason += Output;
             reason += String.Format("{0} - *** Not Configured ***{1}", DateTime.UtcNow.ToString("HH:mm:ss"), Environment.NewLine);
             reason += Environment.NewLine + Environment.NewLine + Environment.NewLine;
@@ -121,7 +121,7 @@ namespace AldeZo
             UpdateTestConnectStatus fnUpdateTestConnectStatus)
         {
             string Output = String.Format("{0} - Test {1}: Access of Xen Server{2}", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount, Environment.NewLine);
-            if (fnUpdateTestConnectStatus?.Invoke( WEBAPI_WO_Status.IN_PROGRESS, Output) ?? false) throw new MyUserException("User Cancelled");
+            if (fnUpdateTestConnectStatus?.Invoke( WEBAPI_WO_Status.PROCESSING, Output) ?? false) throw new MyUserException("User Cancelled");
             reason += Output;
 
             try
@@ -202,7 +202,7 @@ $vms[0] | select-object power_state", EscapePSSingleQuoted(machine));
             UpdateTestConnectStatus fnUpdateTestConnectStatus)
         {
             string Output = String.Format("{0} - Test {1}: Access of Xen Server{2}", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount, Environment.NewLine);
-            if (fnUpdateTestConnectStatus?.Invoke( WEBAPI_WO_Status.IN_PROGRESS, Output) ?? false) throw new MyUserException("User Cancelled");
+            if (fnUpdateTestConnectStatus?.Invoke( WEBAPI_WO_Status.PROCESSING, Output) ?? false) throw new MyUserException("User Cancelled");
             reason += Output;
 
             try
@@ -277,7 +277,7 @@ $vh | select-object name_label", EscapePSSingleQuoted(machine));
             UpdateTestConnectStatus fnUpdateTestConnectStatus)
         {
             string Output = String.Format("{0} - Test {1}: Access of Azure VM{2}", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount, Environment.NewLine);
-            if (fnUpdateTestConnectStatus?.Invoke( WEBAPI_WO_Status.IN_PROGRESS, Output) ?? false) throw new MyUserException("User Cancelled");
+            if (fnUpdateTestConnectStatus?.Invoke( WEBAPI_WO_Status.PROCESSING, Output) ?? false) throw new MyUserException("User Cancelled");
             reason += Output;
             powerState = string.Empty;
             resourceGroup = string.Empty;
@@ -377,7 +377,7 @@ get-azvm -name $vm -status | select-object Name, ResourceGroupName, Location, Po
         {
             string Output = String.Format("{0} - Test {1}: Access of Azure Account{2}", DateTime.UtcNow.ToString("HH:mm:ss"),
                 ++iTestCount, Environment.NewLine);
-            if (fnUpdateTestConnectStatus?.Invoke( WEBAPI_WO_Status.IN_PROGRESS, Output) ?? false) throw new MyUserException("User Cancelled");
+            if (fnUpdateTestConnectStatus?.Invoke( WEBAPI_WO_Status.PROCESSING, Output) ?? false) throw new MyUserException("User Cancelled");
             reason += Output;
             fqdn = string.Empty;
             bPublicDataEndpointEnabled = false;
@@ -496,7 +496,7 @@ Get-AzSqlInstanceDatabase -Name $database -InstanceName $mi -ResourceGroup $rgna
         {
             string Output = String.Format("{0} - Test {1}: Installation Of Microsoft Active Directory Authentication Library{2}", DateTime.UtcNow.ToString("HH:mm:ss"),
                ++iTestCount, Environment.NewLine);
-            if (fnUpdateTestConnectStatus?.Invoke( WEBAPI_WO_Status.IN_PROGRESS, Output) ?? false) throw new MyUserException("User Cancelled");
+            if (fnUpdateTestConnectStatus?.Invoke( WEBAPI_WO_Status.PROCESSING, Output) ?? false) throw new MyUserException("User Cancelled");
             reason += Output;
 
             string Version;

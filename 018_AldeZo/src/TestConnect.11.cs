@@ -15,24 +15,16 @@ using System.Threading;
 using Oracle.ManagedDataAccess.Client;
 using nsoftware.IPWorksSNMP;
 using nsoftware.IPWorksSSH;
-using WIN32APlHelper;
-using AS400FUNC;
-using IPWORKSHELPER;
-using ValroVan.SNMPModels;
 using ValroVan;
 using QuaroVia.Models;
 using TorraBex;
 using DrareVel;
-using GarroLia.Lib;
 using Microsoft;
 using System.Security.AccessControl;
 using log4net;
-using Meraki;
-using Meraki.Models;
-using NorviRa.Models;
+using MerakiApi;
 using System.Reflection.Emit;
 using System.Data.Entity;
-using AtlasHelper;
 
 namespace AldeZo
 {
@@ -42,7 +34,7 @@ namespace AldeZo
     /// <param name="status"></param>
     /// <param name="message"></param>
     /// <returns>true to cancel workorder</returns>
-    public delegate bool UpdateTestConnectStatus(WEBAPI_WO_Status status, string message, bool bClear);
+    public delegate bool UpdateTestConnectStatus(WEBAPI_WO_Status status, string message, bool bClear = false);
 
     public class TestConnectReqData
     {

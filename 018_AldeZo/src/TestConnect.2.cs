@@ -115,7 +115,7 @@ namespace AldeZo
                         }
                         else
                         {
-                            if ((server.Impersonation.Int2Enum(OmegaImpersonation.NoUse)) != OmegaImpersonation.NoUse)
+                            if ((server.Impersonation.Int2Enum(OmegaImpersonation.NONE)) != OmegaImpersonation.NONE)
                             {
                                 {
                                     string domain;
@@ -138,7 +138,7 @@ namespace AldeZo
                             }
                             else
                             {
-                                bWindowsConnectAsSetted = WindowsConnectAs.ConnectAs(machine, user, password, WindowsConnectAs.CRED_TYPE.CRED_TYPE_DOMAIN_PASSWORD);
+                                bWindowsConnectAsSetted = WindowsConnectAs.ConnectAs(machine, user, password, WindowsConnectAs.CRED_TYPE.DOMAIN_PASSWORD);
                                 if (!bWindowsConnectAsSetted)
                                 {
                                     reason += String.Format("Logon As:\t\t\t{0}\\{1}\r\n\r\n", Environment.UserDomainName, Environment.UserName);
@@ -351,11 +351,11 @@ namespace AldeZo
 
                         if (!String.IsNullOrEmpty(server.cluster))
                         {
-                            TestCluster(server.cluster, machine, server.Logon, password, WindowsClusterObjectType.Cluster, ref test_count, ref reason, fnUpdateTestConnectStatus);
+                            TestCluster(server.cluster, machine, server.Logon, password, WindowsClusterObjectType.windows, ref test_count, ref reason, fnUpdateTestConnectStatus);
                         }
 
-                        HostingEnvironment hosting_env = server.HostingEnv.Int2Enum(HostingEnvironment.BareMetal);
-                        if (hosting_env == HostingEnvironment.VMware)
+                        HostingEnvironment hosting_env = server.HostingEnv.Int2Enum(HostingEnvironment.NONE);
+                        if (hosting_env == HostingEnvironment.VMWARE)
                         {
                             string name_to_connect;
                             if (!String.IsNullOrEmpty(server.internal_name))
@@ -387,7 +387,7 @@ namespace AldeZo
                                 TestVMware(name_to_connect, null, vcenter.VCenter, vcenter.port, vcenter.bNoHttps, vcenter.logon, password, ref test_count, ref reason, fnUpdateTestConnectStatus);
                             }
                         }
-                        else if (hosting_env == HostingEnvironment.XenServer)
+                        else if (hosting_env == HostingEnvironment.XENSERVER)
                         {
                             string name_to_connect;
                             if (!String.IsNullOrEmpty(server.internal_name))
@@ -419,7 +419,7 @@ namespace AldeZo
                                 TestXenHost(name_to_connect, xenhost.XenServer, xenhost.Port, xenhost.Logon, password, ref test_count, ref reason, fnUpdateTestConnectStatus);
                             }
                         }
-                        else if (hosting_env == HostingEnvironment.HyperV)
+                        else if (hosting_env == HostingEnvironment.HYPERV)
                         {
                             string hosting_credential = server.Hosting;
                             if (String.IsNullOrEmpty(hosting_credential) || String.Compare(hosting_credential, "{default}", true) == 0)
@@ -440,7 +440,7 @@ namespace AldeZo
                                 TestHyperV(hypervhost.HyperVHost, hypervhost.Logon, password, hypervhost.bPSHttps, hypervhost.PSPort, machine, ref test_count, ref reason, fnUpdateTestConnectStatus);
                             }
                         }
-                        else if (hosting_env == HostingEnvironment.Azure)
+                        else if (hosting_env == HostingEnvironment.AZURE)
                         {
                             string hosting_credential = server.Hosting;
                             if (String.IsNullOrEmpty(hosting_credential) || String.Compare(hosting_credential, "{default}", true) == 0)
@@ -456,7 +456,7 @@ namespace AldeZo
                             }
                             else if (TestPSModuleInstalled("Az.Compute", ref test_count, ref reason, fnUpdateTestConnectStatus))
                             {
-                                TestAzureVMConnect(String.IsNullOrEmpty(server.internal_name) ? server.name : server.internal_name, server.entityazure?.subscription, az.ApplicationId, az.DirectoryId, az.CertificateThumbPrint, az.AzureCloudInstance.Int2Enum(AzureCloudInstanceType.AzureCloud), ref test_count, ref reason, out string FQDN, out string rg, out string loc, fnUpdateTestConnectStatus);
+                                TestAzureVMConnect(String.IsNullOrEmpty(server.internal_name) ? server.name : server.internal_name, server.entityazure?.subscription, az.ApplicationId, az.DirectoryId, az.CertificateThumbPrint, az.AzureCloudInstance.Int2Enum(AzureCloudInstanceType.PUBLIC), ref test_count, ref reason, out string FQDN, out string rg, out string loc, fnUpdateTestConnectStatus);
                                 if (!String.IsNullOrEmpty(rg) || !String.IsNullOrEmpty(loc))
                                 {
                                     server.entityazure.resource_group = rg;
@@ -864,13 +864,13 @@ namespace AldeZo
                                 }
                             case 4:
                                 {
-                                    TestSocket(machine, server.Port ?? server.CommOption.Int2Enum(UnixCommOption.SecureAgent_TLS12).GetDefaultUnixPort(), server.Timeout, server.CommOption.Int2Enum(UnixCommOption.SSH), ref test_count, ref reason, fnUpdateTestConnectStatus);
+                                    TestSocket(machine, server.Port ?? server.CommOption.Int2Enum(UnixCommOption.OPT_BIN_AGENT).GetDefaultUnixPort(), server.Timeout, server.CommOption.Int2Enum(UnixCommOption.OPT_SSH), ref test_count, ref reason, fnUpdateTestConnectStatus);
                                     break;
                                 }
                         }
 
-                        HostingEnvironment hosting_env = server.HostingEnv.Int2Enum(HostingEnvironment.BareMetal);
-                        if (hosting_env == HostingEnvironment.VMware)
+                        HostingEnvironment hosting_env = server.HostingEnv.Int2Enum(HostingEnvironment.NONE);
+                        if (hosting_env == HostingEnvironment.VMWARE)
                         {
                             string name_to_connect;
                             if (!String.IsNullOrEmpty(server.internal_name))
@@ -902,7 +902,7 @@ namespace AldeZo
                                 TestVMware(name_to_connect, null, vcenter.VCenter, vcenter.port, vcenter.bNoHttps, vcenter.logon, strPassword, ref test_count, ref reason, fnUpdateTestConnectStatus);
                             }
                         }
-                        else if (hosting_env == HostingEnvironment.HyperV)
+                        else if (hosting_env == HostingEnvironment.HYPERV)
                         {
                             string hosting_credential = server.Hosting;
                             if (String.IsNullOrEmpty(hosting_credential) || String.Compare(hosting_credential, "{default}", true) == 0)
@@ -923,7 +923,7 @@ namespace AldeZo
                                 TestHyperV(hypervhost.HyperVHost, hypervhost.Logon, strPassword, hypervhost.bPSHttps, hypervhost.PSPort, found.name, ref test_count, ref reason, fnUpdateTestConnectStatus);
                             }
                         }
-                        else if (hosting_env == HostingEnvironment.Azure)
+                        else if (hosting_env == HostingEnvironment.AZURE)
                         {
                             string hosting_credential = server.Hosting;
                             if (String.IsNullOrEmpty(hosting_credential) || String.Compare(hosting_credential, "{default}", true) == 0)
@@ -939,7 +939,7 @@ namespace AldeZo
                             }
                             else if (TestPSModuleInstalled("Az.Compute", ref test_count, ref reason, fnUpdateTestConnectStatus))
                             {
-                                TestAzureVMConnect(String.IsNullOrEmpty(server.internal_name) ? server.name : server.internal_name, server.entityazure?.subscription, az.ApplicationId, az.DirectoryId, az.CertificateThumbPrint, az.AzureCloudInstance.Int2Enum(AzureCloudInstanceType.AzureCloud), ref test_count, ref reason, out string FQDN, out string rg, out string loc, fnUpdateTestConnectStatus);
+                                TestAzureVMConnect(String.IsNullOrEmpty(server.internal_name) ? server.name : server.internal_name, server.entityazure?.subscription, az.ApplicationId, az.DirectoryId, az.CertificateThumbPrint, az.AzureCloudInstance.Int2Enum(AzureCloudInstanceType.PUBLIC), ref test_count, ref reason, out string FQDN, out string rg, out string loc, fnUpdateTestConnectStatus);
                                 if (!String.IsNullOrEmpty(rg) || !String.IsNullOrEmpty(loc))
                                 {
                                     server.entityazure.resource_group = rg;
@@ -1162,9 +1162,9 @@ namespace AldeZo
                             {
                                 Logon = device.Logon,
                                 Password = Utilities.EncryptOrDecryptPassword(device.Logon, device.Password, false),
-                                CommunicationOpiton = device.ipdeviceconsole.CommOption.Int2Enum(DeviceCommOption.SSH_or_Telnet),
+                                CommunicationOpiton = device.ipdeviceconsole.CommOption.Int2Enum(DeviceCommOption.SSH),
                                 Port = device.ipdeviceconsole.Port,
-                                LogonOption = device.ipdeviceconsole.LogonOption.Int2Enum(UnixLogonOption.PasswordOnly),
+                                LogonOption = device.ipdeviceconsole.LogonOption.Int2Enum(UnixLogonOption.LOGON_PSWD),
                                 SSHTimeout = device.ipdeviceconsole.SSHTimeout,
                                 StepTimeout = device.ipdeviceconsole.StepTimeout,
                                 PPK = device.ipdeviceconsole.PPK,
@@ -1318,7 +1318,7 @@ namespace AldeZo
                             strUser = cluster.Logon;
                             strPassword = Utilities.EncryptOrDecryptPassword(cluster.Logon, cluster.Password, false);
                         }
-                        TestCluster(cluster.cluster, machine, strUser, strPassword, cluster.type.Int2Enum(WindowsClusterObjectType.Cluster), ref test_count, ref reason, fnUpdateTestConnectStatus);
+                        TestCluster(cluster.cluster, machine, strUser, strPassword, cluster.type.Int2Enum(WindowsClusterObjectType.windows), ref test_count, ref reason, fnUpdateTestConnectStatus);
                     }
                     else if (found is PrinterQueueTable)
                     {
@@ -1640,7 +1640,7 @@ namespace AldeZo
                         }
                         OmegaCredentialAzureTable az = string.IsNullOrEmpty(hosting_credential) ? null : (from m in db.omegacredentials.OfType<OmegaCredentialAzureTable>() where m.name == hosting_credential select m).FirstOrDefault();
 
-                        TestOffice365(machine, az.ApplicationId, az.DirectoryId, az.CertificateThumbPrint, az.AzureCloudInstance.Int2Enum(AzureCloudInstanceType.AzureCloud), objOffice365.Organization, objOffice365.SPUrl, ref test_count, ref reason, out string strLicenseNumber, out int iEnabledCount, fnUpdateTestConnectStatus);
+                        TestOffice365(machine, az.ApplicationId, az.DirectoryId, az.CertificateThumbPrint, az.AzureCloudInstance.Int2Enum(AzureCloudInstanceType.PUBLIC), objOffice365.Organization, objOffice365.SPUrl, ref test_count, ref reason, out string strLicenseNumber, out int iEnabledCount, fnUpdateTestConnectStatus);
                         if (!String.IsNullOrEmpty(strLicenseNumber) && (objOffice365.SKU != strLicenseNumber || objOffice365.SKUEnabled != iEnabledCount))
                         {
                             objOffice365.SKU = strLicenseNumber;
@@ -1673,7 +1673,7 @@ namespace AldeZo
                         }
                         else if (TestPSModuleInstalled("Az.Compute", ref test_count, ref reason, fnUpdateTestConnectStatus))
                         {
-                            if (TestAzureSQLMIConnect(String.IsNullOrEmpty(objAzureSQLMI.internal_name) ? objAzureSQLMI.name : objAzureSQLMI.internal_name, objAzureSQLMI.entityazure.subscription, az.ApplicationId, az.DirectoryId, az.CertificateThumbPrint, az.AzureCloudInstance.Int2Enum(AzureCloudInstanceType.AzureCloud), objAzureSQLMI.database, ref test_count, ref reason, out FQDN, out bVmStarted, out strValue, fnUpdateTestConnectStatus))
+                            if (TestAzureSQLMIConnect(String.IsNullOrEmpty(objAzureSQLMI.internal_name) ? objAzureSQLMI.name : objAzureSQLMI.internal_name, objAzureSQLMI.entityazure.subscription, az.ApplicationId, az.DirectoryId, az.CertificateThumbPrint, az.AzureCloudInstance.Int2Enum(AzureCloudInstanceType.PUBLIC), objAzureSQLMI.database, ref test_count, ref reason, out FQDN, out bVmStarted, out strValue, fnUpdateTestConnectStatus))
                             {
                                 if (String.IsNullOrEmpty(objAzureSQLMI.FQDN))
                                 {
@@ -1709,8 +1709,8 @@ namespace AldeZo
                             string strPassword = String.Empty;
 
 
-                            if (objAzureSQLMI.LogonOption.Int2Enum(SQLMILogonOption.SqlLogon) == SQLMILogonOption.MultiFactorAuthInteractive ||
-                                objAzureSQLMI.LogonOption.Int2Enum(SQLMILogonOption.SqlLogon) == SQLMILogonOption.MultiFactorAuthPassword)
+                            if (objAzureSQLMI.LogonOption.Int2Enum(SQLMILogonOption.SQLSERVER) == SQLMILogonOption.ADINTEGRATE ||
+                                objAzureSQLMI.LogonOption.Int2Enum(SQLMILogonOption.SQLSERVER) == SQLMILogonOption.ADPASS)
                             {
                                 TestADAL(ref test_count, ref reason, fnUpdateTestConnectStatus);
                                 reason += Environment.NewLine;
@@ -1751,7 +1751,7 @@ namespace AldeZo
                                 }
                             }
 
-                            TestAzureSQLConnect(machine, FQDN, Port ?? (objAzureSQLMI.PublicEndPoint ? 3342 : 1433), objAzureSQLMI.LogonOption.Int2Enum(SQLMILogonOption.SqlLogon), strUser, strPassword, objAzureSQLMI.database, ref test_count, ref reason, fnUpdateTestConnectStatus);
+                            TestAzureSQLConnect(machine, FQDN, Port ?? (objAzureSQLMI.PublicEndPoint ? 3342 : 1433), objAzureSQLMI.LogonOption.Int2Enum(SQLMILogonOption.SQLSERVER), strUser, strPassword, objAzureSQLMI.database, ref test_count, ref reason, fnUpdateTestConnectStatus);
                         }
                     }
                     else if (found is GenericObjectTable)
@@ -1883,7 +1883,7 @@ namespace AldeZo
             {
                 if (bWindowsConnectAsSetted)
                 {
-                    WindowsConnectAs.DisconnectAs(machine, WindowsConnectAs.CRED_TYPE.CRED_TYPE_DOMAIN_PASSWORD);
+                    WindowsConnectAs.DisconnectAs(machine, WindowsConnectAs.CRED_TYPE.DOMAIN_PASSWORD);
                 }
                 try { ctx?.Leave(); }
                 catch { }

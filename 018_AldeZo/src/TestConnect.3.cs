@@ -33,7 +33,7 @@ namespace AldeZo
                     sAllResults += Environment.NewLine + Environment.NewLine +
                                    "____________________________________________________________________________________" + Environment.NewLine +
                                    Environment.NewLine;
-                Req.UpdateStatus(WEBAPI_WO_Status.Processing, "Start connectivity testing (" + machine + ")" + Environment.NewLine);
+                Req.UpdateStatus(WEBAPI_WO_Status.PROCESSING, "Start connectivity testing (" + machine + ")" + Environment.NewLine);
                 DoProcessOneTestConnectReqHelper(machine, string.IsNullOrEmpty(sAllResults), Req.UpdateStatus, out sResults);
                 if (string.IsNullOrEmpty(sAllResults))
                     sAllResults = sResults;
@@ -43,7 +43,7 @@ namespace AldeZo
                     sAllResults += sResults;
                 }
             }
-            Req.UpdateStatus(WEBAPI_WO_Status.Completed, sAllResults, true);
+            Req.UpdateStatus(WEBAPI_WO_Status.COMPLETED, sAllResults, true);
         }
 
         #region Ping Testing
@@ -101,7 +101,7 @@ namespace AldeZo
         {
             string sResult = string.Format("{0} - Test {1}: PING\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), 
                 ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.Processing, sResult) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, sResult) == true)
                 throw new MyUserException("User Cancelled");
 
             reason += sResult;
@@ -149,7 +149,7 @@ namespace AldeZo
         {
             string sResult = string.Format("{0} - Test {1}: Access to registry '{2}'\r\n", DateTime.UtcNow.ToString("HH:mm:ss"),
                 ++iTestCount, regHive);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.Processing, sResult) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, sResult) == true)
                 throw new MyUserException("User Cancelled");
 
             reason += sResult;
@@ -229,7 +229,7 @@ namespace AldeZo
         {
             string sResult = string.Format("{0} - Test {1}: Access to Security log (Legacy API)\r\n", DateTime.UtcNow.ToString("HH:mm:ss"),
                 ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.Processing, sResult) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, sResult) == true)
                 throw new MyUserException("User Cancelled");
 
             reason += sResult;
@@ -270,7 +270,7 @@ namespace AldeZo
             string sResult = string.Format("{0} - Test {1}: Access to event log '{2}' {3}\r\n", 
                 DateTime.UtcNow.ToString("HH:mm:ss"),
                 ++iTestCount, logType, bUseVista ? "" : "(Legacy API)");
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.Processing, sResult) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, sResult) == true)
                 throw new MyUserException("User Cancelled");
             reason += sResult;
             try
@@ -336,7 +336,7 @@ namespace AldeZo
         {
             string sResult = string.Format("{0} - Test {1}: Access to Performance counters\r\n", DateTime.UtcNow.ToString("HH:mm:ss"),
                 ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.Processing, sResult) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, sResult) == true)
                 throw new MyUserException("User Cancelled");
             reason += sResult;
 
@@ -378,7 +378,7 @@ namespace AldeZo
         {
             string sResult = string.Format("{0} - Test {1}: Access to Service Control Manager\r\n", DateTime.UtcNow.ToString("HH:mm:ss"),
                 ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.Processing, sResult) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, sResult) == true)
                 throw new MyUserException("User Cancelled");
 
             reason += sResult;
@@ -425,7 +425,7 @@ namespace AldeZo
         public static bool TestAdminShare(string machine, ref int iTestCount, ref string reason, UpdateTestConnectStatus fnUpdateTestConnectStatus)
         {
             string sResult = string.Format("{0} - Test {1}: Access to Admin Share\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.Processing, sResult) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, sResult) == true)
                 throw new MyUserException("User Cancelled");
 
             reason += sResult;
@@ -466,7 +466,7 @@ namespace AldeZo
         {
             string sResult = string.Format("{0} - Test {1}: Access of WMI Name Space '\\root\\cimv2'\r\n", DateTime.UtcNow.ToString("HH:mm:ss"),
                 ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.Processing, sResult) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, sResult) == true)
                 throw new MyUserException("User Cancelled");
 
             reason += sResult;
@@ -562,7 +562,7 @@ namespace AldeZo
         {
             string sResult = string.Format("{0} - Test {1}: Access of {2}PowerShell Remoting\r\n", DateTime.UtcNow.ToString("HH:mm:ss"),
                 ++iTestCount, bHyperV ? "Hyper-V Host " : "");
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.Processing, sResult) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, sResult) == true)
                 throw new MyUserException("User Cancelled");
 
             reason += sResult;

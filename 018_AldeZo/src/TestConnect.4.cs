@@ -12,7 +12,7 @@ namespace AldeZo
         public static bool TestRDP(string machine, string ip, string logon, string password, bool RDPAdminConsole, int? RDPPort, bool RDPUseMSTSC, ref int iTestCount, ref String reason, UpdateTestConnectStatus fnUpdateTestConnectStatus)
         {
             string strTest = String.Format("{0} - Test {1}: Access of Remote Desktop{2}", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount, DrareVel.Constant.EOL);
-            if (fnUpdateTestConnectStatus?.Invoke(DrareVel.WEBAPI_WO_Status.Running, strTest, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(DrareVel.WEBAPI_WO_Status.PROCESSING, strTest, false) == true)
             {
                 throw new DrareVel.MyUserException("User Cancelled");
             }
@@ -63,7 +63,7 @@ namespace AldeZo
         public static bool TestHyperV(string machine, string logon, string password, bool bHttps, int port, string vm, ref int iTestCount, ref String reason, UpdateTestConnectStatus fnUpdateTestConnectStatus)
         {
             string strTest = String.Format("{0} - Test {1}: Access of Hyper-V Host PowerShell Remoting{2}", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount, DrareVel.Constant.EOL);
-            if (fnUpdateTestConnectStatus?.Invoke(DrareVel.WEBAPI_WO_Status.Running, strTest, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(DrareVel.WEBAPI_WO_Status.PROCESSING, strTest, false) == true)
             {
                 throw new DrareVel.MyUserException("User Cancelled");
             }
@@ -129,7 +129,7 @@ namespace AldeZo
         public static bool TestPlink(string machine, string logon, string password, string ppk, string PlinkOtherParameters, int? port, int timeout, ref int iTestCount, ref String reason, UpdateTestConnectStatus fnUpdateTestConnectStatus)
         {
             string strTest = String.Format("{0} - Test {1}: Access Of SSH Connection{2}", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount, DrareVel.Constant.EOL);
-            if (fnUpdateTestConnectStatus?.Invoke(DrareVel.WEBAPI_WO_Status.Running, strTest, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(DrareVel.WEBAPI_WO_Status.PROCESSING, strTest, false) == true)
             {
                 throw new DrareVel.MyUserException("User Cancelled");
             }
@@ -345,7 +345,7 @@ namespace AldeZo
         public static bool TestSSHNotConfigured(ref int iTestCount, ref String reason, UpdateTestConnectStatus fnUpdateTestConnectStatus)
         {
             string strTest = String.Format("{0} - Test {1}: Access Of SSH Connection{2}", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount, DrareVel.Constant.EOL);
-            if (fnUpdateTestConnectStatus?.Invoke(DrareVel.WEBAPI_WO_Status.Running, strTest, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(DrareVel.WEBAPI_WO_Status.PROCESSING, strTest, false) == true)
             {
                 throw new DrareVel.MyUserException("User Cancelled");
             }
@@ -363,7 +363,7 @@ namespace AldeZo
         public static bool TestSSH(string machine, string logon, string password, bool bUseKeyboardInteractive, string ppk, int? port, int timeout, ref int iTestCount, ref String reason, UpdateTestConnectStatus fnUpdateTestConnectStatus)
         {
             string strTest = String.Format("{0} - Test {1}: Access Of SSH Connection{2}", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount, DrareVel.Constant.EOL);
-            if (fnUpdateTestConnectStatus?.Invoke(DrareVel.WEBAPI_WO_Status.Running, strTest, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(DrareVel.WEBAPI_WO_Status.PROCESSING, strTest, false) == true)
             {
                 throw new DrareVel.MyUserException("User Cancelled");
             }

@@ -23,7 +23,7 @@ namespace AldeZo
             , ref int iTestCount, ref string reason, UpdateTestConnectStatus fnUpdateTestConnectStatus)
         {
             string strStatus = string.Format("{0} - Test {1}: Access Of Telnet Connection\r\n", System.DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.running, strStatus) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, strStatus) == true)
                 throw new MyUserException("User Cancelled");
 
             reason = reason + strStatus;
@@ -287,13 +287,13 @@ namespace AldeZo
         {
             OS = string.Empty; b64Bit = null; TZ = string.Empty; bDST = null;
 
-            string strStatus = string.Format("{0} - Test {1}: Access Of {2}\r\n", System.DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount, node.unix.CommOption == UnixCommOption.SSH_SCRIPT ? "Secure Shell Script Agent" : "Secure UNIX Agent");
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.running, strStatus) == true)
+            string strStatus = string.Format("{0} - Test {1}: Access Of {2}\r\n", System.DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount, node.unix.CommOption == UnixCommOption.OPT_SHELL_AGENT ? "Secure Shell Script Agent" : "Secure UNIX Agent");
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, strStatus) == true)
                 throw new MyUserException("User Cancelled");
 
             reason = reason + strStatus;
 
-            return TestUnixPelvatraHelper(new PelvatraUnixCommon.TestSecureAgent(node, "TEST", node.unix.CommOption == UnixCommOption.SSH_SCRIPT)
+            return TestUnixPelvatraHelper(new PelvatraUnixCommon.TestSecureAgent(node, "TEST", node.unix.CommOption == UnixCommOption.OPT_SHELL_AGENT)
                 , bQueryHW, out bLinux, out OS, out b64Bit, out TZ, out bDST, out cpu, out core, out processor, out memory, ref reason);
         }
 
@@ -305,7 +305,7 @@ namespace AldeZo
             OS = string.Empty; b64Bit = null; TZ = string.Empty; bDST = null;
 
             string strStatus = string.Format("{0} - Test {1}: Access Of Relay Agent\r\n", System.DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.running, strStatus) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, strStatus) == true)
                 throw new MyUserException("User Cancelled");
 
             reason = reason + strStatus;
@@ -328,12 +328,12 @@ namespace AldeZo
             {
                 switch (option.Value)
                 {
-                    case ValroVan.UnixCommOption.UNIX_RULE_ENGINE:
+                    case ValroVan.UnixCommOption.OPT_UNIX_RE:
                         strStatus = string.Format("{0} - Test {1}: Access Of UNIX Rule Engine\r\n", System.DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-                        fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.running, strStatus);
+                        fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, strStatus);
                         reason = reason + string.Format("{0} - *** NOT TESTED ***\r\n", System.DateTime.UtcNow.ToString("HH:mm:ss"));
                         return false;
-                    case ValroVan.UnixCommOption.SSH_SCRIPT:
+                    case ValroVan.UnixCommOption.OPT_SHELL_AGENT:
                         strStatus = string.Format("{0} - Test {1}: Access Of Secure Shell Script Agent\r\n", System.DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
                         if (port <= 0)
                             port = 3061;
@@ -346,7 +346,7 @@ namespace AldeZo
                 }
             }
 
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.running, strStatus) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, strStatus) == true)
                 throw new MyUserException("User Cancelled");
 
             reason = reason + strStatus;
@@ -393,14 +393,14 @@ namespace AldeZo
             , ref int iTestCount, ref string reason, UpdateTestConnectStatus fnUpdateTestConnectStatus)
         {
             string strStatus = string.Format("{0} - Test {1}: Access Of SQL Server '{2}'\r\n", System.DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount, sql_server);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.running, strStatus) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, strStatus) == true)
                 throw new MyUserException("User Cancelled");
 
             reason = reason + strStatus;
 
             sql_password = Utilities.EncryptOrDecryptPassword(sql_logon, sql_password, false);
 
-            string connectionString = Utilities.MakeConnectionString(SQLType.SQLSERVER, sql_server.ToUpper(), database?.ToUpper(), null, sql_logon, sql_password, bTrustServerCert, bEncrypt);
+            string connectionString = Utilities.MakeConnectionString(SQLType.SQLServer, sql_server.ToUpper(), database?.ToUpper(), null, sql_logon, sql_password, bTrustServerCert, bEncrypt);
             try
             {
                 using (SqlConnection c = new SqlConnection(connectionString))
@@ -428,7 +428,7 @@ namespace AldeZo
         public static bool TestSQLNotConfigured(ref int iTestCount, ref string reason, UpdateTestConnectStatus fnUpdateTestConnectStatus)
         {
             string strStatus = string.Format("{0} - Test {1}: Access of SQL Server\r\n", System.DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.running, strStatus) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, strStatus) == true)
                 throw new MyUserException("User Cancelled");
 
             reason = reason + strStatus;
@@ -447,7 +447,7 @@ namespace AldeZo
             , ref int iTestCount, ref string reason, UpdateTestConnectStatus fnUpdateTestConnectStatus)
         {
             string strStatus = string.Format("{0} - Test {1}: Access Of Oracle Service '{2}'\r\n", System.DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount, service_name);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.running, strStatus) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, strStatus) == true)
                 throw new MyUserException("User Cancelled");
 
             reason = reason + strStatus;
@@ -484,7 +484,7 @@ namespace AldeZo
         public static bool TestOracleNotConfigured(ref int iTestCount, ref string reason, UpdateTestConnectStatus fnUpdateTestConnectStatus)
         {
             string strStatus = string.Format("{0} - Test {1}: Access of Oracle Server\r\n", System.DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.running, strStatus) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, strStatus) == true)
                 throw new MyUserException("User Cancelled");
 
             reason = reason + strStatus;

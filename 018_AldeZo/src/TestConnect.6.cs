@@ -33,7 +33,7 @@ namespace AldeZo
         {
             string SNMP_MANAGER_TITLE = "{0} - Test {1}: Access Of SNMP Manager" + Environment.NewLine;
             string strMsg = string.Format(SNMP_MANAGER_TITLE, DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.STATUS_INPROGRESS, strMsg, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, strMsg, false) == true)
                 throw new MyUserException("User Cancelled");
             reason += strMsg;
 
@@ -132,7 +132,7 @@ namespace AldeZo
         {
             string SNMP_MANAGER_TITLE = "{0} - Test {1}: Access of SNMP Manager" + Environment.NewLine;
             string strMsg = string.Format(SNMP_MANAGER_TITLE, DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.STATUS_INPROGRESS, strMsg, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, strMsg, false) == true)
                 throw new MyUserException("User Cancelled");
             reason += strMsg;
 
@@ -145,7 +145,7 @@ namespace AldeZo
         {
             string SHELL_SERVICE_TITLE = "{0} - Test {1}: Access of Device Terminal" + Environment.NewLine;
             string strMsg = string.Format(SHELL_SERVICE_TITLE, DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.STATUS_INPROGRESS, strMsg, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, strMsg, false) == true)
                 throw new MyUserException("User Cancelled");
             reason += strMsg;
 
@@ -190,7 +190,7 @@ namespace AldeZo
         {
             string SHELL_SERVICE_TITLE = "{0} - Test {1}:Access of Device Terminal" + Environment.NewLine;
             string strMsg = string.Format(SHELL_SERVICE_TITLE, DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.STATUS_INPROGRESS, strMsg, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, strMsg, false) == true)
                 throw new MyUserException("User Cancelled");
             reason += strMsg;
 
@@ -206,7 +206,7 @@ namespace AldeZo
         {
             string MERAKI_API_TITLE = "{0} - Test {1}:Access of Meraki API" + Environment.NewLine;
             string strMsg = string.Format(MERAKI_API_TITLE, DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.STATUS_INPROGRESS, strMsg, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, strMsg, false) == true)
                 throw new MyUserException("User Cancelled");
             reason += strMsg;
 
@@ -219,7 +219,7 @@ namespace AldeZo
         {
             string MERAKI_API_TITLE = "{0} - Test {1}: Access Of Meraki API" + Environment.NewLine;
             string strMsg = string.Format(MERAKI_API_TITLE, DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.STATUS_INPROGRESS, strMsg, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, strMsg, false) == true)
                 throw new MyUserException("User Cancelled");
             reason += strMsg;
 
@@ -258,7 +258,7 @@ namespace AldeZo
         {
             string AS400_TITLE = "{0} - Test {1}: Access Of iSeries" + Environment.NewLine;
             string strMsg = string.Format(AS400_TITLE, DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.STATUS_INPROGRESS, strMsg, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, strMsg, false) == true)
                 throw new MyUserException("User Cancelled");
             reason += strMsg;
 
@@ -291,7 +291,7 @@ namespace AldeZo
         {
             string CLUSTER_TITLE = "{0} - Test {1}: Query of Cluster '{2}'" + Environment.NewLine;
             string strMsg = string.Format(CLUSTER_TITLE, DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount, cluster_name);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.STATUS_INPROGRESS, strMsg, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, strMsg, false) == true)
                 throw new MyUserException("User Cancelled");
             reason += strMsg;
 
@@ -322,27 +322,27 @@ namespace AldeZo
                 string wqlQuery;
                 switch (type)
                 {
-                    case WindowsClusterObjectType.NODE:
+                    case WindowsClusterObjectType.ClusterNode:
                         {
                             wqlQuery = string.Format("Select * from MSCluster_Node where Name = '{0}'", safeObject);
                             break;
                         }
-                    case WindowsClusterObjectType.RESOURCE_GROUP:
+                    case WindowsClusterObjectType.ClusterGroup:
                         {
                             wqlQuery = string.Format("Select * from MSCluster_ResourceGroup where Name = '{0}'", safeObject);
                             break;
                         }
-                    case WindowsClusterObjectType.NETWORK:
+                    case WindowsClusterObjectType.ClusterNetwork:
                         {
                             wqlQuery = string.Format("Select * from MSCluster_Network where Name = '{0}'", safeObject);
                             break;
                         }
-                    case WindowsClusterObjectType.NETWORK_INTERFACE:
+                    case WindowsClusterObjectType.ClusterNetworkInterface:
                         {
                             wqlQuery = string.Format("Select * from MSCluster_NetworkInterface where Name = '{0}'", safeObject);
                             break;
                         }
-                    case WindowsClusterObjectType.RESOURCE:
+                    case WindowsClusterObjectType.ClusterResource:
                         {
                             wqlQuery = string.Format("Select * from MSCluster_Resource where Name = '{0}'", safeObject);
                             break;
@@ -377,27 +377,27 @@ namespace AldeZo
 
                 switch (type)
                 {
-                case WindowsClusterObjectType.NODE:
+                case WindowsClusterObjectType.ClusterNode:
                     {
                         bResult = (istate == 0);
                         break;
                     }
-                case WindowsClusterObjectType.RESOURCE_GROUP:
+                case WindowsClusterObjectType.ClusterGroup:
                     {
                         bResult = (istate == 0);
                         break;
                     }
-                case WindowsClusterObjectType.NETWORK:
+                case WindowsClusterObjectType.ClusterNetwork:
                     {
                         bResult = (istate == 3);
                         break;
                     }
-                case WindowsClusterObjectType.NETWORK_INTERFACE:
+                case WindowsClusterObjectType.ClusterNetworkInterface:
                     {
                         bResult = (istate == 3);
                         break;
                     }
-                case WindowsClusterObjectType.RESOURCE:
+                case WindowsClusterObjectType.ClusterResource:
                     {
                         bResult = (istate == 2);
                         break;
@@ -426,7 +426,7 @@ namespace AldeZo
         {
             string PRINTER_TITLE = "{0} - Test {1}: Query of Windows Printer Queue" + Environment.NewLine;
             string strMsg = string.Format(PRINTER_TITLE, DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.STATUS_INPROGRESS, strMsg, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, strMsg, false) == true)
                 throw new MyUserException("User Cancelled");
             reason += strMsg;
 
@@ -445,7 +445,7 @@ namespace AldeZo
                         continue;
 
                     PQ_STATUS err = GetPrinterQueueError(queue);
-                    if (err == DrareVel.PQ_STATUS.PQ_STATUS_OK)
+                    if (err == DrareVel.PQ_STATUS.NO_ERROR)
                     {
                         reason += string.Format("{0} - [VALID] Found Printer Queue and Status Is OK" + Environment.NewLine, DateTime.UtcNow.ToString("HH:mm:ss"), queue.NumberOfJobs, ((queue.NumberOfJobs > 1) ? "s" : ""));
                         result = true;
@@ -481,32 +481,32 @@ namespace AldeZo
             // Take the most likely errors first, these can be caused 
             // by the user.
             if (q.IsOutOfPaper)
-                return PQ_STATUS.PQ_STATUS_PAPER_OUT;
+                return PQ_STATUS.OUT_OF_PAPER;
             else if (q.IsTonerLow)
-                return PQ_STATUS.PQ_STATUS_TONER_LOW;
+                return PQ_STATUS.NO_TONER;
             else if (q.IsDoorOpened)
-                return PQ_STATUS.PQ_STATUS_DOOR_OPENED;
+                return PQ_STATUS.DOOR_OPEN;
 
             // Now the other errors
             else if (q.IsPaperJammed)
-                return PQ_STATUS.PQ_STATUS_PAPER_JAM;
+                return PQ_STATUS.PAPER_JAMMED;
             else if (q.IsOffline)
-                return PQ_STATUS.PQ_STATUS_OFFLINE;
+                return PQ_STATUS.OFFLINE;
             else if (q.IsOutputBinFull)
-                return PQ_STATUS.PQ_STATUS_OUTPUT_BIN_FULL;
+                return PQ_STATUS.OUTPUT_BIN_FULL;
             else if (q.HasPaperProblem)
-                return PQ_STATUS.PQ_STATUS_PAPER_PROBLEM;
+                return PQ_STATUS.PAPER_PROBLEM;
             else if (q.IsOutOfMemory)
-                return PQ_STATUS.PQ_STATUS_OUT_OF_MEMORY;
+                return PQ_STATUS.OUT_OF_MEMORY;
             else if (q.IsServerUnknown)
-                return PQ_STATUS.PQ_STATUS_SERVER_UNKNOWN;
+                return PQ_STATUS.STATUS_NOT_AVAILABLE;
             else if (q.IsInError)
-                return PQ_STATUS.PQ_STATUS_ERROR;
+                return PQ_STATUS.PRINTER_ERROR;
             else if (q.IsManualFeedRequired)
-                return PQ_STATUS.PQ_STATUS_MANUAL_FEED;
+                return PQ_STATUS.MANUAL_FEED_REQUIRED;
 
             // If we get here, the printer should be ok
-            return PQ_STATUS.PQ_STATUS_OK;
+            return PQ_STATUS.NO_ERROR;
         }
 
     }

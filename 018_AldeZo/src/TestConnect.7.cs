@@ -26,64 +26,64 @@ namespace AldeZo
                 {
                     case 1:
                         if (extendedPrinterStatus == 7)
-                            return PQ_STATUS.EMERGENCY; // Offline 
+                            return PQ_STATUS.OFFLINE; // Offline 
                         if (extendedPrinterStatus == 9)
-                            return PQ_STATUS.ATTENTION; // Paused 
+                            return PQ_STATUS.PAUSED; // Paused 
                         if (extendedPrinterStatus == 18)
                             return PQ_STATUS.PROCESSING; // Processing Job
-                        return PQ_STATUS.ATTENTION; // 1 - Other
+                        return PQ_STATUS.PRINTER_ERROR; // 1 - Other
                     case 2:
-                        return PQ_STATUS.NORMAL; // No Error
+                        return PQ_STATUS.NO_ERROR; // No Error
                     case 3:
-                        return PQ_STATUS.LEVEL1; // Low Paper
+                        return PQ_STATUS.PAPER_PROBLEM; // Low Paper
                     case 4:
-                        return PQ_STATUS.CANCELING; // No Paper
+                        return PQ_STATUS.OUT_OF_PAPER; // No Paper
                     case 5:
-                        return PQ_STATUS.NORMAL; // Low Toner
+                        return PQ_STATUS.NO_ERROR; // Low Toner
                     case 6:
-                        return PQ_STATUS.CRITICAL; // No Toner
+                        return PQ_STATUS.NO_TONER; // No Toner
                     case 7:
-                        return PQ_STATUS.INSTALLING; // Door Open
+                        return PQ_STATUS.DOOR_OPEN; // Door Open
                     case 8:
-                        return PQ_STATUS.MAINTENANCE; // Jammed
+                        return PQ_STATUS.PAPER_JAMMED; // Jammed
                     case 9:
-                        return PQ_STATUS.INFORMATION; // Offline
+                        return PQ_STATUS.OFFLINE; // Offline
                     case 10:
-                        return PQ_STATUS.LEVEL2; // Service Requested
+                        return PQ_STATUS.SERVICE_REQUIRED; // Service Requested
                     case 11:
-                        return PQ_STATUS.LEVEL1; // Output Bin Full
+                        return PQ_STATUS.OUTPUT_BIN_FULL; // Output Bin Full
                     case 12:
                         if (extendedPrinterStatus == 18)
                             return PQ_STATUS.PROCESSING; // Processing Job
-                        return PQ_STATUS.ATTENTION; // Paused
+                        return PQ_STATUS.PAUSED; // Paused
                     case 13:
                         if (extendedPrinterStatus == 18)
                             return PQ_STATUS.PROCESSING; // Processing Job
-                        return PQ_STATUS.ATTENTION; // Pending Deletion
+                        return PQ_STATUS.PAUSED; // Pending Deletion
                     case 14:
-                        return PQ_STATUS.LOGGED_OFF; // Error
+                        return PQ_STATUS.PRINTER_ERROR; // Error
                     default:
                         if (extendedPrinterStatus == 7)
-                            return PQ_STATUS.EMERGENCY; // Offline
+                            return PQ_STATUS.OFFLINE; // Offline
                         if (extendedPrinterStatus == 9)
-                            return PQ_STATUS.ATTENTION; // Paused
+                            return PQ_STATUS.PAUSED; // Paused
                         if (extendedPrinterStatus == 18)
                             return PQ_STATUS.PROCESSING; // Processing Job
-                        return PQ_STATUS.HUNG; // Unknown
+                        return PQ_STATUS.STATUS_NOT_AVAILABLE; // Unknown
                 }
             }
 
             //  Try using extended printer status as an alternate
             if (extendedPrinterStatus == 7)
-                return PQ_STATUS.EMERGENCY; // Offline
+                return PQ_STATUS.OFFLINE; // Offline
 
             if (extendedPrinterStatus == 9)
-                return PQ_STATUS.ATTENTION; // Paused
+                return PQ_STATUS.PAUSED; // Paused
 
             if (extendedPrinterStatus == 18)
                 return PQ_STATUS.PROCESSING; // Processing Job
 
-            return PQ_STATUS.NORMAL; // No Error - Assume OK
+            return PQ_STATUS.NO_ERROR; // No Error - Assume OK
         }
 
         public static int GetPrinterStatus(ref string PrinterStatus)
@@ -127,7 +127,7 @@ namespace AldeZo
 
             //  Update User
             string strReason = String.Format("{0} - Test {1}: Query of Windows Printer\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus != null && fnUpdateTestConnectStatus(WEBAPI_WO_Status.LATEST, strReason, false) == true)
+            if (fnUpdateTestConnectStatus != null && fnUpdateTestConnectStatus(WEBAPI_WO_Status.PROCESSING, strReason, false) == true)
                 throw new MyUserException("User Cancelled");
 
             reason += strReason;
@@ -177,7 +177,7 @@ namespace AldeZo
                                 String strExtendedPrinterStatus = (result.Properties["ExtendedPrinterStatus"].Value)?.ToString();
                                 PQ_STATUS printerError = GetPrinterError(strExtendedDetectedErrorState, strExtendedPrinterStatus);
 
-                                if (printerError == PQ_STATUS.NORMAL)
+                                if (printerError == PQ_STATUS.NO_ERROR)
                                 {
                                     reason += String.Format("{0} - [VALID] Found Printer and Printer Status Is OK {1}\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), (String.IsNullOrEmpty(strPrinterStatus) ? "" : "("+ strPrinterStatus + ")"));
                                     bRetStatus = true;
@@ -226,7 +226,7 @@ namespace AldeZo
 
             //  Update User
             string strReason = String.Format("{0} - Test {1}: Query of Windows Printer\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus != null && fnUpdateTestConnectStatus(WEBAPI_WO_Status.LATEST, strReason, false) == true)
+            if (fnUpdateTestConnectStatus != null && fnUpdateTestConnectStatus(WEBAPI_WO_Status.PROCESSING, strReason, false) == true)
                 throw new MyUserException("User Cancelled");
 
             reason += strReason;
@@ -286,7 +286,7 @@ namespace AldeZo
                     String strExtendedPrinterStatus = queryObj["ExtendedPrinterStatus"]?.ToString();
                     PQ_STATUS printerError = GetPrinterError(strExtendedDetectedErrorState, strExtendedPrinterStatus);
 
-                    if (printerError == PQ_STATUS.NORMAL)
+                    if (printerError == PQ_STATUS.NO_ERROR)
                     {
                         reason += String.Format("{0} - [VALID] Found Printer and Printer Status Is OK {1}\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), (String.IsNullOrEmpty(strPrinterStatus) ? "" : "(" + strPrinterStatus + ")"));
                         bRetStatus = true;
@@ -332,7 +332,7 @@ namespace AldeZo
 
             //  Update User
             string strReason = String.Format("{0} - Test {1}: Access of URL '{2}'\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount, url);
-            if (fnUpdateTestConnectStatus != null && fnUpdateTestConnectStatus(WEBAPI_WO_Status.LATEST, strReason, false) == true)
+            if (fnUpdateTestConnectStatus != null && fnUpdateTestConnectStatus(WEBAPI_WO_Status.PROCESSING, strReason, false) == true)
                 throw new MyUserException("User Cancelled");
 
             reason += strReason;
@@ -446,7 +446,7 @@ namespace AldeZo
 
             //  Update User
             string strReason = String.Format("{0} - Test {1}: Access of SMTP Mail\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus != null && fnUpdateTestConnectStatus(WEBAPI_WO_Status.LATEST, strReason, false) == true)
+            if (fnUpdateTestConnectStatus != null && fnUpdateTestConnectStatus(WEBAPI_WO_Status.PROCESSING, strReason, false) == true)
                 throw new MyUserException("User Cancelled");
 
             reason += strReason;
@@ -519,7 +519,7 @@ namespace AldeZo
 
             //  Update User
             string strReason = String.Format("{0} - Test {1}: Access of POP3 Mail\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus != null && fnUpdateTestConnectStatus(WEBAPI_WO_Status.LATEST, strReason, false) == true)
+            if (fnUpdateTestConnectStatus != null && fnUpdateTestConnectStatus(WEBAPI_WO_Status.PROCESSING, strReason, false) == true)
                 throw new MyUserException("User Cancelled");
 
             reason += strReason;

@@ -12,6 +12,7 @@ using nsoftware.IPWorksSSH;
 using nsoftware.IPWorksSNMP;
 
 using DrareVel;
+using TorraBex;
 
 namespace AldeZo
 {
@@ -275,13 +276,13 @@ namespace AldeZo
                                        "Connect-AzureAD -TenantId $tenantID -ApplicationId $applicationID -CertificateThumbprint $thumbprint",
                                        ToPowerShellLiteral(applicationId), ToPowerShellLiteral(directoryId), ToPowerShellLiteral(thumbprint));
 
-            if (instance == AzureCloudInstanceType.AzureChina)
+            if (instance == AzureCloudInstanceType.CHINA)
                 cmd += " -Environment AzureChinaCloud";
-            else if (instance == AzureCloudInstanceType.AzureGermany)
+            else if (instance == AzureCloudInstanceType.GERMANY)
                 cmd += " -Environment AzureGermanCloud";
-            else if ((instance == AzureCloudInstanceType.AzureGovernment) ||
-                     (instance == AzureCloudInstanceType.AzureGovernmentHigh) ||
-                     (instance == AzureCloudInstanceType.AzureGovernmentDoD))
+            else if ((instance == AzureCloudInstanceType.US) ||
+                     (instance == AzureCloudInstanceType.GCCHIGH) ||
+                     (instance == AzureCloudInstanceType.DOD))
                 cmd += " -Environment AzureUSGovernment";
 
             if (!runspace.RunScript(cmd, out _, out string errorInfo))

@@ -22,7 +22,7 @@ namespace AldeZo
         {
             // at the start check for a user cancellation
             string sText = String.Format("{0} - Test {1}: Access of SharePoint Online\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.IN_PROGRESS, sText, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, sText, false) == true)
             {
                 throw new MyUserException("User Cancelled");
             }
@@ -125,7 +125,7 @@ Disconnect-PnPOnline
         {
             // at the start check for a user cancellation
             string sText = String.Format("{0} - Test {1}: Access of Microsoft Teams\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.IN_PROGRESS, sText, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, sText, false) == true)
             {
                 throw new MyUserException("User Cancelled");
             }
@@ -244,7 +244,7 @@ Disconnect-MicrosoftTeams
         public static bool TestGeneric(string machine, Guid objectUUID, string logon, string password, ref int iTestCount, ref string reason, UpdateTestConnectStatus fnUpdateTestConnectStatus)
         {
             // at the start check for a user cancellation
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.IN_PROGRESS, "Generic", false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, "Generic", false) == true)
             {
                 throw new MyUserException("User Cancelled");
             }
@@ -263,7 +263,7 @@ Disconnect-MicrosoftTeams
         {
             // at the start check for a user cancellation
             String sText = String.Format("{0} - Test {1}: Access of Enterprise Application Object\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.IN_PROGRESS, sText, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, sText, false) == true)
             {
                 throw new MyUserException("User Cancelled");
             }
@@ -278,7 +278,7 @@ Disconnect-MicrosoftTeams
         {
             // at the start check for a user cancellation
             String sText = String.Format("{0} - Test {1}: Access of Exchange Server\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.IN_PROGRESS, sText, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, sText, false) == true)
             {
                 throw new MyUserException("User Cancelled");
             }
@@ -300,7 +300,7 @@ Disconnect-MicrosoftTeams
 
             // at the start check for a user cancellation
             String sText = String.Format("{0} - Test {1}: Access of Exchange Server ({2})\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount, sExchangeServer);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.IN_PROGRESS, sText, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, sText, false) == true)
             {
                 throw new MyUserException("User Cancelled");
             }
@@ -395,7 +395,7 @@ Disconnect-MicrosoftTeams
         {
             // at the start check for a user cancellation
             String sText = String.Format("{0} - Test {1}: PowerShell Module '{2}'\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount, module);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.IN_PROGRESS, sText, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, sText, false) == true)
             {
                 throw new MyUserException("User Cancelled");
             }
@@ -432,7 +432,7 @@ Disconnect-MicrosoftTeams
             overallStatus = string.Empty;
             bool bRet = false;
             string script;
-            if (type == VMwareObjectType.VMHost)
+            if (type == VMwareObjectType.ESX)
             {
                 script = @"$vm = get-vmhost $name
 if (-not $vm) { throw ""There is no matching ESX Host"" }
@@ -440,7 +440,7 @@ if ($vm -is [array]) { throw ""There are multiple ESX Hosts matching internal na
 $vm
 ";
             }
-            else if (type == VMwareObjectType.DataCenter)
+            else if (type == VMwareObjectType.Datacenter)
             {
                 script = @"$vm = get-datacenter $name
 if (-not $vm) { throw ""There is no matching Datacenter"" }
@@ -488,7 +488,7 @@ $vw | select-object OverallStatus
             foreach (var aObj in resultObj)
             {
                 PSMemberInfoCollection<PSMemberInfo> members = aObj.Members;
-                if (type == VMwareObjectType.VMHost)
+                if (type == VMwareObjectType.ESX)
                 {
                     overallStatus = members["State"].Value?.ToString();
                     bFound = true;

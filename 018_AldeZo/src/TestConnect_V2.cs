@@ -2,7 +2,7 @@ using System;
 using System.Data.SqlClient;
 using System.Security.Cryptography.X509Certificates;
 using Oracle.ManagedDataAccess.Client;
-using NorviRa.Models;
+using NorviRa;
 
 using nsoftware.IPWorksSSH;
 using log4net;
@@ -52,7 +52,7 @@ namespace AldeZo
         {
             string sMsg = string.Format("{0} - Test {1}: Access of Azure SQL Database" + Environment.NewLine,
                     DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.WOCheckingRet, sMsg, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.PROCESSING, sMsg, false) == true)
             {
                 throw new MyUserException("User Cancelled");
             }

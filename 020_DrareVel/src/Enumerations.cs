@@ -45,6 +45,8 @@ namespace DrareVel
         SERVICE_REQUIRED,
         [Description("Manual Feed Required")]
         MANUAL_FEED_REQUIRED,
+        PAUSED,
+        PROCESSING,
     }
 
     public enum RegressionAlgorithm 

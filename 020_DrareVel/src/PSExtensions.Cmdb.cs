@@ -69,6 +69,12 @@ namespace DrareVel
                     Quote(server), port, bNoHttps ? "http" : "https"));
         }
 
+        // a vCenter record without a port: the default port of its protocol
+        public static void ConnectVIServer(this Runspace runspace, string server, string logon, string password, int? port, bool bNoHttps)
+        {
+            ConnectVIServer(runspace, server, logon, password, port ?? (bNoHttps ? 80 : 443), bNoHttps);
+        }
+
         public static void DisconnectVIServer(this Runspace runspace)
         {
             string reason;

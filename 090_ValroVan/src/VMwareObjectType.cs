@@ -5,7 +5,8 @@ namespace ValroVan
 {
     public enum VMwareObjectType
     {
-        ESX, Datacenter, Cluster, ResourcePool
+        ESX, Datacenter, Cluster, ResourcePool,
+        VM, vCenter // a virtual machine and its vCenter server (018 AldeZo test connect)
 
     }
 

@@ -23,7 +23,7 @@ namespace ATMDll
         }
     }
 
-    public static class GlobalVariables
+    public static partial class GlobalVariables
     {
         public static int g_iSnmpPort = 161;
     }

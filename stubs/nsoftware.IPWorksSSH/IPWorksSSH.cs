@@ -238,3 +238,13 @@ namespace nsoftware.IPWorksSSH
         public override void Dispose() { client?.Dispose(); client = null; }
     }
 }
+
+namespace nsoftware.IPWorksSSH
+{
+    // Stand-in: the error the SSH components raise (018 AldeZo catches it around Sftp/Sexec).
+    public class IPWorksSSHException : Exception
+    {
+        public IPWorksSSHException(int code, string message, Exception inner = null) : base(message, inner) { Code = code; }
+        public int Code { get; }
+    }
+}
