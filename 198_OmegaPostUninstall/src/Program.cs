@@ -29,9 +29,9 @@ namespace OmegaPostUninstall {
           continue;
 
         var dirName = Path.GetFileName(line).ToUpper();
-        if (!dirName.StartsWith("ARGENTOMEGA") &&
-          !dirName.StartsWith("ARGENTFORECASTER") &&
-          !dirName.StartsWith("ARGENTALERTMECHANISM")) {
+        if (!dirName.StartsWith("PELVATRAOMEGA") &&
+          !dirName.StartsWith("PELVATRAFORECASTER") &&
+          !dirName.StartsWith("PELVATRAALERTMECHANISM")) {
           Console.WriteLine("NOT DELETED: {0}", line);
           continue;
         }
