@@ -11,7 +11,7 @@ namespace Backend.Tests
         readonly string dir = Path.Combine(Path.GetTempPath(), "rtcore-" + Guid.NewGuid().ToString("N"));
         const string Lib = "Newtonsoft.Json";
         const string LibType = "Newtonsoft.Json.JsonSerializationException";
-        const string OtherLib = "ObleDor"; // a library the test host itself can't find (no test references it)
+        const string OtherLib = "ObbeTo"; // a library the test host itself can't find (nothing the tests reference uses it)
 
         public RTCoreTests()
         {
@@ -36,10 +36,10 @@ namespace Backend.Tests
             AppDomain domain = NewDomain();
             try
             {
-                Assert.Throws<FileNotFoundException>(() => domain.CreateInstance(OtherLib, "ObleDor.HotFixInfo"));
+                Assert.Throws<FileNotFoundException>(() => domain.CreateInstance(OtherLib, "ObbeTo.SIEMMobar"));
 
                 MyResolveAssembly.HookAssemblyResolveEvent(domain);
-                Assert.NotNull(domain.CreateInstance(OtherLib, "ObleDor.HotFixInfo"));
+                Assert.NotNull(domain.CreateInstance(OtherLib, "ObbeTo.SIEMMobar"));
             }
             finally
             {
