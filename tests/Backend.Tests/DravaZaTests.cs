@@ -27,10 +27,8 @@ namespace Backend.Tests
         // Runs it under a terminal (script) so that the timed SIGINT reaches its Ctrl-C handler.
         static string RunAndInterrupt(string dir, string args)
         {
-            var psi = new ProcessStartInfo("script", "-qec \"timeout -s INT 8 mono DravaZa.exe " + args + "\" /dev/null")
-            { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardInput = true, WorkingDirectory = dir };
-            psi.EnvironmentVariables["MONO_IOMAP"] = "all";
-            psi.EnvironmentVariables["TERM"] = "xterm";   // script's terminal; under a dumb one Mono has no Ctrl-C handler
+            var psi = Run.UnderTerminal("mono DravaZa.exe " + args, 8, dir);
+            psi.RedirectStandardInput = true;
             using (var p = Process.Start(psi))
             {
                 string output = p.StandardOutput.ReadToEnd();

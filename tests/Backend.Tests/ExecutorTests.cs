@@ -77,12 +77,7 @@ namespace Backend.Tests
             Guid uuid = Guid.NewGuid();
             File.WriteAllText(Path.Combine(wo, $"t{{{uuid}}}.{Environment.UserName}.WG"), WOJson(uuid));
 
-            var psi = new ProcessStartInfo("script", $"-qec \"timeout -s INT 16 mono SelvaNix.exe /ACL\" /dev/null")
-            {
-                UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = Run.Out,
-            };
-            psi.EnvironmentVariables["MONO_IOMAP"] = "all";
-            psi.EnvironmentVariables["TERM"] = "xterm";   // script's terminal; under a dumb one Mono has no Ctrl-C handler
+            var psi = Run.UnderTerminal("mono SelvaNix.exe /ACL", 16, Run.Out);
             string output;
             using (var p = Process.Start(psi)) { output = p.StandardOutput.ReadToEnd(); p.WaitForExit(); }
 

@@ -44,17 +44,10 @@ namespace Backend.Tests
         public void Start(int serviceSeconds = 0)
         {
             var psi = serviceSeconds == 0
-                ? new ProcessStartInfo("mono", $"\"{Path.Combine(Dir, exe)}\" /ACL /ENGINE_ALIAS:TEST")
-                : new ProcessStartInfo("script", $"-qec \"timeout -s INT {serviceSeconds} mono '{Path.Combine(Dir, exe)}'\" /dev/null");
-            psi = new ProcessStartInfo(psi.FileName, psi.Arguments)
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-                WorkingDirectory = Dir,
-            };
+                ? new ProcessStartInfo("mono", $"\"{Path.Combine(Dir, exe)}\" /ACL /ENGINE_ALIAS:TEST") { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = Dir }
+                : Run.UnderTerminal($"mono '{Path.Combine(Dir, exe)}'", serviceSeconds, Dir);
+            psi.RedirectStandardError = true;
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
-            psi.EnvironmentVariables["TERM"] = "xterm";   // script's terminal; under a dumb one Mono has no Ctrl-C handler
             process = Process.Start(psi);
             process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
             process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
