@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -114,6 +115,56 @@ namespace Backend.Tests
                 Assert.Contains("[VALID]", report);
                 Assert.True(server.Join(5000));
                 Assert.StartsWith("EHLO ", heard[0]);
+            }
+            finally { listener.Stop(); }
+        }
+
+        // a Unix record reached by telnet (CommOption 0): ping of its address, then logon at the TCP port of a local
+        // listener that prompts for login, password and gives a shell prompt; the same record on a closed port fails
+        [Fact]
+        public void UnixRecordIsPingedAndLogsOnAtItsTcpPort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            var heard = new List<string>();
+            var server = new Thread(() =>
+            {
+                try
+                {
+                    using (var client = listener.AcceptTcpClient())
+                    using (var stream = client.GetStream())
+                    using (var reader = new StreamReader(stream))
+                    using (var writer = new StreamWriter(stream) { AutoFlush = true })
+                    {
+                        writer.Write("host login: ");
+                        lock (heard) heard.Add(reader.ReadLine());
+                        writer.Write("Password: ");
+                        lock (heard) heard.Add(reader.ReadLine());
+                        writer.Write("root@host:~$ ");
+                        reader.ReadLine();
+                    }
+                }
+                catch { }
+            });
+            server.Start();
+            try
+            {
+                PelvatraAtlas_COPIA.Add(new UnixServerTable { uuid = Guid.NewGuid(), name = "LNX1", entity_type = "unix", alternative_ipaddress = "127.0.0.1",
+                    CommOption = 0, Port = port, Logon = "root", Password = Utilities.EncryptOrDecryptPassword("root", "s3cret", true), Timeout = 5, Retry = 1 });
+                PelvatraAtlas_COPIA.Add(new UnixServerTable { uuid = Guid.NewGuid(), name = "LNX2", entity_type = "unix", alternative_ipaddress = "127.0.0.1",
+                    CommOption = 0, Port = FreePort(), Logon = "root", Password = Utilities.EncryptOrDecryptPassword("root", "s3cret", true), Timeout = 5, Retry = 1 });
+
+                string report = Run("LNX1", new List<string>(), out _);
+                Assert.Matches(@"Test 1: PING\r\n\d\d:\d\d:\d\d - \[VALID\]", report);
+                Assert.Matches(@"Test 2: Access Of Telnet Connection\r\n\d\d:\d\d:\d\d - \[VALID\]", report);
+                Assert.True(server.Join(5000));
+                Assert.Equal(new[] { "root", "s3cret" }, heard.Select(l => l.TrimEnd('\r')));
+
+                report = Run("LNX2", new List<string>(), out _);
+                Assert.Contains("Access Of Telnet Connection", report);
+                Assert.Contains("*** Failed to connect ***", report);
+                Assert.Contains("Connection refused", report);
             }
             finally { listener.Stop(); }
         }
