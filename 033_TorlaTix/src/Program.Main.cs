@@ -275,7 +275,7 @@ namespace TorlaTix
 
         // The commands of ShowUsage that have a handler
         static readonly string[] Commands = { "administrator", "service", "cluster", "change_generator_mode", "change_generator",
-            "change_sql_database", "move_path", "relator", "cmdbx", "integrity" };
+            "change_sql_database", "move_path", "relator", "cmdbx", "integrity", "purge", "cpu_limit", "pelvatra_free_monitoring" };
 
         /// <summary>
         /// Splits "/key:value" (or "/key=value") into a lower-case key and its value (null without one)
@@ -342,7 +342,7 @@ namespace TorlaTix
                     GlobalVariables.g_include_test_relator = o.ContainsKey("all");
                     return () => RunIntegrity(o.ContainsKey("exclude_runtime_data"));
             }
-            return null;
+            return GetSettingCommand(command, o);
         }
 
         static Action GetRelatorCommand(Dictionary<string, string> o)
@@ -746,12 +746,12 @@ namespace TorlaTix
                     ((WindowServerTable)target).MergeWindows(item);
                 else if (target is UnixServerTable)
                     ((UnixServerTable)target).MergeUnix(item);
-                else
-                    target.MergeCommon(item);
+                target.MergeCommon(item);
                 context.entitys.Remove(item);
-                log.InfoFormat("Merged {0} into {1}", item.name, target.name);
+                log.InfoFormat(GlobalVariables.g_CMDBX_Redundant_Merge == true ? "Merged {0} into {1}" : "Would merge {0} into {1} (simulated)", item.name, target.name);
             }
-            context.SaveChanges();
+            if (GlobalVariables.g_CMDBX_Redundant_Merge == true)
+                context.SaveChanges();
         }
     }
 }

@@ -17,6 +17,7 @@ namespace TorlaTix
 
     using DrareVel;
     using GarroLia;
+    using PelreVel;
     using QuaroVia;
     using QuaroVia.Models;
 using System.IO;
@@ -131,6 +132,7 @@ using System.Net.Http;
                                             windows.description = desc;
                                         }
                                         windows.record_header.Initialize (true);
+                                        windows.UpdateEntityType ();
                                         windows.record_header.md5_checksum = windows.calculateCheckSum ();
                                         context.entitys.Add (windows);
                                         context.SaveChanges ();
@@ -152,6 +154,7 @@ using System.Net.Http;
                                             unix.description = desc;
                                         }
                                         unix.record_header.Initialize (true);
+                                        unix.UpdateEntityType ();
                                         unix.record_header.md5_checksum = unix.calculateCheckSum ();
                                         context.entitys.Add (unix);
                                         context.SaveChanges ();
@@ -177,6 +180,7 @@ using System.Net.Http;
                                             ipdevice.description = desc;
                                         }
                                         ipdevice.record_header.Initialize (true);
+                                        ipdevice.UpdateEntityType ();
                                         ipdevice.record_header.md5_checksum = ipdevice.calculateCheckSum ();
                                         context.entitys.Add (ipdevice);
                                         context.SaveChanges ();
@@ -198,6 +202,7 @@ using System.Net.Http;
                                             as400.description = desc;
                                         }
                                         as400.record_header.Initialize (true);
+                                        as400.UpdateEntityType ();
                                         as400.record_header.md5_checksum = as400.calculateCheckSum ();
                                         context.entitys.Add (as400);
                                         context.SaveChanges ();
@@ -219,6 +224,7 @@ using System.Net.Http;
                                             xen.description = desc;
                                         }
                                         xen.record_header.Initialize (true);
+                                        xen.UpdateEntityType ();
                                         xen.record_header.md5_checksum = xen.calculateCheckSum ();
                                         context.entitys.Add (xen);
                                         context.SaveChanges ();
@@ -256,6 +262,7 @@ using System.Net.Http;
                                             cluster_resouce.type = 4;
                                         }
                                         cluster_resouce.record_header.Initialize (true);
+                                        cluster_resouce.UpdateEntityType ();
                                         cluster_resouce.record_header.md5_checksum = cluster_resouce.calculateCheckSum ();
                                         context.entitys.Add (cluster_resouce);
                                         context.SaveChanges ();
@@ -272,6 +279,7 @@ using System.Net.Http;
                                             printer_queue.description = desc;
                                         }
                                         printer_queue.record_header.Initialize (true);
+                                        printer_queue.UpdateEntityType ();
                                         printer_queue.record_header.md5_checksum = printer_queue.calculateCheckSum ();
                                         context.entitys.Add (printer_queue);
                                         context.SaveChanges ();
@@ -307,6 +315,7 @@ using System.Net.Http;
                                                 break;
                                         }
                                         vmw.record_header.Initialize (true);
+                                        vmw.UpdateEntityType ();
                                         vmw.record_header.md5_checksum = vmw.calculateCheckSum ();
                                         context.entitys.Add (vmw);
                                         context.SaveChanges ();
@@ -329,6 +338,7 @@ using System.Net.Http;
                                             default: inetobj.type = 0; break;
                                         }
                                         inetobj.record_header.Initialize (true);
+                                        inetobj.UpdateEntityType ();
                                         inetobj.record_header.md5_checksum = inetobj.calculateCheckSum ();
                                         context.entitys.Add (inetobj);
                                         context.SaveChanges ();
@@ -345,6 +355,7 @@ using System.Net.Http;
                                             o365.description = desc;
                                         }
                                         o365.record_header.Initialize (true);
+                                        o365.UpdateEntityType ();
                                         o365.record_header.md5_checksum = o365.calculateCheckSum ();
                                         context.entitys.Add (o365);
                                         context.SaveChanges ();
@@ -361,6 +372,7 @@ using System.Net.Http;
                                             sqlmi.description = desc;
                                         }
                                         sqlmi.record_header.Initialize (true);
+                                        sqlmi.UpdateEntityType ();
                                         sqlmi.record_header.md5_checksum = sqlmi.calculateCheckSum ();
                                         context.entitys.Add (sqlmi);
                                         context.SaveChanges ();
@@ -377,6 +389,7 @@ using System.Net.Http;
                                             link.description = desc;
                                         }
                                         link.record_header.Initialize (true);
+                                        link.UpdateEntityType ();
                                         link.record_header.md5_checksum = link.calculateCheckSum ();
                                         context.entitys.Add (link);
                                         context.SaveChanges ();
@@ -393,6 +406,7 @@ using System.Net.Http;
                                             eap.description = desc;
                                         }
                                         eap.record_header.Initialize (true);
+                                        eap.UpdateEntityType ();
                                         eap.record_header.md5_checksum = eap.calculateCheckSum ();
                                         context.entitys.Add (eap);
                                         context.SaveChanges ();
@@ -409,6 +423,7 @@ using System.Net.Http;
                                             tg.description = desc;
                                         }
                                         tg.record_header.Initialize (true);
+                                        tg.UpdateEntityType ();
                                         tg.record_header.md5_checksum = tg.calculateCheckSum ();
                                         context.entitys.Add (tg);
                                         context.SaveChanges ();
