@@ -30,7 +30,9 @@ namespace Backend.Tests
         {
             File.WriteAllText(Path.Combine(dir, "A", "a.exe"), "aaaa");
             File.WriteAllText(Path.Combine(dir, "B", "b.dll"), "bbbb");
-            Assert.Equal(0, Syvivo("/stamp").Code);
+            Assert.Equal(0, Syvivo("/stamp:build").Code);
+            // dated to the build month of the product version 2.2A-2607-A
+            Assert.Equal(new DateTime(2026, 7, 1, 1, 1, 1), File.GetLastWriteTime(Path.Combine(dir, "package.json")));
             Assert.Equal(0, Syvivo("/verify").Code);
 
             File.WriteAllText(Path.Combine(dir, "B", "b.dll"), "cccc"); // same length: caught by the CRC
