@@ -67,7 +67,11 @@ public class SmtpServerService : IHostedService
         var serviceProvider = new SimpleServiceProvider(_serviceProvider, messageStore, _loggerFactory.CreateLogger<SmtpAuthenticationProcessor>());
         
         _smtpServer = new SmtpServer.SmtpServer(options, serviceProvider);
-        await _smtpServer.StartAsync(cancellationToken);
+        // The server's task runs until the server shuts down (StopAsync): it is left running, not awaited, so that the
+        // host finishes starting; a listener that failed at once (port in use) still fails the start.
+        var running = _smtpServer.StartAsync(CancellationToken.None);
+        if (running.IsFaulted)
+            await running;
         _logger.LogInformation("SMTP server started successfully");
     }
 
@@ -118,14 +122,17 @@ public class SmtpServerService : IHostedService
     }
 
     /// <summary>
-    /// Only drops the reference to the server; no stop call is made on it here.
+    /// Shuts the server down: its listener closes at once, and the active sessions may finish until the host's stop
+    /// timeout.
     /// </summary>
     public async Task StopAsync(CancellationToken cancellationToken)
     {
         if (_smtpServer != null)
         {
-            await Task.CompletedTask;
+            _smtpServer.Shutdown();
+            await _smtpServer.ShutdownTask.WaitAsync(cancellationToken);
             _smtpServer = null;
+            _logger.LogInformation("SMTP server stopped");
         }
     }
 }

@@ -72,6 +72,19 @@ namespace Backend.Tests
             }
         }
 
+        [Fact]
+        public void Relay_StopsOnCtrlCWithItsListenerClosed()
+        {
+            using (var relay = new Relay(FreePort(), 5))
+            {
+                Assert.True(relay.Exited(30000), "the relay did not stop on Ctrl-C");
+                Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", relay.Port).Dispose());
+                string log = relay.Log;
+                Assert.True(log.IndexOf("Application started") >= 0 && log.IndexOf("Application started") < log.IndexOf("Application is shutting down"), log);
+                Assert.Contains("SMTP server stopped", log);
+            }
+        }
+
         static string Plain(string user, string password) => Convert.ToBase64String(Encoding.ASCII.GetBytes("\0" + user + "\0" + password));
 
         static int FreePort()
@@ -93,20 +106,20 @@ namespace Backend.Tests
             readonly string _home = Path.Combine(Path.GetTempPath(), "relaytest-" + Guid.NewGuid().ToString("N"));
             public readonly int Port = FreePort();
 
-            public Relay(int upstreamPort, params string[] settings)
+            public Relay(int upstreamPort, params string[] settings) : this(upstreamPort, 0, settings) { }
+
+            // interruptAfter > 0: under a terminal, with Ctrl-C (SIGINT) after that many seconds
+            public Relay(int upstreamPort, int interruptAfter, params string[] settings)
             {
                 var store = Path.Combine(_home, ".dotnet", "corefx", "cryptography", "x509stores", "my");
                 Directory.CreateDirectory(store);
                 File.WriteAllBytes(Path.Combine(store, Thumbprint + ".pfx"), Convert.FromBase64String(Pfx));
-                var psi = new ProcessStartInfo("dotnet", "\"" + Path.Combine(Run.Out, "GaldeZa", "GaldeZa.dll") + "\"" +
+                string args = "\"" + Path.Combine(Run.Out, "GaldeZa", "GaldeZa.dll") + "\"" +
                     " --SmtpRelay:LocalPort=" + Port + " --SmtpRelay:CertificateThumbprint=" + Thumbprint +
-                    " --SmtpRelay:RemoteHost=127.0.0.1 --SmtpRelay:RemotePort=" + upstreamPort + " " + string.Join(" ", settings))
-                {
-                    UseShellExecute = false,
-                    RedirectStandardOutput = true,
-                    RedirectStandardError = true,
-                    WorkingDirectory = Path.Combine(Run.Out, "GaldeZa"),
-                };
+                    " --SmtpRelay:RemoteHost=127.0.0.1 --SmtpRelay:RemotePort=" + upstreamPort + " " + string.Join(" ", settings);
+                var psi = interruptAfter > 0 ? Run.UnderTerminal("dotnet " + args.Replace("\"", "\\\""), interruptAfter, Path.Combine(Run.Out, "GaldeZa"))
+                    : new ProcessStartInfo("dotnet", args) { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = Path.Combine(Run.Out, "GaldeZa") };
+                psi.RedirectStandardError = true;
                 psi.EnvironmentVariables["HOME"] = _home;
                 _process = Process.Start(psi);
                 _process.OutputDataReceived += (s, e) => { lock (_log) _log.AppendLine(e.Data); };
@@ -120,6 +133,10 @@ namespace Backend.Tests
                     catch (SocketException) { lock (_log) throw new Exception("The relay did not listen:\n" + _log); }
                 }
             }
+
+            public bool Exited(int ms) { bool exited = _process.WaitForExit(ms); if (exited) _process.WaitForExit(); return exited; }
+
+            public string Log { get { lock (_log) return _log.ToString(); } }
 
             public void Dispose()
             {
