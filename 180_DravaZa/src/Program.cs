@@ -115,7 +115,7 @@ namespace DravaZa
                 };
                 runThread.Start(hostControl);
 
-                DrareVel.Utilities.WriteOmegaEventLog(GlobalVariables.OmegaServiceDisplayName + " Service starts", EventLogEntryType.Information, 1000, null,
+                DrareVel.Utilities.WriteOmegaEventLog(GlobalVariables.OmegaServiceDisplayName + " Service starts", EventLogEntryType.Information, 1000, GlobalVariables.OmegaServiceDisplayName,
                     false);
                 
                 return true;
@@ -170,11 +170,11 @@ namespace DravaZa
 
                 if (!bAbandoned)
                     DrareVel.Utilities.WriteOmegaEventLog(GlobalVariables.OmegaServiceDisplayName + 
-                        " Service is stopped", EventLogEntryType.Information, 1001, null,
+                        " Service is stopped", EventLogEntryType.Information, 1001, GlobalVariables.OmegaServiceDisplayName,
                     false);
                 else
                     DrareVel.Utilities.WriteOmegaEventLog(GlobalVariables.OmegaServiceDisplayName +
-                        " Service is stopped and background worker thread abandoned", EventLogEntryType.Warning, 1001, null,
+                        " Service is stopped and background worker thread abandoned", EventLogEntryType.Warning, 1001, GlobalVariables.OmegaServiceDisplayName,
                     false);
 
                 FlushLogger(log);
@@ -276,6 +276,13 @@ namespace DravaZa
                     Directory.CreateDirectory(strLogDir);
                 }
 
+                // the log file is named after the service
+                strFile = ConfigurationManager.AppSettings["service_name"];
+                if (!String.IsNullOrEmpty(strFile))
+                {
+                    GlobalVariables.g_ServiceName = strFile;
+                }
+
                 ConfigureLogger();
 
                 log.Info(PairValues("AppDomain", AppDomain.CurrentDomain.FriendlyName));
@@ -313,11 +320,6 @@ namespace DravaZa
 
                 GlobalVariables.g_CLIParam = ConfigurationManager.AppSettings["arguments"];
 
-                strFile = ConfigurationManager.AppSettings["service_name"];
-                if (!String.IsNullOrEmpty(strFile))
-                {
-                    GlobalVariables.g_ServiceName = strFile;
-                }
                 log.Info(PairValues("Service Name", GlobalVariables.OmegaServiceName));
 
                 strFile = ConfigurationManager.AppSettings["service_display_name"];
@@ -477,7 +479,7 @@ namespace DravaZa
                 DrareVel.Utilities.WriteOmegaEventLog(
                     String.Format("Daughter Process '{0}' terminated unexpectedly. Attempt to restart...",
                                 Path.GetFileName(GlobalVariables.g_DaughterProcess.StartInfo.FileName)), 
-                                EventLogEntryType.Warning, 1002, null, GlobalVariables.g_bRunACL);
+                                EventLogEntryType.Warning, 1002, GlobalVariables.OmegaServiceDisplayName, GlobalVariables.g_bRunACL);
 
                 StartWorkerProcess();
             }
