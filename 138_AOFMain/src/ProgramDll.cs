@@ -3,7 +3,8 @@
  * It opens the AOF database on the back end that SQLConfig.xml (or the registry hive) of its home names,
  * then reads the performance work orders (011 AOFWO) dropped into the WO folder (WorkOrder.GetWOFolder; the
  * home's WO folder where that names no local path) into the data-point tables: one PRD_MOTHER row per
- * machine/object/counter/instance/datastore with its running figures, one PRD_DAUGHTER_RAW row per point.
+ * machine/object/counter/instance/datastore with its running figures, one PRD_DAUGHTER_RAW row per point; the row of
+ * each data store written to (if it has one) is marked used.
  * A work order that can't be read is set aside as <name>.BAD. Args: /ENGINE_ALIAS:name, /HOME:dir.
  */
 using System;
@@ -128,6 +129,9 @@ namespace AOFMainDll
                     foreach (OneMachineWO machine in wo.counters)
                         foreach (OnePerfCounterWO counter in machine.counters.Where(c => c.data.Count > 0))
                             count += StoreCounter(ctx, machine, counter);
+                    // AOFPurge applies the retention of a data store used in the past 24 hours: mark the stores written to
+                    foreach (string datastore in wo.counters.Where(m => m.counters.Any(c => c.data.Count > 0)).Select(m => m.datastore).Distinct())
+                        AOF_COPIA.Update<DataStoreTable>(ctx, (c, ds) => ds.last_used_utc = DateTime.UtcNow, ds => ds.name == datastore, null, true);
                 }
                 File.Delete(xml);
                 log.InfoFormat("Stored work order {0} of {1}", Path.GetFileName(xml), wo.request_server);

@@ -69,7 +69,10 @@ namespace Backend.Tests
             Assert.Equal(2, gen.Output.Split('\n').Count(l => l.StartsWith("Successfully saved Work Order file")));
             File.WriteAllText(Path.Combine(wo, "broken.xml"), "<WorkOrder><SET>");
 
-            string db = Path.Combine(dir, "aof.db");
+            // data stores from the settings: DS1 gets the work orders' points, DS2 none
+            string db = NewSqlite("aof.db");
+            AOF_COPIA.Add(new DataStoreTable { name = "DS1", datastorecustomintervals = new List<DataStoreCustomIntervalTable>() });
+            AOF_COPIA.Add(new DataStoreTable { name = "DS2", datastorecustomintervals = new List<DataStoreCustomIntervalTable>() });
             WriteSqlConfig(dir, db);
             var psi = new System.Diagnostics.ProcessStartInfo("mono", "\"" + Path.Combine(Run.Out, "AOFMain.exe") + "\" /HOME:" + dir) { UseShellExecute = false, WorkingDirectory = dir };
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
@@ -94,6 +97,9 @@ namespace Backend.Tests
                 Assert.Equal(m.perfdatadaughterraws.Max(d => d.metric), m.maxval);
                 Assert.Equal(m.perfdatadaughterraws.Average(d => d.metric), m.averval.Value, 6);
             }
+            // marked used, so that AOFPurge /datastore:* applies its retention
+            Assert.True(DateTime.UtcNow - AOF_COPIA.Get<DataStoreTable>(d => d.name == "DS1").last_used_utc < TimeSpan.FromMinutes(5));
+            Assert.Null(AOF_COPIA.Get<DataStoreTable>(d => d.name == "DS2").last_used_utc);
         }
 
         [Fact]
