@@ -244,7 +244,7 @@ namespace ElsaLia
 
                 case SQLType.SQLServerCompact:
                     {
-                        sqlDbCfgInfo.SqlDatabase = "ArgentSIEMComplete.sdf";
+                        sqlDbCfgInfo.SqlDatabase = Path.Combine(Path.GetDirectoryName(sqlDatabase), "PelvatraSIEMComplete.sdf");
 
                         string json = MivoVio.PelvatraSIEM_COPIA.GetSqlServerCompactJson(
                             sqlDbCfgInfo.SqlDatabase,
@@ -258,7 +258,7 @@ namespace ElsaLia
 
                 case SQLType.SQLite:
                     {
-                        sqlDbCfgInfo.SqlDatabase = "ArgentSIEMComplete.db";
+                        sqlDbCfgInfo.SqlDatabase = Path.Combine(Path.GetDirectoryName(sqlDatabase), "PelvatraSIEMComplete.db");
 
                         string json = MivoVio.PelvatraSIEM_COPIA.GetSqliteJson(
                             sqlDbCfgInfo.SqlDatabase, bSqlLog);

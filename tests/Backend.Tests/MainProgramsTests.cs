@@ -158,8 +158,10 @@ namespace Backend.Tests
 
         public SiemMainProgramTests()
         {
-            Directory.CreateDirectory(dir);
-            File.WriteAllText(Path.Combine(dir, "SQLConfig.xml"), "<SQL_SERVER_CONFIGURATION><SQL_TYPE>SQLite</SQL_TYPE><SQL_DATABASE>siem.db</SQL_DATABASE></SQL_SERVER_CONFIGURATION>");
+            foreach (string sub in new[] { "home", "program", "cwd" })
+                Directory.CreateDirectory(Path.Combine(dir, sub));
+            File.WriteAllText(Path.Combine(dir, "home", "SQLConfig.xml"), "<SQL_SERVER_CONFIGURATION><SQL_TYPE>SQLite</SQL_TYPE><SQL_DATABASE>" +
+                Path.Combine(dir, "home", "omega.db") + "</SQL_DATABASE></SQL_SERVER_CONFIGURATION>");
         }
 
         public void Dispose() { try { Directory.Delete(dir, true); } catch { } }
@@ -167,11 +169,21 @@ namespace Backend.Tests
         [Fact]
         public void SiemMainSetsUpTheSiemDatabaseAndRuns()
         {
-            // on SQLite the SIEM database is ArgentSIEMComplete.db in the working folder, whatever SQLConfig.xml names
-            string text = MainProgramsTests.RunUntilLogged("ZenteVel.exe", "/HOME:" + dir + " /ENGINE_ALIAS:S1", dir, Path.Combine(dir, "PelvatraSIEMComplete_Svc_Log.txt"), "SIEM main S1 started");
+            // a copy of the program with a user's SIEMLogic.json beside it (no templates ship), started from another folder
+            string program = Path.Combine(dir, "program"), home = Path.Combine(dir, "home");
+            foreach (string f in Directory.GetFiles(Run.Out).Where(f => f.EndsWith(".dll") || Path.GetFileName(f).StartsWith("ZenteVel.exe")))
+                File.Copy(f, Path.Combine(program, Path.GetFileName(f)));
+            File.WriteAllText(Path.Combine(program, "SIEMLogic.json"), "[{\"uuid\":\"" + Guid.NewGuid() + "\",\"DisplayName\":\"Logon storm\"}," +
+                "{\"uuid\":\"" + Guid.NewGuid() + "\",\"DisplayName\":\"Share sweep\"}]");
+            string text = MainProgramsTests.RunUntilLogged(Path.Combine(program, "ZenteVel.exe"), "/HOME:" + home + " /ENGINE_ALIAS:S1", Path.Combine(dir, "cwd"),
+                Path.Combine(home, "PelvatraSIEMComplete_Svc_Log.txt"), "SIEM main S1 started");
             Assert.Contains("SIEM main S1 started", text);
-            Assert.Contains("SIEM logic .............................. 0", text);
-            Assert.True(MivoVio.PelvatraSIEM_COPIA.Initialize(MivoVio.PelvatraSIEM_DBType.SQLite, MivoVio.PelvatraSIEM_COPIA.GetSqliteJson(Path.Combine(dir, "ArgentSIEMComplete.db")), null));
+            Assert.Contains("SIEM logic .............................. 2", text);
+            Assert.Contains("Logon storm", text);
+            Assert.Contains("Share sweep", text);
+            // on SQLite the SIEM database lies beside the database SQLConfig.xml names, wherever the program is started
+            Assert.Empty(Directory.GetFiles(Path.Combine(dir, "cwd")));
+            Assert.True(MivoVio.PelvatraSIEM_COPIA.Initialize(MivoVio.PelvatraSIEM_DBType.SQLite, MivoVio.PelvatraSIEM_COPIA.GetSqliteJson(Path.Combine(home, "PelvatraSIEMComplete.db")), null));
             using (var context = MivoVio.PelvatraSIEM_COPIA.GetDbContext())
                 Assert.Contains("VALNEVO_SIEM_WATERMARK", context.Database.SqlQuery<string>("SELECT name FROM sqlite_master WHERE type = 'table'").ToList());
         }
