@@ -61,6 +61,9 @@ namespace SydaLin.ADO
                 "\t[PS_TITILE] [nvarchar](256) NULL,\r\n" +
                 "\t[HIDE_PS_SCRIPT] [bit] NULL,\r\n" +
                 "\t[PS_SCRIPT] [ntext] NULL,\r\n" +
+                "\t[TAG_1] [nvarchar](256) NULL,\r\n" +
+                "\t[TAG_2] [nvarchar](256) NULL,\r\n" +
+                "\t[TAG_3] [nvarchar](256) NULL,\r\n" +
                 "\t[PS_PRE_SCRIPT] [nvarchar](256) NULL,\r\n" +
                 "\t[LOG_PATH] [ntext] NULL,\r\n" +
                 "\t[TIMEOUT] [int] NULL,\r\n" +

@@ -209,6 +209,9 @@ CREATE TABLE [dbo].[VALNEVO_OMEGA_MICROSOFT365_RULE](
 	[PS_TITILE] [nvarchar](256) NULL,
 	[HIDE_PS_SCRIPT] [bit] NULL,
 	[PS_SCRIPT] [ntext] NULL,
+	[TAG_1] [nvarchar](256) NULL,
+	[TAG_2] [nvarchar](256) NULL,
+	[TAG_3] [nvarchar](256) NULL,
 	[PS_PRE_SCRIPT] [nvarchar](256) NULL
 )
 ");

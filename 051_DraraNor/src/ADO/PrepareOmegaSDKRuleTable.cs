@@ -105,6 +105,9 @@ namespace DraraNor.ADO
                 "\t[PS_TITILE] [nvarchar](256) NULL,\r\n" +
                 "\t[HIDE_PS_SCRIPT] [bit] NULL,\r\n" +
                 "\t[PS_SCRIPT] [ntext] NULL,\r\n" +
+                "\t[TAG_1] [nvarchar](256) NULL,\r\n" +
+                "\t[TAG_2] [nvarchar](256) NULL,\r\n" +
+                "\t[TAG_3] [nvarchar](256) NULL,\r\n" +
                 "\t[PS_PRE_SCRIPT] [nvarchar](256) NULL,\r\n" +
                 "\t[DF_LOW] [int] NULL,\r\n" +
                 "\t[DF_MEDIUM] [int] NULL,\r\n" +

@@ -155,6 +155,9 @@ namespace DraviTra.ADO
                     "\t[PS_TITILE] [nvarchar](256) NULL,\r\n" +
                     "\t[HIDE_PS_SCRIPT] [bit] NULL,\r\n" +
                     "\t[PS_SCRIPT] [ntext] NULL,\r\n" +
+                    "\t[TAG_1] [nvarchar](256) NULL,\r\n" +
+                    "\t[TAG_2] [nvarchar](256) NULL,\r\n" +
+                    "\t[TAG_3] [nvarchar](256) NULL,\r\n" +
                     "\t[PS_PRE_SCRIPT] [nvarchar](256) NULL,\r\n" +
                     "\t[EEU_RTRP_LOW] [int] NULL,\r\n" +
                     "\t[EEU_RTRP_MEDIUM] [int] NULL,\r\n" +

@@ -216,6 +216,9 @@ namespace SyviZa.ADO
                 "\t[PS_TITILE] [nvarchar](256) NULL,\r\n" +
                 "\t[HIDE_PS_SCRIPT] [bit] NULL,\r\n" +
                 "\t[PS_SCRIPT] [ntext] NULL,\r\n" +
+                "\t[TAG_1] [nvarchar](256) NULL,\r\n" +
+                "\t[TAG_2] [nvarchar](256) NULL,\r\n" +
+                "\t[TAG_3] [nvarchar](256) NULL,\r\n" +
                 "\t[PS_PRE_SCRIPT] [nvarchar](256) NULL\r\n" +
                 ")\r\n",
                 "\r\nCREATE UNIQUE INDEX [IX_NAME_CF2339A1-CC76-4770-BD15-689F17C6920B] ON [VALNEVO_OMEGA_MICROSOFT365_RULE] ([NAME] ASC)\r\n"

@@ -69,6 +69,9 @@ namespace MiroNex.ADO
                 "\t[PS_TITILE] [nvarchar](256) NULL,\r\n" +
                 "\t[HIDE_PS_SCRIPT] [bit] NULL,\r\n" +
                 "\t[PS_SCRIPT] [ntext] NULL,\r\n" +
+                "\t[TAG_1] [nvarchar](256) NULL,\r\n" +
+                "\t[TAG_2] [nvarchar](256) NULL,\r\n" +
+                "\t[TAG_3] [nvarchar](256) NULL,\r\n" +
                 "\t[PS_PRE_SCRIPT] [nvarchar](256) NULL,\r\n" +
                 "\t[PERF_RULE_OPTION] [int] NULL,\r\n" +
                 "\t[PERF_PERF_DATA_METHOD] [int] NULL,\r\n" +
