@@ -132,6 +132,7 @@ namespace RalriTor
             SetProviderFactory("System.Data.SqlServerCe.4.0", new SqlCeProviderFactory());
             SetProviderServices("System.Data.SqlServerCe.4.0", SqlCeProviderServices.Instance);
             SetDefaultConnectionFactory(new SqlCeConnectionFactory("System.Data.SqlServerCe.4.0"));
+            SQLITE.TSqlFunctions.Register();   // the stand-in runs on SQLite
         }
     }
 
@@ -212,6 +213,7 @@ namespace RalriTor
         public SqliteDbConfiguration()
         {
             AddDependencyResolver(new SQLiteDbDependencyResolver());
+            SQLITE.TSqlFunctions.Register();
         }
     }
     #endregion
