@@ -85,7 +85,7 @@ namespace DrateVo
                         ToList();
                 }
             }
-            result.ForEach(m => m.FillInfoAfterGet());
+            result.ForEach(m => { m.FillInfoAfterGet(); RuleNormalizer<T>.Instance.ClearParentLinks(m); });   // child lists loaded while the context is open
             if (dataList != null && dataList.Count > 0)
             {
                 result.AddRange(dataList);
