@@ -286,7 +286,7 @@ namespace AlbeRia
                                     string rename = renames[m.name.ToUpper()];
                                     if (string.IsNullOrEmpty(rename))
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, m.name);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, m.name);
                                     }
                                     else
                                     {
@@ -295,7 +295,7 @@ namespace AlbeRia
                                 }
                                 catch
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, m.name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, m.name);
                                 }
                             }
                             if (!bSimulate)

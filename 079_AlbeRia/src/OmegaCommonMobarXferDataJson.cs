@@ -218,7 +218,7 @@ namespace AlbeRia
                                 {
                                     if (funcLogger != null)
                                     {
-                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, ps.key_name, null);
+                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, ps.key_name, null);
                                     }
                                 }
                                 else
@@ -233,7 +233,7 @@ namespace AlbeRia
                             {
                                 if (funcLogger != null)
                                 {
-                                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, ps.key_name, null);
+                                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, ps.key_name, null);
                                 }
                             }
                         }

@@ -176,7 +176,7 @@ namespace AlbeRia
                                 string old_name = dict2[daughter.name.ToUpper()];
                                 if (string.IsNullOrEmpty(old_name))
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, daughter.name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, daughter.name);
                                 }
                                 else
                                 {
@@ -185,7 +185,7 @@ namespace AlbeRia
                             }
                             catch
                             {
-                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, daughter.name);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, daughter.name);
                             }
 
                         }

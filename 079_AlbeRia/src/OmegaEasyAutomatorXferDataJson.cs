@@ -231,7 +231,7 @@ namespace AlbeRia
                                     string name = dictRename[entity.name.ToUpper()];
                                     if (string.IsNullOrEmpty(name))
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, entity.name);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, entity.name);
                                     }
                                     else
                                     {
@@ -240,7 +240,7 @@ namespace AlbeRia
                                 }
                                 catch
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, entity.name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, entity.name);
                                 }
                             }
                             if (!bSimulate)

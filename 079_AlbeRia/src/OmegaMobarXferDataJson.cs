@@ -157,7 +157,7 @@ namespace AlbeRia
 										if (string.IsNullOrEmpty(removingEntityName))
 										{
 											if (funcLogger != null)
-												funcLogger(taskUuid, GetCategory(), RalriTor.OmegaRestoreOperation.INSERT, entity.key_name);
+												funcLogger(taskUuid, GetCategory(), RalriTor.OmegaRestoreOperation.UPDATE, entity.key_name);
 										}
 										else
 										{
@@ -168,7 +168,7 @@ namespace AlbeRia
 									catch
 									{
 										if (funcLogger != null)
-											funcLogger(taskUuid, GetCategory(), RalriTor.OmegaRestoreOperation.UPDATE, entity.key_name);
+											funcLogger(taskUuid, GetCategory(), RalriTor.OmegaRestoreOperation.INSERT, entity.key_name);
 									}
 								}//log restore.
 								if (!bSimulate)

@@ -421,7 +421,7 @@ namespace AlbeRia
                                 {
                                     if (funcLogger != null)
                                     {
-                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name);
+                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name);
                                     }
                                 }
                                 else
@@ -436,7 +436,7 @@ namespace AlbeRia
                             {
                                 if (funcLogger != null)
                                 {
-                                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name);
+                                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name);
                                 }
                             }
 

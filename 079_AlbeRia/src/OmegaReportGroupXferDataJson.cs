@@ -301,7 +301,7 @@ namespace AlbeRia
                                     String newName = rename_dict[data.name.ToUpper()];
                                     if (String.IsNullOrEmpty(newName))
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name, null);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name, null);
                                     }
                                     else
                                     {
@@ -310,7 +310,7 @@ namespace AlbeRia
                                 }
                                 catch
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name, null);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name, null);
                                 }
                             }
 

@@ -274,10 +274,10 @@ namespace AlbeRia
                                 try
                                 {
                                     string oldname = renameAll[data.name.ToUpper()];
-                                    if (string.IsNullOrEmpty(oldname)) { if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name); }
+                                    if (string.IsNullOrEmpty(oldname)) { if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name); }
                                     else if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, data.name, oldname);
                                 }
-                                catch { if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name); }
+                                catch { if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name); }
                             }
 
                             if (!bSimulate)

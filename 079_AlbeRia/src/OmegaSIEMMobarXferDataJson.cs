@@ -196,7 +196,7 @@ namespace AlbeRia
                                 string modificationTime = deleteList[entity.key_name.ToUpper()];
                                 if (string.IsNullOrEmpty(modificationTime))
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, entity.key_name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, entity.key_name);
                                 }
                                 else
                                 {
@@ -205,7 +205,7 @@ namespace AlbeRia
                             }
                             catch
                             {
-                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, entity.key_name);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, entity.key_name);
                             }
                         }
                         if (!bSimulate)

@@ -310,13 +310,13 @@ namespace AlbeRia
 
                                     if (String.IsNullOrEmpty(renamedAs))
                                     {
-                                        if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name);
+                                        if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name);
                                     }
                                     else if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, data.name, renamedAs);
                                 }
                                 catch
                                 {
-                                    if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name);
+                                    if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name);
                                 }
                             }
 

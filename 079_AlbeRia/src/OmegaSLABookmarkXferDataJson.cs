@@ -241,7 +241,7 @@ namespace AlbeRia
                                     renamedNameDict.TryGetValue(entity.name.ToUpper(), out strRenamedName);
                                     if (string.IsNullOrEmpty(strRenamedName))
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, entity.name, null);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, entity.name, null);
                                     }
                                     else
                                     {
@@ -250,7 +250,7 @@ namespace AlbeRia
                                 }
                                 catch
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, entity.name, null);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, entity.name, null);
                                 }
                             }
                             if (!bSimulate)

@@ -274,7 +274,7 @@ namespace AlbeRia
                                 if (String.IsNullOrEmpty(changeData))
                                 {
                                     if (funcLogger != null)
-                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name);
+                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name);
                                 }
                                 else if (funcLogger != null)
                                     funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, data.name, changeData);
@@ -282,7 +282,7 @@ namespace AlbeRia
                             catch
                             {
                                 if (funcLogger != null)
-                                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name);
+                                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name);
                             }
                         }
                         if (!bSimulate)
