@@ -134,6 +134,7 @@ namespace Backend.Tests
             Assert.True(OmegaXferDataJson.ImportOneSqlTable<OmegaBaselineRuleXferDataJson>(dir, true, OmegaRestoreOption.RESTORE,
                 (task, category, op, name, old) => log.Add(op + " " + name), Guid.NewGuid(), false, false, null, null, metadata));
             Assert.DoesNotContain(log, l => l.StartsWith("ERROR"));
+            Assert.Equal(new[] { "INSERT Spooler check", "INSERT Web SLA" }, log.OrderBy(l => l));   // new rows, none replaced
             Assert.Equal(new[] { "Spooler check", "Web SLA" }, api.GetList("*").Select(m => m.name).OrderBy(m => m));
             Assert.Equal("Spooler", Assert.IsType<OmegaBaselineRuleService>(api.GetRule("Spooler check")).omegaruleoneservices.Single().service_name);
 

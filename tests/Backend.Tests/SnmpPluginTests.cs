@@ -143,6 +143,13 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void UpdateTagAndRenameGroupRewriteTheRuleRows()
+        {
+            OmegaDomain domain = OnNewFile("tags.db");
+            RuleTableRows.RenameTagsAndGroup(domain.api, Path.Combine(dir, "tags.db"), "VALNEVO_OMEGA_SNMP_RULE", name => new OmegaSDKRuleLINKConnectivity { name = name });
+        }
+
+        [Fact]
         public void MarshalTellsDeltaAndLocationRulesFromTheRuleFields()
         {
             OmegaDomain domain = OnNewFile("marshal.db");
