@@ -22,7 +22,7 @@ using RalriTor;
 
 namespace AAMMainDll
 {
-    public static class ProgramDll
+    public static partial class ProgramDll
     {
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
@@ -78,18 +78,25 @@ namespace AAMMainDll
             }
 
             bool bOK;
+            string json;
             switch (sqlType)
             {
                 case SQLType.SQLite:
-                    bOK = AAM_COPIA.Initialize(AAM_DBType.SQLite, AAM_COPIA.GetSqliteJson(database), extra);
+                    bOK = AAM_COPIA.Initialize(AAM_DBType.SQLite, json = AAM_COPIA.GetSqliteJson(database), extra);
                     break;
                 case SQLType.SQLServerCompact:
-                    bOK = AAM_COPIA.Initialize(AAM_DBType.SQLServerCompact, AAM_COPIA.GetSqlServerCompactJson(database), extra);
+                    bOK = AAM_COPIA.Initialize(AAM_DBType.SQLServerCompact, json = AAM_COPIA.GetSqlServerCompactJson(database), extra);
                     break;
                 default:
-                    bOK = AAM_COPIA.Initialize(AAM_DBType.SQLServer, AAM_COPIA.GetSqlServerJson(server, database,
+                    bOK = AAM_COPIA.Initialize(AAM_DBType.SQLServer, json = AAM_COPIA.GetSqlServerJson(server, database,
                         sqlmi.HasValue ? Utilities.GetEnumDescription(sqlmi.Value) : null, logon, password, trust, encrypt), extra);
                     break;
+            }
+            // The calendars (macro items limited by a calendar) and the CMDB-X (node logons, credentials) lie in the same database, as 036 Link.cs opens them
+            if (bOK)
+            {
+                CAL_DAL.CAL_COPIA.Initialize((CAL_DAL.CAL_DBType)AAM_COPIA.GetDBType(), json, extra);
+                JalroRio.PelvatraAtlas_COPIA.Initialize((JalroRio.PelvatraAtlas_DBType)AAM_COPIA.GetDBType(), json, extra);
             }
             return bOK && AAM_COPIA.CheckDatabase();
         }
@@ -298,7 +305,7 @@ namespace AAMMainDll
                     {
                         Version = (SnmpVersion)s.SnmpVersion, ManagerIPAddress = s.SnmpManagerIpAddress, Community = s.Community,
                         EnterpriseOID = s.EnterpriseOid, EnterpriseSpecific = s.EnterpriseSpecific, GenericTrap = BrabeNor.SSNMPGenericTrap.enterpriseSpecific,
-                        TrapMessage = s.TrapMessage, Machine = ev.Machine, Rule = ev.Rule, Relator = ev.Relator, Application = ev.Application,
+                        TrapMessage = s.TrapMessage, Machine = ev.Machine, Rule = ev.Rule, Relator = ev.Relator, Application = ev.Application, Product = ev.Vendor,
                         User = s.SnmpUser, AuthenticationPassword = s.SnmpAuthPassword, EncryptionPassword = s.SnmpEncryptPassword,
                         AuthenticationProtocol = (nsoftware.IPWorksSNMP.SnmpmgrAuthenticationProtocols)s.AuthenticationProtocol,
                         EncryptionAlgorithm = (nsoftware.IPWorksSNMP.SnmpmgrEncryptionAlgorithms)s.EncryptionAlgorithm,
@@ -322,20 +329,42 @@ namespace AAMMainDll
                         Parameters = string.IsNullOrEmpty(o.Parameters) ? null : Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(o.Parameters)
                     };
                 case AlertTeamsTable t:
+                    var teams = ReadConfig<TeamsConfig>("TEAMS.xml");
+                    var azure = AzureCredential(teams.AzureCredential);
                     return new BrabeNor.Teams
                     {
-                        config = ReadConfig<TeamsConfig>("TEAMS.xml"), TeamId = t.TeamId, ChannelId = t.ChannelId, PowerAutomateUrl = t.PowerAutomateUrl,
+                        config = teams, TeamId = t.TeamId, ChannelId = t.ChannelId, PowerAutomateUrl = t.PowerAutomateUrl,
+                        ApplicationId = azure?.ApplicationId, DirectoryId = azure?.DirectoryId, CertificateThumbPrint = azure?.CertificateThumbPrint, AzureCloudInstance = azure?.AzureCloudInstance ?? 0,
                         Importance = t.Importance ?? 0, Machine = ev.Machine, EventUuid = ev.uuid, Summary = inst.ShortDescription,
                         Message = string.IsNullOrEmpty(t.MessageText) ? inst.LongDescription : t.MessageText
                     };
                 case AlertPSTable p:
                     return new BrabeNor.PS { name = p.name, Script = p.Script, Timeout = p.Timeout, use_ps_remoting = p.use_ps_remoting, pre_script = p.pre_script };
+                case AlertRebootTable r:
+                    return new BrabeNor.Reboot { Computer = ev.Machine, Message = r.Message, Timeout = r.Timeout, bReboot = r.bRebootAfterShutdown, bForceCloseApplications = r.bForceReboot };
+                case AlertServiceTable w:
+                    return new BrabeNor.WindowsService { Computer = ev.Machine, ServiceName = w.ServiceName,
+                        Operation = (BrabeNor.WindowsService.WindowsServiceOperation)Enum.Parse(typeof(BrabeNor.WindowsService.WindowsServiceOperation), ((AAM_Alert_Service_Operation)w.Operation).ToString()) };
+                case AlertSqlTable q:
+                    return new BrabeNor.SqlQuery { ConnectionString = SqlConnectionString(q), Query = q.Query, bStoreProcedure = q.bStoredProcedure };
+                case AlertEventLogTable l:
+                    return new BrabeNor.WindowsEventLog { LogType = l.LogType, Source = l.Source, EventId = l.EventId, EventType = EventLogType(l.Severity),
+                        Message = string.IsNullOrEmpty(l.Detail) ? inst.LongDescription : l.Detail };
+                case AlertUnixActionTable u:
+                    return NewUnixScript(u, ev.Machine);
+                case AlertServiceManagerTable m:
+                    return new BrabeNor.ServiceManager { config = ReadConfig<ServiceManagerConfig>("SERVICEMANAGER.xml"),
+                        Parameters = string.IsNullOrEmpty(m.Parameters) ? null : Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(m.Parameters) };
+                case AlertTweetTable tw:
+                    return new TweetAlert { Twitter = new FenriRia.Twitter { UserAccessToken = tw.UserAccessToken, UserAccessSecret = tw.UserAccessSecret,
+                        ConsumerKey = tw.ConsumerKey, ConsumerSecret = tw.ConsumerSecret }, Message = string.IsNullOrEmpty(tw.Message) ? inst.ShortDescription : tw.Message };
             }
             return null;
         }
 
         // An action's connection settings: <home>\<file> (e.g. SERVICENOW.xml, root SERVICENOW_CONFIGURATION; OPSGENIE.xml, root
-        // OpsGenieClientConfig with ApiKey and ApiBaseUrl), as MAIL.xml for mail
+        // OpsGenieClientConfig with ApiKey and ApiBaseUrl; SERVICEMANAGER.xml, root SERVICEMANAGER_CONFIGURATION with URL,
+        // LOGON_USER and PASSWORD), as MAIL.xml for mail
         static T ReadConfig<T>(string file) where T : class
         {
             using (var reader = File.OpenRead(Path.Combine(g_HomeDir, file)))

@@ -1,14 +1,18 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading.Tasks;
 using AAM_DAL;
 using AAM_DATA.Models;
 using AAMCommon;
 using AAMMainDll;
 using AAMWO;
+using JalroRio;
+using QuaroVia.Models;
 using Xunit;
 
 namespace Backend.Tests
@@ -21,16 +25,19 @@ namespace Backend.Tests
 
         public AlertActionTests() { Directory.CreateDirectory(dir); }
 
+        readonly System.Collections.Generic.List<HttpListener> listeners = new System.Collections.Generic.List<HttpListener>();
+
         public void Dispose()
         {
+            listeners.ForEach(l => l.Close());
             try { Directory.Delete(dir, true); } catch { }
         }
 
         // Posts one event with the given alerts through AAMMain's work-order loop and returns the alerts' memos
         System.Collections.Generic.Dictionary<string, EventAlertMemoTable> FireEvent(string rule, params AlertTable[] alerts)
         {
-            Assert.True(AAM_COPIA.Initialize(AAM_DBType.SQLite, AAM_COPIA.GetSqliteJson(Path.Combine(dir, "aam.db")), null));
-            Assert.True(AAM_COPIA.CheckDatabase());
+            File.WriteAllText(Path.Combine(dir, "SQLConfig.xml"), "<SQL_SERVER_CONFIGURATION><SQL_TYPE>SQLite</SQL_TYPE><SQL_DATABASE>" + Path.Combine(dir, "aam.db") + "</SQL_DATABASE></SQL_SERVER_CONFIGURATION>");
+            Assert.True(ProgramDll.OpenDatabase(dir));
             foreach (dynamic a in alerts) AAM_COPIA.Add(a);
             ProgramDll.g_HomeDir = dir;
             ProgramDll.g_EngineAlias = "ENG1";
@@ -74,6 +81,7 @@ namespace Backend.Tests
                 Assert.Contains("disk full", text);
                 Assert.Contains("SRV1", text);
                 Assert.Contains("DISK", text);
+                Assert.Contains("Tests", text);     // the event's vendor as the trap's product
                 // enterprise OID 1.3.6.1.4.1.9999 (9999 = 0xCE 0x0F in base 128) as the value of snmpTrapEnterprise.0
                 Assert.Contains(Encoding.GetEncoding(28591).GetString(new byte[] { 0x06, 0x07, 0x2B, 6, 1, 4, 1, 0xCE, 0x0F }),
                     Encoding.GetEncoding(28591).GetString(packet));
@@ -188,6 +196,137 @@ namespace Backend.Tests
             Assert.Contains("returns with exit code: 3", memos["Run bad"].Memo);
             Assert.Equal((int)AAM_Console_Alert_Status.FAILURE, memos["VBS"].AlertFireStatus);
             Assert.Contains("VBScript player", memos["VBS"].Memo);
+        }
+
+        // A local HTTP receiver (closed with the test): answers one request with the JSON reply and hands back its path, Authorization header and body
+        Task<string[]> ReceiveOne(int port, string reply)
+        {
+            var http = new HttpListener();
+            http.Prefixes.Add($"http://127.0.0.1:{port}/");
+            http.Start();
+            listeners.Add(http);
+            return http.GetContextAsync().ContinueWith(t =>
+            {
+                var ctx = t.Result;
+                string body;
+                using (var r = new StreamReader(ctx.Request.InputStream)) body = r.ReadToEnd();
+                byte[] b = Encoding.UTF8.GetBytes(reply);
+                ctx.Response.ContentType = "application/json";
+                ctx.Response.OutputStream.Write(b, 0, b.Length);
+                ctx.Response.Close();
+                return new[] { ctx.Request.Url.PathAndQuery, ctx.Request.Headers["Authorization"], body };
+            });
+        }
+
+        [Fact]
+        public void ServiceManagerAlertPostsIncidentWithItsParameters()
+        {
+            int port = TestConnectTests.FreePort();
+            var received = ReceiveOne(port, "{\"Incident\":{\"IncidentID\":\"IM10042\"}}");
+            File.WriteAllText(Path.Combine(dir, "SERVICEMANAGER.xml"), $"<SERVICEMANAGER_CONFIGURATION><URL>http://127.0.0.1:{port}/</URL><LOGON_USER>sm</LOGON_USER>" +
+                $"<PASSWORD>{DrareVel.Utilities.EncryptOrDecryptPassword("sm", "pw", true)}</PASSWORD></SERVICEMANAGER_CONFIGURATION>");
+
+            var memos = FireEvent("NET", new AlertServiceManagerTable { name = "Incident", alert_type = "SERVICEMANAGER", Parameters = "{\"Title\":\"link down\",\"Urgency\":\"2\"}" });
+            Assert.True(received.Wait(10000));
+            Assert.Equal((int)AAM_Console_Alert_Status.SUCCESS, memos["Incident"].AlertFireStatus);
+            Assert.Contains("Incident IM10042", memos["Incident"].Memo);
+            Assert.Equal("/SM/9/rest/incidents", received.Result[0]);
+            Assert.Equal("Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("sm:pw")), received.Result[1]);
+            var incident = Newtonsoft.Json.Linq.JObject.Parse(received.Result[2])["Incident"];
+            Assert.Equal("link down", (string)incident["Title"]);
+            Assert.Equal("2", (string)incident["Urgency"]);
+        }
+
+        [Fact]
+        public void TweetAlertPostsTheEventSummarySignedWithItsCredentials()
+        {
+            int port = TestConnectTests.FreePort();
+            var received = ReceiveOne(port, "{\"id_str\":\"77\",\"text\":\"WEB broken\"}");
+            Environment.SetEnvironmentVariable("TWITTER_API_BASE_URL", $"http://127.0.0.1:{port}");
+
+            var memos = FireEvent("WEB", new AlertTweetTable { name = "Tweet", alert_type = "TWEET", ConsumerKey = "ck1", ConsumerSecret = "cs1", UserAccessToken = "tok1", UserAccessSecret = "ts1" });
+            Assert.True(received.Wait(10000));
+            Assert.Equal((int)AAM_Console_Alert_Status.SUCCESS, memos["Tweet"].AlertFireStatus);
+            Assert.Equal("/1.1/statuses/update.json", received.Result[0]);
+            Assert.Equal("status=WEB%20broken", received.Result[2]);    // no text of its own: the event's summary
+            Assert.StartsWith("OAuth ", received.Result[1]);
+            Assert.Contains("oauth_consumer_key=\"ck1\"", received.Result[1]);
+            Assert.Contains("oauth_token=\"tok1\"", received.Result[1]);
+            Assert.Contains("oauth_signature_method=\"HMAC-SHA1\"", received.Result[1]);
+        }
+
+        // sshd on 127.0.0.1 in a mount namespace of its own, where a copy of /etc/shadow gives root the password "s3cret" and
+        // /run is private: the machine is left as it was. Needs root and openssh-server.
+        Process StartSshd(int port)
+        {
+            string home = Path.Combine(dir, "sshd");
+            Directory.CreateDirectory(home);
+            Process.Start("ssh-keygen", $"-q -t ed25519 -N \"\" -f {home}/hostkey").WaitForExit();
+            const string hash = "$6$aamtests$L5.gMBdqp447aif.vADGn35FlHFiVbwhWh4gwQe7Mme9h4XW5JmOUr7KJ82D2Ju9chc94mu5SgjXv/E16WIqm/";   // crypt("s3cret")
+            File.WriteAllLines(home + "/shadow", File.ReadAllLines("/etc/shadow").Select(l => l.StartsWith("root:") ? "root:" + hash + l.Substring(l.IndexOf(':', 5)) : l));
+            File.WriteAllText(home + "/sshd_config", $"ListenAddress 127.0.0.1\nPort {port}\nHostKey {home}/hostkey\nPidFile {home}/sshd.pid\nUsePAM no\nPasswordAuthentication yes\nPermitRootLogin yes\n");
+            var sshd = Process.Start(new ProcessStartInfo("unshare", $"-m sh -c 'mount --bind {home}/shadow /etc/shadow && mount -t tmpfs tmpfs /run && mkdir /run/sshd && " +
+                $"exec /usr/sbin/sshd -D -e -f {home}/sshd_config'") { UseShellExecute = false });
+            for (int i = 0; i < 50; i++)
+            {
+                try { using (new TcpClient("127.0.0.1", port)) return sshd; }
+                catch (SocketException) { System.Threading.Thread.Sleep(200); }
+            }
+            sshd.Kill();
+            throw new Exception("sshd did not start");
+        }
+
+        [Fact]
+        public void UnixScriptAlertRunsOverSshOnTheEventsNode()
+        {
+            int port = TestConnectTests.FreePort();
+            using (var sshd = StartSshd(port))
+            {
+                try
+                {
+                    // the node's address and logon come from its CMDB-X record, which shares the alert manager's database
+                    Assert.True(PelvatraAtlas_COPIA.Initialize(PelvatraAtlas_DBType.SQLite, PelvatraAtlas_COPIA.GetSqliteJson(Path.Combine(dir, "aam.db")), null));
+                    Assert.True(PelvatraAtlas_COPIA.CheckDatabase());
+                    PelvatraAtlas_COPIA.Add(new UnixServerTable { uuid = Guid.NewGuid(), name = "SRV1", entity_type = "unix", alternative_ipaddress = "127.0.0.1", CommOption = 1,
+                        Port = port, Logon = "root", Password = DrareVel.Utilities.EncryptOrDecryptPassword("root", "s3cret", true) });
+                    string file = Path.Combine(dir, "ran.txt");
+
+                    var memos = FireEvent("LOAD", new AlertUnixActionTable { name = "Script", alert_type = "UNIX", Script = $"echo ran > {file}; echo out", Timeout = 20 },
+                        new AlertUnixActionTable { name = "Fails", alert_type = "UNIX", Script = "echo err >&2; exit 3", Timeout = 20 });
+                    Assert.Equal((int)AAM_Console_Alert_Status.SUCCESS, memos["Script"].AlertFireStatus);
+                    Assert.Contains("exit code: 0", memos["Script"].Memo);
+                    Assert.Contains("out", memos["Script"].Memo);
+                    Assert.Equal("ran\n", File.ReadAllText(file));
+                    Assert.Equal((int)AAM_Console_Alert_Status.FAILURE, memos["Fails"].AlertFireStatus);
+                    Assert.Contains("exit code: 3", memos["Fails"].Memo);
+                    Assert.Contains("err", memos["Fails"].Memo);
+                }
+                finally { sshd.Kill(); }
+            }
+        }
+
+        // Mono keeps event log entries in files with MONO_EVENTLOG_TYPE=local:<dir>; shutdown.exe and service control are Windows only
+        [Fact]
+        public void EventLogAlertWritesEntryAndRebootAndServiceAlertsEndInTheirHostsErrors()
+        {
+            Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + Path.Combine(dir, "evlog"));
+            try
+            {
+                var memos = FireEvent("SVC",
+                    new AlertEventLogTable { name = "Log", alert_type = "EVENTLOG", Source = "AAMTests", LogType = "Application", EventId = 501, Severity = (int)AAM_Alert_Severity.WARNING, Detail = "queue stuck" },
+                    new AlertRebootTable { name = "Reboot", alert_type = "REBOOT", Message = "bye", bRebootAfterShutdown = true, Timeout = 60 },
+                    new AlertServiceTable { name = "Service", alert_type = "SERVICE", ServiceName = "Spooler", Operation = (int)AAM_Alert_Service_Operation.Restart });
+                Assert.Equal((int)AAM_Console_Alert_Status.SUCCESS, memos["Log"].AlertFireStatus);
+                string entry = File.ReadAllText(Assert.Single(Directory.GetFiles(Path.Combine(dir, "evlog", "Application"))));
+                Assert.Contains("InstanceID: 501", entry);
+                Assert.Contains("EntryType: " + (int)EventLogEntryType.Warning, entry);
+                Assert.Contains("queue stuck", entry);
+                Assert.Contains("Shutdown: /r /t 60 /m \"\\\\SRV1\" /c \"bye\"", memos["Reboot"].Memo);
+                Assert.Contains("Failed to start SHUTDOWN.exe", memos["Reboot"].Memo);
+                Assert.Equal((int)AAM_Console_Alert_Status.FAILURE, memos["Service"].AlertFireStatus);
+                Assert.Contains("not implemented", memos["Service"].Memo);
+            }
+            finally { Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", null); }
         }
     }
 }

@@ -201,6 +201,30 @@ namespace Backend.Tests
             Assert.Equal("team@example.com,first@example.com", string.Join(",", Expand("&RM_TEAM", 1, out _).Split(',').OrderByDescending(a => a.StartsWith("team"))));
         }
 
+        // AAMMain opens the calendars with the alert manager's database: a macro item limited to a calendar that covers
+        // today reaches its address, one limited to a calendar of no day is skipped
+        [Fact]
+        public void MailMacroItemsLimitedByCalendarsFollowTheCalendarsAAMMainOpens()
+        {
+            File.WriteAllText(Path.Combine(dir, "SQLConfig.xml"), "<SQL_SERVER_CONFIGURATION><SQL_TYPE>SQLite</SQL_TYPE><SQL_DATABASE>" + Path.Combine(dir, "aam.db") + "</SQL_DATABASE></SQL_SERVER_CONFIGURATION>");
+            Assert.True(ProgramDll.OpenDatabase(dir));
+            Assert.True(CAL_DAL.CAL_COPIA.CheckDatabase());     // the tables, as the setup makes them
+            CAL_DAL.CAL_COPIA.Add(new CAL_DATA.Models.CalendarTable { name = "Every day", Option = (int)DrareVel.Calendar_Definition_Option.WEEKLY,
+                Sunday = true, Monday = true, Tuesday = true, Wednesday = true, Thursday = true, Friday = true, Saturday = true });
+            CAL_DAL.CAL_COPIA.Add(new CAL_DATA.Models.CalendarTable { name = "No day", Option = (int)DrareVel.Calendar_Definition_Option.WEEKLY });
+            DateTime day = new DateTime(2000, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            MacroEmailItemTable Item(string address, string calendar, int rank) => new MacroEmailItemTable { uuid = Guid.NewGuid(), EmailAddress = address, Rank = rank,
+                bWithinTimeRange = true, StartTime = day, EndTime = day.AddSeconds(86399), Calendar = calendar, bUseUtc = true };
+            AAM_COPIA.Add(new MacroEmailTable { name = "&RM_CAL", macroemailitems = new List<MacroEmailItemTable> { Item("daily@example.com", "Every day", 1), Item("never@example.com", "No day", 2) } });
+            AAM_COPIA.Add(EmailAlert("Mail Cal", "&RM_CAL"));
+            DropWorkOrder("fire.WO", Fire("CPU", "Mail Cal"));
+
+            Assert.Equal(1, ProgramDll.ProcessWorkOrders());
+            string wo = Assert.Single(Directory.GetFiles(ProgramDll.MailWODir, "*.WO"));
+            Assert.True(AAMWorkOrder.ReadWO(wo, false, AAMWorkOrder.AAMWorkOrderType.MIXED_REQ, out _, out _, out _, out List<WOBase> reqs, out string err, out _), err);
+            Assert.Equal("daily@example.com", Assert.IsType<MailWOReq>(Assert.Single(reqs)).Recipients);
+        }
+
         [Fact]
         public void AlertsExportToJsonAndImportIntoEmptyDatabase()
         {

@@ -28,7 +28,7 @@ namespace Backend.Tests
 
         public void Dispose() { try { Directory.Delete(dir, true); } catch { } }
 
-        static int FreePort()
+        internal static int FreePort()
         {
             var l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();
