@@ -255,7 +255,7 @@ namespace Backend.Tests
             Assert.Contains("oauth_signature_method=\"HMAC-SHA1\"", received.Result[1]);
         }
 
-        // sshd on 127.0.0.1 in a mount namespace of its own, where a copy of /etc/shadow gives root the password "s3cret" and
+        // sshd on 127.0.0.1 in a mount namespace of its own, where a shadow file of its own gives root the password "s3cret" and
         // /run is private: the machine is left as it was. Needs root and openssh-server.
         Process StartSshd(int port)
         {
@@ -263,7 +263,7 @@ namespace Backend.Tests
             Directory.CreateDirectory(home);
             Process.Start("ssh-keygen", $"-q -t ed25519 -N \"\" -f {home}/hostkey").WaitForExit();
             const string hash = "$6$aamtests$L5.gMBdqp447aif.vADGn35FlHFiVbwhWh4gwQe7Mme9h4XW5JmOUr7KJ82D2Ju9chc94mu5SgjXv/E16WIqm/";   // crypt("s3cret")
-            File.WriteAllLines(home + "/shadow", File.ReadAllLines("/etc/shadow").Select(l => l.StartsWith("root:") ? "root:" + hash + l.Substring(l.IndexOf(':', 5)) : l));
+            File.WriteAllText(home + "/shadow", "root:" + hash + ":19000:0:99999:7:::\n");
             File.WriteAllText(home + "/sshd_config", $"ListenAddress 127.0.0.1\nPort {port}\nHostKey {home}/hostkey\nPidFile {home}/sshd.pid\nUsePAM no\nPasswordAuthentication yes\nPermitRootLogin yes\n");
             var sshd = Process.Start(new ProcessStartInfo("unshare", $"-m sh -c 'mount --bind {home}/shadow /etc/shadow && mount -t tmpfs tmpfs /run && mkdir /run/sshd && " +
                 $"exec /usr/sbin/sshd -D -e -f {home}/sshd_config'") { UseShellExecute = false });
