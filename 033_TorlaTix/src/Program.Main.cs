@@ -493,16 +493,17 @@ namespace TorlaTix
 
             bool bDaughter = GlobalVariables.g_eEngineType == EngineType.SECONDARY_GENERATOR;
             Link.GetOmegaSqlSettings(bDaughter, ref GlobalVariables.g_SQLDbCfgInfo, false, dir);
-            Link.UseAAMSqlSettings(GlobalVariables.g_SQLDbCfgInfo, false, null);
-            SQLDbCfgInfo siem = new SQLDbCfgInfo();
-            siem.Clone(GlobalVariables.g_SQLDbCfgInfo);
-            if (siem.SqlType == SQLType.SQLite)
-            {
-                MivoVio.PelvatraSIEM_COPIA.Initialize(MivoVio.PelvatraSIEM_DBType.SQLite, MivoVio.PelvatraSIEM_COPIA.GetSqliteJson(siem.SqlDatabase, false), null, null);
-                AOF_DAL.AOF_COPIA.Initialize(AOF_DAL.AOF_DBType.SQLite, AOF_DAL.AOF_COPIA.GetSqliteJson(siem.SqlDatabase, false), null, null);
-            }
+            // users, engines, settings and the CMDB lie in the alert manager's database and the Forecaster's data in its own
+            // (their homes in the registry); a secondary generator keeps the shared tables in its Omega database
+            string home;
+            SQLDbCfgInfo shared = new SQLDbCfgInfo(), aof = new SQLDbCfgInfo(), siem = new SQLDbCfgInfo();
+            if (!bDaughter && Utilities.GetHomePathByReg(AAMCommon.Constants.AAMRegHive, GlobalVariables.g_EngineAlias, out home))
+                Link.GetAAMSqlSettings(ref shared, false, home);
             else
-                Link.GetSIEMSqlSettings(bDaughter, ref siem, false, dir);
+                Link.UseAAMSqlSettings(GlobalVariables.g_SQLDbCfgInfo, false, null);
+            if (!bDaughter && Utilities.GetHomePathByReg(AOFCommon.Constants.AOFRegHive, GlobalVariables.g_EngineAlias, out home))
+                Link.GetAOFSqlSettings(ref aof, false, home);
+            Link.GetSIEMSqlSettings(bDaughter, ref siem, false, dir);
         }
 
         /// <summary>

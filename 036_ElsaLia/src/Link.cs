@@ -93,7 +93,7 @@ namespace ElsaLia
         public static void GetOmegaSqlSettings(
             bool bDaughter, ref SQLDbCfgInfo sqlDbCfgInfo, bool bSqlLog, string omegaHomePath = null)
         {
-            string regPath = @"Software\Argent\ARGENT_OMEGA";
+            string regPath = @"Software\Pelvatra\PELVATRA_OMEGA";
             if (bDaughter)
             {
                 regPath += "@DAUGHTER";
@@ -183,7 +183,7 @@ namespace ElsaLia
 
         public static void GetSIEMSqlSettings(bool bDaughter, ref SQLDbCfgInfo sqlDbCfgInfo, bool bSqlLog, string omegaHomePath = null)
         {
-            string regPath = @"Software\Argent\ARGENT_OMEGA";
+            string regPath = @"Software\Pelvatra\PELVATRA_OMEGA";
             if (bDaughter)
             {
                 regPath += "@DAUGHTER";
@@ -278,7 +278,7 @@ namespace ElsaLia
         public static void GetAAMSqlSettings(
             ref SQLDbCfgInfo sqlDbCfgInfo, bool bSqlLog, string aamHomePath)
         {
-            string regPath = @"Software\Argent\ARGENT_ALERT_MECHANISM";
+            string regPath = @"Software\Pelvatra\PELVATRA_ALERT_MECHANISM";
 
             SQLType sqlType;
             string sqlServer, sqlDatabase;
@@ -412,7 +412,7 @@ namespace ElsaLia
         public static void GetAOFSqlSettings(
             ref SQLDbCfgInfo sqlDbCfgInfo, bool bSqlLog, string aofHomePath)
         {
-            string regPath = @"Software\Argent\ARGENT_OMEGA_FORECASTER";
+            string regPath = @"Software\Pelvatra\PELVATRA_OMEGA_FORECASTER";
 
             SQLType sqlType;
             string sqlServer, sqlDatabase;

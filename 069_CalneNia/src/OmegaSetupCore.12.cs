@@ -170,10 +170,14 @@ namespace CalneNia
             }
         }
 
-        static void SetAppSetting(Configuration config, string key, string value)
+        // false: the setting holds that value already (Mono drops the whole section when it saves a configuration with no
+        // change made, or after a key that is not there was removed, so only a change is made and saved)
+        static bool SetAppSetting(Configuration config, string key, string value)
         {
-            config.AppSettings.Settings.Remove(key);
+            if (config.AppSettings.Settings[key]?.Value == value) return false;
+            if (config.AppSettings.Settings[key] != null) config.AppSettings.Settings.Remove(key);
             if (value != null) config.AppSettings.Settings.Add(key, value);
+            return true;
         }
 
         /// <summary>
@@ -183,9 +187,11 @@ namespace CalneNia
         {
             Configuration config = GlobalVariables.GetOmegaSvcConfiguration(GlobalVariables.g_OmegaInstallPath);
             if (config == null) return;
-            SetAppSetting(config, "engine_alias", string.IsNullOrEmpty(GlobalVariables.g_EngineAlias) ? null : GlobalVariables.g_EngineAlias);
-            SetAppSetting(config, "engine_type", GlobalVariables.g_eOmegaServiceType.ToString());
-            config.Save(ConfigurationSaveMode.Modified);
+            // the names the service, TorlaTix and SelvaNix read
+            if (SetAppSetting(config, "alias", string.IsNullOrEmpty(GlobalVariables.g_EngineAlias) ? null : GlobalVariables.g_EngineAlias)
+                | SetAppSetting(config, "type", GlobalVariables.g_eOmegaServiceType == EngineType.SECONDARY_GENERATOR ? "SECONDARY"
+                    : GlobalVariables.g_eOmegaServiceType == EngineType.OFFLOAD_GENERATOR ? "AGENT" : "MOTHER"))
+                config.Save(ConfigurationSaveMode.Modified);
         }
 
         static void ConfigureOmegaSvcMainExe()
@@ -193,9 +199,9 @@ namespace CalneNia
             Configuration config = GlobalVariables.GetOmegaSvcMainConfiguration(GlobalVariables.g_OmegaInstallPath);
             if (config == null) return;
             bool bMother = GlobalVariables.g_eOmegaServiceType == EngineType.PRIMARY_GENERATOR;
-            SetAppSetting(config, "mother", bMother ? null : DrareVel.Utilities.ComposeMotherAlias(GlobalVariables.g_Mother, GlobalVariables.g_MotherAlias));
-            SetAppSetting(config, "remote", !bMother && GlobalVariables.Remote ? "webapi" : null);
-            config.Save(ConfigurationSaveMode.Modified);
+            if (SetAppSetting(config, "mother", bMother ? null : DrareVel.Utilities.ComposeMotherAlias(GlobalVariables.g_Mother, GlobalVariables.g_MotherAlias))
+                | SetAppSetting(config, "remote", !bMother && GlobalVariables.Remote ? "webapi" : null))
+                config.Save(ConfigurationSaveMode.Modified);
         }
 
         /// <summary>

@@ -122,6 +122,13 @@ namespace PelmeRo
         }
         #endregion
 
+        #region The programs the service keeps running
+        /// <summary>The daughter: the offload generator on an agent, else the Omega engine</summary>
+        static public string DaughterProcess { get { return g_eEngineType == EngineType.OFFLOAD_GENERATOR ? "ArgentOmegaAgent.exe" : "ArgentOmegaMain.exe"; } }
+        /// <summary>The SIEM main, beside the engine</summary>
+        public const string SIEMProcess = "ZenteVel.exe";
+        #endregion
+
         #region Product info
         static public string ProductName { get { return ((AssemblyProductAttribute)Attribute.GetCustomAttribute(Assembly.GetExecutingAssembly(), typeof(AssemblyProductAttribute), false)).Product; } }
         static public string ProductVersion { get { return Assembly.GetEntryAssembly().GetName().Version.ToString(); } }

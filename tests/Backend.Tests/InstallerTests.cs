@@ -54,6 +54,9 @@ namespace Backend.Tests
                 string sub = name.StartsWith("AAMSvc.") || name.StartsWith("AAMMain.") || name.StartsWith("AAMMailGenerator.") || name.StartsWith("AAMSMSGenerator.") ? "AAM"
                     : name.StartsWith("AOFSvc.") || name.StartsWith("AOFMain.") ? "AOF" : name.StartsWith("DravaZa.exe") ? "OTHERS" : "OMEGA";
                 File.Copy(f, Path.Combine(medium, sub, name));
+                if (name.EndsWith(".dll"))   // the alert manager's and Forecaster's programs keep their libraries beside them
+                    foreach (string product in new[] { "AAM", "AOF" })
+                        File.Copy(f, Path.Combine(medium, product, name));
             }
             foreach (string zip in new[] { "nginx-1.17.10.zip", "SelreNia_bin.zip" })
                 using (var archive = System.IO.Compression.ZipFile.Open(Path.Combine(medium, "OTHERS", zip), System.IO.Compression.ZipArchiveMode.Create))
@@ -92,6 +95,26 @@ namespace Backend.Tests
             Assert.Equal(DateTime.UtcNow.AddDays(14).Date, GlobalVariables.g_rt.license.expiration_utc.ToUniversalTime().Date);
             Assert.Equal("Acme", GlobalVariables.g_rt.account.company);
             Assert.True(GlobalVariables.g_rt.TestLicenseBasic(out string basic), basic);
+
+            // the Omega service the setup installs, started at the console in the install and stopped with Ctrl-C, keeps
+            // the engine (reading the registry the setup wrote) and the alert manager's, Forecaster's and SIEM mains running
+            string omega = Path.Combine(install, "PelvatraOmega");
+            File.Delete(Path.Combine(omega, "SQLConfig.xml"));
+            using (var p = System.Diagnostics.Process.Start(Run.UnderTerminal("mono PelmeRo.exe", 60, omega)))
+            {
+                p.StandardOutput.ReadToEnd();
+                Assert.True(p.WaitForExit(180000));
+            }
+            string service = MainProgramsTests.ReadShared(Path.Combine(omega, "LOGS", "PelmeRo_Log.txt"));
+            foreach (string main in new[] { "PelvatraOmega/ArgentOmegaMain.exe", "PelvatraOmega/ZenteVel.exe", "PelvatraAlertMechanism/AAMMain.exe", "PelvatraForecaster/AOFMain.exe" })
+                Assert.Contains("Started " + Path.Combine(install, main), service);
+            Assert.Contains("Pelvatra Omega service is stopped", service);
+            Assert.DoesNotContain("terminated", service);
+            string engine = MainProgramsTests.ReadShared(Path.Combine(omega, "ArgentOmegaMain.log"));
+            Assert.Contains(Path.Combine(install, "PelvatraAlertMechanism"), engine);   // the shared tables in the alert manager's database
+            Assert.Contains("(PelvatraOmegaforSNMP) ready", engine);
+            Assert.Contains("(PelvatraOmegaforActiveDirectory) ready", engine);
+            Assert.Contains("Omega engine " + Environment.MachineName + " stopped", engine);
 
             var uninstall = Run.Program("SETUP.exe", "/uninstall /local_service", null, 300000);
             // the Omega service, removed first, goes through advapi32, which Mono lacks: the uninstall stops there

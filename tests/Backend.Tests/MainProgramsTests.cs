@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -46,12 +47,29 @@ namespace Backend.Tests
             }
         }
 
+        [Fact]
+        public void EngineLoadsNoPlugInOfALicenceThatDoesNotReadBack()
+        {
+            // a Lite licence row whose licence text was altered: its products and expiry columns grant nothing
+            Assert.True(PelvatraOmega_COPIA.Initialize(PelvatraOmega_DBType.SQLite, PelvatraOmega_COPIA.GetSqliteJson(Db), null, null));
+            Assert.True(PelvatraOmega_COPIA.CheckDatabase());
+            var licence = new OmegaLicenseTable { uuid = Guid.NewGuid(), apply_license_time_utc = DateTime.UtcNow, expiration_utc = DateTime.UtcNow.AddDays(14), is_lite_license = true, company = "Acme", license = "altered" };
+            licence.omegalicenseproducts = new List<OmegaLicenseProductTable> { new OmegaLicenseProductTable { uuid = Guid.NewGuid(), mother_uuid = licence.uuid, name = "Pelvatra Omega for SNMP", abbrev = "PelvatraOmegaforSNMP", ip = 20 } };
+            PelvatraOmega_COPIA.Add(licence);
+
+            string text = RunUntilLogged("ArgentOmegaMain.exe", "/HOME:" + dir, dir, Path.Combine(dir, "ArgentOmegaMain.log"), "Omega engine");
+            Assert.Contains("The license is not valid: The license cannot be read", text);
+            Assert.Contains("No licensed product: no plug-in is loaded", text);
+            Assert.DoesNotContain("(PelvatraOmegaforSNMP) ready", text);
+        }
+
         // Starts a program that runs until stopped, waits for its log line, then ends it.
         internal static string RunUntilLogged(string exe, string args, string workDir, string log, string line)
         {
             var psi = new ProcessStartInfo("mono", "\"" + Path.Combine(Run.Out, exe) + "\" " + args)
             { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = workDir };
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+            psi.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(workDir, "registry");   // no product key of an install test
             using (var p = Process.Start(psi))
             {
                 p.OutputDataReceived += (s, e) => { };
@@ -76,7 +94,7 @@ namespace Backend.Tests
         {
             string empty = Path.Combine(dir, "empty");
             Directory.CreateDirectory(empty);
-            var (code, _) = Run.Program("ArgentOmegaMain.exe", "/HOME:" + empty, empty);
+            var (code, _) = Run.Program("ArgentOmegaMain.exe", "/HOME:" + empty, empty, registry: Path.Combine(empty, "registry"));
             Assert.Equal(1, code);
             Assert.Contains("Failed to read product SQL configuration", File.ReadAllText(Path.Combine(empty, "ArgentOmegaMain.log")));
         }
