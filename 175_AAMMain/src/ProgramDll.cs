@@ -1,7 +1,7 @@
 /*
  * AAMMainDll.ProgramDll: the alert manager's main process (AAMMain.exe, kept running by AAMSvc).
  * It opens the AAM database on the back end that SQLConfig.xml (or the registry hive) of its home names,
- * then reads the work orders dropped into <home>\WO (fire / resolve / reset occurrence / answer event)
+ * then reads the work orders dropped into <home>\WO (fire / resolve / reset occurrence / answer event / test alert)
  * into the AAM event tables and fires the alerts of each posted event. An e-mail alert leaves a mail work
  * order in <home>\MAIL_WO\<engine> for the mail generator, an SMS alert one in <home>\SMS_WO\<engine> for the
  * SMS generator (address macros expanded by AAMHelper). Args: /ENGINE_ALIAS:name, /HOME:dir.
@@ -22,7 +22,7 @@ using RalriTor;
 
 namespace AAMMainDll
 {
-    public static class ProgramDll
+    public static partial class ProgramDll
     {
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
@@ -57,6 +57,7 @@ namespace AAMMainDll
                 do
                 {
                     ProcessWorkOrders();
+                    ProcessDueAlerts();
                 }
                 while (!stop.WaitOne(1000));
                 return 0;
@@ -78,19 +79,23 @@ namespace AAMMainDll
             }
 
             bool bOK;
+            string json;
             switch (sqlType)
             {
                 case SQLType.SQLite:
-                    bOK = AAM_COPIA.Initialize(AAM_DBType.SQLite, AAM_COPIA.GetSqliteJson(database), extra);
+                    bOK = AAM_COPIA.Initialize(AAM_DBType.SQLite, json = AAM_COPIA.GetSqliteJson(database), extra);
                     break;
                 case SQLType.SQLServerCompact:
-                    bOK = AAM_COPIA.Initialize(AAM_DBType.SQLServerCompact, AAM_COPIA.GetSqlServerCompactJson(database), extra);
+                    bOK = AAM_COPIA.Initialize(AAM_DBType.SQLServerCompact, json = AAM_COPIA.GetSqlServerCompactJson(database), extra);
                     break;
                 default:
-                    bOK = AAM_COPIA.Initialize(AAM_DBType.SQLServer, AAM_COPIA.GetSqlServerJson(server, database,
+                    bOK = AAM_COPIA.Initialize(AAM_DBType.SQLServer, json = AAM_COPIA.GetSqlServerJson(server, database,
                         sqlmi.HasValue ? Utilities.GetEnumDescription(sqlmi.Value) : null, logon, password, trust, encrypt), extra);
                     break;
             }
+            // The calendars (alert time ranges limited by a calendar) lie in the same database, as 036 Link.cs opens them
+            if (bOK)
+                CAL_DAL.CAL_COPIA.Initialize((CAL_DAL.CAL_DBType)AAM_COPIA.GetDBType(), json, extra);
             return bOK && AAM_COPIA.CheckDatabase();
         }
 
@@ -103,6 +108,7 @@ namespace AAMMainDll
             int count = 0;
             foreach (string wo in Directory.GetFiles(WODir, "*.WO"))
             {
+                var responses = new AAMWorkOrder();
                 // A work order that can't be read is set aside as <name>.BAD by ReadWO
                 if (!AAMWorkOrder.ReadWO(wo, true, AAMWorkOrder.AAMWorkOrderType.MIXED_REQ, out string vendor, out string reqUser, out string reqServer,
                         out List<WOBase> reqList, out string err, out _))
@@ -123,6 +129,8 @@ namespace AAMMainDll
                             ResetOccur(reset.Machine, reset.Relator, reset.Rule, reset.GetOccurKeyword());
                         else if (req is AnswerEventReq answer)
                             AnswerEvent(answer, reqUser);
+                        else if (req is TestAlertReq test)
+                            TestAlert(test, req.GetVendor(vendor), responses);
                         else
                         {
                             log.WarnFormat("Work order {0} of {1} is not handled here", req.GetType().Name, wo);
@@ -135,6 +143,7 @@ namespace AAMMainDll
                         log.ErrorFormat("Failed to handle {0} {1} of {2}: {3}", req.GetType().Name, req.Uuid, wo, ex.ExceptionToString());
                     }
                 }
+                WriteResponses(wo, vendor, responses);
             }
             return count;
         }
@@ -227,7 +236,7 @@ namespace AAMMainDll
                 AlertTimeUtc = alertTime, RecordTimeUtc = now, ShortDescription = req.Summary, LongDescription = req.Message, Severity = req.Severity,
                 ConsoleComment = req.ConsoleComment, Correlation = req.Correlation, DataStore = req.DataStore, RootCause = req.RootCause,
                 DefaultNodeEmail = req.DefaultNodeEmail, DefaultNodeSMS = req.DefaultNodeSMS, RequestServer = reqServer, RequestAccount = reqUser,
-                eventalertmemos = new List<EventAlertMemoTable>()
+                eventalertmemos = new List<EventAlertMemoTable>(), escalationalerts = NewEscalations(req, now), eventdelayalerts = new List<EventDelayAlertTable>()
             };
             ev.eventinstances.Add(inst);
             return inst;
@@ -237,7 +246,7 @@ namespace AAMMainDll
         static void FireAlerts(AAM_DATA.AAM_DataContext ctx, FireEventReq req, EventConsoleTable ev, EventInstanceTable inst, DateTime now)
         {
             foreach (AAM_Alert_Request alert in req.Alert_Collection)
-                inst.eventalertmemos.Add(FireAlert(ctx, alert, ev, inst, now));
+                inst.eventalertmemos.Add(FireAlertInTimeRange(ctx, alert, ev, inst, now));
             if (inst.eventalertmemos.Count > 0)
             {
                 inst.AlertFireTimeUtc = now;
@@ -401,6 +410,7 @@ namespace AAMMainDll
                     ev.LatestStatusChangeTimeUtc = now;
                     foreach (var k in ev.eventkeywords)
                         k.Resolved = true;
+                    DropPendingAlerts(c, new[] { ev.uuid });
                     ev.eventusermemos.Add(new EventUserMemoTable { uuid = Guid.NewGuid(), AnswerTimeUtc = now, AnswerStatus = resolved,
                                                                    Memo = string.IsNullOrEmpty(req.Memo) ? req.OKDetail : req.Memo, Operator = reqUser });
                 }, e => e.Machine == req.Machine && e.Rule == req.Rule && e.Status != resolved);
@@ -421,6 +431,7 @@ namespace AAMMainDll
                     ev.MaintenanceUntilTimeUtc = req.MaintenanceUntilTimeUtc;
                     ev.LatestStatusChangeTimeUtc = now;
                     ev.eventusermemos.Add(new EventUserMemoTable { uuid = Guid.NewGuid(), AnswerTimeUtc = now, AnswerStatus = status, Memo = req.Memo, Operator = reqUser });
+                    DropPendingAlerts(c, new[] { ev.uuid });
                     answered = ev;
                 }, e => e.uuid == req.EventUuid);
             }
@@ -438,6 +449,7 @@ namespace AAMMainDll
             {
                 foreach (var occur in ctx.eventoccurs.Where(o => o.Machine == machine && o.Relator == relator && o.Rule == rule && o.Keyword == keyword))
                     occur.Occurrence = 0;
+                DropPendingAlerts(ctx, ctx.eventconsoles.Where(e => e.Machine == machine && e.Relator == relator && e.Rule == rule && e.Keyword == keyword).Select(e => e.uuid).ToList());
                 ctx.SaveChanges();
             }
         }

@@ -167,6 +167,99 @@ namespace Backend.Tests
             Assert.Equal((int)AAM_Console_Event_Status.PENDING, Event("MEM").Status);
         }
     
+        // A test alert fires its command under the work order's variables, with no console event, and answers in <wo>.WR
+        [Fact]
+        public void TestAlertWorkOrderFiresItsAlertAndAnswers()
+        {
+            NewSqlite("aam.db");
+            string file = Path.Combine(dir, "alert.txt");
+            AAM_COPIA.Add(new AlertCommandTable { name = "Touch", alert_type = "COMMANDS", Command = "sh", Arguments = "-c \"echo $TESTVAR > " + file + "\"", Timeout = 30 });
+            var test = new TestAlertReq { Uuid = Guid.NewGuid(), AlertName = "Touch", Machine = "SRV1" };
+            test.EnvironmentVariable_Collection.Add(new FireEventEnvironmentVar { Key = "TESTVAR", Value = "from-wo" });
+            DropWorkOrder("test.WO", test);
+
+            Assert.Equal(1, ProgramDll.ProcessWorkOrders());
+            Assert.Equal("from-wo", File.ReadAllText(file).Trim());
+            Assert.Null(Environment.GetEnvironmentVariable("TESTVAR"));
+            Assert.Empty(AAM_COPIA.Query<EventConsoleTable>());
+            Assert.True(AAMWorkOrder.ReadWO(Path.Combine(ProgramDll.WODir, "test.WR"), false, AAMWorkOrder.AAMWorkOrderType.MIXED_REQ, out _, out _, out _, out List<WOBase> reqs, out string err, out _), err);
+            var response = Assert.IsType<WOResponse>(Assert.Single(reqs));
+            Assert.Equal(test.Uuid, response.Uuid);
+            Assert.False(response.bCritical);
+        }
+
+        static List<EscalationAlertTable> Escalations()
+        {
+            using (var ctx = AAM_COPIA.GetDbContext())
+                return ctx.Set<EscalationAlertTable>().ToList();
+        }
+
+        // Escalations are rows due after their minutes (0 here: due at once); the loop fires them, moves a repeating one on, and an answer drops them
+        [Fact]
+        public void EscalationsFireWhenDueRepeatAndStopWhenTheEventIsAnswered()
+        {
+            NewSqlite("aam.db");
+            AAM_COPIA.Add(new AlertSMSTable { name = "Text Ops", alert_type = "SMS", PhoneNumber = "+100" });
+            AAM_COPIA.Add(new AlertSMSTable { name = "Text Boss", alert_type = "SMS", PhoneNumber = "+200" });
+            var fire = Fire("CPU");
+            fire.Escalation_Collection.Add(new AAM_Escalation_Request { AfterMinutes = 0, RepeatMinutes = 1, Name = "Text Ops" });
+            fire.Escalation_Collection.Add(new AAM_Escalation_Request { AfterMinutes = 0, Name = "Text Boss" });
+            fire.Escalation_Collection.Add(new AAM_Escalation_Request { AfterMinutes = 60, Name = "Text Boss" });
+            DropWorkOrder("fire.WO", fire);
+            Assert.Equal(1, ProgramDll.ProcessWorkOrders());
+            Assert.Equal(3, Escalations().Count);
+
+            DateTime before = DateTime.UtcNow;
+            Assert.Equal(2, ProgramDll.ProcessDueAlerts());
+            Assert.Equal(2, Directory.GetFiles(ProgramDll.SMSWODir, "*.WO").Length);
+            Assert.All(Event("CPU").eventinstances.Single().eventalertmemos, m => Assert.True(m.bEscalation));
+            var rows = Escalations().ToDictionary(r => r.RepeatMinutes.HasValue);
+            Assert.Equal(2, rows.Count);
+            Assert.InRange(rows[true].NextFireTimeUtc, before.AddSeconds(50), before.AddSeconds(70));
+            Assert.Equal(0, ProgramDll.ProcessDueAlerts());
+
+            DropWorkOrder("answer.WO", new AnswerEventReq { Uuid = Guid.NewGuid(), EventUuid = Event("CPU").uuid });
+            Assert.Equal(1, ProgramDll.ProcessWorkOrders());
+            Assert.Empty(Escalations());
+        }
+
+        // An alert fires inside its time range, is discarded outside it, and with FIRE_LATER waits as a row that the loop fires when due
+        [Fact]
+        public void AlertsFollowTheirTimeRangesAndDelayedOnesFireWhenDue()
+        {
+            NewSqlite("aam.db");
+            foreach (string name in new[] { "Inside", "Outside", "Later" })
+                AAM_COPIA.Add(new AlertSMSTable { name = name, alert_type = "SMS", PhoneNumber = "+100" });
+            DateTime now = DateTime.UtcNow;
+            DrareVel.Use_Time_Range Range(int from, bool later) => new DrareVel.Use_Time_Range { StartTime = now.AddMinutes(from), EndTime = now.AddMinutes(from + 60), bFireLater = later };
+            var fire = Fire("CPU");
+            fire.Alert_Collection.Add(new AAM_Alert_Request { Name = "Inside", UseTimeRange = Range(-30, false) });
+            fire.Alert_Collection.Add(new AAM_Alert_Request { Name = "Outside", UseTimeRange = Range(60, false) });
+            fire.Alert_Collection.Add(new AAM_Alert_Request { Name = "Later", UseTimeRange = Range(60, true) });
+            DropWorkOrder("fire.WO", fire);
+            Assert.Equal(1, ProgramDll.ProcessWorkOrders());
+
+            var memos = Event("CPU").eventinstances.Single().eventalertmemos.ToDictionary(m => m.AlertName);
+            Assert.Equal((int)AAM_Console_Alert_Status.SUCCESS, memos["Inside"].AlertFireStatus);
+            Assert.Equal((int)AAM_Console_Alert_Status.DISCARDED, memos["Outside"].AlertFireStatus);
+            Assert.Equal((int)AAM_Console_Alert_Status.DELAYED, memos["Later"].AlertFireStatus);
+            Assert.Single(Directory.GetFiles(ProgramDll.SMSWODir, "*.WO"));
+            Assert.Equal(0, ProgramDll.ProcessDueAlerts());
+
+            using (var ctx = AAM_COPIA.GetDbContext())
+            {
+                var delay = ctx.Set<EventDelayAlertTable>().Single();
+                Assert.Equal("Later", delay.AlertName);
+                Assert.InRange(delay.NextTestTimeUtc, now.AddMinutes(60).AddSeconds(-1), now.AddMinutes(60).AddSeconds(1));
+                delay.NextTestTimeUtc = now.AddSeconds(-1);     // as when the range has opened
+                ctx.SaveChanges();
+            }
+            Assert.Equal(1, ProgramDll.ProcessDueAlerts());
+            Assert.Equal(2, Directory.GetFiles(ProgramDll.SMSWODir, "*.WO").Length);
+            using (var ctx = AAM_COPIA.GetDbContext())
+                Assert.Empty(ctx.Set<EventDelayAlertTable>());
+        }
+
         [Fact]
         public void EmailMacroExpandsByTierWithFallbackAndNesting()
         {
