@@ -1,7 +1,7 @@
 /*
  * AAMMainDll.ProgramDll: the alert manager's main process (AAMMain.exe, kept running by AAMSvc).
  * It opens the AAM database on the back end that SQLConfig.xml (or the registry hive) of its home names,
- * then reads the work orders dropped into <home>\WO (fire / resolve / reset occurrence / answer event)
+ * then reads the work orders dropped into <home>\WO (fire / resolve / reset occurrence / answer event / test alert)
  * into the AAM event tables and fires the alerts of each posted event. An e-mail alert leaves a mail work
  * order in <home>\MAIL_WO\<engine> for the mail generator, an SMS alert one in <home>\SMS_WO\<engine> for the
  * SMS generator (address macros expanded by AAMHelper). Args: /ENGINE_ALIAS:name, /HOME:dir.
@@ -57,6 +57,7 @@ namespace AAMMainDll
                 do
                 {
                     ProcessWorkOrders();
+                    ProcessDueAlerts();
                 }
                 while (!stop.WaitOne(1000));
                 return 0;
@@ -110,6 +111,7 @@ namespace AAMMainDll
             int count = 0;
             foreach (string wo in Directory.GetFiles(WODir, "*.WO"))
             {
+                var responses = new AAMWorkOrder();
                 // A work order that can't be read is set aside as <name>.BAD by ReadWO
                 if (!AAMWorkOrder.ReadWO(wo, true, AAMWorkOrder.AAMWorkOrderType.MIXED_REQ, out string vendor, out string reqUser, out string reqServer,
                         out List<WOBase> reqList, out string err, out _))
@@ -130,6 +132,8 @@ namespace AAMMainDll
                             ResetOccur(reset.Machine, reset.Relator, reset.Rule, reset.GetOccurKeyword());
                         else if (req is AnswerEventReq answer)
                             AnswerEvent(answer, reqUser);
+                        else if (req is TestAlertReq test)
+                            TestAlert(test, req.GetVendor(vendor), responses);
                         else
                         {
                             log.WarnFormat("Work order {0} of {1} is not handled here", req.GetType().Name, wo);
@@ -142,6 +146,7 @@ namespace AAMMainDll
                         log.ErrorFormat("Failed to handle {0} {1} of {2}: {3}", req.GetType().Name, req.Uuid, wo, ex.ExceptionToString());
                     }
                 }
+                WriteResponses(wo, vendor, responses);
             }
             return count;
         }
@@ -234,7 +239,7 @@ namespace AAMMainDll
                 AlertTimeUtc = alertTime, RecordTimeUtc = now, ShortDescription = req.Summary, LongDescription = req.Message, Severity = req.Severity,
                 ConsoleComment = req.ConsoleComment, Correlation = req.Correlation, DataStore = req.DataStore, RootCause = req.RootCause,
                 DefaultNodeEmail = req.DefaultNodeEmail, DefaultNodeSMS = req.DefaultNodeSMS, RequestServer = reqServer, RequestAccount = reqUser,
-                eventalertmemos = new List<EventAlertMemoTable>()
+                eventalertmemos = new List<EventAlertMemoTable>(), escalationalerts = NewEscalations(req, now), eventdelayalerts = new List<EventDelayAlertTable>()
             };
             ev.eventinstances.Add(inst);
             return inst;
@@ -244,7 +249,7 @@ namespace AAMMainDll
         static void FireAlerts(AAM_DATA.AAM_DataContext ctx, FireEventReq req, EventConsoleTable ev, EventInstanceTable inst, DateTime now)
         {
             foreach (AAM_Alert_Request alert in req.Alert_Collection)
-                inst.eventalertmemos.Add(FireAlert(ctx, alert, ev, inst, now));
+                inst.eventalertmemos.Add(FireAlertInTimeRange(ctx, alert, ev, inst, now));
             if (inst.eventalertmemos.Count > 0)
             {
                 inst.AlertFireTimeUtc = now;
@@ -430,6 +435,7 @@ namespace AAMMainDll
                     ev.LatestStatusChangeTimeUtc = now;
                     foreach (var k in ev.eventkeywords)
                         k.Resolved = true;
+                    DropPendingAlerts(c, new[] { ev.uuid });
                     ev.eventusermemos.Add(new EventUserMemoTable { uuid = Guid.NewGuid(), AnswerTimeUtc = now, AnswerStatus = resolved,
                                                                    Memo = string.IsNullOrEmpty(req.Memo) ? req.OKDetail : req.Memo, Operator = reqUser });
                 }, e => e.Machine == req.Machine && e.Rule == req.Rule && e.Status != resolved);
@@ -450,6 +456,7 @@ namespace AAMMainDll
                     ev.MaintenanceUntilTimeUtc = req.MaintenanceUntilTimeUtc;
                     ev.LatestStatusChangeTimeUtc = now;
                     ev.eventusermemos.Add(new EventUserMemoTable { uuid = Guid.NewGuid(), AnswerTimeUtc = now, AnswerStatus = status, Memo = req.Memo, Operator = reqUser });
+                    DropPendingAlerts(c, new[] { ev.uuid });
                     answered = ev;
                 }, e => e.uuid == req.EventUuid);
             }
@@ -467,6 +474,7 @@ namespace AAMMainDll
             {
                 foreach (var occur in ctx.eventoccurs.Where(o => o.Machine == machine && o.Relator == relator && o.Rule == rule && o.Keyword == keyword))
                     occur.Occurrence = 0;
+                DropPendingAlerts(ctx, ctx.eventconsoles.Where(e => e.Machine == machine && e.Relator == relator && e.Rule == rule && e.Keyword == keyword).Select(e => e.uuid).ToList());
                 ctx.SaveChanges();
             }
         }
