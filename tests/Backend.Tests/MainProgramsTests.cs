@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -46,12 +47,29 @@ namespace Backend.Tests
             }
         }
 
+        [Fact]
+        public void EngineLoadsNoPlugInOfALicenceThatDoesNotReadBack()
+        {
+            // a Lite licence row whose licence text was altered: its products and expiry columns grant nothing
+            Assert.True(PelvatraOmega_COPIA.Initialize(PelvatraOmega_DBType.SQLite, PelvatraOmega_COPIA.GetSqliteJson(Db), null, null));
+            Assert.True(PelvatraOmega_COPIA.CheckDatabase());
+            var licence = new OmegaLicenseTable { uuid = Guid.NewGuid(), apply_license_time_utc = DateTime.UtcNow, expiration_utc = DateTime.UtcNow.AddDays(14), is_lite_license = true, company = "Acme", license = "altered" };
+            licence.omegalicenseproducts = new List<OmegaLicenseProductTable> { new OmegaLicenseProductTable { uuid = Guid.NewGuid(), mother_uuid = licence.uuid, name = "Pelvatra Omega for SNMP", abbrev = "PelvatraOmegaforSNMP", ip = 20 } };
+            PelvatraOmega_COPIA.Add(licence);
+
+            string text = RunUntilLogged("ArgentOmegaMain.exe", "/HOME:" + dir, dir, Path.Combine(dir, "ArgentOmegaMain.log"), "Omega engine");
+            Assert.Contains("The license is not valid: The license cannot be read", text);
+            Assert.Contains("No licensed product: no plug-in is loaded", text);
+            Assert.DoesNotContain("(PelvatraOmegaforSNMP) ready", text);
+        }
+
         // Starts a program that runs until stopped, waits for its log line, then ends it.
         internal static string RunUntilLogged(string exe, string args, string workDir, string log, string line)
         {
             var psi = new ProcessStartInfo("mono", "\"" + Path.Combine(Run.Out, exe) + "\" " + args)
             { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = workDir };
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+            psi.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(workDir, "registry");   // no product key of an install test
             using (var p = Process.Start(psi))
             {
                 p.OutputDataReceived += (s, e) => { };
@@ -76,7 +94,7 @@ namespace Backend.Tests
         {
             string empty = Path.Combine(dir, "empty");
             Directory.CreateDirectory(empty);
-            var (code, _) = Run.Program("ArgentOmegaMain.exe", "/HOME:" + empty, empty);
+            var (code, _) = Run.Program("ArgentOmegaMain.exe", "/HOME:" + empty, empty, registry: Path.Combine(empty, "registry"));
             Assert.Equal(1, code);
             Assert.Contains("Failed to read product SQL configuration", File.ReadAllText(Path.Combine(empty, "ArgentOmegaMain.log")));
         }
@@ -158,8 +176,10 @@ namespace Backend.Tests
 
         public SiemMainProgramTests()
         {
-            Directory.CreateDirectory(dir);
-            File.WriteAllText(Path.Combine(dir, "SQLConfig.xml"), "<SQL_SERVER_CONFIGURATION><SQL_TYPE>SQLite</SQL_TYPE><SQL_DATABASE>siem.db</SQL_DATABASE></SQL_SERVER_CONFIGURATION>");
+            foreach (string sub in new[] { "home", "program", "cwd" })
+                Directory.CreateDirectory(Path.Combine(dir, sub));
+            File.WriteAllText(Path.Combine(dir, "home", "SQLConfig.xml"), "<SQL_SERVER_CONFIGURATION><SQL_TYPE>SQLite</SQL_TYPE><SQL_DATABASE>" +
+                Path.Combine(dir, "home", "omega.db") + "</SQL_DATABASE></SQL_SERVER_CONFIGURATION>");
         }
 
         public void Dispose() { try { Directory.Delete(dir, true); } catch { } }
@@ -167,11 +187,21 @@ namespace Backend.Tests
         [Fact]
         public void SiemMainSetsUpTheSiemDatabaseAndRuns()
         {
-            // on SQLite the SIEM database is ArgentSIEMComplete.db in the working folder, whatever SQLConfig.xml names
-            string text = MainProgramsTests.RunUntilLogged("ZenteVel.exe", "/HOME:" + dir + " /ENGINE_ALIAS:S1", dir, Path.Combine(dir, "PelvatraSIEMComplete_Svc_Log.txt"), "SIEM main S1 started");
+            // a copy of the program with a user's SIEMLogic.json beside it (no templates ship), started from another folder
+            string program = Path.Combine(dir, "program"), home = Path.Combine(dir, "home");
+            foreach (string f in Directory.GetFiles(Run.Out).Where(f => f.EndsWith(".dll") || Path.GetFileName(f).StartsWith("ZenteVel.exe")))
+                File.Copy(f, Path.Combine(program, Path.GetFileName(f)));
+            File.WriteAllText(Path.Combine(program, "SIEMLogic.json"), "[{\"uuid\":\"" + Guid.NewGuid() + "\",\"DisplayName\":\"Logon storm\"}," +
+                "{\"uuid\":\"" + Guid.NewGuid() + "\",\"DisplayName\":\"Share sweep\"}]");
+            string text = MainProgramsTests.RunUntilLogged(Path.Combine(program, "ZenteVel.exe"), "/HOME:" + home + " /ENGINE_ALIAS:S1", Path.Combine(dir, "cwd"),
+                Path.Combine(home, "PelvatraSIEMComplete_Svc_Log.txt"), "SIEM main S1 started");
             Assert.Contains("SIEM main S1 started", text);
-            Assert.Contains("SIEM logic .............................. 0", text);
-            Assert.True(MivoVio.PelvatraSIEM_COPIA.Initialize(MivoVio.PelvatraSIEM_DBType.SQLite, MivoVio.PelvatraSIEM_COPIA.GetSqliteJson(Path.Combine(dir, "ArgentSIEMComplete.db")), null));
+            Assert.Contains("SIEM logic .............................. 2", text);
+            Assert.Contains("Logon storm", text);
+            Assert.Contains("Share sweep", text);
+            // on SQLite the SIEM database lies beside the database SQLConfig.xml names, wherever the program is started
+            Assert.Empty(Directory.GetFiles(Path.Combine(dir, "cwd")));
+            Assert.True(MivoVio.PelvatraSIEM_COPIA.Initialize(MivoVio.PelvatraSIEM_DBType.SQLite, MivoVio.PelvatraSIEM_COPIA.GetSqliteJson(Path.Combine(home, "PelvatraSIEMComplete.db")), null));
             using (var context = MivoVio.PelvatraSIEM_COPIA.GetDbContext())
                 Assert.Contains("VALNEVO_SIEM_WATERMARK", context.Database.SqlQuery<string>("SELECT name FROM sqlite_master WHERE type = 'table'").ToList());
         }
