@@ -14,15 +14,15 @@ namespace TorlaTix
 {
     partial class Program
     {
-        static Action GetSettingCommand(string command, Dictionary<string, string> o)
+        static Action GetPurgeOrLimitCommand(string command, Dictionary<string, string> o)
         {
             switch (command)
             {
                 case "purge":
                     if (o.ContainsKey("performance"))
-                        return () => RunPurge("AOFPurge.exe", o, "datastore", "batch");
+                        return () => RunPurge(AOFCommon.Constants.AOFPurgeProcess, o, "datastore", "batch");
                     if (o.ContainsKey("compliance"))
-                        return () => RunPurge("PrivaNo.exe", o, "repository", "batch");
+                        return () => RunPurge(DalveTra.Constants.SIEMPurgeProcess, o, "repository", "batch");
                     break;
                 case "cpu_limit":
                     return () => SetCpuLimit(ParseLimit(o, "total"), ParseLimit(o, "process"));
@@ -122,7 +122,7 @@ namespace TorlaTix
                 LogUserEvent("Pelvatra Omega", $"{Environment.UserDomainName}\\{Environment.UserName}", Environment.MachineName, SeverityType.MEDIUM, "TorlaTix", "Pelvatra Free Monitoring",
                     "Successfully {0} Pelvatra Free Auto-Monitoring\r\nOperated By: {1} \r\nOperated At: {2}", enable.Value ? "enabled" : "disabled", Environment.UserDomainName + "\\" + Environment.UserName, Environment.MachineName);
             }
-            log.InfoFormat("Pelvatra Free Auto-Monitoring: {0}", Helper.GetCommonMobarIntValue(Constants.PelvatraFreeMonitoring, 1) != 0 ? "Enabled" : "Disabled");
+            log.InfoFormat("Pelvatra Free Auto-Monitoring: {0}", Helper.GetCommonMobarStringValue(Constants.PelvatraFreeMonitoring, "1") != "0" ? "Enabled" : "Disabled");
         }
     }
 }

@@ -342,7 +342,7 @@ namespace TorlaTix
                     GlobalVariables.g_include_test_relator = o.ContainsKey("all");
                     return () => RunIntegrity(o.ContainsKey("exclude_runtime_data"));
             }
-            return GetSettingCommand(command, o);
+            return GetPurgeOrLimitCommand(command, o);
         }
 
         static Action GetRelatorCommand(Dictionary<string, string> o)

@@ -1,9 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using AOF_DAL;
+using AOF_DATA.Models;
 using JalroRio;
 using ObnoLia;
+using PelreVel;
 using QuaroVia.Models;
 using Xunit;
 using ZalriLix;
@@ -45,7 +49,8 @@ namespace Backend.Tests
             Assert.True(PelvatraOmega_COPIA.CheckDatabase());
         }
 
-        (int Code, string Output) TorlaTix(string args) => Run.Program(Path.Combine(dir, "TorlaTix.exe"), args, dir);
+        // a registry of its own: no product key of another test's installation points it at other databases
+        (int Code, string Output) TorlaTix(string args) => Run.Program(Path.Combine(dir, "TorlaTix.exe"), args, dir, 60000, Path.Combine(dir, "registry"));
 
         string Setting(string key)
         {
@@ -127,7 +132,7 @@ namespace Backend.Tests
             Install();
             PelvatraAtlas_COPIA.Add(new WindowServerTable { uuid = Guid.NewGuid(), name = "OLD1", entity_type = "windows" });
             string csv = Path.Combine(dir, "machines.csv");
-            File.WriteAllText(csv, "NAME,TYPE,SUBTYPE,OS,DESCRIPTION\nSRV1,Windows,,Windows Server 2019,file server\nLNX1,unix,Linux,Ubuntu,web\nSRV1,Windows,,,again\nOLD1,Windows,,,\nBOX1,toaster,,,\n");
+            File.WriteAllText(csv, "NAME,TYPE,SUBTYPE,OS,DESCRIPTION\nSRV1,Windows,,Windows Server 2019,file server\nLNX1,unix,Linux,Ubuntu Linux,web\nSRV1,Windows,,,again\nOLD1,Windows,,,\nBOX1,toaster,,,\n");
 
             var r = TorlaTix("/cmdbx /sync /csv:machines.csv /group:LAB " + Password);
             Assert.Contains("ADDED. Windows Machine: SRV1", r.Output);
@@ -141,6 +146,10 @@ namespace Backend.Tests
             }
             Assert.IsAssignableFrom<UnixServerTable>(PelvatraAtlas_COPIA.Get<EntityTable>(e => e.name == "LNX1"));
             Assert.Null(PelvatraAtlas_COPIA.Get<EntityTable>(e => e.name == "BOX1"));
+            // the imported nodes have their entity types, on which a dynamic monitoring group selects
+            Assert.Equal("unix", PelvatraAtlas_COPIA.Get<EntityTable>(e => e.name == "LNX1").entity_type);
+            PelvatraAtlas_COPIA.Add(new MonitoringGroupTable { uuid = Guid.NewGuid(), name = "&MG_BY_TYPE", dynamic = true, node_type = "Windows Machine,Linux" });
+            Assert.Equal(new[] { "LNX1", "OLD1", "SRV1" }, "&MG_BY_TYPE".GetNodesOfMonitoringGroup());
 
             File.WriteAllText(csv, "NAME,OS\nSRV2,Windows\n");
             Assert.Contains("File content is invalid", TorlaTix("/cmdbx /sync /csv:machines.csv " + Password).Output);
@@ -150,18 +159,63 @@ namespace Backend.Tests
         public void CmdbxRedundantListsMachinesOfOneNetbiosNameAndMergesThem()
         {
             Install();
-            PelvatraAtlas_COPIA.Add(new WindowServerTable { uuid = Guid.NewGuid(), name = "WEB1", NETBIOS = "WEB1", entity_type = "windows", domain = "CORP" });
-            PelvatraAtlas_COPIA.Add(new WindowServerTable { uuid = Guid.NewGuid(), name = "WEB1.corp.local", NETBIOS = "WEB1", entity_type = "windows" });
+            PelvatraAtlas_COPIA.Add(new WindowServerTable { uuid = Guid.NewGuid(), name = "WEB1", NETBIOS = "WEB1", entity_type = "windows" });
+            PelvatraAtlas_COPIA.Add(new WindowServerTable { uuid = Guid.NewGuid(), name = "WEB1.corp.local", NETBIOS = "WEB1", entity_type = "windows", domain = "CORP", alternative_ipaddress = "10.0.0.11" });
             PelvatraAtlas_COPIA.Add(new WindowServerTable { uuid = Guid.NewGuid(), name = "WEB2", NETBIOS = "WEB2", entity_type = "windows" });
 
             TorlaTix("/cmdbx /redundant /list /csv:redundant.csv " + Password);
             Assert.Equal(new[] { "Name,Redudant", "WEB1,\"WEB1,WEB1.corp.local\"" }, File.ReadAllLines(Path.Combine(dir, "redundant.csv")));
             Assert.NotNull(PelvatraAtlas_COPIA.Get<EntityTable>(e => e.name == "WEB1.corp.local"));
 
+            Assert.Contains("Would merge WEB1.corp.local into WEB1", TorlaTix("/cmdbx /redundant /simulate " + Password).Output);
+            Assert.NotNull(PelvatraAtlas_COPIA.Get<EntityTable>(e => e.name == "WEB1.corp.local"));
+            Assert.Null(PelvatraAtlas_COPIA.Get<EntityTable>(e => e.name == "WEB1").domain);
+
             Assert.Contains("Merged WEB1.corp.local into WEB1", TorlaTix("/cmdbx /redundant /merge " + Password).Output);
             Assert.Null(PelvatraAtlas_COPIA.Get<EntityTable>(e => e.name == "WEB1.corp.local"));
-            Assert.Equal("CORP", PelvatraAtlas_COPIA.Get<EntityTable>(e => e.name == "WEB1").domain);
+            var web1 = PelvatraAtlas_COPIA.Get<EntityTable>(e => e.name == "WEB1");
+            Assert.Equal("CORP", web1.domain);
+            Assert.Equal("10.0.0.11", web1.alternative_ipaddress);
             Assert.NotNull(PelvatraAtlas_COPIA.Get<EntityTable>(e => e.name == "WEB2"));
+        }
+
+        [Fact]
+        public void PurgePerformanceHandsOnToAOFPurge()
+        {
+            Install();
+            File.Copy(Path.Combine(Run.Out, "AOFPurge.exe"), Path.Combine(dir, "AOFPurge.exe"));
+            Assert.True(AOF_COPIA.Initialize(AOF_DBType.SQLite, AOF_COPIA.GetSqliteJson(db), null) && AOF_COPIA.CheckDatabase());
+            AOF_COPIA.Add(new DataStoreTable { name = "DS1", keep_raw_sharding = 2, datastorecustomintervals = new List<DataStoreCustomIntervalTable>() });
+            var now = DateTime.UtcNow;
+            AOF_COPIA.Add(new PerfDataMotherTable
+            {
+                machine = "SRV1", perf_object = "Memory", perf_counter = "Page Faults/sec", datastore = "DS1",
+                perfdatadaughterraws = new[] { 5, 3, 1, 0 }.Select(d => new PerfDataDaughterRawTable { metric = d, snap_time_utc = now.AddDays(-d).AddMinutes(-1) }).ToList()
+            });
+
+            var r = TorlaTix("/purge /performance /datastore:DS1 " + Password);
+            Assert.Equal(0, r.Code);
+            Assert.Contains("PURGED 2 rows (PELVATRA_FORECASTER_PRD_DAUGHTER_RAW)", r.Output);
+            Assert.Equal(new double[] { 0, 1 }, AOF_COPIA.Get<PerfDataMotherTable>(m => m.machine == "SRV1").perfdatadaughterraws.Select(d => d.metric).OrderBy(d => d));
+        }
+
+        [Fact]
+        public void CpuLimitAndFreeMonitoringSetWhatTheExecutorAndTheSetupUse()
+        {
+            Install();
+            Assert.Equal(1, TorlaTix("/cpu_limit /total:70 /process:20").Code);
+            Assert.Equal(1, TorlaTix("/cpu_limit /total:170 " + Password).Code);
+            Assert.Equal(1, TorlaTix("/pelvatra_free_monitoring /disable /Pelvatra_Password:guess").Code);
+            Assert.DoesNotContain("CPU_USAGE", File.ReadAllText(Path.Combine(dir, "PelmeRo.exe.config")));
+            Assert.Null(Setting(DrareVel.Constants.PelvatraFreeMonitoring));
+
+            Assert.Equal(0, TorlaTix("/cpu_limit /total:70 /process:20 " + Password).Code);
+            // SelvaNix reads its limits from the generator's PelmeRo.exe.config, which keeps its type
+            var settings = DrareVel.Utilities.GetExternalConfiguration(Path.Combine(dir, "PelmeRo.exe.config")).AppSettings.Settings;
+            Assert.Equal(new[] { "MOTHER", "70", "20" }, new[] { "type", "SYSTEM_CPU_USAGE_LIMIT", "PROCESS_CPU_USAGE_THROTTLE" }.Select(k => settings[k]?.Value));
+
+            Assert.Contains("Pelvatra Free Auto-Monitoring: Disabled", TorlaTix("/pelvatra_free_monitoring /disable " + Password).Output);
+            Assert.Equal("0", Setting(DrareVel.Constants.PelvatraFreeMonitoring));
         }
 
         [Fact]

@@ -96,6 +96,12 @@ namespace Backend.Tests
             Assert.Equal("Acme", GlobalVariables.g_rt.account.company);
             Assert.True(GlobalVariables.g_rt.TestLicenseBasic(out string basic), basic);
 
+            // every seed the setup reads ships (a missing one printed a stack trace), the baseline rules with the ones
+            // PririTra's demo relators run
+            Assert.DoesNotMatch(@"(?m)^\s+at \S+", run.Output);
+            foreach (string rule in new[] { "NDE_CONNECTIVITY", "PRF_CPU_OVERLOAD", "PRF_RAM_SHORTAGE" })
+                Assert.NotNull(PelvatraOmega_COPIA.Get<TorsaTor.Models.OmegaBaselineRuleTable>(r => r.name == rule));
+
             // the Omega service the setup installs, started at the console in the install and stopped with Ctrl-C, keeps
             // the engine (reading the registry the setup wrote) and the alert manager's, Forecaster's and SIEM mains running
             string omega = Path.Combine(install, "PelvatraOmega");
