@@ -91,94 +91,54 @@ namespace Backend.Tests
         [Fact]
         public void ServiceNowAlertPostsIncidentToConfiguredUrl()
         {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            using (var http = new HttpListener())
-            {
-                http.Prefixes.Add($"http://127.0.0.1:{port}/");
-                http.Start();
-                string body = null, path = null, auth = null;
-                var serve = http.GetContextAsync().ContinueWith(t =>
-                {
-                    var ctx = t.Result;
-                    path = ctx.Request.Url.PathAndQuery;
-                    auth = ctx.Request.Headers["Authorization"];
-                    using (var r = new StreamReader(ctx.Request.InputStream)) body = r.ReadToEnd();
-                    ctx.Response.StatusCode = 201;
-                    byte[] b = Encoding.UTF8.GetBytes("{\"result\":{\"sys_id\":\"abc123\",\"number\":\"INC0001\"}}");
-                    ctx.Response.ContentType = "application/json";
-                    ctx.Response.OutputStream.Write(b, 0, b.Length);
-                    ctx.Response.Close();
-                });
-                File.WriteAllText(Path.Combine(dir, "SERVICENOW.xml"),
-                    $"<SERVICENOW_CONFIGURATION><ENABLED>true</ENABLED><URL>http://127.0.0.1:{port}/</URL><ASSIGNMENT_GROUP_ID>grp9</ASSIGNMENT_GROUP_ID>" +
-                    $"<LOGON_USER>svc</LOGON_USER><PASSWORD>{DrareVel.Utilities.EncryptOrDecryptPassword("svc", "s3cret", true)}</PASSWORD></SERVICENOW_CONFIGURATION>");
+            int port = TestConnectTests.FreePort();
+            var received = ReceiveOne(port, "{\"result\":{\"sys_id\":\"abc123\",\"number\":\"INC0001\"}}", 201);
+            File.WriteAllText(Path.Combine(dir, "SERVICENOW.xml"),
+                $"<SERVICENOW_CONFIGURATION><ENABLED>true</ENABLED><URL>http://127.0.0.1:{port}/</URL><ASSIGNMENT_GROUP_ID>grp9</ASSIGNMENT_GROUP_ID>" +
+                $"<LOGON_USER>svc</LOGON_USER><PASSWORD>{DrareVel.Utilities.EncryptOrDecryptPassword("svc", "s3cret", true)}</PASSWORD></SERVICENOW_CONFIGURATION>");
 
-                var memos = FireEvent("MEM", new AlertServiceNowTable
-                {
-                    name = "Ticket", alert_type = "SERVICENOW", CallerId = "{default}", AssignmentGroupId = "{default}", Summary = "memory low", Message = "SRV1 memory low",
-                    Parameters = "[{\"name\":\"urgency\",\"value\":\"2\"}]"
-                });
-                Assert.True(serve.Wait(10000));
-                Assert.Equal((int)AAM_Console_Alert_Status.SUCCESS, memos["Ticket"].AlertFireStatus);
-                Assert.Contains("Ticket#INC0001 (abc123)", memos["Ticket"].Memo);
-                Assert.Equal("/api/now/table/incident?sysparm_fields=sys_id%2Cnumber", path);
-                Assert.Equal("Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("svc:s3cret")), auth);
-                var json = Newtonsoft.Json.Linq.JObject.Parse(body);
-                Assert.Equal("memory low", (string)json["short_description"]);
-                Assert.Equal("SRV1 memory low", (string)json["description"]);
-                Assert.Equal("grp9", (string)json["assignment_group"]);
-                Assert.Equal("2", (string)json["urgency"]);
-            }
+            var memos = FireEvent("MEM", new AlertServiceNowTable
+            {
+                name = "Ticket", alert_type = "SERVICENOW", CallerId = "{default}", AssignmentGroupId = "{default}", Summary = "memory low", Message = "SRV1 memory low",
+                Parameters = "[{\"name\":\"urgency\",\"value\":\"2\"}]"
+            });
+            Assert.True(received.Wait(10000));
+            Assert.Equal((int)AAM_Console_Alert_Status.SUCCESS, memos["Ticket"].AlertFireStatus);
+            Assert.Contains("Ticket#INC0001 (abc123)", memos["Ticket"].Memo);
+            Assert.Equal("/api/now/table/incident?sysparm_fields=sys_id%2Cnumber", received.Result[0]);
+            Assert.Equal("Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("svc:s3cret")), received.Result[1]);
+            var json = Newtonsoft.Json.Linq.JObject.Parse(received.Result[2]);
+            Assert.Equal("memory low", (string)json["short_description"]);
+            Assert.Equal("SRV1 memory low", (string)json["description"]);
+            Assert.Equal("grp9", (string)json["assignment_group"]);
+            Assert.Equal("2", (string)json["urgency"]);
         }
 
         [Fact]
         public void OpsGenieAlertPostsAlertToConfiguredUrlAndTeamsFailsWithoutPowerShell()
         {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            using (var http = new HttpListener())
-            {
-                http.Prefixes.Add($"http://127.0.0.1:{port}/");
-                http.Start();
-                string body = null, path = null, auth = null;
-                var serve = http.GetContextAsync().ContinueWith(t =>
-                {
-                    var ctx = t.Result;
-                    path = ctx.Request.Url.PathAndQuery;
-                    auth = ctx.Request.Headers["Authorization"];
-                    using (var r = new StreamReader(ctx.Request.InputStream)) body = r.ReadToEnd();
-                    ctx.Response.StatusCode = 202;
-                    byte[] b = Encoding.UTF8.GetBytes("{\"result\":\"Request will be processed\",\"took\":0.1,\"requestId\":\"req42\"}");
-                    ctx.Response.ContentType = "application/json";
-                    ctx.Response.OutputStream.Write(b, 0, b.Length);
-                    ctx.Response.Close();
-                });
-                File.WriteAllText(Path.Combine(dir, "OPSGENIE.xml"),
-                    $"<OpsGenieClientConfig><ApiBaseUrl>http://127.0.0.1:{port}/</ApiBaseUrl><ApiKey>key1</ApiKey></OpsGenieClientConfig>");
-                File.WriteAllText(Path.Combine(dir, "TEAMS.xml"), "<TEAMS_CONFIGURATION><ENABLED>true</ENABLED><TEAM_ID>t1</TEAM_ID><CHANNEL_ID>c1</CHANNEL_ID></TEAMS_CONFIGURATION>");
+            int port = TestConnectTests.FreePort();
+            var received = ReceiveOne(port, "{\"result\":\"Request will be processed\",\"took\":0.1,\"requestId\":\"req42\"}", 202);
+            File.WriteAllText(Path.Combine(dir, "OPSGENIE.xml"),
+                $"<OpsGenieClientConfig><ApiBaseUrl>http://127.0.0.1:{port}/</ApiBaseUrl><ApiKey>key1</ApiKey></OpsGenieClientConfig>");
+            File.WriteAllText(Path.Combine(dir, "TEAMS.xml"), "<TEAMS_CONFIGURATION><ENABLED>true</ENABLED><TEAM_ID>t1</TEAM_ID><CHANNEL_ID>c1</CHANNEL_ID></TEAMS_CONFIGURATION>");
 
-                var memos = FireEvent("SWAP",
-                    new AlertOpsGenieTable { name = "Page", alert_type = "OPSGENIE", Priority = "P2", Teams = "ops, dba", Recipients = "ann@example.com", Tags = "swap", Parameters = "{\"site\":\"east\"}" },
-                    new AlertTeamsTable { name = "Chat", alert_type = "TEAMS", MessageText = "swap full" });
-                Assert.True(serve.Wait(10000));
-                Assert.Equal((int)AAM_Console_Alert_Status.SUCCESS, memos["Page"].AlertFireStatus);
-                Assert.Contains("(request req42)", memos["Page"].Memo);
-                Assert.Equal("/v2/alerts", path);
-                Assert.Equal("GenieKey key1", auth);
-                var json = Newtonsoft.Json.Linq.JObject.Parse(body);
-                Assert.Equal("SWAP broken", (string)json["message"]);
-                Assert.Equal("SRV1", (string)json["entity"]);
-                Assert.Equal("P2", (string)json["priority"]);
-                Assert.Equal("east", (string)json["details"]["site"]);
-                Assert.Equal(new[] { "ops/team", "dba/team", "ann@example.com/user" }, json["responders"].Select(m => m["name"] + "/" + m["type"]).ToArray());
+            var memos = FireEvent("SWAP",
+                new AlertOpsGenieTable { name = "Page", alert_type = "OPSGENIE", Priority = "P2", Teams = "ops, dba", Recipients = "ann@example.com", Tags = "swap", Parameters = "{\"site\":\"east\"}" },
+                new AlertTeamsTable { name = "Chat", alert_type = "TEAMS", MessageText = "swap full" });
+            Assert.True(received.Wait(10000));
+            Assert.Equal((int)AAM_Console_Alert_Status.SUCCESS, memos["Page"].AlertFireStatus);
+            Assert.Contains("(request req42)", memos["Page"].Memo);
+            Assert.Equal("/v2/alerts", received.Result[0]);
+            Assert.Equal("GenieKey key1", received.Result[1]);
+            var json = Newtonsoft.Json.Linq.JObject.Parse(received.Result[2]);
+            Assert.Equal("SWAP broken", (string)json["message"]);
+            Assert.Equal("SRV1", (string)json["entity"]);
+            Assert.Equal("P2", (string)json["priority"]);
+            Assert.Equal("east", (string)json["details"]["site"]);
+            Assert.Equal(new[] { "ops/team", "dba/team", "ann@example.com/user" }, json["responders"].Select(m => m["name"] + "/" + m["type"]).ToArray());
 
-                Assert.Equal((int)AAM_Console_Alert_Status.FAILURE, memos["Chat"].AlertFireStatus);   // no PowerShell runspace under Mono
-            }
+            Assert.Equal((int)AAM_Console_Alert_Status.FAILURE, memos["Chat"].AlertFireStatus);   // no PowerShell runspace under Mono
         }
 
         [Fact]
@@ -198,8 +158,8 @@ namespace Backend.Tests
             Assert.Contains("VBScript player", memos["VBS"].Memo);
         }
 
-        // A local HTTP receiver (closed with the test): answers one request with the JSON reply and hands back its path, Authorization header and body
-        Task<string[]> ReceiveOne(int port, string reply)
+        // A local HTTP receiver (closed with the test): answers one request with the status and JSON reply and hands back its path, Authorization header and body
+        Task<string[]> ReceiveOne(int port, string reply, int status = 200)
         {
             var http = new HttpListener();
             http.Prefixes.Add($"http://127.0.0.1:{port}/");
@@ -211,6 +171,7 @@ namespace Backend.Tests
                 string body;
                 using (var r = new StreamReader(ctx.Request.InputStream)) body = r.ReadToEnd();
                 byte[] b = Encoding.UTF8.GetBytes(reply);
+                ctx.Response.StatusCode = status;
                 ctx.Response.ContentType = "application/json";
                 ctx.Response.OutputStream.Write(b, 0, b.Length);
                 ctx.Response.Close();
