@@ -80,10 +80,10 @@ namespace PelmeRo
             return null;
         }
 
-        // Starts a program that is not running, at the service start or after it ended; null: not kept on this generator
+        // Starts a program that is not running, at the service start or after it ended; no folder: not kept on this generator
         static Process Keep(Process process, string folder, string program)
         {
-            if (folder == null || GlobalVariables.g_eventStop.WaitOne(0))
+            if (String.IsNullOrEmpty(folder) || GlobalVariables.g_eventStop.WaitOne(0))
                 return process;
             if (process != null)
             {

@@ -106,16 +106,31 @@ namespace Backend.Tests
             // the engine (reading the registry the setup wrote) and the alert manager's, Forecaster's and SIEM mains running
             string omega = Path.Combine(install, "PelvatraOmega");
             File.Delete(Path.Combine(omega, "SQLConfig.xml"));
-            using (var p = System.Diagnostics.Process.Start(Run.UnderTerminal("mono PelmeRo.exe", 60, omega)))
+            string RunService(int seconds)
             {
-                p.StandardOutput.ReadToEnd();
-                Assert.True(p.WaitForExit(180000));
+                using (var p = System.Diagnostics.Process.Start(Run.UnderTerminal("mono PelmeRo.exe", seconds, omega)))
+                {
+                    p.StandardOutput.ReadToEnd();
+                    Assert.True(p.WaitForExit(180000));
+                }
+                return MainProgramsTests.ReadShared(Path.Combine(omega, "LOGS", "PelmeRo_Log.txt"));
             }
-            string service = MainProgramsTests.ReadShared(Path.Combine(omega, "LOGS", "PelmeRo_Log.txt"));
+            string service = RunService(60);
             foreach (string main in new[] { "PelvatraOmega/ArgentOmegaMain.exe", "PelvatraOmega/ZenteVel.exe", "PelvatraAlertMechanism/AAMMain.exe", "PelvatraForecaster/AOFMain.exe" })
                 Assert.Contains("Started " + Path.Combine(install, main), service);
             Assert.Contains("Pelvatra Omega service is stopped", service);
             Assert.DoesNotContain("terminated", service);
+
+            // on a secondary generator it keeps the engine and the SIEM main alone, the other homes being empty
+            string config = Path.Combine(omega, "PelmeRo.exe.config");
+            File.WriteAllText(config, File.ReadAllText(config).Replace("\"MOTHER\"", "\"SECONDARY\""));
+            string secondary = RunService(30).Substring(service.Length);
+            foreach (string main in new[] { "ArgentOmegaMain.exe", "ZenteVel.exe" })
+                Assert.Contains("Started " + Path.Combine(omega, main), secondary);
+            Assert.DoesNotContain("AAMMain.exe", secondary);
+            Assert.DoesNotContain("(MyService: Keep)", secondary);
+            Assert.Contains("Pelvatra Omega Secondary Generator service is stopped", secondary);
+
             string engine = MainProgramsTests.ReadShared(Path.Combine(omega, "ArgentOmegaMain.log"));
             Assert.Contains(Path.Combine(install, "PelvatraAlertMechanism"), engine);   // the shared tables in the alert manager's database
             Assert.Contains("(PelvatraOmegaforSNMP) ready", engine);
