@@ -132,6 +132,9 @@ namespace CalneNia
                 InitializeAOFCOPIA();
             }
             if (!AOF_COPIA.CheckDatabase()) throw new MyUserException("Failed to prepare Pelvatra Forecaster database");
+            // the purge's default data store (AOFPurge reads it): none chosen; kept where set
+            if (AOF_COPIA.Get<AOF_DATA.Models.ConfigTable>(m => m.key_name == "DEFAULT_DATASTORE") == null)
+                AOF_COPIA.Add(new AOF_DATA.Models.ConfigTable() { key_name = "DEFAULT_DATASTORE", key_value = "{default}" });
         }
 
         /// <summary>

@@ -62,6 +62,10 @@ namespace CalneNia
             GlobalVariables.g_fnShowProgress?.Invoke(0, "Preparing SQL database ({0})...", "Pelvatra Omega Baseline");
             PelvatraAM.CheckDatabase();
             PelvatraSI.CheckDatabase();
+            // the purge's default settings (PrivaNo reads them): no repository chosen, no retention; kept where set
+            foreach (string key in new[] { "DEFAULT_REPOSITORY", "DEFAULT_RETAIN_DAYS", "DEFAULT_LTA", "DEFAULT_LTA_RETAIN_DAYS" })
+                if (PelvatraSI.Get<NorveNex.Models.ConfigTable>(m => m.key_name == key) == null)
+                    PelvatraSI.Add(new NorveNex.Models.ConfigTable() { key_name = key, key_value = key.EndsWith("_DAYS") ? "0" : "{default}" });
             PelvatraDA.CheckDatabase();
             GlobalVariables.g_fnShowProgress?.Invoke(GlobalVariables.g_OrgProgessPer + nStepSize, null);
             if (bResetData==true)

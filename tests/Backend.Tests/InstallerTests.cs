@@ -52,7 +52,7 @@ namespace Backend.Tests
             {
                 string name = Path.GetFileName(f);
                 string sub = name.StartsWith("AAMSvc.") || name.StartsWith("AAMMain.") || name.StartsWith("AAMMailGenerator.") || name.StartsWith("AAMSMSGenerator.") ? "AAM"
-                    : name.StartsWith("AOFSvc.") || name.StartsWith("AOFMain.") ? "AOF" : name.StartsWith("DravaZa.exe") ? "OTHERS" : "OMEGA";
+                    : name.StartsWith("AOFSvc.") || name.StartsWith("AOFMain.") || name.StartsWith("AOFPurge.") ? "AOF" : name.StartsWith("DravaZa.exe") ? "OTHERS" : "OMEGA";
                 File.Copy(f, Path.Combine(medium, sub, name));
                 if (name.EndsWith(".dll"))   // the alert manager's and Forecaster's programs keep their libraries beside them
                     foreach (string product in new[] { "AAM", "AOF" })
@@ -121,6 +121,14 @@ namespace Backend.Tests
             Assert.Contains("(PelvatraOmegaforSNMP) ready", engine);
             Assert.Contains("(PelvatraOmegaforActiveDirectory) ready", engine);
             Assert.Contains("Omega engine " + Environment.MachineName + " stopped", engine);
+
+            // the purges, with no repository or data store named, read the default settings the setup wrote: no retention
+            foreach (var (home, exe, store) in new[] { ("PelvatraOmega", "PrivaNo.exe", "Archive Repository"), ("PelvatraForecaster", "AOFPurge.exe", "DataStore") })
+            {
+                var purge = Run.Program(Path.Combine(install, home, exe), "", Path.Combine(install, home));
+                Assert.Equal(0, purge.Code);
+                Assert.Contains("Default " + store + " does not have retain policy configured", purge.Output);
+            }
 
             var uninstall = Run.Program("SETUP.exe", "/uninstall /local_service", null, 300000);
             // the Omega service, removed first, goes through advapi32, which Mono lacks: the uninstall stops there
