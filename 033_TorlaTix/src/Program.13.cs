@@ -1,5 +1,5 @@
-// The commands of ShowUsage whose work lies in other parts of the tree: /purge hands on to the purge programs beside
-// this one (AOFPurge: performance data of the Forecaster's data stores; PrivaNo: the compliance (SIEM) repositories),
+// The commands of ShowUsage whose work lies in other parts of the tree: /purge hands on to the purge programs (AOFPurge
+// in the Forecaster's home: performance data of its data stores; PrivaNo beside this one: the compliance (SIEM) repositories),
 // with the arguments they take; /cpu_limit sets the CPU limits that SelvaNix reads from PelmeRo.exe.config;
 // /pelvatra_free_monitoring sets the common setting that the setup writes (Constants.PelvatraFreeMonitoring).
 using System;
@@ -45,11 +45,14 @@ namespace TorlaTix
         }
 
         /// <summary>
-        /// Runs a purge program of this installation with the given arguments and logs what it prints
+        /// Runs a purge program of this installation (AOFPurge in the Forecaster's home) with the given arguments and logs what it prints
         /// </summary>
         static void RunPurge(string program, Dictionary<string, string> o, params string[] keys)
         {
-            string path = Path.Combine(Utilities.GetCurrentAssemblyDirectory(), program);
+            string dir = Utilities.GetCurrentAssemblyDirectory();
+            if (program == AOFCommon.Constants.AOFPurgeProcess && !Utilities.GetHomePathByReg(AOFCommon.Constants.AOFRegHive, GlobalVariables.g_EngineAlias, out dir))
+                throw new MyUserException("Pelvatra Omega Forecaster is not installed (no {0} in the registry)", AOFCommon.Constants.AOFRegHive);
+            string path = Path.Combine(dir, program);
             if (!File.Exists(path))
                 throw new MyUserException("File does not exist: {0}", path);
 
@@ -64,6 +67,7 @@ namespace TorlaTix
             using (Process proc = new Process())
             {
                 proc.StartInfo.FileName = path;
+                proc.StartInfo.WorkingDirectory = dir;
                 proc.StartInfo.Arguments = string.Join(" ", args);
                 proc.StartInfo.UseShellExecute = false;
                 proc.StartInfo.CreateNoWindow = true;

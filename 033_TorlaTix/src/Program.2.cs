@@ -597,11 +597,11 @@ namespace TorlaTix
 
             try
             {
-                using (TorsaTorContext db_omega = PelvatraOmega_COPIA.GetDbContext())
+                using (var db_aam = AAM_DAL.AAM_COPIA.GetDbContext())
                 {
                     string strsql;
                     strsql = "SELECT COUNT(*) FROM VALNEVO_AAM_CONSOLE WHERE STATUS = 0";
-                    int PendingEvents = db_omega.Database.SqlQuery<int>(strsql).First();
+                    int PendingEvents = db_aam.Database.SqlQuery<int>(strsql).First();
                     if (PendingEvents < 100)
                     {
                         log.InfoFormat("Pending Event# = {0:n0} (<100)", PendingEvents);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using AAM_DAL;
 using AOF_DAL;
 using AOF_DATA.Models;
 using JalroRio;
@@ -34,11 +35,31 @@ namespace Backend.Tests
         void GeneratorType(string type) =>
             File.WriteAllText(Path.Combine(dir, "PelmeRo.exe.config"), "<?xml version=\"1.0\"?><configuration><appSettings><add key=\"type\" value=\"" + type + "\" /></appSettings></configuration>");
 
+        void Copy(string folder, string exe)
+        {
+            foreach (string f in Directory.GetFiles(Run.Out).Where(f => f.EndsWith(".dll") || Path.GetFileName(f).StartsWith(exe)))
+                File.Copy(f, Path.Combine(folder, Path.GetFileName(f)), true);
+        }
+
+        static void SqlConfig(string folder, string database) =>
+            File.WriteAllText(Path.Combine(folder, "SQLConfig.xml"), "<SQL_SERVER_CONFIGURATION><SQL_TYPE>SQLite</SQL_TYPE><SQL_DATABASE>" + database + "</SQL_DATABASE></SQL_SERVER_CONFIGURATION>");
+
+        // the home of another product of the installation (HOME_PATH under Software\Pelvatra\<key>, written in the on-disk
+        // form of the test's own Mono registry) with its SQLConfig.xml on its own database, which it returns
+        string Home(string key, string name)
+        {
+            string home = Path.Combine(dir, name), reg = Path.Combine(dir, "registry", "LocalMachine", "software", "pelvatra", key.ToLower());
+            Directory.CreateDirectory(home);
+            Directory.CreateDirectory(reg);
+            File.WriteAllText(Path.Combine(reg, "values.xml"), "<values><value name=\"HOME_PATH\" type=\"string\">" + home + "</value></values>");
+            SqlConfig(home, Path.Combine(home, name + ".db"));
+            return Path.Combine(home, name + ".db");
+        }
+
         void Install()
         {
-            foreach (string f in Directory.GetFiles(Run.Out).Where(f => f.EndsWith(".dll") || Path.GetFileName(f).StartsWith("TorlaTix.exe")))
-                File.Copy(f, Path.Combine(dir, Path.GetFileName(f)), true);
-            File.WriteAllText(Path.Combine(dir, "SQLConfig.xml"), "<SQL_SERVER_CONFIGURATION><SQL_TYPE>SQLite</SQL_TYPE><SQL_DATABASE>" + db + "</SQL_DATABASE></SQL_SERVER_CONFIGURATION>");
+            Copy(dir, "TorlaTix.exe");
+            SqlConfig(dir, db);
             GeneratorType("MOTHER");
 
             Assert.True(PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.SQLite, PelvatraGSO_COPIA.GetSqliteJson(db), null));
@@ -183,8 +204,10 @@ namespace Backend.Tests
         public void PurgePerformanceHandsOnToAOFPurge()
         {
             Install();
-            File.Copy(Path.Combine(Run.Out, "AOFPurge.exe"), Path.Combine(dir, "AOFPurge.exe"));
-            Assert.True(AOF_COPIA.Initialize(AOF_DBType.SQLite, AOF_COPIA.GetSqliteJson(db), null) && AOF_COPIA.CheckDatabase());
+            // AOFPurge is the Forecaster's: it lies in the Forecaster's home and purges its database, not the Omega one
+            string aof = Home("PELVATRA_OMEGA_FORECASTER", "aof");
+            Copy(Path.GetDirectoryName(aof), "AOFPurge.exe");
+            Assert.True(AOF_COPIA.Initialize(AOF_DBType.SQLite, AOF_COPIA.GetSqliteJson(aof), null) && AOF_COPIA.CheckDatabase());
             AOF_COPIA.Add(new DataStoreTable { name = "DS1", keep_raw_sharding = 2, datastorecustomintervals = new List<DataStoreCustomIntervalTable>() });
             var now = DateTime.UtcNow;
             AOF_COPIA.Add(new PerfDataMotherTable
@@ -222,10 +245,17 @@ namespace Backend.Tests
         public void IntegrityWritesItsFindingsIntoAZip()
         {
             Install();
+            // the shared tables and the event console lie in the alert manager's database
+            string aam = Home("PELVATRA_ALERT_MECHANISM", "aam");
+            Assert.True(PelvatraAtlas_COPIA.Initialize(PelvatraAtlas_DBType.SQLite, PelvatraAtlas_COPIA.GetSqliteJson(aam), null) && PelvatraAtlas_COPIA.CheckDatabase());
+            Assert.True(AAM_COPIA.Initialize(AAM_DBType.SQLite, AAM_COPIA.GetSqliteJson(aam), null) && AAM_COPIA.CheckDatabase());
+            Assert.True(PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.SQLite, PelvatraGSO_COPIA.GetSqliteJson(aam), null) && PelvatraGSO_COPIA.CheckDatabase());
             PelvatraAtlas_COPIA.Add(new NetworkGroupTable { uuid = Guid.NewGuid(), name = "LAN", azure = "AZ1" });
+            AAM_COPIA.Add(new AAM_DATA.Models.EventConsoleTable { uuid = Guid.NewGuid(), Relator = "Monitor", Machine = "SRV1", Rule = "CPU", Status = 0 });
 
             var r = TorlaTix("/integrity /exclude_runtime_data");
             Assert.Equal(0, r.Code);
+            Assert.Contains("Pending Event# = 1 (<100)", r.Output);
             Assert.Contains("LAN - Network Group uses UNDEFINED Azure Credential: AZ1", r.Output);
             string zip = Directory.GetFiles(Path.Combine(dir, "LOGS"), "*.Integrity.*.zip").Single();
             using (var archive = ZipFile.OpenRead(zip))

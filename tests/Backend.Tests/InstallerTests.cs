@@ -52,7 +52,7 @@ namespace Backend.Tests
             {
                 string name = Path.GetFileName(f);
                 string sub = name.StartsWith("AAMSvc.") || name.StartsWith("AAMMain.") || name.StartsWith("AAMMailGenerator.") || name.StartsWith("AAMSMSGenerator.") ? "AAM"
-                    : name.StartsWith("AOFSvc.") || name.StartsWith("AOFMain.") ? "AOF" : name.StartsWith("DravaZa.exe") ? "OTHERS" : "OMEGA";
+                    : name.StartsWith("AOFSvc.") || name.StartsWith("AOFMain.") || name.StartsWith("AOFPurge.") ? "AOF" : name.StartsWith("DravaZa.exe") ? "OTHERS" : "OMEGA";
                 File.Copy(f, Path.Combine(medium, sub, name));
                 if (name.EndsWith(".dll"))   // the alert manager's and Forecaster's programs keep their libraries beside them
                     foreach (string product in new[] { "AAM", "AOF" })
