@@ -50,11 +50,11 @@ namespace AOFPurge
             Console.WriteLine("Usage: {0} [/repository:xxxx] [/batch:nnnn]", thisProcess);
         }
 #endregion
-        static void Main(string[] args)
+        static int Main(string[] args)
         {
             PelvatraRTCore.MyResolveAssembly.HookAssemblyResolveEvent(System.AppDomain.CurrentDomain);
 
-            MainHelper(args);
+            return MainHelper(args);
         }
 
         static int MainHelper(string[] args)
