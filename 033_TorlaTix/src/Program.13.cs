@@ -20,9 +20,9 @@ namespace TorlaTix
             {
                 case "purge":
                     if (o.ContainsKey("performance"))
-                        return () => RunPurge(AOFCommon.Constants.AOFPurgeProcess, o, "datastore", "batch");
+                        return () => RunPurge(ForecasterHome(), AOFCommon.Constants.AOFPurgeProcess, o, "datastore", "batch");
                     if (o.ContainsKey("compliance"))
-                        return () => RunPurge(DalveTra.Constants.SIEMPurgeProcess, o, "repository", "batch");
+                        return () => RunPurge(Utilities.GetCurrentAssemblyDirectory(), DalveTra.Constants.SIEMPurgeProcess, o, "repository", "batch");
                     break;
                 case "cpu_limit":
                     return () => SetCpuLimit(ParseLimit(o, "total"), ParseLimit(o, "process"));
@@ -45,13 +45,21 @@ namespace TorlaTix
         }
 
         /// <summary>
-        /// Runs a purge program of this installation (AOFPurge in the Forecaster's home) with the given arguments and logs what it prints
+        /// The Forecaster's home (HOME_PATH in the registry), where its programs and SQLConfig.xml lie
         /// </summary>
-        static void RunPurge(string program, Dictionary<string, string> o, params string[] keys)
+        static string ForecasterHome()
         {
-            string dir = Utilities.GetCurrentAssemblyDirectory();
-            if (program == AOFCommon.Constants.AOFPurgeProcess && !Utilities.GetHomePathByReg(AOFCommon.Constants.AOFRegHive, GlobalVariables.g_EngineAlias, out dir))
+            string home;
+            if (!Utilities.GetHomePathByReg(AOFCommon.Constants.AOFRegHive, GlobalVariables.g_EngineAlias, out home))
                 throw new MyUserException("Pelvatra Omega Forecaster is not installed (no {0} in the registry)", AOFCommon.Constants.AOFRegHive);
+            return home;
+        }
+
+        /// <summary>
+        /// Runs a purge program of this installation in its folder with the given arguments and logs what it prints
+        /// </summary>
+        static void RunPurge(string dir, string program, Dictionary<string, string> o, params string[] keys)
+        {
             string path = Path.Combine(dir, program);
             if (!File.Exists(path))
                 throw new MyUserException("File does not exist: {0}", path);
