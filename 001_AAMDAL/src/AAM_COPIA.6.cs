@@ -37,7 +37,7 @@ namespace AAM_DAL
                 else
                 {
                     System.Linq.Expressions.Expression<Func<AlertTable, bool>> conv = (pr as System.Linq.Expressions.Expression<Func<AlertTable, bool>>);
-                    return context.alerts.OfType<AlertServiceNowTable>().Where(conv).ToList() as ICollection<T>;
+                    return context.alerts.OfType<AlertServiceNowTable>().Where(conv).OfType<AlertServiceNowTable>().ToList() as ICollection<T>;
                 }
             else
             if (typeof(T) == typeof(AlertOpsGenieTable))
@@ -46,7 +46,7 @@ namespace AAM_DAL
                 else
                 {
                     System.Linq.Expressions.Expression<Func<AlertTable, bool>> conv = (pr as System.Linq.Expressions.Expression<Func<AlertTable, bool>>);
-                    return context.alerts.OfType<AlertOpsGenieTable>().Where(conv).ToList() as ICollection<T>;
+                    return context.alerts.OfType<AlertOpsGenieTable>().Where(conv).OfType<AlertOpsGenieTable>().ToList() as ICollection<T>;
                 }
             else
             if (typeof(T) == typeof(AlertServiceManagerTable))
@@ -55,7 +55,7 @@ namespace AAM_DAL
                 else
                 {
                     System.Linq.Expressions.Expression<Func<AlertTable, bool>> conv = (pr as System.Linq.Expressions.Expression<Func<AlertTable, bool>>);
-                    return context.alerts.OfType<AlertServiceManagerTable>().Where(conv).ToList() as ICollection<T>;
+                    return context.alerts.OfType<AlertServiceManagerTable>().Where(conv).OfType<AlertServiceManagerTable>().ToList() as ICollection<T>;
                 }
             else
             if (typeof(T) == typeof(AlertAS400Table))
@@ -64,7 +64,7 @@ namespace AAM_DAL
                 else
                 {
                     System.Linq.Expressions.Expression<Func<AlertTable, bool>> conv = (pr as System.Linq.Expressions.Expression<Func<AlertTable, bool>>);
-                    return context.alerts.OfType<AlertAS400Table>().Where(conv).ToList() as ICollection<T>;
+                    return context.alerts.OfType<AlertAS400Table>().Where(conv).OfType<AlertAS400Table>().ToList() as ICollection<T>;
                 }
             else
             if (typeof(T) == typeof(AlertBeepTable))
@@ -73,7 +73,7 @@ namespace AAM_DAL
                 else
                 {
                     System.Linq.Expressions.Expression<Func<AlertTable, bool>> conv = (pr as System.Linq.Expressions.Expression<Func<AlertTable, bool>>);
-                    return context.alerts.OfType<AlertBeepTable>().Where(conv).ToList() as ICollection<T>;
+                    return context.alerts.OfType<AlertBeepTable>().Where(conv).OfType<AlertBeepTable>().ToList() as ICollection<T>;
                 }
             else
             if (typeof(T) == typeof(AlertCommandTable))
@@ -82,7 +82,7 @@ namespace AAM_DAL
                 else
                 {
                     System.Linq.Expressions.Expression<Func<AlertTable, bool>> conv = (pr as System.Linq.Expressions.Expression<Func<AlertTable, bool>>);
-                    return context.alerts.OfType<AlertCommandTable>().Where(conv).ToList() as ICollection<T>;
+                    return context.alerts.OfType<AlertCommandTable>().Where(conv).OfType<AlertCommandTable>().ToList() as ICollection<T>;
                 }
             else
             if (typeof(T) == typeof(AlertTeamsTable))
@@ -91,7 +91,7 @@ namespace AAM_DAL
                 else
                 {
                     System.Linq.Expressions.Expression<Func<AlertTable, bool>> conv = (pr as System.Linq.Expressions.Expression<Func<AlertTable, bool>>);
-                    return context.alerts.OfType<AlertTeamsTable>().Where(conv).ToList() as ICollection<T>;
+                    return context.alerts.OfType<AlertTeamsTable>().Where(conv).OfType<AlertTeamsTable>().ToList() as ICollection<T>;
                 }
             else
             if (typeof(T) == typeof(AlertEmailTable))
@@ -100,7 +100,7 @@ namespace AAM_DAL
                 else
                 {
                     System.Linq.Expressions.Expression<Func<AlertTable, bool>> conv = (pr as System.Linq.Expressions.Expression<Func<AlertTable, bool>>);
-                    return context.alerts.OfType<AlertEmailTable>().Where(conv).ToList() as ICollection<T>;
+                    return context.alerts.OfType<AlertEmailTable>().Where(conv).OfType<AlertEmailTable>().ToList() as ICollection<T>;
                 }
             else
             if (typeof(T) == typeof(AlertEventLogTable))
@@ -109,7 +109,7 @@ namespace AAM_DAL
                 else
                 {
                     System.Linq.Expressions.Expression<Func<AlertTable, bool>> conv = (pr as System.Linq.Expressions.Expression<Func<AlertTable, bool>>);
-                    return context.alerts.OfType<AlertEventLogTable>().Where(conv).ToList() as ICollection<T>;
+                    return context.alerts.OfType<AlertEventLogTable>().Where(conv).OfType<AlertEventLogTable>().ToList() as ICollection<T>;
                 }
             else
             if (typeof(T) == typeof(AlertHelpDeskTable))
@@ -118,7 +118,7 @@ namespace AAM_DAL
                 else
                 {
                     System.Linq.Expressions.Expression<Func<AlertTable, bool>> conv = (pr as System.Linq.Expressions.Expression<Func<AlertTable, bool>>);
-                    return context.alerts.OfType<AlertHelpDeskTable>().Where(conv).ToList() as ICollection<T>;
+                    return context.alerts.OfType<AlertHelpDeskTable>().Where(conv).OfType<AlertHelpDeskTable>().ToList() as ICollection<T>;
                 }
             else
             if (typeof(T) == typeof(AlertMessageTable))
@@ -127,7 +127,7 @@ namespace AAM_DAL
                 else
                 {
                     System.Linq.Expressions.Expression<Func<AlertTable, bool>> conv = (pr as System.Linq.Expressions.Expression<Func<AlertTable, bool>>);
-                    return context.alerts.OfType<AlertMessageTable>().Where(conv).ToList() as ICollection<T>;
+                    return context.alerts.OfType<AlertMessageTable>().Where(conv).OfType<AlertMessageTable>().ToList() as ICollection<T>;
                 }
             else
             if (typeof(T) == typeof(AlertPSTable))
@@ -136,7 +136,7 @@ namespace AAM_DAL
                 else
                 {
                     System.Linq.Expressions.Expression<Func<AlertTable, bool>> conv = (pr as System.Linq.Expressions.Expression<Func<AlertTable, bool>>);
-                    return context.alerts.OfType<AlertPSTable>().Where(conv).ToList() as ICollection<T>;
+                    return context.alerts.OfType<AlertPSTable>().Where(conv).OfType<AlertPSTable>().ToList() as ICollection<T>;
                 }
             else
             if (typeof(T) == typeof(AlertRebootTable))
@@ -145,7 +145,7 @@ namespace AAM_DAL
                 else
                 {
                     System.Linq.Expressions.Expression<Func<AlertTable, bool>> conv = (pr as System.Linq.Expressions.Expression<Func<AlertTable, bool>>);
-                    return context.alerts.OfType<AlertRebootTable>().Where(conv).ToList() as ICollection<T>;
+                    return context.alerts.OfType<AlertRebootTable>().Where(conv).OfType<AlertRebootTable>().ToList() as ICollection<T>;
                 }
             else
             if (typeof(T) == typeof(AlertServiceTable))
@@ -154,7 +154,7 @@ namespace AAM_DAL
                 else
                 {
                     System.Linq.Expressions.Expression<Func<AlertTable, bool>> conv = (pr as System.Linq.Expressions.Expression<Func<AlertTable, bool>>);
-                    return context.alerts.OfType<AlertServiceTable>().Where(conv).ToList() as ICollection<T>;
+                    return context.alerts.OfType<AlertServiceTable>().Where(conv).OfType<AlertServiceTable>().ToList() as ICollection<T>;
                 }
             else
             if (typeof(T) == typeof(AlertSMSTable))
@@ -163,7 +163,7 @@ namespace AAM_DAL
                 else
                 {
                     System.Linq.Expressions.Expression<Func<AlertTable, bool>> conv = (pr as System.Linq.Expressions.Expression<Func<AlertTable, bool>>);
-                    return context.alerts.OfType<AlertSMSTable>().Where(conv).ToList() as ICollection<T>;
+                    return context.alerts.OfType<AlertSMSTable>().Where(conv).OfType<AlertSMSTable>().ToList() as ICollection<T>;
                 }
             else
             if (typeof(T) == typeof(AlertSnmpTable))
@@ -172,7 +172,7 @@ namespace AAM_DAL
                 else
                 {
                     System.Linq.Expressions.Expression<Func<AlertTable, bool>> conv = (pr as System.Linq.Expressions.Expression<Func<AlertTable, bool>>);
-                    return context.alerts.OfType<AlertSnmpTable>().Where(conv).ToList() as ICollection<T>;
+                    return context.alerts.OfType<AlertSnmpTable>().Where(conv).OfType<AlertSnmpTable>().ToList() as ICollection<T>;
                 }
             else
             if (typeof(T) == typeof(AlertSqlTable))
@@ -181,7 +181,7 @@ namespace AAM_DAL
                 else
                 {
                     System.Linq.Expressions.Expression<Func<AlertTable, bool>> conv = (pr as System.Linq.Expressions.Expression<Func<AlertTable, bool>>);
-                    return context.alerts.OfType<AlertSqlTable>().Where(conv).ToList() as ICollection<T>;
+                    return context.alerts.OfType<AlertSqlTable>().Where(conv).OfType<AlertSqlTable>().ToList() as ICollection<T>;
                 }
             else
             if (typeof(T) == typeof(AlertTweetTable))
@@ -190,7 +190,7 @@ namespace AAM_DAL
                 else
                 {
                     System.Linq.Expressions.Expression<Func<AlertTable, bool>> conv = (pr as System.Linq.Expressions.Expression<Func<AlertTable, bool>>);
-                    return context.alerts.OfType<AlertTweetTable>().Where(conv).ToList() as ICollection<T>;
+                    return context.alerts.OfType<AlertTweetTable>().Where(conv).OfType<AlertTweetTable>().ToList() as ICollection<T>;
                 }
             else
             if (typeof(T) == typeof(AlertUnixActionTable))
@@ -199,7 +199,7 @@ namespace AAM_DAL
                 else
                 {
                     System.Linq.Expressions.Expression<Func<AlertTable, bool>> conv = (pr as System.Linq.Expressions.Expression<Func<AlertTable, bool>>);
-                    return context.alerts.OfType<AlertUnixActionTable>().Where(conv).ToList() as ICollection<T>;
+                    return context.alerts.OfType<AlertUnixActionTable>().Where(conv).OfType<AlertUnixActionTable>().ToList() as ICollection<T>;
                 }
             else
             if (typeof(T) == typeof(AlertWMIActionTable))
@@ -208,7 +208,7 @@ namespace AAM_DAL
                 else
                 {
                     System.Linq.Expressions.Expression<Func<AlertTable, bool>> conv = (pr as System.Linq.Expressions.Expression<Func<AlertTable, bool>>);
-                    return context.alerts.OfType<AlertWMIActionTable>().Where(conv).ToList() as ICollection<T>;
+                    return context.alerts.OfType<AlertWMIActionTable>().Where(conv).OfType<AlertWMIActionTable>().ToList() as ICollection<T>;
                 }
             else
             if (typeof(T) == typeof(EventConsoleTable))
@@ -271,7 +271,7 @@ namespace AAM_DAL
                 else
                 {
                     System.Linq.Expressions.Expression<Func<MapTable, bool>> conv = (pr as System.Linq.Expressions.Expression<Func<MapTable, bool>>);
-                    return context.maps.OfType<SuperMapTable>().Where(conv).ToList() as ICollection<T>;
+                    return context.maps.OfType<SuperMapTable>().Where(conv).OfType<SuperMapTable>().ToList() as ICollection<T>;
                 }
             else
             if (typeof(T) == typeof(TopologyMapTable))
@@ -280,7 +280,7 @@ namespace AAM_DAL
                 else
                 {
                     System.Linq.Expressions.Expression<Func<MapTable, bool>> conv = (pr as System.Linq.Expressions.Expression<Func<MapTable, bool>>);
-                    return context.maps.OfType<TopologyMapTable>().Where(conv).ToList() as ICollection<T>;
+                    return context.maps.OfType<TopologyMapTable>().Where(conv).OfType<TopologyMapTable>().ToList() as ICollection<T>;
                 }
             else
             if (typeof(T) == typeof(ConfigTable))
