@@ -134,16 +134,16 @@ namespace AAMCommon
             if( config?.IsConfigured != true )
                 return !IsConfigured;
 
-            if( !ews_configuration.Equals(config.ews_configuration) )
+            if( ews_configuration == null || config.ews_configuration == null ? ews_configuration != config.ews_configuration : !ews_configuration.IsEqual(config.ews_configuration) )
                 return false;
 
-            if( !mapi_configuration.Equals(config.mapi_configuration) )
+            if( mapi_configuration == null || config.mapi_configuration == null ? mapi_configuration != config.mapi_configuration : !mapi_configuration.IsEqual(config.mapi_configuration) )
                 return false;
 
-            if( !internet_send_configuration.Equals(config.internet_send_configuration) )
+            if( internet_send_configuration == null || config.internet_send_configuration == null ? internet_send_configuration != config.internet_send_configuration : !internet_send_configuration.IsEqual(config.internet_send_configuration) )
                 return false;
 
-            if (!internet_receive_configuration.Equals(config.internet_receive_configuration))
+            if (internet_receive_configuration == null || config.internet_receive_configuration == null ? internet_receive_configuration != config.internet_receive_configuration : !internet_receive_configuration.IsEqual(config.internet_receive_configuration))
                 return false;
 
             if (!Forwarder.IsEqualWithNullOrEmpty(config.Forwarder))
@@ -234,6 +234,9 @@ namespace AAMCommon
                 return false;
 
             if( !config.certificate_thumbprint.IsEqualWithNullOrEmpty(certificate_thumbprint) )
+                return false;
+
+            if( config.AzureCloudInstance != AzureCloudInstance )
                 return false;
 
             if( !config.ReplyToAddress.IsEqualWithNullOrEmpty(ReplyToAddress) )
