@@ -199,7 +199,6 @@ namespace AAMHelper
                                     }
                                     break;
                             }
-                            UpdateEmailImportance(ref importance, m.importance);
                         }
 
                         if (m.bWithinTimeRange != null)
@@ -217,6 +216,11 @@ namespace AAMHelper
                             {
                                 continue;
                             }
+                        }
+
+                        if ((m.option > 0) && (m.option != (int)EmailMacroItemOption.FALLBACK))
+                        {
+                            UpdateEmailImportance(ref importance, m.importance);
                         }
 
                         if (!string.IsNullOrEmpty(m.EmailAddress))
