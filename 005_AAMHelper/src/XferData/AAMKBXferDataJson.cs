@@ -89,6 +89,7 @@ namespace AAMHelper.XferData
             {
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, exc.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", exc.StackTrace);
+                throw;
             }
             return null;
         }
@@ -172,8 +173,8 @@ namespace AAMHelper.XferData
                         {
                             try
                             {
-                                string before = dictResult[kb.KeyName().ToUpper()];
-                                if (string.IsNullOrEmpty(before))
+                                string before;
+                                if (!dictResult.TryGetValue(kb.KeyName().ToUpper(), out before))
                                 {
                                     funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, kb.KeyName(), null);
                                 }
