@@ -143,6 +143,7 @@ namespace AAMHelper.XferData
             {
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
+                throw;
             }
 
             return null;
@@ -223,7 +224,7 @@ namespace AAMHelper.XferData
                             if (selEntity.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                             {
                                 // update entity
-                                update[selEntity.key_name.ToUpper()] = string.Empty;
+                                update[selEntity.key_name.ToUpper()] = entity.key_name;
                                 delLocal = true;
                             }
                             else
