@@ -97,6 +97,7 @@ namespace AAMHelper.XferData
             {
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, exc.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", exc.StackTrace);
+                throw;
             }
 
             return null;
