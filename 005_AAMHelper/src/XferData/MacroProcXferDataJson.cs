@@ -84,6 +84,7 @@ namespace AAMHelper.XferData
             } catch (Exception ex) {
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
+                throw;
             }
             return null;
         }
