@@ -123,6 +123,7 @@ namespace AAMHelper.XferData
 			{
 				log.FatalFormat("Unhandled Exception in {0}: {1}", MethodInfo.GetCurrentMethod().Name, e.ExceptionToString());
 				log.FatalFormat("Exception Trace: {0}", e.StackTrace);
+				throw;
 			}
 			return null;
 		}
