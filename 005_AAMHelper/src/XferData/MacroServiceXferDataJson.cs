@@ -111,6 +111,7 @@ namespace AAMHelper.XferData
             {
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, excp.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", excp.StackTrace);
+                throw;
             }
             return null;
         }
