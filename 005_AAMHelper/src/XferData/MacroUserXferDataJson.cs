@@ -105,6 +105,7 @@ namespace AAMHelper.XferData
         // Handle Exception
         log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
         log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
+        throw;
       }
 
       return null;
@@ -163,7 +164,7 @@ namespace AAMHelper.XferData
                   for (int i = 1; ; i++)
                   {
                     String newName = $"{data.name}_{i}";
-                    if (!dict.ContainsKey(newName.ToUpper()))
+                    if (!dict.ContainsKey(newName.ToUpper()) && !dataList.Any(d => String.Compare(d.name, newName, true) == 0))
                     {
                       // Keep Both if Non-Conflict New Name can be generated
                       newNameDict[newName] = data.name;
@@ -227,7 +228,7 @@ namespace AAMHelper.XferData
               {
                 try
                 {
-                  var newName = newNameDict[data.name];
+                  var newName = newNameDict.ContainsKey(data.name) ? newNameDict[data.name] : string.Empty;
                   if (string.IsNullOrEmpty(newName))
                   {
                     funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name, null);
