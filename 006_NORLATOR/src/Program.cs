@@ -1233,9 +1233,10 @@ namespace NORLATOR
 				List<String> arrFilesToDelete;
 				req.PrepareAttachments(out arrAttachments, out arrResources, out arrFilesToDelete);
 
+				bool bRet = false;
 				try
 				{
-					bool bRet = smtpMail.SendMessage(req.Recipients, req.Importance, req.Subject, req.Message, req.arrImage?.ToArray(), arrAttachments.ToArray(), req.Cc, req.Bcc, arrResources);
+					bRet = smtpMail.SendMessage(req.Recipients, req.Importance, req.Subject, req.Message, req.arrImage?.ToArray(), arrAttachments.ToArray(), req.Cc, req.Bcc, arrResources);
 					if (bRet)
 					{
 						log.InfoFormat("Successfully sent messages to {0}", req.Recipients);
@@ -1249,8 +1250,8 @@ namespace NORLATOR
 				}
 				finally
 				{
-					// Delete temporary image files
-					if (req.arrImage?.Count > 0)
+					// Delete temporary image files once the message has been sent
+					if (bRet && req.arrImage?.Count > 0)
 					{
 						foreach (string simg in req.arrImage)
 						{
