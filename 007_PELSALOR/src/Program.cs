@@ -325,6 +325,11 @@ namespace PELSALOR
 
                                 foreach (SMSWOReq oneSms in arrSms)
                                 {
+                                    if (wishToStop)
+                                    {
+                                        break;
+                                    }
+
                                     SMSWORes res = new SMSWORes();
                                     res.AlertName = oneSms.AlertName;
                                     res.Uuid = oneSms.Uuid;
@@ -341,6 +346,11 @@ namespace PELSALOR
 
                                     foreach (string phone in oneSms.arrPhoneNumber)
                                     {
+                                        if (wishToStop)
+                                        {
+                                            break;
+                                        }
+
                                         bool bSent = false;
 
                                         // Send via WhatsApp
@@ -461,6 +471,12 @@ namespace PELSALOR
                                     {
                                         resWo.Collection.Add(res);
                                     }
+                                }
+
+                                if (wishToStop)
+                                {
+                                    // Service is shutting down - keep WO in the queue
+                                    break;
                                 }
 
                                 // Always delete WO because rejecting WO keep it around...
@@ -792,7 +808,14 @@ namespace PELSALOR
                 /*---------------------------- SINGLE INSTANCE OF THIS CONSOLE ------------------------------*/
                 try
                 {
-                    GlobalVariables.g_eventStop = new EventWaitHandle(false, EventResetMode.ManualReset, @"Global\AAMSMSSharp@" + GlobalVariables.EngineName);
+                    bool createdNew;
+                    GlobalVariables.g_eventStop = new EventWaitHandle(false, EventResetMode.ManualReset, @"Global\AAMSMSSharp@" + GlobalVariables.EngineName, out createdNew);
+
+                    if (!createdNew)
+                    {
+                        log.InfoFormat("Single instance of {0} is allowed", Path.GetFileName(Assembly.GetEntryAssembly().Location));
+                        return false;
+                    }
                 }
                 catch
                 {
