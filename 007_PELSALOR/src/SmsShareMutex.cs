@@ -41,7 +41,14 @@ namespace PELSALOR
             {
                 _eventSmsRelease.Set();
 
-                bLocked = _mSmsShare.WaitOne(iMaxWait * 1000);
+                try
+                {
+                    bLocked = _mSmsShare.WaitOne(iMaxWait * 1000);
+                }
+                catch (AbandonedMutexException)
+                {
+                    bLocked = true;
+                }
 
                 log.Debug(bLocked ? "SMS Locked" : "Failed to lock SMS");
 
