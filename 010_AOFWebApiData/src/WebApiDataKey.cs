@@ -303,8 +303,8 @@ namespace AOFWebApiData
         /// </summary>
         [DataMember] public List<AOFWebApiPerfDataMetric> metrics { get; set; } = new List<AOFWebApiPerfDataMetric>();
 
-        public double? maxVal => this.metrics?.Max(m =>{ return m.perf_metric_maximum; } );
-        public double? minVal => this.metrics?.Min(m => { return m.perf_metric_minimum; });
+        public double? maxVal => this.metrics?.Max(m =>{ return (double?)m.perf_metric_maximum; } );
+        public double? minVal => this.metrics?.Min(m => { return (double?)m.perf_metric_minimum; });
         public double? lastVal => (this.metrics?.Count > 0) ? this.metrics.Last().perf_metric_last : (double?)null;
 
         [DataMember] public DateTime? cutoff { get; set; }
