@@ -179,7 +179,7 @@ namespace AOFWO
                     }
                 }
                 XmlSerializer xmlSerializer = new XmlSerializer(typeof(WorkOrder));
-                XmlReaderSettings settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
+                XmlReaderSettings settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null, CloseInput = true };
                 WorkOrder ti;
                 using (XmlReader reader = XmlReader.Create(fs, settings))
                 {
@@ -224,20 +224,24 @@ namespace AOFWO
             using (Microsoft.Win32.RegistryKey theRegistryView = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine,
                                                     Microsoft.Win32.RegistryView.Default))
             {
-                Microsoft.Win32.RegistryKey el = theRegistryView.OpenSubKey(@"Software\Pelvatra", false);
-                if (el == null)
-                    return defaultt;
+                using (Microsoft.Win32.RegistryKey el = theRegistryView.OpenSubKey(@"Software\Pelvatra", false))
+                {
+                    if (el == null)
+                        return defaultt;
 
-                Microsoft.Win32.RegistryKey eldb = el.OpenSubKey("PELVATRA_OMEGA_FORECASTER", false);
-                if (eldb == null)
-                    return defaultt;
+                    using (Microsoft.Win32.RegistryKey eldb = el.OpenSubKey("PELVATRA_OMEGA_FORECASTER", false))
+                    {
+                        if (eldb == null)
+                            return defaultt;
 
-                object h = eldb.GetValue("HOME_PATH");
-                if (h == null || !(h is string))
-                    return defaultt;
+                        object h = eldb.GetValue("HOME_PATH");
+                        if (h == null || !(h is string))
+                            return defaultt;
 
-                defaultt = (string)h + @"\WO";
-                return defaultt;
+                        defaultt = (string)h + @"\WO";
+                        return defaultt;
+                    }
+                }
             }
         }
 
@@ -257,8 +261,16 @@ namespace AOFWO
                 File.Move(p + ".tmp", p);
                 return true;
             }
-            catch
+            catch (Exception e)
             {
+                err = e.Message;
+                try
+                {
+                    File.Delete(Path.Combine(path, xml) + ".tmp");
+                }
+                catch
+                {
+                }
                 return false;
             }
         }
