@@ -223,6 +223,7 @@ namespace SYVIVO
             catch (Exception ex)
             {
                 Console.WriteLine("Could not verify folder '{0}'. Exception: {1}", path, ex.Message);
+                success = false;
             }
             return success;
         }
@@ -482,7 +483,10 @@ namespace SYVIVO
             try
             {
                 List<FileStampInfo> infoList = new List<FileStampInfo>();
-                StampFolderHelper(path, ref infoList);
+                if (!StampFolderHelper(path, ref infoList))
+                {
+                    return false;
+                }
 
                 // stamp file
                 string stampFile = GetStampFile(path);
