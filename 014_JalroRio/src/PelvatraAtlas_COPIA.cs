@@ -39,7 +39,7 @@ namespace JalroRio
                 {
                     rawInit.sqlmi = SQLMILogonOption.ADPASS;
                 }
-                else if (sqlmi.ToUpper() == "ADPASS")
+                else if (sqlmi.ToUpper() == "ADINTEGRATE")
                 {
                     rawInit.sqlmi = SQLMILogonOption.ADINTEGRATE;
                 }
