@@ -420,7 +420,7 @@ namespace JalroRio
                         }
                         catch (Exception ex)
                         {
-                            throw new MyUserException("Failed to release object lock. Exception: MonitoringGroupTable", ex.Message);
+                            throw new MyUserException("Failed to release object lock: MonitoringGroupTable. Exception: {0}", ex.Message);
                         }
                     }
                 }
