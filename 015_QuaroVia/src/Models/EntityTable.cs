@@ -380,7 +380,7 @@ namespace QuaroVia.Models
 
       {
 
-        childCheckSums.Add(Utilities.calculateCheckSum(entitysql));
+        childCheckSums.Add(entitysql.calculateCheckSum());
 
       }
 
@@ -396,7 +396,7 @@ namespace QuaroVia.Models
 
       {
 
-        childCheckSums.Add(Utilities.calculateCheckSum(entityoracle));
+        childCheckSums.Add(entityoracle.calculateCheckSum());
 
       }
 
