@@ -778,7 +778,8 @@ restart-azvm -name $VMname -ResourceGroupName $resourceGroupName", EscapePSDoubl
             if (bAlwaysRemoting ||(!string.IsNullOrEmpty(node.windows.Logon) && !string.IsNullOrEmpty(node.windows.Password)))
             {
                 bRemoting = true;
-                return PSExtensions.GetPSRemotingRunspace(node.GetIPAddress(), node.windows.Logon, node.windows.Password, node.windows.PSPort, node.windows.bPSHttps, false);
+                string adminPassword = string.IsNullOrEmpty(node.windows.Password) ? node.windows.Password : Utilities.EncryptOrDecryptPassword(node.windows.Logon, node.windows.Password, false);
+                return PSExtensions.GetPSRemotingRunspace(node.GetIPAddress(), node.windows.Logon, adminPassword, node.windows.PSPort, node.windows.bPSHttps, false);
             }
 
             bRemoting = false;
