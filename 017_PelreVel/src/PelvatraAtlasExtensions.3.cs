@@ -66,7 +66,7 @@ namespace PelreVel
         {
             if (string.IsNullOrEmpty(mgroup.include_nodes_string))
                 return null;
-            return mgroup.include_nodes_string?.Split(',').ToList();
+            return Array.ConvertAll(mgroup.include_nodes_string.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries), p => p.Trim()).ToList();
         }
         
         public static List<string> GetExcludeNodes(this MonitoringGroupTable mgroup)
