@@ -318,7 +318,8 @@ namespace PelreVel
 					foreach (var snmpItem in snmps.Where(m => m.version == found.SnmpCredential.snmpver).ToList())
 					{
 						if (found.SnmpCredential.authenticate_password == Utilities.EncryptOrDecryptPassword(snmpItem.SnmpUser, snmpItem.SnmpAuthPassword, false)
-							&& found.SnmpCredential.encrypt_password == Utilities.EncryptOrDecryptPassword(snmpItem.SnmpUser, snmpItem.SnmpEncryptPassword, false))
+							&& found.SnmpCredential.encrypt_password == Utilities.EncryptOrDecryptPassword(snmpItem.SnmpUser, snmpItem.SnmpEncryptPassword, false)
+							&& found.SnmpCredential.user == snmpItem.SnmpUser)
 						{
 							snmpFound = snmpItem;
 							break;
@@ -328,6 +329,7 @@ namespace PelreVel
 					{
 						credName = "&CRED_SNMP_V3_" + found.SnmpCredential.user.ToUpper();
 						credName = credName.GetUniqueCredName(credNames);
+						credNames.Add(credName);
 						snmpFound = new OmegaCredentialSnmpTable
 						{
 							uuid = Guid.NewGuid(),
@@ -350,7 +352,7 @@ namespace PelreVel
 				}
 				else
 				{
-					var snmpFound = snmps.Where(m => m.version == found.SnmpCredential.snmpver).FirstOrDefault();
+					var snmpFound = snmps.Where(m => m.version == found.SnmpCredential.snmpver && m.Community == found.SnmpCredential.community).FirstOrDefault();
 					if (snmpFound == null)
 					{
 						credName = "&CRED_SNMP_" + (found.SnmpCredential.snmpver == 2 ? "V2C" : "V1") + "_" + found.SnmpCredential.community.ToUpper();
