@@ -34,7 +34,7 @@ namespace PelreVel
                 // regex
                 didTag = true;
 
-                if (tag.IndexOf('*') >= 0 || tag.IndexOf('?') >= 0)
+                if (!tag.StartsWith("regex:", StringComparison.OrdinalIgnoreCase))
                 {
                     // text mask
                     tagRegEx = Utilities.IsLikeRegEx(tag);
