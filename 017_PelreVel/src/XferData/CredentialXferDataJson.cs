@@ -57,7 +57,7 @@ namespace PelreVel.XferData
                     if (dataList != null && dataList.Count > 0)
                     {
                         var dict = new Dictionary<string, DateTime>();
-                        context.entitys.OfType<T>().Select(m => new { name = m.name, modify_time_utc = m.record_header.modify_time_utc }).ToList().ForEach(m => dict[m.name.ToUpper()] = m.modify_time_utc);
+                        context.omegacredentials.OfType<T>().Select(m => new { name = m.name, modify_time_utc = m.record_header.modify_time_utc }).ToList().ForEach(m => dict[m.name.ToUpper()] = m.modify_time_utc);
                         dataList.RemoveAll(m => !dict.ContainsKey(m.name.ToUpper()));
                         var changeList = new List<string>();
                         foreach (var t in dataList)
