@@ -149,6 +149,16 @@ namespace PelreVel.XferData
                     modify_machine = m.record_header.modify_machine
                 });
             });
+            sqlmi?.ForEach(m => {
+                rsp.objects.Add(new ImportObject()
+                {
+                    name = m.name,
+                    modify_time_utc = m.record_header.modify_time_utc,
+                    modify_user = m.record_header.modify_user,
+                    modify_domain = m.record_header.modify_domain,
+                    modify_machine = m.record_header.modify_machine
+                });
+            });
             link?.ForEach(m => {
                 rsp.objects.Add(new ImportObject()
                 {
@@ -445,8 +455,8 @@ namespace PelreVel.XferData
             {
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
+                throw;
             }
-            return null;
         }
 
         private bool SetEntityList<T>(List<T> dataList, OmegaRestoreOption option, OmegaXferLogger funcLogger, Guid taskUuid, bool bSimulate, List<string> names_to_restore, int batchSize = 100) where T : EntityTable
