@@ -328,6 +328,8 @@ get-azvm -name $vm -status | select-object Name, ResourceGroupName, Location, Po
                                 }
                             }
                         }
+                        else
+                            throw new MyUserException("Failed to query Azure VM ({0})", strErrors);
                     }
                     finally
                     {
@@ -414,6 +416,8 @@ Get-AzSqlInstance -Name $mi | select-object ManagedInstanceName, FullyQualifiedD
 
                         string rgname = string.Empty; ;
                         bSucceeded = rs.RunScript(script, out psOutputs, out strErrors);
+                        if (!bSucceeded)
+                            throw new MyUserException("Failed to query Azure SQL MI ({0})", strErrors);
                         if (bSucceeded)
                         {
                             if (psOutputs.Count <= 0)
