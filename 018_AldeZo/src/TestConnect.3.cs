@@ -59,26 +59,27 @@ namespace AldeZo
         {
             try
             {
-                Ping pingSender = new Ping();
-
-                // Create Options 
-                PingOptions options = new PingOptions();
-
-                // Use the default Ttl value which is 128, 
-                // but change the fragmentation behavior. 
-                options.DontFragment = true;
-
-                // Create a buffer of 32 bytes of data to be transmitted. 
-                string data = "aaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaa";
-                byte[] buffer = Encoding.ASCII.GetBytes(data);
-                int iTimeout = timeout > 0 ? timeout : 3;
-
-                for (int i = 0; i <= retry; ++i)
+                using (Ping pingSender = new Ping())
                 {
-                    // Send the request 
-                    PingReply reply = pingSender.Send(machine, iTimeout * 1000, buffer, options);
-                    if (reply.Status == IPStatus.Success)
-                        return true;
+                    // Create Options 
+                    PingOptions options = new PingOptions();
+
+                    // Use the default Ttl value which is 128, 
+                    // but change the fragmentation behavior. 
+                    options.DontFragment = true;
+
+                    // Create a buffer of 32 bytes of data to be transmitted. 
+                    string data = "aaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaa";
+                    byte[] buffer = Encoding.ASCII.GetBytes(data);
+                    int iTimeout = timeout > 0 ? timeout : 3;
+
+                    for (int i = 0; i <= retry; ++i)
+                    {
+                        // Send the request 
+                        PingReply reply = pingSender.Send(machine, iTimeout * 1000, buffer, options);
+                        if (reply.Status == IPStatus.Success)
+                            return true;
+                    }
                 }
             }
             catch (Exception)
@@ -311,11 +312,13 @@ namespace AldeZo
                 }
                 else
                 {
-                    System.Diagnostics.EventLog ev = new System.Diagnostics.EventLog(logType, machine);
-                    int iCount = ev.Entries.Count;
-                    System.Diagnostics.EventLogEntry entry = ev.Entries[iCount - 1];
-                    reason += string.Format("{0} - [VALID]\r\n", DateTime.UtcNow.ToString("HH:mm:ss"));
-                    return true;
+                    using (System.Diagnostics.EventLog ev = new System.Diagnostics.EventLog(logType, machine))
+                    {
+                        int iCount = ev.Entries.Count;
+                        System.Diagnostics.EventLogEntry entry = iCount > 0 ? ev.Entries[iCount - 1] : null;
+                        reason += string.Format("{0} - [VALID]\r\n", DateTime.UtcNow.ToString("HH:mm:ss"));
+                        return true;
+                    }
                 }
             }
             catch (Exception ex)
@@ -342,13 +345,15 @@ namespace AldeZo
 
             try
             {
-                System.Diagnostics.PerformanceCounter cpuPerf = new System.Diagnostics.PerformanceCounter("Processor", "% Processor Time", "_Total", machine);
-                float fCpuTime = cpuPerf.NextValue();
-                System.Threading.Thread.Sleep(1000);
-                fCpuTime = cpuPerf.NextValue();
-                reason += string.Format("{0} - [VALID] \\\\{1}\\Processor(_Total)\\% Processor Time = {2:n2}\r\n",
-                    DateTime.UtcNow.ToString("HH:mm:ss"), machine, fCpuTime);
-                return true;
+                using (System.Diagnostics.PerformanceCounter cpuPerf = new System.Diagnostics.PerformanceCounter("Processor", "% Processor Time", "_Total", machine))
+                {
+                    float fCpuTime = cpuPerf.NextValue();
+                    System.Threading.Thread.Sleep(1000);
+                    fCpuTime = cpuPerf.NextValue();
+                    reason += string.Format("{0} - [VALID] \\\\{1}\\Processor(_Total)\\% Processor Time = {2:n2}\r\n",
+                        DateTime.UtcNow.ToString("HH:mm:ss"), machine, fCpuTime);
+                    return true;
+                }
             }
             catch(Exception ex)
             {
