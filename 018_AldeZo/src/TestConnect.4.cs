@@ -301,6 +301,7 @@ namespace AldeZo
                 catch (Exception e)
                 {
                     reason += String.Format("{0} - *** Exception *** {1} (PLINK){2}{3}", DateTime.UtcNow.ToString("HH:mm:ss"), e.ExceptionSimpleToString(), DrareVel.Constant.EOL, "\t");
+                    return false;
                 }
                 finally
                 {
@@ -379,9 +380,10 @@ namespace AldeZo
                 return false;
             }
 
+            MySexec ssh = null;
             try
             {
-                MySexec ssh = new MySexec();
+                ssh = new MySexec();
                 ssh.RuntimeLicense = "YOUR_IPWORKS_SSH_RUNTIME_LICENSE";
                 ssh.Config("SSHAcceptAnyServerHostKey=true");
 
@@ -495,6 +497,7 @@ namespace AldeZo
             finally
             {
                 reason += Environment.NewLine + Environment.NewLine + Environment.NewLine;
+                ssh?.Dispose();
             }
 
             return false;
@@ -520,7 +523,7 @@ namespace AldeZo
             }
 
 
-            if (TestConnect.GetLinuxSystemInfoSSH(machine, logon, password, bUseKeyboardInteractive, ppk, port, timeout, "cat /proc/cpuinfo | grep 'cpu cores' | wc -l", out outputString))
+            if (TestConnect.GetLinuxSystemInfoSSH(machine, logon, password, bUseKeyboardInteractive, ppk, port, timeout, "cat /proc/cpuinfo | grep -E '^(physical id|core id)' | paste - - | sort -u | wc -l", out outputString))
             {
                 string[] unstring = outputString?.ParseStringByNewLine(trim: true);
                 if (unstring?.Length > 0)
@@ -587,9 +590,10 @@ namespace AldeZo
         {
             outputString = string.Empty;
 
+            MySexec ssh = null;
             try
             {
-                MySexec ssh = new MySexec();
+                ssh = new MySexec();
                 ssh.RuntimeLicense = "YOUR_IPWORKS_SSH_RUNTIME_LICENSE";
                 ssh.Config("SSHAcceptAnyServerHostKey=true");
 
@@ -644,6 +648,10 @@ namespace AldeZo
             catch (Exception e)
             {
                 outputString = "*** Logon Failure *** Exception: " + e.ExceptionSimpleToString();
+            }
+            finally
+            {
+                ssh?.Dispose();
             }
 
             return false;
