@@ -40,10 +40,11 @@ namespace AldeZo
             bool result = false;
             sysname = null;
             sysObjectId = null;
+            Snmpmgr snmp = null;
 
             try
             {
-                Snmpmgr snmp = new Snmpmgr();
+                snmp = new Snmpmgr();
                 snmp.RuntimeLicense = "YOUR_IPWORKS_SNMP_RUNTIME_LICENSE";
                 if (!string.IsNullOrEmpty(ContextName))
                     snmp.Config("ContextName=" + ContextName);
@@ -123,6 +124,7 @@ namespace AldeZo
             }
             finally
             {
+                snmp?.Dispose();
                 reason += Environment.NewLine + Environment.NewLine + Environment.NewLine;
             }
             return result;
@@ -355,10 +357,10 @@ namespace AldeZo
                 }
 
                 ObjectQuery objectQuery = new ObjectQuery(wqlQuery);
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, objectQuery);
-                ManagementObjectCollection queryCollection = searcher.Get();
                 int istate = -1;
                 bool bResult = false;
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, objectQuery))
+                using (ManagementObjectCollection queryCollection = searcher.Get())
                 foreach (ManagementObject item in queryCollection)
                 {
                     object objState = item["State"];
@@ -431,10 +433,13 @@ namespace AldeZo
             reason += strMsg;
 
             bool result = false;
+            System.Printing.PrintServer ps = null;
+            List<System.Printing.PrintQueue> queues = null;
             try
             {
-                var ps = new System.Printing.PrintServer(@"\\" + server, System.Printing.PrintSystemDesiredAccess.AdministrateServer);
-                foreach (var queue in ps.GetPrintQueues().ToList())
+                ps = new System.Printing.PrintServer(@"\\" + server, System.Printing.PrintSystemDesiredAccess.AdministrateServer);
+                queues = ps.GetPrintQueues().ToList();
+                foreach (var queue in queues)
                 {
                     if (bShared)
                     {
@@ -470,6 +475,8 @@ namespace AldeZo
             }
             finally
             {
+                if (queues != null) foreach (var q in queues) q.Dispose();
+                ps?.Dispose();
                 reason += Environment.NewLine + Environment.NewLine + Environment.NewLine;
             }
             return result;
