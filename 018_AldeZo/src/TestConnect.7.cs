@@ -264,9 +264,10 @@ namespace AldeZo
                 }
 
                 var objectQuery = new ObjectQuery("SELECT * FROM Win32_Printer");
-                var searcher = new ManagementObjectSearcher(managementScope, objectQuery);
-
-                foreach (ManagementObject queryObj in searcher.Get())
+                using (var searcher = new ManagementObjectSearcher(managementScope, objectQuery))
+                using (var queryResults = searcher.Get())
+                {
+                foreach (ManagementObject queryObj in queryResults)
                 {
                     // Check the device name object
                     string nameFromQueue = queryObj["Name"]?.ToString();
@@ -298,6 +299,7 @@ namespace AldeZo
                     }
 
                     return bRetStatus;
+                }
                 }
 
                 // OK we're connected but not found
@@ -496,6 +498,11 @@ namespace AldeZo
                     reason += String.Format("{0} - *** Error *** {1} (Code: {2})\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ex.ExceptionSimpleToString(), ex.Code);
                     bRetStatus = false;
                 }
+                finally
+                {
+                    try { smtpTest.Disconnect(); } catch (IPWorksException) { }
+                    smtpTest.Dispose();
+                }
 
                 return bRetStatus;
             }
@@ -568,6 +575,11 @@ namespace AldeZo
                 {
                     reason += String.Format("{0} - *** Error *** {1} (Code: {2})\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ex.ExceptionSimpleToString(), ex.Code);
                     bRetStatus = false;
+                }
+                finally
+                {
+                    try { popTest.Disconnect(); } catch (IPWorksException) { }
+                    popTest.Dispose();
                 }
 
                 return bRetStatus;

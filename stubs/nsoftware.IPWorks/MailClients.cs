@@ -1,7 +1,8 @@
 // Stand-in for the nsoftware IPWorks Smtp, Pop, Imap and Ftp components (library not served here): only the members
 // that 018_AldeZo's test connect calls. Connect (Logon for Ftp) opens a TcpClient to the server, reads its greeting,
 // starts TLS through SslStream as SSLStartMode says (implicit, or STARTTLS/STLS/AUTH TLS when explicit or automatic and
-// offered), logs on with User/Password (plain user/password only), then logs off: the callers only test access.
+// offered) and logs on with User/Password (plain user/password only); Smtp and Pop keep that session until Disconnect
+// (which logs off) or Dispose, Imap and Ftp log off at once: the callers only test access.
 // A refused connection, a failure reply or a TLS error throws IPWorksException with the reply code (or socket error).
 using System;
 using System.IO;
@@ -94,6 +95,19 @@ namespace nsoftware.IPWorks
         {
             if (mechanism != 0) throw new IPWorksException(118, "Only user/password logon is available in this stand-in");
         }
+
+        // The session Connect leaves open (Smtp, Pop) until Disconnect or Dispose
+        internal TextSession session;
+
+        public void Disconnect()
+        {
+            if (session == null) return;
+            try { session.WriteLine("QUIT"); }
+            catch (IOException ex) { throw new IPWorksException(10054, ex.Message, ex); }
+            finally { Dispose(); }
+        }
+
+        public void Dispose() { session?.Dispose(); session = null; }
     }
 
     public class Smtp : MailClientBase
@@ -106,7 +120,8 @@ namespace nsoftware.IPWorks
 
         public void Connect()
         {
-            using (var s = new TextSession(MailServer, MailPort, SSLStartMode == SmtpSSLStartModes.sslImplicit, Timeout))
+            Dispose();
+            var s = session = new TextSession(MailServer, MailPort, SSLStartMode == SmtpSSLStartModes.sslImplicit, Timeout);
             {
                 s.Reply(220);
                 s.WriteLine("EHLO " + Environment.MachineName);
@@ -130,7 +145,6 @@ namespace nsoftware.IPWorks
                     s.WriteLine(B64(Password));
                     s.Reply(235);
                 }
-                s.WriteLine("QUIT");
             }
         }
     }
@@ -151,7 +165,8 @@ namespace nsoftware.IPWorks
 
         public void Connect()
         {
-            using (var s = new TextSession(MailServer, MailPort, SSLStartMode == PopSSLStartModes.sslImplicit, Timeout))
+            Dispose();
+            var s = session = new TextSession(MailServer, MailPort, SSLStartMode == PopSSLStartModes.sslImplicit, Timeout);
             {
                 Ok(s);
                 if (SSLStartMode == PopSSLStartModes.sslExplicit)
@@ -168,7 +183,6 @@ namespace nsoftware.IPWorks
                     s.WriteLine("PASS " + Password);
                     Ok(s);
                 }
-                s.WriteLine("QUIT");
             }
         }
     }
