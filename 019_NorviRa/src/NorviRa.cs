@@ -851,7 +851,9 @@ namespace NorviRa
 
         [DataMember]
         public string sql_password { get; set; }
+        [DataMember]
         public bool TrustServerCertificate { get; set; }
+        [DataMember]
         public bool Encrypt { get; set; }
     }
     #endregion
