@@ -2375,7 +2375,7 @@ namespace NorviRa
 
         public string GetNodeDefaultAlert()
         {
-            string[] arr = this.default_alert.Split('.');
+            string[] arr = this.default_alert?.Split('.');
             if (arr != null && arr.Length == 1)
             {
                 return arr[0];
