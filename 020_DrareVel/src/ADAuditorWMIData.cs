@@ -243,7 +243,13 @@ namespace DrareVel
         public string GetEventLogReaderFilter()
         {
             var exexcludes = Ids.Where(m => m.bExclude)
-                            .Select(m => $"EventID != {m.Id}")
+                            .Select(m => m.Ids?.Length > 0
+                                ? "(" + string.Join(" and ", m.Ids.Select(i => $"EventID != {i}")) + ")"
+                                : !m.bRange
+                                    ? $"EventID != {m.Id}"
+                                    : m.Id2 == null
+                                        ? $"EventID < {m.Id}"
+                                        : $"(EventID < {m.Id} or EventID > {m.Id2})")
                             .ToList();
             var includes = new List<string>();
             foreach (var cond in Ids.Where(m => !m.bExclude).ToList())
@@ -710,12 +716,7 @@ namespace DrareVel
                 List<string> _lst = new List<string>();
                 foreach (var _str in lstIncludes)
                 {
-                    var x = _str;
-                    foreach (var c in Constants.regexReserved)
-                    {
-                        x = _str.Replace(c.ToString(), "\\" + c.ToString());
-                    }
-                    _lst.Add(x);
+                    _lst.Add(Regex.Escape(_str));
                 }
                 var _pattern = @"\b(" + String.Join("|", _lst.ToArray()) + @")\b";
                 reIncludes.Add(
@@ -770,12 +771,7 @@ namespace DrareVel
                 List<string> _lst = new List<string>();
                 foreach (var _str in lstExcludes)
                 {
-                    var x = _str;
-                    foreach (var c in Constants.regexReserved)
-                    {
-                        x = _str.Replace(c.ToString(), "\\" + c.ToString());
-                    }
-                    _lst.Add(x);
+                    _lst.Add(Regex.Escape(_str));
                 }
                 var _pattern = @"\b(" + String.Join("|", _lst.ToArray()) + @")\b";
                 reExcludes.Add(
