@@ -105,7 +105,7 @@ namespace DrareVel {
             bool bFound;
             string currentProp = string.Empty;
             values = null;
-            if (startPos >= endPos) {
+            if (startPos > endPos) {
                 return;
             }
             if (endPos >= lines.Length) {
@@ -180,15 +180,17 @@ namespace DrareVel {
                         }
                     }
 
-                    bFound = false;
-                    for (m = k + 1; m <= endPos; m++) {
-                        if (lines[m].Trim().ToUpper() == endTag) {
-                            bFound = true;
-                            break;
+                    if (!bFound) {
+                        // values of a section, e.g. "[value]" lines, count as tags: then its first END tag closes it
+                        for (m = k + 1; m <= endPos; m++) {
+                            if (lines[m].Trim().ToUpper() == endTag) {
+                                bFound = true;
+                                break;
+                            }
                         }
                     }
                     if (!bFound) {
-                        throw new MyUserException("Unmatched tag: [{0}] (Line#{1:n0})", s2, k);
+                        throw new MyUserException("Unmatched tag: [{0}] (Line#{1:n0})", s2, k + 1);
                     }
 
                     if (string.IsNullOrEmpty(currentProp)) {
@@ -228,10 +230,13 @@ namespace DrareVel {
                     // "XX [yyyyyy]"
                     int pos = s2.IndexOf(']');
                     int pos2 = pString.IndexOf('[');
+                    if (pos < 0) {
+                        pos = pos2;     // "XX [yyyyyy"
+                    }
                     if (pos < 0 || pos2 < 0 || pos2 < pos) {
                         throw new MyUserException("Bad Syntax: {0} (Line#{1:n0})", lines[k], k + 1);
                     }
-                    propName = s2.Substring(0, pos);
+                    propName = s2.Substring(0, pos).Trim();
                     if (string.IsNullOrEmpty(currentProp)) {
                         currentProp = propName;
                     } else if (currentProp == propName) {
