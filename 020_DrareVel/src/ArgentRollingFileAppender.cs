@@ -58,6 +58,7 @@ namespace DrareVel
                 if (loggedLines == null)
                 {
                     loggedLines = new Dictionary<string, DateTime>();
+                    loggedLines[loggingEvent.RenderedMessage] = DateTime.Now;
                 }
                 else
                 {
