@@ -74,6 +74,10 @@ namespace DrareVel {
             this.home_path = engine.home_path;
             this.netbios = engine.netbios;
             this.share = engine.share;
+            this.aam_home_path = engine.aam_home_path;
+            this.aam_share = engine.aam_share;
+            this.aof_home_path = engine.aof_home_path;
+            this.aof_share = engine.aof_share;
             this.port = engine.port;
             this.version = engine.version;
             this.location = engine.location;
@@ -102,6 +106,18 @@ namespace DrareVel {
                 return false;
             }
             if (this.share != engine.share) {
+                return false;
+            }
+            if (this.aam_home_path != engine.aam_home_path) {
+                return false;
+            }
+            if (this.aam_share != engine.aam_share) {
+                return false;
+            }
+            if (this.aof_home_path != engine.aof_home_path) {
+                return false;
+            }
+            if (this.aof_share != engine.aof_share) {
                 return false;
             }
             if (this.port != engine.port) {
