@@ -809,16 +809,17 @@ namespace DrareVel
                     string path = GetLogArcPath(dir, filename, log);
                     if (path != null)
                     {
+                        Zip zip = null;
                         try
                         {
-                            Zip zip = new Zip();
+                            zip = new Zip();
                             zip.RuntimeLicense = Constants.ZipRuntimeLicense;
                             zip.ArchiveFile = path;
                             foreach (string file in files)
                             {
                                 ZIPFile zipFile = new ZIPFile();
                                 zipFile.DecompressedName = file;
-                                zipFile.CompressedName = Path.GetFileNameWithoutExtension(file) + @".txt";
+                                zipFile.CompressedName = Path.GetFileName(file) + @".txt";
                                 zip.Files.Add(zipFile);
                             }
                             zip.Compress();
@@ -842,6 +843,10 @@ namespace DrareVel
                         {
                             log.ErrorFormat(@"Failed to ZIP rollover files ({0})", x.Message);
                             return false;
+                        }
+                        finally
+                        {
+                            zip?.Dispose();
                         }
                     }
                 }
