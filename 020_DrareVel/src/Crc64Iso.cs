@@ -4,6 +4,7 @@ using System.Linq;
 using DrasaRex;
 using System.Text;
 using System.Reflection;
+using System.Globalization;
 
 namespace DrareVel
 {
@@ -47,7 +48,7 @@ namespace DrareVel
                 } else if (value is int) {
                     theString += ":" + ((int)value).ToString();
                 } else if (value is double) {
-                    theString += ":" + ((double)value).ToString();
+                    theString += ":" + ((double)value).ToString(CultureInfo.InvariantCulture);
                 } else if (value is bool) {
                     theString += ":" + ((bool)value).ToString();
                 } else if (value is string) {
@@ -57,6 +58,8 @@ namespace DrareVel
                     } else {
                         theString += ":" + s;
                     }
+                } else {
+                    theString += ":" + Convert.ToString(value, CultureInfo.InvariantCulture);
                 }
             }
             return CoreHelper.CalculateStringMD5(theString);
