@@ -11,7 +11,7 @@ namespace DrareVel
         //     Strips the seconds off a .NET date time structure
         public static DateTime DateTimeStripSeconds(this DateTime dt)
         {
-            return dt.AddSeconds(-dt.Second);
+            return dt.AddTicks(-(dt.Ticks % TimeSpan.TicksPerMinute));
         }
 
         public static DateTime StartOfWeek(this DateTime dt, DayOfWeek startOfWeek)
