@@ -77,14 +77,14 @@ namespace DrareVel
 
                         string sOut = String.Empty;
                         string sErr = String.Empty;
+                        var outTask = proc.StandardOutput.ReadToEndAsync();
+                        var errTask = proc.StandardError.ReadToEndAsync();
                         for (int i = 0; i < MaxWaitSeconds; i++)
                         {
                             if (proc.WaitForExit(1000))
                             {
                                 break;
                             }
-                            sOut += proc.StandardOutput.ReadToEnd();
-                            sErr += proc.StandardError.ReadToEnd();
                         }
                         if (!proc.HasExited)
                         {
@@ -95,13 +95,13 @@ namespace DrareVel
                         {
                             log.WarnFormat("*** COMPLETED maintenance job");
                         }
-                        sOut += proc.StandardOutput.ReadToEnd();
+                        sOut += outTask.Result;
                         sOut = sOut.Trim();
                         if (!String.IsNullOrEmpty(sOut))
                         {
                             log.InfoFormat("Output:" + Environment.NewLine + sOut);
                         }
-                        sErr += proc.StandardError.ReadToEnd();
+                        sErr += errTask.Result;
                         sErr = sErr.Trim();
                         if (!String.IsNullOrEmpty(sErr))
                         {
