@@ -66,13 +66,21 @@ namespace DrareVel
 
 				if (initiallyOwned)
 				{
-					bAcquired = _m.WaitOne();
+					try
+					{
+						bAcquired = _m.WaitOne();
+					}
+					catch (AbandonedMutexException)
+					{
+						bAcquired = true;
+					}
 				}
 			}
 			catch (Exception ex)
 			{
 				log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
 				log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
+				throw;
 			}
 		}
 
@@ -114,7 +122,15 @@ namespace DrareVel
 						{
 							if (bAcquired)
 							{
-								_m.ReleaseMutex();
+								try
+								{
+									_m.ReleaseMutex();
+								}
+								catch (Exception ex)
+								{
+									log.ErrorFormat("ReleaseMutex failed: {0}", ex.ExceptionToString());
+								}
+								bAcquired = false;
 							}
 							_m.Dispose();
 							_m = null;
