@@ -17,17 +17,21 @@ namespace DrareVel {
 
             for (var index = 0; index < processesByName.Length; index++) {
                 processIndexdName = index == 0 ? processName : processName + "#" + index;
-                var processId = new PerformanceCounter("Process", "ID Process", processIndexdName);
-                if ((int)processId.NextValue() == pid)
-                    return processIndexdName;
+                using (var processId = new PerformanceCounter("Process", "ID Process", processIndexdName))
+                {
+                    if ((int)processId.NextValue() == pid)
+                        return processIndexdName;
+                }
             }
 
             return null;
         }
 
         private static Process FindPidFromIndexedProcessName(string indexedProcessName) {
-            var parentId = new PerformanceCounter("Process", "Creating Process ID", indexedProcessName);
-            return Process.GetProcessById((int)parentId.NextValue());
+            using (var parentId = new PerformanceCounter("Process", "Creating Process ID", indexedProcessName))
+            {
+                return Process.GetProcessById((int)parentId.NextValue());
+            }
         }
 
         public static Process Parent(this Process process)
@@ -41,12 +45,14 @@ namespace DrareVel {
             {
                 string queryString = string.Format("SELECT ParentProcessId FROM Win32_Process WHERE ProcessId = {0}", process.Id);
                 
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", queryString);
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", queryString))
+                using (ManagementObjectCollection results = searcher.Get())
+                using (ManagementObjectCollection.ManagementObjectEnumerator r = results.GetEnumerator())
+                {
+                    r.MoveNext();
 
-                ManagementObjectCollection.ManagementObjectEnumerator r = searcher.Get().GetEnumerator();
-                r.MoveNext();
-
-                return (int)(uint)r.Current["ParentProcessId"];
+                    return (int)(uint)r.Current["ParentProcessId"];
+                }
             }
             catch(Exception ex)
             {
@@ -65,8 +71,10 @@ namespace DrareVel {
                 }
 
 
-                var parentId = new PerformanceCounter("Process", "Creating Process ID", indexedProcessName);
-                return (int)parentId.NextValue();
+                using (var parentId = new PerformanceCounter("Process", "Creating Process ID", indexedProcessName))
+                {
+                    return (int)parentId.NextValue();
+                }
             }
             catch(Exception ex)
             {
@@ -176,11 +184,11 @@ namespace DrareVel {
         {
             if (arg != null)
             {
-                string[] forms = format.Split(':');
+                string[] forms = (format ?? string.Empty).Split(':');
                 if (forms[0] == "P")
                     return string.Format("{0} {1}", arg, forms.Length > ((arg.ToString() == "1") ? 2 : 1) ? forms[((arg.ToString() == "1") ? 2 : 1)] : "");
             }
-            return string.Format(format, arg);
+            return arg is IFormattable ? ((IFormattable)arg).ToString(format, null) : (arg != null ? arg.ToString() : string.Empty);
         }
 
         public object GetFormat(Type formatType)
