@@ -119,7 +119,7 @@ namespace DrareVel
 						}
 						else
 						{
-							regexString += @"(" + t + ")";
+							regexString += @"(" + Regex.Escape(t) + ")";
 						}
 						break;
 
@@ -400,7 +400,7 @@ namespace DrareVel
 						{
 							yr = ftime.Year;
 							mo = ftime.Month;
-							if (new DateTime((int)yr, (int)mo, (int)dy, 0, 0, 0) > tmp)      // e.g. 5/31/2017 > 5/27/2017
+							while (dy > DateTime.DaysInMonth((int)yr, (int)mo) || new DateTime((int)yr, (int)mo, (int)dy, 0, 0, 0) > tmp)      // e.g. 5/31/2017 > 5/27/2017
 							{
 								if (mo > 1)
 									mo -= 1;						// last month, same year
