@@ -18,7 +18,13 @@ namespace DrareVel
             else if (encoding.EncodingName == Encoding.UTF32.EncodingName) bytesPerChar = 4;
             else bytesPerChar = 1;
 
-            if (stream.Position == 0) stream.Seek(encoding.GetPreamble().Length, SeekOrigin.Begin);
+            if (stream.Position == 0)
+            {
+                byte[] preamble = encoding.GetPreamble();
+                byte[] head = new byte[preamble.Length];
+                int n = stream.Read(head, 0, head.Length);
+                if (n != preamble.Length || !head.SequenceEqual(preamble)) stream.Seek(0, SeekOrigin.Begin);
+            }
         }
 
         public override string ReadLine()
@@ -56,7 +62,7 @@ namespace DrareVel
 
         public override void Close()
         {
-            s.Close();
+            if (!bLeaveOpen) s.Close();
         }
 
         protected override void Dispose(bool disposing)
