@@ -150,7 +150,7 @@ namespace GardeRex
 
                         if (auto_rule_types.Any(m => m == ruleType))
                         {
-                            if (folder_AgentDLL_WindowsEventLogV3 == ruleType)
+                            if (ruleType_AgentDLL_WindowsEventLogV3 == ruleType || folder_AgentDLL_WindowsEventLogV3 == ruleType)
                             {
                                 bku.wmi.Add(name);
                             }
@@ -1473,6 +1473,12 @@ namespace GardeRex
                                             t_ruleTable.archive_advanced_filter = null;
                                             t_ruleTable.archive_contain_value = null;
                                         }
+                                    }
+                                    else
+                                    {
+                                        t_ruleTable.save_archive_all = false;   // not archive nothing
+                                        t_ruleTable.archive_advanced_filter = null;
+                                        t_ruleTable.archive_contain_value = null;
                                     }
                                 }
                                 else if (ruleType == ruleType_WMISyslog)
