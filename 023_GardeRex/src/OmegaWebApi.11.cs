@@ -41,6 +41,10 @@ namespace GardeRex
 				}
 				catch
 				{
+					if (!insert)
+					{
+						throw;
+					}
 					ruleTable = null;
 				}
 
