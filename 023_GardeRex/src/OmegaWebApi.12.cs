@@ -59,6 +59,10 @@ namespace GardeRex
 				}
 				catch
 				{
+					if (!insert)
+					{
+						throw;
+					}
 					ort = null;
 				}
 
@@ -241,6 +245,10 @@ namespace GardeRex
 				}
 				catch
 				{
+					if (!insert)
+					{
+						throw;
+					}
 					ort = null;
 				}
 
