@@ -251,6 +251,8 @@ namespace GardeRex
             using (var dbContext = PelvatraComplianceAutomator_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 var ruleTable = dbContext.GetRuleByName(name);
+                if (ruleTable == null)
+                    throw new MyUserException("Rule '{0}' does not exist", name);
 
                 dbContext.Entry(ruleTable).State = System.Data.Entity.EntityState.Deleted;
 
@@ -267,6 +269,8 @@ namespace GardeRex
                 foreach (var name in names)
                 {
                     var ruleTable = dbContext.GetRuleByName(name);
+                    if (ruleTable == null)
+                        throw new MyUserException("Rule '{0}' does not exist", name);
 
                     dbContext.Entry(ruleTable).State = System.Data.Entity.EntityState.Deleted;
                 }
