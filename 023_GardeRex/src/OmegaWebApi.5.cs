@@ -237,8 +237,9 @@ namespace GardeRex
 		{
 			try
 			{
-				StreamReader sr = GetJsonStreamReader("PelvatraComplianceAutomator", name.ToLower()+".json");
-				string json = sr.ReadToEnd();
+				string json;
+				using (StreamReader sr = GetJsonStreamReader("PelvatraComplianceAutomator", name.ToLower()+".json"))
+					json = sr.ReadToEnd();
 
 				var results = JsonConvert.DeserializeObject<List<T>>(json);
 				results.ForEach(m => m.record_header.Initialize(true));
@@ -289,6 +290,7 @@ namespace GardeRex
 							else if (existing_rule.bundled == false)
 							{
 								existing_rule.bundled = true;
+								data_context.SaveChanges();
 								_host?.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, String.Format("Flagged sample Rule: {0}", entry.name));
 							}
 							else
