@@ -46,7 +46,7 @@ namespace GardeRex
 		{
 			List<OmegaDbObject> hm = new List<OmegaDbObject>();
 
-			if(bPartial && pattern != null && !pattern.Contains("*") && !pattern.Contains("?") && !pattern.StartsWith("regex:", StringComparison.OrdinalIgnoreCase))
+			if(bPartial && !string.IsNullOrEmpty(pattern) && !pattern.Contains("*") && !pattern.Contains("?") && !pattern.StartsWith("regex:", StringComparison.OrdinalIgnoreCase))
 			{
 				pattern = "*" + pattern + "*";
 			}
