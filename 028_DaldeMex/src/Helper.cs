@@ -26,14 +26,16 @@ namespace DaldeMex
                 using (ArgentGSO_DataContext context = PelvatraGSO_COPIA.GetDbContext())
                 {
                     if (name == null)
-                        value = context.omegalastruns.Where(m => m.name == taskname).FirstOrDefault();
+                        value = context.omegalastruns.Where(m => m.task == taskname).FirstOrDefault();
                     else
                         value = context.omegalastruns.Where(m => m.task == taskname && m.name == name).FirstOrDefault();
                     retval = value == null ? null : new DateTime?(value.last_runtime_utc);
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionSimpleToString());
+                log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
                 retval = null;
             }                
             return retval;
