@@ -111,7 +111,10 @@ namespace TorlaTix
                         }
 
                         if (relator_names.Count <= 0)
+                        {
                             log.InfoFormat("*** No matching Relator is found ({0})", GlobalVariables.g_value);
+                            return;
+                        }
 
                         strNames = string.Join(",", relator_names);
                     }
@@ -446,7 +449,7 @@ namespace TorlaTix
                 if (string.IsNullOrEmpty(GlobalVariables.g_test_password))
                     throw new MyUserException("Missing argument: /Pelvatra_Password");
                 else
-                    throw new MyUserException("Invalid Pelvatra Password (Hash: {0})", Utilities.EncryptOrDecryptPassword(GlobalVariables.EngineName, strPelvatraPassword, true));
+                    throw new MyUserException("Invalid Pelvatra Password");
             }
         }
 
