@@ -92,7 +92,10 @@ namespace TorlaTix
                         monitoredNodes = monitoredNodes.Distinct().ToList();
 
                         if (monitoredNodes.Count < 5)
+                        {
                             log.InfoFormat("{0} - SKIPPED Checking Dynamic Scheduling. Relator monitors {1} nodes (<5)", or.name, monitoredNodes.Count);
+                            continue;
+                        }
 
                         bool hasDynamicScheduling = true;
                         foreach (OmegaRelatorScheduleTable ors in or.omegarelatorschedules.ToList())
@@ -308,7 +311,10 @@ namespace TorlaTix
                                     textDone.Add(rule.assembly_prefix);
 
                                     List<PSModule> modules;
-                                    Test.GetTestPSModules(VendorInfo.GetPrequisiteXml(collection.Where(m => m.abbrev == rule.assembly_prefix).FirstOrDefault().name), out modules, false);
+                                    VendorInfo vendor = collection.Where(m => m.abbrev == rule.assembly_prefix).FirstOrDefault();
+                                    if (vendor == null)
+                                        continue;
+                                    Test.GetTestPSModules(VendorInfo.GetPrequisiteXml(vendor.name), out modules, false);
                                     foreach (PSModule module in modules)
                                     {
                                         string text; bool undetermined;
