@@ -224,12 +224,12 @@ namespace TorlaTix
 
 							if (freeSpaceMB < 10 * 1024)
 							{
-								log.WarnFormat("Database can grow unlimitedly and Free Disk Space is low ({0:n2} GB < 10)", freeSpaceMB / 1024);
-								GlobalVariables.g_integrity_entities.Add(new IntegrityEntity() { TestCase = TestCount, TestGroup = GlobalVariables.g_integrity_testgroup, Severity = "Error", Location = "Pelvatra Omega", ObjectName = "SQL Database", Keywords = "SQL Server,DBSpace,Free Disk Space", Description = string.Format("Database can grow unlimitedly and Free Disk Space is low ({0:n2} GB < 10)", freeSpaceMB / 1024) });
+								log.WarnFormat("Database can grow unlimitedly and Free Disk Space is low ({0:n2} GB < 10)", freeSpaceMB / 1024.0);
+								GlobalVariables.g_integrity_entities.Add(new IntegrityEntity() { TestCase = TestCount, TestGroup = GlobalVariables.g_integrity_testgroup, Severity = "Error", Location = "Pelvatra Omega", ObjectName = "SQL Database", Keywords = "SQL Server,DBSpace,Free Disk Space", Description = string.Format("Database can grow unlimitedly and Free Disk Space is low ({0:n2} GB < 10)", freeSpaceMB / 1024.0) });
 							}
 							else
 							{
-								log.InfoFormat("Free Disk Space for database is above threshold ({0:n2} GB > 10)", freeSpaceMB / 1024);
+								log.InfoFormat("Free Disk Space for database is above threshold ({0:n2} GB > 10)", freeSpaceMB / 1024.0);
 							}
 
 							if (freeSpaceMBPercent < 10)
@@ -422,7 +422,7 @@ namespace TorlaTix
 						{
 							hPath = Path.Combine(sHomePathAlert, "LOGS\\Warning_And_Errors");
 
-							files = Directory.GetFiles(hPath, "*.txt");
+							files = Directory.Exists(hPath) ? Directory.GetFiles(hPath, "*.txt") : new string[0];
 							if (files.Length > 0)
 							{
 								foreach (string path in files)
@@ -441,7 +441,7 @@ namespace TorlaTix
 						if (Directory.Exists(sHomePathForecaster))
 						{
 							hPath = Path.Combine(sHomePathForecaster, "LOGS\\Warning_And_Errors");
-							files = Directory.GetFiles(hPath, "*.txt");
+							files = Directory.Exists(hPath) ? Directory.GetFiles(hPath, "*.txt") : new string[0];
 							if (files.Length > 0)
 							{
 
