@@ -241,6 +241,7 @@ using System.Net.Http;
                                             cluster_resouce.cluster = cluster;
                                             cluster_resouce.description = desc;
                                         }
+                                        subtype = subtype?.ToLower();
                                         if (subtype == "cluster group")
                                         {
                                             cluster_resouce.type = 1;
