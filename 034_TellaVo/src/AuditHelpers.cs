@@ -199,9 +199,12 @@ namespace TellaVo
             if (!first)
                 found.comment += Environment.NewLine;
             found.comment += comment;
-            if (!String.IsNullOrEmpty(found.correlation))
-                found.correlation += Environment.NewLine;
-            found.correlation += correlation;
+            if (!first)
+            {
+                if (!String.IsNullOrEmpty(found.correlation))
+                    found.correlation += Environment.NewLine;
+                found.correlation += correlation;
+            }
         }
 
         public static void HandleFireIndividualEvents(this OmegaOneMachineResWO result, OmegaRuleBase rule, string product, bool fire_individual, 
@@ -318,8 +321,8 @@ namespace TellaVo
                 try
                 {
                     // re-join event object
-                    EventWaitHandle handler = EventWaitHandle.OpenExisting(cancelEventName);
-                    return handler.WaitOne(wait_ms);
+                    using (EventWaitHandle handler = EventWaitHandle.OpenExisting(cancelEventName))
+                        return handler.WaitOne(wait_ms);
                 }
                 catch
                 {
