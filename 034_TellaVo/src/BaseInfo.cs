@@ -188,7 +188,7 @@ namespace TellaVo
         public string keyword { get; set; }       
         [DataMember]
         public string OKDetail { get; set; }
-
+        [DataMember]
         public int? reset_after { get; set; }
     }
     [Serializable]
