@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 namespace TellaVo
@@ -102,7 +103,7 @@ namespace TellaVo
         {
             try
             {
-                return double.Parse(values[index]);
+                return double.Parse(values[index], CultureInfo.InvariantCulture);
             }
             catch { return null; }
         }
