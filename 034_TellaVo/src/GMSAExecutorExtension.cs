@@ -41,9 +41,16 @@ namespace TellaVo
 
         public static bool UseGMSAExecutor(this string gMSA)
         {
-            if (String.IsNullOrEmpty(gMSA) || String.Compare(gMSA, WindowsIdentity.GetCurrent().Name, true) == 0)
+            if (String.IsNullOrEmpty(gMSA))
             {
                 return false;
+            }
+            using (WindowsIdentity current = WindowsIdentity.GetCurrent())
+            {
+                if (String.Compare(gMSA, current.Name, true) == 0)
+                {
+                    return false;
+                }
             }
             return true;
         }
