@@ -447,7 +447,7 @@ namespace TellaVo
 						if (cols.Length >= 6)
 						{
                             m.fire_even_corrected = cols.GetBoolValue(1) ?? false;
-							m.stopped = true;
+							m.stopped = false;
                             try { m.action = cols.GetIntValue(4) ?? 0; }  catch { }
 						}
                         if (cols.Length >= 7)
