@@ -187,7 +187,7 @@ namespace TellaVo
         public static void LogTrace(this OmegaOneMachineResult result, string engine, OmegaErrLevel severity, string message)
         {
             Console.WriteLine(message);
-            result.trace_lines.Add(new OmegaTrcLine { error_level = 0, log_time_utc = DateTime.UtcNow, machine = engine, message = message });
+            result.trace_lines.Add(new OmegaTrcLine { error_level = severity, log_time_utc = DateTime.UtcNow, machine = engine, message = message });
         }
         public static void LogTrace(this OmegaOneMachineResult result, string engine, OmegaErrLevel severity, string format, params object[] args)
         {
@@ -388,7 +388,7 @@ namespace TellaVo
             if (bUpperCase == false)
                 opputs = opputs.ToLower();
             else if (bUpperCase == true)
-                opputs = opputs.ToLower();
+                opputs = opputs.ToUpper();
             return opputs;
 
         }
