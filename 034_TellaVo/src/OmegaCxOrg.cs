@@ -47,6 +47,7 @@ namespace TellaVo
                 name = rule.name,
                 description = rule.description,
                 json = rule.json,
+                DefaultEventFormat = rule.DefaultEventFormat,
                 bUseTaskState = rule.bUseTaskState
             };
             if (rule.extraJsons == null || !bIncludeExtra)
