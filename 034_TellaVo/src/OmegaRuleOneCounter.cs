@@ -51,7 +51,7 @@ namespace TellaVo
             {
                 bInstanceWildcard = true;
             }
-            if (this.value_1.HasValue)
+            if (this.compare == 2 || this.value_1.HasValue)
             {
                 if ((this.subrule_type == 1) || string.IsNullOrEmpty(this.var_name))
                 {
