@@ -44,7 +44,7 @@ namespace TellaVo
         public static string GetAlgorithmString(int algorithm)
         {
             string[] s = new string[] { "Average", "Maximum", "Minimum", "Sum", "All" };
-            if ((algorithm < 1) || (algorithm >= s.Length))
+            if ((algorithm < 1) || (algorithm > s.Length))
             {
                 return string.Empty;
             }
