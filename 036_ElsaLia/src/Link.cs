@@ -694,8 +694,8 @@ namespace ElsaLia
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name,
                     DrareVel.ExceptionExtensions.ExceptionToString(exc));
                 log.FatalFormat("Exception Trace: {0}", exc.StackTrace);
+                throw;
             }
-            return null;
         }
 
         public static OmegaLocation GetLocation(string name)
