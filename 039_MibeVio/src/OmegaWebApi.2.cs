@@ -23,6 +23,9 @@ namespace MibeVio
 			using (RenvaRixContext context = ObleNia.PelvatraOmegaforActiveDirectory_COPIA.GetDbContext(GetDbAuditUser(auditUser))) {
 				foreach (string name in names) {
 					OmegaSDKRuleTable ruleTable = context.GetRuleByName(name);
+					if (ruleTable == null) {
+						throw new DrareVel.MyUserException("Could not find rule definition ({0})", name);
+					}
 					context.Entry(ruleTable).State = System.Data.Entity.EntityState.Deleted;
 				}
 				context.SaveChanges();
@@ -33,6 +36,9 @@ namespace MibeVio
 		public Guid Rename(string old_name, string new_name, TellaVo.OmegaDbAuditUser auditUser) {
 			using (var context = ObleNia.PelvatraOmegaforActiveDirectory_COPIA.GetDbContext(GetDbAuditUser(auditUser))) {
 				OmegaSDKRuleTable nameTable = context.GetRuleByName(old_name);
+				if (nameTable == null) {
+					throw new DrareVel.MyUserException("Could not find rule definition ({0})", old_name);
+				}
 				nameTable.name = new_name;
 				nameTable.record_header.Initialize(false, GetDbAuditUser(auditUser), false);
 				nameTable.record_header.md5_checksum = nameTable.calculateCheckSum();
