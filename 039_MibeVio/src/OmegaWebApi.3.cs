@@ -24,7 +24,8 @@ namespace MibeVio
             try
             {
                 var reader = GetJsonStreamReader("PelvatraOmegaforActiveDirectory", string.Format("{0}.json", name.ToLower()));
-                string jsonString = reader.ReadToEnd();
+                string jsonString;
+                using (reader) jsonString = reader.ReadToEnd();
                 List<T> sampleRules = JsonConvert.DeserializeObject<List<T>>(jsonString);
                 sampleRules.ForEach(x => x.bundled = true);
                 if (bRefresh)
@@ -67,6 +68,7 @@ namespace MibeVio
                             else if (!existing.bundled)
                             {
                                 existing.bundled = true;
+                                dbContext.SaveChanges();
                                 if (_host != null) _host.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Flagged sample Rule: {0}", entry.name));
                             }
                             else
