@@ -904,7 +904,7 @@ namespace MibeVio
 
                                         theLdapQuery.fina = (tRuleDefs.GetBoolValue(3) ?? false) || (tRuleDefs.GetBoolValue(10) ?? false);
 
-                                        theLdapQuery.save_prd_only = tRuleDefs.GetBoolValue(17) ?? false;
+                                        theLdapQuery.save_prd_only = theLdapQuery.save_prd_only || (tRuleDefs.GetBoolValue(17) ?? false);
 
                                         if (tRuleDefs.GetBoolValue(4) == true)
                                         {
