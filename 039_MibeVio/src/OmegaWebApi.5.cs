@@ -40,7 +40,7 @@ namespace MibeVio
             }
             catch
             {
-                rbase = null;
+                throw;
             }
 
             if (insert && rbase != null)
