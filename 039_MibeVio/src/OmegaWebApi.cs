@@ -64,7 +64,7 @@ namespace MibeVio
 			List<OmegaDbObject> results = new List<OmegaDbObject>();
 
 			// if bPartial is specified - add wildcards - but only if no wildcards were originally specified
-			if (bPartial && !pattern.Contains("*") && !pattern.Contains("?") && !pattern.StartsWith("regex:", StringComparison.OrdinalIgnoreCase)) { pattern = "*" + pattern + "*"; }
+			if (bPartial && !String.IsNullOrEmpty(pattern) && !pattern.Contains("*") && !pattern.Contains("?") && !pattern.StartsWith("regex:", StringComparison.OrdinalIgnoreCase)) { pattern = "*" + pattern + "*"; }
 
 			Regex regex = null;
 			// validate that the pattern is not empty
@@ -348,6 +348,7 @@ namespace MibeVio
 			using (var ctx = COPIA.GetDbContext(GetDbAuditUser(auditUser)))
 			{
 				var obj = ctx.GetRuleByName(name);
+				if (obj == null) throw new MyUserException("Rule '{0}' does not exist", name);
 				ctx.Entry(obj).State = System.Data.Entity.EntityState.Deleted;
 				ctx.SaveChanges();
 				return true;
