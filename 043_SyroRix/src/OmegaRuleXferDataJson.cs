@@ -908,7 +908,7 @@ namespace SyroRix
                     {
                         try
                         {
-                            var name0 = dictRename[data.name];
+                            var name0 = dictRename[data.name.ToUpper()];
                             if (string.IsNullOrEmpty(name0))
                             {
                                 funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name);
