@@ -38,6 +38,10 @@ namespace SyroRix
             using (WeltaRoContext RenvaVelDbContext = RenvaVel_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 var rule = RenvaVelDbContext.GetRuleByName(name);
+                if (rule == null)
+                {
+                    throw new MyUserException("Rule '{0}' does not exist", name);
+                }
 
 
 
@@ -56,6 +60,10 @@ namespace SyroRix
                 foreach (var name in names)
                 {
                     var rule = RenvaVelDbContext.GetRuleByName(name);
+                    if (rule == null)
+                    {
+                        throw new MyUserException("Rule '{0}' does not exist", name);
+                    }
 
 
                     // mark the rule for deletion and then call save changes
@@ -73,6 +81,10 @@ namespace SyroRix
             using (WeltaRoContext RenvaVelDbContext = RenvaVel_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 var rule = RenvaVelDbContext.GetRuleByName(old_name);
+                if (rule == null)
+                {
+                    throw new MyUserException("Rule '{0}' does not exist", old_name);
+                }
 
                 rule.name = new_name;
                 rule.record_header.Initialize(false, GetDbAuditUser(auditUser), false);
