@@ -37,7 +37,7 @@ namespace SyroRix {
 			existRc = context.GetRuleByName(rule.name);
 		    }
 		    catch {
-			existRc = null;
+			throw;
 		    }
 
 		    if (insert && existRc != null) {
