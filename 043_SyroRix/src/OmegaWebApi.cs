@@ -50,6 +50,8 @@ namespace SyroRix
                         {
                             uuid = m.uuid,
                             create_time_utc = m.record_header.create_time_utc,
+                            create_domain = m.record_header.create_domain,
+                            create_user = m.record_header.create_user,
                             modify_time_utc = m.record_header.modify_time_utc,
                             bundled = m.bundled,
                             name = m.name,
