@@ -107,8 +107,9 @@ namespace SyroRix
         {
             try
             {
-                StreamReader _reader = GetJsonStreamReader("RenvaVel", string.Concat(name.ToLower(),".json") );
-                string _json = _reader.ReadToEnd();
+                string _json;
+                using( StreamReader _reader = GetJsonStreamReader("RenvaVel", string.Concat(name.ToLower(),".json") ) )
+                    _json = _reader.ReadToEnd();
                 List<T> _entries = JsonConvert.DeserializeObject<List<T>>(_json);
                 _entries.ForEach(entry=>entry.record_header.Initialize( bAddNew:true ));
 
@@ -149,6 +150,7 @@ namespace SyroRix
                         else if( _result.bundled == false )
                         {
                             _result.bundled = true; // only modify if it is NOT bundled
+                            context.SaveChanges();
                             if(_host!=null) _host.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format(@"Flagged sample Rule: {0}", entry.name));
                         }
                         else
