@@ -31,6 +31,10 @@ namespace FenbeRia
             using (var db = PelvatraOmegaforMicrosoft365_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 var tbl = db.GetRuleByName(name);
+                if (tbl == null)
+                {
+                    throw new MyUserException("Rule '{0}' does not exist", name);
+                }
                 db.Entry(tbl).State = EntityState.Deleted;
                 db.SaveChanges();
                 return true;
@@ -45,6 +49,10 @@ namespace FenbeRia
                 foreach (var name in names)
                 {
                     var tbl = db.GetRuleByName(name);
+                    if (tbl == null)
+                    {
+                        throw new MyUserException("Rule '{0}' does not exist", name);
+                    }
                     db.Entry(tbl).State = EntityState.Deleted;
                 }
                 db.SaveChanges();
@@ -57,6 +65,10 @@ namespace FenbeRia
             using (var db = PelvatraOmegaforMicrosoft365_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 var tbl = db.GetRuleByName(old_name);
+                if (tbl == null)
+                {
+                    throw new MyUserException("Rule '{0}' does not exist", old_name);
+                }
                 tbl.name = new_name;
                 tbl.record_header.Initialize(false, GetDbAuditUser(auditUser), false);
                 tbl.record_header.md5_checksum = tbl.calculateCheckSum();
