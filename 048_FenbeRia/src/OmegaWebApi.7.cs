@@ -28,9 +28,9 @@ namespace FenbeRia
         {
             try
             {
-                List<T> li = JsonConvert.DeserializeObject<List<T>>(
-                     GetJsonStreamReader("PelvatraOmegaforMicrosoft365", string.Format("{0}.json", name.ToLower())).ReadToEnd()
-                     );
+                List<T> li;
+                using (var sr = GetJsonStreamReader("PelvatraOmegaforMicrosoft365", string.Format("{0}.json", name.ToLower())))
+                    li = JsonConvert.DeserializeObject<List<T>>(sr.ReadToEnd());
                 (from row in li
                  where row.dependency =="{}"
                  select row)
@@ -41,6 +41,7 @@ namespace FenbeRia
                 if (bRefresh)
                 {
                     using (var d = PelvatraOmegaforMicrosoft365_COPIA.GetDbContext(null))
+                    using (var transaction = d.Database.BeginTransaction())
                     {
                         var tobe_removed = d.omegasdkrules.OfType<T>().ToList<T>();
                         d.omegasdkrules.RemoveRange(tobe_removed);
@@ -48,6 +49,7 @@ namespace FenbeRia
                         //
                         d.omegasdkrules.AddRange(li);
                         d.SaveChanges();
+                        transaction.Commit();
                         _host?.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL,
                             string.Format("Successfully inserted sample {0} Rules (record count: {1})", name, li.Count()));
                     }
