@@ -133,7 +133,7 @@ namespace FenbeRia
         {
             var res = new List<OmegaDbObject>();
 
-            if (bPartial && !pattern.Contains("*") && !pattern.Contains("?") && !pattern.StartsWith("regex:", StringComparison.OrdinalIgnoreCase))
+            if (bPartial && !string.IsNullOrEmpty(pattern) && !pattern.Contains("*") && !pattern.Contains("?") && !pattern.StartsWith("regex:", StringComparison.OrdinalIgnoreCase))
                 pattern = "*" + pattern + "*";
 
             Regex r = null;
