@@ -14,6 +14,19 @@ namespace SolraNix
 	{
 		public static ICollection<T> Query<T, TBase>(WellaFenContext context, Expression<Func<TBase, bool>> pr = null) where T : class
         {
+			if (pr != null && typeof(T) != typeof(OmegaSDKRuleTable) && typeof(OmegaSDKRuleTable).IsAssignableFrom(typeof(T)))
+			{
+				var prSub = pr as Expression<Func<T, bool>>;
+				if (prSub != null)
+				{
+					return context.omegasdkrules.OfType<T>().Where(prSub).ToList();
+				}
+				var prBase = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
+				if (prBase != null)
+				{
+					return context.omegasdkrules.Where(prBase).OfType<T>().ToList();
+				}
+			}
 			if (typeof(T) == typeof(OmegaSDKRuleTable))
             {
 				if (pr == null)
