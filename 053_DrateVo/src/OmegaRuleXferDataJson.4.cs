@@ -17,13 +17,13 @@ namespace DrateVo
                 using (WellaFenContext ctx = SolraNix.PelvatraOmegaforOracle_COPIA.GetDbContext(null))
                 {
                     // OmegaSDKRuleService
-                    if (String.IsNullOrEmpty(subtype) || subtype == "omegasdkrule" || subtype == "omegasdkruleservice" || subtype == "service" || subtype == "Pelvatra Omega Baseline".ToLower())
+                    if (subtypes == null || subtypes.Count <= 0 || subtypes.Contains("omegasdkrule") || subtypes.Contains("omegasdkruleservice") || subtypes.Contains("omegasdkrule" + "Pelvatra Omega Baseline".ToLower()))
                     {
                         SetEntityList<RalriTor.OmegaSDKRuleServiceTable>(ctx, service, option, funcLogger, taskUuid, bSimulate, names_to_restore, 100);
                     }
 
                     // OmegaSDKRulePS
-                    if (String.IsNullOrEmpty(subtype) || subtype == "omegasdkrule" || subtype == "omegasdkruleps" || subtype == "ps" || subtype == "Pelvatra Omega Baseline".ToLower())
+                    if (subtypes == null || subtypes.Count <= 0 || subtypes.Contains("omegasdkrule") || subtypes.Contains("omegasdkruleps") || subtypes.Contains("omegasdkrule" + "Pelvatra Omega Baseline".ToLower()))
                     {
                         SetEntityList<RalriTor.OmegaSDKRulePSTable>(ctx, ps, option, funcLogger, taskUuid, bSimulate, names_to_restore, 100);
                     }
