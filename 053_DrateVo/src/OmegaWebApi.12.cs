@@ -27,7 +27,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    checkExists = null;
+                    throw;
                 }
 
                 if (insert && checkExists != null)
