@@ -53,6 +53,10 @@ namespace DrateVo
             {
                 // Retreive the rule
                 OmegaSDKRuleTable table = context.GetRuleByName(name);
+                if (table == null)
+                {
+                    throw new MyUserException("Rule '{0}' does not exist", name);
+                }
 
                 // Delete the item
                 context.Entry(table).State = EntityState.Deleted;
@@ -75,6 +79,10 @@ namespace DrateVo
                 {
                     // Retreive the rule
                     OmegaSDKRuleTable table = context.GetRuleByName(name);
+                    if (table == null)
+                    {
+                        throw new MyUserException("Rule '{0}' does not exist", name);
+                    }
 
                     // Delete the item
                     context.Entry(table).State = EntityState.Deleted;
@@ -97,6 +105,10 @@ namespace DrateVo
             {
                 // Get the existing rule.
                 OmegaSDKRuleTable dataObject = context.GetRuleByName(old_name);
+                if (dataObject == null)
+                {
+                    throw new MyUserException("Rule '{0}' does not exist", old_name);
+                }
 
                 // Update
                 dataObject.name = new_name;
