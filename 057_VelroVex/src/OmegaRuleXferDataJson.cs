@@ -731,7 +731,7 @@ namespace VelroVex
                     {
                         try
                         {
-                            var rename = rename_list[data.name.ToUpper()];
+                            var rename = rename_list.ContainsKey(data.name.ToUpper()) ? rename_list[data.name.ToUpper()] : string.Empty;
                             if (string.IsNullOrEmpty(rename))
                             {
                                 funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name);
