@@ -36,6 +36,10 @@ namespace VelroVex
             using (SynoRaContext ctx = PelvatraOmegaforSNMP_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 OmegaSDKRuleTable rule = ctx.GetRuleByName(name);
+                if (rule == null)
+                {
+                    throw new MyUserException("Rule '{0}' does not exist", name);
+                }
                 ctx.Entry(rule).State = EntityState.Deleted;
                 ctx.SaveChanges();
                 return true;
@@ -49,6 +53,10 @@ namespace VelroVex
                 foreach (string name in names)
                 {
                     OmegaSDKRuleTable rule = ctx.GetRuleByName(name);
+                    if (rule == null)
+                    {
+                        throw new MyUserException("Rule '{0}' does not exist", name);
+                    }
                     ctx.Entry(rule).State = EntityState.Deleted;
                 }
                 ctx.SaveChanges();
@@ -61,6 +69,10 @@ namespace VelroVex
             using (SynoRaContext ctx = PelvatraOmegaforSNMP_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 OmegaSDKRuleTable rule = ctx.GetRuleByName(old_name);
+                if (rule == null)
+                {
+                    throw new MyUserException("Rule '{0}' does not exist", old_name);
+                }
                 rule.name = new_name;
                 rule.record_header.Initialize(false, GetDbAuditUser(auditUser), false);
                 rule.record_header.md5_checksum = rule.calculateCheckSum();
