@@ -99,7 +99,9 @@ namespace VelroVex
 		{
 			try
 			{
-				var entries = Newtonsoft.Json.JsonConvert.DeserializeObject<List<T>>(GetJsonStreamReader("PelvatraOmegaforSNMP", name.ToLower() + ".json").ReadToEnd());
+				List<T> entries;
+				using (StreamReader sr = GetJsonStreamReader("PelvatraOmegaforSNMP", name.ToLower() + ".json"))
+					entries = Newtonsoft.Json.JsonConvert.DeserializeObject<List<T>>(sr.ReadToEnd());
 				entries.ForEach(m => { m.record_header.Initialize(true, null); m.record_header.md5_checksum = m.calculateCheckSum(); });
 				
 				if (bRefresh)
