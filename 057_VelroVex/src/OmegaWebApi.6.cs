@@ -19,7 +19,7 @@ namespace VelroVex
                 }
                 catch
                 {
-                    o = null;
+                    throw;
                 }
                 if (insert && o != null)
                 {
