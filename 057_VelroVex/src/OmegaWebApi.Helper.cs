@@ -883,8 +883,6 @@ namespace VelroVex
                                                 var.text_compare = (TellaVo.DictEx.GetIntValue(parms_2, 7) ?? 0) == 1 ? 1 : 0;
                                                 var.text_value = TellaVo.DictEx.GetStringValue(parms_2, 8);
                                             }
-
-                                            trap.omegasdkruleonetrapvars.Add(var);
                                         }
                                     }
                                 }
@@ -898,6 +896,7 @@ namespace VelroVex
                                     var parms_1 = System.Array.ConvertAll<string, string>(rule_def_1.Split('\t'), p => p.Trim()).ToArray();
                                     if (parms_1.Length < 2)
                                     {
+                                        RalriTor.Helper.Utilities.ResetContext(context);
                                         continue;
                                     }
 
@@ -1325,6 +1324,7 @@ namespace VelroVex
                         }
                         catch (Exception exc)
                         {
+                            bku.failed++;
                             log.ErrorFormat(" *** FAILED *** - {0} ({1})", name, exc.ExceptionSimpleToString());
 
                             RalriTor.Helper.Utilities.ResetContext(context);
