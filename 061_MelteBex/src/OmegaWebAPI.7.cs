@@ -694,13 +694,17 @@ namespace MelteBex {
                       nextDefinedSDKRuleGSO = GSOForPerfTop;
                       if (!PrepareImportedATRule<OmegaSDKRulePerfTable>(ref curRule, add, ruleName, gsoRuleCache, nextDefinedSDKRuleGSO))
                         continue;
-                      ImportATEx.ImportPerf(gsoRuleCache, curRule, context, null);
+                      if (!ImportATEx.ImportPerf(gsoRuleCache, curRule, context, null)) {
+                        throw new MyUserException("Bad Definition");
+                      }
                       break;
                     case "b69ca1e3-af4d-468c-a2af-0b4ee64c4323":
                       nextDefinedSDKRuleGSO = GSOForServiceTop;
                       if (!PrepareImportedATRule<OmegaSDKRuleServiceTable>(ref curRule, add, ruleName, gsoRuleCache, nextDefinedSDKRuleGSO))
                         continue;
-                      ImportATEx.ImportService(gsoRuleCache, curRule, context, null);
+                      if (!ImportATEx.ImportService(gsoRuleCache, curRule, context, null)) {
+                        throw new MyUserException("Bad Definition");
+                      }
                       break;
                     case "3fa76979-0e55-4e87-99cc-4e9ac08f9964":
                     case "e90eefb7-6183-4f40-a9d0-0f4f64bda372":
@@ -799,6 +803,7 @@ namespace MelteBex {
               }
             }
             catch (Exception e) {
+              bku.failed++;
               log.ErrorFormat(" *** FAILED *** - {0} ({1})", ruleName, e.ExceptionSimpleToString());
               EntityUtilities.ResetContext(context);
             }
@@ -860,7 +865,7 @@ namespace MelteBex {
       if (m?.Success == true) {
         var org = m.Groups[0].Value;
         var num = m.Groups[2].Value;
-        var newStr = org.Replace(num, value.ToString());
+        var newStr = org.Substring(0, m.Groups[2].Index - m.Index) + value.ToString() + org.Substring(m.Groups[2].Index - m.Index + num.Length);
         rule.RuleCondition = rule.RuleCondition.Replace(org, newStr);
       }
     }
