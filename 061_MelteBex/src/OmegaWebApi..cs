@@ -58,7 +58,7 @@ namespace MelteBex
         public List<OmegaDbObject> Search(string pattern, bool bPartial)
         {
             List<OmegaDbObject> rvalue = new List<OmegaDbObject>();
-            if (bPartial && !pattern.Contains("*") && !pattern.Contains("?") && !pattern.StartsWith("regex:", StringComparison.OrdinalIgnoreCase)) pattern = "*" + pattern + "*";
+            if (bPartial && !string.IsNullOrEmpty(pattern) && !pattern.Contains("*") && !pattern.Contains("?") && !pattern.StartsWith("regex:", StringComparison.OrdinalIgnoreCase)) pattern = "*" + pattern + "*";
             Regex reg = null;
             if (string.IsNullOrEmpty(pattern) || pattern == "*") throw new MyUserException("Search pattern is not specified");
             if (pattern.StartsWith("regex:", StringComparison.OrdinalIgnoreCase))
