@@ -97,7 +97,8 @@ namespace MelteBex
         {
             try
             {
-                var json = GetJsonStreamReader("PelvatraOmegaforSQLServer", name.ToLower() + ".json").ReadToEnd();
+                string json;
+                using (var reader = GetJsonStreamReader("PelvatraOmegaforSQLServer", name.ToLower() + ".json")) json = reader.ReadToEnd();
                 var output = JsonConvert.DeserializeObject<List<T>>(json);
                 output.ForEach(m =>
                 {
@@ -145,6 +146,7 @@ namespace MelteBex
                             else if (rule.bundled == false)
                             {
                                 rule.bundled = true;
+                                c.SaveChanges();
                                 _host?.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, String.Format("Flagged sample Rule: {0}", entry.name));
                             }
                             else
