@@ -44,7 +44,7 @@ namespace MelteBex {
                             if (int.Parse(newParams[18]) == 1)
                                 OUT_objRule.ExecuteOption = 3;
                         }
-                        catch { OUT_objRule.ExecuteOption = 1; }
+                        catch { }
 
                         try { OUT_objRule.StatementToExecute = newParams[5]; } catch { OUT_objRule.StatementToExecute = String.Empty; }
                         try { OUT_objRule.SQLTimeout = int.Parse(newParams[6]); } catch { OUT_objRule.SQLTimeout = 30; }
