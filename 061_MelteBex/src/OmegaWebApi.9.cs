@@ -26,7 +26,7 @@ namespace MelteBex
 		}
 		catch
 		{
-		    ;
+		    throw;
 		}
 		if (insert == true && jRule != null)
 		    throw new MyUserException("Duplicated rule name '{0}'", rule.name);
