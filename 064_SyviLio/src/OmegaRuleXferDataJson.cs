@@ -175,7 +175,7 @@ namespace SyviLio
             }
             else if (subtype?.ToLower() == "omegasdkrulevmstatus")
             {
-                return new ImportSelection() { objects = VMwareStatus?.Select(m =>
+                return new ImportSelection() { objects = VMwareStatus?.Where(m => m.rule_type == Constants.uuidVMStatus).Select(m =>
                 {
                     return new ImportObject()
                     {
@@ -189,7 +189,7 @@ namespace SyviLio
             }
             else if(subtype?.ToLower() == "omegasdkruleresourcepoolstatus")
             {
-                return new ImportSelection() { objects = VMwareStatus?.Select(m =>
+                return new ImportSelection() { objects = VMwareStatus?.Where(m => m.rule_type == Constants.uuidResourcePoolStatus).Select(m =>
                 {
                     return new ImportObject()
                     {
@@ -203,7 +203,7 @@ namespace SyviLio
             }
             else if(subtype?.ToLower() == "omegasdkruleclusterstatus")
             {
-                return new ImportSelection() { objects = VMwareStatus?.Select(m =>
+                return new ImportSelection() { objects = VMwareStatus?.Where(m => m.rule_type == Constants.uuidClusterStatus).Select(m =>
                 {
                     return new ImportObject()
                     {
@@ -217,7 +217,7 @@ namespace SyviLio
             }
             else if (subtype?.ToLower() == "omegasdkruledatacenterstatus")
             {
-                return new ImportSelection() { objects = VMwareStatus?.Select(m =>
+                return new ImportSelection() { objects = VMwareStatus?.Where(m => m.rule_type == Constants.uuidDatacenterStatus).Select(m =>
                 {
                     return new ImportObject()
                     {
@@ -353,7 +353,7 @@ namespace SyviLio
 
                 using (var context = FenteZo_COPIA.GetDbContext())
                 {
-                    if (string.IsNullOrEmpty(subtype) || subtype == "omegasdkrule" || subtype == "omegasdkruleps" || subtype == "ps" || subtype == "Argent Omega Baseline".ToLower())
+                    if (string.IsNullOrEmpty(subtype) || subtype == "omegasdkrule" || subtype == "omegasdkruleps" || subtype == "ps" || subtype == "Argent Omega Baseline".ToLower() || (subtypes != null && (subtypes.Contains("omegasdkrule") || subtypes.Contains("omegasdkruleps"))))
                     {
                         ps = GetEntityList(context, ps);
                     }
@@ -424,7 +424,7 @@ namespace SyviLio
 
                 using (var context = FenteZo_COPIA.GetDbContext())
                 {
-                    if (string.IsNullOrEmpty(subtype) || subtype == "omegasdkrule" || subtype == "omegasdkruleps" || subtype == "ps" || subtype == "Argent Omega Baseline".ToLower())
+                    if (string.IsNullOrEmpty(subtype) || subtype == "omegasdkrule" || subtype == "omegasdkruleps" || subtype == "ps" || subtype == "Argent Omega Baseline".ToLower() || (subtypes != null && (subtypes.Contains("omegasdkrule") || subtypes.Contains("omegasdkruleps"))))
                     {
                         SetEntityList(context, ps, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                     }
@@ -888,7 +888,7 @@ namespace SyviLio
                     }
                     else
                     {
-                        renameDict[data.name] = string.Empty;
+                        renameDict[data.name.ToUpper()] = string.Empty;
                         remove = true;
                     }
                 }
@@ -900,7 +900,7 @@ namespace SyviLio
 
                 if (remove)
                 {
-                    if (!renameDict.ContainsKey(entity.name))
+                    if (!renameDict.ContainsKey(entity.name.ToUpper()))
                     {
                         funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name, null);
                     }
