@@ -35,6 +35,8 @@ namespace SyviLio
             using (FenraBexContext db_context = FenteZo_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 OmegaSDKRuleTable rule_table = db_context.GetRuleByName(name);
+                if (rule_table == null)
+                    throw new MyUserException("Rule '{0}' does not exist", name);
                 db_context.Entry(rule_table).State = System.Data.Entity.EntityState.Deleted;
                 db_context.SaveChanges();
 
@@ -49,6 +51,8 @@ namespace SyviLio
                 foreach (String name in names)
                 {
                     OmegaSDKRuleTable rule_table = db_context.GetRuleByName(name);
+                    if (rule_table == null)
+                        throw new MyUserException("Rule '{0}' does not exist", name);
                     db_context.Entry(rule_table).State = System.Data.Entity.EntityState.Deleted;
                 }
 
@@ -63,6 +67,8 @@ namespace SyviLio
             using (FenraBexContext db_context = FenteZo_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 OmegaSDKRuleTable rule_table = db_context.GetRuleByName(old_name);
+                if (rule_table == null)
+                    throw new MyUserException("Rule '{0}' does not exist", old_name);
                 rule_table.name = new_name;
                 rule_table.record_header.Initialize(
                     false,
