@@ -65,7 +65,11 @@ namespace SyviLio
 
             try
             {
-                List<T> data = JsonConvert.DeserializeObject<List<T>>(OmegaWebApi.GetJsonStreamReader("FenteZo", name.ToLower() + ".json").ReadToEnd());
+                List<T> data;
+                using (StreamReader rdr = OmegaWebApi.GetJsonStreamReader("FenteZo", name.ToLower() + ".json"))
+                {
+                    data = JsonConvert.DeserializeObject<List<T>>(rdr.ReadToEnd());
+                }
                 data.ForEach(d => d.bundled = true);
 
                 if (bRefresh)
@@ -115,6 +119,7 @@ namespace SyviLio
                             else if (!exists.bundled)
                             {
                                 exists.bundled = true;
+                                context.SaveChanges();
                                 _host?.DoLogWebApiMessage(DrareVel.OmegaErrLevel.INFORMATIONAL, string.Format("Flagged sample Rule: {0}", entry.name));
                             }
                             else
