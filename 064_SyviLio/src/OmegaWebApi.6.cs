@@ -21,7 +21,7 @@ namespace SyviLio {
 				try {
 					rc = ctx.GetRuleByName (rule.name);
 				} catch {
-					rc = null;
+					throw;
 				}
 
 				if ((insert) && (rc != null)) {
@@ -86,7 +86,7 @@ namespace SyviLio {
 				try {
 					rc = ctx.GetRuleByName (rule.name);
 				} catch {
-					rc = null;
+					throw;
 				}
 
 				if ((insert) && (rc != null)) {
@@ -164,7 +164,7 @@ namespace SyviLio {
 				try {
 					rc = ctx.GetRuleByName (rule.name);
 				} catch {
-					rc = null;
+					throw;
 				}
 
 				if ((insert) && (rc != null)) {
@@ -233,7 +233,7 @@ namespace SyviLio {
 				try {
 					rc = ctx.GetRuleByName (rule.name);
 				} catch {
-					rc = null;
+					throw;
 				}
 
 				if ((insert) && (rc != null)) {
@@ -287,7 +287,7 @@ namespace SyviLio {
 				try {
 					rc = ctx.GetRuleByName (rule.name);
 				} catch {
-					rc = null;
+					throw;
 				}
 
 				if ((insert) && (rc != null)) {
@@ -349,7 +349,7 @@ namespace SyviLio {
 				try {
 					rc = ctx.GetRuleByName (rule.name);
 				} catch {
-					rc = null;
+					throw;
 				}
 
 				if ((insert) && (rc != null)) {
