@@ -46,7 +46,7 @@ namespace SyviLio
                 }
                 catch
                 {
-                    rt = null;
+                    throw;
                 }
 
                 if (insert && rt != null)
@@ -156,7 +156,7 @@ namespace SyviLio
                 }
                 catch
                 {
-                    rt = null;
+                    throw;
                 }
 
                 if (insert && rt != null)
