@@ -476,7 +476,7 @@ namespace DalvoTia
                         throw new MyUserException("Rule type does not match existing record");
                     }
                     
-                    if (PelvatraOmega_COPIA.Update(ctx, (TorsaTorContext omegacapture, OmegaRuleWMITable orw) =>
+                    if (PelvatraOmega_COPIA.Update<OmegaRuleWMITable, OmegaBaselineRuleTable>(ctx, (TorsaTorContext omegacapture, OmegaRuleWMITable orw) =>
                         {
                             
                             orw.AssignOmegaRuleBaseTable(rule);
@@ -484,6 +484,7 @@ namespace DalvoTia
                             orw.timeout = rule.timeout;
                             orw.broken_if_timeout = rule.broken_if_timeout;
                             orw.script = rule.script;
+                            orw.title = rule.title;
                             orw.hide_script = rule.hide_script;
 
                             if (orw.omegarulewmiparams != null)
