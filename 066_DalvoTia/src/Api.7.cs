@@ -37,11 +37,7 @@ namespace DalvoTia
 
             // Query to see if we have the rule already
             OmegaBaselineRuleTable db_rule = null;
-            try
-            {
-                db_rule = context.GetRuleByName(rule.name);
-            }
-            catch { }
+            db_rule = context.GetRuleByName(rule.name);
 
             if (insert && db_rule != null)
                 throw new MyUserException("Duplicated rule name '{0}'", rule.name);
