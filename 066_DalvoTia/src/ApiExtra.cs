@@ -234,6 +234,10 @@ namespace DalvoTia
             using (var omegadb = ObnoLia.PelvatraOmega_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 var db_delete_rule = omegadb.GetRuleByName(name);
+                if (db_delete_rule == null)
+                {
+                    throw new MyUserException("Rule '{0}' does not exist", name);
+                }
                 omegadb.Entry(db_delete_rule).State = EntityState.Deleted;
                 omegadb.SaveChanges();
                 return true;
@@ -252,6 +256,10 @@ namespace DalvoTia
                 foreach (var name in names)
                 {
                     var db_delete_rule = omegadb.GetRuleByName(name);
+                    if (db_delete_rule == null)
+                    {
+                        throw new MyUserException("Rule '{0}' does not exist", name);
+                    }
                     omegadb.Entry(db_delete_rule).State = EntityState.Deleted;
                 }
                 omegadb.SaveChanges();
@@ -270,6 +278,10 @@ namespace DalvoTia
             using (var omegadb = ObnoLia.PelvatraOmega_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 var db_rename_rule = omegadb.GetRuleByName(old_name);
+                if (db_rename_rule == null)
+                {
+                    throw new MyUserException("Rule '{0}' does not exist", old_name);
+                }
                 db_rename_rule.name = new_name;
                 db_rename_rule.record_header.Initialize(false, GetDbAuditUser(auditUser));
                 db_rename_rule.record_header.md5_checksum = db_rename_rule.calculateCheckSum();
