@@ -74,7 +74,7 @@ namespace DalvoTia
             }
             catch
             {
-
+                throw;
             }
         }
 
