@@ -104,6 +104,11 @@ namespace SETUP
                     {
                         cboSMIAuth.SelectedIndex = 0;
                     }
+                    txSqlAcct.Text = GlobalVariables.g_SqlLogon;
+                    txSqlPass.Text = GlobalVariables.g_SqlPassword;
+                    txSqlConfirm.Text = GlobalVariables.g_SqlPassword;
+                    cboSqlServer.Text = GlobalVariables.g_SqlServer;
+                    cboDatabase.Text = GlobalVariables.g_SqlDatabase;
                     break;
             }
 
@@ -258,7 +263,7 @@ namespace SETUP
                         return;
                     }
                     
-                    if (!chkUseTrust.Checked && (txSqlPass.Text != txSqlConfirm.Text))
+                    if ((cboType.SelectedIndex == (int)MySQLType.SQLMI ? cboSMIAuth.SelectedIndex != 2 : !chkUseTrust.Checked) && (txSqlPass.Text != txSqlConfirm.Text))
                     {
                         MessageBox.Show("Confirm password does not match SQL logon password", GlobalVariables.ProductName);
                         return;
