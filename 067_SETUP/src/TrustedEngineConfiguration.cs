@@ -216,7 +216,7 @@ namespace SETUP
                     uint nRet;
                     List<string> m = null;
 
-                    if (!TalbeVo.TestLogonUser.TestPassword(txSvcAcct.Text, txPassword.Text, ref m, out nRet))
+                    if (!TalbeVo.TestLogonUser.TestPassword(CalneNia.GlobalVariables.g_ServiceAcct, txPassword.Text, ref m, out nRet))
                     {
                         if (MessageBox.Show("Could not validate password for service account. Would you like to continue installation anyway?",
                                             CalneNia.GlobalVariables.ProductName, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) != DialogResult.Yes)
@@ -359,8 +359,13 @@ namespace SETUP
                     }
                     else
                     {
+                        object sel = cboSvcAcct.SelectedItem;
                         cboSvcAcct.Items.Clear();
                         CalneNia.GlobalVariables.GetGMSAList().ForEach(m => cboSvcAcct.Items.Add(m));
+                        if (sel != null)
+                        {
+                            cboSvcAcct.SelectedIndex = cboSvcAcct.Items.IndexOf(sel);
+                        }
                     }
                 }
                 finally
@@ -585,6 +590,7 @@ namespace SETUP
             this.txPassword.PasswordChar = '*';
             this.txPassword.Size = new Size(238, 20);
             this.txPassword.TabIndex = 16;
+            this.txPassword.TextChanged += new EventHandler(this.txPassword_TextChanged);
             // 
             // label6
             // 
