@@ -330,9 +330,11 @@ namespace CalneNia
                         GlobalVariables.g_fnDisplayMessage("Pelvatra Omega Generator is to be installed as DR Backup Generator");
                 }
             }
-            catch
+            catch (Exception ex)
             {
                 GlobalVariables.g_bFirstMotor = true;
+                err = ex.ExceptionToString();
+                return false;
             }
             finally
             {
@@ -477,9 +479,11 @@ namespace CalneNia
                         GlobalVariables.g_fnDisplayMessage("Pelvatra Alert Mechanism Generator is to be installed as DR Backup Generator");
                 }
             }
-            catch
+            catch (Exception ex)
             {
                 GlobalVariables.g_bFirstMotor = true;
+                err = ex.ExceptionToString();
+                return false;
             }
             finally
             {
