@@ -50,8 +50,9 @@ namespace CalneNia
                                     }
                                 }
                             }
-                            catch (Exception)
+                            catch (Exception ex)
                             {
+                                log.WarnFormat("Could not remove engine record '{0}': {1}", GlobalVariables.EngineName, ex.ExceptionToString());
                             }
                         }
                     }
