@@ -1894,11 +1894,11 @@ namespace CalneNia
 				};
 				if (GlobalVariables.g_GeoLocationDetermined == true)
 				{
-					cfgLocation.key_value = string.Format("{0},{1},{2}", GlobalVariables.g_Computer_City.ToUpper(), GlobalVariables.g_Computer_Latitude, GlobalVariables.g_Computer_Longitude);
+					cfgLocation.key_value = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", GlobalVariables.g_Computer_City.ToUpper(), GlobalVariables.g_Computer_Latitude, GlobalVariables.g_Computer_Longitude);
 				}
 				else
 				{
-					cfgLocation.key_value = string.Format("{0},{1},{2}", "NYC", 40.706193, -74.009160);
+					cfgLocation.key_value = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", "NYC", 40.706193, -74.009160);
 				}
 
 				AAM_DAL.AAM_COPIA.Add<ConfigTable>(cfgLocation);
