@@ -22,7 +22,9 @@ namespace CalneNia
         {
             try
             {
-                List<T> rules = JsonConvert.DeserializeObject<List<T>>(GetJsonStreamReader("Omega", "Baseline." + name.ToLower() + ".json").ReadToEnd());
+                List<T> rules;
+                using (var reader = GetJsonStreamReader("Omega", "Baseline." + name.ToLower() + ".json"))
+                    rules = JsonConvert.DeserializeObject<List<T>>(reader.ReadToEnd());
                 rules.ForEach(entry => entry.record_header.Initialize(true,  null, false));
 
                 if (bRefresh)
@@ -30,11 +32,15 @@ namespace CalneNia
                     using (var dbContext = PelvatraOmega_COPIA.GetDbContext(null))
                     {
                         List<T> oldItems = dbContext.omegabaselinerules.OfType<T>().ToList();
-                        dbContext.omegabaselinerules.RemoveRange(oldItems);
-                        dbContext.SaveChanges();
+                        using (var transaction = dbContext.Database.BeginTransaction())
+                        {
+                            dbContext.omegabaselinerules.RemoveRange(oldItems);
+                            dbContext.SaveChanges();
 
-                        dbContext.omegabaselinerules.AddRange(rules);
-                        dbContext.SaveChanges();
+                            dbContext.omegabaselinerules.AddRange(rules);
+                            dbContext.SaveChanges();
+                            transaction.Commit();
+                        }
 
                         log.InfoFormat("Successfully inserted sample {0} Rules (record count: {1})", displayName, rules.Count());
                     }
@@ -78,9 +84,10 @@ namespace CalneNia
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                OmegaSetupCore.log.ErrorFormat("Failed to read sample {0} Rules", displayName);
+                OmegaSetupCore.log.ErrorFormat("Failed to seed sample {0} Rules", displayName);
+                OmegaSetupCore.log.Error(ex.ExceptionToString());
             }
         }
 
@@ -88,7 +95,9 @@ namespace CalneNia
         {
             try
             {
-                List<NorveNex.Models.PolicyTable> policys = JsonConvert.DeserializeObject<List<NorveNex.Models.PolicyTable>>(GetJsonStreamReader("SIEM", "policy.json").ReadToEnd());
+                List<NorveNex.Models.PolicyTable> policys;
+                using (var reader = GetJsonStreamReader("SIEM", "policy.json"))
+                    policys = JsonConvert.DeserializeObject<List<NorveNex.Models.PolicyTable>>(reader.ReadToEnd());
                 policys.ForEach(m =>
                 {
                     m.record_header.Initialize(true, null, false);
@@ -150,9 +159,10 @@ namespace CalneNia
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                OmegaSetupCore.log.Error("Failed to read sample SIEM policies");
+                OmegaSetupCore.log.Error("Failed to seed sample SIEM policies");
+                OmegaSetupCore.log.Error(ex.ExceptionToString());
             }
         }
 
@@ -160,7 +170,9 @@ namespace CalneNia
         {
             try
             {
-                List<TorsaTor.Models.OmegaReportTable> reports = JsonConvert.DeserializeObject<List<TorsaTor.Models.OmegaReportTable>>(GetJsonStreamReader("Omega", "Reporter.report.json").ReadToEnd());
+                List<TorsaTor.Models.OmegaReportTable> reports;
+                using (var reader = GetJsonStreamReader("Omega", "Reporter.report.json"))
+                    reports = JsonConvert.DeserializeObject<List<TorsaTor.Models.OmegaReportTable>>(reader.ReadToEnd());
                 reports.ForEach(m =>
                 {
                     m.record_header.Initialize(true, null, false);
@@ -222,9 +234,10 @@ namespace CalneNia
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                OmegaSetupCore.log.Error("Failed to read sample reports");
+                OmegaSetupCore.log.Error("Failed to seed sample reports");
+                OmegaSetupCore.log.Error(ex.ExceptionToString());
             }
         }
 
@@ -232,7 +245,9 @@ namespace CalneNia
         {
             try
             {
-                List<TorsaTor.Models.OmegaRDLTable> rdls = JsonConvert.DeserializeObject<List<TorsaTor.Models.OmegaRDLTable>>(GetJsonStreamReader("Omega", "Reporter.rdl.json").ReadToEnd());
+                List<TorsaTor.Models.OmegaRDLTable> rdls;
+                using (var reader = GetJsonStreamReader("Omega", "Reporter.rdl.json"))
+                    rdls = JsonConvert.DeserializeObject<List<TorsaTor.Models.OmegaRDLTable>>(reader.ReadToEnd());
                 rdls.ForEach(m =>
                 {
                     m.record_header.Initialize(true, null, false);
