@@ -18,6 +18,14 @@ namespace CalneNia
     {
 
         
+        private static string ReadJsonText(string folder, string fileName)
+        {
+            using (var reader = GetJsonStreamReader(folder, fileName))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+
         private static void SeedOmegaBaslineDatabase(bool bFresh)
         {
             using (var db = PelvatraOmega_COPIA.GetDbContext(null))
@@ -47,7 +55,7 @@ namespace CalneNia
                     try
                     {
                         
-                        var _relators = JsonConvert.DeserializeObject<List<OmegaRelatorTable>>(GetJsonStreamReader("Omega", "Baseline.relator.json").ReadToEnd());
+                        var _relators = JsonConvert.DeserializeObject<List<OmegaRelatorTable>>(ReadJsonText("Omega", "Baseline.relator.json"));
                         _relators.ForEach(m => { m.record_header.Initialize(true); m.record_header.md5_checksum = m.calculateCheckSum();m.RowVersion = null; m.bundled = true; });
                         var existingRelator = db.omegarelators.Where(m => m.name == "ENTERPRISE_APPLICATION_OBJECT_STATUS").FirstOrDefault();
                         if (existingRelator == null)
@@ -81,7 +89,7 @@ namespace CalneNia
                     try
                     {
 
-                        var _relators = JsonConvert.DeserializeObject<List<OmegaRelatorTable>>(GetJsonStreamReader("Omega", "Baseline.relator.json").ReadToEnd());
+                        var _relators = JsonConvert.DeserializeObject<List<OmegaRelatorTable>>(ReadJsonText("Omega", "Baseline.relator.json"));
                         _relators.ForEach(m => { m.record_header.Initialize(true); m.record_header.md5_checksum = m.calculateCheckSum(); m.RowVersion = null; m.bundled = true; });
                         var oldBaselineData = db.omegarelators.OrderBy(a => a.name).ToList();
                         db.omegarelators.RemoveRange(oldBaselineData);
@@ -101,7 +109,7 @@ namespace CalneNia
                 {
                     
 
-                    var _networkScanAD = JsonConvert.DeserializeObject<List<OmegaNetworkScanADTable>>(GetJsonStreamReader("Omega", "Baseline.networkscan_ad.json").ReadToEnd());
+                    var _networkScanAD = JsonConvert.DeserializeObject<List<OmegaNetworkScanADTable>>(ReadJsonText("Omega", "Baseline.networkscan_ad.json"));
                     _networkScanAD.ForEach(m => { m.record_header.Initialize(true); m.record_header.md5_checksum = m.calculateCheckSum(); m.RowVersion = null; m.bundled = true; });
 
                     if (bFresh)
@@ -135,7 +143,7 @@ namespace CalneNia
 
                    
 
-                    var _networkScanPrinter = JsonConvert.DeserializeObject<List<OmegaNetworkScanPrinterTable>>(GetJsonStreamReader("Omega", "Baseline.networkscan_printer.json").ReadToEnd());
+                    var _networkScanPrinter = JsonConvert.DeserializeObject<List<OmegaNetworkScanPrinterTable>>(ReadJsonText("Omega", "Baseline.networkscan_printer.json"));
                     _networkScanPrinter.ForEach(m => { m.record_header.Initialize(true); m.record_header.md5_checksum = m.calculateCheckSum(); m.RowVersion = null; m.bundled = true; });
                     if (bFresh)
                     {
@@ -168,7 +176,7 @@ namespace CalneNia
                 {
 
                    
-                    var _networkScanCluster = JsonConvert.DeserializeObject<List<OmegaNetworkScanClusterTable>>(GetJsonStreamReader("Omega", "Baseline.networkscan_cluster.json").ReadToEnd());
+                    var _networkScanCluster = JsonConvert.DeserializeObject<List<OmegaNetworkScanClusterTable>>(ReadJsonText("Omega", "Baseline.networkscan_cluster.json"));
                     _networkScanCluster.ForEach(m => { m.record_header.Initialize(true); m.record_header.md5_checksum = m.calculateCheckSum(); m.RowVersion = null; m.bundled = true; });
                     if (bFresh)
                     {
@@ -201,7 +209,7 @@ namespace CalneNia
                 {
 
                    
-                    var _networkScanIP = JsonConvert.DeserializeObject<List<OmegaNetworkScanIPTable>>(GetJsonStreamReader("Omega", "Baseline.networkscan_ip.json").ReadToEnd());
+                    var _networkScanIP = JsonConvert.DeserializeObject<List<OmegaNetworkScanIPTable>>(ReadJsonText("Omega", "Baseline.networkscan_ip.json"));
                     _networkScanIP.ForEach(m => { m.record_header.Initialize(true); m.record_header.md5_checksum = m.calculateCheckSum(); m.RowVersion = null; m.bundled = true; });
                     if (bFresh)
                     {
@@ -234,7 +242,7 @@ namespace CalneNia
                 {
 
                     
-                    var _networkScanSnmp = JsonConvert.DeserializeObject<List<OmegaNetworkScanSnmpTable>>(GetJsonStreamReader("Omega", "Baseline.networkscan_snmp.json").ReadToEnd());
+                    var _networkScanSnmp = JsonConvert.DeserializeObject<List<OmegaNetworkScanSnmpTable>>(ReadJsonText("Omega", "Baseline.networkscan_snmp.json"));
                     _networkScanSnmp.ForEach(m => { m.record_header.Initialize(true); m.record_header.md5_checksum = m.calculateCheckSum(); m.RowVersion = null; m.bundled = true; });
                     if (bFresh)
                     {
@@ -267,7 +275,7 @@ namespace CalneNia
                 {
 
        
-                    var _networkScanV = JsonConvert.DeserializeObject<List<OmegaNetworkScanVimTable>>(GetJsonStreamReader("Omega", "Baseline.networkscan_vim.json").ReadToEnd());
+                    var _networkScanV = JsonConvert.DeserializeObject<List<OmegaNetworkScanVimTable>>(ReadJsonText("Omega", "Baseline.networkscan_vim.json"));
                     _networkScanV.ForEach(m => { m.record_header.Initialize(true); m.record_header.md5_checksum = m.calculateCheckSum(); m.RowVersion = null; m.bundled = true; });
                     if (bFresh)
                     {
