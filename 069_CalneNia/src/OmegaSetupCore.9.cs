@@ -326,15 +326,21 @@ namespace CalneNia
                     {
                         GlobalVariables.g_fnShowProgress?.Invoke(0, "Preparing SQL database ({0})...", product.name);
                         OmegaDomain domain = OmegaDomain.Get(product.assemblyPrefix, cfg, strLogFile, GlobalVariables.g_OmegaInstallPath, GlobalVariables.EngineName, false, false, true);
-                        domain.api.Initialize(new TellaVo.DomainHost(OtherAppDomainLogWebApiMessage, null));
-                        //API CheckDatabase
-                        domain.api.CheckDatabase();
-                        //API SeedDatabase
-                        if (bIfInitDatabase == true)
+                        try
                         {
-                            domain.api.SeedDatabase(bResetData);
+                            domain.api.Initialize(new TellaVo.DomainHost(OtherAppDomainLogWebApiMessage, null));
+                            //API CheckDatabase
+                            domain.api.CheckDatabase();
+                            //API SeedDatabase
+                            if (bIfInitDatabase == true)
+                            {
+                                domain.api.SeedDatabase(bResetData);
+                            }
                         }
-                        AppDomain.Unload(domain.domain);
+                        finally
+                        {
+                            AppDomain.Unload(domain.domain);
+                        }
                         GlobalVariables.g_fnShowProgress?.Invoke(GlobalVariables.g_OrgProgessPer + nStepSize, null);
                     }
                 }
