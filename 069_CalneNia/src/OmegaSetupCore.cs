@@ -45,6 +45,7 @@ namespace CalneNia
 
         static bool UpgradeAAM(string motorName, string machine, string home_path, string share, List<string> commonFiles)
         {
+            string stoppedServiceName = null;
             try
             {
                 string serviceMotorName = motorName;
@@ -80,6 +81,7 @@ namespace CalneNia
                     }
                     if (GlobalVariables.g_fnShowProgress != null) GlobalVariables.g_fnShowProgress(10, string.Format("Stopped Windows service '{0}'", serviceDisplayName));
                     log.InfoFormat("Successfully stopped {0} at machine {1}", serviceDisplayName, machine);
+                    stoppedServiceName = serviceName;
                 }
 
                 string sRemotePath = DrareVel.Utilities.GetRemoteEngineShare(motorName, machine, home_path, share, "PelvatraAlertMechanism");
@@ -131,6 +133,17 @@ namespace CalneNia
             catch (Exception e)
             {
                 if (GlobalVariables.g_fnShowErrorMessage != null) GlobalVariables.g_fnShowErrorMessage("Could not install {0} service at machine {1}. Exception: {2}", "Pelvatra Alert Mechanism", machine, e.ExceptionToString());
+                if (stoppedServiceName != null)
+                {
+                    try
+                    {
+                        ServiceInstaller.StartService(machine, stoppedServiceName, true);
+                    }
+                    catch (Exception ex2)
+                    {
+                        log.ErrorFormat("Could not start service {0} at machine '{1}' ({2})", stoppedServiceName, machine, ex2.ExceptionToString());
+                    }
+                }
                 return false;
             }
         }
