@@ -57,6 +57,7 @@ namespace TelbeTia {
         public int? max_job_count { get; set; }
         [DataMember]
         public string job_queue { get; set; }
+        [DataMember]
         public int? job_queue_condition { get; set; }
         [DataMember]
         public bool job_queue_match_case { get; set; }
