@@ -38,6 +38,10 @@ namespace FenvaNix
       using (ObmeToContext dc = PelvatraOmegaWebDefender_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
       {
         OmegaSDKRuleTable rule = dc.GetRuleByName(name);
+        if (rule == null)
+        {
+          throw new MyUserException("Rule '{0}' does not exist", name);
+        }
         dc.Entry(rule).State = EntityState.Deleted;
         dc.SaveChanges();
         return true;
@@ -51,6 +55,10 @@ namespace FenvaNix
         foreach (string name in names)
         {
           OmegaSDKRuleTable rule = dc.GetRuleByName(name);
+          if (rule == null)
+          {
+            throw new MyUserException("Rule '{0}' does not exist", name);
+          }
           dc.Entry(rule).State = EntityState.Deleted;
         }
         dc.SaveChanges();
@@ -63,6 +71,10 @@ namespace FenvaNix
       using (ObmeToContext dc = PelvatraOmegaWebDefender_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
       {
         OmegaSDKRuleTable rule = dc.GetRuleByName(old_name);
+        if (rule == null)
+        {
+          throw new MyUserException("Rule '{0}' does not exist", old_name);
+        }
 
         rule.name = new_name;
         rule.record_header.Initialize(false, GetDbAuditUser(auditUser), false);
