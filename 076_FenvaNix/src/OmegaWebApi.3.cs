@@ -154,8 +154,9 @@ namespace FenvaNix
         {
             try
             {
-                var reader = GetJsonStreamReader("PelvatraOmegaWebDefender", name.ToLower() + ".json");
-                var json = reader.ReadToEnd();
+                string json;
+                using (var reader = GetJsonStreamReader("PelvatraOmegaWebDefender", name.ToLower() + ".json"))
+                    json = reader.ReadToEnd();
                 var objList = JsonConvert.DeserializeObject<List<T>>(json);
 
                 objList.ForEach(m =>
@@ -192,7 +193,10 @@ namespace FenvaNix
                             DbContext.omegasdkrules.Add(entry);
                             var ir = 0;
                             try { ir = DbContext.SaveChanges(); }
-                            catch { }
+                            catch (Exception ex)
+                            {
+                                log.ErrorFormat("Failed to add sample Rule {0}: {1}", entry.name, ex.ExceptionToString());
+                            }
                             if (ir > 0)
                             {
                                 if (_host != null)
@@ -209,6 +213,7 @@ namespace FenvaNix
                             if (!dbVal.bundled)
                             {
                                 dbVal.bundled = true;
+                                DbContext.SaveChanges();
                                 if (_host != null)
                                     _host.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Flagged sample Rule: {0}", entry.name));
                             }
