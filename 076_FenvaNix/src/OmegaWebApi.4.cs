@@ -144,7 +144,7 @@ namespace FenvaNix
                 // CHECK UNKNOWN
                 try
                 {
-                    OUT_objRule.CheckUnknown = int.Parse(ruleParameters[3]) == 1 ? true : false;
+                    OUT_objRule.CheckUnknown = int.Parse(ruleParameters[7]) == 1 ? true : false;
                 }
                 catch
                 {
