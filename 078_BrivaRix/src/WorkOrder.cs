@@ -192,7 +192,7 @@ namespace BrivaRix
 
                                     ZIPFile zfile = new ZIPFile();
                                     zfile.DecompressedName = i;
-                                    zfile.CompressedName = ((String.Compare(e, engine, true) == 0) ? mother : e) + "\\" + Path.GetFileName(i);
+                                    zfile.CompressedName = ((String.Compare(e, engine, true) == 0) ? mother : e) + "/" + Path.GetFileName(i);
                                     zf.Files.Add(zfile);
                                 }
                             }
