@@ -221,7 +221,7 @@ namespace AlbeRia
                 List<string> names_to_restore = changeList;
                 //Add new rules, update modified ones
                 tableList.RemoveAll(m => !names_to_restore.Contains(m.name));
-                var modifiedList = tableList.Where(m => names_to_restore.Any(x => string.Compare(x, m.name, true) == 0)).ToList().All(m =>
+                var modifiedList = tableList.Where(m => names_to_restore.Any(x => string.Compare(x, m.name, true) == 0)).ToList().Select(m =>
                 {
                     BaselineRule data = null;
 
@@ -229,12 +229,13 @@ namespace AlbeRia
                     try
                     {
                         data = _repo.CreateOrFind(m.name);
+                        bool isExisting = data.record_header.is_generated_sn == false;
 
                         //Clone each record and add to the DB
                         m.Clone(out data);
 
                         //Check to see if this a new object to add or just an update to an existing one
-                        if (data.record_header.is_generated_sn == false)
+                        if (isExisting)
                             _repo.UpdateEntity(data);
                         else
                             _repo.AddEntity(data);
@@ -242,6 +243,7 @@ namespace AlbeRia
                     catch (Exception e)
                     {
                         _log.ErrorFormat("Unable to convert from TO [{0}]", e);
+                        return false;
                     }
 
                     _repo.CreateAddDirtyAuditRecordHelper(data);
@@ -249,7 +251,7 @@ namespace AlbeRia
                     _log.DebugFormat("Change in [{0}] with rule type [{1}] successful applied ", m.name, _type_name);
 
                     return true;
-                });
+                }).ToList().All(ok => ok);
                 _log.WarnFormat("Baseline rule type [{0}] to restore is [{1}]", _type_name, (modifiedList == true) ? "SUCCESSFUL" : "UNSUCCESSFUL");
             }
             catch (Exception e)
@@ -272,7 +274,7 @@ namespace AlbeRia
 
             //Find All Delete records
             var all_delete = tableList.Where(m => m.isdel == true).ToList();
-            all_delete.ForEach(m => nameTimes[m.name.ToUpper()] = m.modify_time_utc);
+            all_delete.Where(m => !nameTimes.ContainsKey(m.name.ToUpper())).ToList().ForEach(m => nameTimes[m.name.ToUpper()] = m.modify_time_utc);
 
             _log.InfoFormat("Total DB + JSON record for same type is : {0}", dict.Count);
 
@@ -332,7 +334,7 @@ namespace AlbeRia
                 namedList_full.ForEach(m =>
                                 {
 
-                                    if (queryList[m.name.ToUpper()] < m.modify_time_utc) { }
+                                    if (queryList[m.name.ToUpper()] >= m.modify_time_utc) { }
                                     else
                                     {
                                         T data;
