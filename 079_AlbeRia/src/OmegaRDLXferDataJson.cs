@@ -59,6 +59,7 @@ namespace AlbeRia
             try
             {
                 using (TorsaTorContext db = PelvatraOmega_COPIA.GetDbContext())
+                using (var transaction = db.Database.BeginTransaction())
                 {
                     var currentList = db.omegardls.ToList();
                     if (!bSimulate)
@@ -75,6 +76,7 @@ namespace AlbeRia
                             db.omegardls.Add(entity);
                             db.SaveChanges();
                         }
+                        transaction.Commit();
                     }
                     funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, "*** RDL ***");
                     return true;
