@@ -77,7 +77,7 @@ namespace AlbeRia
                         else
                         {
                             db.omegarelators.Select(m => new { name = m.name, folderPath = m.folderPath, modify_time_utc = m.record_header.modify_time_utc })
-                                .ToList().Where(m => (m.folderPath == folder || m.folderPath.StartsWith(folder + "\\"))).ToList()
+                                .ToList().Where(m => (m.folderPath == folder || (m.folderPath != null && m.folderPath.StartsWith(folder + "\\")))).ToList()
                                 .ForEach(m => dict[m.name.ToUpper()] = m.modify_time_utc);
                         }
 
@@ -118,7 +118,7 @@ namespace AlbeRia
                         else
                         {
                             var query = ((DbQuery<OmegaRelatorTable>)db.omegarelators.Include(m => m.omegarelatorrules).Include(m => m.omegarelatormgroups).Include(m => m.omegarelatoralerts).Include(m => m.omegarelatorschedules)).OrderBy(m => m.name).ToList();
-                            data = query.Where(m => (m.folderPath == folder || m.folderPath.StartsWith(folder + "\\"))).ToList();
+                            data = query.Where(m => (m.folderPath == folder || (m.folderPath != null && m.folderPath.StartsWith(folder + "\\")))).ToList();
                         }
                     }
 
