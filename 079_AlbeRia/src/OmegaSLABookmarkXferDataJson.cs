@@ -130,8 +130,8 @@ namespace AlbeRia
             {
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, x.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", x.StackTrace);
+                throw;
             }
-            return null;
         }
 
         private bool SetEntityList(List<BookmarkTable> dataList, OmegaRestoreOption option, OmegaXferLogger funcLogger, Guid taskUuid, bool bSimulate, List<string> names_to_restore, int batchSize = 100)
