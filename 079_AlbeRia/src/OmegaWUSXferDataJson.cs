@@ -95,8 +95,8 @@ namespace AlbeRia
             {
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
+                throw;
             }
-            return null;
         }
 
         public virtual bool SetEntityList(List<WindowsUpdateManagerTable> dataList, OmegaRestoreOption option,
@@ -205,11 +205,11 @@ namespace AlbeRia
                             try
                             {
                                 string xx;
-                                pirce.TryGetValue(m.title.ToUpper(), out xx);
+                                bool bReplaced = pirce.TryGetValue(m.title.ToUpper(), out xx);
                                 if (string.IsNullOrEmpty(xx))
                                 {
                                     if (funcLogger != null)
-                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, m.title, null);
+                                        funcLogger(taskUuid, GetCategory(), bReplaced ? OmegaRestoreOperation.UPDATE : OmegaRestoreOperation.INSERT, m.title, null);
                                 }
                                 else
                                 {
