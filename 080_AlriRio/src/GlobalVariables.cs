@@ -84,7 +84,6 @@
                     new LogVMetaTableColumn  { name = "Alternative IP", column_name = "IP_ADDRESS", type = "string" },
                     new LogVMetaTableColumn  { name = "Domain", column_name = "DOMAIN", type = "string" },
                     new LogVMetaTableColumn  { name = "FQDN", column_name = "FQDN", type = "string" },
-                    new LogVMetaTableColumn  { name = "Domain", column_name = "DOMAIN", type = "string" },
                     new LogVMetaTableColumn  { name = "Operationg System", column_name = "OS", type = "string" },
 
                     new LogVMetaTableColumn  { name = "Description", column_name = "DESCRIPTION", type = "string" },
