@@ -175,14 +175,14 @@ namespace AlriRio
                     DataRow new_row = table.NewRow();
                     foreach (string col in display_columns)
                     {
-                        if (!columns.ContainsKey(col))
+                        if (!columns.ContainsKey(col.ToUpper()))
                         {
                             DataColumn type = new DataColumn();
                             type.DataType = Type.GetType("System.String");
                             type.ColumnName = col;
                             type.ReadOnly = true;
                             table.Columns.Add(type);
-                            columns[col] = type;
+                            columns[col.ToUpper()] = type;
                         }
 
                         String value = row.Where(m => String.Compare(m.column_name, col, true) == 0).Select(m => m.column_value).FirstOrDefault();
@@ -237,6 +237,7 @@ namespace AlriRio
         Collection<PSObject> RunPSHelper(Runspace runspace, string script, int timeout)
         {
             Pipeline pipeline = runspace.CreatePipeline(script);
+            bCancelled = false;
             PipelineState state = PipelineState.NotStarted;
             string error = null;
 
@@ -755,8 +756,11 @@ namespace AlriRio
                 runspace = server.GetPSRemotingRunspace(username, password, entity.windows?.PSPort, bPSHttps, false);
             }
 
-            runspace.Open();
-            return RunPSHelper(runspace, script, timeout);
+            using (runspace)
+            {
+                runspace.Open();
+                return RunPSHelper(runspace, script, timeout);
+            }
         }
 
         #region Property
