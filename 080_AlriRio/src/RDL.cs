@@ -115,7 +115,6 @@ namespace AlriRio
                     rowXML = rxml as XmlNode;
                     break;
                 }
-                useConstructibleQuery = false;
                 if (rowXML != null && rowXML.HasChildNodes)
                     foreach (var cn in rowXML.ChildNodes)
                         if ((cn as XmlNode).InnerText == "COLUMN_1")
@@ -320,8 +319,10 @@ namespace AlriRio
             {
                 XmlNode alignNode = footer.SelectSingleNode("def:ReportItems/def:Textbox[@Name='PageAtFooter']/def:Paragraphs/def:Paragraph/def:Style/def:TextAlign", xMngr);
                 if (alignNode != null)
+                {
                     alignNode.InnerText = "Left";
-                bChanged = true;
+                    bChanged = true;
+                }
             }
 
         }
@@ -575,7 +576,7 @@ namespace AlriRio
 
                 if (slots > 12)
                 {  // sync the major ticks and minor ticks
-                    double major_interval = Math.Ceiling((double)slots / 24) * resolution;
+                    double major_interval = Math.Ceiling((double)slots / 24);
                     intervalNode = categoryNode.SelectSingleNode("def:ChartMajorTickMarks/def:Interval", xMngr);
                     intervalTypeNode = categoryNode.SelectSingleNode("def:ChartMajorTickMarks/def:IntervalType", xMngr);
                     if (intervalNode != null && intervalTypeNode != null)
@@ -669,9 +670,9 @@ namespace AlriRio
             string m = x.InnerText;
             // https://docs.microsoft.com/en-gb/sql/reporting-services/report-design/report-definition-language-rdl-measurements
             if (m.EndsWith("in"))
-                return double.Parse(m.Substring(0, m.Length - 2));
+                return double.Parse(m.Substring(0, m.Length - 2), System.Globalization.CultureInfo.InvariantCulture);
             if (m.EndsWith("cm"))
-                return double.Parse(m.Substring(0, m.Length - 2)) / 2.54;
+                return double.Parse(m.Substring(0, m.Length - 2), System.Globalization.CultureInfo.InvariantCulture) / 2.54;
             throw new MyUserException("Unknown measurement '{0}'", m);
         }
     }
