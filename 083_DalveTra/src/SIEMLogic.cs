@@ -57,10 +57,21 @@ namespace DalveTra
             List<SIEMLogic> rules = new List<SIEMLogic>();
             try
             {
-                string json = GetJsonStreamReader("SIEMLogic.json").ReadToEnd();
+                string json;
+                using (StreamReader reader = new StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream("DalveTra.JSON.SIEMLogic.json")))
+                {
+                    json = reader.ReadToEnd();
+                }
 
                 rules = JsonConvert.DeserializeObject<List<SIEMLogic>>(json);
-                File.WriteAllText(Utilities.GetCurrentAssemblyDirectory() + @"\SIEMLogic.json.tmpl", json);
+                try
+                {
+                    File.WriteAllText(Utilities.GetCurrentAssemblyDirectory() + @"\SIEMLogic.json.tmpl", json);
+                }
+                catch (Exception ex)
+                {
+                    log.Warn("Unable to write SIEM logic template copy", ex);
+                }
 
                 // Merge what the user has customized
                 try
@@ -85,8 +96,9 @@ namespace DalveTra
                 }
                 catch { }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                log.Error("Failed to load SIEM logic template", ex);
                 rules = new List<SIEMLogic>();
             }
 
