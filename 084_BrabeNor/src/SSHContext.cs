@@ -50,13 +50,22 @@ namespace BrabeNor
                 shell.SSHAuthMode = SshellSSHAuthModes.amPublicKey;
                 shell.SSHCert = new nsoftware.IPWorksSSH.Certificate(CertStoreTypes.cstPPKFile, logonInfo.PPK, logonInfo.Password, "*");
             }
-            shell.SSHLogon(host, shell.SSHPort);
-            int t = timeout > 0 ? timeout.Value : 3;
-            shell.WaitQuietLapse(t);
-            if (logonInfo.RequireDismissBanner)
+            try
             {
-                shell.Command = "\n";
+                shell.SSHLogon(host, shell.SSHPort);
+                int t = timeout > 0 ? timeout.Value : 3;
                 shell.WaitQuietLapse(t);
+                if (logonInfo.RequireDismissBanner)
+                {
+                    shell.Command = "\n";
+                    shell.WaitQuietLapse(t);
+                }
+            }
+            catch
+            {
+                shell.Dispose();
+                shell = null;
+                throw;
             }
         }
         static private void Shell_OnStdout(object sender, SshellStdoutEventArgs e)
