@@ -20,9 +20,9 @@ namespace BrabeNor.ServiceManagerApi
                 new MediaTypeWithQualityHeaderValue("application/json")
             );
             string authinfo = string.Format("{0}:{1}", config.User, config.Password);
-            // Basic auth sends "user:password" in Base64. Encoding.ASCII turns each character into
-            // one byte, so any non-ASCII character becomes a question mark first.
-            var base64 = Convert.ToBase64String(Encoding.ASCII.GetBytes(authinfo));
+            // Basic auth sends "user:password" in Base64. Encoding.UTF8 keeps every character,
+            // including non-ASCII ones, before the Base64 step.
+            var base64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(authinfo));
                      
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", base64);            
 
