@@ -79,7 +79,7 @@ namespace BrabeNor.ServiceManagerApi
                 body.Incident.JournalUpdates = update;
 
                 var putContent = new StringContent(body.ToString(), Encoding.UTF8, "application/json");
-                var postTask = httpClient.PostAsync($"SM/9/rest/incidents", putContent);
+                var postTask = httpClient.PostAsync($"SM/9/rest/incidents/{incidentID}", putContent);
                 postTask.Wait();
                 var response = postTask.Result;
 
@@ -116,7 +116,7 @@ namespace BrabeNor.ServiceManagerApi
                 body.Incident.Status = "Resolved";
 
                 var postContent = new StringContent(body.ToString(), Encoding.UTF8, "application/json");
-                var postTask = httpClient.PostAsync($"SM/9/rest/incidents", postContent);
+                var postTask = httpClient.PostAsync($"SM/9/rest/incidents/{incidentID}", postContent);
                 postTask.Wait();
                 var response = postTask.Result;
 
