@@ -32,9 +32,17 @@ namespace BrabeNor.ServiceNowApi {
                 });
             return client.PostAsync(config.TokenEndpoint, formContent)
                 .ContinueWith(responseTask => {
+                    formContent.Dispose();
                     var response = responseTask.Result;
-                    response.EnsureSuccessStatusCode();
-                    return response.Content.ReadAsStringAsync();
+                    try {
+                        response.EnsureSuccessStatusCode();
+                    } catch {
+                        response.Dispose();
+                        throw;
+                    }
+                    var readTask = response.Content.ReadAsStringAsync();
+                    readTask.ContinueWith(t => response.Dispose());
+                    return readTask;
                 }).Unwrap()
                 .ContinueWith(stringTask => {
                     var deserializedOutput = JsonConvert.DeserializeObject<TokenResponse>(stringTask.Result);
@@ -60,7 +68,7 @@ namespace BrabeNor.ServiceNowApi {
                     } catch {
                         throw new MyUserException(asyncDataTask.Result.ToString());
                     }
-                    if (httpStatus.errors?.Count > 0) {
+                    if (httpStatus?.errors?.Count > 0) {
                         string strErrorMsg = httpStatus.Message + Environment.NewLine + Environment.NewLine;
                         if (httpStatus.errors.Count == 1) {
                             strErrorMsg += "Error: ";
@@ -75,7 +83,7 @@ namespace BrabeNor.ServiceNowApi {
                             }
                         }
                         throw new MyUserException(strErrorMsg);
-                    } else throw new MyUserException(httpStatus.Message);
+                    } else throw new MyUserException(httpStatus?.Message ?? response.ToString());
                 } else throw new MyUserException(response.ToString());
             }
         }
