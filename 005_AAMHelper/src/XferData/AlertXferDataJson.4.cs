@@ -224,7 +224,7 @@ namespace AAMHelper.XferData
                                         {
                                             string new_name = String.Format("{0}_{1}", e.name, i);
 
-                                            if (dict.ContainsKey(new_name.ToUpper()) == false)
+                                            if (dict.ContainsKey(new_name.ToUpper()) == false && !dataList.Any(m => String.Compare(m.name, new_name, true) == 0))
                                             {
                                                 // Record change
                                                 changeList[new_name.ToUpper()] = e.name;

@@ -193,7 +193,7 @@ namespace AAMHelper.XferData
                                     while (true)
                                     {
                                         string newName = $"{table.name}_{index}";
-                                        if (!dict.ContainsKey(newName.ToUpper()))
+                                        if (!dict.ContainsKey(newName.ToUpper()) && !dataList.Any(m => string.Compare(m.name, newName, true) == 0))
                                         {
                                             dictRenamed[newName.ToUpper()] = table.name;
                                             table.name = newName;

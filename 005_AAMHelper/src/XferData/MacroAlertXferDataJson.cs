@@ -172,7 +172,7 @@ namespace AAMHelper.XferData
                                 while (true)
                                 {
                                     var newName = string.Format("{0}_{1}", data.name, n);
-                                    if (!dict.ContainsKey(newName.ToUpper()))
+                                    if (!dict.ContainsKey(newName.ToUpper()) && !dataList.Any(m => string.Compare(m.name, newName, true) == 0))
                                     {
                                         newNameDict[newName.ToUpper()] = data.name;
                                         data.name = newName;

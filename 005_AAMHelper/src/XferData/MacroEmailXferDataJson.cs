@@ -201,7 +201,7 @@ namespace AAMHelper.XferData
                                     for (var i = 1; ; i++)
                                     {
                                         var newName = string.Format("{0}_{1}", data.name, i);
-                                        if (!dict.ContainsKey(newName.ToUpper()))
+                                        if (!dict.ContainsKey(newName.ToUpper()) && !dataList.Any(m => string.Compare(m.name, newName, true) == 0))
                                         {
                                             recorder[newName.ToUpper()] = data.name;
                                             data.name = newName;

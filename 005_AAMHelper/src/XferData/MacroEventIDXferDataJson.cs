@@ -167,7 +167,7 @@ namespace AAMHelper.XferData
                                         while (true)
                                         {
                                             String attachedName = $"{local.name}_{nAttach}";
-                                            if (!remoteDict.ContainsKey(attachedName.ToUpper()))
+                                            if (!remoteDict.ContainsKey(attachedName.ToUpper()) && !dataList.Any(m => String.Compare(m.name, attachedName, true) == 0))
                                             {
                                                 renameDict[attachedName.ToUpper()] = local.name;
                                                 local.name = attachedName;

@@ -130,7 +130,7 @@ namespace AAMHelper.XferData
                                     int newIndex = 1;
                                     while (true) {
                                         var newName = $"{once.name}_{newIndex}";
-                                        if (!dict.ContainsKey(newName.ToUpper())) {
+                                        if (!dict.ContainsKey(newName.ToUpper()) && !dataList.Any(m => string.Compare(m.name, newName, true) == 0)) {
                                             renamed_dict[newName.ToUpper()] = once.name;
                                             once.name = newName;
                                             break;

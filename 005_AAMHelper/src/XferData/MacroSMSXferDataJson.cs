@@ -181,7 +181,7 @@ namespace AAMHelper.XferData
 									for (; ; no++)
 									{
 										var newValue = string.Format("{0}_{1}", dupEntity.name, no);
-										if (!dict.ContainsKey(newValue.ToUpper()))
+										if (!dict.ContainsKey(newValue.ToUpper()) && !dataList.Any(m => string.Compare(m.name, newValue, true) == 0))
 										{
 											tempNames[newValue.ToUpper()] = dupEntity.name;
 											dupEntity.name = newValue;

@@ -178,7 +178,7 @@ namespace AAMHelper.XferData
                                     {
                                         newKey = $"{match.name}_{i}";
 
-                                        if (!dict.ContainsKey(newKey.ToUpper()))
+                                        if (!dict.ContainsKey(newKey.ToUpper()) && !dataList.Any(m => string.Compare(m.name, newKey, true) == 0))
                                         {
                                             keymap[newKey.ToUpper()] = match.name;
                                             match.name = newKey;

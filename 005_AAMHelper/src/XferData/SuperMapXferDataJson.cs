@@ -237,7 +237,7 @@ namespace AAMHelper.XferData
                                 for (int i = 1; true; ++i)
                                 {
                                     var name = String.Format("{0}_{1}", otherData.name, i);
-                                    if (!dict.ContainsKey(name.ToUpper()))
+                                    if (!dict.ContainsKey(name.ToUpper()) && !dataList.Any(m => String.Compare(m.name, name, true) == 0))
                                     {
                                         renameDict[name.ToUpper()] = otherData.name;
                                         otherData.name = name;

@@ -183,7 +183,7 @@ namespace AAMHelper.XferData
                                     while (true)
                                     {
                                         var checkName = string.Format("{0}_{1}", data.name, num++);
-                                        if (!dict.ContainsKey(checkName.ToUpper()))
+                                        if (!dict.ContainsKey(checkName.ToUpper()) && !dataList.Any(m => string.Compare(m.name, checkName, true) == 0))
                                         {
                                             duplicateList[checkName.ToUpper()] = data.name;
                                             data.name = checkName;
