@@ -1392,7 +1392,14 @@ namespace NORLATOR
 
 				try
 				{
-					GlobalVariables.g_eventStop = new EventWaitHandle(false, EventResetMode.ManualReset, @"Global\AAMMailSharp@" + GlobalVariables.EngineName);
+					bool createdNew;
+					GlobalVariables.g_eventStop = new EventWaitHandle(false, EventResetMode.ManualReset, @"Global\AAMMailSharp@" + GlobalVariables.EngineName, out createdNew);
+
+					if (!createdNew)
+					{
+						log.InfoFormat(@"Single instance of {0} is allowed", Path.GetFileName(Assembly.GetEntryAssembly().Location));
+						return false;
+					}
 				}
 				catch
 				{
