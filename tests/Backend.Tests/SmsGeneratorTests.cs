@@ -91,6 +91,26 @@ namespace Backend.Tests
             }
         }
 
+        // Stopped while it waits to retry a send, the service keeps the work order queued for its next start
+        [Fact]
+        public void StopDuringSendRetryKeepsTheWorkOrderQueued()
+        {
+            string smsXml = "<?xml version=\"1.0\"?>\n<GSM_CONFIGURATION><PORT>/dev/no-such-modem</PORT></GSM_CONFIGURATION>\n";
+            using (var home = new GeneratorHome("AAMSMSGenerator.exe", "SMS_WO", smsXml, "SMS.xml", new Dictionary<string, string> { { "loop_interval", "1" }, { "alias", "TEST" }, { "retry_delay", "60" } }))
+            {
+                string wo = home.Path2("SMS_WO", "TEST", "sms3.WO");
+                File.WriteAllText(wo, "<?xml version=\"1.0\"?>\n<AAM_WORKORDERS xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"><WORKORDERS>" +
+                    $"<WO xsi:type=\"SMSWOReq\"><UUID>{Guid.NewGuid()}</UUID><ALERT>DISK_ALERT</ALERT><MESSAGE>Disk full on SRV1</MESSAGE>" +
+                    "<PHONE_NUMBERS><string>+14155550123</string></PHONE_NUMBERS></WO></WORKORDERS></AAM_WORKORDERS>");
+                home.Start(serviceSeconds: 10);
+
+                Assert.True(home.WaitForExit(60), home.Output);
+                Assert.Contains("No retry because service is shutting down", home.Output);
+                Assert.True(File.Exists(wo), home.Output);
+                Assert.False(File.Exists(Path.ChangeExtension(wo, ".WR")), home.Output);
+            }
+        }
+
         // A GSM modem on the master side of a pty pair: answers the text-mode AT commands, keeps the SMS sent through it, and
         // holds one received SMS until it is deleted
         sealed class PtyModem : IDisposable
