@@ -55,6 +55,7 @@ namespace Backend.Tests
             var read = AAM_COPIA.Get<AlertTable>(a => a.name == "Mail Ops");
             var mail = Assert.IsType<AlertEmailTable>(read);
             Assert.Equal("ops@example.com", mail.To);
+            Assert.Equal("ops@example.com", Assert.Single(AAM_COPIA.Query<AlertEmailTable, AlertTable>(a => a.name == "Mail Ops")).To);
             Assert.False(string.IsNullOrEmpty(mail.record_header.md5_checksum));
         }
     
