@@ -270,6 +270,9 @@ namespace Backend.Tests
                 new MacroEmailItemTable { uuid = Guid.NewGuid(), EmailAddress = "first@example.com", option = (int)EmailMacroItemOption.EQUAL_TIER_AS, value_1 = 1, importance = 3, Rank = 1 },
                 new MacroEmailItemTable { uuid = Guid.NewGuid(), EmailAddress = "boss@example.com", option = (int)EmailMacroItemOption.LOWER_TIER_THAN, value_1 = 1, importance = 1, Rank = 2 },
                 new MacroEmailItemTable { uuid = Guid.NewGuid(), EmailAddress = "desk@example.com", option = (int)EmailMacroItemOption.FALLBACK, Rank = 3 },
+                // only outside a range that spans the day: skipped, so its importance does not count either
+                new MacroEmailItemTable { uuid = Guid.NewGuid(), EmailAddress = "night@example.com", option = (int)EmailMacroItemOption.EQUAL_TIER_AS, value_1 = 1, importance = 1, Rank = 4,
+                    bWithinTimeRange = false, StartTime = new DateTime(2000, 1, 1), EndTime = new DateTime(2000, 1, 1, 23, 59, 59), bUseUtc = true },
             }};
             AAM_COPIA.Add(oncall);
             AAM_COPIA.Add(new MacroEmailTable { name = "&RM_TEAM", macroemailitems = new List<MacroEmailItemTable>
