@@ -344,6 +344,25 @@ namespace Backend.Tests
             Assert.Equal("ops@example.com", Assert.IsType<AlertEmailTable>(restored[0]).To);
             Assert.Equal("restart.sh", Assert.IsType<AlertCommandTable>(restored[1]).Command);
         }
+
+        // An export that cannot read its table fails and leaves the last export file as it was
+        [Fact]
+        public void MacroExportFailsAndKeepsTheLastFileWhenTheDatabaseCannotBeRead()
+        {
+            NewSqlite("aam.db");
+            AAM_COPIA.Add(new MacroEmailTable { name = "&RM_OPS", macroemailitems = new List<MacroEmailItemTable>
+                { new MacroEmailItemTable { uuid = Guid.NewGuid(), EmailAddress = "ops@example.com", Rank = 1 } } });
+            var metadata = new Dictionary<string, OmegaXferDataInfo>();
+            Assert.True(OmegaXferDataJson.ExportOneSqlTable<MacroEmailXferDataJson>(dir, true, metadata));
+            string file = dir + "\\" + "VALNEVO_AAM_MACRO_EMAIL.json";
+            string json = File.ReadAllText(file);
+            Assert.Contains("ops@example.com", json);
+
+            using (var context = AAM_COPIA.GetDbContext())
+                context.Database.ExecuteSqlCommand("DROP TABLE VALNEVO_AAM_MACRO_EMAIL_ITEM");
+            Assert.False(OmegaXferDataJson.ExportOneSqlTable<MacroEmailXferDataJson>(dir, true, metadata));
+            Assert.Equal(json, File.ReadAllText(file));
+        }
     
         [Fact]
         public void AAMMainOpensConfiguredDatabaseAndProcessesDroppedWorkOrders()
