@@ -439,7 +439,7 @@ namespace JalroRio
                         }
                         catch (Exception ex)
                         {
-                            throw new MyUserException("Failed to release object lock. Exception: OmegaKnownApplicationTable", ex.Message);
+                            throw new MyUserException("Failed to release object lock: OmegaKnownApplicationTable. Exception: {0}", ex.Message);
                         }
                     }
                 }
@@ -458,7 +458,7 @@ namespace JalroRio
                         }
                         catch (Exception ex)
                         {
-                            throw new MyUserException("Failed to release object lock. Exception: NetworkGroupTable", ex.Message);
+                            throw new MyUserException("Failed to release object lock: NetworkGroupTable. Exception: {0}", ex.Message);
                         }
                     }
                 }
@@ -477,7 +477,7 @@ namespace JalroRio
                         }
                         catch (Exception ex)
                         {
-                            throw new MyUserException("Failed to release object lock. Exception: EntityTable", ex.Message);
+                            throw new MyUserException("Failed to release object lock: EntityTable. Exception: {0}", ex.Message);
                         }
                     }
                 }
@@ -499,7 +499,7 @@ namespace JalroRio
                         }
                         catch (Exception ex)
                         {
-                            throw new MyUserException("Failed to release object lock. Exception: OmegaCredentialTable", ex.Message);
+                            throw new MyUserException("Failed to release object lock: OmegaCredentialTable. Exception: {0}", ex.Message);
                         }
                     }
                 }
