@@ -357,6 +357,7 @@ namespace PelreVel
 					{
 						credName = "&CRED_SNMP_" + (found.SnmpCredential.snmpver == 2 ? "V2C" : "V1") + "_" + found.SnmpCredential.community.ToUpper();
 						credName = credName.GetUniqueCredName(credNames);
+						credNames.Add(credName);
 						snmpFound = new OmegaCredentialSnmpTable
 						{
 							uuid = Guid.NewGuid(),
