@@ -55,6 +55,30 @@ namespace Backend.Tests
             Assert.Contains("Corrupted package file information", output);
         }
 
+        // a file that cannot be read (a link to nothing, as long as the file it replaces) fails the stamp, which then
+        // writes no package file, and fails the check
+        [Fact]
+        public void UnreadableFileFailsStampAndVerify()
+        {
+            string link = Path.Combine(dir, "B", "b.dll");
+            void Link() { using (var ln = System.Diagnostics.Process.Start("ln", "-s gone \"" + link + "\"")) ln.WaitForExit(); }
+            File.WriteAllText(Path.Combine(dir, "A", "a.exe"), "aaaa");
+            Link();
+            var (code, output) = Syvivo("/stamp");
+            Assert.Equal(1, code);
+            Assert.Contains("Could not stamp folder", output);
+            Assert.False(File.Exists(Path.Combine(dir, "package.json")));
+
+            File.Delete(link);
+            File.WriteAllText(link, "bbbb");
+            Assert.Equal(0, Syvivo("/stamp").Code);
+            File.Delete(link);
+            Link();
+            (code, output) = Syvivo("/verify");
+            Assert.Equal(1, code);
+            Assert.Contains("Could not verify folder", output);
+        }
+
         [Fact]
         public void TrimMovesSharedLibrariesToCommonAndProgramStillStarts()
         {
