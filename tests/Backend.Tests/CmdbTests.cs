@@ -79,6 +79,14 @@ namespace Backend.Tests
 
             Assert.Equal(new[] { "SRV1", "SRV2" }, "&MG_WEB".GetNodesOfMonitoringGroup());
             Assert.Equal(new[] { "SRV1", "SRV5" }, "&MG_ALL".GetNodesOfMonitoringGroup().OrderBy(n => n));
+
+            // an include list stored with a space after its commas and a trailing comma
+            PelvatraAtlas_COPIA.Add(new MonitoringGroupTable { uuid = Guid.NewGuid(), name = "&MG_LIST", include_nodes_string = "SRV1, SRV3," });
+            Assert.Equal(new[] { "SRV1", "SRV3" }, "&MG_LIST".GetNodesOfMonitoringGroup());
+
+            // a tag given as "regex:<pattern>" is matched as a regular expression
+            PelvatraAtlas_COPIA.Update<EntityTable>((ctx, e) => e.tag_1 = "web-tier", e => e.name == "SRV3");
+            Assert.Equal(new[] { "SRV3" }, "*".GetMatchingMachineNames("regex:^web-.*"));
         }
 
         // 017 XferData: entities saved to JSON from one database and restored into an empty one
@@ -102,6 +110,19 @@ namespace Backend.Tests
             Assert.Equal("CORP", PelvatraAtlas_COPIA.Get<EntityTable>(e => e.name == "SRV1").domain);
             Assert.Equal("Linux", Assert.IsAssignableFrom<UnixServerTable>(PelvatraAtlas_COPIA.Get<EntityTable>(e => e.name == "LNX1")).OS);
             Assert.Equal(new[] { "LNX1", "SRV1" }, restored.OrderBy(n => n));
+        }
+
+        // 017 XferData: an unforced sync keeps the cached credentials and adds the one saved since
+        [Fact]
+        public void CredentialsSyncAgainFromDatabaseKeepsCachedAndAddsNew()
+        {
+            NewSqlite("cred.db");
+            PelvatraAtlas_COPIA.Add(new OmegaCredentialPasswordTable { uuid = Guid.NewGuid(), name = "&CRED_A", logon = "a" });
+            var creds = new CredentialXferDataJson();
+            creds.SyncFromDatabase(true);
+            PelvatraAtlas_COPIA.Add(new OmegaCredentialPasswordTable { uuid = Guid.NewGuid(), name = "&CRED_B", logon = "b" });
+            creds.SyncFromDatabase(false);
+            Assert.Equal(new[] { "&CRED_A", "&CRED_B" }, creds.pass.Select(m => m.name));
         }
     }
 }
