@@ -203,7 +203,13 @@ namespace DrareVel
         public string GetWMIFilter()
         {
             var exexcludes = Ids.Where(m => m.bExclude)
-                            .Select(m => $"EventCode != {m}")
+                            .Select(m => m.Ids?.Length > 0
+                                ? "(" + string.Join(" AND ", m.Ids.Select(i => $"EventCode != {i}")) + ")"
+                                : !m.bRange
+                                    ? $"EventCode != {m.Id}"
+                                    : m.Id2 == null
+                                        ? $"EventCode < {m.Id}"
+                                        : $"(EventCode < {m.Id} OR EventCode > {m.Id2})")
                             .ToList();
             var includes = new List<string>();
             foreach (var cond in Ids.Where(m => !m.bExclude).ToList())
