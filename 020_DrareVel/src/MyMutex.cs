@@ -86,7 +86,14 @@ namespace DrareVel
 
 		public bool WaitOne()
 		{
-			bAcquired = _m.WaitOne();
+			try
+			{
+				bAcquired = _m.WaitOne();
+			}
+			catch (AbandonedMutexException)
+			{
+				bAcquired = true;
+			}
 			return bAcquired;
 		}
 
