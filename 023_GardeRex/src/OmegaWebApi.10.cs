@@ -39,6 +39,8 @@ namespace GardeRex
 				}
 				catch
 				{
+					if (!insert)
+						throw;
 				}
 
 				if (insert && existRule != null)
@@ -150,6 +152,8 @@ namespace GardeRex
 				}
 				catch
 				{
+					if (!insert)
+						throw;
 				}
 
 				if (insert && existRule != null)
@@ -313,6 +317,8 @@ namespace GardeRex
 				}
 				catch
 				{
+					if (!insert)
+						throw;
 				}
 
 				if (insert && existRule != null)

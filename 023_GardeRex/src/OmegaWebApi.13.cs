@@ -50,6 +50,8 @@ namespace GardeRex
             }
             catch
             {
+              if (!insert)
+                throw;
               ruleTable = null;
             }
 
@@ -176,6 +178,8 @@ namespace GardeRex
             }
             catch
             {
+              if (!insert)
+                throw;
               ruleTable = null;
             }
 
@@ -265,6 +269,8 @@ namespace GardeRex
             }
             catch
             {
+              if (!insert)
+                throw;
               ruleTable = null;
             }
 

@@ -84,6 +84,8 @@ namespace GardeRex
                 }
                 catch
                 {
+                    if (!insert)
+                        throw;
                     existingRuleTable = null;
                 }
 
@@ -321,6 +323,8 @@ namespace GardeRex
                 }
                 catch
                 {
+                    if (!insert)
+                        throw;
                     existingRuleTable = null;
                 }
 
