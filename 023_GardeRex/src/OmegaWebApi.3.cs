@@ -29,6 +29,8 @@ namespace GardeRex
                 {
                     //get the rule
                     OmegaSDKRuleTable rule = db.GetRuleByName(old_name);
+                    if (rule == null)
+                        throw new MyUserException("Rule '{0}' does not exist", old_name);
 
                     //update the rule name
                     rule.name = new_name;
