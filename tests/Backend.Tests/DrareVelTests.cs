@@ -101,6 +101,35 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void WholeWordKeywordsMatchTheirDotsLiterally()
+        {
+            Assert.True(new StringFilter("v1.2", TextCondition.CONTAINS, false, true).Test("upgraded to v1.2 today"));
+            Assert.False(new StringFilter("v1.2", TextCondition.CONTAINS, false, true).Test("upgraded to v1x2 today"));
+            Assert.True(new StringFilter("v1.2", TextCondition.NOT_CONTAIN, false, true).Test("upgraded to v1x2 today"));
+        }
+
+        [Fact]
+        public void TimestampsWithLiteralRunsAndDayOnlyParse()
+        {
+            DateTime? t; int? bias; string matched;
+            var ftime = new DateTime(2017, 4, 5, 12, 0, 0);
+            Assert.True(new TSFormat("yyyy-MM-dd (HH:mm)").Test("2017-04-05 (10:30) started", ftime, out t, out bias, out matched));
+            Assert.Equal(new DateTime(2017, 4, 5, 10, 30, 0), t);
+            Assert.True(new TSFormat("d HH:mm:ss").Test("31 10:00:00 disk full", ftime, out t, out bias, out matched));
+            Assert.Equal(new DateTime(2017, 3, 31, 10, 0, 0), t);   // the last 31st before the file's time
+        }
+
+        [Fact]
+        public void MaintenanceJobIsEndedAtItsTimeout()
+        {
+            var job = new MaintenaceJob { CLI = "/bin/sh", Arguments = "-c \"echo begun; exec sleep 30\"", MaxWaitSeconds = 1 };
+            bool restart = false;
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            Assert.True(job.Test(ref restart, null));
+            Assert.True(watch.Elapsed.TotalSeconds < 15, "took " + watch.Elapsed);
+        }
+
+        [Fact]
         public void EnumDescriptionFallsBackToTheName()
         {
             Assert.Equal("Generator", DisplayTimeOption.ENGINE.GetEnumDescription());
