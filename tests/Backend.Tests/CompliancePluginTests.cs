@@ -105,6 +105,24 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void ExportOfTheGenericRuleSubtypeKeepsPowerShellRules()
+        {
+            var pool = new OmegaDomainPool();
+            OmegaDomain domain = NewDomain(pool, "ps-source.db");
+            domain.api.Save(new OmegaBaselineRulePS { name = "PS1", script = "Get-Date", timeout = 5 }, true, user);
+            string folder = Path.Combine(dir, "ps-backup");
+            Directory.CreateDirectory(folder);
+            Assert.True(domain.api.ExportControlInfo("COMPLIANCE_RULES", "VALNEVO_OMEGA_COMPLIANCE_RULE", 0, null, folder, true, "omegasdkrule", null));
+
+            var pool2 = new OmegaDomainPool();
+            OmegaDomain empty = NewDomain(pool2, "ps-target.db");
+            Assert.True(empty.api.ImportControlInfo("COMPLIANCE_RULES", "VALNEVO_OMEGA_COMPLIANCE_RULE", 1, DateTime.UtcNow, folder, true, OmegaRestoreOption.OVERWRITE, Guid.NewGuid(), false, false));
+            Assert.Equal("Get-Date", Assert.IsType<OmegaBaselineRulePS>(empty.api.GetByName("PS1")).script);
+            pool.Release(Prefix);
+            pool2.Release(Prefix);
+        }
+
+        [Fact]
         public void ImportATRulesConvertsALegacySyslogRuleAndSkipsItWhenItExists()
         {
             // one AT record of a syslog rule: RULE_DEF_1 holds the facility and priority bit masks, then the archive flags
