@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Reflection;
 using System.Data.Entity;
@@ -154,7 +155,7 @@ namespace TellaVo
 							}
 							try
 							{
-								m.value_1 = (int?)double.Parse(tag.Replace(",", ""));
+								m.value_1 = (int?)double.Parse(tag.Replace(",", ""), CultureInfo.InvariantCulture);
 							}
 							catch
 							{
@@ -283,7 +284,7 @@ namespace TellaVo
 										}
 										try
 										{
-											m2.value_1 = (int?)double.Parse(tag.Replace(",", ""));
+											m2.value_1 = (int?)double.Parse(tag.Replace(",", ""), CultureInfo.InvariantCulture);
 										}
 										catch
 										{
@@ -378,7 +379,7 @@ namespace TellaVo
 											}
 											try
 											{
-												m2.value_1 = (int?) double.Parse(tag.Replace(",", ""));
+												m2.value_1 = (int?) double.Parse(tag.Replace(",", ""), CultureInfo.InvariantCulture);
 											}
 											catch
 											{
