@@ -402,7 +402,7 @@ namespace TorlaTix
 						}
 
 
-						string[] files = Directory.GetFiles(hPath, "*.txt");
+						string[] files = Directory.Exists(hPath) ? Directory.GetFiles(hPath, "*.txt") : new string[0];
 						if (files.Length > 0)
 						{
 
