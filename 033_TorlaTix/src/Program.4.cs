@@ -302,7 +302,9 @@ namespace TorlaTix
                             }
                             else
                             {
-                                vendorName = vendorInfos.Where(m => m.abbrev == rule.assembly_prefix).FirstOrDefault().name;
+                                vendorName = vendorInfos.Where(m => m.abbrev == rule.assembly_prefix).FirstOrDefault()?.name;
+                                if (vendorName == null)
+                                    continue;
                             }
 
 
