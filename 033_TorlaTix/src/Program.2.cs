@@ -233,7 +233,7 @@ namespace TorlaTix
                 string prefix = PelvatraOmegaRTInfo.VendorInfo.GetVendors()
                     .Where(m => m.abbrev == "PelvatraComplianceAutomator")
                     .FirstOrDefault()
-                    .rule;
+                    ?.rule;
 
                 using (TorsaTorContext db_omega = PelvatraOmega_COPIA.GetDbContext())
                 {
@@ -250,7 +250,7 @@ namespace TorlaTix
                         }
                     }
 
-                    if (ruleNames.Count > 0)
+                    if (ruleNames.Count > 0 && prefix != null)
                     {
                         string strrules = string.Join(",", ruleNames.Select((m, i) => "@p" + i).ToList());
 

@@ -55,6 +55,8 @@ namespace TorlaTix
                                     continue;
 
                                 var vendorInfo = (VendorInfoBase)vendorInfos.Where(m => m.abbrev == r.assembly_prefix).FirstOrDefault();
+                                if (vendorInfo == null)
+                                    continue;
                                 ruleTableName = vendorInfo.rule;
                                 vendorName = vendorInfo.name;
                             }
