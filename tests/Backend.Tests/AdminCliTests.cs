@@ -201,6 +201,15 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void RelatorRestoreMatchingNoRelatorStartsNoBackupTool()
+        {
+            Install();
+            var r = TorlaTix("/relator /restore_engine /name:NOPE* /bku:control.bku " + Password);
+            Assert.Contains("No matching Relator is found (NOPE*)", r.Output);
+            Assert.DoesNotContain("Restore Relator Generator Settings", r.Output);
+        }
+
+        [Fact]
         public void PurgePerformanceHandsOnToAOFPurge()
         {
             Install();
