@@ -261,11 +261,21 @@ namespace Backend.Tests
             Assert.True(PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.SQLite, PelvatraGSO_COPIA.GetSqliteJson(aam), null) && PelvatraGSO_COPIA.CheckDatabase());
             PelvatraAtlas_COPIA.Add(new NetworkGroupTable { uuid = Guid.NewGuid(), name = "LAN", azure = "AZ1" });
             AAM_COPIA.Add(new AAM_DATA.Models.EventConsoleTable { uuid = Guid.NewGuid(), Relator = "Monitor", Machine = "SRV1", Rule = "CPU", Status = 0 });
+            // a relator of fewer than five nodes on a fixed schedule, with a rule of a tool set that is not installed
+            Guid rel = Guid.NewGuid();
+            PelvatraOmega_COPIA.Add(new TorsaTor.Models.OmegaRelatorTable
+            {
+                uuid = rel, name = "FIXED",
+                omegarelatorrules = new List<TorsaTor.Models.OmegaRelatorRuleTable> { new TorsaTor.Models.OmegaRelatorRuleTable { uuid = Guid.NewGuid(), mother_uuid = rel, rule = "XYZ_CPU", assembly_prefix = "XYZ" } },
+                omegarelatorschedules = new List<TorsaTor.Models.OmegaRelatorScheduleTable> { new TorsaTor.Models.OmegaRelatorScheduleTable { uuid = Guid.NewGuid(), mother_uuid = rel, start_time = "08:00:00", repeat_every = 1, repeat_until = "23:59:59" } }
+            });
 
             var r = TorlaTix("/integrity /exclude_runtime_data");
             Assert.Equal(0, r.Code);
             Assert.Contains("Pending Event# = 1 (<100)", r.Output);
             Assert.Contains("LAN - Network Group uses UNDEFINED Azure Credential: AZ1", r.Output);
+            Assert.Contains("All Relators use Dynamic Scheduling", r.Output);
+            Assert.DoesNotContain("Object reference not set", r.Output);
             string zip = Directory.GetFiles(Path.Combine(dir, "LOGS"), "*.Integrity.*.zip").Single();
             using (var archive = ZipFile.OpenRead(zip))
             using (var reader = new StreamReader(Assert.Single(archive.Entries).Open()))
