@@ -118,7 +118,7 @@ namespace VelroVex
                 }
                 catch
                 {
-                    o = null;
+                    throw;
                 }
                 if (insert && o != null)
                 {
@@ -256,7 +256,7 @@ namespace VelroVex
                 }
                 catch
                 {
-                    o = null;
+                    throw;
                 }
                 if (insert && o != null)
                 {
@@ -336,7 +336,7 @@ namespace VelroVex
                 }
                 catch
                 {
-                    o = null;
+                    throw;
                 }
                 if (insert && o != null)
                 {

@@ -30,7 +30,7 @@ namespace VelroVex
                 }
                 catch
                 {
-                    ruleDefinition = null;
+                    throw;
                 }
 
                 if ( insert && ruleDefinition != null )
@@ -95,7 +95,7 @@ namespace VelroVex
                 }
                 catch
                 {
-                    ruleDefinition = null;
+                    throw;
                 }
 
                 if ( insert && ruleDefinition != null )
@@ -170,7 +170,7 @@ namespace VelroVex
                 }
                 catch
                 {
-                    ruleDefinition = null;
+                    throw;
                 }
 
                 if ( insert && ruleDefinition != null )
@@ -235,7 +235,7 @@ namespace VelroVex
                 }
                 catch
                 {
-                    ruleDefinition = null;
+                    throw;
                 }
 
                 if ( insert && ruleDefinition != null )
@@ -308,7 +308,7 @@ namespace VelroVex
                 }
                 catch
                 {
-                    ruleDefinition = null;
+                    throw;
                 }
 
                 if ( insert && ruleDefinition != null )

@@ -30,7 +30,7 @@ namespace VelroVex
         }
         catch
         {
-          existing = null;
+          throw;
         }
         if (insert && existing != null)
           throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -204,7 +204,7 @@ namespace VelroVex
         }
         catch
         {
-          existing = null;
+          throw;
         }
         if (insert && existing != null)
           throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -333,7 +333,7 @@ namespace VelroVex
         }
         catch
         {
-          existing = null;
+          throw;
         }
         if (insert && existing != null)
           throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -377,7 +377,7 @@ namespace VelroVex
         }
         catch
         {
-          existing = null;
+          throw;
         }
         if (insert && existing != null)
           throw new MyUserException("Duplicated rule name '{0}'", rule.name);

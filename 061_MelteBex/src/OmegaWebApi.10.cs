@@ -30,7 +30,7 @@ namespace MelteBex
             }
             catch
             {
-               drx = null;
+               throw;
             }
 
             if (insert && drx != null)
@@ -91,7 +91,7 @@ namespace MelteBex
             }
             catch
             {
-               drx = null;
+               throw;
             }
 
             if (insert && drx != null)
@@ -158,7 +158,7 @@ namespace MelteBex
             }
             catch
             {
-               drx = null;
+               throw;
             }
 
             if (insert && drx != null)
@@ -225,7 +225,7 @@ namespace MelteBex
             }
             catch
             {
-               drx = null;
+               throw;
             }
 
             if (insert && drx != null)
@@ -294,7 +294,7 @@ namespace MelteBex
             }
             catch
             {
-               drx = null;
+               throw;
             }
 
             if (insert && drx != null)

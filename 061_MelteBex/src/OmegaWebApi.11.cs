@@ -40,7 +40,7 @@ namespace MelteBex
                 }
                 catch
                 {
-                    existing = null;
+                    throw;
                 }
 
                 if (insert && existing != null)

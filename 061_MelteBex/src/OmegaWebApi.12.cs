@@ -18,7 +18,7 @@ namespace MelteBex
             {
                 OmegaSDKRuleTable me = null;
                 try { me = ctx.GetRuleByName(rule.name); }
-                catch { me = null; }
+                catch { throw; }
 
                 if (insert && me != null)
                     throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -73,7 +73,7 @@ namespace MelteBex
             {
                 OmegaSDKRuleTable me = null;
                 try { me = ctx.GetRuleByName(rule.name); }
-                catch { me = null; }
+                catch { throw; }
 
                 if (insert && me != null)
                     throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -124,7 +124,7 @@ namespace MelteBex
             {
                 OmegaSDKRuleTable me = null;
                 try { me = ctx.GetRuleByName(rule.name); }
-                catch { me = null; }
+                catch { throw; }
 
                 if (insert && me != null)
                     throw new MyUserException("Duplicated rule name '{0}'", rule.name);

@@ -33,7 +33,7 @@ namespace MelteBex
                 }
                 catch
                 {
-                    rc = null;
+                    throw;
                 }
                 if (insert && rc != null)
                 {
@@ -151,7 +151,7 @@ namespace MelteBex
                 }
                 catch
                 {
-                    rc = null;
+                    throw;
                 }
                 if (insert && rc != null)
                 {
@@ -321,7 +321,7 @@ namespace MelteBex
                 }
                 catch
                 {
-                    rc = null;
+                    throw;
                 }
                 if (insert && rc != null)
                 {

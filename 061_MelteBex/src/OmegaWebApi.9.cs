@@ -126,7 +126,7 @@ namespace MelteBex
 		}
 		catch
 		{
-		    ;
+		    throw;
 		}
 		if (insert == true && jRule != null)
 		    throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -180,7 +180,7 @@ namespace MelteBex
 		}
 		catch
 		{
-		    ;
+		    throw;
 		}
 		if (insert == true && jRule != null)
 		    throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -270,7 +270,7 @@ namespace MelteBex
 		}
 		catch
 		{
-		    ;
+		    throw;
 		}
 		if (insert == true && jRule != null)
 		    throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -346,7 +346,7 @@ namespace MelteBex
 		}
 		catch
 		{
-		    ;
+		    throw;
 		}
 		if (insert == true && jRule != null)
 		    throw new MyUserException("Duplicated rule name '{0}'", rule.name);

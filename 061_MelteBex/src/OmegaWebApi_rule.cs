@@ -25,7 +25,7 @@ namespace MelteBex {
                     existingRule = dbContext.GetRuleByName(rule.name);
                 }
                 catch {
-                    existingRule = null;
+                    throw;
                 }
 
                 if (insert && (existingRule != null)) {
@@ -123,7 +123,7 @@ namespace MelteBex {
                     existingRule = dbContext.GetRuleByName(rule.name);
                 }
                 catch {
-                    existingRule = null;
+                    throw;
                 }
 
                 if (insert && (existingRule != null)) {
@@ -219,7 +219,7 @@ namespace MelteBex {
                     existingRule = dbContext.GetRuleByName(rule.name);
                 }
                 catch {
-                    existingRule = null;
+                    throw;
                 }
 
                 if (insert && (existingRule != null)) {
@@ -291,7 +291,7 @@ namespace MelteBex {
                     existingRule = dbContext.GetRuleByName(rule.name);
                 }
                 catch {
-                    existingRule = null;
+                    throw;
                 }
 
                 if (insert && (existingRule != null)) {
@@ -371,7 +371,7 @@ namespace MelteBex {
                     existingRule = dbContext.GetRuleByName(rule.name);
                 }
                 catch {
-                    existingRule = null;
+                    throw;
                 }
 
                 if (insert && (existingRule != null)) {

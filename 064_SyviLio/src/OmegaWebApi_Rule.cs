@@ -42,7 +42,7 @@ public partial class OmegaWebApi
             }
             catch
             {
-                omegaRule = null;
+                throw;
             }
 
             if (insert && omegaRule != null)
@@ -161,7 +161,7 @@ public partial class OmegaWebApi
             }
             catch
             {
-                omegaRule = null;
+                throw;
             }
 
             if (insert && omegaRule != null)
@@ -347,7 +347,7 @@ public partial class OmegaWebApi
             }
             catch
             {
-                omegaRule = null;
+                throw;
             }
 
             if (insert && omegaRule != null)
@@ -439,7 +439,7 @@ public partial class OmegaWebApi
             }
             catch
             {
-                omegaRule = null;
+                throw;
             }
 
             if (insert && omegaRule != null)
