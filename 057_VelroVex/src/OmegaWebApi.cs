@@ -49,7 +49,7 @@ namespace VelroVex
             var results = new List<OmegaDbObject>();
 
             // Check the pattern
-            if (bPartial)
+            if (bPartial && !string.IsNullOrEmpty(pattern))
             {
                 if (pattern.Contains("*") == false
                        && pattern.Contains("?") == false

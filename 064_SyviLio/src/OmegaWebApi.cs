@@ -70,7 +70,7 @@ namespace SyviLio
         {
             List<OmegaDbObject> allDBObjects = new List<OmegaDbObject>();
 
-            if (bPartial && pattern != null && (!pattern.Contains("*") && !pattern.Contains("?") && !pattern.StartsWith("regex:", StringComparison.OrdinalIgnoreCase)))
+            if (bPartial && !string.IsNullOrEmpty(pattern) && (!pattern.Contains("*") && !pattern.Contains("?") && !pattern.StartsWith("regex:", StringComparison.OrdinalIgnoreCase)))
             {
                 pattern = "*" + pattern + "*";
             }
