@@ -226,11 +226,10 @@ namespace VelroVex
                 var subtypes = GetSubTypes();
                 using (var context = PelvatraOmegaforSNMP_COPIA.GetDbContext())
                 {
-                    if (String.IsNullOrEmpty(subtype) ||
-                        subtype == "omegasdkrule" ||
-                        subtype == "omegasdkruleps" ||
-                        subtype == "ps" ||
-                        subtype == "Pelvatra Omega Baseline".ToLower())
+                    if (subtypes == null || subtypes.Count <= 0 ||
+                        subtypes.Contains("omegasdkrule") ||
+                        subtypes.Contains("omegasdkruleps") ||
+                        subtypes.Contains("omegasdkrule" + "Pelvatra Omega Baseline".ToLower()))
                     {
                         ps = GetEntityList(context, ps);
                     }
@@ -317,11 +316,10 @@ namespace VelroVex
                 var subtypes = GetSubTypes();
                 using (var context = PelvatraOmegaforSNMP_COPIA.GetDbContext())
                 {
-                    if (String.IsNullOrEmpty(subtype) ||
-                        subtype == "omegasdkrule" ||
-                        subtype == "omegasdkruleps" ||
-                        subtype == "ps" ||
-                        subtype == "Pelvatra Omega Baseline".ToLower())
+                    if (subtypes == null || subtypes.Count <= 0 ||
+                        subtypes.Contains("omegasdkrule") ||
+                        subtypes.Contains("omegasdkruleps") ||
+                        subtypes.Contains("omegasdkrule" + "Pelvatra Omega Baseline".ToLower()))
                     {
                         SetEntityList(context, ps, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                     }

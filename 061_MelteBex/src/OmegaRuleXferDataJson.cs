@@ -246,15 +246,15 @@ namespace MelteBex
                 var types = GetSubTypes();
                 using (var context = PelvatraOmegaforSQLServer_COPIA.GetDbContext())
                 {
-                    if (string.IsNullOrEmpty(subtype) || subtype == "omegasdkrule" || subtype == "omegasdkruleservice" || subtype == "service" || subtype == "Pelvatra Omega Baseline".ToLower())
+                    if (types == null || types.Count <= 0 || types.Contains("omegasdkrule") || types.Contains("omegasdkruleservice") || types.Contains("omegasdkrule" + "Pelvatra Omega Baseline".ToLower()))
                     {
                         this.service = GetEntityList<OmegaSDKRuleServiceTable>(context, this.service);
                     }
-                    if (string.IsNullOrEmpty(subtype) || subtype == "omegasdkrule" || subtype == "omegasdkruleperf" || subtype == "performance" || subtype == "Pelvatra Omega Baseline".ToLower())
+                    if (types == null || types.Count <= 0 || types.Contains("omegasdkrule") || types.Contains("omegasdkruleperf") || types.Contains("omegasdkruleperformance") || types.Contains("omegasdkrule" + "Pelvatra Omega Baseline".ToLower()))
                     {
                         this.perf = GetEntityList<OmegaSDKRulePerfTable>(context, this.perf);
                     }
-                    if (string.IsNullOrEmpty(subtype) || subtype == "ps" || subtype == "omegasdkruleps" || subtype == "Pelvatra Omega Baseline".ToLower())
+                    if (types == null || types.Count <= 0 || types.Contains("omegasdkrule") || types.Contains("omegasdkruleps") || types.Contains("omegasdkrule" + "Pelvatra Omega Baseline".ToLower()))
                     {
                         this.ps = GetEntityList<OmegaSDKRulePSTable>(context, this.ps);
                     }
@@ -363,15 +363,15 @@ namespace MelteBex
                 var types = GetSubTypes();
                 using (var context = PelvatraOmegaforSQLServer_COPIA.GetDbContext())
                 {
-                    if (string.IsNullOrEmpty(subtype) || subtype == "omegasdkrule" || subtype == "omegasdkruleservice" || subtype == "service" || subtype == "Pelvatra Omega Baseline".ToLower())
+                    if (types == null || types.Count <= 0 || types.Contains("omegasdkrule") || types.Contains("omegasdkruleservice") || types.Contains("omegasdkrule" + "Pelvatra Omega Baseline".ToLower()))
                     {
                         SetEntityList<OmegaSDKRuleServiceTable>(context, this.service, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                     }
-                    if (string.IsNullOrEmpty(subtype) || subtype == "omegasdkrule" || subtype == "omegasdkruleperf" || subtype == "performance" || subtype == "Pelvatra Omega Baseline".ToLower())
+                    if (types == null || types.Count <= 0 || types.Contains("omegasdkrule") || types.Contains("omegasdkruleperf") || types.Contains("omegasdkruleperformance") || types.Contains("omegasdkrule" + "Pelvatra Omega Baseline".ToLower()))
                     {
                         SetEntityList<OmegaSDKRulePerfTable>(context, this.perf, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                     }
-                    if (string.IsNullOrEmpty(subtype) || subtype == "omegasdkrule" || subtype == "omegasdkruleps" || subtype == "ps" || subtype == "Pelvatra Omega Baseline".ToLower())
+                    if (types == null || types.Count <= 0 || types.Contains("omegasdkrule") || types.Contains("omegasdkruleps") || types.Contains("omegasdkrule" + "Pelvatra Omega Baseline".ToLower()))
                     {
                         SetEntityList<OmegaSDKRulePSTable>(context, this.ps, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                     }
