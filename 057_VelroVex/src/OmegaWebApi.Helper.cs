@@ -1067,6 +1067,7 @@ namespace VelroVex
                                     var parms_1 = System.Array.ConvertAll<string, string>(rule_def_1.Split('\t'), p => p.Trim()).ToArray();
                                     if (parms_1.Length < 8)
                                     {
+                                        RalriTor.Helper.Utilities.ResetContext(context);
                                         continue;
                                     }
 
@@ -1169,6 +1170,7 @@ namespace VelroVex
                                     var parms_1 = System.Array.ConvertAll<string, string>(rule_def_1.Split('\t'), p => p.Trim()).ToArray();
                                     if (parms_1.Length < 7)
                                     {
+                                        RalriTor.Helper.Utilities.ResetContext(context);
                                         continue;
                                     }
 

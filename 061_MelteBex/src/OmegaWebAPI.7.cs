@@ -404,6 +404,7 @@ namespace MelteBex {
                       OmegaSDKRuleDatabaseSizeTable dbSizeUsageRule = curRule as OmegaSDKRuleDatabaseSizeTable;
                       if (!FillDBSizeUsageRuleInfo(gsoRuleCache, ref dbSizeUsageRule)) {
                         log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", ruleName);
+                        EntityUtilities.ResetContext(context);
                         continue;
                       }
                       break;
@@ -417,6 +418,7 @@ namespace MelteBex {
                       OmegaSDKRuleTransactionLogSizeTable dbTransLogSizeUsageRule = curRule as OmegaSDKRuleTransactionLogSizeTable;
                       if (!FillDBTransactionLogSizeUsageRuleInfo(gsoRuleCache, ref dbTransLogSizeUsageRule)) {
                         log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", ruleName);
+                        EntityUtilities.ResetContext(context);
                         continue;
                       }
                       break;
@@ -430,6 +432,7 @@ namespace MelteBex {
                       OmegaSDKRuleSQLProcessorUsageTable sqlProcessorUsageRule = curRule as OmegaSDKRuleSQLProcessorUsageTable;
                       if (!FillSQLProcessorUsageRuleInfo(gsoRuleCache, ref sqlProcessorUsageRule)) {
                         log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", ruleName);
+                        EntityUtilities.ResetContext(context);
                         continue;
                       }
                       break;
@@ -443,6 +446,7 @@ namespace MelteBex {
                       OmegaSDKRuleSQLIOUsageTable sqlIOUsageRule = curRule as OmegaSDKRuleSQLIOUsageTable;
                       if (!FillSQLIOUsageRuleInfo(gsoRuleCache, ref sqlIOUsageRule)) {
                         log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", ruleName);
+                        EntityUtilities.ResetContext(context);
                         continue;
                       }
                       break;
@@ -506,6 +510,7 @@ namespace MelteBex {
                       OmegaSDKRuleConcurrentUserTable concurrentUserConnectionsRule = curRule as OmegaSDKRuleConcurrentUserTable;
                       if (!FillConcurrentUserRuleInfo(gsoRuleCache, ref concurrentUserConnectionsRule)) {
                         log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", ruleName);
+                        EntityUtilities.ResetContext(context);
                         continue;
                       }
                       break;
@@ -519,6 +524,7 @@ namespace MelteBex {
                       OmegaSDKRuleSQLLockTable sqlLockRule = curRule as OmegaSDKRuleSQLLockTable;
                       if (!FillSQLLockRuleInfo(gsoRuleCache, ref sqlLockRule)) {
                         log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", ruleName);
+                        EntityUtilities.ResetContext(context);
                         continue;
                       }
                       break;
@@ -576,6 +582,7 @@ namespace MelteBex {
                       OmegaSDKRuleAverageFragmentationInPercentTable dbIndexFragPercRule = curRule as OmegaSDKRuleAverageFragmentationInPercentTable;
                       if (!FillDBIndexFragPercRuleInfo(gsoRuleCache, ref dbIndexFragPercRule)) {
                         log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", ruleName);
+                        EntityUtilities.ResetContext(context);
                         continue;
                       }
                       break;
@@ -597,6 +604,7 @@ namespace MelteBex {
                       OmegaSDKRuleSlowRunningTriggerTable slowTriggerRule = curRule as OmegaSDKRuleSlowRunningTriggerTable;
                       if (!FillSlowTriggerRuleInfo(gsoRuleCache, ref slowTriggerRule)) {
                         log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", ruleName);
+                        EntityUtilities.ResetContext(context);
                         continue;
                       }
                       break;
@@ -608,6 +616,7 @@ namespace MelteBex {
                       OmegaSDKRuleSlowRunningProcedureTable slowProcedureRule = curRule as OmegaSDKRuleSlowRunningProcedureTable;
                       if (!FillSlowProcedureRuleInfo(gsoRuleCache, ref slowProcedureRule)) {
                         log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", ruleName);
+                        EntityUtilities.ResetContext(context);
                         continue;
                       }
                       break;
@@ -631,6 +640,7 @@ namespace MelteBex {
                       OmegaSDKRuleLongRunningOpenTransactionsTable longRunningOpenTransactionRule = curRule as OmegaSDKRuleLongRunningOpenTransactionsTable;
                       if (!FillLongRunningTransactionRuleInfo(gsoRuleCache, ref longRunningOpenTransactionRule)) {
                         log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", ruleName);
+                        EntityUtilities.ResetContext(context);
                         continue;
                       }
                       break;

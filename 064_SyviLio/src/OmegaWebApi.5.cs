@@ -769,6 +769,7 @@ namespace SyviLio
                                         idx = counter_def.IndexOf( '\t' );
                                         if (idx < 0)
                                         {
+                                            RalriTor.Helper.Utilities.ResetContext(context);
                                             continue;
                                         }
 
@@ -850,12 +851,14 @@ namespace SyviLio
 
                                                         if (!tokens.GetNextToken(out op))
                                                         {
+                                                            RalriTor.Helper.Utilities.ResetContext(context);
                                                             continue;
                                                         }
 
                                                         if (op.ToUpper() == "AS")
                                                         {
                                                             tokens.GetNextToken(out op);
+                                                            RalriTor.Helper.Utilities.ResetContext(context);
                                                             continue;
                                                         }
 
@@ -876,6 +879,7 @@ namespace SyviLio
 
                                                         if (!tokens.GetNextToken(out op))
                                                         {
+                                                            RalriTor.Helper.Utilities.ResetContext(context);
                                                             continue;
                                                         }
 
@@ -885,6 +889,7 @@ namespace SyviLio
                                                         }
                                                         catch
                                                         {
+                                                            RalriTor.Helper.Utilities.ResetContext(context);
                                                             continue;
                                                         }
                                                     }
@@ -892,6 +897,7 @@ namespace SyviLio
                                             }
                                             else
                                             {
+                                                RalriTor.Helper.Utilities.ResetContext(context);
                                                 continue;
                                             }
                                         }
