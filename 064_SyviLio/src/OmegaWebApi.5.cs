@@ -1842,6 +1842,7 @@ namespace SyviLio
                         }
                         catch (Exception exc)
                         {
+                            bku.failed++;
                             log.ErrorFormat(" *** FAILED *** - {0} ({1})", name, exc.ExceptionSimpleToString());
 
                             RalriTor.Helper.Utilities.ResetContext(context);
