@@ -137,7 +137,10 @@ namespace Backend.Tests
 
             OmegaDomain empty = OnNewFile("target.db");
             Assert.Empty(empty.api.GetList("*"));
+            var restored = new List<string>();
+            empty.api.Initialize(new DomainHost((LogWebApiMessage)null, null) { fnXferLogger = (task, category, operation, name, old) => restored.Add(operation + " " + name) });
             Assert.True(empty.api.ImportControlInfo("SNMP_RULES", "VALNEVO_OMEGA_SNMP_RULE", 2, DateTime.UtcNow, work, true, OmegaRestoreOption.RESTORE, Guid.NewGuid(), false, false));
+            Assert.Equal(new[] { "INSERT CFG1", "INSERT IF1" }, restored.OrderBy(m => m).ToArray());
             Assert.Equal(new[] { "CFG1", "IF1" }, empty.api.GetList("*").Select(m => m.name).ToArray());
             Assert.Equal(2, Assert.IsType<OmegaSDKRuleSNMP>(empty.api.GetByName("IF1")).omegasdkruleoneobjects.Count);
         }
