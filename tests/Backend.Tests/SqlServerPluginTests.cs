@@ -56,6 +56,8 @@ namespace Backend.Tests
             Assert.Equal(uuid, domain.api.Save(new OmegaSDKRuleDatabaseSize { name = "DBSIZE", low = 70, medium = 80, critical = 95, SQLServerInstanceName = "SQL1", ExcludeLog = true }, false, user));
 
             Assert.Equal(new[] { "DBSIZE", "LOGON" }, domain.api.GetList("*").Select(m => m.name).OrderBy(m => m).ToArray());
+            Assert.Equal(new[] { "DBSIZE" }, domain.api.Search("SIZ", true).Select(m => m.name).ToArray());
+            Assert.Contains("Search pattern is not specified", Assert.ThrowsAny<Exception>(() => domain.api.Search("", true)).Message);
             var back = Assert.IsType<OmegaSDKRuleDatabaseSize>(domain.api.GetByName("DBSIZE"));
             Assert.Equal(new int?[] { 70, 80, 95 }, new[] { back.low, back.medium, back.critical });
             Assert.Equal("SQL1", back.SQLServerInstanceName);
@@ -135,6 +137,7 @@ namespace Backend.Tests
             string xml = Path.Combine(dir, "at.xml");
             File.WriteAllText(xml, "<RULES><RULE><UUID>" + Guid.NewGuid() + "</UUID><NAME>BLOCKED1</NAME><DESCRIPTION>legacy</DESCRIPTION>"
                 + "<RULE_TYPE>2c0dc6fc-4403-4357-8858-be85b700699c</RULE_TYPE><RULE_DEF_1>x\tpubs\tSQL1\t45\t1\t0\t0\t12</RULE_DEF_1></RULE>"
+                + "<RULE><NAME>PERF1</NAME><RULE_TYPE>88204f8c-b33c-460b-aff4-4e82e40341b9</RULE_TYPE><RULE_DEF_1>no counter</RULE_DEF_1></RULE>"   // a performance rule it cannot read
                 + "<RULE><NAME>OTHER</NAME><RULE_TYPE>" + Guid.NewGuid() + "</RULE_TYPE></RULE></RULES>");   // a type this product does not know
             var pool = new OmegaDomainPool();
             OmegaDomain domain = NewDomain(pool, "at.db");
@@ -143,6 +146,7 @@ namespace Backend.Tests
 
             Assert.True(domain.api.ImportATRules(xml, false, false, null, null, null, null, null));
             Assert.Equal(1, host.bku.added);
+            Assert.Equal(1, host.bku.failed);
             Assert.Equal(new[] { "BLOCKED1" }, domain.api.GetList("*").Select(m => m.name).ToArray());
             var rule = Assert.IsType<OmegaSDKRuleQueryBlockedProcess>(domain.api.GetByName("BLOCKED1"));
             Assert.Equal("legacy", rule.description);
