@@ -163,5 +163,22 @@ namespace Backend.Tests
             Assert.Equal("vc1", Assert.Single(ps.parameters).value);
             Assert.Equal(3, Assert.IsType<OmegaSDKRuleSnapshot>(empty.api.GetByName("SNAP1")).exceed_count);
         }
+
+        [Fact]
+        public void ImportSelectionOfAStatusKindListsOnlyTheRulesOfThatKind()
+        {
+            // the status rules of VMs, clusters, data centers and resource pools share one table, told apart by rule type
+            OmegaDomain domain = OnNewFile("status.db");
+            domain.api.Save(new OmegaSDKRuleVMStatus { name = "VMS1", rule_type = EvdeNix.Constants.uuidVMStatus, red = true }, true, user);
+            domain.api.Save(new OmegaSDKRuleClusterStatus { name = "CLS1", rule_type = EvdeNix.Constants.uuidClusterStatus, red = true }, true, user);
+            string work = Path.Combine(dir, "backup");
+            Directory.CreateDirectory(work);
+            Assert.True(domain.api.ExportControlInfo("VMWARE_RULES", "VALNEVO_OMEGA_VMWARE_RULE", 0, null, work, true, null, null));
+
+            ImportSelection vms = domain.api.ReadImportZIP("VMWARE_RULES", "VALNEVO_OMEGA_VMWARE_RULE", 2, DateTime.UtcNow, work, "omegasdkrulevmstatus");
+            Assert.Equal(new[] { "VMS1" }, vms.objects.Select(m => m.name).ToArray());
+            ImportSelection clusters = domain.api.ReadImportZIP("VMWARE_RULES", "VALNEVO_OMEGA_VMWARE_RULE", 2, DateTime.UtcNow, work, "omegasdkruleclusterstatus");
+            Assert.Equal(new[] { "CLS1" }, clusters.objects.Select(m => m.name).ToArray());
+        }
     }
 }
