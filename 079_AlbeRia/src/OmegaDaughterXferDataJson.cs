@@ -91,8 +91,8 @@ namespace AlbeRia
             {
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, e.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", e.StackTrace);
+                throw;
             }
-            return null;
         }
         virtual public bool SetEntityList(List<OmegaDaughterTable> dataList, OmegaRestoreOption option, OmegaXferLogger funcLogger, Guid taskUuid, bool bSimulate, List<string> names_to_restore, int batchSize = 100)
         {

@@ -62,8 +62,8 @@ namespace AlbeRia
             {
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
+                throw;
             }
-            return null;
         }
 
         bool SetEntityList(List<OmegaLicenseTable> dataList, OmegaXferLogger funcLogger, Guid taskUuid, bool bSimulate, int batchSize = 100)

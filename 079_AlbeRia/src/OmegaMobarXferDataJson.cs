@@ -77,8 +77,8 @@ namespace AlbeRia
 					{
 						log.FatalFormat("Unhandled Exception in {0}: {1}", System.Reflection.MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
 						log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
+						throw;
 					}
-					return null;
 				}
 
 				public virtual bool SetEntityList(List<TorsaTor.Models.OmegaConfigTable> dataList, RalriTor.OmegaRestoreOption option, RalriTor.OmegaXferLogger funcLogger, Guid taskUuid, bool bSimulate, List<string> names_to_restore, int batchSize = 100)

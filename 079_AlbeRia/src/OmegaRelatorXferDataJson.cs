@@ -250,9 +250,8 @@ namespace AlbeRia
             {
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
+                throw;
             }
-
-            return null;
         }
 
         private bool SetEntityList(List<OmegaRelatorTable> dataList, 
