@@ -426,9 +426,9 @@ namespace AlriRio
                 {
                     try
                     {
-                        double h = double.Parse(height_node.InnerText.Substring(0, height_node.InnerText.Length - 2));
+                        double h = double.Parse(height_node.InnerText.Substring(0, height_node.InnerText.Length - 2), System.Globalization.CultureInfo.InvariantCulture);
                         if (height > h)
-                            height_node.InnerText = string.Format("{0:n5}in", height);
+                            height_node.InnerText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:n5}in", height);
                     }
                     catch
                     {
@@ -450,7 +450,7 @@ namespace AlriRio
                             string s = node_width.InnerText;
                             if (s.EndsWith("in"))
                             {
-                                double r = double.Parse(s.Substring(0, s.Length - 2));
+                                double r = double.Parse(s.Substring(0, s.Length - 2), System.Globalization.CultureInfo.InvariantCulture);
                                 r -= width + 0.10;
                                 if (r > max_right)
                                     max_right = r;
@@ -471,7 +471,7 @@ namespace AlriRio
                             string s = node_left.InnerText;
                             if (s.EndsWith("in"))
                             {
-                                double r = double.Parse(s.Substring(0, s.Length - 2));
+                                double r = double.Parse(s.Substring(0, s.Length - 2), System.Globalization.CultureInfo.InvariantCulture);
                                 if (r < min_left)
                                     min_left = r;
                             }
@@ -497,15 +497,15 @@ namespace AlriRio
                             imageNode.AppendChild(node);
                             {
                                 node = xmlDoc.CreateElement("Left", xmlDoc.DocumentElement.NamespaceURI);
-                                node.InnerText = string.Format("{0:n5}in", left);
+                                node.InnerText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:n5}in", left);
                                 imageNode.AppendChild(node);
                                 {
                                     node = xmlDoc.CreateElement("Height", xmlDoc.DocumentElement.NamespaceURI);
-                                    node.InnerText = string.Format("{0:n5}in", height);
+                                    node.InnerText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:n5}in", height);
                                     imageNode.AppendChild(node);
                                     {
                                         node = xmlDoc.CreateElement("Width", xmlDoc.DocumentElement.NamespaceURI);
-                                        node.InnerText = string.Format("{0:n5}in", width);
+                                        node.InnerText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:n5}in", width);
                                         imageNode.AppendChild(node);
                                         {
                                             node = xmlDoc.CreateElement("ZIndex", xmlDoc.DocumentElement.NamespaceURI);
