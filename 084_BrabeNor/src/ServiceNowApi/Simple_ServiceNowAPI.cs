@@ -17,7 +17,7 @@ namespace BrabeNor.ServiceNowApi {
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
             if (String.IsNullOrEmpty(config.TokenEndpoint)) {
                 var userCreds = string.Format("{0}:{1}", config.User, config.Password);
-                var base64Creds = System.Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes(userCreds));
+                var base64Creds = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(userCreds));
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", base64Creds);
             } else {
                 GetAccessTokenAsync(client, config).Wait();
