@@ -90,6 +90,7 @@ namespace Backend.Tests
             Assert.NotEqual(rt, copy);
             Assert.Equal("http://localhost/a\nhttp://localhost/b", Assert.IsType<OmegaSDKRuleWebsiteResponseTime>(domain.api.GetByName("RT3")).AdditionalURLs);
             Assert.True(domain.api.Delete("IIS1", user));
+            Assert.Throws<MyUserException>(() => domain.api.Delete("IIS1", user));
             Assert.Equal(new[] { "RT2", "RT3" }, domain.api.GetList("*").Select(m => m.name).ToArray());
 
             OmegaRuleMarshal wrap = domain.marshal.GetWrap("RT3", false);
