@@ -166,6 +166,26 @@ namespace Backend.Tests
             Assert.Equal(1, remote.Code);
             Assert.False(File.Exists(Path.Combine(dir, "r.pdf")));
         }
+
+        // RDL.Parse: a width in inches reads the same under a culture with a decimal comma, and a COLUMN_1 field in any
+        // data set, not only the last, marks the report as one to construct
+        [Fact]
+        public void RdlParseReadsWidthUnderAnyCultureAndFindsColumn1InAnyDataSet()
+        {
+            string rdl = Rdl.Replace("<DataField>KEY_NAME</DataField>", "<DataField>COLUMN_1</DataField>").Replace("</DataSet></DataSets>",
+                "</DataSet><DataSet Name=\"Other\"><Query><DataSourceName>Omega</DataSourceName><CommandText>SELECT 1</CommandText></Query>" +
+                "<Fields><Field Name=\"X\"><DataField>X</DataField></Field></Fields></DataSet></DataSets>");
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                AlriRio.RDL parsed = AlriRio.RDL.Parse(rdl);
+                Assert.Equal(2, parsed.DataSets.Count);
+                Assert.Equal(6.5, parsed.PageWidth);
+                Assert.True(parsed.to_be_constructed);
+            }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
+        }
     }
 
     // The SIEM main (096 over 214): its data layer keeps its settings in statics, as in SiemTests.
