@@ -20,7 +20,7 @@ namespace DalvoTia
             OmegaBaselineRuleTable existingRuleTable;
             using (var ctx = PelvatraOmega_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
-                try { existingRuleTable = ctx.GetRuleByName(rule.name); } catch { existingRuleTable = null; }
+                existingRuleTable = ctx.GetRuleByName(rule.name);
                 if (insert && existingRuleTable != null) throw new MyUserException("Duplicated rule name '{0}'", rule.name);
                 if (existingRuleTable != null)
                 {
@@ -71,7 +71,7 @@ namespace DalvoTia
             OmegaBaselineRuleTable existingRuleTable;
             using (var ctx = PelvatraOmega_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
-                try { existingRuleTable = ctx.GetRuleByName(rule.name); } catch { existingRuleTable = null; }
+                existingRuleTable = ctx.GetRuleByName(rule.name);
                 if (insert && existingRuleTable != null) throw new MyUserException("Duplicated rule name '{0}'", rule.name);
                 if (existingRuleTable != null)
                 {
@@ -126,7 +126,7 @@ namespace DalvoTia
             OmegaBaselineRuleTable existingRuleTable;
             using (var ctx = PelvatraOmega_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
-                try { existingRuleTable = ctx.GetRuleByName(rule.name); } catch { existingRuleTable = null; }
+                existingRuleTable = ctx.GetRuleByName(rule.name);
                 if (insert && existingRuleTable != null) throw new MyUserException("Duplicated rule name '{0}'", rule.name);
                 if (existingRuleTable != null)
                 {
@@ -179,7 +179,7 @@ namespace DalvoTia
             OmegaBaselineRuleTable existingRuleTable;
             using (var ctx = PelvatraOmega_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
-                try { existingRuleTable = ctx.GetRuleByName(rule.name); } catch { existingRuleTable = null; }
+                existingRuleTable = ctx.GetRuleByName(rule.name);
                 if (insert && existingRuleTable != null) throw new MyUserException("Duplicated rule name '{0}'", rule.name);
                 if (existingRuleTable != null)
                 {
@@ -218,7 +218,7 @@ namespace DalvoTia
             OmegaBaselineRuleTable existingRuleTable;
             using (var ctx = PelvatraOmega_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
-                try { existingRuleTable = ctx.GetRuleByName(rule.name); } catch { existingRuleTable = null; }
+                existingRuleTable = ctx.GetRuleByName(rule.name);
                 if (insert && existingRuleTable != null) throw new MyUserException("Duplicated rule name '{0}'", rule.name);
                 if (existingRuleTable != null)
                 {
@@ -311,7 +311,7 @@ namespace DalvoTia
             OmegaBaselineRuleTable existingRuleTable;
             using (var ctx = PelvatraOmega_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
-                try { existingRuleTable = ctx.GetRuleByName(rule.name); } catch { existingRuleTable = null; }
+                existingRuleTable = ctx.GetRuleByName(rule.name);
                 if (insert && existingRuleTable != null) throw new MyUserException("Duplicated rule name '{0}'", rule.name);
                 if (existingRuleTable != null)
                 {

@@ -158,13 +158,7 @@ namespace DalvoTia
             using (TorsaTorContext context = PelvatraOmega_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 OmegaBaselineRuleTable rt = null;
-                try
-                {
-                    rt = SDKRuleMarshalExtension.GetRuleByName(context, rule.name);
-                }
-                catch
-                {
-                }
+                rt = SDKRuleMarshalExtension.GetRuleByName(context, rule.name);
 
                 if (insert && rt != null)
                     throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -348,13 +342,7 @@ namespace DalvoTia
             using (TorsaTorContext context = PelvatraOmega_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 OmegaBaselineRuleTable rt = null;
-                try
-                {
-                    rt = SDKRuleMarshalExtension.GetRuleByName(context, rule.name);
-                }
-                catch
-                {
-                }
+                rt = SDKRuleMarshalExtension.GetRuleByName(context, rule.name);
 
                 if (insert && rt != null)
                     throw new MyUserException("Duplicated rule name '{0}'", rule.name);

@@ -20,14 +20,7 @@ namespace DalvoTia
             {
                 OmegaBaselineRuleTable orNameEx;
 
-                try
-                {
-                    orNameEx = ctx.GetRuleByName(rule.name);
-                }
-                catch
-                {
-                    orNameEx = null;
-                }
+                orNameEx = ctx.GetRuleByName(rule.name);
 
                 if (insert && orNameEx != null)
                 {
@@ -141,14 +134,7 @@ namespace DalvoTia
             {
                 OmegaBaselineRuleTable orNameEx;
 
-                try
-                {
-                    orNameEx = ctx.GetRuleByName(rule.name);
-                }
-                catch
-                {
-                    orNameEx = null;
-                }
+                orNameEx = ctx.GetRuleByName(rule.name);
 
                 if (insert && orNameEx != null)
                 {
@@ -334,14 +320,7 @@ namespace DalvoTia
             {
                 OmegaBaselineRuleTable orNameEx;
 
-                try
-                {
-                    orNameEx = ctx.GetRuleByName(rule.name);
-                }
-                catch
-                {
-                    orNameEx = null;
-                }
+                orNameEx = ctx.GetRuleByName(rule.name);
 
                 if (insert && orNameEx != null)
                 {
@@ -454,14 +433,7 @@ namespace DalvoTia
             {
                 OmegaBaselineRuleTable orNameEx;
 
-                try
-                {
-                    orNameEx = ctx.GetRuleByName(rule.name);
-                }
-                catch
-                {
-                    orNameEx = null;
-                }
+                orNameEx = ctx.GetRuleByName(rule.name);
 
                 if (insert && orNameEx != null)
                 {

@@ -18,11 +18,7 @@ namespace DalvoTia {
             using (var dbContext = PelvatraOmega_COPIA.GetDbContext(GetDbAuditUser(auditUser))) {
 
                 // Firstly, check to see whether the record already exists..
-                try {
-                    dbExisting = dbContext.GetRuleByName(rule.name);
-                } catch {
-                    dbExisting = null;
-                }
+                dbExisting = dbContext.GetRuleByName(rule.name);
 
                 // Are you trying to insert a duplicate record ?
                 if (insert && dbExisting != null) {
@@ -73,11 +69,7 @@ namespace DalvoTia {
             using (var dbContext = PelvatraOmega_COPIA.GetDbContext(GetDbAuditUser(auditUser))) {
 
                 // Firstly, check to see whether the record already exists..
-                try {
-                    dbExisting = dbContext.GetRuleByName(rule.name);
-                } catch {
-                    dbExisting = null;
-                }
+                dbExisting = dbContext.GetRuleByName(rule.name);
 
                 // Are you trying to insert a duplicate record ?
                 if (insert && dbExisting != null) {
@@ -162,11 +154,7 @@ namespace DalvoTia {
             using (var dbContext = PelvatraOmega_COPIA.GetDbContext(GetDbAuditUser(auditUser))) {
 
                 // Firstly, check to see whether the record already exists..
-                try {
-                    dbExisting = dbContext.GetRuleByName(rule.name);
-                } catch {
-                    dbExisting = null;
-                }
+                dbExisting = dbContext.GetRuleByName(rule.name);
 
                 // Are you trying to insert a duplicate record ?
                 if (insert && dbExisting != null) {
@@ -246,11 +234,7 @@ namespace DalvoTia {
             using (var dbContext = PelvatraOmega_COPIA.GetDbContext(GetDbAuditUser(auditUser))) {
 
                 // Firstly, check to see whether the record already exists..
-                try {
-                    dbExisting = dbContext.GetRuleByName(rule.name);
-                } catch {
-                    dbExisting = null;
-                }
+                dbExisting = dbContext.GetRuleByName(rule.name);
 
                 // Are you trying to insert a duplicate record ?
                 if (insert && dbExisting != null) {
@@ -384,11 +368,7 @@ namespace DalvoTia {
             using (var dbContext = PelvatraOmega_COPIA.GetDbContext(GetDbAuditUser(auditUser))) {
 
                 // Firstly, check to see whether the record already exists..
-                try {
-                    dbExisting = dbContext.GetRuleByName(rule.name);
-                } catch {
-                    dbExisting = null;
-                }
+                dbExisting = dbContext.GetRuleByName(rule.name);
 
                 // Are you trying to insert a duplicate record ?
                 if (insert && dbExisting != null) {
