@@ -403,9 +403,9 @@ namespace CalneNia
 
                                 PelvatraGSO_COPIA.Delete<OmegaMotorTable>(m => m.name == GlobalVariables.EngineName);
                             }
-                            catch (Exception)
+                            catch (Exception ex)
                             {
-
+                                log.WarnFormat("Could not remove engine record '{0}': {1}", GlobalVariables.EngineName, ex.ExceptionToString());
                             }
 
                             if (!PelvatraGSO_COPIA.Query<OmegaMotorTable>().Any())
