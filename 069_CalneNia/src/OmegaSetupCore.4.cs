@@ -43,6 +43,7 @@ namespace CalneNia
 
         private static bool UpgradeAOF(string motorName, string machine, string home_path, string share, List<string> commonFiles)
         {
+            string stoppedServiceName = null;
             try
             {
                 string machineName;
@@ -81,6 +82,7 @@ namespace CalneNia
                     }
                     GlobalVariables.g_fnShowProgress?.Invoke(10, string.Format("Stopped Windows service '{0}'", aofWindowsServiceDisplayName));
                     log.InfoFormat("Successfully stopped {0} at machine {1}", aofWindowsServiceDisplayName, machine);
+                    stoppedServiceName = aofWindowsServiceName;
                 }
 
                 string destPath = DrareVel.Utilities.GetRemoteEngineShare(motorName, machine, home_path, share, "PelvatraForecaster");
@@ -130,6 +132,17 @@ namespace CalneNia
             catch (Exception ex)
             {
                 GlobalVariables.g_fnShowErrorMessage?.Invoke("Could not install {0} service at machine {1}. Exception: {2}", "Pelvatra Forecaster", machine, ex.ExceptionToString());
+                if (stoppedServiceName != null)
+                {
+                    try
+                    {
+                        ServiceInstaller.StartService(machine, stoppedServiceName, true);
+                    }
+                    catch (Exception ex2)
+                    {
+                        log.ErrorFormat("Could not start service {0} at machine '{1}' ({2})", stoppedServiceName, machine, ex2.ExceptionToString());
+                    }
+                }
 
                 return false;
             }
