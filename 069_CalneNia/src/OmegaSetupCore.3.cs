@@ -155,7 +155,7 @@ namespace CalneNia
 				ZalriLix.PelvatraGSO_COPIA.ClearObjectDB<OmegaGSOTable>();
 				try
 				{
-					List<OmegaGSOTable> listObjects = JsonConvert.DeserializeObject<List<OmegaGSOTable>>(GetJsonStreamReader("AAM", "gso.json").ReadToEnd());
+					List<OmegaGSOTable> listObjects = JsonConvert.DeserializeObject<List<OmegaGSOTable>>(ReadJsonText("AAM", "gso.json"));
 
 					using (var context = ZalriLix.PelvatraGSO_COPIA.GetDbContext())
 					{
@@ -185,7 +185,7 @@ namespace CalneNia
 			}
 			try
 			{
-				List<HolidayTable> listObjects = JsonConvert.DeserializeObject<List<HolidayTable>>(GetJsonStreamReader("AAM", "holiday.json").ReadToEnd());
+				List<HolidayTable> listObjects = JsonConvert.DeserializeObject<List<HolidayTable>>(ReadJsonText("AAM", "holiday.json"));
 				listObjects.ForEach(m =>
 				{
 					m.record_header.Initialize(true);
@@ -239,7 +239,7 @@ namespace CalneNia
 			}
 			try
 			{
-				List<CalendarTable> listObjects = JsonConvert.DeserializeObject<List<CalendarTable>>(GetJsonStreamReader("AAM", "calendar.json").ReadToEnd());
+				List<CalendarTable> listObjects = JsonConvert.DeserializeObject<List<CalendarTable>>(ReadJsonText("AAM", "calendar.json"));
 				listObjects.ForEach(m =>
 				{
 					m.record_header.Initialize(true);
@@ -320,7 +320,7 @@ namespace CalneNia
             }
             try
             {
-				List<MonitoringGroupTable> listObjects = JsonConvert.DeserializeObject<List<MonitoringGroupTable>>(GetJsonStreamReader("Atlas", "mgroup.json").ReadToEnd());
+				List<MonitoringGroupTable> listObjects = JsonConvert.DeserializeObject<List<MonitoringGroupTable>>(ReadJsonText("Atlas", "mgroup.json"));
 				listObjects.ForEach(m =>
                 {
 					m.record_header.Initialize(true);
@@ -400,7 +400,7 @@ namespace CalneNia
             }
             try
             {
-				List<AlertBeepTable> listObjects = JsonConvert.DeserializeObject<List<AlertBeepTable>>(GetJsonStreamReader("AAM", "alert_beep.json").ReadToEnd());
+				List<AlertBeepTable> listObjects = JsonConvert.DeserializeObject<List<AlertBeepTable>>(ReadJsonText("AAM", "alert_beep.json"));
 				listObjects.ForEach(m =>
                 {
 					m.alert_type = "BEEP";
@@ -454,7 +454,7 @@ namespace CalneNia
             }
             try
             {
-				List<AlertCommandTable> listObjects = JsonConvert.DeserializeObject<List<AlertCommandTable>>(GetJsonStreamReader("AAM", "alert_command.json").ReadToEnd());
+				List<AlertCommandTable> listObjects = JsonConvert.DeserializeObject<List<AlertCommandTable>>(ReadJsonText("AAM", "alert_command.json"));
 				listObjects.ForEach(m =>
                 {
 					m.alert_type = "COMMAND";
@@ -508,7 +508,7 @@ namespace CalneNia
             }
             try
             {
-				List<AlertEmailTable> listObjects = JsonConvert.DeserializeObject<List<AlertEmailTable>>(GetJsonStreamReader("AAM", "alert_email.json").ReadToEnd());
+				List<AlertEmailTable> listObjects = JsonConvert.DeserializeObject<List<AlertEmailTable>>(ReadJsonText("AAM", "alert_email.json"));
 				listObjects.ForEach(m =>
                 {
 					m.alert_type = "EMAIL";
@@ -562,7 +562,7 @@ namespace CalneNia
             }
             try
             {
-				List<AlertEventLogTable> listObjects = JsonConvert.DeserializeObject<List<AlertEventLogTable>>(GetJsonStreamReader("AAM", "alert_evtlog.json").ReadToEnd());
+				List<AlertEventLogTable> listObjects = JsonConvert.DeserializeObject<List<AlertEventLogTable>>(ReadJsonText("AAM", "alert_evtlog.json"));
 				listObjects.ForEach(m =>
                 {
 					m.alert_type = "EVENTLOG";
@@ -616,7 +616,7 @@ namespace CalneNia
             }
             try
             {
-				List<AlertHelpDeskTable> listObjects = JsonConvert.DeserializeObject<List<AlertHelpDeskTable>>(GetJsonStreamReader("AAM", "alert_helpdesk.json").ReadToEnd());
+				List<AlertHelpDeskTable> listObjects = JsonConvert.DeserializeObject<List<AlertHelpDeskTable>>(ReadJsonText("AAM", "alert_helpdesk.json"));
 				listObjects.ForEach(m =>
                 {
 					m.alert_type = "HELPDESK";
@@ -670,7 +670,7 @@ namespace CalneNia
             }
             try
             {
-				List<AlertMessageTable> listObjects = JsonConvert.DeserializeObject<List<AlertMessageTable>>(GetJsonStreamReader("AAM", "alert_message.json").ReadToEnd());
+				List<AlertMessageTable> listObjects = JsonConvert.DeserializeObject<List<AlertMessageTable>>(ReadJsonText("AAM", "alert_message.json"));
 				listObjects.ForEach(m =>
                 {
 					m.alert_type = "MESSAGE";
@@ -724,7 +724,7 @@ namespace CalneNia
             }
             try
             {
-				List<AlertPSTable> listObjects = JsonConvert.DeserializeObject<List<AlertPSTable>>(GetJsonStreamReader("AAM", "alert_ps.json").ReadToEnd());
+				List<AlertPSTable> listObjects = JsonConvert.DeserializeObject<List<AlertPSTable>>(ReadJsonText("AAM", "alert_ps.json"));
 				listObjects.ForEach(m =>
                 {
 					m.alert_type = "PS";
@@ -778,7 +778,7 @@ namespace CalneNia
             }
             try
             {
-				List<AlertRebootTable> listObjects = JsonConvert.DeserializeObject<List<AlertRebootTable>>(GetJsonStreamReader("AAM", "alert_reboot.json").ReadToEnd());
+				List<AlertRebootTable> listObjects = JsonConvert.DeserializeObject<List<AlertRebootTable>>(ReadJsonText("AAM", "alert_reboot.json"));
 				listObjects.ForEach(m =>
                 {
 					m.alert_type = "REBOOT";
@@ -832,7 +832,7 @@ namespace CalneNia
             }
             try
             {
-				List<AlertServiceTable> listObjects = JsonConvert.DeserializeObject<List<AlertServiceTable>>(GetJsonStreamReader("AAM", "alert_service.json").ReadToEnd());
+				List<AlertServiceTable> listObjects = JsonConvert.DeserializeObject<List<AlertServiceTable>>(ReadJsonText("AAM", "alert_service.json"));
 				listObjects.ForEach(m =>
                 {
 					m.alert_type = "SERVICE";
@@ -886,7 +886,7 @@ namespace CalneNia
             }
             try
             {
-				List<AlertSMSTable> listObjects = JsonConvert.DeserializeObject<List<AlertSMSTable>>(GetJsonStreamReader("AAM", "alert_sms.json").ReadToEnd());
+				List<AlertSMSTable> listObjects = JsonConvert.DeserializeObject<List<AlertSMSTable>>(ReadJsonText("AAM", "alert_sms.json"));
 				listObjects.ForEach(m =>
                 {
 					m.alert_type = "SMS";
@@ -940,7 +940,7 @@ namespace CalneNia
             }
             try
             {
-				List<AlertSqlTable> listObjects = JsonConvert.DeserializeObject<List<AlertSqlTable>>(GetJsonStreamReader("AAM", "alert_sql.json").ReadToEnd());
+				List<AlertSqlTable> listObjects = JsonConvert.DeserializeObject<List<AlertSqlTable>>(ReadJsonText("AAM", "alert_sql.json"));
 				listObjects.ForEach(m =>
                 {
 					m.alert_type = "SQL";
@@ -994,7 +994,7 @@ namespace CalneNia
             }
             try
             {
-				List<AlertSnmpTable> listObjects = JsonConvert.DeserializeObject<List<AlertSnmpTable>>(GetJsonStreamReader("AAM", "alert_trap.json").ReadToEnd());
+				List<AlertSnmpTable> listObjects = JsonConvert.DeserializeObject<List<AlertSnmpTable>>(ReadJsonText("AAM", "alert_trap.json"));
 				listObjects.ForEach(m =>
                 {
 					m.alert_type = "SNMP";
@@ -1048,7 +1048,7 @@ namespace CalneNia
             }
             try
             {
-				List<AlertTeamsTable> listObjects = JsonConvert.DeserializeObject<List<AlertTeamsTable>>(GetJsonStreamReader("AAM", "alert_teams.json").ReadToEnd());
+				List<AlertTeamsTable> listObjects = JsonConvert.DeserializeObject<List<AlertTeamsTable>>(ReadJsonText("AAM", "alert_teams.json"));
 				listObjects.ForEach(m =>
                 {
 					m.alert_type = "TEAMS";
@@ -1102,7 +1102,7 @@ namespace CalneNia
             }
             try
             {
-				List<AlertServiceNowTable> listObjects = JsonConvert.DeserializeObject<List<AlertServiceNowTable>>(GetJsonStreamReader("AAM", "alert_servicenow.json").ReadToEnd());
+				List<AlertServiceNowTable> listObjects = JsonConvert.DeserializeObject<List<AlertServiceNowTable>>(ReadJsonText("AAM", "alert_servicenow.json"));
 				listObjects.ForEach(m =>
                 {
 					m.alert_type = "SERVICENOW";
@@ -1156,7 +1156,7 @@ namespace CalneNia
             }
             try
             {
-				List<AlertServiceManagerTable> listObjects = JsonConvert.DeserializeObject<List<AlertServiceManagerTable>>(GetJsonStreamReader("AAM", "alert_servicemanager.json").ReadToEnd());
+				List<AlertServiceManagerTable> listObjects = JsonConvert.DeserializeObject<List<AlertServiceManagerTable>>(ReadJsonText("AAM", "alert_servicemanager.json"));
 				listObjects.ForEach(m =>
                 {
 					m.alert_type = "SERVICEMANAGER";
@@ -1210,7 +1210,7 @@ namespace CalneNia
 			}
 			try
 			{
-				List<AlertOpsGenieTable> listObjects = JsonConvert.DeserializeObject<List<AlertOpsGenieTable>>(GetJsonStreamReader("AAM", "alert_opsgenie.json").ReadToEnd());
+				List<AlertOpsGenieTable> listObjects = JsonConvert.DeserializeObject<List<AlertOpsGenieTable>>(ReadJsonText("AAM", "alert_opsgenie.json"));
 				listObjects.ForEach(m =>
 				{
 					m.alert_type = "OPSGENIE";
@@ -1265,7 +1265,7 @@ namespace CalneNia
 
 			try
 			{
-                List<AlertTweetTable> listObjects = JsonConvert.DeserializeObject<List<AlertTweetTable>>(GetJsonStreamReader("AAM", "alert_tweet.json").ReadToEnd());
+                List<AlertTweetTable> listObjects = JsonConvert.DeserializeObject<List<AlertTweetTable>>(ReadJsonText("AAM", "alert_tweet.json"));
 				listObjects.ForEach(m =>
 				{
 					m.alert_type = "TWEET";
@@ -1319,7 +1319,7 @@ namespace CalneNia
             }
             try
             {
-				List<AlertUnixActionTable> listObjects = JsonConvert.DeserializeObject<List<AlertUnixActionTable>>(GetJsonStreamReader("AAM", "alert_unix.json").ReadToEnd());
+				List<AlertUnixActionTable> listObjects = JsonConvert.DeserializeObject<List<AlertUnixActionTable>>(ReadJsonText("AAM", "alert_unix.json"));
 				listObjects.ForEach(m =>
                 {
 					m.alert_type = "UNIX";
@@ -1374,7 +1374,7 @@ namespace CalneNia
             }
             try
             {
-				List<AlertWMIActionTable> listObjects = JsonConvert.DeserializeObject<List<AlertWMIActionTable>>(GetJsonStreamReader("AAM", "alert_wmi.json").ReadToEnd());
+				List<AlertWMIActionTable> listObjects = JsonConvert.DeserializeObject<List<AlertWMIActionTable>>(ReadJsonText("AAM", "alert_wmi.json"));
 				listObjects.ForEach(m =>
                 {
 					m.alert_type = "WMI";
@@ -1428,7 +1428,7 @@ namespace CalneNia
             }
             try
             {
-				List<MacroAlertTable> listObjects = JsonConvert.DeserializeObject<List<MacroAlertTable>>(GetJsonStreamReader("AAM", "alert_macro.json").ReadToEnd());
+				List<MacroAlertTable> listObjects = JsonConvert.DeserializeObject<List<MacroAlertTable>>(ReadJsonText("AAM", "alert_macro.json"));
 				listObjects.ForEach(m =>
                 {
 					m.record_header.Initialize(true);
@@ -1482,7 +1482,7 @@ namespace CalneNia
             }
             try
             {
-				List<MacroEmailTable> listObjects = JsonConvert.DeserializeObject<List<MacroEmailTable>>(GetJsonStreamReader("AAM", "email_macro.json").ReadToEnd());
+				List<MacroEmailTable> listObjects = JsonConvert.DeserializeObject<List<MacroEmailTable>>(ReadJsonText("AAM", "email_macro.json"));
 				listObjects.ForEach(m =>
                 {
 					m.record_header.Initialize(true);
@@ -1536,7 +1536,7 @@ namespace CalneNia
             }
             try
             {
-				List<MacroSMSTable> listObjects = JsonConvert.DeserializeObject<List<MacroSMSTable>>(GetJsonStreamReader("AAM", "sms_macro.json").ReadToEnd());
+				List<MacroSMSTable> listObjects = JsonConvert.DeserializeObject<List<MacroSMSTable>>(ReadJsonText("AAM", "sms_macro.json"));
 				listObjects.ForEach(m =>
                 {
 					m.record_header.Initialize(true);
@@ -1590,7 +1590,7 @@ namespace CalneNia
             }
             try
             {
-				List<MacroUserTable> listObjects = JsonConvert.DeserializeObject<List<MacroUserTable>>(GetJsonStreamReader("AAM", "user_macro.json").ReadToEnd());
+				List<MacroUserTable> listObjects = JsonConvert.DeserializeObject<List<MacroUserTable>>(ReadJsonText("AAM", "user_macro.json"));
 				listObjects.ForEach(m =>
                 {
 					m.record_header.Initialize(true);
@@ -1644,7 +1644,7 @@ namespace CalneNia
             }
             try
             {
-				List<MacroServiceTable> listObjects = JsonConvert.DeserializeObject<List<MacroServiceTable>>(GetJsonStreamReader("AAM", "service_macro.json").ReadToEnd());
+				List<MacroServiceTable> listObjects = JsonConvert.DeserializeObject<List<MacroServiceTable>>(ReadJsonText("AAM", "service_macro.json"));
 				listObjects.ForEach(m =>
                 {
 					m.record_header.Initialize(true);
@@ -1698,7 +1698,7 @@ namespace CalneNia
             }
             try
             {
-				List<MacroEventIDTable> listObjects = JsonConvert.DeserializeObject<List<MacroEventIDTable>>(GetJsonStreamReader("AAM", "eid_macro.json").ReadToEnd());
+				List<MacroEventIDTable> listObjects = JsonConvert.DeserializeObject<List<MacroEventIDTable>>(ReadJsonText("AAM", "eid_macro.json"));
 				listObjects.ForEach(m =>
                 {
 					m.record_header.Initialize(true);
