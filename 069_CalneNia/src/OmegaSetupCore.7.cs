@@ -301,9 +301,10 @@ namespace CalneNia
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                OmegaSetupCore.log.Error("Failed to read sample reports");
+                OmegaSetupCore.log.Error("Failed to seed sample RDL");
+                OmegaSetupCore.log.Error(ex.ExceptionToString());
             }
         }
 
