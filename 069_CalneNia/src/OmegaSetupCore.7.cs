@@ -111,11 +111,15 @@ namespace CalneNia
                     using (var dbContext = MivoVio.PelvatraSIEM_COPIA.GetDbContext(null))
                     {
                         List<NorveNex.Models.PolicyTable> oldItems = dbContext.policys.ToList();
-                        dbContext.policys.RemoveRange(oldItems);
-                        dbContext.SaveChanges();
+                        using (var transaction = dbContext.Database.BeginTransaction())
+                        {
+                            dbContext.policys.RemoveRange(oldItems);
+                            dbContext.SaveChanges();
 
-                        dbContext.policys.AddRange(policys);
-                        dbContext.SaveChanges();
+                            dbContext.policys.AddRange(policys);
+                            dbContext.SaveChanges();
+                            transaction.Commit();
+                        }
 
                         log.InfoFormat("Successfully inserted sample SIEM policies (record count: {0})", policys.Count());
                     }
@@ -186,11 +190,15 @@ namespace CalneNia
                     using (var dbContext = PelvatraOmega_COPIA.GetDbContext(null))
                     {
                         List<TorsaTor.Models.OmegaReportTable> oldItems = dbContext.omegareports.ToList();
-                        dbContext.omegareports.RemoveRange(oldItems);
-                        dbContext.SaveChanges();
+                        using (var transaction = dbContext.Database.BeginTransaction())
+                        {
+                            dbContext.omegareports.RemoveRange(oldItems);
+                            dbContext.SaveChanges();
 
-                        dbContext.omegareports.AddRange(reports);
-                        dbContext.SaveChanges();
+                            dbContext.omegareports.AddRange(reports);
+                            dbContext.SaveChanges();
+                            transaction.Commit();
+                        }
 
                         log.InfoFormat("Successfully inserted sample reports (record count: {0})", reports.Count());
                     }
@@ -260,11 +268,15 @@ namespace CalneNia
                     using (var dbContext = PelvatraOmega_COPIA.GetDbContext(null))
                     {
                         List<TorsaTor.Models.OmegaRDLTable> oldItems = dbContext.omegardls.ToList();
-                        dbContext.omegardls.RemoveRange(oldItems);
-                        dbContext.SaveChanges();
+                        using (var transaction = dbContext.Database.BeginTransaction())
+                        {
+                            dbContext.omegardls.RemoveRange(oldItems);
+                            dbContext.SaveChanges();
 
-                        dbContext.omegardls.AddRange(rdls);
-                        dbContext.SaveChanges();
+                            dbContext.omegardls.AddRange(rdls);
+                            dbContext.SaveChanges();
+                            transaction.Commit();
+                        }
 
                         log.InfoFormat("Successfully inserted sample RDL (record count: {0})", rdls.Count());
                     }

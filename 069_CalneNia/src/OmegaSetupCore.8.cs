@@ -92,10 +92,14 @@ namespace CalneNia
                         var _relators = JsonConvert.DeserializeObject<List<OmegaRelatorTable>>(ReadJsonText("Omega", "Baseline.relator.json"));
                         _relators.ForEach(m => { m.record_header.Initialize(true); m.record_header.md5_checksum = m.calculateCheckSum(); m.RowVersion = null; m.bundled = true; });
                         var oldBaselineData = db.omegarelators.OrderBy(a => a.name).ToList();
-                        db.omegarelators.RemoveRange(oldBaselineData);
-                        db.SaveChanges();
-                        db.omegarelators.AddRange(_relators);
-                        db.SaveChanges();
+                        using (var transaction = db.Database.BeginTransaction())
+                        {
+                            db.omegarelators.RemoveRange(oldBaselineData);
+                            db.SaveChanges();
+                            db.omegarelators.AddRange(_relators);
+                            db.SaveChanges();
+                            transaction.Commit();
+                        }
                         MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted sample Relators (record count: {0})", _relators.Count()));
                     }
                     catch (Exception ex)
@@ -115,10 +119,14 @@ namespace CalneNia
                     if (bFresh)
                     {
                         var oldNetworkScanAD = db.omeganetworkscans.OfType<OmegaNetworkScanADTable>().OrderBy(a => a.name).ToList();
-                        db.omeganetworkscans.RemoveRange(oldNetworkScanAD);
-                        db.SaveChanges();
-                        db.omeganetworkscans.AddRange(_networkScanAD);
-                        db.SaveChanges();
+                        using (var transaction = db.Database.BeginTransaction())
+                        {
+                            db.omeganetworkscans.RemoveRange(oldNetworkScanAD);
+                            db.SaveChanges();
+                            db.omeganetworkscans.AddRange(_networkScanAD);
+                            db.SaveChanges();
+                            transaction.Commit();
+                        }
                         MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted sample Active Directory Network Scan (record count: {0})", _networkScanAD.Count()));
                     }else
                     {
@@ -148,10 +156,14 @@ namespace CalneNia
                     if (bFresh)
                     {
                         var oldNetworkScanPrinter = db.omeganetworkscans.OfType<OmegaNetworkScanPrinterTable>().OrderBy(a => a.name).ToList();
-                        db.omeganetworkscans.RemoveRange(oldNetworkScanPrinter);
-                        db.SaveChanges();
-                        db.omeganetworkscans.AddRange(_networkScanPrinter);
-                        db.SaveChanges();
+                        using (var transaction = db.Database.BeginTransaction())
+                        {
+                            db.omeganetworkscans.RemoveRange(oldNetworkScanPrinter);
+                            db.SaveChanges();
+                            db.omeganetworkscans.AddRange(_networkScanPrinter);
+                            db.SaveChanges();
+                            transaction.Commit();
+                        }
                         MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted sample Printer Network Scan (record count: {0})", _networkScanPrinter.Count()));
                     }
                     else
@@ -181,10 +193,14 @@ namespace CalneNia
                     if (bFresh)
                     {
                         var oldNetworkScanCluster = db.omeganetworkscans.OfType<OmegaNetworkScanClusterTable>().OrderBy(a => a.name).ToList();
-                        db.omeganetworkscans.RemoveRange(oldNetworkScanCluster);
-                        db.SaveChanges();
-                        db.omeganetworkscans.AddRange(_networkScanCluster);
-                        db.SaveChanges();
+                        using (var transaction = db.Database.BeginTransaction())
+                        {
+                            db.omeganetworkscans.RemoveRange(oldNetworkScanCluster);
+                            db.SaveChanges();
+                            db.omeganetworkscans.AddRange(_networkScanCluster);
+                            db.SaveChanges();
+                            transaction.Commit();
+                        }
                         MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted sample Cluster Network Scan (record count: {0})", _networkScanCluster.Count()));
                     }
                     else
@@ -214,10 +230,14 @@ namespace CalneNia
                     if (bFresh)
                     {
                         var oldNetworkScanIP = db.omeganetworkscans.OfType<OmegaNetworkScanIPTable>().OrderBy(a => a.name).ToList();
-                        db.omeganetworkscans.RemoveRange(oldNetworkScanIP);
-                        db.SaveChanges();
-                        db.omeganetworkscans.AddRange(_networkScanIP);
-                        db.SaveChanges();
+                        using (var transaction = db.Database.BeginTransaction())
+                        {
+                            db.omeganetworkscans.RemoveRange(oldNetworkScanIP);
+                            db.SaveChanges();
+                            db.omeganetworkscans.AddRange(_networkScanIP);
+                            db.SaveChanges();
+                            transaction.Commit();
+                        }
                         MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted sample IP Network Scan (record count: {0})", _networkScanIP.Count()));
                     }
                     else
@@ -247,10 +267,14 @@ namespace CalneNia
                     if (bFresh)
                     {
                         var oldNetworkScanSnmp = db.omeganetworkscans.OfType<OmegaNetworkScanSnmpTable>().OrderBy(a => a.name).ToList();
-                        db.omeganetworkscans.RemoveRange(oldNetworkScanSnmp);
-                        db.SaveChanges();
-                        db.omeganetworkscans.AddRange(_networkScanSnmp);
-                        db.SaveChanges();
+                        using (var transaction = db.Database.BeginTransaction())
+                        {
+                            db.omeganetworkscans.RemoveRange(oldNetworkScanSnmp);
+                            db.SaveChanges();
+                            db.omeganetworkscans.AddRange(_networkScanSnmp);
+                            db.SaveChanges();
+                            transaction.Commit();
+                        }
                         MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted sample SNMP Network Scan (record count: {0})", _networkScanSnmp.Count()));
                     }
                     else
@@ -280,10 +304,14 @@ namespace CalneNia
                     if (bFresh)
                     {
                         var oldNetworkScanV = db.omeganetworkscans.OfType<OmegaNetworkScanVimTable>().OrderBy(a => a.name).ToList();
-                        db.omeganetworkscans.RemoveRange(oldNetworkScanV);
-                        db.SaveChanges();
-                        db.omeganetworkscans.AddRange(_networkScanV);
-                        db.SaveChanges();
+                        using (var transaction = db.Database.BeginTransaction())
+                        {
+                            db.omeganetworkscans.RemoveRange(oldNetworkScanV);
+                            db.SaveChanges();
+                            db.omeganetworkscans.AddRange(_networkScanV);
+                            db.SaveChanges();
+                            transaction.Commit();
+                        }
                         MainAppDomainLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted sample Vim Network Scan (record count: {0})", _networkScanV.Count()));
                     }
                     else
