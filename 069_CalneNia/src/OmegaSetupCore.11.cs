@@ -212,10 +212,11 @@ namespace CalneNia
 
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                // Failed, assume as the first motor
                 GlobalVariables.g_bFirstMotor = true;
+                err = ex.ExceptionToString();
+                return false;
             }
             finally
             {
