@@ -80,6 +80,21 @@ namespace Backend.Tests
             var wrong = Assert.ThrowsAny<Exception>(() => api.Save(Service("Web SLA", "W3SVC"), false, user));
             Assert.Contains("Rule type does not match", wrong.Message);
             Assert.Contains("does not exist", Assert.ThrowsAny<Exception>(() => api.GetRule("Missing")).Message);
+
+            api.Save(new OmegaBaselineRuleWMI { name = "Disk WMI", script = "q", title = "Disks" }, true, user);
+            api.Save(new OmegaBaselineRuleWMI { name = "Disk WMI", script = "q", title = "Free space" }, false, user);
+            Assert.Equal("Free space", Assert.IsType<OmegaBaselineRuleWMI>(api.GetRule("Disk WMI")).title);
+        }
+
+        [Fact]
+        public void RuleSentToTheEngineKeepsItsSettings()
+        {
+            NewOmega("wrap.db");
+            new Api().Save(new OmegaBaselineRuleAS400Status { name = "Batch queue", job_queue = "QBATCH", job_queue_condition = 2 }, true, user);
+            var marshal = new Marshal();
+            var rule = Assert.IsType<OmegaBaselineRuleAS400Status>(marshal.Unwrap(marshal.GetWrap("Batch queue", true)));
+            Assert.Equal("QBATCH", rule.job_queue);
+            Assert.Equal(2, rule.job_queue_condition);
         }
 
         [Fact]
