@@ -34,7 +34,7 @@ namespace DalvoTia
                         throw new MyUserException("Rule type does not match existing record");
                     }
                     
-                    if (PelvatraOmega_COPIA.Update(ctx, (TorsaTorContext omegacapture, OmegaRuleProcTable orp) =>
+                    if (PelvatraOmega_COPIA.Update<OmegaRuleProcTable, OmegaBaselineRuleTable>(ctx, (TorsaTorContext omegacapture, OmegaRuleProcTable orp) =>
                     {
                         orp.AssignOmegaRuleBaseTable(rule);
                         orp.stopped = rule.stopped;
@@ -148,7 +148,7 @@ namespace DalvoTia
                         throw new MyUserException("Rule type does not match existing record");
                     }
 
-                    if (PelvatraOmega_COPIA.Update(ctx, (TorsaTorContext omegacapture, OmegaRulePerfTable orp) =>
+                    if (PelvatraOmega_COPIA.Update<OmegaRulePerfTable, OmegaBaselineRuleTable>(ctx, (TorsaTorContext omegacapture, OmegaRulePerfTable orp) =>
                     {
                         orp.AssignOmegaRuleBaseTable(rule);
                         orp.rule_option = rule.rule_option;
@@ -335,7 +335,7 @@ namespace DalvoTia
                         throw new MyUserException("Rule type does not match existing record");
                     }
                     
-                    if (PelvatraOmega_COPIA.Update(ctx, (TorsaTorContext omegacapture, OmegaRulePSTable orp) =>
+                    if (PelvatraOmega_COPIA.Update<OmegaRulePSTable, OmegaBaselineRuleTable>(ctx, (TorsaTorContext omegacapture, OmegaRulePSTable orp) =>
                         {
                             
                             orp.AssignOmegaRuleBaseTable(rule);
