@@ -193,7 +193,9 @@ namespace DrateVo
         {
             try
             {
-                List<T> list = JsonConvert.DeserializeObject<List<T>>(GetJsonStreamReader("PelvatraOmegaforOracle", name.ToLower() + ".json").ReadToEnd());
+                List<T> list;
+                using (var reader = GetJsonStreamReader("PelvatraOmegaforOracle", name.ToLower() + ".json"))
+                    list = JsonConvert.DeserializeObject<List<T>>(reader.ReadToEnd());
                 list.ForEach(m => m.InitializeWithDefaults(true));
                 if( bRefresh )
                 {
