@@ -31,12 +31,14 @@ namespace MibeVio
                 if (bRefresh)
                 {
                     using (var dbContext = PelvatraOmegaforActiveDirectory_COPIA.GetDbContext())
+                    using (var transaction = dbContext.Database.BeginTransaction())
                     {
                         var toRemove = (from m in dbContext.omegasdkrules where m is T select m).ToList();
                         dbContext.omegasdkrules.RemoveRange(toRemove);
                         dbContext.SaveChanges();
                         dbContext.omegasdkrules.AddRange(sampleRules);
                         dbContext.SaveChanges();
+                        transaction.Commit();
                         if (_host != null) _host.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted sample {0} Rules (record count: {1})", name, sampleRules.Count()));
                     }
                 }

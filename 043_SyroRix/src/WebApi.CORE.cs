@@ -116,6 +116,7 @@ namespace SyroRix
                 if( bRefresh ) // re-seed everything all even if it was modified
                 {
                     using (var context = RenvaVel_COPIA.GetDbContext(null))
+                    using (var transaction = context.Database.BeginTransaction())
                     {
                         // ONLY clear out existing entries for this type
                         var existingEntries = context.omegasdkrules.OfType<T>().ToList();
@@ -125,6 +126,7 @@ namespace SyroRix
                         // Add new entries
                         context.omegasdkrules.AddRange( _entries );
                         context.SaveChanges();
+                        transaction.Commit();
                         if(_host!=null) _host.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format(@"Successfully inserted sample {0} Rules (record count: {1})", name, _entries.Count()));
                     }
                     return;

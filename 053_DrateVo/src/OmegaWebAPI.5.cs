@@ -200,12 +200,14 @@ namespace DrateVo
                 if( bRefresh )
                 {
                     using (var context = PelvatraOmegaforOracle_COPIA.GetDbContext())
+                    using (var transaction = context.Database.BeginTransaction())
                     {
                         var old_list = context.omegasdkrules.OfType<T>().ToList();
                         context.omegasdkrules.RemoveRange(old_list);
                         context.SaveChanges();
                         context.omegasdkrules.AddRange(list);
                         context.SaveChanges();
+                        transaction.Commit();
 
                         _host?.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted sample {0} Rules (record count: {1})", name, list.Count()));
                     }
