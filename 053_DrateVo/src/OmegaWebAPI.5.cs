@@ -145,6 +145,10 @@ namespace DrateVo
             using (WellaFenContext context = PelvatraOmegaforOracle_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 OmegaSDKRuleTable p = context.GetRuleByName(name);
+                if (p == null)
+                {
+                    throw new MyUserException("Rule '{0}' does not exist", name);
+                }
                 
                 if (group != null && group.IsEmptyFolderPath())
                     p.folderPath = null;

@@ -22,6 +22,10 @@ namespace DrateVo
             using (var db = PelvatraOmegaforOracle_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 var table = db.GetRuleByName(old_name);
+                if (table == null)
+                {
+                    throw new MyUserException("Rule '{0}' does not exist", old_name);
+                }
                 old_uuid = table.uuid;
                 if (table is serviceTable)
                 {
