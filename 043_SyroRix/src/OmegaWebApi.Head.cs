@@ -55,7 +55,7 @@ namespace SyroRix
 
             List<OmegaDbObject> rc = new List<OmegaDbObject>();
 
-            if (bPartial && !pattern.Contains("*") && !pattern.Contains("?") && pattern.StartsWith("regex:", StringComparison.OrdinalIgnoreCase) == false)
+            if (bPartial && !String.IsNullOrEmpty(pattern) && !pattern.Contains("*") && !pattern.Contains("?") && pattern.StartsWith("regex:", StringComparison.OrdinalIgnoreCase) == false)
             {
                 // Pad the pattern with wildcards on either end
                 pattern = "*" + pattern + "*";
