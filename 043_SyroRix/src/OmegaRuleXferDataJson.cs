@@ -372,17 +372,17 @@ namespace SyroRix
                 var subtypes = GetSubTypes();
                 using (var context = RenvaVel_COPIA.GetDbContext())
                 {
-                    if (string.IsNullOrEmpty(subtype) || subtype == "omegasdkrule" || subtype == "omegasdkruleservice" || subtype == "service" || subtype == "Pelvatra Omega Baseline".ToLower())
+                    if (subtypes == null || subtypes.Count <= 0 || subtypes.Contains("omegasdkrule") || subtypes.Contains("omegasdkruleservice") || subtypes.Contains("omegasdkrule" + "Pelvatra Omega Baseline".ToLower()))
                     {
                         service = GetEntityList(context, service);
                     }
 
-                    if (string.IsNullOrEmpty(subtype) || subtype == "omegasdkrule" || subtype == "omegasdkruleperf" || subtype == "performance" || subtype == "Pelvatra Omega Baseline".ToLower())
+                    if (subtypes == null || subtypes.Count <= 0 || subtypes.Contains("omegasdkrule") || subtypes.Contains("omegasdkruleperf") || subtypes.Contains("omegasdkruleperformance") || subtypes.Contains("omegasdkrule" + "Pelvatra Omega Baseline".ToLower()))
                     {
                         perf = GetEntityList(context, perf);
                     }
 
-                    if (string.IsNullOrEmpty(subtype) || subtype == "omegasdkrule" || subtype == "omegasdkruleps" || subtype == "ps" || subtype == "Pelvatra Omega Baseline".ToLower())
+                    if (subtypes == null || subtypes.Count <= 0 || subtypes.Contains("omegasdkrule") || subtypes.Contains("omegasdkruleps") || subtypes.Contains("omegasdkrule" + "Pelvatra Omega Baseline".ToLower()))
                     {
                         ps = GetEntityList(context, ps);
                     }
@@ -482,17 +482,17 @@ namespace SyroRix
                 var subtypes = GetSubTypes();
                 using (var context = RenvaVel_COPIA.GetDbContext())
                 {
-                    if (string.IsNullOrEmpty(subtype) || subtype == "omegasdkrule" || subtype == "omegasdkruleservice" || subtype == "service" || subtype == "Pelvatra Omega Baseline".ToLower())
+                    if (subtypes == null || subtypes.Count <= 0 || subtypes.Contains("omegasdkrule") || subtypes.Contains("omegasdkruleservice") || subtypes.Contains("omegasdkrule" + "Pelvatra Omega Baseline".ToLower()))
                     {
                         SetEntityList(context, service, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                     }
 
-                    if (string.IsNullOrEmpty(subtype) || subtype == "omegasdkrule" || subtype == "omegasdkruleperf" || subtype == "performance" || subtype == "Pelvatra Omega Baseline".ToLower())
+                    if (subtypes == null || subtypes.Count <= 0 || subtypes.Contains("omegasdkrule") || subtypes.Contains("omegasdkruleperf") || subtypes.Contains("omegasdkruleperformance") || subtypes.Contains("omegasdkrule" + "Pelvatra Omega Baseline".ToLower()))
                     {
                         SetEntityList(context, perf, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                     }
 
-                    if (string.IsNullOrEmpty(subtype) || subtype == "omegasdkrule" || subtype == "omegasdkruleps" || subtype == "ps" || subtype == "Pelvatra Omega Baseline".ToLower())
+                    if (subtypes == null || subtypes.Count <= 0 || subtypes.Contains("omegasdkrule") || subtypes.Contains("omegasdkruleps") || subtypes.Contains("omegasdkrule" + "Pelvatra Omega Baseline".ToLower()))
                     {
                         SetEntityList(context, ps, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                     }

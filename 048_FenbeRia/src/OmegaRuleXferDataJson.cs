@@ -255,7 +255,7 @@ namespace FenbeRia
                 List<string> tableNames = GetSubTypes();
                 using (var context = PelvatraOmegaforMicrosoft365_COPIA.GetDbContext(null))
                 {
-                    if (string.IsNullOrEmpty(subtype) || (subtype == "ps") || (subtype == "omegasdkruleps") || (subtype == "Pelvatra Omega Baseline".ToLower()))
+                    if ((tableNames == null) || (tableNames.Count <= 0) || tableNames.Contains("omegasdkruleps") || tableNames.Contains("omegasdkrule" + "Pelvatra Omega Baseline".ToLower()))
                         PowerShellRules = GetEntityList(context, PowerShellRules);
                     if ((tableNames == null) || (tableNames.Count <= 0) || tableNames.Contains("omegasdkrule") || tableNames.Contains("omegasdkruleteamstorusage"))
                         TeamStorUsage = GetEntityList(context, bForced ? null : TeamStorUsage);
@@ -297,7 +297,7 @@ namespace FenbeRia
                 List<string> tableNames = GetSubTypes();
                 using (var context = PelvatraOmegaforMicrosoft365_COPIA.GetDbContext(null))
                 {
-                    if (string.IsNullOrEmpty(subtype) || (subtype == "omegasdkrule") || (subtype == "omegasdkruleps") || (subtype == "ps") || (subtype == "Pelvatra Omega Baseline".ToLower()))
+                    if ((tableNames == null) || (tableNames.Count <= 0) || tableNames.Contains("omegasdkrule") || tableNames.Contains("omegasdkruleps") || tableNames.Contains("omegasdkrule" + "Pelvatra Omega Baseline".ToLower()))
                         SetEntityList(context, PowerShellRules, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                     if ((tableNames == null) || (tableNames.Count <= 0) || tableNames.Contains("omegasdkrule") || tableNames.Contains("omegasdkruleteamstorusage"))
                         SetEntityList(context, TeamStorUsage, option, funcLogger, taskUuid, bSimulate, names_to_restore);

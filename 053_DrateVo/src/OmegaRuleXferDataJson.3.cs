@@ -27,8 +27,8 @@ namespace DrateVo
 
                 using (WellaFenContext Db = PelvatraOmegaforOracle_COPIA.GetDbContext(null))
                 {
-                    if (string.IsNullOrEmpty(subtype) || subtype == "omegasdkrule" || subtype == "omegasdkruleservice" || subtype == "service" || subtype == "Pelvatra Omega Baseline".ToLower()) { service = GetEntityList<OmegaSDKRuleServiceTable>(Db, service); }
-                    if (string.IsNullOrEmpty(subtype) || subtype == "omegasdkrule" || subtype == "omegasdkruleps" || subtype == "ps" || subtype == "Pelvatra Omega Baseline".ToLower()) { ps = GetEntityList<OmegaSDKRulePSTable>(Db, ps); }
+                    if (subtypes == null || subtypes.Count <= 0 || subtypes.Contains("omegasdkrule") || subtypes.Contains("omegasdkruleservice") || subtypes.Contains("omegasdkrule" + "Pelvatra Omega Baseline".ToLower())) { service = GetEntityList<OmegaSDKRuleServiceTable>(Db, service); }
+                    if (subtypes == null || subtypes.Count <= 0 || subtypes.Contains("omegasdkrule") || subtypes.Contains("omegasdkruleps") || subtypes.Contains("omegasdkrule" + "Pelvatra Omega Baseline".ToLower())) { ps = GetEntityList<OmegaSDKRulePSTable>(Db, ps); }
                     if (subtypes == null || subtypes.Count <= 0 || subtypes.Contains("omegasdkrule") || subtypes.Contains("omegasdkruledatafile")) { DataFile = GetEntityList<OmegaSDKRuleDataFileTable>(Db, DataFile); }
                     if (subtypes == null || subtypes.Count <= 0 || subtypes.Contains("omegasdkrule") || subtypes.Contains("omegasdkruledatafilesizebyfilename")) { DataFileSizeByFileName = GetEntityList<OmegaSDKRuleDataFileSizeByFileNameTable>(Db, DataFileSizeByFileName); }
                     if (subtypes == null || subtypes.Count <= 0 || subtypes.Contains("omegasdkrule") || subtypes.Contains("omegasdkruledatafilesizebytablespace")) { DataFileSizeByTablespace = GetEntityList<OmegaSDKRuleDataFileSizeByTablespaceTable>(Db, DataFileSizeByTablespace); }
