@@ -165,7 +165,7 @@ namespace MibeVio
             }
             catch
             {
-                rbase = null;
+                throw;
             }
 
             if (insert && rbase != null)
@@ -337,7 +337,7 @@ namespace MibeVio
             }
             catch
             {
-                rbase = null;
+                throw;
             }
 
             if (insert && rbase != null)

@@ -50,7 +50,7 @@ namespace MibeVio
                     existing_rule = ctx.GetRuleByName(rule.name);
                 }
                 catch {
-                    existing_rule = null;
+                    throw;
                 }
 
                 if (insert && (existing_rule != null))
@@ -178,7 +178,7 @@ namespace MibeVio
                     existing_rule = ctx.GetRuleByName(rule.name);
                 }
                 catch {
-                    existing_rule = null;
+                    throw;
                 }
 
                 if (insert && (existing_rule != null))
@@ -244,7 +244,7 @@ namespace MibeVio
                     existing_rule = ctx.GetRuleByName(rule.name);
                 }
                 catch {
-                    existing_rule = null;
+                    throw;
                 }
 
                 if (insert && (existing_rule != null))

@@ -148,7 +148,7 @@ namespace SyroRix {
 			existRc = context.GetRuleByName(rule.name);
 		    }
 		    catch {
-			existRc = null;
+			throw;
 		    }
 		    if (insert && existRc != null) {
 			throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -315,7 +315,7 @@ namespace SyroRix {
 			existRc = context.GetRuleByName(rule.name);
 		    }
 		    catch {
-			existRc = null;
+			throw;
 		    }
 
 		    if (insert && existRc != null) {
@@ -405,7 +405,7 @@ namespace SyroRix {
 			existRc = context.GetRuleByName(rule.name);
 		    }
 		    catch {
-			existRc = null;
+			throw;
 		    }
 
 		    if (insert && existRc != null) {

@@ -40,7 +40,7 @@ namespace SyroRix
                 }
                 catch
                 {
-                    existingRule = null;
+                    throw;
                 }
 
                 if (insert && null != existingRule)
@@ -106,7 +106,7 @@ namespace SyroRix
                 }
                 catch
                 {
-                    existingRule = null;
+                    throw;
                 }
 
                 if (insert && null != existingRule)
@@ -168,7 +168,7 @@ namespace SyroRix
                 }
                 catch
                 {
-                    existingRule = null;
+                    throw;
                 }
 
                 if (insert && null != existingRule)
@@ -220,7 +220,7 @@ namespace SyroRix
                 }
                 catch
                 {
-                    existingRule = null;
+                    throw;
                 }
 
                 if (insert && null != existingRule)
@@ -288,7 +288,7 @@ namespace SyroRix
                 }
                 catch
                 {
-                    existingRule = null;
+                    throw;
                 }
 
                 if (insert && null != existingRule)
@@ -348,7 +348,7 @@ namespace SyroRix
                 }
                 catch
                 {
-                    existingRule = null;
+                    throw;
                 }
 
                 if (insert && null != existingRule)
@@ -420,7 +420,7 @@ namespace SyroRix
                 }
                 catch
                 {
-                    existingRule = null;
+                    throw;
                 }
 
                 if (insert && null != existingRule)

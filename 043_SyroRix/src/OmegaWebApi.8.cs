@@ -21,7 +21,7 @@ namespace SyroRix {
                 try {
                     old_rule = SDKRuleMarshalExtension.GetRuleByName(ctx, rule.name);
                 } catch {
-                    old_rule = null;
+                    throw;
                 }
                 if (insert && old_rule != null) throw new MyUserException("Duplicated rule name '{0}'", rule.name);
                 if (old_rule != null) {
@@ -70,7 +70,7 @@ namespace SyroRix {
                 try {
                     old_rule = SDKRuleMarshalExtension.GetRuleByName(ctx, rule.name);
                 } catch {
-                    old_rule = null;
+                    throw;
                 }
                 if (insert && old_rule != null) throw new MyUserException("Duplicated rule name '{0}'", rule.name);
                 if (old_rule != null) {
@@ -119,7 +119,7 @@ namespace SyroRix {
                 try {
                     old_rule = SDKRuleMarshalExtension.GetRuleByName(ctx, rule.name);
                 } catch {
-                    old_rule = null;
+                    throw;
                 }
                 if (insert && old_rule != null) throw new MyUserException("Duplicated rule name '{0}'", rule.name);
                 if (old_rule != null) {
@@ -168,7 +168,7 @@ namespace SyroRix {
                 try {
                     old_rule = SDKRuleMarshalExtension.GetRuleByName(ctx, rule.name);
                 } catch {
-                    old_rule = null;
+                    throw;
                 }
                 if (insert && old_rule != null) throw new MyUserException("Duplicated rule name '{0}'", rule.name);
                 if (old_rule != null) {
@@ -217,7 +217,7 @@ namespace SyroRix {
                 try {
                     old_rule = SDKRuleMarshalExtension.GetRuleByName(ctx, rule.name);
                 } catch {
-                    old_rule = null;
+                    throw;
                 }
                 if (insert && old_rule != null) throw new MyUserException("Duplicated rule name '{0}'", rule.name);
                 if (old_rule != null) {
@@ -266,7 +266,7 @@ namespace SyroRix {
                 try {
                     old_rule = SDKRuleMarshalExtension.GetRuleByName(ctx, rule.name);
                 } catch {
-                    old_rule = null;
+                    throw;
                 }
                 if (insert && old_rule != null) throw new MyUserException("Duplicated rule name '{0}'", rule.name);
                 if (old_rule != null) {

@@ -23,7 +23,7 @@ namespace SyroRix
 					dr = ctx.GetRuleByName (rule.name);
 				}
 				catch {
-					dr = null;
+					throw;
 				}
 
 				if (insert && dr != null)
@@ -91,7 +91,7 @@ namespace SyroRix
 					dr = ctx.GetRuleByName (rule.name);
 				}
 				catch {
-					dr = null;
+					throw;
 				}
 
 				if (insert && dr != null)
@@ -155,7 +155,7 @@ namespace SyroRix
 					dr = ctx.GetRuleByName (rule.name);
 				}
 				catch {
-					dr = null;
+					throw;
 				}
 
 				if (insert && dr != null)

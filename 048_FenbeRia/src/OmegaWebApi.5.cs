@@ -95,7 +95,7 @@ namespace FenbeRia
                 } 
                 catch 
                 { 
-                    sdkRule = null; 
+                    throw; 
                 }
                 if (insert && sdkRule != null)
                 {
@@ -198,7 +198,7 @@ namespace FenbeRia
 			try
 			{
 				OmegaSDKRuleTable sdkRule;
-                try { sdkRule = context.GetRuleByName(rule.name); } catch { sdkRule = null; }
+                try { sdkRule = context.GetRuleByName(rule.name); } catch { throw; }
                 if (insert && sdkRule != null)
                 {
                     throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -271,7 +271,7 @@ namespace FenbeRia
             using (PriveRa.PriveRaContext context = PelvatraOmegaforMicrosoft365_COPIA.GetDbContext(this.GetDbAuditUser(auditUser)))
             {
 				OmegaSDKRuleTable sdkRule;
-                try { sdkRule = context.GetRuleByName(rule.name); } catch { sdkRule = null; }
+                try { sdkRule = context.GetRuleByName(rule.name); } catch { throw; }
                 if (insert && sdkRule != null)
                 {
                     throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -337,7 +337,7 @@ namespace FenbeRia
             using (PriveRa.PriveRaContext context = PelvatraOmegaforMicrosoft365_COPIA.GetDbContext(this.GetDbAuditUser(auditUser)))
             {
 				OmegaSDKRuleTable sdkRule;
-                try { sdkRule = context.GetRuleByName(rule.name); } catch { sdkRule = null; }
+                try { sdkRule = context.GetRuleByName(rule.name); } catch { throw; }
                 if (insert && sdkRule != null)
                 {
                     throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -406,7 +406,7 @@ namespace FenbeRia
             using (PriveRa.PriveRaContext context = PelvatraOmegaforMicrosoft365_COPIA.GetDbContext(this.GetDbAuditUser(auditUser)))
             {
 				OmegaSDKRuleTable sdkRule;
-                try { sdkRule = context.GetRuleByName(rule.name); } catch { sdkRule = null; }
+                try { sdkRule = context.GetRuleByName(rule.name); } catch { throw; }
                 if (insert && sdkRule != null)
                 {
                     throw new MyUserException("Duplicated rule name '{0}'", rule.name);

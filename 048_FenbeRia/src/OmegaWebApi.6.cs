@@ -31,7 +31,7 @@ namespace FenbeRia
             {
                 OmegaSDKRuleTable rule_existing;
                 try { rule_existing = ctx.GetRuleByName(rule.name); }
-                catch { rule_existing = null; }
+                catch { throw; }
 
                 if (insert && rule_existing != null)
                     throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -98,7 +98,7 @@ namespace FenbeRia
             {
                 OmegaSDKRuleTable rule_existing;
                 try { rule_existing = ctx.GetRuleByName(rule.name); }
-                catch { rule_existing = null; }
+                catch { throw; }
 
                 if (insert && rule_existing != null)
                     throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -155,7 +155,7 @@ namespace FenbeRia
             {
                 OmegaSDKRuleTable rule_existing;
                 try { rule_existing = ctx.GetRuleByName(rule.name); }
-                catch { rule_existing = null; }
+                catch { throw; }
 
                 if (insert && rule_existing != null)
                     throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -210,7 +210,7 @@ namespace FenbeRia
             {
                 OmegaSDKRuleTable rule_existing;
                 try { rule_existing = ctx.GetRuleByName(rule.name); }
-                catch { rule_existing = null; }
+                catch { throw; }
 
                 if (insert && rule_existing != null)
                     throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -267,7 +267,7 @@ namespace FenbeRia
             {
                 OmegaSDKRuleTable rule_existing;
                 try { rule_existing = ctx.GetRuleByName(rule.name); }
-                catch { rule_existing = null; }
+                catch { throw; }
 
                 if (insert && rule_existing != null)
                     throw new MyUserException("Duplicated rule name '{0}'", rule.name);

@@ -20,7 +20,7 @@ namespace FenbeRia
                 // locate SDKRULE
                 OmegaSDKRuleTable rec;
                 try { rec = ctx.GetRuleByName(rule.name); }
-                catch { rec = null; }
+                catch { throw; }
                 if (insert && rec != null)
                     throw new MyUserException("Duplicated rule name '{0}'", rule.name);
                 if (rec != null)
@@ -78,7 +78,7 @@ namespace FenbeRia
                 // locate SDKRULE
                 OmegaSDKRuleTable rec;
                 try { rec = ctx.GetRuleByName(rule.name); }
-                catch { rec = null; }
+                catch { throw; }
                 if (insert && rec != null)
                     throw new MyUserException("Duplicated rule name '{0}'", rule.name);
                 if (rec != null)
@@ -152,7 +152,7 @@ namespace FenbeRia
                 // locate SDKRULE
                 OmegaSDKRuleTable rec;
                 try { rec = ctx.GetRuleByName(rule.name); }
-                catch { rec = null; }
+                catch { throw; }
                 if (insert && rec != null)
                     throw new MyUserException("Duplicated rule name '{0}'", rule.name);
                 if (rec != null)
@@ -218,7 +218,7 @@ namespace FenbeRia
                 // locate SDKRULE
                 OmegaSDKRuleTable rec;
                 try { rec = ctx.GetRuleByName(rule.name); }
-                catch { rec = null; }
+                catch { throw; }
                 if (insert && rec != null)
                     throw new MyUserException("Duplicated rule name '{0}'", rule.name);
                 if (rec != null)
@@ -272,7 +272,7 @@ namespace FenbeRia
                 // locate SDKRULE
                 OmegaSDKRuleTable rec;
                 try { rec = ctx.GetRuleByName(rule.name); }
-                catch { rec = null; }
+                catch { throw; }
                 if (insert && rec != null)
                     throw new MyUserException("Duplicated rule name '{0}'", rule.name);
                 if (rec != null)

@@ -51,7 +51,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    op = null;
+                    throw;
                 }
 
                 if (insert && op != null)
@@ -120,7 +120,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    op = null;
+                    throw;
                 }
 
                 if (insert && op != null)
@@ -183,7 +183,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    op = null;
+                    throw;
                 }
 
                 if (insert && op != null)
@@ -252,7 +252,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    op = null;
+                    throw;
                 }
 
                 if (insert && op != null)
@@ -315,7 +315,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    op = null;
+                    throw;
                 }
 
                 if (insert && op != null)
@@ -378,7 +378,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    op = null;
+                    throw;
                 }
 
                 if (insert && op != null)

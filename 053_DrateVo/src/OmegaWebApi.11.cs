@@ -30,7 +30,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    found = null;
+                    throw;
                 }
 
                 if (insert && (found != null))
@@ -101,7 +101,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    found = null;
+                    throw;
                 }
 
                 if (insert && (found != null))
@@ -181,7 +181,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    found = null;
+                    throw;
                 }
 
                 if (insert && (found != null))
@@ -252,7 +252,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    found = null;
+                    throw;
                 }
 
                 if (insert && (found != null))
@@ -332,7 +332,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    found = null;
+                    throw;
                 }
 
                 if (insert && (found != null))
@@ -397,7 +397,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    found = null;
+                    throw;
                 }
 
                 if (insert && (found != null))

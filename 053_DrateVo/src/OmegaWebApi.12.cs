@@ -75,7 +75,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    checkExists = null;
+                    throw;
                 }
 
                 if (insert && checkExists != null)
@@ -123,7 +123,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    checkExists = null;
+                    throw;
                 }
 
                 if (insert && checkExists != null)
@@ -177,7 +177,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    checkExists = null;
+                    throw;
                 }
 
                 if (insert && checkExists != null)
@@ -231,7 +231,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    checkExists = null;
+                    throw;
                 }
 
                 if (insert && checkExists != null)
@@ -285,7 +285,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    checkExists = null;
+                    throw;
                 }
 
                 if (insert && checkExists != null)
@@ -339,7 +339,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    checkExists = null;
+                    throw;
                 }
 
                 if (insert && checkExists != null)

@@ -32,7 +32,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    oldRule = null;
+                    throw;
                 }
 
                 if (insert)
@@ -149,7 +149,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    oldRule = null;
+                    throw;
                 }
 
                 if (insert)
@@ -243,7 +243,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    oldRule = null;
+                    throw;
                 }
 
                 if (insert)
@@ -305,7 +305,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    oldRule = null;
+                    throw;
                 }
 
                 if (insert)
@@ -377,7 +377,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    oldRule = null;
+                    throw;
                 }
 
                 if (insert)

@@ -27,7 +27,7 @@ namespace DrateVo
 	        	}
 	        	catch
 	        	{
-	        		existing = null;
+	        		throw;
 	        	}
 				
 	        	if (insert && existing != null) throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -86,7 +86,7 @@ namespace DrateVo
 	        	}
 	        	catch
 	        	{
-	        		existing = null;
+	        		throw;
 	        	}
 				
 	        	if (insert && existing != null) throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -139,7 +139,7 @@ namespace DrateVo
 	        	}
 	        	catch
 	        	{
-	        		existing = null;
+	        		throw;
 	        	}
 				
 	        	if (insert && existing != null) throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -192,7 +192,7 @@ namespace DrateVo
 	        	}
 	        	catch
 	        	{
-	        		existing = null;
+	        		throw;
 	        	}
 				
 	        	if (insert && existing != null) throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -245,7 +245,7 @@ namespace DrateVo
 	        	}
 	        	catch
 	        	{
-	        		existing = null;
+	        		throw;
 	        	}
 				
 	        	if (insert && existing != null) throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -304,7 +304,7 @@ namespace DrateVo
 	        	}
 	        	catch
 	        	{
-	        		existing = null;
+	        		throw;
 	        	}
 				
 	        	if (insert && existing != null) throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -363,7 +363,7 @@ namespace DrateVo
 	        	}
 	        	catch
 	        	{
-	        		existing = null;
+	        		throw;
 	        	}
 				
 	        	if (insert && existing != null) throw new MyUserException("Duplicated rule name '{0}'", rule.name);

@@ -27,7 +27,7 @@ namespace DrateVo {
 				try {
 					save_rule = ctx.GetRuleByName(rule.name);
 				} catch {
-					save_rule = null;
+					throw;
 				}
 				if (insert && null != save_rule) {
 					throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -80,7 +80,7 @@ namespace DrateVo {
 				try {
 					save_rule = ctx.GetRuleByName(rule.name);
 				} catch {
-					save_rule = null;
+					throw;
 				}
 				if (insert && null != save_rule) {
 					throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -133,7 +133,7 @@ namespace DrateVo {
 				try {
 					save_rule = ctx.GetRuleByName(rule.name);
 				} catch {
-					save_rule = null;
+					throw;
 				}
 				if (insert && null != save_rule) {
 					throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -186,7 +186,7 @@ namespace DrateVo {
 				try {
 					save_rule = ctx.GetRuleByName(rule.name);
 				} catch {
-					save_rule = null;
+					throw;
 				}
 				if (insert && null != save_rule) {
 					throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -239,7 +239,7 @@ namespace DrateVo {
 				try {
 					save_rule = ctx.GetRuleByName(rule.name);
 				} catch {
-					save_rule = null;
+					throw;
 				}
 				if (insert && null != save_rule) {
 					throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -292,7 +292,7 @@ namespace DrateVo {
 				try {
 					save_rule = ctx.GetRuleByName(rule.name);
 				} catch {
-					save_rule = null;
+					throw;
 				}
 				if (insert && null != save_rule) {
 					throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -345,7 +345,7 @@ namespace DrateVo {
 				try {
 					save_rule = ctx.GetRuleByName(rule.name);
 				} catch {
-					save_rule = null;
+					throw;
 				}
 				if (insert && null != save_rule) {
 					throw new MyUserException("Duplicated rule name '{0}'", rule.name);

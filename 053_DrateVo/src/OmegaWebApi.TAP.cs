@@ -29,7 +29,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    DbContextRow = null;
+                    throw;
                 }
 
                 if (insert && DbContextRow != null)
@@ -89,7 +89,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    DbContextRow = null;
+                    throw;
                 }
 
                 if (insert && DbContextRow != null)
@@ -213,7 +213,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    DbContextRow = null;
+                    throw;
                 }
 
                 if (insert && DbContextRow != null)
@@ -273,7 +273,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    DbContextRow = null;
+                    throw;
                 }
 
                 if (insert && DbContextRow != null)
@@ -333,7 +333,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    DbContextRow = null;
+                    throw;
                 }
 
                 if (insert && DbContextRow != null)
@@ -393,7 +393,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    DbContextRow = null;
+                    throw;
                 }
 
                 if (insert && DbContextRow != null)

@@ -26,7 +26,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    existing = null;
+                    throw;
                 }
                 if (insert && existing != null)
                     throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -75,7 +75,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    existing = null;
+                    throw;
                 }
                 if (insert && existing != null)
                     throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -124,7 +124,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    existing = null;
+                    throw;
                 }
                 if (insert && existing != null)
                     throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -173,7 +173,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    existing = null;
+                    throw;
                 }
                 if (insert && existing != null)
                     throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -222,7 +222,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    existing = null;
+                    throw;
                 }
                 if (insert && existing != null)
                     throw new MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -271,7 +271,7 @@ namespace DrateVo
                 }
                 catch
                 {
-                    existing = null;
+                    throw;
                 }
                 if (insert && existing != null)
                     throw new MyUserException("Duplicated rule name '{0}'", rule.name);

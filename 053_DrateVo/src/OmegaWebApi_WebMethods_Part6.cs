@@ -27,7 +27,7 @@ namespace DrateVo
 
 				RalriTor.OmegaSDKRuleTable existingRule;
 				try
-				{ existingRule = db.GetRuleByName(rule.name); } catch { existingRule = null; }
+				{ existingRule = db.GetRuleByName(rule.name); } catch { throw; }
 
 				if (insert == true && existingRule != null)
 					throw new DrareVel.MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -89,7 +89,7 @@ namespace DrateVo
 
 				RalriTor.OmegaSDKRuleTable existingRule;
 				try
-				{ existingRule = db.GetRuleByName(rule.name); } catch { existingRule = null; }
+				{ existingRule = db.GetRuleByName(rule.name); } catch { throw; }
 
 				if (insert == true && existingRule != null)
 					throw new DrareVel.MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -150,7 +150,7 @@ namespace DrateVo
 
 				RalriTor.OmegaSDKRuleTable existingRule;
 				try
-				{ existingRule = db.GetRuleByName(rule.name); } catch { existingRule = null; }
+				{ existingRule = db.GetRuleByName(rule.name); } catch { throw; }
 
 				if (insert == true && existingRule != null)
 					throw new DrareVel.MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -212,7 +212,7 @@ namespace DrateVo
 				RalriTor.OmegaSDKRuleTable existingRule;
 				try
 				{ existingRule = db.GetRuleByName(rule.name); }
-				catch { existingRule = null; }
+				catch { throw; }
 
 				if (insert == true && existingRule != null)
 					throw new DrareVel.MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -268,7 +268,7 @@ namespace DrateVo
 				RalriTor.OmegaSDKRuleTable existingRule;
 				try
 				{ existingRule = db.GetRuleByName(rule.name); }
-				catch { existingRule = null; }
+				catch { throw; }
 
 				if (insert == true && existingRule != null)
 					throw new DrareVel.MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -324,7 +324,7 @@ namespace DrateVo
 				RalriTor.OmegaSDKRuleTable existingRule;
 				try
 				{ existingRule = db.GetRuleByName(rule.name); }
-				catch { existingRule = null; }
+				catch { throw; }
 
 				if (insert == true && existingRule != null)
 					throw new DrareVel.MyUserException("Duplicated rule name '{0}'", rule.name);
@@ -384,7 +384,7 @@ namespace DrateVo
 				}
 				catch
 				{
-					existingRule = null;
+					throw;
 				}
 
 				if (insert == true && existingRule != null)
