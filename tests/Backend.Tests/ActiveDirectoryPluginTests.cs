@@ -174,6 +174,7 @@ namespace Backend.Tests
             Assert.Contains("does not exist", Assert.ThrowsAny<Exception>(() => domain.api.GetByName("DNS B")).Message);
             Assert.Contains("not supported", Assert.ThrowsAny<Exception>(() => domain.api.GetList("EVENTLOG")).Message);
             Assert.Contains("not specified", Assert.ThrowsAny<Exception>(() => domain.api.Search("*", false)).Message);
+            Assert.Contains("not specified", Assert.ThrowsAny<Exception>(() => domain.api.Search("", true)).Message);
         }
     }
 }

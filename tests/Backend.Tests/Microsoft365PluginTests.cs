@@ -70,6 +70,7 @@ namespace Backend.Tests
             Assert.Contains("Could not find rule definition", Assert.ThrowsAny<Exception>(() => domain.api.Copy("NONE", "X", user, out oldUuid)).Message);
             Assert.True(domain.api.Delete("HEALTH2", user));
             Assert.Contains("does not exist", Assert.ThrowsAny<Exception>(() => domain.api.GetByName("HEALTH2")).Message);
+            Assert.Contains("does not exist", Assert.ThrowsAny<Exception>(() => domain.api.Delete("HEALTH2", user)).Message);
             Assert.Equal(new[] { "HEALTH3", "MBX" }, domain.api.GetList("*").Select(m => m.name).ToArray());
 
             OmegaRuleMarshal wrap = domain.marshal.Wrap(back);
@@ -173,6 +174,7 @@ namespace Backend.Tests
             Assert.Empty(domain.api.Search("usage", false));
             Assert.Equal(new[] { "MAILBOXITEM" }, domain.api.Search("regex:^mail", false).Select(m => m.type).ToArray());
             Assert.Contains("not specified", Assert.ThrowsAny<Exception>(() => domain.api.Search("*", false)).Message);
+            Assert.Contains("not specified", Assert.ThrowsAny<Exception>(() => domain.api.Search("", true)).Message);
             pool.Release(Prefix);
         }
     }
