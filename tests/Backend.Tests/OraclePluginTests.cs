@@ -119,6 +119,30 @@ namespace Backend.Tests
             pool.Release("PelvatraOmegaforOracle");
             pool.RemoveUnused(0);
         }
+
+        [Fact]
+        public void RestoreOfASubtypeListTakesTheListedRuleTablesOnly()
+        {
+            var pool = new OmegaDomainPool();
+            OmegaDomain domain = NewDomain(pool, "source.db");
+            domain.api.CheckDatabase();
+            var user = new OmegaDbAuditUser { user = "tester", workstation = "ws1" };
+            domain.api.Save(new OmegaBaselineRuleService { name = "SVC", running = true, omegaruleoneservices = new List<OmegaRuleOneService> { new OmegaRuleOneService { display_name = "Listener", service_name = "OracleTNSListener" } } }, true, user);
+            domain.api.Save(new OmegaSDKRuleDataFile { name = "DF1", critical = 90 }, true, user);
+            domain.api.Save(new OmegaSDKRuleSortToDiskRatio { name = "STDR1", critical = 3 }, true, user);
+            string work = Path.Combine(dir, "backup");
+            Directory.CreateDirectory(work);
+            Assert.True(domain.api.ExportControlInfo("ORACLE_RULES", null, 0, null, work, true, null, null));
+
+            domain.api.InitializeCOPIASqlite(Path.Combine(dir, "target.db"), false, false);
+            domain.api.CheckDatabase();
+            domain.api.Initialize(new DomainHost((LogWebApiMessage)null, null) { subtype = "Service, OmegaSDKRuleDataFile" });
+            Assert.True(domain.api.ImportControlInfo("ORACLE_RULES", "VALNEVO_OMEGA_ORACLE_RULE", 3, DateTime.UtcNow, work, true, OmegaRestoreOption.RESTORE, Guid.NewGuid(), false, false));
+            Assert.Equal(new[] { "DF1", "SVC" }, domain.api.GetList("*").Select(m => m.name).OrderBy(m => m).ToArray());
+            Assert.Equal("OracleTNSListener", Assert.IsType<OmegaBaselineRuleService>(domain.api.GetByName("SVC")).omegaruleoneservices.Single().service_name);
+            pool.Release("PelvatraOmegaforOracle");
+            pool.RemoveUnused(0);
+        }
     }
 
     // UpdateTag and RenameGroup of a product's WebApi, checked on the rows of its rule table in the SQLite file
