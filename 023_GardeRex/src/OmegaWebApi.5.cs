@@ -247,6 +247,7 @@ namespace GardeRex
 				if (bRefresh)
 				{
 					using (GarteTraContext data_context = PelvatraComplianceAutomator_COPIA.GetDbContext(null))
+					using (var transaction = data_context.Database.BeginTransaction())
 					{
 						List<T> toDelete = data_context.omegasdkrules.OfType<T>().ToList();
 						data_context.omegasdkrules.RemoveRange(toDelete);
@@ -254,6 +255,7 @@ namespace GardeRex
 
 						data_context.omegasdkrules.AddRange(results);
 						data_context.SaveChanges();
+						transaction.Commit();
 
 						_host?.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, String.Format("Successfully inserted sample {0} Rules (record count: {1})", name, results.Count()));
 					} // using

@@ -107,6 +107,7 @@ namespace VelroVex
 				if (bRefresh)
 				{
 					using (SynoRaContext dbContext = PelvatraOmegaforSNMP_COPIA.GetDbContext(null))
+					using (var transaction = dbContext.Database.BeginTransaction())
 					{
 						List<T> old_entries = dbContext.omegasdkrules.OfType<T>().ToList();
 						dbContext.omegasdkrules.RemoveRange(old_entries);
@@ -114,6 +115,7 @@ namespace VelroVex
 
 						dbContext.omegasdkrules.AddRange(entries);
 						dbContext.SaveChanges();
+						transaction.Commit();
 
 						if (_host != null)
 							_host.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted sample {0} Rules (record count: {1})", name, entries.Count()));

@@ -110,12 +110,14 @@ namespace MelteBex
                 if (bRefresh)
                 {
                     using (var c = PelvatraOmegaforSQLServer_COPIA.GetDbContext(null))
+                    using (var transaction = c.Database.BeginTransaction())
                     {
                         var all = c.omegasdkrules.OfType<T>().ToList();
                         c.omegasdkrules.RemoveRange(all);
                         c.SaveChanges();
                         c.omegasdkrules.AddRange(output);
                         c.SaveChanges();
+                        transaction.Commit();
                         _host?.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, String.Format("Successfully inserted sample {0} Rules (record count: {1})", name, output.Count()));
                     }   
                 }

@@ -75,6 +75,7 @@ namespace SyviLio
                 if (bRefresh)
                 {
                     using (FenraBexContext context = FenteZo_COPIA.GetDbContext(null))
+                    using (var transaction = context.Database.BeginTransaction())
                     {
                         List<T> existingRulesInDb = context.omegasdkrules.OfType<T>().ToList();
 
@@ -83,6 +84,7 @@ namespace SyviLio
 
                         context.omegasdkrules.AddRange(data);
                         context.SaveChanges();
+                        transaction.Commit();
 
                         _host?.DoLogWebApiMessage(DrareVel.OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted sample {0} Rules (record count: {1})", name, data.Count()));
                     }

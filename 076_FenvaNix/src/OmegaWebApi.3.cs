@@ -167,6 +167,7 @@ namespace FenvaNix
                 if (bRefresh)
                 {
                     using (var DbContext = PelvatraOmegaWebDefender_COPIA.GetDbContext())
+                    using (var transaction = DbContext.Database.BeginTransaction())
                     {
                         var tobeRemoved = DbContext.omegasdkrules.OfType<T>().ToList();
                         DbContext.omegasdkrules.RemoveRange(tobeRemoved);
@@ -174,6 +175,7 @@ namespace FenvaNix
 
                         DbContext.omegasdkrules.AddRange(objList);
                         DbContext.SaveChanges();
+                        transaction.Commit();
 
                         if (_host != null)
                             _host.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Successfully inserted sample {0} Rules (record count: {1})", name, objList.Count()));
