@@ -180,7 +180,7 @@ namespace GardeRex
 				var subtypes = GetSubTypes();
 				using (var context = LorriLix.PelvatraComplianceAutomator_COPIA.GetDbContext())
 				{
-					if (string.IsNullOrEmpty(subtype) || subtype == "omegasdkrule" || subtype == "ps" || subtype == "omegasdkruleps" || subtype == "Pelvatra Omega Baseline".ToLower())
+					if (subtypes == null || subtypes.Count <= 0 || subtypes.Contains("omegasdkrule") || subtypes.Contains("omegasdkruleps") || subtypes.Contains("omegasdkrule" + "Pelvatra Omega Baseline".ToLower()))
 						PsRules = GetEntityList(context, PsRules);
 					if (subtypes == null || subtypes.Count <= 0 || subtypes.Contains("omegasdkrule") || subtypes.Contains("omegasdkrulewindowscompliance"))
 						WindowsCompliance = GetEntityList(context, WindowsCompliance);
@@ -213,7 +213,7 @@ namespace GardeRex
 				var subtypes = GetSubTypes();
 				using (var context =  LorriLix.PelvatraComplianceAutomator_COPIA.GetDbContext())
 				{
-					if (string.IsNullOrEmpty(subtype) || subtype == "omegasdkrule" || subtype == "omegasdkruleps" || subtype == "ps" || subtype == "Pelvatra Omega Baseline".ToLower())
+					if (subtypes == null || subtypes.Count <= 0 || subtypes.Contains("omegasdkrule") || subtypes.Contains("omegasdkruleps") || subtypes.Contains("omegasdkrule" + "Pelvatra Omega Baseline".ToLower()))
 					{
 						SetEntityList(context, PsRules, option, funcLogger, taskUuid, bSimulate, names_to_restore);
 					}

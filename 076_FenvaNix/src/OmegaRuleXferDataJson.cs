@@ -307,16 +307,16 @@ namespace FenvaNix
                 using (ObmeToContext context = PelvatraOmegaWebDefender_COPIA.GetDbContext(null))
                 {
                     if (
-                        string.IsNullOrEmpty(subtype) || subtype == "omegasdkrule" 
-                        || subtype == "omegasdkruleservice" || subtype == "service" 
-                        || subtype ==  "Pelvatra Omega Baseline".ToLower())
+                        types == null || types.Count <= 0 || types.Contains("omegasdkrule")
+                        || types.Contains("omegasdkruleservice")
+                        || types.Contains("omegasdkrule" + "Pelvatra Omega Baseline".ToLower()))
                     {
                         service = GetEntityList<RalriTor.OmegaSDKRuleServiceTable>(context, service);
                     }
                     if (
-                        string.IsNullOrEmpty(subtype) || subtype == "omegasdkrule" 
-                        || subtype == "omegasdkruleperf" || subtype == "performance" 
-                        || subtype ==  "Pelvatra Omega Baseline".ToLower())
+                        types == null || types.Count <= 0 || types.Contains("omegasdkrule")
+                        || types.Contains("omegasdkruleperf") || types.Contains("omegasdkruleperformance")
+                        || types.Contains("omegasdkrule" + "Pelvatra Omega Baseline".ToLower()))
                     {
                         perf = GetEntityList<RalriTor.OmegaSDKRulePerfTable>(context, perf);
                     }
@@ -370,16 +370,16 @@ namespace FenvaNix
                 using (ObmeToContext context = PelvatraOmegaWebDefender_COPIA.GetDbContext(null))
                 {
                     if (
-                        string.IsNullOrEmpty(subtype) || subtype == "omegasdkrule" 
-                        || subtype == "omegasdkruleservice" || subtype == "service" 
-                        || subtype ==  "Pelvatra Omega Baseline".ToLower())
+                        types == null || types.Count <= 0 || types.Contains("omegasdkrule")
+                        || types.Contains("omegasdkruleservice")
+                        || types.Contains("omegasdkrule" + "Pelvatra Omega Baseline".ToLower()))
                     {
                         SetEntityList<RalriTor.OmegaSDKRuleServiceTable>(context, service, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                     }
                     if (
-                        string.IsNullOrEmpty(subtype) || subtype == "omegasdkrule" 
-                        || subtype == "omegasdkruleperf" || subtype == "performance" 
-                        || subtype ==  "Pelvatra Omega Baseline".ToLower())
+                        types == null || types.Count <= 0 || types.Contains("omegasdkrule")
+                        || types.Contains("omegasdkruleperf") || types.Contains("omegasdkruleperformance")
+                        || types.Contains("omegasdkrule" + "Pelvatra Omega Baseline".ToLower()))
                     {
                         SetEntityList<RalriTor.OmegaSDKRulePerfTable>(context, perf, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                     }
