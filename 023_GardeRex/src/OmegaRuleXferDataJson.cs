@@ -566,7 +566,7 @@ namespace GardeRex
 					{
 						try
 						{
-							var newName = updatedNames[data.name.ToUpper()];
+							var newName = updatedNames.ContainsKey(data.name.ToUpper()) ? updatedNames[data.name.ToUpper()] : string.Empty;
 							if (string.IsNullOrEmpty(newName))
 							{
 								funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name, null);
