@@ -901,6 +901,7 @@ namespace SyroRix
                         }
                         catch (Exception ex)
                         {
+                            bku.failed++;
                             log.ErrorFormat(" *** FAILED *** - {0} ({1})", name, ex.ExceptionSimpleToString());
                             RalriTor.Helper.Utilities.ResetContext(ctx);
                         }

@@ -1558,6 +1558,7 @@ namespace DrateVo
             }
             catch (Exception ex)
             {
+              ++bku.failed;
               log.ErrorFormat(" *** FAILED *** - {0} ({1})", name, ex.ExceptionSimpleToString());
               RalriTor.Helper.Utilities.ResetContext(ctx);
             }
