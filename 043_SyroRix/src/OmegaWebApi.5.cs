@@ -139,6 +139,7 @@ namespace SyroRix
                                     if (!FillMailFlowTestRuleInfo(rscache, ref omegaRuleMailFlowTest))
                                     {
                                         log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                                        RalriTor.Helper.Utilities.ResetContext(ctx);
                                         continue;
                                     }
                                     break;
@@ -171,6 +172,7 @@ namespace SyroRix
                                     if (!FillOutlookMAPIConnectivityRuleInfo(rscache, ref omegaRuleOutlookMAPIConnectivity))
                                     {
                                         log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                                        RalriTor.Helper.Utilities.ResetContext(ctx);
                                         continue;
                                     }
                                     break;
@@ -203,6 +205,7 @@ namespace SyroRix
                                     if (!FillExchangeWebServiceRuleInfo(rscache, ref omegaRuleExchangeWebService))
                                     {
                                         log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                                        RalriTor.Helper.Utilities.ResetContext(ctx);
                                         continue;
                                     }
                                     break;
@@ -235,6 +238,7 @@ namespace SyroRix
                                     if (!FillServiceHealthRuleInfo(rscache, ref omegaRuleServiceHealth))
                                     {
                                         log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                                        RalriTor.Helper.Utilities.ResetContext(ctx);
                                         continue;
                                     }
                                     break;
@@ -267,6 +271,7 @@ namespace SyroRix
                                     if (!FillExchangeTransportQueueRuleInfo(rscache, ref omegaRuleTransportQueue))
                                     {
                                         log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                                        RalriTor.Helper.Utilities.ResetContext(ctx);
                                         continue;
                                     }
                                     break;
@@ -299,6 +304,7 @@ namespace SyroRix
                                     if (!FillExchangeTransportConnectorRuleInfo(rscache, ref omegaRuleTransportConnector))
                                     {
                                         log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                                        RalriTor.Helper.Utilities.ResetContext(ctx);
                                         continue;
                                     }
                                     break;
@@ -331,6 +337,7 @@ namespace SyroRix
                                     if (!FillExchangeInformationStorageMailboxDatabaseRuleInfo(rscache, ref omegaRuleMailboxDatabase))
                                     {
                                         log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                                        RalriTor.Helper.Utilities.ResetContext(ctx);
                                         continue;
                                     }
                                     break;
@@ -363,6 +370,7 @@ namespace SyroRix
                                     if (!FillExchangeInformationStoragePublicFolderDatabaseRuleInfo(rscache, ref omegaRulePublicFolderDatabase))
                                     {
                                         log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                                        RalriTor.Helper.Utilities.ResetContext(ctx);
                                         continue;
                                     }
                                     break;
@@ -395,6 +403,7 @@ namespace SyroRix
                                     if (!FillExchangeMailboxSizeLimitRuleInfo(rscache, ref omegaRuleMailboxSizeLimit))
                                     {
                                         log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                                        RalriTor.Helper.Utilities.ResetContext(ctx);
                                         continue;
                                     }
                                     break;
@@ -426,6 +435,7 @@ namespace SyroRix
                                     if (!FillExchangeInformationStorageMailboxDatabaseStatusRuleInfo(rscache, ref omegaRuleMailboxDatabaseStatus))
                                     {
                                         log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                                        RalriTor.Helper.Utilities.ResetContext(ctx);
                                         continue;
                                     }
                                     break;
@@ -458,6 +468,7 @@ namespace SyroRix
                                     if (!FillExchangeMailboxMessageCountRuleInfo(rscache, ref omegaRuleMailboxMessageCount))
                                     {
                                         log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                                        RalriTor.Helper.Utilities.ResetContext(ctx);
                                         continue;
                                     }
                                     break;
@@ -490,6 +501,7 @@ namespace SyroRix
                                     if (!FillExchangeInactiveMailboxRuleInfo(rscache, ref omegaRuleInactiveMailbox))
                                     {
                                         log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                                        RalriTor.Helper.Utilities.ResetContext(ctx);
                                         continue;
                                     }
                                     break;
@@ -521,6 +533,7 @@ namespace SyroRix
                                     if (!FillExchangeInactiveMailboxUserRuleInfo(rscache, ref omegaRuleInactiveMailboxUser))
                                     {
                                         log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                                        RalriTor.Helper.Utilities.ResetContext(ctx);
                                         continue;
                                     }
                                     break;
@@ -553,6 +566,7 @@ namespace SyroRix
                                     if (!FillExchangeMailboxQuotaRuleInfo(rscache, ref omegaRuleMailboxQuota))
                                     {
                                         log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                                        RalriTor.Helper.Utilities.ResetContext(ctx);
                                         continue;
                                     }
                                     break;
@@ -582,6 +596,7 @@ namespace SyroRix
                                     if (!FillSMTPProtocolRuleInfo(rscache, ref omegaRuleSMTPProtocol))
                                     {
                                         log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                                        RalriTor.Helper.Utilities.ResetContext(ctx);
                                         continue;
                                     }
                                     break;
@@ -611,6 +626,7 @@ namespace SyroRix
                                     if (!FillPOPProtocolRuleInfo(rscache, ref omegaRulePOPProtocol))
                                     {
                                         log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                                        RalriTor.Helper.Utilities.ResetContext(ctx);
                                         continue;
                                     }
                                     break;
@@ -640,6 +656,7 @@ namespace SyroRix
                                     if (!FillIMAPProtocolRuleInfo(rscache, ref omegaRuleIMAPProtocol))
                                     {
                                         log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                                        RalriTor.Helper.Utilities.ResetContext(ctx);
                                         continue;
                                     }
                                     break;

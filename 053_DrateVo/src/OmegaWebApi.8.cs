@@ -154,6 +154,7 @@ namespace DrateVo
                   if (!FillDataFileRuleInfo(rule, ref data_file))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -180,6 +181,7 @@ namespace DrateVo
                   if (!FillDataFile_Size_By_TablespaceRuleInfo(rule, ref datafile_size_by_tablespace))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -206,6 +208,7 @@ namespace DrateVo
                   if (!FillDataFile_Size_By_FilenameRuleInfo(rule, ref datafile_size_by_filename))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -232,6 +235,7 @@ namespace DrateVo
                   if (!FillDataFileFreeSpacePCTRuleInfo(rule, ref datafile_freespacePCT))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -258,6 +262,7 @@ namespace DrateVo
                   if (!FillDataFileExtentsPCTRuleInfo(rule, ref tablespace_extentspctused))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -284,6 +289,7 @@ namespace DrateVo
                   if (!FillTemporaryTablespaceRuleInfo(rule, ref temptablespace))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -310,6 +316,7 @@ namespace DrateVo
                   if (!FillTemporaryTablespaceSizeByTablespaceRuleInfo(rule, ref temptablespace_sizebytablespace))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -336,6 +343,7 @@ namespace DrateVo
                   if (!FillTemporaryTablespaceFreeSpacePCTRuleInfo(rule, ref temptablespace_freespacepct))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -362,6 +370,7 @@ namespace DrateVo
                   if (!FillTemporaryTablespaceFreePCTByTableSpaceRuleInfo(rule, ref temptablespace_freespacebytablespace))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -388,6 +397,7 @@ namespace DrateVo
                   if (!FillUndoTablespaceRuleInfo(rule, ref undotablespace))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -414,6 +424,7 @@ namespace DrateVo
                   if (!FillUndoTablespaceSizeByTablespaceRuleInfo(rule, ref undotablespace_sizebytablespace))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -440,6 +451,7 @@ namespace DrateVo
                   if (!FillUndoTablespaceFreePCTRuleInfo(rule, ref undotablespace_freepct))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -466,6 +478,7 @@ namespace DrateVo
                   if (!FillUndoTablespaceFreePCTByTablespaceRuleInfo(rule, ref undotablespace_freepct_by_tablespace))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -514,6 +527,7 @@ namespace DrateVo
                   if (!FillPartitionTableFreeSpaceRuleInfo(rule, ref partitiontable_freespace))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -540,6 +554,7 @@ namespace DrateVo
                   if (!FillTableLogFileSizeRuleInfo(rule, ref tablecount))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -566,6 +581,7 @@ namespace DrateVo
                   if (!FillParseCPUUsageRuleInfo(rule, ref ParseCpuUsage))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -592,6 +608,7 @@ namespace DrateVo
                   if (!FillRecursiveCPUUsageRuleInfo(rule, ref RecursiveCpuUsage))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -618,6 +635,7 @@ namespace DrateVo
                   if (!FillMemoryUsageRuleInfo(rule, ref MemoryUsage))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -644,6 +662,7 @@ namespace DrateVo
                   if (!FillBufferNowaitRatioRuleInfo(rule, ref BufferNowaitRatio))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -670,6 +689,7 @@ namespace DrateVo
                   if (!FillRedoNowaitRatioRuleInfo(rule, ref RedoNowaitRatio))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -696,6 +716,7 @@ namespace DrateVo
                   if (!FillSoftParseRatioRuleInfo(rule, ref SoftParseRatio))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -722,6 +743,7 @@ namespace DrateVo
                   if (!FillPhysicalReadsRuleInfo(rule, ref PhysicalReads))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -748,6 +770,7 @@ namespace DrateVo
                   if (!FillBusyServerRuleInfo(rule, ref BusyServer))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -774,6 +797,7 @@ namespace DrateVo
                   if (!FillAvailableProcessPercentageRuleInfo(rule, ref AvailableProcessPercentage))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -800,6 +824,7 @@ namespace DrateVo
                   if (!FillExcessiveExecutionTimeRuleInfo(rule, ref ExcessiveExecutionTime))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -826,6 +851,7 @@ namespace DrateVo
                   if (!FillBufferCacheUsageRuleInfo(rule, ref BufferCacheUsage))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -852,6 +878,7 @@ namespace DrateVo
                   if (!FillLibraryCacheUsageRuleInfo(rule, ref LibraryCacheUsage))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -878,6 +905,7 @@ namespace DrateVo
                   if (!FillDictionaryCacheUsageRuleInfo(rule, ref DictionaryCacheUsage))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -904,6 +932,7 @@ namespace DrateVo
                   if (!FillLongSessionUsageRuleInfo(rule, ref LongSessionUsage))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -930,6 +959,7 @@ namespace DrateVo
                   if (!FillSessionCountRuleInfo(rule, ref SessionCount))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -956,6 +986,7 @@ namespace DrateVo
                   if (!FillSystemGlobalAreaDBBufferRuleInfo(rule, ref SystemGlobalAreaDBBuffer))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -982,6 +1013,7 @@ namespace DrateVo
                   if (!FillSystemGlobalAreaRedoBufferRuleInfo(rule, ref SystemGlobalAreaRedoBuffer))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -1008,6 +1040,7 @@ namespace DrateVo
                   if (!FillSystemGlobalAreaVariableRuleInfo(rule, ref SystemGlobalAreaVariable))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -1034,6 +1067,7 @@ namespace DrateVo
                   if (!FillExcessiveCPUUsageRuleInfo(rule, ref ExcessiveCPUUsage))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -1192,6 +1226,7 @@ namespace DrateVo
                   if (!FillOwnerCountRuleInfo(rule, ref OwnerCount))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -1218,6 +1253,7 @@ namespace DrateVo
                   if (!FillBackupPendingRuleInfo(rule, ref BackupPending))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -1244,6 +1280,7 @@ namespace DrateVo
                   if (!FillTableCountRuleInfo(rule, ref TableCount))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -1270,6 +1307,7 @@ namespace DrateVo
                   if (!FillProcessCountRuleInfo(rule, ref ProcessCount))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -1318,6 +1356,7 @@ namespace DrateVo
                   if (!FillSortToDiskRatioRuleInfo(rule, ref SortToDiskRatio))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
@@ -1388,6 +1427,7 @@ namespace DrateVo
                   if (!FillLongestBlockedSessionRuleInfo(rule, ref longestBlockedSession))
                   {
                     log.InfoFormat("SKIPPED - {0} (Invalid Rule condition. No need to convert)", name);
+                    RalriTor.Helper.Utilities.ResetContext(ctx);
                     continue;
                   }
                   break;
