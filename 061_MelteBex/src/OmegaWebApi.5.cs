@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using DrareVel;
@@ -608,7 +609,7 @@ namespace MelteBex
 
                             try 
                             {
-                                OUT_objRule.critical = double.Parse(RuleOpts[0]);   //[0]  - critical value
+                                OUT_objRule.critical = double.Parse(RuleOpts[0], CultureInfo.InvariantCulture);   //[0]  - critical value
                             }
                             catch
                             {
