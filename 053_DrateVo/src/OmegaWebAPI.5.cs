@@ -247,13 +247,7 @@ namespace DrateVo
                                 if (match.bundled == false)
                                 {
                                     match.bundled = true;
-                                    try
-                                    {
-                                        context.SaveChanges();
-                                    }
-                                    catch
-                                    {
-                                    }
+                                    context.SaveChanges();
                                     _host?.DoLogWebApiMessage(OmegaErrLevel.INFORMATIONAL, string.Format("Flagged sample Rule: {0}", entry.name));
                                 }
                                 else
