@@ -167,6 +167,14 @@ namespace Backend.Tests
             Assert.True(domain.api.ImportATRules(xml, false, false, null, null, null, null, null));
             Assert.Equal(0, host.bku.added);
             Assert.Equal(1, host.bku.skipped);
+
+            // overwriting: EWS1 now has an unapproved condition (6 = 0) and is skipped; saving EWS2 must not save its new description
+            File.WriteAllText(xml, "<RULES><RULE><NAME>EWS1</NAME><DESCRIPTION>changed</DESCRIPTION>"
+                + "<RULE_TYPE>d6a602e9-227f-46d9-84dc-7f931d0dc7ee</RULE_TYPE><RULE_DEF_1>a\tb\tc\t1\t1\t77\t0\tx\tx\tx\t0</RULE_DEF_1></RULE>"
+                + "<RULE><NAME>EWS2</NAME><RULE_TYPE>d6a602e9-227f-46d9-84dc-7f931d0dc7ee</RULE_TYPE><RULE_DEF_1>a\tb\tc\t1\t1\t77\t4\tx\tx\tx\t0</RULE_DEF_1></RULE></RULES>");
+            Assert.True(domain.api.ImportATRules(xml, true, false, null, null, null, null, null));
+            Assert.Equal(1, host.bku.added);
+            Assert.Equal("legacy", domain.api.GetByName("EWS1").description);
             Unload(pool);
         }
     }
