@@ -55,7 +55,7 @@ namespace ArgentSMS
                 using (HttpClient client = new HttpClient())
                 {
                     client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic",
-                        Convert.ToBase64String(Encoding.ASCII.GetBytes(config.Twilio_Sid + ":" + config.Twilio_Token)));
+                        Convert.ToBase64String(Encoding.UTF8.GetBytes(config.Twilio_Sid + ":" + config.Twilio_Token)));
                     var form = new FormUrlEncodedContent(new Dictionary<string, string> { { "To", to }, { "From", from }, { "Body", body } });
                     HttpResponseMessage response = client.PostAsync($"{baseUrl}/2010-04-01/Accounts/{Uri.EscapeDataString(config.Twilio_Sid)}/Messages.json", form).Result;
                     string text = response.Content.ReadAsStringAsync().Result;

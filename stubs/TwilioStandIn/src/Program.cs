@@ -36,7 +36,7 @@ namespace TwilioStandIn
 
         static string Handle(HttpListenerRequest request, string sid, string token, out int status)
         {
-            string expected = "Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes(sid + ":" + token));
+            string expected = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(sid + ":" + token));
             if (request.HttpMethod != "POST" || request.Url.AbsolutePath != $"/2010-04-01/Accounts/{sid}/Messages.json")
             {
                 status = 404;
