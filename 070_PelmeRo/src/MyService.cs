@@ -127,7 +127,8 @@ namespace PelmeRo
             {
                 try
                 {
-                    EventWaitHandle.OpenExisting(name + "@" + GlobalVariables.EngineName).Set();
+                    using (EventWaitHandle h = EventWaitHandle.OpenExisting(name + "@" + GlobalVariables.EngineName))
+                        h.Set();
                 }
                 catch (Exception ex)
                 {

@@ -178,14 +178,16 @@ namespace AOFSvc
 
             try
             {
-                EventWaitHandle g_eventStop = EventWaitHandle.OpenExisting(strEvent);
-                if (g_eventStop != null)
+                using (EventWaitHandle g_eventStop = EventWaitHandle.OpenExisting(strEvent))
                 {
-                    g_eventStop.Set();
-                }
-                else
-                {
-                    log.WarnFormat("Could not open event: {0}", strEvent);
+                    if (g_eventStop != null)
+                    {
+                        g_eventStop.Set();
+                    }
+                    else
+                    {
+                        log.WarnFormat("Could not open event: {0}", strEvent);
+                    }
                 }
             }
             catch (Exception ex)

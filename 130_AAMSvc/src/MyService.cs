@@ -204,14 +204,16 @@ namespace AAMSvc
 
             try
             {
-                EventWaitHandle h = EventWaitHandle.OpenExisting(Event);
-                if (h != null)
+                using (EventWaitHandle h = EventWaitHandle.OpenExisting(Event))
                 {
-                    h.Set();
-                }
-                else
-                {
-                    log.WarnFormat("Could not open event: {0}", Event);
+                    if (h != null)
+                    {
+                        h.Set();
+                    }
+                    else
+                    {
+                        log.WarnFormat("Could not open event: {0}", Event);
+                    }
                 }
             }
             catch (Exception e)
