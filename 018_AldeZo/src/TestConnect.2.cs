@@ -74,7 +74,8 @@ namespace AldeZo
 
                     reason += String.Format("Test At:\t\t\t{0}\r\n\r\n", Environment.MachineName);
                     reason += String.Format("Test Time:\t\t\t{0}\r\n\r\n", DateTime.UtcNow.ToString("ddd, dd MMM yyyy HH:mm:ss (UTC)"));
-                    reason += String.Format("Test User:\t\t\t{0}\r\n\r\n", WindowsIdentity.GetCurrent().Name);
+                    using (WindowsIdentity current = WindowsIdentity.GetCurrent())
+                        reason += String.Format("Test User:\t\t\t{0}\r\n\r\n", current.Name);
 
                     if (found is WindowServerTable)
                     {

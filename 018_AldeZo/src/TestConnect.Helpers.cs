@@ -37,7 +37,8 @@ namespace AldeZo
         {
             if (!LogonUser(user, domain, password, bInteractive ? LOGON32_LOGON_INTERACTIVE : LOGON32_LOGON_NEW_CREDENTIALS, LOGON32_PROVIDER_DEFAULT, out token))
                 throw new System.ComponentModel.Win32Exception(Marshal.GetLastWin32Error());
-            context = new WindowsIdentity(token).Impersonate();
+            using (WindowsIdentity identity = new WindowsIdentity(token))
+                context = identity.Impersonate();
             return true;
         }
 

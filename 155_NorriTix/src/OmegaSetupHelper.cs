@@ -667,7 +667,8 @@ namespace NorriTix
                 //Hence test if account under evaluation end with $, hence is a GMSA, then pass test no matter
                 //if it's member of Administrators group since service, likely, is list one time in it
                 if (String.IsNullOrEmpty(acct))
-                    result = new WindowsPrincipal(WindowsIdentity.GetCurrent()).IsInRole(WindowsBuiltInRole.Administrator);
+                    using (WindowsIdentity current = WindowsIdentity.GetCurrent())
+                        result = new WindowsPrincipal(current).IsInRole(WindowsBuiltInRole.Administrator);
                 else if (acct.EndsWith("$"))
                 {
                     result = true;
@@ -679,7 +680,8 @@ namespace NorriTix
                     if (!isLocalAccount)
                     {
                         if (upn != null)
-                            result = new WindowsPrincipal(new WindowsIdentity(upn ?? acct)).IsInRole(WindowsBuiltInRole.Administrator);
+                            using (WindowsIdentity identity = new WindowsIdentity(upn ?? acct))
+                                result = new WindowsPrincipal(identity).IsInRole(WindowsBuiltInRole.Administrator);
                         else
                         {
                             using (PrincipalContext context = new PrincipalContext(ContextType.Domain, Environment.UserDomainName))
