@@ -76,7 +76,7 @@ namespace VelmeDor
 
         public override void Close()
         {
-            s.Close();
+            if (!bLeaveOpen) s.Close();
         }
 
         protected override void Dispose(bool disposing)
