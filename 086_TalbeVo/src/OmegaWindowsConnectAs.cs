@@ -255,7 +255,14 @@ namespace TalbeVo
                 }
 
                 // Blocks without a timeout until this process owns the mutex.
-                acquiredMutex = OurMutex.WaitOne();
+                try
+                {
+                    acquiredMutex = OurMutex.WaitOne();
+                }
+                catch (System.Threading.AbandonedMutexException)
+                {
+                    acquiredMutex = true;
+                }
                 key = key.ToUpper();
 
                 // Load the existing dictionary from the file

@@ -44,7 +44,7 @@ namespace RalriTor
 
             String mutexName = mutexDbModel + "." + Path.GetFileNameWithoutExtension(path).ToUpper();
             try { mutex = Mutex.OpenExisting(mutexName); } catch { mutex = new Mutex(false, mutexName); }
-            mutex.WaitOne();
+            try { mutex.WaitOne(); } catch (AbandonedMutexException) { } // the process that held it ended: it is ours now
             return mutex;
         }
 
