@@ -95,8 +95,8 @@ namespace AOFHelper.XferData
             {
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
+                throw;
             }
-            return null;
         }
 
         private bool SetEntityList(List<T> dataList, OmegaRestoreOption option, OmegaXferLogger funcLogger, Guid taskUuid, 

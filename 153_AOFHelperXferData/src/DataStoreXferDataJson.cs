@@ -100,9 +100,8 @@ namespace AOFHelper.XferData
             {
                 log.FatalFormat("Unhandled Exception in {0}: {1}", System.Reflection.MethodBase.GetCurrentMethod().Name, e.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", e.StackTrace);
+                throw;
             }
-
-            return null;
         }
 
         private bool SetEntityList(List<DataStoreTable> dataList, OmegaRestoreOption option, OmegaXferLogger funcLogger, System.Guid taskUuid, bool bSimulate, List<string> names_to_restore, int batchSize = 100)

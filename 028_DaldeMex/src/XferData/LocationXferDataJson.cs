@@ -129,9 +129,8 @@ namespace DaldeMex.XferData
             {
                 log.FatalFormat("Unhandled Exception in {0}: {1}", System.Reflection.MethodBase.GetCurrentMethod().Name, e.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", e.StackTrace);
+                throw;
             }
-
-            return null;
         }
 
         // ----------------------------------------------------------------------------------------
