@@ -637,7 +637,7 @@ namespace SyvaVia
                     return context.omegasdkrules.OfType<OmegaSDKRuleServiceTable>().ToList() as ICollection<T>;
                 }
                 var pr2 = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
-                return context.omegasdkrules.OfType<OmegaSDKRuleServiceTable>().Where(pr2).ToList() as ICollection<T>;
+                return context.omegasdkrules.OfType<OmegaSDKRuleServiceTable>().Where(pr2).OfType<OmegaSDKRuleServiceTable>().ToList() as ICollection<T>;
             }
             if (typeof(T) == typeof(OmegaSDKRulePerfTable))
             {
@@ -646,7 +646,7 @@ namespace SyvaVia
                     return context.omegasdkrules.OfType<OmegaSDKRulePerfTable>().ToList() as ICollection<T>;
                 }
                 var pr2 = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
-                return context.omegasdkrules.OfType<OmegaSDKRulePerfTable>().Where(pr2).ToList() as ICollection<T>;
+                return context.omegasdkrules.OfType<OmegaSDKRulePerfTable>().Where(pr2).OfType<OmegaSDKRulePerfTable>().ToList() as ICollection<T>;
             }
             if (typeof(T) == typeof(OmegaSDKRuleWebsiteAvailabilityTable))
             {
@@ -655,7 +655,7 @@ namespace SyvaVia
                     return context.omegasdkrules.OfType<OmegaSDKRuleWebsiteAvailabilityTable>().ToList() as ICollection<T>;
                 }
                 var pr2 = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
-                return context.omegasdkrules.OfType<OmegaSDKRuleWebsiteAvailabilityTable>().Where(pr2).ToList() as ICollection<T>;
+                return context.omegasdkrules.OfType<OmegaSDKRuleWebsiteAvailabilityTable>().Where(pr2).OfType<OmegaSDKRuleWebsiteAvailabilityTable>().ToList() as ICollection<T>;
             }
             if (typeof(T) == typeof(OmegaSDKRuleWebsiteResponseTimeTable))
             {
@@ -664,7 +664,7 @@ namespace SyvaVia
                     return context.omegasdkrules.OfType<OmegaSDKRuleWebsiteResponseTimeTable>().ToList() as ICollection<T>;
                 }
                 var pr2 = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
-                return context.omegasdkrules.OfType<OmegaSDKRuleWebsiteResponseTimeTable>().Where(pr2).ToList() as ICollection<T>;
+                return context.omegasdkrules.OfType<OmegaSDKRuleWebsiteResponseTimeTable>().Where(pr2).OfType<OmegaSDKRuleWebsiteResponseTimeTable>().ToList() as ICollection<T>;
             }
             if (typeof(T) == typeof(OmegaSDKRuleWebsiteReliabilityTable))
             {
@@ -673,7 +673,7 @@ namespace SyvaVia
                     return context.omegasdkrules.OfType<OmegaSDKRuleWebsiteReliabilityTable>().ToList() as ICollection<T>;
                 }
                 var pr2 = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
-                return context.omegasdkrules.OfType<OmegaSDKRuleWebsiteReliabilityTable>().Where(pr2).ToList() as ICollection<T>;
+                return context.omegasdkrules.OfType<OmegaSDKRuleWebsiteReliabilityTable>().Where(pr2).OfType<OmegaSDKRuleWebsiteReliabilityTable>().ToList() as ICollection<T>;
             }
             if (typeof(T) == typeof(OmegaSDKRuleEmailPerformanceTable))
             {
@@ -682,7 +682,7 @@ namespace SyvaVia
                     return context.omegasdkrules.OfType<OmegaSDKRuleEmailPerformanceTable>().ToList() as ICollection<T>;
                 }
                 var pr2 = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
-                return context.omegasdkrules.OfType<OmegaSDKRuleEmailPerformanceTable>().Where(pr2).ToList() as ICollection<T>;
+                return context.omegasdkrules.OfType<OmegaSDKRuleEmailPerformanceTable>().Where(pr2).OfType<OmegaSDKRuleEmailPerformanceTable>().ToList() as ICollection<T>;
             }
             if (typeof(T) == typeof(OmegaSDKRuleFTPSiteTable))
             {
@@ -691,7 +691,7 @@ namespace SyvaVia
                     return context.omegasdkrules.OfType<OmegaSDKRuleFTPSiteTable>().ToList() as ICollection<T>;
                 }
                 var pr2 = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
-                return context.omegasdkrules.OfType<OmegaSDKRuleFTPSiteTable>().Where(pr2).ToList() as ICollection<T>;
+                return context.omegasdkrules.OfType<OmegaSDKRuleFTPSiteTable>().Where(pr2).OfType<OmegaSDKRuleFTPSiteTable>().ToList() as ICollection<T>;
             }
             if (typeof(T) == typeof(OmegaSDKRuleWebSessionTable))
             {
@@ -700,7 +700,7 @@ namespace SyvaVia
                     return context.omegasdkrules.OfType<OmegaSDKRuleWebSessionTable>().ToList() as ICollection<T>;
                 }
                 var pr2 = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
-                return context.omegasdkrules.OfType<OmegaSDKRuleWebSessionTable>().Where(pr2).ToList() as ICollection<T>;
+                return context.omegasdkrules.OfType<OmegaSDKRuleWebSessionTable>().Where(pr2).OfType<OmegaSDKRuleWebSessionTable>().ToList() as ICollection<T>;
             }
             if (typeof(T) == typeof(OmegaSDKRulePSTable))
             {
@@ -709,7 +709,7 @@ namespace SyvaVia
                     return context.omegasdkrules.OfType<OmegaSDKRulePSTable>().ToList() as ICollection<T>;
                 }
                 var pr2 = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
-                return context.omegasdkrules.OfType<OmegaSDKRulePSTable>().Where(pr2).ToList() as ICollection<T>;
+                return context.omegasdkrules.OfType<OmegaSDKRulePSTable>().Where(pr2).OfType<OmegaSDKRulePSTable>().ToList() as ICollection<T>;
             }
             if (typeof(T) == typeof(OmegaSDKRuleIISWebsiteAvailabilityTable))
             {
@@ -718,7 +718,7 @@ namespace SyvaVia
                     return context.omegasdkrules.OfType<OmegaSDKRuleIISWebsiteAvailabilityTable>().ToList() as ICollection<T>;
                 }
                 var pr2 = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
-                return context.omegasdkrules.OfType<OmegaSDKRuleIISWebsiteAvailabilityTable>().Where(pr2).ToList() as ICollection<T>;
+                return context.omegasdkrules.OfType<OmegaSDKRuleIISWebsiteAvailabilityTable>().Where(pr2).OfType<OmegaSDKRuleIISWebsiteAvailabilityTable>().ToList() as ICollection<T>;
             }
             if (typeof(T) == typeof(OmegaSDKRuleIISWebsiteResponseTimeTable))
             {
@@ -727,7 +727,7 @@ namespace SyvaVia
                     return context.omegasdkrules.OfType<OmegaSDKRuleIISWebsiteResponseTimeTable>().ToList() as ICollection<T>;
                 }
                 var pr2 = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
-                return context.omegasdkrules.OfType<OmegaSDKRuleIISWebsiteResponseTimeTable>().Where(pr2).ToList() as ICollection<T>;
+                return context.omegasdkrules.OfType<OmegaSDKRuleIISWebsiteResponseTimeTable>().Where(pr2).OfType<OmegaSDKRuleIISWebsiteResponseTimeTable>().ToList() as ICollection<T>;
             }
             if (typeof(T) == typeof(OmegaSDKRuleIISWebsiteErrorCodeCheckTable))
             {
@@ -736,7 +736,7 @@ namespace SyvaVia
                     return context.omegasdkrules.OfType<OmegaSDKRuleIISWebsiteErrorCodeCheckTable>().ToList() as ICollection<T>;
                 }
                 var pr2 = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
-                return context.omegasdkrules.OfType<OmegaSDKRuleIISWebsiteErrorCodeCheckTable>().Where(pr2).ToList() as ICollection<T>;
+                return context.omegasdkrules.OfType<OmegaSDKRuleIISWebsiteErrorCodeCheckTable>().Where(pr2).OfType<OmegaSDKRuleIISWebsiteErrorCodeCheckTable>().ToList() as ICollection<T>;
             }
             if (typeof(T) == typeof(OmegaSDKRuleIISApplicationPoolAvailabilityTable))
             {
@@ -745,7 +745,7 @@ namespace SyvaVia
                     return context.omegasdkrules.OfType<OmegaSDKRuleIISApplicationPoolAvailabilityTable>().ToList() as ICollection<T>;
                 }
                 var pr2 = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
-                return context.omegasdkrules.OfType<OmegaSDKRuleIISApplicationPoolAvailabilityTable>().Where(pr2).ToList() as ICollection<T>;
+                return context.omegasdkrules.OfType<OmegaSDKRuleIISApplicationPoolAvailabilityTable>().Where(pr2).OfType<OmegaSDKRuleIISApplicationPoolAvailabilityTable>().ToList() as ICollection<T>;
             }
             if (typeof(T) == typeof(OmegaSDKRuleIISWorkerProcessCPUUsageTable))
             {
@@ -754,7 +754,7 @@ namespace SyvaVia
                     return context.omegasdkrules.OfType<OmegaSDKRuleIISWorkerProcessCPUUsageTable>().ToList() as ICollection<T>;
                 }
                 var pr2 = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
-                return context.omegasdkrules.OfType<OmegaSDKRuleIISWorkerProcessCPUUsageTable>().Where(pr2).ToList() as ICollection<T>;
+                return context.omegasdkrules.OfType<OmegaSDKRuleIISWorkerProcessCPUUsageTable>().Where(pr2).OfType<OmegaSDKRuleIISWorkerProcessCPUUsageTable>().ToList() as ICollection<T>;
             }
             if (typeof(T) == typeof(OmegaSDKRuleIISWorkerProcessCountTable))
             {
@@ -763,7 +763,7 @@ namespace SyvaVia
                     return context.omegasdkrules.OfType<OmegaSDKRuleIISWorkerProcessCountTable>().ToList() as ICollection<T>;
                 }
                 var pr2 = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
-                return context.omegasdkrules.OfType<OmegaSDKRuleIISWorkerProcessCountTable>().Where(pr2).ToList() as ICollection<T>;
+                return context.omegasdkrules.OfType<OmegaSDKRuleIISWorkerProcessCountTable>().Where(pr2).OfType<OmegaSDKRuleIISWorkerProcessCountTable>().ToList() as ICollection<T>;
             }
             if (typeof(T) == typeof(OmegaSDKRuleIISWorkerProcessStatusTable))
             {
@@ -772,7 +772,7 @@ namespace SyvaVia
                     return context.omegasdkrules.OfType<OmegaSDKRuleIISWorkerProcessStatusTable>().ToList() as ICollection<T>;
                 }
                 var pr2 = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
-                return context.omegasdkrules.OfType<OmegaSDKRuleIISWorkerProcessStatusTable>().Where(pr2).ToList() as ICollection<T>;
+                return context.omegasdkrules.OfType<OmegaSDKRuleIISWorkerProcessStatusTable>().Where(pr2).OfType<OmegaSDKRuleIISWorkerProcessStatusTable>().ToList() as ICollection<T>;
             }
             if (typeof(T) == typeof(OmegaSDKRuleServerUptimeTable))
             {
@@ -781,7 +781,7 @@ namespace SyvaVia
                     return context.omegasdkrules.OfType<OmegaSDKRuleServerUptimeTable>().ToList() as ICollection<T>;
                 }
                 var pr2 = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
-                return context.omegasdkrules.OfType<OmegaSDKRuleServerUptimeTable>().Where(pr2).ToList() as ICollection<T>;
+                return context.omegasdkrules.OfType<OmegaSDKRuleServerUptimeTable>().Where(pr2).OfType<OmegaSDKRuleServerUptimeTable>().ToList() as ICollection<T>;
             }
             if (typeof(T) == typeof(OmegaSDKRuleIdleWorkersTable))
             {
@@ -790,7 +790,7 @@ namespace SyvaVia
                     return context.omegasdkrules.OfType<OmegaSDKRuleIdleWorkersTable>().ToList() as ICollection<T>;
                 }
                 var pr2 = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
-                return context.omegasdkrules.OfType<OmegaSDKRuleIdleWorkersTable>().Where(pr2).ToList() as ICollection<T>;
+                return context.omegasdkrules.OfType<OmegaSDKRuleIdleWorkersTable>().Where(pr2).OfType<OmegaSDKRuleIdleWorkersTable>().ToList() as ICollection<T>;
             }
             if (typeof(T) == typeof(OmegaSDKRuleBusyWorkersTable))
             {
@@ -799,7 +799,7 @@ namespace SyvaVia
                     return context.omegasdkrules.OfType<OmegaSDKRuleBusyWorkersTable>().ToList() as ICollection<T>;
                 }
                 var pr2 = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
-                return context.omegasdkrules.OfType<OmegaSDKRuleBusyWorkersTable>().Where(pr2).ToList() as ICollection<T>;
+                return context.omegasdkrules.OfType<OmegaSDKRuleBusyWorkersTable>().Where(pr2).OfType<OmegaSDKRuleBusyWorkersTable>().ToList() as ICollection<T>;
             }
             if (typeof(T) == typeof(OmegaSDKRuleTotalAccessTable))
             {
@@ -808,7 +808,7 @@ namespace SyvaVia
                     return context.omegasdkrules.OfType<OmegaSDKRuleTotalAccessTable>().ToList() as ICollection<T>;
                 }
                 var pr2 = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
-                return context.omegasdkrules.OfType<OmegaSDKRuleTotalAccessTable>().Where(pr2).ToList() as ICollection<T>;
+                return context.omegasdkrules.OfType<OmegaSDKRuleTotalAccessTable>().Where(pr2).OfType<OmegaSDKRuleTotalAccessTable>().ToList() as ICollection<T>;
             }
             if (typeof(T) == typeof(OmegaSDKRuleRequestPerSecondTable))
             {
@@ -817,7 +817,7 @@ namespace SyvaVia
                     return context.omegasdkrules.OfType<OmegaSDKRuleRequestPerSecondTable>().ToList() as ICollection<T>;
                 }
                 var pr2 = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
-                return context.omegasdkrules.OfType<OmegaSDKRuleRequestPerSecondTable>().Where(pr2).ToList() as ICollection<T>;
+                return context.omegasdkrules.OfType<OmegaSDKRuleRequestPerSecondTable>().Where(pr2).OfType<OmegaSDKRuleRequestPerSecondTable>().ToList() as ICollection<T>;
             }
             if (typeof(T) == typeof(OmegaSDKRuleBytesPerSecondTable))
             {
@@ -826,7 +826,7 @@ namespace SyvaVia
                     return context.omegasdkrules.OfType<OmegaSDKRuleBytesPerSecondTable>().ToList() as ICollection<T>;
                 }
                 var pr2 = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
-                return context.omegasdkrules.OfType<OmegaSDKRuleBytesPerSecondTable>().Where(pr2).ToList() as ICollection<T>;
+                return context.omegasdkrules.OfType<OmegaSDKRuleBytesPerSecondTable>().Where(pr2).OfType<OmegaSDKRuleBytesPerSecondTable>().ToList() as ICollection<T>;
             }
             throw new MyUserException("Unknown object type: {0}", typeof(T));
         }
