@@ -33,7 +33,7 @@ namespace AAM_DAL
 
             if (!string.IsNullOrEmpty(sqlmi))
             {
-                if (sqlmi.ToUpper() == "ADPASS")
+                if (sqlmi.ToUpper() == "ADINTEGRATE")
                     init.sqlmi = SQLMILogonOption.ADINTEGRATE;
                 else if (sqlmi.ToUpper() == "ADPASS")
                     init.sqlmi = SQLMILogonOption.ADPASS;

@@ -38,7 +38,7 @@ namespace MivoVio
             {
                 if (sqlmi.ToUpper() == "ADPASS")
                     obj.sqlmi = SQLMILogonOption.ADPASS;
-                else if (sqlmi.ToUpper() == "ADINT")
+                else if (sqlmi.ToUpper() == "ADINTEGRATE")
                     obj.sqlmi = SQLMILogonOption.ADINTEGRATE;
                 else
                     obj.sqlmi = SQLMILogonOption.SQLSERVER;

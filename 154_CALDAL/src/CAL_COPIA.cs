@@ -51,7 +51,7 @@ namespace CAL_DAL
                 {
                     sqlServerInitJson.sqlmi = SQLMILogonOption.ADPASS;
                 }
-                else if (sqlmi.ToUpper() == "ADINTEGRATED")
+                else if (sqlmi.ToUpper() == "ADINTEGRATE")
                 {
                     sqlServerInitJson.sqlmi = SQLMILogonOption.ADINTEGRATE;
                 }

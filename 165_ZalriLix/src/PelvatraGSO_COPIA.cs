@@ -47,7 +47,7 @@ namespace ZalriLix
 			{
 				if (sqlmi.ToUpper() == "ADPASS")
 					json.sqlmi = DrareVel.SQLMILogonOption.ADPASS;
-				else if (sqlmi.ToUpper() == "ADINTEGRATED")
+				else if (sqlmi.ToUpper() == "ADINTEGRATE")
 					json.sqlmi = DrareVel.SQLMILogonOption.ADINTEGRATE;
 				else
 					json.sqlmi = DrareVel.SQLMILogonOption.SQLSERVER;

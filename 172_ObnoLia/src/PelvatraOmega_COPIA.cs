@@ -37,7 +37,7 @@ namespace ObnoLia
             {
                 if(sqlmi.ToUpper() == "ADPASS")
                     json.sqlmi = SQLMILogonOption.ADPASS;
-                else if (sqlmi.ToUpper() == "ADINTEGRATED")
+                else if (sqlmi.ToUpper() == "ADINTEGRATE")
                     json.sqlmi = SQLMILogonOption.ADINTEGRATE;
                 else
                     json.sqlmi = SQLMILogonOption.SQLSERVER;

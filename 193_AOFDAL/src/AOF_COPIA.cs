@@ -48,7 +48,7 @@ namespace AOF_DAL
 
             if (!string.IsNullOrEmpty(sqlmi))
             {               
-                if(sqlmi.ToUpper() == "ADPASS")
+                if(sqlmi.ToUpper() == "ADINTEGRATE")
                     json.sqlmi = SQLMILogonOption.ADINTEGRATE;
                 else if (sqlmi.ToUpper() == "ADPASS")
                     json.sqlmi = SQLMILogonOption.ADPASS;
