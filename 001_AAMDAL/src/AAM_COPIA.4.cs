@@ -35,7 +35,7 @@ namespace AAM_DAL
                     if (FreeLock(obj.record_lock))
                     {
                         // update object
-                        try { dbContext.SaveChanges(); } catch (Exception ex) { throw new MyUserException("Failed to release object lock. Exception: AlertTable", ex.Message); }
+                        try { dbContext.SaveChanges(); } catch (Exception ex) { throw new MyUserException("Failed to release object lock: AlertTable. Exception: {0}", ex.Message); }
                     }
                     return;
                 }
@@ -50,7 +50,7 @@ namespace AAM_DAL
                     if (FreeLock(obj.record_lock))
                     {
                         // update object
-                        try { dbContext.SaveChanges(); } catch (Exception ex) { throw new MyUserException("Failed to release object lock. Exception: MacroAlertTable", ex.Message); }
+                        try { dbContext.SaveChanges(); } catch (Exception ex) { throw new MyUserException("Failed to release object lock: MacroAlertTable. Exception: {0}", ex.Message); }
                     }
                     return;
                 }
@@ -61,7 +61,7 @@ namespace AAM_DAL
                     if (FreeLock(obj.record_lock))
                     {
                         // update object
-                        try { dbContext.SaveChanges(); } catch (Exception ex) { throw new MyUserException("Failed to release object lock. Exception: MacroEmailTable", ex.Message); }
+                        try { dbContext.SaveChanges(); } catch (Exception ex) { throw new MyUserException("Failed to release object lock: MacroEmailTable. Exception: {0}", ex.Message); }
                     }
                     return;
                 }
@@ -72,7 +72,7 @@ namespace AAM_DAL
                     if (FreeLock(obj.record_lock))
                     {
                         // update object
-                        try { dbContext.SaveChanges(); } catch (Exception ex) { throw new MyUserException("Failed to release object lock. Exception: MacroSMSTable", ex.Message); }
+                        try { dbContext.SaveChanges(); } catch (Exception ex) { throw new MyUserException("Failed to release object lock: MacroSMSTable. Exception: {0}", ex.Message); }
                     }
                     return;
                 }
@@ -83,7 +83,7 @@ namespace AAM_DAL
                     if (FreeLock(obj.record_lock))
                     {
                         // update object
-                        try { dbContext.SaveChanges(); } catch (Exception ex) { throw new MyUserException("Failed to release object lock. Exception: MacroServiceTable", ex.Message); }
+                        try { dbContext.SaveChanges(); } catch (Exception ex) { throw new MyUserException("Failed to release object lock: MacroServiceTable. Exception: {0}", ex.Message); }
                     }
                     return;
                 }
@@ -110,7 +110,7 @@ namespace AAM_DAL
                     if (FreeLock(obj.record_lock))
                     {
                         // update object
-                        try { dbContext.SaveChanges(); } catch (Exception ex) { throw new MyUserException("Failed to release object lock. Exception: KBTable", ex.Message); }
+                        try { dbContext.SaveChanges(); } catch (Exception ex) { throw new MyUserException("Failed to release object lock: KBTable. Exception: {0}", ex.Message); }
                     }
                     return;
                 }
@@ -121,7 +121,7 @@ namespace AAM_DAL
                     if (FreeLock(obj.record_lock))
                     {
                         // update object
-                        try { dbContext.SaveChanges(); } catch (Exception ex) { throw new MyUserException("Failed to release object lock. Exception: MacroProgramTable", ex.Message); }
+                        try { dbContext.SaveChanges(); } catch (Exception ex) { throw new MyUserException("Failed to release object lock: MacroProgramTable. Exception: {0}", ex.Message); }
                     }
                     return;
                 }
@@ -132,7 +132,7 @@ namespace AAM_DAL
                     if (FreeLock(obj.record_lock))
                     {
                         // update object
-                        try { dbContext.SaveChanges(); } catch (Exception ex) { throw new MyUserException("Failed to release object lock. Exception: MacroAccountTable", ex.Message); }
+                        try { dbContext.SaveChanges(); } catch (Exception ex) { throw new MyUserException("Failed to release object lock: MacroAccountTable. Exception: {0}", ex.Message); }
                     }
                     return;
                 }
@@ -143,7 +143,7 @@ namespace AAM_DAL
                     if (FreeLock(obj.record_lock))
                     {
                         // update object
-                        try { dbContext.SaveChanges(); } catch (Exception ex) { throw new MyUserException("Failed to release object lock. Exception: MacroUserTable", ex.Message); }
+                        try { dbContext.SaveChanges(); } catch (Exception ex) { throw new MyUserException("Failed to release object lock: MacroUserTable. Exception: {0}", ex.Message); }
                     }
                     return;
                 }
@@ -154,7 +154,7 @@ namespace AAM_DAL
                     if (FreeLock(obj.record_lock))
                     {
                         // update object
-                        try { dbContext.SaveChanges(); } catch (Exception ex) { throw new MyUserException("Failed to release object lock. Exception: MacroEventIDTable", ex.Message); }
+                        try { dbContext.SaveChanges(); } catch (Exception ex) { throw new MyUserException("Failed to release object lock: MacroEventIDTable. Exception: {0}", ex.Message); }
                     }
                     return;
                 }

@@ -555,7 +555,7 @@ namespace CAL_DAL
                         }
                         catch (Exception ex)
                         {
-                            throw new MyUserException("Failed to release object lock. Exception: CalendarTable", ex.Message);
+                            throw new MyUserException("Failed to release object lock: CalendarTable. Exception: {0}", ex.Message);
                         }
                     }
                     return;
@@ -578,7 +578,7 @@ namespace CAL_DAL
                         }
                         catch (Exception ex)
                         {
-                            throw new MyUserException("Failed to release object lock. Exception: HolidayTable", ex.Message);
+                            throw new MyUserException("Failed to release object lock: HolidayTable. Exception: {0}", ex.Message);
                         }
                     }
                     return;

@@ -899,7 +899,7 @@ namespace ZalriLix
 						}
 						catch (Exception ex)
 						{
-							throw new MyUserException("Failed to release object lock. Exception: OmegaLocationTable", ex.Message);
+							throw new MyUserException("Failed to release object lock: OmegaLocationTable. Exception: {0}", ex.Message);
 						}
 					}
 
@@ -924,7 +924,7 @@ namespace ZalriLix
 						}
 						catch (Exception ex)
 						{
-							throw new MyUserException("Failed to release object lock. Exception: OmegaContactTable", ex.Message);
+							throw new MyUserException("Failed to release object lock: OmegaContactTable. Exception: {0}", ex.Message);
 						}
 					}
 

@@ -794,7 +794,7 @@ namespace AOF_DAL
                         }
                         catch (Exception ex)
                         {
-                            throw new MyUserException("Failed to release object lock. Exception: DataStoreTable", ex.Message);
+                            throw new MyUserException("Failed to release object lock: DataStoreTable. Exception: {0}", ex.Message);
                         }
                     }
                     return;
@@ -825,7 +825,7 @@ namespace AOF_DAL
                         }
                         catch (Exception ex)
                         {
-                            throw new MyUserException("Failed to release object lock. Exception: BookmarkTable", ex.Message);
+                            throw new MyUserException("Failed to release object lock: BookmarkTable. Exception: {0}", ex.Message);
                         }
                     }
                     return;
