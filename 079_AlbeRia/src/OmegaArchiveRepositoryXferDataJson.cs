@@ -223,7 +223,7 @@ namespace AlbeRia
                                     for (int i = 1; ; i++)
                                     {
                                         string temp_name = string.Format("{0}_{1}", entity.name, i);
-                                        if (!dict.ContainsKey(temp_name.ToUpper()))
+                                        if (!dict.ContainsKey(temp_name.ToUpper()) && !dataList.Any(c => string.Compare(c.name, temp_name, true) == 0))
                                         {
                                             renames[temp_name.ToUpper()] = entity.name;
                                             entity.name = temp_name;

@@ -109,7 +109,7 @@ namespace AlbeRia
                                     do
                                     {
                                         string nameBump = string.Format("{0}_{1}", dataExists.name, nInc);
-                                        if (!dict.ContainsKey(nameBump.ToUpper()))
+                                        if (!dict.ContainsKey(nameBump.ToUpper()) && !dataList.Any(m => string.Compare(m.name, nameBump, true) == 0))
                                         {
                                             renameList[nameBump.ToUpper()] = dataExists.name;
                                             dataExists.name = nameBump;

@@ -177,7 +177,7 @@ namespace AlbeRia
                                     while (true)
                                     {
                                         string name = $"{dataEntity.name}_{(i)}";
-                                        if (!dict.ContainsKey(name.ToUpper()))
+                                        if (!dict.ContainsKey(name.ToUpper()) && !dataList.Any(m => string.Compare(m.name, name, true) == 0))
                                         {
                                             dictRename[name.ToUpper()] = dataEntity.name;
                                             dataEntity.name = name;

@@ -267,7 +267,7 @@ namespace AlbeRia
                                         while (true)
                                         {
                                             name = string.Format("{0}_{1}", data.name, j);
-                                            if (!dict.ContainsKey(name.ToUpper()))
+                                            if (!dict.ContainsKey(name.ToUpper()) && !dataList.Any(m => string.Compare(m.name, name, true) == 0))
                                             {
                                                 dict2[name.ToUpper()] = data.name;
                                                 data.name = name;

@@ -304,7 +304,7 @@ namespace AlbeRia
                                         {
                                             string new_name = String.Format("{0}_{1}", data.name, idx);
 
-                                            if (!dict.ContainsKey(new_name.ToUpper()))
+                                            if (!dict.ContainsKey(new_name.ToUpper()) && !dataList.Any(m => String.Compare(m.name, new_name, true) == 0))
                                             {
                                                 dic_restore_to_new[new_name.ToUpper()] = data.name; // Mark for restoring
 

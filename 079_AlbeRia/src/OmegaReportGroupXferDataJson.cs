@@ -237,7 +237,7 @@ namespace AlbeRia
                                         while (true)
                                         {
                                             String next_possible_name = String.Format("{0}_{1}", data.name, next);
-                                            if (!dict.ContainsKey(next_possible_name.ToUpper()))
+                                            if (!dict.ContainsKey(next_possible_name.ToUpper()) && !dataList.Any(m => String.Compare(m.name, next_possible_name, true) == 0))
                                             {
                                                 rename_dict[next_possible_name.ToUpper()] = data.name;
                                                 data.name = next_possible_name;

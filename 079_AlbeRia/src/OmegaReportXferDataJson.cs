@@ -217,7 +217,7 @@ namespace AlbeRia
                                     while (true)
                                     {
                                         string name = string.Format("{0}_{1}", data.name, nSequence);
-                                        if (!dict.ContainsKey(name.ToUpper()))
+                                        if (!dict.ContainsKey(name.ToUpper()) && !dataList.Any(m => string.Compare(m.name, name, true) == 0))
                                         {
                                             renameAll[name.ToUpper()] = data.name;
                                             data.name = name;

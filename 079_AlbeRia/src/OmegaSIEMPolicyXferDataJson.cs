@@ -237,7 +237,7 @@ namespace AlbeRia
                                     {
                                         string newname = String.Format("{0}_{1}", data.name, index);
 
-                                        if (!dict.ContainsKey(newname.ToUpper()))
+                                        if (!dict.ContainsKey(newname.ToUpper()) && !dataList.Any(m => String.Compare(m.name, newname, true) == 0))
                                         {
                                             renameList[newname.ToUpper()] = data.name;
                                             data.name = newname;

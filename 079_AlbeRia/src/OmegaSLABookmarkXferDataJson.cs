@@ -186,7 +186,7 @@ namespace AlbeRia
                                     for (int i = 1; ; i++)
                                     {
                                         string strNewName = string.Format("{0}_{1}", m2.name, i);
-                                        if (!dict.ContainsKey(strNewName.ToUpper()))
+                                        if (!dict.ContainsKey(strNewName.ToUpper()) && !dataList.Any(m => string.Compare(m.name, strNewName, true) == 0))
                                         {
                                             renamedNameDict[strNewName.ToUpper()] = m2.name;
                                             m2.name = strNewName;

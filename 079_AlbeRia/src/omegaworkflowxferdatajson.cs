@@ -199,7 +199,7 @@ namespace AlbeRia
                                 for (int i = 1; ; i++)
                                 {
                                     String cs = String.Format("{0}_{1}", data.name, i);
-                                    if (!dict.ContainsKey(cs.ToUpper()))
+                                    if (!dict.ContainsKey(cs.ToUpper()) && !dataList.Any(m => String.Compare(m.name, cs, true) == 0))
                                     {
                                         changeList[cs.ToUpper()] = data.name;
                                         data.name = cs;

@@ -160,7 +160,7 @@ namespace ValdaBex.XferData
                                     {
                                         string newName = String.Format("{0}_{1}", newEntity.name, index);
 
-                                        if (!dict.ContainsKey(newName.ToUpper()))
+                                        if (!dict.ContainsKey(newName.ToUpper()) && !dataList.Any(m => string.Compare(m.name, newName, true) == 0))
                                         {
                                             backupList[newName.ToUpper()] = newEntity.name;
                                             newEntity.name = newName;

@@ -160,7 +160,7 @@ namespace AOFHelper.XferData
                                         for (var i = 1; true; i++)
                                         {
                                             var name = string.Format("{0}_{1}", data.name, i);
-                                            if (!dict.ContainsKey(name.ToUpper()))
+                                            if (!dict.ContainsKey(name.ToUpper()) && !dataList.Any(m => string.Compare(m.name, name, true) == 0))
                                             {
                                                 dictKeyToValue[name.ToUpper()] = data.name;
                                                 data.name = name;

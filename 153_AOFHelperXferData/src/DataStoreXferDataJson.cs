@@ -161,7 +161,7 @@ namespace AOFHelper.XferData
                                         while (true)
                                         {
                                             nextName = string.Format("{0}_{1}", update.name, index);
-                                            if (!dict.ContainsKey(nextName.ToUpper()))
+                                            if (!dict.ContainsKey(nextName.ToUpper()) && !dataList.Any(m => string.Compare(m.name, nextName, true) == 0))
                                             {
                                                 xRefDict[nextName.ToUpper()] = update.name;
                                                 update.name = nextName;

@@ -128,7 +128,7 @@ namespace PelreVel.XferData
                                     for (int ix = 1; true; ix++)
                                     {
                                         string nwName = $"{m.name}_{ix}";
-                                        if (!dict.ContainsKey(nwName.ToUpper()))
+                                        if (!dict.ContainsKey(nwName.ToUpper()) && !dataList.Any(x => string.Compare(x.name, nwName, true) == 0))
                                         {
                                             rename_by_uuid_dict[nwName.ToUpper()] = m.name;
                                             m.name = nwName;

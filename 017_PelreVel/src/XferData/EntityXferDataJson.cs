@@ -553,7 +553,7 @@ namespace PelreVel.XferData
                                     for (int i = 1; ; i++)
                                     {
                                         var try_name = string.Format("{0}_{1}", data.name, i);
-                                        if (!dict.ContainsKey(try_name.ToUpper()))
+                                        if (!dict.ContainsKey(try_name.ToUpper()) && !dataList.Any(m => string.Compare(m.name, try_name, true) == 0))
                                         {
                                             lookup[try_name.ToUpper()] = data.name;
                                             data.name = try_name;

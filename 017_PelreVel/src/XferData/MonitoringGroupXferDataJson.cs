@@ -145,7 +145,7 @@ namespace PelreVel.XferData
                                         while (true)
                                         {
                                             string strNewName = string.Format("{0}_{1}", data.name, idx);
-                                            if (!dict.ContainsKey(strNewName.ToUpper()))
+                                            if (!dict.ContainsKey(strNewName.ToUpper()) && !dataList.Any(m => string.Compare(m.name, strNewName, true) == 0))
                                             {
                                                 dictParentInfo[strNewName.ToUpper()] = data.name;
                                                 data.name = strNewName;

@@ -206,7 +206,7 @@ namespace DaldeMex.XferData
                                     while (true)
                                     {
                                         strReplacementName = string.Format("{0}_{1}", entity.name, idx);
-                                        if (!dict.ContainsKey(strReplacementName.ToUpper()))
+                                        if (!dict.ContainsKey(strReplacementName.ToUpper()) && !dataList.Any(m => string.Compare(m.name, strReplacementName, true) == 0))
                                         {
                                             // Record the change of name
                                             renameMapper[strReplacementName.ToUpper()] = entity.name;
