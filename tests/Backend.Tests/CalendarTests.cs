@@ -152,6 +152,23 @@ namespace Backend.Tests
             Assert.True(restored[1].Friday);
         }
 
+        // Keep Both: a restored calendar that meets a changed one of its name takes a name that no other restored calendar has
+        [Fact]
+        public void CalendarKeepBothRestoreRenamesToAFreeName()
+        {
+            NewSqlite("backup.db");
+            CAL_COPIA.Add(Weekdays("Weekdays", Calendar_Holiday_Option.SKIP_COMPLETELY));
+            CAL_COPIA.Add(Weekdays("Weekdays_1", Calendar_Holiday_Option.ALLOWED));
+            var metadata = new Dictionary<string, OmegaXferDataInfo>();
+            Assert.True(OmegaXferDataJson.ExportOneSqlTable<CalendarXferDataJson>(dir, true, metadata));
+
+            NewSqlite("live.db");
+            CAL_COPIA.Add(Weekdays("Weekdays", Calendar_Holiday_Option.ALLOWED));
+            Assert.True(OmegaXferDataJson.ImportOneSqlTable<CalendarXferDataJson>(dir, true, OmegaRestoreOption.RENAME,
+                null, Guid.NewGuid(), false, false, null, null, metadata));
+            Assert.Equal(new[] { "Weekdays", "Weekdays_1", "Weekdays_2" }, CAL_COPIA.Query<CalendarTable>().Select(c => c.name).OrderBy(n => n));
+        }
+
         [Fact]
         public void SceSettingRunsOnTheStandIn()
         {
