@@ -50,7 +50,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleServiceTable>().Where(prT).OfType<OmegaSDKRuleServiceTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleServiceTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRulePerfTable))
@@ -63,7 +63,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRulePerfTable>().Where(prT).OfType<OmegaSDKRulePerfTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRulePerfTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRulePSTable))
@@ -76,7 +76,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRulePSTable>().Where(prT).OfType<OmegaSDKRulePSTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRulePSTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleDataFileTable))
@@ -89,7 +89,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleDataFileTable>().Where(prT).OfType<OmegaSDKRuleDataFileTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleDataFileTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleDataFileSizeByFileNameTable))
@@ -102,7 +102,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleDataFileSizeByFileNameTable>().Where(prT).OfType<OmegaSDKRuleDataFileSizeByFileNameTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleDataFileSizeByFileNameTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleDataFileSizeByTablespaceTable))
@@ -115,7 +115,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleDataFileSizeByTablespaceTable>().Where(prT).OfType<OmegaSDKRuleDataFileSizeByTablespaceTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleDataFileSizeByTablespaceTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleTemporaryTablespaceSizeByTablespaceTable))
@@ -128,7 +128,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleTemporaryTablespaceSizeByTablespaceTable>().Where(prT).OfType<OmegaSDKRuleTemporaryTablespaceSizeByTablespaceTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleTemporaryTablespaceSizeByTablespaceTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleDataFileFreeSpaceTable))
@@ -141,7 +141,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleDataFileFreeSpaceTable>().Where(prT).OfType<OmegaSDKRuleDataFileFreeSpaceTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleDataFileFreeSpaceTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleTemporaryTablespaceFreePCTByTableSpaceTable))
@@ -154,7 +154,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleTemporaryTablespaceFreePCTByTableSpaceTable>().Where(prT).OfType<OmegaSDKRuleTemporaryTablespaceFreePCTByTableSpaceTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleTemporaryTablespaceFreePCTByTableSpaceTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleTablespaceExtentsPercentageTable))
@@ -167,7 +167,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleTablespaceExtentsPercentageTable>().Where(prT).OfType<OmegaSDKRuleTablespaceExtentsPercentageTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleTablespaceExtentsPercentageTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleTemporaryTablespaceTable))
@@ -180,7 +180,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleTemporaryTablespaceTable>().Where(prT).OfType<OmegaSDKRuleTemporaryTablespaceTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleTemporaryTablespaceTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleTemporaryTablespaceFreeSpacePCTTable))
@@ -193,7 +193,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleTemporaryTablespaceFreeSpacePCTTable>().Where(prT).OfType<OmegaSDKRuleTemporaryTablespaceFreeSpacePCTTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleTemporaryTablespaceFreeSpacePCTTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleUndoTablespaceTable))
@@ -206,7 +206,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleUndoTablespaceTable>().Where(prT).OfType<OmegaSDKRuleUndoTablespaceTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleUndoTablespaceTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleUndoTablespaceSizeByTablespaceTable))
@@ -219,7 +219,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleUndoTablespaceSizeByTablespaceTable>().Where(prT).OfType<OmegaSDKRuleUndoTablespaceSizeByTablespaceTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleUndoTablespaceSizeByTablespaceTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleUndoTablespaceFreePCTTable))
@@ -232,7 +232,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleUndoTablespaceFreePCTTable>().Where(prT).OfType<OmegaSDKRuleUndoTablespaceFreePCTTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleUndoTablespaceFreePCTTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleUndoTablespaceFreePCTByTablespaceTable))
@@ -245,7 +245,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleUndoTablespaceFreePCTByTablespaceTable>().Where(prT).OfType<OmegaSDKRuleUndoTablespaceFreePCTByTablespaceTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleUndoTablespaceFreePCTByTablespaceTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleTablespaceOfflineTable))
@@ -258,7 +258,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleTablespaceOfflineTable>().Where(prT).OfType<OmegaSDKRuleTablespaceOfflineTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleTablespaceOfflineTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleTableLogFileSizeTable))
@@ -271,7 +271,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleTableLogFileSizeTable>().Where(prT).OfType<OmegaSDKRuleTableLogFileSizeTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleTableLogFileSizeTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRulePartitionTableFreeSpaceTable))
@@ -284,7 +284,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRulePartitionTableFreeSpaceTable>().Where(prT).OfType<OmegaSDKRulePartitionTableFreeSpaceTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRulePartitionTableFreeSpaceTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleOracleQueryTable))
@@ -297,7 +297,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleOracleQueryTable>().Where(prT).OfType<OmegaSDKRuleOracleQueryTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleOracleQueryTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleParseCPUUsageTable))
@@ -310,7 +310,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleParseCPUUsageTable>().Where(prT).OfType<OmegaSDKRuleParseCPUUsageTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleParseCPUUsageTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleExcessiveCPUUsageTable))
@@ -323,7 +323,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleExcessiveCPUUsageTable>().Where(prT).OfType<OmegaSDKRuleExcessiveCPUUsageTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleExcessiveCPUUsageTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleRecursiveCPUUsageTable))
@@ -336,7 +336,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleRecursiveCPUUsageTable>().Where(prT).OfType<OmegaSDKRuleRecursiveCPUUsageTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleRecursiveCPUUsageTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleMemoryUsageTable))
@@ -349,7 +349,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleMemoryUsageTable>().Where(prT).OfType<OmegaSDKRuleMemoryUsageTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleMemoryUsageTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleBufferNowaitRatioTable))
@@ -362,7 +362,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleBufferNowaitRatioTable>().Where(prT).OfType<OmegaSDKRuleBufferNowaitRatioTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleBufferNowaitRatioTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleRedoNowaitRatioTable))
@@ -375,7 +375,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleRedoNowaitRatioTable>().Where(prT).OfType<OmegaSDKRuleRedoNowaitRatioTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleRedoNowaitRatioTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleSoftParseRatioTable))
@@ -388,7 +388,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleSoftParseRatioTable>().Where(prT).OfType<OmegaSDKRuleSoftParseRatioTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleSoftParseRatioTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRulePhysicalReadsTable))
@@ -401,7 +401,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRulePhysicalReadsTable>().Where(prT).OfType<OmegaSDKRulePhysicalReadsTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRulePhysicalReadsTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleBusyServerTable))
@@ -414,7 +414,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleBusyServerTable>().Where(prT).OfType<OmegaSDKRuleBusyServerTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleBusyServerTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleAvailableProcessPercentageTable))
@@ -427,7 +427,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleAvailableProcessPercentageTable>().Where(prT).OfType<OmegaSDKRuleAvailableProcessPercentageTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleAvailableProcessPercentageTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleExcessiveExecutionTimeTable))
@@ -440,7 +440,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleExcessiveExecutionTimeTable>().Where(prT).OfType<OmegaSDKRuleExcessiveExecutionTimeTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleExcessiveExecutionTimeTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleExcessiveQueryParseTimeTable))
@@ -453,7 +453,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleExcessiveQueryParseTimeTable>().Where(prT).OfType<OmegaSDKRuleExcessiveQueryParseTimeTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleExcessiveQueryParseTimeTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleBufferCacheUsageTable))
@@ -466,7 +466,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleBufferCacheUsageTable>().Where(prT).OfType<OmegaSDKRuleBufferCacheUsageTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleBufferCacheUsageTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleLibraryCacheUsageTable))
@@ -479,7 +479,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleLibraryCacheUsageTable>().Where(prT).OfType<OmegaSDKRuleLibraryCacheUsageTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleLibraryCacheUsageTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleDictionaryCacheUsageTable))
@@ -492,7 +492,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleDictionaryCacheUsageTable>().Where(prT).OfType<OmegaSDKRuleDictionaryCacheUsageTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleDictionaryCacheUsageTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleLongSessionUsageTable))
@@ -505,7 +505,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleLongSessionUsageTable>().Where(prT).OfType<OmegaSDKRuleLongSessionUsageTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleLongSessionUsageTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleSessionCountTable))
@@ -518,7 +518,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleSessionCountTable>().Where(prT).OfType<OmegaSDKRuleSessionCountTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleSessionCountTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleSystemGlobalAreaDBBufferTable))
@@ -531,7 +531,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleSystemGlobalAreaDBBufferTable>().Where(prT).OfType<OmegaSDKRuleSystemGlobalAreaDBBufferTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleSystemGlobalAreaDBBufferTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleSystemGlobalAreaRedoBufferTable))
@@ -544,7 +544,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleSystemGlobalAreaRedoBufferTable>().Where(prT).OfType<OmegaSDKRuleSystemGlobalAreaRedoBufferTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleSystemGlobalAreaRedoBufferTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleSystemGlobalAreaVariableTable))
@@ -557,7 +557,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleSystemGlobalAreaVariableTable>().Where(prT).OfType<OmegaSDKRuleSystemGlobalAreaVariableTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleSystemGlobalAreaVariableTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleParallelProcessingTable))
@@ -570,7 +570,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleParallelProcessingTable>().Where(prT).OfType<OmegaSDKRuleParallelProcessingTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleParallelProcessingTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleBadFileCountTable))
@@ -583,7 +583,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleBadFileCountTable>().Where(prT).OfType<OmegaSDKRuleBadFileCountTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleBadFileCountTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleDatabaseModeTable))
@@ -596,7 +596,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleDatabaseModeTable>().Where(prT).OfType<OmegaSDKRuleDatabaseModeTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleDatabaseModeTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleLogonTriggerStatusTable))
@@ -609,7 +609,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleLogonTriggerStatusTable>().Where(prT).OfType<OmegaSDKRuleLogonTriggerStatusTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleLogonTriggerStatusTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleObjectNameTable))
@@ -622,7 +622,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleObjectNameTable>().Where(prT).OfType<OmegaSDKRuleObjectNameTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleObjectNameTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleBackupCrashedTable))
@@ -635,7 +635,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleBackupCrashedTable>().Where(prT).OfType<OmegaSDKRuleBackupCrashedTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleBackupCrashedTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleOwnerCountTable))
@@ -648,7 +648,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleOwnerCountTable>().Where(prT).OfType<OmegaSDKRuleOwnerCountTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleOwnerCountTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleBackupPendingTable))
@@ -661,7 +661,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleBackupPendingTable>().Where(prT).OfType<OmegaSDKRuleBackupPendingTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleBackupPendingTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleTableCountTable))
@@ -674,7 +674,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleTableCountTable>().Where(prT).OfType<OmegaSDKRuleTableCountTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleTableCountTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleProcessCountTable))
@@ -687,7 +687,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleProcessCountTable>().Where(prT).OfType<OmegaSDKRuleProcessCountTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleProcessCountTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleDatafileOfflineTable))
@@ -700,7 +700,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleDatafileOfflineTable>().Where(prT).OfType<OmegaSDKRuleDatafileOfflineTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleDatafileOfflineTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleSortToDiskRatioTable))
@@ -713,7 +713,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleSortToDiskRatioTable>().Where(prT).OfType<OmegaSDKRuleSortToDiskRatioTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleSortToDiskRatioTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleControlFileCountTable))
@@ -726,7 +726,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleControlFileCountTable>().Where(prT).OfType<OmegaSDKRuleControlFileCountTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleControlFileCountTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleActivityTable))
@@ -739,7 +739,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleActivityTable>().Where(prT).OfType<OmegaSDKRuleActivityTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleActivityTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleBlockedSessionTable))
@@ -752,7 +752,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleBlockedSessionTable>().Where(prT).OfType<OmegaSDKRuleBlockedSessionTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleBlockedSessionTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleLongestBlockedSessionTable))
@@ -765,7 +765,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleLongestBlockedSessionTable>().Where(prT).OfType<OmegaSDKRuleLongestBlockedSessionTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleLongestBlockedSessionTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleSequenceTable))
@@ -778,7 +778,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleSequenceTable>().Where(prT).OfType<OmegaSDKRuleSequenceTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleSequenceTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else if (typeof(T) == typeof(OmegaSDKRuleOracleLogonTable))
@@ -791,7 +791,7 @@ namespace SolraNix
 				{
 					var prT = pr as Expression<Func<OmegaSDKRuleTable, bool>>;
 
-					return context.omegasdkrules.OfType<OmegaSDKRuleOracleLogonTable>().Where(prT).OfType<OmegaSDKRuleOracleLogonTable>().ToList() as ICollection<T>;
+					return context.omegasdkrules.OfType<OmegaSDKRuleOracleLogonTable>().Where(prT).ToList() as ICollection<T>;
 				}
 			}
 			else
