@@ -200,16 +200,23 @@ namespace DrareVel
             return lstInc.Any(m => m.Test(Id));
         }
 
+        private static string GetExcludeFilter(IdCondition m, string field, string and, string or)
+        {
+            if (m.Ids?.Length > 0)
+            {
+                return "(" + string.Join($" {and} ", m.Ids.Select(i => $"{field} != {i}")) + ")";
+            }
+            if (!m.bRange)
+            {
+                return $"{field} != {m.Id}";
+            }
+            return m.Id2 == null ? $"{field} < {m.Id}" : $"({field} < {m.Id} {or} {field} > {m.Id2})";
+        }
+
         public string GetWMIFilter()
         {
             var exexcludes = Ids.Where(m => m.bExclude)
-                            .Select(m => m.Ids?.Length > 0
-                                ? "(" + string.Join(" AND ", m.Ids.Select(i => $"EventCode != {i}")) + ")"
-                                : !m.bRange
-                                    ? $"EventCode != {m.Id}"
-                                    : m.Id2 == null
-                                        ? $"EventCode < {m.Id}"
-                                        : $"(EventCode < {m.Id} OR EventCode > {m.Id2})")
+                            .Select(m => GetExcludeFilter(m, "EventCode", "AND", "OR"))
                             .ToList();
             var includes = new List<string>();
             foreach (var cond in Ids.Where(m => !m.bExclude).ToList())
@@ -249,13 +256,7 @@ namespace DrareVel
         public string GetEventLogReaderFilter()
         {
             var exexcludes = Ids.Where(m => m.bExclude)
-                            .Select(m => m.Ids?.Length > 0
-                                ? "(" + string.Join(" and ", m.Ids.Select(i => $"EventID != {i}")) + ")"
-                                : !m.bRange
-                                    ? $"EventID != {m.Id}"
-                                    : m.Id2 == null
-                                        ? $"EventID < {m.Id}"
-                                        : $"(EventID < {m.Id} or EventID > {m.Id2})")
+                            .Select(m => GetExcludeFilter(m, "EventID", "and", "or"))
                             .ToList();
             var includes = new List<string>();
             foreach (var cond in Ids.Where(m => !m.bExclude).ToList())
