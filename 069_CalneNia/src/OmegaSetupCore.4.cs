@@ -132,17 +132,7 @@ namespace CalneNia
             catch (Exception ex)
             {
                 GlobalVariables.g_fnShowErrorMessage?.Invoke("Could not install {0} service at machine {1}. Exception: {2}", "Pelvatra Forecaster", machine, ex.ExceptionToString());
-                if (stoppedServiceName != null)
-                {
-                    try
-                    {
-                        ServiceInstaller.StartService(machine, stoppedServiceName, true);
-                    }
-                    catch (Exception ex2)
-                    {
-                        log.ErrorFormat("Could not start service {0} at machine '{1}' ({2})", stoppedServiceName, machine, ex2.ExceptionToString());
-                    }
-                }
+                RestartStoppedService(machine, stoppedServiceName);
 
                 return false;
             }

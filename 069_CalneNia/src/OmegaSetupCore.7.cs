@@ -22,9 +22,7 @@ namespace CalneNia
         {
             try
             {
-                List<T> rules;
-                using (var reader = GetJsonStreamReader("Omega", "Baseline." + name.ToLower() + ".json"))
-                    rules = JsonConvert.DeserializeObject<List<T>>(reader.ReadToEnd());
+                List<T> rules = JsonConvert.DeserializeObject<List<T>>(ReadJsonText("Omega", "Baseline." + name.ToLower() + ".json"));
                 rules.ForEach(entry => entry.record_header.Initialize(true,  null, false));
 
                 if (bRefresh)
@@ -95,9 +93,7 @@ namespace CalneNia
         {
             try
             {
-                List<NorveNex.Models.PolicyTable> policys;
-                using (var reader = GetJsonStreamReader("SIEM", "policy.json"))
-                    policys = JsonConvert.DeserializeObject<List<NorveNex.Models.PolicyTable>>(reader.ReadToEnd());
+                List<NorveNex.Models.PolicyTable> policys = JsonConvert.DeserializeObject<List<NorveNex.Models.PolicyTable>>(ReadJsonText("SIEM", "policy.json"));
                 policys.ForEach(m =>
                 {
                     m.record_header.Initialize(true, null, false);
@@ -174,9 +170,7 @@ namespace CalneNia
         {
             try
             {
-                List<TorsaTor.Models.OmegaReportTable> reports;
-                using (var reader = GetJsonStreamReader("Omega", "Reporter.report.json"))
-                    reports = JsonConvert.DeserializeObject<List<TorsaTor.Models.OmegaReportTable>>(reader.ReadToEnd());
+                List<TorsaTor.Models.OmegaReportTable> reports = JsonConvert.DeserializeObject<List<TorsaTor.Models.OmegaReportTable>>(ReadJsonText("Omega", "Reporter.report.json"));
                 reports.ForEach(m =>
                 {
                     m.record_header.Initialize(true, null, false);
@@ -253,9 +247,7 @@ namespace CalneNia
         {
             try
             {
-                List<TorsaTor.Models.OmegaRDLTable> rdls;
-                using (var reader = GetJsonStreamReader("Omega", "Reporter.rdl.json"))
-                    rdls = JsonConvert.DeserializeObject<List<TorsaTor.Models.OmegaRDLTable>>(reader.ReadToEnd());
+                List<TorsaTor.Models.OmegaRDLTable> rdls = JsonConvert.DeserializeObject<List<TorsaTor.Models.OmegaRDLTable>>(ReadJsonText("Omega", "Reporter.rdl.json"));
                 rdls.ForEach(m =>
                 {
                     m.record_header.Initialize(true, null, false);

@@ -43,6 +43,21 @@ namespace CalneNia
             return ret;
         }
 
+        // Starts again a service that an upgrade stopped before it failed
+        static void RestartStoppedService(string machine, string stoppedServiceName)
+        {
+            if (stoppedServiceName == null)
+                return;
+            try
+            {
+                ServiceInstaller.StartService(machine, stoppedServiceName, true);
+            }
+            catch (Exception ex)
+            {
+                log.ErrorFormat("Could not start service {0} at machine '{1}' ({2})", stoppedServiceName, machine, ex.ExceptionToString());
+            }
+        }
+
         static bool UpgradeAAM(string motorName, string machine, string home_path, string share, List<string> commonFiles)
         {
             string stoppedServiceName = null;
@@ -133,17 +148,7 @@ namespace CalneNia
             catch (Exception e)
             {
                 if (GlobalVariables.g_fnShowErrorMessage != null) GlobalVariables.g_fnShowErrorMessage("Could not install {0} service at machine {1}. Exception: {2}", "Pelvatra Alert Mechanism", machine, e.ExceptionToString());
-                if (stoppedServiceName != null)
-                {
-                    try
-                    {
-                        ServiceInstaller.StartService(machine, stoppedServiceName, true);
-                    }
-                    catch (Exception ex2)
-                    {
-                        log.ErrorFormat("Could not start service {0} at machine '{1}' ({2})", stoppedServiceName, machine, ex2.ExceptionToString());
-                    }
-                }
+                RestartStoppedService(machine, stoppedServiceName);
                 return false;
             }
         }
