@@ -24,7 +24,7 @@ namespace BrabeNor
         public int Timeout { get; set; }
         public bool IsLongRunning()
         {
-            return Timeout <= LongRunningTimeout;
+            return Timeout > LongRunningTimeout;
         }
 
         public bool FireAlert(IsShuttingDownCallback shuttingdown, GetAGVarCallback fnGetAGVar, GetCMDBXVarCallback fnGetCMDBXVar, GetCMDBXExtraVarCallback fnGetCMDBXExtraVar, DrareVel.LogLineCallback logger = null, object data = null)
