@@ -110,6 +110,12 @@ namespace BrabeNor
                                     }
                                 }
                             }
+
+                            if (bTimedout)
+                            {
+                                try { process.Kill(); }
+                                catch (InvalidOperationException) { }
+                            }
                         }
                     }
                     catch (Exception ex1)
