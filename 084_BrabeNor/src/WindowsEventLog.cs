@@ -29,7 +29,8 @@ namespace BrabeNor
         {
             try
             {
-                EventLog ev = new EventLog();
+                using (EventLog ev = new EventLog())
+                {
                 ev.Source = this.Source;
 
                 if (String.IsNullOrEmpty(this.LogType))
@@ -79,6 +80,7 @@ namespace BrabeNor
                 ev.WriteEntry(this.Message, this.EventType, this.EventId);
                 
                 return true;
+                }
 
             }
             catch (Exception ex)
@@ -96,7 +98,8 @@ namespace BrabeNor
             // Results are stored in \Eventlog\[log_name]\[source_name]
             List<string> found = new List<string>();
 
-            Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SYSTEM\\CurrentControlSet\\Services\\Eventlog\\" + logName);
+            using (Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SYSTEM\\CurrentControlSet\\Services\\Eventlog\\" + logName))
+            {
             if (rk != null)
             {
                 if (rk.SubKeyCount > 0)
@@ -105,6 +108,7 @@ namespace BrabeNor
                     found.Capacity = rk.SubKeyCount;
                     found.AddRange(sources);
                 }
+            }
             }
 
             return found;
