@@ -380,11 +380,11 @@ namespace QuameVio
         {
             MyMibbrowser p = (MyMibbrowser)sender;
             // In trap mode every node is kept, whichever file defined it. A null or empty tableOid
-            // keeps all nodes, otherwise only OIDs starting with it.
+            // keeps all nodes, otherwise only that OID and the OIDs under it.
             if (p.bTrap || (!string.IsNullOrEmpty(e.NodeFileName) && string.Compare(Path.GetFileName(e.NodeFileName), p.FileName, true) == 0))
             {
                 //hit the mib I'm interested in
-                if (string.IsNullOrEmpty(p.tableOid) || (e.NodeOid.StartsWith(p.tableOid)))
+                if (string.IsNullOrEmpty(p.tableOid) || (e.NodeOid == p.tableOid.TrimEnd('.')) || (e.NodeOid.StartsWith(p.tableOid.TrimEnd('.') + ".")))
                 {
                     p.mibnodes.Add(new MibNodeInfo
                     {
