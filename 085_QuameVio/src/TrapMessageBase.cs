@@ -118,7 +118,7 @@ namespace QuameVio
         {
             string rsp =
                 string.Format("{0}\t{1}\t{2}\t{3}\t{4}\t{5}\t{6}\t{7}\t{8}\t{9}\t{10}\t{11}\t",
-                    TimeStamp.ToString("yyyy-MM-dd HH:mm:ss.fff"),
+                    TimeStamp.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture),
                     this.SourceAddress,
                     this.Hostname,
                     this.TrapOID,
