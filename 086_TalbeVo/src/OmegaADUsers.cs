@@ -120,7 +120,7 @@ namespace TalbeVo
             {
                 using (DirectorySearcher searcher = new DirectorySearcher(rootOU, "(objectCategory=organizationalUnit)"))
                 {
-                    SearchResultCollection results = searcher.FindAll();
+                    using (SearchResultCollection results = searcher.FindAll())
                     foreach (SearchResult sr in results)
                     {
                         output.Add(sr.Path);
@@ -162,8 +162,8 @@ namespace TalbeVo
 
                 // now get NETBIOS for the domain
                 //  connect to the partitions container
-                strDomainSearch = "LDAP://" + forestBase;
-                // This bind uses a serverless path even when a controller was named, and it still
+                strDomainSearch = string.IsNullOrEmpty(req?.domainController) ? "LDAP://" + forestBase : string.Format("LDAP://{0}/{1}", req?.domainController, forestBase);
+                // This bind uses the named controller when one was given, and it still
                 // applies the request's credentials.
                 using (DirectoryEntry cfgOU = GetDirectoryEntry(strDomainSearch, req?.user, req?.password))
                 {
@@ -175,19 +175,21 @@ namespace TalbeVo
                         SearchScope = SearchScope.Subtree
                     })
                     {
-                        var results = partSearch.FindAll();
+                        using (var results = partSearch.FindAll())
                         foreach (var result in results)
                         {
-                            DirectoryEntry netbios = ((SearchResult)result).GetDirectoryEntry();
-                            string DomainDnsName = netbios.Properties["dnsroot"][0].ToString();
-                            string DomainNetbiosName = netbios.Properties["NETBIOSName"][0].ToString();
-                            if (!string.IsNullOrEmpty(DomainDnsName))
+                            using (DirectoryEntry netbios = ((SearchResult)result).GetDirectoryEntry())
                             {
-                                // Keys are upper-cased DNS names so a UPN suffix can be looked up
-                                // regardless of case. For example, dnsRoot corp.example with
-                                // NETBIOS CORP stores CORP.EXAMPLE -> CORP, and a later duplicate
-                                // overwrites the earlier one.
-                                DomainMap[DomainDnsName.ToUpper()] = DomainNetbiosName;
+                                string DomainDnsName = netbios.Properties["dnsroot"][0].ToString();
+                                string DomainNetbiosName = netbios.Properties["NETBIOSName"][0].ToString();
+                                if (!string.IsNullOrEmpty(DomainDnsName))
+                                {
+                                    // Keys are upper-cased DNS names so a UPN suffix can be looked up
+                                    // regardless of case. For example, dnsRoot corp.example with
+                                    // NETBIOS CORP stores CORP.EXAMPLE -> CORP, and a later duplicate
+                                    // overwrites the earlier one.
+                                    DomainMap[DomainDnsName.ToUpper()] = DomainNetbiosName;
+                                }
                             }
                         }
                     }
@@ -229,7 +231,7 @@ namespace TalbeVo
                     PageSize = 1000
                 })
                 {
-                    var results = mySearcher.FindAll();
+                    using (var results = mySearcher.FindAll())
                     foreach (SearchResult result in results)
                     {
                         DirectoryEntry de = result.GetDirectoryEntry();
@@ -338,7 +340,7 @@ namespace TalbeVo
                     PageSize = 1000
                 })
                 {
-                    var results = mySearcher.FindAll();
+                    using (var results = mySearcher.FindAll())
                     foreach (SearchResult result in results)
                     {
                         DirectoryEntry de = result.GetDirectoryEntry();
