@@ -114,7 +114,10 @@ namespace TalbeVo
             }
 
             // Names come back in API order; GetEventLogList sorts them.
-            return elsession.GetLogNames().ToList();
+            using (elsession)
+            {
+                return elsession.GetLogNames().ToList();
+            }
         }
 
         static List<string> GetEventLogListPS(string machine, string user, string password, bool bPSHttps, int PSPort)
@@ -134,16 +137,21 @@ namespace TalbeVo
                 runspace = PSExtensions.GetPSRemotingRunspace(machine, user, password, PSPort, bPSHttps, false);
             }
 
-            // The runspace must be open before a pipeline can be created on it.
-            runspace.Open();
+            Collection<PSObject> results;
+            using (runspace)
+            {
+                // The runspace must be open before a pipeline can be created on it.
+                runspace.Open();
 
-            // set up the PS command
-            string _cmdtext = "get-winevent -listlog * | select-object -property LogName";
+                // set up the PS command
+                string _cmdtext = "get-winevent -listlog * | select-object -property LogName";
 
-            // execute the command pipeline
-            Collection<PSObject> results = runspace
-                                    .CreatePipeline(_cmdtext)
-                                    .Invoke();
+                // execute the command pipeline
+                using (Pipeline pipeline = runspace.CreatePipeline(_cmdtext))
+                {
+                    results = pipeline.Invoke();
+                }
+            }
 
             // process the results
             foreach (PSObject result in results)
