@@ -141,14 +141,23 @@ namespace TalbeVo
             userCredential.Type = type;
             userCredential.Persist = CRED_PERSIST.SESSION;
             NativeCredential ncred = NativeCredential.GetNativeCredential(userCredential);
-            // A credential with the same target and type already present is replaced.
-            bool written = CredWrite(ref ncred, 0);
-            if (!written)
+            try
             {
-                // The error code is read immediately after the call; this relies on SetLastError
-                // on the import.
-                int lastError = Marshal.GetLastWin32Error();
-                throw new Exception(String.Format("CredWrite failed with the error code {0}.", lastError));
+                // A credential with the same target and type already present is replaced.
+                bool written = CredWrite(ref ncred, 0);
+                if (!written)
+                {
+                    // The error code is read immediately after the call; this relies on SetLastError
+                    // on the import.
+                    int lastError = Marshal.GetLastWin32Error();
+                    throw new Exception(String.Format("CredWrite failed with the error code {0}.", lastError));
+                }
+            }
+            finally
+            {
+                Marshal.FreeCoTaskMem(ncred.TargetName);
+                Marshal.ZeroFreeCoTaskMemUnicode(ncred.CredentialBlob);
+                Marshal.FreeCoTaskMem(ncred.UserName);
             }
         }
         /// <summary>
