@@ -471,7 +471,7 @@ namespace ZenriZo
                     if (operation4663 == EnumOperation.OPER_UNKNOWN) operation4663 = EnumOperation.OPER_ATTRIB;
                     continue;
                 }
-                if ((s4663 == "READATTRIBUTES") || (s4663 == "ReadData (or ListDirectory)"))
+                if ((s4663 == "READATTRIBUTES") || (s4663 == "READDATA (OR LISTDIRECTORY)"))
                 {
                     bHasReadAttributesRight = true;
                     continue;
