@@ -172,7 +172,7 @@ namespace ZenriZo
             string sessionname = string.Empty;
             
             // Retrieve the matching logon event
-            using (SQLiteCommand cmd = new SQLiteCommand(sql, conn))
+            using (SQLiteCommand cmd = new SQLiteCommand(sql + " order by EVENT_TIME_UTC desc", conn))
             {
                 cmd.Prepare();
 
