@@ -144,7 +144,7 @@ namespace NorsaRio
                         sql += " decimal ";
                         break;
                     case "System.Double":
-                        sql += " real ";
+                        sql += " float ";
                         break;
                     case "System.DateTime":
                         sql += " datetime2 ";
