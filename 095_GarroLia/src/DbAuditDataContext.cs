@@ -72,7 +72,7 @@ namespace GarroLia
 
             try
             {
-                DbEntityEntry entry = ChangeTracker.Entries().FirstOrDefault();
+                DbEntityEntry entry = ChangeTracker.Entries().FirstOrDefault(x => x.State == EntityState.Added || x.State == EntityState.Modified || x.State == EntityState.Deleted);
                 if (entry == null)
                 { return; }
 
@@ -304,6 +304,11 @@ namespace GarroLia
             catch (Exception e)
             {
                 Console.WriteLine(e.ExceptionToString());
+                foreach (DbEntityEntry<T> failed in ChangeTracker.Entries<T>().Where(x => x.State == EntityState.Added).ToList())
+                {
+                    failed.State = EntityState.Detached;
+                }
+                throw;
             }
         }
 
