@@ -8,12 +8,16 @@ namespace GarroLia
     [DataContract]
     public enum DbAuditLogOperation
     {
+        [EnumMember]
         NONE,
         
+        [EnumMember]
         ADD,
 
+        [EnumMember]
         DELETE,
 
+        [EnumMember]
         UPDATE
     };
 
@@ -21,10 +25,13 @@ namespace GarroLia
     [DataContract]
     public enum DbAuditLogLevel
     {
+        [EnumMember]
         NONE,
 
+        [EnumMember]
         SIMPLE,
 
+        [EnumMember]
         DETAILED
     };
 
