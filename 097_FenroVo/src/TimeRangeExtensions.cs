@@ -41,8 +41,8 @@ namespace FenroVo
 				DateTime et = UseTimeRange.EndTime.Value;
 
 				DateTime dtLocal = ((UseTimeRange.bUseUtc) ? dt.ToUniversalTime() : dt.ToLocalTime());
-				DateTime dtStart = new DateTime(dt.Year, dt.Month, dt.Day, st.Hour, st.Minute, st.Second, ((UseTimeRange.bUseUtc) ? DateTimeKind.Utc : DateTimeKind.Local));
-				DateTime dtEnd = new DateTime(dt.Year, dt.Month, dt.Day, et.Hour, et.Minute, et.Second, ((UseTimeRange.bUseUtc) ? DateTimeKind.Utc : DateTimeKind.Local));
+				DateTime dtStart = new DateTime(dtLocal.Year, dtLocal.Month, dtLocal.Day, st.Hour, st.Minute, st.Second, ((UseTimeRange.bUseUtc) ? DateTimeKind.Utc : DateTimeKind.Local));
+				DateTime dtEnd = new DateTime(dtLocal.Year, dtLocal.Month, dtLocal.Day, et.Hour, et.Minute, et.Second, ((UseTimeRange.bUseUtc) ? DateTimeKind.Utc : DateTimeKind.Local));
 				if (dtStart <= dtEnd)
 				{
 					if (dtLocal < dtStart)
