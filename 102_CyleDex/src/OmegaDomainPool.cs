@@ -127,12 +127,15 @@ namespace CyleDex
                 usedCount = 1
             };
             returnValue.domain = AppDomain.CreateDomain(assemblyPrefix.ToUpper());
+            try
+            {
             MyResolveAssembly.HookAssemblyResolveEvent(returnValue.domain);   // enable loading DLLs in appdomain
 
             returnValue.api = PlugInFactory.Create(returnValue.domain, assemblyPrefix + "WebApi", "OmegaWebApi", apiPath) as OmegaWebApiInterface;
             if (null == returnValue.api)
             {
                 AppDomain.Unload(returnValue.domain);
+                returnValue.domain = null;
                 throw new MyUserException("Missing interface implementation (OmegaWebApiInterface) in {0}", assemblyPrefix + "WebApi.dll");
             }
 
@@ -155,6 +158,13 @@ namespace CyleDex
 					returnValue.api.InitializeCOPIASqlite(sqlDbCfgInfo.SqlDatabase, bSqlLog, DbConfigurationUsingModelStore.bDisabled);
 					break;
 			}
+            }
+            catch
+            {
+                if (null != returnValue.domain)
+                    AppDomain.Unload(returnValue.domain);
+                throw;
+            }
 
             return returnValue;
         }
