@@ -207,7 +207,7 @@ namespace MivoVio
                     return IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_SIEM_ARCHIVE_REPOSITORY");
                 }
             }
-            else
+            else if (typeof(T) == typeof(ArchiveRepositoryTable))
             {
                 if (!IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_SIEM_ARCHIVE_REPOSITORY")) return false;
                 return true;
@@ -220,7 +220,7 @@ namespace MivoVio
                     return IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_LOG_ARCHIVE");
                 }
             }
-            else
+            else if (typeof(T) == typeof(ComplianceLogArchiveTable))
             {
                 if (!IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_LOG_ARCHIVE")) return false;
                 return true;
@@ -233,7 +233,7 @@ namespace MivoVio
                     return IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_INSTALLED_HOTFIX");
                 }
             }
-            else
+            else if (typeof(T) == typeof(ComplianceHotfixTable))
             {
                 if (!IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_INSTALLED_HOTFIX")) return false;
                 return true;
@@ -246,7 +246,7 @@ namespace MivoVio
                     return IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_INSTALLED_MSI");
                 }
             }
-            else
+            else if (typeof(T) == typeof(ComplianceMSITable))
             {
                 if (!IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_INSTALLED_MSI")) return false;
                 return true;
@@ -259,7 +259,7 @@ namespace MivoVio
                     return IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_SHARE_ACCESS");
                 }
             }
-            else
+            else if (typeof(T) == typeof(ComplianceShareAccessTable))
             {
                 if (!IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_SHARE_ACCESS")) return false;
                 return true;
@@ -272,7 +272,7 @@ namespace MivoVio
                     return IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_SHARE");
                 }
             }
-            else
+            else if (typeof(T) == typeof(ComplianceShareTable))
             {
                 if (!IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_SHARE")) return false;
                 if (!IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_SHARE_DACL")) return false;
@@ -291,7 +291,7 @@ namespace MivoVio
                     return IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_ACCOUNT_MANAGEMENT");
                 }
             }
-            else
+            else if (typeof(T) == typeof(ComplianceAccountManagementTable))
             {
                 if (!IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_ACCOUNT_MANAGEMENT")) return false;
                 return true;
@@ -304,7 +304,7 @@ namespace MivoVio
                     return IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_COMPUTER_MANAGEMENT");
                 }
             }
-            else
+            else if (typeof(T) == typeof(ComplianceComputerManagementTable))
             {
                 if (!IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_COMPUTER_MANAGEMENT")) return false;
                 return true;
@@ -317,7 +317,7 @@ namespace MivoVio
                     return IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_DS_OBJECT");
                 }
             }
-            else
+            else if (typeof(T) == typeof(ComplianceDSObjectTable))
             {
                 if (!IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_DS_OBJECT")) return false;
                 return true;
@@ -331,7 +331,7 @@ namespace MivoVio
                     return IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_FILE_SYSTEM");
                 }
             }
-            else
+            else if (typeof(T) == typeof(ComplianceFileSystemTable))
             {
                 if (!IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_FILE_SYSTEM")) return false;
                 return true;
@@ -344,7 +344,7 @@ namespace MivoVio
                     return IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_GROUP_MANAGEMENT");
                 }
             }
-            else
+            else if (typeof(T) == typeof(ComplianceGroupManagementTable))
             {
                 if (!IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_GROUP_MANAGEMENT")) return false;
                 return true;
@@ -357,7 +357,7 @@ namespace MivoVio
                     return IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_HOST_SESSION");
                 }
             }
-            else
+            else if (typeof(T) == typeof(ComplianceHostSessionTable))
             {
                 if (!IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_HOST_SESSION")) return false;
                 return true;
@@ -370,7 +370,7 @@ namespace MivoVio
                     return IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_KERBEROS_AUTH");
                 }
             }
-            else
+            else if (typeof(T) == typeof(ComplianceKerberosAuthTable))
             {
                 if (!IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_KERBEROS_AUTH")) return false;
                 return true;
@@ -383,7 +383,7 @@ namespace MivoVio
                     return IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_LOGON_LOGOFF");
                 }
             }
-            else
+            else if (typeof(T) == typeof(ComplianceLogonLogoffTable))
             {
                 if (!IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_LOGON_LOGOFF")) return false;
                 return true;
@@ -396,7 +396,7 @@ namespace MivoVio
                     return IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_NPS_OPERATION");
                 }
             }
-            else
+            else if (typeof(T) == typeof(ComplianceNPSOperationTable))
             {
                 if (!IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_NPS_OPERATION")) return false;
                 return true;
@@ -409,7 +409,7 @@ namespace MivoVio
                     return IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_POLICY_CHANGE");
                 }
             }
-            else
+            else if (typeof(T) == typeof(CompliancePolicyChangeTable))
             {
                 if (!IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_POLICY_CHANGE")) return false;
                 return true;
@@ -422,7 +422,7 @@ namespace MivoVio
                     return IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_PROCESS_EVENT");
                 }
             }
-            else
+            else if (typeof(T) == typeof(ComplianceProcessEventTable))
             {
                 if (!IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_PROCESS_EVENT")) return false;
                 return true;
@@ -435,7 +435,7 @@ namespace MivoVio
                     return IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_SYSTEM_EVENT");
                 }
             }
-            else
+            else if (typeof(T) == typeof(ComplianceSystemEventTable))
             {
                 if (!IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_SYSTEM_EVENT")) return false;
                 return true;
@@ -448,7 +448,7 @@ namespace MivoVio
                     return IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_TASK_EVENT");
                 }
             }
-            else
+            else if (typeof(T) == typeof(ComplianceTaskEventTable))
             {
                 if (!IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_COMPLIANCE_AUDIT_TASK_EVENT")) return false;
                 return true;
@@ -462,7 +462,7 @@ namespace MivoVio
                     return IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_SIEM_POLICY");
                 }
             }
-            else
+            else if (typeof(T) == typeof(PolicyTable))
             {
                 if (!IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_SIEM_POLICY")) return false;
                 if (!IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_SIEM_POLICY_PARAM")) return false;
@@ -481,7 +481,7 @@ namespace MivoVio
                     return IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_SIEM_PERF_VALUE_MOTHER");
                 }
             }
-            else
+            else if (typeof(T) == typeof(PerfValueTable))
             {
                 if (!IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_SIEM_PERF_VALUE_MOTHER")) return false;
                 if (!IAuditSIEMParam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_SIEM_PERF_DAY_VALUE")) return false;
