@@ -1,6 +1,7 @@
 using DrasaRex;
 using System;
 using System.Web;
+using System.Globalization;
 
 namespace RalneZo
 {
@@ -28,7 +29,7 @@ namespace RalneZo
 				if (arrValue.Length == 3)
 				{
 					location = arrValue[0];
-					if (double.TryParse(arrValue[1], out lat) && double.TryParse(arrValue[2], out lng))
+					if (double.TryParse(arrValue[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out lat) && double.TryParse(arrValue[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out lng))
 						ret = true;
 				}
 			}
@@ -42,7 +43,7 @@ namespace RalneZo
 		}
 		public static string ComposeLocationValue(string location, double lat, double lng)
 		{
-			return string.Format("{0},{1},{2}", location, lat, lng);
+			return string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", location, lat, lng);
 		}
 	}
 }
