@@ -41,7 +41,7 @@ namespace RalneZo
 
 		public static bool TestClientIP(this ApiController controller, string allowed_ip_address, bool bLocalAllowed, out string clientIp)
 		{
-			clientIp = GetClientIPAddress(controller,string.Empty, false);
+			clientIp = GetClientIPAddress(controller,string.Empty, true);
 			if (string.IsNullOrEmpty(clientIp))
 				return true;
 			if (bLocalAllowed && clientIp == "127.0.0.1")
