@@ -107,8 +107,6 @@ namespace SelvaNix
                     GlobalVariables.g_iMaxIsolateTEs = 100;
                 }
 
-                log.Info(Utilities.PairValues("Max Isolated Monitoring Process", GlobalVariables.g_iMaxIsolateTEs.ToString("n0")));
-
                 if (!int.TryParse(cfg.AppSettings.Settings["SYSTEM_CPU_USAGE_LIMIT"]?.Value, out GlobalVariables.g_iSystemCpuLimit))
                 {
                     GlobalVariables.g_iSystemCpuLimit = 90;
@@ -118,8 +116,6 @@ namespace SelvaNix
                     GlobalVariables.g_iSystemCpuLimit = 90;
                 }
 
-                log.Info(Utilities.PairValues("System CPU Usage Limit", GlobalVariables.g_iSystemCpuLimit.ToString("n0")));
-
                 if (!int.TryParse(cfg.AppSettings.Settings["PROCESS_CPU_USAGE_THROTTLE"]?.Value, out GlobalVariables.g_iProcessCpuLimit))
                 {
                     GlobalVariables.g_iProcessCpuLimit = 80;
@@ -128,8 +124,6 @@ namespace SelvaNix
                 {
                     GlobalVariables.g_iProcessCpuLimit = 80;
                 }
-
-                log.Info(Utilities.PairValues("Process CPU Usage Limit", GlobalVariables.g_iProcessCpuLimit.ToString("n0")));
 
                 GlobalVariables.g_eventStop = new EventWaitHandle(false, EventResetMode.ManualReset);
 
@@ -146,6 +140,10 @@ namespace SelvaNix
                 ConfigureLogger();
 
                 // display values
+
+                log.Info(Utilities.PairValues("Max Isolated Monitoring Process", GlobalVariables.g_iMaxIsolateTEs.ToString("n0")));
+                log.Info(Utilities.PairValues("System CPU Usage Limit", GlobalVariables.g_iSystemCpuLimit.ToString("n0")));
+                log.Info(Utilities.PairValues("Process CPU Usage Limit", GlobalVariables.g_iProcessCpuLimit.ToString("n0")));
 
                 log.Info(Utilities.PairValues("AppDomain", AppDomain.CurrentDomain.FriendlyName));
 
@@ -312,9 +310,9 @@ namespace SelvaNix
                                     p.TerminateProcessAndChildren(false);
                                     p.Kill();
                                     log.WarnFormat($"({uuid}) CANCELLED");
-                                    p.Dispose();
                                 }
 
+                                p.Dispose();
                                 GlobalVariables.g_dictRunningIsoTEs.Remove(uuid);
                             }
                         }
@@ -426,18 +424,19 @@ namespace SelvaNix
                     p.StartInfo.Arguments += string.Format(@" /engine_alias:{0}", GlobalVariables.EngineName);
                 }
 
+                bool bStarted = false;
                 try
                 {
-                    p.Start();
-
-                    if (Utilities.IsCPUAffinityUsed())
-                    {
-                        Utilities.SetChildProcessAffinity(p);
-                    }
+                    bStarted = p.Start();
 
                     lock (GlobalVariables.g_dictRunningIsoTEs)
                     {
                         GlobalVariables.g_dictRunningIsoTEs[omegaWO.uuid] = p;
+                    }
+
+                    if (Utilities.IsCPUAffinityUsed())
+                    {
+                        Utilities.SetChildProcessAffinity(p);
                     }
 
                     log.InfoFormat("({2}) Start isolate monitoring {0} (Relator: {1})", omegaWO.nodes.FirstOrDefault()?.name, omegaWO.relator, omegaWO.uuid);
@@ -445,6 +444,16 @@ namespace SelvaNix
                 catch (Exception e)
                 {
                     log.InfoFormat("Failed to start isolate monitoring {0} (Relator: {1}). Exception: {2}", omegaWO.nodes.FirstOrDefault()?.name, omegaWO.relator, e.ExceptionSimpleToString());
+                    if (!bStarted)
+                    {
+                        try
+                        {
+                            File.Move(strWOTmpPath, info.FullName);
+                        }
+                        catch
+                        {
+                        }
+                    }
                 }
 
             }
