@@ -299,7 +299,7 @@ namespace AOFDataCommon
 
         /// <summary>
         /// Adds the new values in the range BEFORE the start of the current range
-        /// or AFTER the start of the current range, and not overlapping when they
+        /// or AFTER the end of the current range, and not overlapping when they
         /// are outside the current range.
         /// </summary>
         /// <param name="newValues"></param>
@@ -331,9 +331,10 @@ namespace AOFDataCommon
                     else
                     {
                         // Add any later values
+                        PerfDataMetric last = this.metrics[this.metrics.Count - 1];
                         foreach (PerfDataMetric n in newValues)
                         {
-                            if (n.start_snaptime_utc > existing.start_snaptime_utc)
+                            if (n.start_snaptime_utc > last.start_snaptime_utc)
                                 this.metrics.Add(n);
                         }
                     }
