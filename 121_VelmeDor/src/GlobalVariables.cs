@@ -41,6 +41,7 @@ namespace VelmeDor
         public static Regex IsLikeRegEx(string pattern, bool caseSensitive = false, bool partial = false, bool bWholeWord = false)
         {
             pattern = pattern.Replace(@"\", @"\\");
+            pattern = Regex.Replace(pattern, @"[+\[\]()^{}|]", @"\$0");
             pattern = pattern.Replace(".", @"\.");
             pattern = pattern.Replace("$", @"\$");
             pattern = pattern.Replace("?", ".");
