@@ -50,7 +50,7 @@ namespace VelmeDor
                     Directory.CreateDirectory(dir);
                 }
                 string[] headers = GetLogHeaders(GetProductName(), GetProductVersion(), IsServiceCode());
-                System.IO.File.WriteAllLines(File, headers);
+                System.IO.File.WriteAllLines(fileName, headers);
             }
 
             base.OpenFile(fileName, true);
