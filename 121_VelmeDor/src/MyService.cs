@@ -124,7 +124,7 @@ namespace VelmeDor
                 {
                     GlobalVariables.g_RemotePath = ConfigurationManager.AppSettings["TEMP_PATH"];
                 }
-                else
+                if (string.IsNullOrEmpty(GlobalVariables.g_RemotePath))
                     GlobalVariables.g_RemotePath = @"C:\Pelvatra\VelmeDor";
 
                 if (string.IsNullOrEmpty(GlobalVariables.g_ServiceID))
@@ -241,7 +241,7 @@ namespace VelmeDor
                         }
                         else if (hotfixID.EndsWith(" (wildcards)"))
                         {
-                            isRegExpr = true;
+                            isRegExpr = false;
                             value = hotfixID.Substring(0, hotfixID.Length - " (wildcards)".Length).Trim();
                         }
                         else
