@@ -63,7 +63,7 @@ namespace VelmeDor
                     }
                     else if (s.ToUpper().StartsWith("/PASSWORD:"))
                     {
-                        GlobalVariables.g_RemotePassword = s.Substring("/PASSWORD:".Length).ToUpper();
+                        GlobalVariables.g_RemotePassword = s.Substring("/PASSWORD:".Length);
                     }
                     else if (s.ToUpper().StartsWith("/APPLY:"))
                     {
