@@ -38,11 +38,23 @@ namespace VelmeDor
         {
             List<byte> bytes = new List<byte>();
 
+            byte[] ch = new byte[bytesPerChar];
+            int n = 0;
+            bool eof = true;
             int b;
-            while ((b = Read()) != -1 && b != '\n')
-                bytes.Add((byte)b);
+            while ((b = Read()) != -1)
+            {
+                eof = false;
+                ch[n++] = (byte)b;
+                if (n < bytesPerChar)
+                    continue;
+                n = 0;
+                if (encoding.GetString(ch) == "\n")
+                    break;
+                bytes.AddRange(ch);
+            }
 
-            if (bytes.Count > 0)
+            if (!eof)
             {
                 if (bytesPerChar > 1)
                 {
