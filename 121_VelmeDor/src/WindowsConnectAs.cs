@@ -162,10 +162,22 @@ namespace VelmeDor
                 Persist = CRED_PERSIST.SESSION,
             });
 
-            bool written = CredWrite(ref ncred, 0);
+            bool written;
+            int lastError = 0;
+            try
+            {
+                written = CredWrite(ref ncred, 0);
+                if (!written)
+                    lastError = Marshal.GetLastWin32Error();
+            }
+            finally
+            {
+                Marshal.FreeCoTaskMem(ncred.TargetName);
+                Marshal.ZeroFreeCoTaskMemUnicode(ncred.CredentialBlob);
+                Marshal.FreeCoTaskMem(ncred.UserName);
+            }
             if (!written)
             {
-                int lastError = Marshal.GetLastWin32Error();
                 throw new Exception(string.Format("CredWrite failed with the error code {0}.", lastError));
             }
         }
@@ -253,6 +265,10 @@ namespace VelmeDor
                         {
                             log.Error(string.Format("{0} ({1})", e.Message, host));
                         }
+                    }
+                    else
+                    {
+                        connectionas[host] = connectionas[host] - 1;
                     }
                 }
             }
