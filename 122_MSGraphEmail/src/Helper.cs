@@ -33,9 +33,6 @@ namespace MSGraphEmail
         private string GetTokenNative()
         {
             System.Net.ServicePointManager.SecurityProtocol =
-            System.Net.SecurityProtocolType.Ssl3 |
-            System.Net.SecurityProtocolType.Tls |
-            System.Net.SecurityProtocolType.Tls11 |
             System.Net.SecurityProtocolType.Tls12;
 
             ConfidentialClientApplicationBuilder app;
@@ -184,7 +181,15 @@ namespace MSGraphEmail
 
                 var taskmessages = client.Users[mailbox].MailFolders["inbox"].Messages.Request().GetAsync();
                 taskmessages.Wait();
-                var msgs = taskmessages.Result.ToList();
+                var page = taskmessages.Result;
+                var msgs = page.ToList();
+                while (page.NextPageRequest != null)
+                {
+                    var tasknext = page.NextPageRequest.GetAsync();
+                    tasknext.Wait();
+                    page = tasknext.Result;
+                    msgs.AddRange(page);
+                }
                 foreach (var m in msgs)
                 {
                     if (m.IsRead != true)
