@@ -113,6 +113,11 @@ namespace AOFSvc
         {
             try
             {
+                if (GlobalVariables.g_DaughterProcess != null)
+                {
+                    GlobalVariables.g_DaughterProcess.Dispose();
+                }
+
                 GlobalVariables.g_DaughterProcess = new Process();
                 GlobalVariables.g_DaughterProcess.StartInfo.UseShellExecute = false;
                 GlobalVariables.g_DaughterProcess.StartInfo.FileName = System.IO.Path.Combine(Utilities.GetCurrentAssemblyDirectory(), "AOFMain.exe");
@@ -235,6 +240,8 @@ namespace AOFSvc
                 {
                     if (DateTime.Now.Subtract(dtFrom).TotalMinutes >= 1.0)
                     {
+                        dtFrom = DateTime.Now;
+
                         MonitorWorkerProcess();
 
                         DoMaintenance();
