@@ -20,7 +20,7 @@ namespace JalteDor
                     try
                     {
                         SimpleHttpResponse obj = JsonConvert.DeserializeObject<SimpleHttpResponse>(oContent.Result);
-                        message = obj.Message;
+                        message = obj.Message ?? String.Empty;
                     }
                     catch (Exception)
                     {
@@ -53,6 +53,8 @@ namespace JalteDor
                     {
                         throw new MyUserException(oContent.Result);
                     }
+
+                    throw new MyUserException(message ?? response.ToString());
                 }
 
                 throw new MyUserException(response.ToString());
