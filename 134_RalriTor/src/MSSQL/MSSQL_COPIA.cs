@@ -55,6 +55,7 @@ namespace RalriTor.MSSQL
                 {
                     settings.database = "master";
                     string masterConnectionString = settings.MakeConnectionString();
+                    settings.database = database;
 
                     bool bDatabaseExist = false;
                     using (var conn = new SqlConnection(masterConnectionString))
