@@ -105,7 +105,13 @@ namespace RalriTor
         protected virtual string GetChangeFilter() {
             string filter = String.Empty;
             if (!String.IsNullOrEmpty(subtype))
-                filter = String.Format("DISCRIMINATOR = '{0}'", subtype.Replace("'", "''"));
+            {
+                var subtypes = subtype.Split(',').Select(p => p.Trim().Replace("'", "''")).ToList();
+                if (subtypes.Count > 1)
+                    filter = String.Format("DISCRIMINATOR in ({0})", "'" + String.Join("','", subtypes) + "'");
+                else
+                    filter = String.Format("DISCRIMINATOR = '{0}'", subtype.Replace("'", "''"));
+            }
             if (!String.IsNullOrEmpty(folder))
             {
                 if (!String.IsNullOrEmpty(filter))
@@ -202,6 +208,8 @@ namespace RalriTor
                     if (!File.Exists(path))
                         throw new MyUserException("Missing {0}.json in backup file", sqlTable.GetJsonName());
                     sqlTableRestore = Read<T>(path);
+                    if (sqlTableRestore == null)
+                        throw new MyUserException("Invalid {0}.json in backup file", sqlTable.GetJsonName());
                 }
 
                 int rowCount = sqlTableRestore.rowCount;
