@@ -48,7 +48,7 @@ namespace RalriTor
                 {
                     using (SQLiteConnection sqliteCon = new SQLiteConnection(connectionString))
                     {
-                        SQLiteCommand sqliteCmd = new SQLiteCommand(string.Format("DROP TABLE {0}.{1}", schema, table), sqliteCon);
+                        SQLiteCommand sqliteCmd = new SQLiteCommand(string.IsNullOrEmpty(schema) ? string.Format("DROP TABLE {0}", table) : string.Format("DROP TABLE {0}.{1}", schema, table), sqliteCon);
                         sqliteCon.Open();
                         sqliteCmd.ExecuteNonQuery();
                         log.WarnFormat("*** DROPPED SQL table: {0}", table);
@@ -60,7 +60,7 @@ namespace RalriTor
                 {
                     using (SqlCeConnection cn = new SqlCeConnection(connectionString))
                     {
-                        SqlCeCommand cmd = new SqlCeCommand(string.Format("DROP TABLE {0}.{1}", schema, table), cn);
+                        SqlCeCommand cmd = new SqlCeCommand(string.IsNullOrEmpty(schema) ? string.Format("DROP TABLE {0}", table) : string.Format("DROP TABLE {0}.{1}", schema, table), cn);
                         cn.Open();
                         cmd.ExecuteNonQuery();
                         log.WarnFormat("*** DROPPED SQL table: {0}", table);
@@ -72,7 +72,7 @@ namespace RalriTor
                 {
                     using (SqlConnection cn = new SqlConnection(connectionString))
                     {
-                        SqlCommand cmd = new SqlCommand(string.Format("DROP TABLE {0}.{1}", schema, table), cn);
+                        SqlCommand cmd = new SqlCommand(string.IsNullOrEmpty(schema) ? string.Format("DROP TABLE {0}", table) : string.Format("DROP TABLE {0}.{1}", schema, table), cn);
                         cn.Open();
                         cmd.ExecuteNonQuery();
                         log.WarnFormat("*** DROPPED SQL table: {0}", table);
