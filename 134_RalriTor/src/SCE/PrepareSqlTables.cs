@@ -52,13 +52,15 @@ namespace RalriTor.SCE
             {
                 using (SqlCeConnection conn = new System.Data.SqlServerCe.SqlCeConnection(connectionString))
                 {
-                    var cmd = new SqlCeCommand(String.Format("DROP TABLE {0}", GetFullSqlTable(schema, table)), conn);
-                    conn.Open();
+                    using (var cmd = new SqlCeCommand(String.Format("DROP TABLE {0}", GetFullSqlTable(schema, table)), conn))
+                    {
+                        conn.Open();
 
-                    cmd.ExecuteNonQuery();
-                    log.WarnFormat("*** DROPPED SQL table: {0}", table);
+                        cmd.ExecuteNonQuery();
+                        log.WarnFormat("*** DROPPED SQL table: {0}", table);
 
-                    return true;
+                        return true;
+                    }
                 }
             }
             catch (Exception ex)
@@ -103,12 +105,14 @@ namespace RalriTor.SCE
                         {
                             using (SqlCeConnection conn = new System.Data.SqlServerCe.SqlCeConnection(connectionString))
                             {
-                                var cmd = new SqlCeCommand(String.Format("TRUNCATE TABLE {0}", FullSqlTable), conn);
-                                conn.Open();
+                                using (var cmd = new SqlCeCommand(String.Format("DELETE FROM {0}", FullSqlTable), conn))
+                                {
+                                    conn.Open();
 
-                                cmd.ExecuteNonQuery();
+                                    cmd.ExecuteNonQuery();
 
-                                return true;
+                                    return true;
+                                }
                             }
                         }
                     }
@@ -336,12 +340,14 @@ namespace RalriTor.SCE
                                     {
                                         bAlteredTable = true;
 
-                                        var cmd = new SqlCeCommand(sql, conn2);
-                                        conn2.Open();
+                                        using (var cmd = new SqlCeCommand(sql, conn2))
+                                        {
+                                            conn2.Open();
 
-                                        cmd.ExecuteNonQuery();
+                                            cmd.ExecuteNonQuery();
 
-                                        log.WarnFormat("Successfully executed: {0}", sql);
+                                            log.WarnFormat("Successfully executed: {0}", sql);
+                                        }
                                     }
                                 }
                                 catch (Exception exVA)
@@ -455,8 +461,10 @@ namespace RalriTor.SCE
         {
             try
             {
-                SqlCeEngine engine = new SqlCeEngine(connectionString);
-                engine.CreateDatabase();
+                using (SqlCeEngine engine = new SqlCeEngine(connectionString))
+                {
+                    engine.CreateDatabase();
+                }
 
                 return true;
             }
