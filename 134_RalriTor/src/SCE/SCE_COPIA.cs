@@ -37,7 +37,10 @@ namespace RalriTor.SCE
 
                 return true;        //// assume we are good to go
             }
-            catch { }
+            catch (Exception x)
+            {
+                log.Error("Initialize failed", x);
+            }
             return false;
         }
 
@@ -49,9 +52,11 @@ namespace RalriTor.SCE
             {
                 using (SqlCeConnection conn = new SqlCeConnection(connectionString))
                 {
-                    SqlCeCommand cmd = new SqlCeCommand(String.Format("DELETE FROM [{0}]", sqlTable), conn);
-                    conn.Open();
-                    cmd.ExecuteNonQuery();
+                    using (SqlCeCommand cmd = new SqlCeCommand(String.Format("DELETE FROM [{0}]", sqlTable), conn))
+                    {
+                        conn.Open();
+                        cmd.ExecuteNonQuery();
+                    }
                 }
             }
             catch (SqlCeException x)
