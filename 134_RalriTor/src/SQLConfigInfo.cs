@@ -110,8 +110,23 @@ namespace RalriTor
 
             try
             {
+                string extra = null;
+                if (File.Exists(xml))
+                {
+                    try
+                    {
+                        using (FileStream rs = new FileStream(xml, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                            extra = ((SQLConfigInfo)new XmlSerializer(typeof(SQLConfigInfo)).Deserialize(rs)).connection_string_extra;
+                    }
+                    catch (Exception rx)
+                    {
+                        log.WarnFormat("Could not read existing SQL configuration xml file: {0} ({1})", xml, rx.Message);
+                    }
+                }
+
                 SQLConfigInfo info = new SQLConfigInfo()
                 {
+                    connection_string_extra = extra,
                     sql_type = Utilities.SQLType2String(sqlType),
                     sql_server = sqlServer,
                     sql_database = sqlDatabase,
@@ -126,9 +141,6 @@ namespace RalriTor
                     info.sql_logon_password = string.Empty;
 
                 info.sqlmi = sqlmi.HasValue ? Utilities.GetEnumDescription<SQLMILogonOption>(sqlmi.Value) : null;
-
-                if (File.Exists(xml))
-                    File.Delete(xml);
 
                 using (FileStream fs = new FileStream(xml + ".tmp", FileMode.Create))
                 {
