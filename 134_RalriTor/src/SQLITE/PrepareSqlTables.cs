@@ -55,15 +55,16 @@ namespace RalriTor.SQLITE
             {
                 using (SQLiteConnection conn = new SQLiteConnection(connectionString))
                 {
-                    SQLiteCommand cmd = new SQLiteCommand(
+                    using (SQLiteCommand cmd = new SQLiteCommand(
                     String.Format
                     (
                         "DROP TABLE {0}",
                         GetFullSqlTable(schema, table)
-                    ), conn);
-
-                    conn.Open();
-                    cmd.ExecuteNonQuery();
+                    ), conn))
+                    {
+                        conn.Open();
+                        cmd.ExecuteNonQuery();
+                    }
                     
                     log.WarnFormat("*** DROPPED SQL table: {0}", table);
                     return true;
@@ -110,15 +111,16 @@ namespace RalriTor.SQLITE
                         {
                             using (SQLiteConnection conn = new SQLiteConnection(connectionString))
                             {
-                                SQLiteCommand cmd = new SQLiteCommand(
+                                using (SQLiteCommand cmd = new SQLiteCommand(
                                 String.Format
                                 (
                                     "DELETE FROM {0}",
                                     FullSqlTable
-                                ), conn);
-
-                                conn.Open();
-                                cmd.ExecuteNonQuery();
+                                ), conn))
+                                {
+                                    conn.Open();
+                                    cmd.ExecuteNonQuery();
+                                }
                                 return true;
 
                             }
@@ -284,8 +286,10 @@ namespace RalriTor.SQLITE
                                 {
                                     if (inner.Nullable)
                                         alter += " null";
+                                    else if (inner.TypeName.ToLower().StartsWith("varbinary"))
+                                        alter += " not null default X''";
                                     else
-                                        alter += " not null";
+                                        alter += " not null default ''";
                                 }
                                 
                                 if (!String.IsNullOrEmpty(alter))
@@ -307,9 +311,11 @@ namespace RalriTor.SQLITE
                                     {
                                         reported = true;
 
-                                        SQLiteCommand cmd = new SQLiteCommand(alter, conn);
-                                        conn.Open();
-                                        cmd.ExecuteNonQuery();
+                                        using (SQLiteCommand cmd = new SQLiteCommand(alter, conn))
+                                        {
+                                            conn.Open();
+                                            cmd.ExecuteNonQuery();
+                                        }
                                         log.WarnFormat("Successfully executed: {0}", alter);
                                     }
                                 }
