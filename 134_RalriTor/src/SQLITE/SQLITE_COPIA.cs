@@ -59,9 +59,11 @@ namespace RalriTor.SQLITE
             {
                 using (SQLiteConnection conn = new SQLiteConnection(connectionString))
                 {
-                    SQLiteCommand cmd = new SQLiteCommand(string.Format("DELETE FROM [{0}]", sqlTable), conn);
-                    conn.Open();
-                    cmd.ExecuteNonQuery();
+                    using (SQLiteCommand cmd = new SQLiteCommand(string.Format("DELETE FROM [{0}]", sqlTable), conn))
+                    {
+                        conn.Open();
+                        cmd.ExecuteNonQuery();
+                    }
                 }
             }
             catch (SQLiteException e)
