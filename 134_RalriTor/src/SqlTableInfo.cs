@@ -322,7 +322,7 @@ namespace RalriTor
                     }
                 }
             }
-            catch (SqlException e)
+            catch (SQLiteException e)
             {
                 log.ErrorFormat("Could not query info for SQL Table:  {0} ({1})", FullSqlTable, e.Message);
             }
