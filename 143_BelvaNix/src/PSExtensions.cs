@@ -37,7 +37,8 @@ namespace BelvaNix
             }
             catch { }
 
-            return new StreamReader(assembly.GetManifestResourceStream(string.Format("{1}.PS.{0}", ps, module)));
+            Stream stream = assembly.GetManifestResourceStream(string.Format("{1}.PS.{0}", ps, module));
+            return stream == null ? null : new StreamReader(stream);
         }
 
         /// <summary>
@@ -50,7 +51,7 @@ namespace BelvaNix
             StreamReader sr = GetPSStreamReader(ps, Assembly.GetExecutingAssembly(), "BelvaNix", out bEmbeded);
             if (sr == null) throw new MyUserException("Could not load resource: {0}", ps);
 
-            return sr.ReadToEnd();
+            using (sr) return sr.ReadToEnd();
         }
 
         public static string GetPSResource(string ps)
