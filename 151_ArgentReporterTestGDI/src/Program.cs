@@ -60,14 +60,15 @@ namespace ArgentReporterTestGDI
                 System.Drawing.Text.InstalledFontCollection installedFontCollection = new System.Drawing.Text.InstalledFontCollection();
                 // Get the array of FontFamily objects.
                 System.Drawing.FontFamily[] fontFamilies = installedFontCollection.Families;
-                using (var outputFile = new StreamWriter(@"C:\\temp\\fonts.txt"))
+                foreach (System.Drawing.FontFamily font in fontFamilies)
                 {
-                    foreach (System.Drawing.FontFamily font in fontFamilies)
-                    {
-                        fonts = fonts + System.Environment.NewLine + font.Name;
-                    }
+                    fonts = fonts + System.Environment.NewLine + font.Name;
                 }
                 log.Warn(fonts);
+                using (var outputFile = new StreamWriter(@"C:\\temp\\fonts.txt"))
+                {
+                    outputFile.Write(fonts);
+                }
             }
             catch (Exception ex)
             {
@@ -171,16 +172,18 @@ namespace ArgentReporterTestGDI
         {
             try
             {
-                Bitmap bmp = new Bitmap(10, 10);
-                Graphics g = Graphics.FromImage(bmp);
-
-                g.DrawString(
-                    "test",
-                    new Font("Arial", 10),
-                    Brushes.Black,
-                    0,
-                    0
-                );
+                using (Bitmap bmp = new Bitmap(10, 10))
+                using (Graphics g = Graphics.FromImage(bmp))
+                using (Font font = new Font("Arial", 10))
+                {
+                    g.DrawString(
+                        "test",
+                        font,
+                        Brushes.Black,
+                        0,
+                        0
+                    );
+                }
 
                 log.Warn("GDI OK");
             }
