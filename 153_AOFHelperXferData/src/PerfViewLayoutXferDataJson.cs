@@ -219,7 +219,7 @@ namespace AOFHelper.XferData
                                 }
                                 else if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                                 {
-                                    outputDict[data.key_name.ToUpper()] = string.Empty; 
+                                    outputDict[data.key_name.ToUpper()] = string.Format("Modify time changed from {0} to {1}", entity.record_header.modify_time_utc, data.record_header.modify_time_utc);
                                     remove = true;
                                 }
                                 else
