@@ -407,12 +407,15 @@ namespace NorriTix
                     else
                     {
                         var pelvatraKey = localMachine.OpenSubKey(@"Software\Pelvatra", true);
+                        RegistryKey hiveKey = null;
+                        try
+                        {
                         if (pelvatraKey == null)
                         {
                             pelvatraKey = localMachine.CreateSubKey(@"Software\Pelvatra");
                         }
 
-                        var hiveKey = pelvatraKey.OpenSubKey(regHiveKey, true);
+                        hiveKey = pelvatraKey.OpenSubKey(regHiveKey, true);
                         if (hiveKey == null)
                         {
                             hiveKey = pelvatraKey.CreateSubKey(regHiveKey);
@@ -496,8 +499,12 @@ namespace NorriTix
                                     }
                             }
                         }
-                        hiveKey.Dispose();
-                        pelvatraKey.Dispose();
+                        }
+                        finally
+                        {
+                            hiveKey?.Dispose();
+                            pelvatraKey?.Dispose();
+                        }
                     }
                 }
                 result = true;
@@ -544,9 +551,12 @@ namespace NorriTix
                     subkeysToRemove.Clear();
                     foreach (var subKey in key.GetSubKeyNames())
                     {
-                        if ((key.OpenSubKey(subKey).GetValue("DisplayName") as string) == "Pelvatra Alert Mechanism")
+                        using (RegistryKey openedKey = key.OpenSubKey(subKey))
                         {
-                            subkeysToRemove.Add(subKey);
+                            if ((openedKey.GetValue("DisplayName") as string) == "Pelvatra Alert Mechanism")
+                            {
+                                subkeysToRemove.Add(subKey);
+                            }
                         }
 
                     }
@@ -554,18 +564,21 @@ namespace NorriTix
                     {
                         key.DeleteSubKey(subKey, false);
                     }
+                    return true;
 
                 }
                 else
                 {
-                    RegistryKey uninstregkey = key.CreateSubKey(UninstallProductId);
-                    if (uninstregkey == null)
+                    using (RegistryKey uninstregkey = key.CreateSubKey(UninstallProductId))
                     {
-                        return false;
+                        if (uninstregkey == null)
+                        {
+                            return false;
+                        }
+                        uninstregkey.SetValue("DisplayName", "Pelvatra Alert Mechanism");
+                        uninstregkey.SetValue("UninstallString", GlobalVariables.g_OmegaInstallPath + "\\AAMSetup.exe /uninstall");
+                        return true;
                     }
-                    uninstregkey.SetValue("DisplayName", "Pelvatra Alert Mechanism");
-                    uninstregkey.SetValue("UninstallString", GlobalVariables.g_OmegaInstallPath + "\\AAMSetup.exe /uninstall");
-                    return true;
                 }
             }
             catch (Exception ex)
