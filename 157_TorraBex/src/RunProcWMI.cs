@@ -18,6 +18,8 @@ namespace TorraBex
         public int exitcode;
         public int timeout = 60; // maximum allowed time to wait until the process exits
         ManualResetEvent mre = new ManualResetEvent(false);
+        ManagementEventWatcher watcher; // started before the process is created so a quick exit is not missed
+        private readonly object pidLock = new object();
 
         // my logger
         private static readonly ILog log = LogManager.GetLogger(MethodInfo.GetCurrentMethod().DeclaringType);
@@ -26,6 +28,10 @@ namespace TorraBex
         {
             try
             {
+                ReleaseWatcher();
+                watcher = new ManagementEventWatcher(GlobalVariables.g_scope, new WqlEventQuery("Win32_ProcessStopTrace"));
+                watcher.EventArrived += new EventArrivedEventHandler(ProcessStoptEventArrived);
+                watcher.Start();
                 ObjectGetOptions opt = new ObjectGetOptions();
                 ManagementPath path = new ManagementPath("Win32_Process");
                 using (ManagementClass cmd = new ManagementClass(GlobalVariables.g_scope, path, opt))
@@ -34,11 +40,13 @@ namespace TorraBex
                     {
                         inParams["CommandLine"] = program;
 
+                        lock (pidLock)
                         using (ManagementBaseObject outParams = cmd.InvokeMethod("Create", inParams, null))
                         {
                             if ((UInt32)outParams["returnValue"] != 0)
                             {
                                 log.ErrorFormat("Could not start process {0}. (Error: {1})", program, outParams["returnValue"]);
+                                ReleaseWatcher();
                                 return false;
                             }
                             else
@@ -55,8 +63,16 @@ namespace TorraBex
             {
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodInfo.GetCurrentMethod().Name, e.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", e.StackTrace);
+                ReleaseWatcher();
                 return false;
             }
+        }
+        private void ReleaseWatcher()
+        {
+            if (watcher == null) return;
+            try { watcher.Stop(); } catch (Exception) { }
+            watcher.Dispose();
+            watcher = null;
         }
         public bool WaitProcExitWMI()
         {
@@ -65,14 +81,19 @@ namespace TorraBex
                 // wait for the process to exit monitoring the exit event
                 WqlEventQuery wmiproc_query = new WqlEventQuery("Win32_ProcessStopTrace");
 
-                using (ManagementEventWatcher watcher = new ManagementEventWatcher(GlobalVariables.g_scope, wmiproc_query))
+                ManagementEventWatcher started = watcher;
+                watcher = null;
+                using (ManagementEventWatcher w = started ?? new ManagementEventWatcher(GlobalVariables.g_scope, wmiproc_query))
                 {
-                    watcher.EventArrived += new EventArrivedEventHandler(ProcessStoptEventArrived);
+                    if (started == null)
+                    {
+                        w.EventArrived += new EventArrivedEventHandler(ProcessStoptEventArrived);
 
-                    watcher.Start();
+                        w.Start();
+                    }
                     if (!mre.WaitOne(timeout*1000))
                     {
-                        watcher.Stop();
+                        w.Stop();
                         return false;
                     }
                 }
@@ -89,10 +110,13 @@ namespace TorraBex
         {
             try
             {
-                if ((UInt32)e.NewEvent.Properties["ProcessId"].Value == ProcessId)
+                lock (pidLock)
                 {
-                    exitcode = (int)((UInt32)e.NewEvent.Properties["ExitStatus"].Value);
-                    mre.Set();
+                    if ((UInt32)e.NewEvent.Properties["ProcessId"].Value == ProcessId)
+                    {
+                        exitcode = (int)((UInt32)e.NewEvent.Properties["ExitStatus"].Value);
+                        mre.Set();
+                    }
                 }
             }
             catch (Exception ex)
