@@ -163,21 +163,22 @@ namespace TorraBex
                 String prog, args;
                 ParseCLI(program, out prog, out args);
 
-                Process p = new Process();
-                p.StartInfo.UseShellExecute = true;
-                p.StartInfo.FileName = prog;
-                p.StartInfo.Arguments = args;
-                if (!p.Start()) {
-                    log.ErrorFormat("Could not start program: {0}", program);
-                    return false;
-                }
-                if (p.WaitForExit(timeout*1000)) {
-                    exitcode = p.ExitCode;
-                    return true;                    
-                } else {
-                    log.ErrorFormat("Timeout on program: {0}", program);
-                    p.Kill();
-                    return false;
+                using (Process p = new Process()) {
+                    p.StartInfo.UseShellExecute = true;
+                    p.StartInfo.FileName = prog;
+                    p.StartInfo.Arguments = args;
+                    if (!p.Start()) {
+                        log.ErrorFormat("Could not start program: {0}", program);
+                        return false;
+                    }
+                    if (p.WaitForExit(timeout*1000)) {
+                        exitcode = p.ExitCode;
+                        return true;
+                    } else {
+                        log.ErrorFormat("Timeout on program: {0}", program);
+                        p.Kill();
+                        return false;
+                    }
                 }
 
             } catch (Exception ex) {
@@ -1160,8 +1161,10 @@ namespace TorraBex
                 } else {
                     runspace = machine.GetPSRemotingRunspace(logon, password, port, bHttps, false);
                 }
-                runspace.Open();
-                TestOSHardened(runspace, ref bKB5003635OrLaterInstalled, ref KBInstalled);
+                using (runspace) {
+                    runspace.Open();
+                    TestOSHardened(runspace, ref bKB5003635OrLaterInstalled, ref KBInstalled);
+                }
             } catch (Exception ex) {
                  log.FatalFormat("Unhandled Exception in {0}: {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, ex.ExceptionToString());
                  log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
@@ -1260,8 +1263,10 @@ namespace TorraBex
                 } else {
                     runspace = machine.GetPSRemotingRunspace(logon, password, port, bHttps, false);
                 }
-                runspace.Open();
-                TestTimeZoneInfo(runspace, ref TZ, ref bDST);
+                using (runspace) {
+                    runspace.Open();
+                    TestTimeZoneInfo(runspace, ref TZ, ref bDST);
+                }
             } catch (Exception ex) {
                  log.FatalFormat("Unhandled Exception in {0}: {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, ex.ExceptionToString());
                  log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
@@ -1861,7 +1866,13 @@ namespace TorraBex
                 }
                 String ModuleName;
                 String errorMsg;
-                ret = runspace.GetInstalledModuleInfo(test.ModuleName, out ModuleName, out errorMsg);
+                try {
+                    ret = runspace.GetInstalledModuleInfo(test.ModuleName, out ModuleName, out errorMsg);
+                } finally {
+                    if (runspace != GlobalVariables.g_runspace) {
+                        runspace.Dispose();
+                    }
+                }
                 if (!ret) {
                     if (String.IsNullOrEmpty(errorMsg)) {
                         Description = String.Format("PowerShell module '{0}' not installed", test.ModuleName);
