@@ -126,7 +126,7 @@ namespace TorraBex
                 XmlReaderSettings settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
                 if (bFile)
                 {
-                    using (FileStream reader = new FileStream(xml, FileMode.Open))
+                    using (FileStream reader = new FileStream(xml, FileMode.Open, FileAccess.Read))
                     {
                         GlobalVariables.g_Prerequisites = (Prerequisites)serializer.Deserialize(XmlReader.Create(reader, settings));
                     }
@@ -149,7 +149,7 @@ namespace TorraBex
 
         // Open a WMI session to the target machine and save the scope information in g_scope
         // We will use the global GlobalVariables.g_LogonUser and GlobalVariables.g_LogonPassword as the logon credential,
-        // Unless they are null or empty in which case, we will be using the default (Windows secured based) connection
+        // Unless they are null or empty or the target is the local machine, in which case, we will be using the default (Windows secured based) connection
         public static bool ConnectTargetWMI()
         {
             try
@@ -161,7 +161,7 @@ namespace TorraBex
                 ConnectToMachineWMI.Impersonation = ImpersonationLevel.Impersonate;
 
                 // Logon using alternative credentials
-                if (!string.IsNullOrEmpty(GlobalVariables.g_LogonUser))
+                if (!string.IsNullOrEmpty(GlobalVariables.g_LogonUser) && !Utilities.IsLocalMachine(GlobalVariables.g_Machine))
                 {
                     ConnectToMachineWMI.Username = GlobalVariables.g_LogonUser;
                     ConnectToMachineWMI.Password = GlobalVariables.g_LogonPassword;
@@ -219,6 +219,7 @@ namespace TorraBex
                 }
                 catch (Exception e)
                 {
+                    GlobalVariables.g_runspace.Dispose();
                     GlobalVariables.g_runspace = null;
                     log.ErrorFormat("Could not connect to machine '{0}' ({1})", GlobalVariables.g_Machine, e.Message);
                     return false;
