@@ -107,8 +107,7 @@ namespace PrivaNo
                }
             }
 
-            ConfigureLogger();
-            bLoggerinitialized = true;
+            bLoggerinitialized = ConfigureLogger();
 
             DetermineEngineAlias();
 
@@ -143,14 +142,14 @@ namespace PrivaNo
                using (NorveNexContext siemDbContext = PelvatraSIEM_COPIA.GetDbContext())
                {
                   ConfigTable cfgRepo = siemDbContext.configs.Where(m => m.key_name == "DEFAULT_REPOSITORY").FirstOrDefault();
-                  if (cfgRepo.key_value != null && !cfgRepo.key_value.IsEmptyString("{default}"))
+                  if (cfgRepo != null && cfgRepo.key_value != null && !cfgRepo.key_value.IsEmptyString("{default}"))
                   {
                      GlobalVariables.g_repository = cfgRepo.key_value;
                      log.Info(Utilities.PairValues("Default Archive Repository", GlobalVariables.g_repository));
                   }
 
                   ConfigTable cfgLtaDays = siemDbContext.configs.Where(m => m.key_name == "DEFAULT_LTA").FirstOrDefault();
-                  if (cfgLtaDays.key_value != null && !cfgLtaDays.key_value.IsEmptyString("{default}"))
+                  if (cfgLtaDays != null && cfgLtaDays.key_value != null && !cfgLtaDays.key_value.IsEmptyString("{default}"))
                   {
                      if (cfgLtaDays.key_value == "{Disabled}")
                         GlobalVariables.g_DefaultLTA = null;
