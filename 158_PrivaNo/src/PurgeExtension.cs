@@ -176,7 +176,7 @@ namespace PrivaNo
          return Utilities.MakeConnectionString(SQLType.SQLServer, szServer, szDatabase, szLogonOption, stor.sql_logon_user, szPassword, stor.TrustServerCertificate, stor.Encrypt);
       }
 
-      public static string GetPurgeSql(this string sqltable, int retainDays)
+      public static string GetPurgeSql(this string sqltable, int retainDays, string schema = "dbo")
       {
          string slowStr = string.Empty;
          if (GlobalVariables.g_iSlowMinutes > 0)
@@ -198,7 +198,7 @@ BEGIN
 
   -- Delete rows older than threshold in batches
   DELETE TOP (@batchSize)
-  FROM [dbo].[{3}]
+  FROM [{5}].[{3}]
   WHERE EVENT_TIME_UTC < DATEADD(DAY, -@days, GETUTCDATE())
 
   SET @deletedRows = @@ROWCOUNT;
@@ -211,14 +211,14 @@ BEGIN
   -- Exit loop if no rows deleted in this iteration
   IF @deletedRows < @batchSize
   BREAK;
-END;", retainDays, GlobalVariables.g_PurgeBatchSize, slowStr, tableIdentifier, tableLiteral);
+END;", retainDays, GlobalVariables.g_PurgeBatchSize, slowStr, tableIdentifier, tableLiteral, schema.Replace("]", "]]"));
       }
       public static void PurgeBaseCompliance(this string connectionString)
       {
          int iDefaultRetain = 0;
          using (NorveNexContext siemDbContext = PelvatraSIEM_COPIA.GetDbContext())
          {
-            int.TryParse(siemDbContext.configs.Where(m => m.key_name == "DEFAULT_RETAIN_DAYS").FirstOrDefault().key_value, out iDefaultRetain);
+            int.TryParse(siemDbContext.configs.Where(m => m.key_name == "DEFAULT_RETAIN_DAYS").Select(m => m.key_value).FirstOrDefault(), out iDefaultRetain);
 
             if (iDefaultRetain <= 0)
             {
@@ -303,7 +303,7 @@ END;", retainDays, GlobalVariables.g_PurgeBatchSize, slowStr, tableIdentifier, t
                   if (tableDate == null)
                   {
                      // Sharding disabled, blanket purge by EVENT_TIME_UTC
-                     using (SqlCommand updateCommand = new SqlCommand(GetPurgeSql(szSqlTable, repo.retain_days), sqlConnection))
+                     using (SqlCommand updateCommand = new SqlCommand(GetPurgeSql(szSqlTable, repo.retain_days, szSchema), sqlConnection))
                      {
                         updateCommand.CommandType = CommandType.Text;
                         updateCommand.CommandTimeout = 0;  // no timeout
