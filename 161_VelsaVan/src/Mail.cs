@@ -297,6 +297,7 @@ namespace VelsaVan
             {
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
+                reason = ex.Message;
             }
         ErrorReturn:
         ErrorNotConfigured:
@@ -416,6 +417,7 @@ namespace VelsaVan
             {
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
+                reason = ex.Message;
             }
         ErrorNotConfigured:
             return false;
@@ -507,6 +509,7 @@ namespace VelsaVan
             {
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
+                reason = ex.Message;
             }
         ErrorNotConfigured:
             return false;
