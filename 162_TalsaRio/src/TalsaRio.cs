@@ -151,6 +151,7 @@ namespace TalsaRio
                     }
                 }
             });
+            messageThread.IsBackground = true;
             messageThread.Start();
 
             log.Info("Started RDP Connection Manager");
