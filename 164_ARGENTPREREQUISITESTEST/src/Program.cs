@@ -202,7 +202,7 @@ namespace ARGENT_PREREQUISITES_TEST
                 return ((AssemblyProductAttribute)Attribute.GetCustomAttribute(Assembly.GetExecutingAssembly(), typeof(AssemblyProductAttribute), false)).Product;
             }
 
-            return "NordeRa";
+            return GlobalVariables.g_CustomProductName;
         }
 
         public override String GetProductVersion()
