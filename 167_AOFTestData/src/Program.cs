@@ -318,6 +318,8 @@ namespace AOFTestData
                         {
                             GlobalVariables.g_jMax = 100;
                         }
+                        while (count % GlobalVariables.g_jMax != 0)
+                            GlobalVariables.g_jMax--;
                         GlobalVariables.g_iMax = count / GlobalVariables.g_jMax;
                     }
                     else if (arg.ToLower().StartsWith("/start:"))
