@@ -69,9 +69,16 @@ namespace AOFTestData
                     count++;
                 }
 
-                XmlSerializer s = new XmlSerializer(typeof(TestDataInfo));
-                TestDataInfo data = (TestDataInfo)s.Deserialize(fs);
-                fs.Close();
+                TestDataInfo data;
+                try
+                {
+                    XmlSerializer s = new XmlSerializer(typeof(TestDataInfo));
+                    data = (TestDataInfo)s.Deserialize(fs);
+                }
+                finally
+                {
+                    fs.Close();
+                }
                 log.DebugFormat("Successfully de-serialize control file: {0}", xml);
                 return data;
             }
