@@ -400,6 +400,7 @@ namespace DorroRen
                         EIDs.AddRange(AdvGroupIdlist);
                         return EIDs.Count > 0;
                     }
+                    return EIDs.Count > 0;
                 }
                 else//anonym
                 {
