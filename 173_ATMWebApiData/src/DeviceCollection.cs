@@ -84,6 +84,7 @@ namespace ATMWebApiData
         public int status { get; set; }
         [System.Runtime.Serialization.DataMember]
         public int? stp_state { get; set; }
+        [System.Runtime.Serialization.DataMember]
         public bool? disabled { get; set; }
         [System.Runtime.Serialization.DataMember]
         public double? in_mbps { get; set; }
