@@ -269,11 +269,17 @@ namespace ATMWebApiData
         public bool RequireDismissBanner { get; set; }   /* sometimes, banner could time out, especially Telnet. Send an ENTER to dismiss */
 
         //Omega/IP
+        [System.Runtime.Serialization.DataMember]
         public string ShowMacAddressTable { get; set; }
+        [System.Runtime.Serialization.DataMember]
         public int? ShowMacAddressMacColumn { get; set; }
+        [System.Runtime.Serialization.DataMember]
         public int? ShowMacAddressPortColumn { get; set; }  /* some devices only report interface index */
+        [System.Runtime.Serialization.DataMember]
         public string ShowARPTable { get; set; }
+        [System.Runtime.Serialization.DataMember]
         public int? ShowARPMacColumn { get; set; }
+        [System.Runtime.Serialization.DataMember]
         public int? ShowARPIPColumn { get; set; }
     }
 
