@@ -113,7 +113,7 @@ namespace DalbeLio
                         throw new MyUserException(response.Result.ToString());
                     }
 
-                    var fileName = response.Result.Content.Headers.ContentDisposition.FileName;
+                    var fileName = response.Result.Content.Headers.ContentDisposition.FileName.Trim('"');
                     var bWorkFolder = string.IsNullOrEmpty(workFolder);
                     string folder;
                     if (bWorkFolder)
