@@ -442,6 +442,7 @@ namespace DravaZa
         {
             try
             {
+                GlobalVariables.g_DaughterProcess?.Dispose();
                 GlobalVariables.g_DaughterProcess = new Process();
                 GlobalVariables.g_DaughterProcess.StartInfo.UseShellExecute = false;
                 GlobalVariables.g_DaughterProcess.StartInfo.FileName = GlobalVariables.g_CLIPath;
