@@ -22,10 +22,12 @@ namespace CallaBex
         {
             try
             {
-                var cpuCounter = new PerformanceCounter("Processor", "% Processor Time", "_Total", Environment.MachineName);
-                cpuCounter.NextValue();
-                Thread.Sleep(1000);
-                return cpuCounter.NextValue();
+                using (var cpuCounter = new PerformanceCounter("Processor", "% Processor Time", "_Total", Environment.MachineName))
+                {
+                    cpuCounter.NextValue();
+                    Thread.Sleep(1000);
+                    return cpuCounter.NextValue();
+                }
             }
             catch (Exception ex)
             {
@@ -118,9 +120,9 @@ namespace CallaBex
         {
             string topProcess = string.Empty;
             detail = string.Empty;
+            var lPcps = new List<PerformanceCounter>();
             try
             {
-                var lPcps = new List<PerformanceCounter>();
                 var cntmap = new Dictionary<string, int>();
                 var cpumap = new Dictionary<string, float>();
                 foreach (var rawP in Process.GetProcesses().ToList())
@@ -199,6 +201,11 @@ namespace CallaBex
             {
                 log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
+            }
+            finally
+            {
+                foreach (var pcp in lPcps)
+                    pcp.Dispose();
             }
             return topProcess;
         }
