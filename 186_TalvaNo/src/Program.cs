@@ -61,7 +61,8 @@ namespace TalvaNo
 
         static void MainHelper(string[] args)
         {
-            ParseArguments(args);
+            if (!ParseArguments(args))
+                return;
             ConfigureLogger();
 
             // Retrieve local database.
