@@ -55,10 +55,11 @@ namespace ObleDor
             }
 
             var _assembly = Assembly.GetExecutingAssembly();
-            var stream = _assembly.GetManifestResourceStream("ObleDor.SecParams." + filename);
-            var reader = new StreamReader(stream);
-
-            return reader.ReadToEnd();
+            using (var stream = _assembly.GetManifestResourceStream("ObleDor.SecParams." + filename))
+            using (var reader = new StreamReader(stream))
+            {
+                return reader.ReadToEnd();
+            }
         }
         public static Dictionary<string, string> LoadSecParams(RawWinEventOsVer osver)
         {
