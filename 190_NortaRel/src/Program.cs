@@ -159,7 +159,9 @@ namespace NortaRel
 
         static void PrepareSLARule()
         {
-            var strJson = GetJsonStreamReader("sla.json").ReadToEnd();
+            string strJson;
+            using (StreamReader reader = GetJsonStreamReader("sla.json"))
+                strJson = reader.ReadToEnd();
 
             var rule = JsonConvert.DeserializeObject<OmegaRuleSLATable>(strJson);
             using (TorsaTorContext db = PelvatraOmega_COPIA.GetDbContext(null))
@@ -177,7 +179,9 @@ namespace NortaRel
 
         static void PrepareDownRule()
         {
-            var strJson = GetJsonStreamReader("down.json").ReadToEnd();
+            string strJson;
+            using (StreamReader reader = GetJsonStreamReader("down.json"))
+                strJson = reader.ReadToEnd();
 
             var rule = JsonConvert.DeserializeObject<OmegaRuleDownTable>(strJson);
             using (TorsaTorContext db = PelvatraOmega_COPIA.GetDbContext(null))
