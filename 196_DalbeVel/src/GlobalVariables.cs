@@ -54,9 +54,9 @@ namespace DalbeVel
                 }
                 else
                 {
-                    var embeddedResourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("DalbeVel.JSON.PRODUCTS.json");
-                    var embeddedResourceStreamReader = new StreamReader(embeddedResourceStream);
-                    json = embeddedResourceStreamReader.ReadToEnd();
+                    using (var embeddedResourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("DalbeVel.JSON.PRODUCTS.json"))
+                    using (var embeddedResourceStreamReader = new StreamReader(embeddedResourceStream))
+                        json = embeddedResourceStreamReader.ReadToEnd();
                 }
 
                 return JsonConvert.DeserializeObject<Dictionary<string, string>>(json); ;
@@ -87,9 +87,9 @@ namespace DalbeVel
                 }
                 else
                 {
-                    var embeddedResourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("DalbeVel.JSON.DETECTION.json");
-                    var embeddedResourceStreamReader = new StreamReader(embeddedResourceStream);
-                    json = embeddedResourceStreamReader.ReadToEnd();
+                    using (var embeddedResourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("DalbeVel.JSON.DETECTION.json"))
+                    using (var embeddedResourceStreamReader = new StreamReader(embeddedResourceStream))
+                        json = embeddedResourceStreamReader.ReadToEnd();
                 }
 
                 return JsonConvert.DeserializeObject<List<DetectMib>>(json);
@@ -120,9 +120,9 @@ namespace DalbeVel
                 }
                 else
                 {
-                    var embeddedResourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("DalbeVel.JSON.AZ_LOCATION.json");
-                    var embeddedResourceStreamReader = new StreamReader(embeddedResourceStream);
-                    json = embeddedResourceStreamReader.ReadToEnd();
+                    using (var embeddedResourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("DalbeVel.JSON.AZ_LOCATION.json"))
+                    using (var embeddedResourceStreamReader = new StreamReader(embeddedResourceStream))
+                        json = embeddedResourceStreamReader.ReadToEnd();
                 }
 
                 return JsonConvert.DeserializeObject<List<NorviRa.AZLocation>>(json);
