@@ -165,6 +165,11 @@ namespace DalbeVel
                                 // Returning here skips reading the output file, but the finally
                                 // block still removes the temporary folder.
                                 process.Kill();
+                                process.WaitForExit();
+                                lock (dictQIOutput)
+                                {
+                                    dictQIOutput.Remove(process.Id);
+                                }
                                 return;
                             }
 
@@ -193,7 +198,8 @@ namespace DalbeVel
                             }
                         }
 
-                        // Process completed.
+                        // Process completed; the untimed wait lets the asynchronous readers finish.
+                        process.WaitForExit();
                         List<string> sl1;
                         // Lines that arrived after the last poll are still in the buffer and are
                         // sent here once.
@@ -207,6 +213,7 @@ namespace DalbeVel
                             {
                                 sl1 = null;
                             }
+                            dictQIOutput.Remove(process.Id);
                         }
 
                         if (sl1?.Count > 0)
