@@ -273,8 +273,9 @@ namespace DalbeVel
                 };
 
                 using (DirectorySearcher deSearch = new DirectorySearcher(entry, filter, props))
+                using (SearchResultCollection results = deSearch.FindAll())
                 {
-                    foreach (SearchResult result in deSearch.FindAll())
+                    foreach (SearchResult result in results)
                     {
                         DirectoryEntry machine = result.GetDirectoryEntry();
                         string sDistinguishedName = machine.Properties["distinguishedName"].Value?.ToString();
@@ -331,8 +332,9 @@ namespace DalbeVel
             using (DirectoryEntry entry = ScanNetworkHelper.GetDirectoryEntry(path2, req.user, req.password))
             {
                 using (DirectorySearcher deSearch = new DirectorySearcher(entry, "(objectCategory=organizationalUnit)"))
+                using (SearchResultCollection results = deSearch.FindAll())
                 {
-                    foreach (SearchResult result in deSearch.FindAll())
+                    foreach (SearchResult result in results)
                     {
                         ouList.Add(result.Path);
                     }
@@ -406,10 +408,9 @@ namespace DalbeVel
                         {
                             "distinguishedName",
                         };
-                        using (DirectorySearcher deSearch = new DirectorySearcher(entry, "(&(objectCategory=computer)(objectClass=computer)(userAccountControl:1.2.840.113556.1.4.803:=8192))", props))
+                        using (DirectorySearcher deSearch = new DirectorySearcher(entry, "(&(objectCategory=computer)(objectClass=computer)(userAccountControl:1.2.840.113556.1.4.803:=8192))", props) { PageSize = 1000 })
+                        using (SearchResultCollection results = deSearch.FindAll())
                         {
-                            deSearch.PageSize = 1000;
-                            SearchResultCollection results = deSearch.FindAll();
                             ScanNetworkHelper.UpdateScanResponse(reqUuid, $"Found {results.Count} Domain Controllers in Active Directory");
                             foreach (SearchResult result in results)
                             {
@@ -428,10 +429,9 @@ namespace DalbeVel
                         {
                             "ADsPath", "name", "operatingSystemVersion", "operatingSystem", "description", "displayName", "dNSHostName", "distinguishedName", 
                         };
-                        using (DirectorySearcher deSearch = new DirectorySearcher(entry, "(ObjectClass=computer)", props))
+                        using (DirectorySearcher deSearch = new DirectorySearcher(entry, "(ObjectClass=computer)", props) { PageSize = 1000 })
+                        using (SearchResultCollection results = deSearch.FindAll())
                         {
-                            deSearch.PageSize = 1000;
-                            SearchResultCollection results = deSearch.FindAll();
                             ScanNetworkHelper.UpdateScanResponse(reqUuid, $"Found {results.Count} entries in Active Directory");
                             bool osfilter = !string.IsNullOrEmpty(req.os) && req.os != "*";
                             Regex osRegEx = null;
@@ -637,6 +637,10 @@ namespace DalbeVel
                     {
                         ScanNetworkHelper.UpdateScanResponse(reqUuid, $"*** SKIPPED: {name}");
                     }
+                    lock (global)
+                    {
+                        dictItem = global.live_machines.ToDictionary(m => m.name.ToUpper());
+                    }
                     if (req.bIncludeDeadMachines)
                     {
                         items = global.live_machines.ToList();
@@ -674,10 +678,9 @@ namespace DalbeVel
                             {
                             "name", "printsharename", "model", "description", 
                             };
-                            using (DirectorySearcher deSearch = new DirectorySearcher(entry, "(objectClass=printQueue)", props))
+                            using (DirectorySearcher deSearch = new DirectorySearcher(entry, "(objectClass=printQueue)", props) { PageSize = 1000 })
+                            using (SearchResultCollection results = deSearch.FindAll())
                             {
-                                deSearch.PageSize = 1000;
-                                SearchResultCollection results = deSearch.FindAll();
                                 ScanNetworkHelper.UpdateScanResponse(reqUuid, $"Found {results.Count} printers of machine: {machineKey}");
                                 foreach (SearchResult result in results)
                                 {
@@ -717,8 +720,6 @@ namespace DalbeVel
             PingLiveParam param = (PingLiveParam)obj;
             try
             {
-                Ping pingSender = new Ping();
-
                 PingOptions options = new PingOptions();
                 options.DontFragment = true;
 
@@ -726,6 +727,7 @@ namespace DalbeVel
                 byte[] buffer = Encoding.ASCII.GetBytes(data);
                 int timeout = 1000;
 
+                using (Ping pingSender = new Ping())
                 for(;;)
                 {
                     bool bFound = false;
@@ -885,8 +887,10 @@ namespace DalbeVel
             {
                 List<OmegaCMDBXNetworkScanFoundItem> items = new List<OmegaCMDBXNetworkScanFoundItem>();
 
-                PrintServer localPrintServer = new PrintServer("\\\\" + machine, PrintSystemDesiredAccess.AdministrateServer);
-                foreach (PrintQueue printer in localPrintServer.GetPrintQueues().ToList())
+                using (PrintServer localPrintServer = new PrintServer("\\\\" + machine, PrintSystemDesiredAccess.AdministrateServer))
+                using (PrintQueueCollection printQueues = localPrintServer.GetPrintQueues())
+                foreach (PrintQueue printer in printQueues.ToList())
+                using (printer)
                 {
                     if (printer.IsShared)
                     {
@@ -1673,8 +1677,8 @@ namespace DalbeVel
                         if (!string.IsNullOrEmpty(m.mac_address))
                         {
                             macAddress2IP[m.mac_address] = pair.Key;
+                            macAddress2Port[m.mac_address] = m;
                         }
-                        macAddress2Port[m.mac_address] = m;
                     });
                 }
 
@@ -1689,13 +1693,14 @@ namespace DalbeVel
                         string local_port = string.Empty;
                         try
                         {
-                            local_system_name = scanResults.IP2SysObjectId[local_ip];
+                            local_system_name = scanResults.IP2SysName[local_ip];
                         }
                         catch { }
 
                         foreach(FoundNeighbor neighbor in pair.Value)
                         {
-                            if (neighbor.use_cdp && string.IsNullOrEmpty(neighbor.local_ifindex))
+                            local_port = string.Empty;
+                            if (neighbor.use_cdp && !string.IsNullOrEmpty(neighbor.local_ifindex))
                             {
                                 // We need to get "local_ifindex" from current port 
                                 try
@@ -2064,7 +2069,7 @@ $result
                                     HostingEnv = ValroVan.HostingEnvironment.VMWARE,
                                 };
 
-                                if (os.ToLower().IndexOf("windows") >= 0)
+                                if (!string.IsNullOrEmpty(os) && os.ToLower().IndexOf("windows") >= 0)
                                 {
                                     item.type = "windows";
                                 }
