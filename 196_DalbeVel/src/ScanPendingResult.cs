@@ -50,12 +50,13 @@ namespace DalbeVel
 
             bool bReachable = false;
             string hostname = string.Empty;
+            System.Net.NetworkInformation.Ping pingSender = null;
 
             try
             {
                 ScanNetworkHelper.UpdateScanResponse(args.reqUuid, string.Format("Querying: {0}", args.ip));
 
-                System.Net.NetworkInformation.Ping pingSender = new System.Net.NetworkInformation.Ping();
+                pingSender = new System.Net.NetworkInformation.Ping();
 
                 // Create a buffer of 32 bytes of data to be transmitted.
                 System.Net.NetworkInformation.PingOptions options = new System.Net.NetworkInformation.PingOptions();
@@ -107,6 +108,8 @@ namespace DalbeVel
             }
             finally
             {
+                if (pingSender != null) pingSender.Dispose();
+
                 if (bReachable == true)
                 {
                     if (string.IsNullOrEmpty(hostname))
@@ -185,6 +188,8 @@ namespace DalbeVel
                     bool found_response = false;
                     foreach (ScanCredential cred in args.credentials)
                     {
+                        try
+                        {
                         using (var ipWorksSnmp = new nsoftware.IPWorksSNMP.Snmpmgr())
                         {
                             ipWorksSnmp.RuntimeLicense = "YOUR_IPWORKS_SNMP_RUNTIME_LICENSE";
@@ -444,6 +449,12 @@ namespace DalbeVel
                             }
 
                             break;
+                        }
+                        }
+                        catch (Exception e)
+                        {
+                            ScanNetworkHelper.UpdateScanResponse(args.reqUuid, string.Format("Error querying {0}: {1}", ip_address, e.Message));
+                            if (found_response) break;
                         }
                     }
 
