@@ -45,9 +45,10 @@ namespace OmegaSnmpHelper
             PingReply reply = null;
             try
             {
-                System.Net.NetworkInformation.Ping pingSender = new System.Net.NetworkInformation.Ping();
-
-                reply = pingSender.Send(ip, timeout * 1000);
+                using (System.Net.NetworkInformation.Ping pingSender = new System.Net.NetworkInformation.Ping())
+                {
+                    reply = pingSender.Send(ip, timeout * 1000);
+                }
 
                 if ((reply != null) && (reply.Status == IPStatus.Success))
                 {
@@ -133,7 +134,7 @@ namespace OmegaSnmpHelper
                     {
                         Dictionary<String, String> stp_vlan_vlanname = new Dictionary<string, string>();
                         List<String> vlans = new List<string>();
-                        if (sysoid.StartsWith("1.3.6.1.4.1.9"))
+                        if (sysoid.StartsWith("1.3.6.1.4.1.9."))
                         {
                             bRetVal = snmpmgr.QueryVLAN(out stp_vlan_vlanname, retry);
                             if (!bRetVal)
@@ -180,11 +181,17 @@ namespace OmegaSnmpHelper
                             {
                                 snmpmgr.Community = community + "@" + vlan;
 
-                                snmpmgr.QueryDeviceBridgePortStpStates(out stp_state_portNumber, out interface_ifindex_disabled, retry);
+                                Dictionary<String, String> vlan_state_portNumber;
+                                Dictionary<String, bool?> vlan_ifindex_disabled;
+                                Dictionary<String, String> vlan_portNumber_port;
+                                snmpmgr.QueryDeviceBridgePortStpStates(out vlan_state_portNumber, out vlan_ifindex_disabled, retry);
+                                MergeInto(stp_state_portNumber, vlan_state_portNumber);
+                                MergeInto(interface_ifindex_disabled, vlan_ifindex_disabled);
 
-                                bRetVal = snmpmgr.QueryDeviceBridgePorts(out stp_portNumber_port, retry);
+                                bRetVal = snmpmgr.QueryDeviceBridgePorts(out vlan_portNumber_port, retry);
                                 if (bRetVal)
                                 {
+                                    MergeInto(stp_portNumber_port, vlan_portNumber_port);
                                     result.LogTrace(engine, OmegaErrLevel.INFORMATIONAL, "Successfully queried port numbers for VLAN: " + vlan);
                                     bOnceSuccessful = true;
                                 }
@@ -250,7 +257,7 @@ namespace OmegaSnmpHelper
 
                         if (neighbors != null)
                         {
-                            if (sysoid.StartsWith("1.3.6.1.4.1.9"))
+                            if (sysoid.StartsWith("1.3.6.1.4.1.9."))
                             {
                                 bRetVal = snmpmgr.QueryCDPRemoteSystem(out neighbors, retry);
                             }
@@ -275,6 +282,15 @@ namespace OmegaSnmpHelper
                 err = ex.ExceptionSimpleToString();
                 bTimeout = false;
                 return false;
+            }
+        }
+
+        private static void MergeInto<T>(Dictionary<String, T> target, Dictionary<String, T> source)
+        {
+            if (source == null) return;
+            foreach (KeyValuePair<String, T> kv in source)
+            {
+                target[kv.Key] = kv.Value;
             }
         }
 
