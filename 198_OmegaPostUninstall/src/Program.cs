@@ -28,7 +28,7 @@ namespace OmegaPostUninstall {
         if (!Directory.Exists(line))
           continue;
 
-        var dirName = Path.GetFileName(line).ToUpper();
+        var dirName = Path.GetFileName(line).ToUpperInvariant();
         if (!dirName.StartsWith("PELVATRAOMEGA") &&
           !dirName.StartsWith("PELVATRAFORECASTER") &&
           !dirName.StartsWith("PELVATRAALERTMECHANISM")) {
