@@ -103,6 +103,17 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void TestDataMachineCountThatIsNoMultipleOfTheBatchCountGeneratesEveryMachine()
+        {
+            string wo = Path.Combine(dir, "WO");
+            Directory.CreateDirectory(wo);
+            string start = DateTime.UtcNow.AddMinutes(-5).ToString("yyyy-MM-dd HH:mm:ss");
+            Run.Program("AOFTestData.exe", "/machine_count:15 /machine_prefix:M /datastore:DS1 \"/start:" + start + "\" /step:10 /sleep:0 /path:" + wo, dir);
+            var machines = Directory.GetFiles(wo, "*.xml").SelectMany(f => System.Xml.Linq.XDocument.Load(f).Descendants("MACHINE").Select(m => m.Value));
+            Assert.Equal(Enumerable.Range(1, 15).Select(i => "M_" + i.ToString("D6")), machines.OrderBy(m => m));
+        }
+
+        [Fact]
         public void AOFPurgeRemovesPointsOlderThanTheDataStoreKeepsAndKeepsTheRest()
         {
             // AOFPurge reads SQLConfig.xml beside itself: it runs from a copy of out/ in the test folder
