@@ -1122,6 +1122,7 @@ namespace NORLATOR
 			{
 				log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, excp.ExceptionToString());
 				log.FatalFormat("Exception Trace: {0}", excp.StackTrace);
+				reason = excp.Message;
 			}
 
 			return false;
@@ -1181,6 +1182,7 @@ namespace NORLATOR
 			{
 				log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, excp.ExceptionToString());
 				log.FatalFormat("Exception Trace: {0}", excp.StackTrace);
+				reason = excp.Message;
 			}
 
 			return false;
@@ -1284,6 +1286,7 @@ namespace NORLATOR
 			{
 				log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, excp.ExceptionToString());
 				log.FatalFormat("Exception Trace: {0}", excp.StackTrace);
+				reason = excp.Message;
 			}
 
 			return false;
