@@ -102,23 +102,18 @@ namespace CalneNia
                             pHive = hklm.CreateSubKey(@"Software\Pelvatra");
                         }
 
-                        RegistryKey prodHive = pHive.OpenSubKey(regHiveKey, true);
-                        if (prodHive == null)
+                        using (pHive)
+                        using (RegistryKey prodHive = pHive.OpenSubKey(regHiveKey, true) ?? pHive.CreateSubKey(regHiveKey))
                         {
-                            prodHive = pHive.CreateSubKey(regHiveKey);
+                            if (string.IsNullOrEmpty(alias))
+                            {
+                                prodHive.SetValue("HOME_PATH", InstallPath);
+                            }
+                            else
+                            {
+                                prodHive.SetValue("HOME_PATH@" + alias.ToUpper(), InstallPath);
+                            }
                         }
-
-                        if (string.IsNullOrEmpty(alias))
-                        {
-                            prodHive.SetValue("HOME_PATH", InstallPath);
-                        }
-                        else
-                        {
-                            prodHive.SetValue("HOME_PATH@" + alias.ToUpper(), InstallPath);
-                        }
-
-                        prodHive.Dispose();
-                        pHive.Dispose();
                     }
                 }
             }
