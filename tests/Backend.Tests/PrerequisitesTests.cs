@@ -29,6 +29,23 @@ namespace Backend.Tests
             finally { File.Delete(path); }
         }
 
+        // a definition file that may only be read (here: another reader lets no one write it) is still read
+        [Fact]
+        public void ReadOnlyDefinitionFileIsRead()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "prereq_" + System.Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(path, Xml("<Prerequiste Name=\"Cores\"><Tests><CpuCore LowLimit=\"1\" /></Tests></Prerequiste>"));
+            try
+            {
+                using (new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+                {
+                    Assert.True(Test.TestPrerequisites(path, out Dictionary<Prerequiste, OneTestStatus> results, true));
+                    Assert.Equal(TestStatus.PASS, results.Single().Value.status);
+                }
+            }
+            finally { File.Delete(path); }
+        }
+
         [Fact]
         public void ConditionsSkipAndAnyTestRules()
         {
