@@ -91,6 +91,7 @@ namespace DrareVel
         public static Regex IsLikeRegEx(this string pattern, bool caseSensitive = false, bool partial = false, bool bWholeWord = false)
         {
             pattern = pattern.Replace(@"\", @"\\");
+            pattern = Regex.Replace(pattern, @"[+\[\]()^{}|]", @"\$0");
             pattern = pattern.Replace(".", @"\.");
             pattern = pattern.Replace("$", @"\$");
             pattern = pattern.Replace("?", ".");
