@@ -94,6 +94,8 @@ namespace Backend.Tests
             Assert.Matches(Utilities.IsLikeRegEx("web??"), "WEB01");
             Assert.DoesNotMatch(Utilities.IsLikeRegEx("web??"), "WEB001");
             Assert.DoesNotMatch(Utilities.IsLikeRegEx("10.0.0.*"), "10a0.0.1");
+            Assert.Matches(Utilities.IsLikeRegEx("Update (KB5034*"), "Update (KB5034122)");
+            Assert.Matches(Utilities.IsLikeRegEx("[sudo] password for *:"), "[sudo] password for admin:");
             Assert.DoesNotMatch(Utilities.IsLikeRegEx("SQL*", true), "sqlserver");
             Assert.Matches(Utilities.IsLikeRegEx("disk*full", false, true), "Alert: DISK almost FULL");
             Assert.DoesNotMatch(Utilities.IsLikeRegEx("err", false, true, true), "errors");
