@@ -32,8 +32,17 @@ namespace DrareVel
             List<byte> line = new List<byte>();
 
             int byteRead = 0;
+            byte[] ch = new byte[bytesPerChar];
+            int n = 0;
 
-            while((byteRead = Read()) != -1 && byteRead != '\n') line.Add((byte)byteRead);
+            while((byteRead = Read()) != -1)
+            {
+                ch[n++] = (byte)byteRead;
+                if (n < bytesPerChar) continue;
+                n = 0;
+                if (encoding.GetString(ch) == "\n") break;
+                line.AddRange(ch);
+            }
 
             if(line.Count > 0)
             {
