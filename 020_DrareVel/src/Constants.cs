@@ -654,7 +654,7 @@ namespace DrareVel
 
                     //write the header
                     string[] header = GetLogHeaders(GetProductName(), GetProductVersion(), IsServiceCode());
-                    System.IO.File.WriteAllLines(base.File, header, Encoding);
+                    System.IO.File.WriteAllLines(fileName, header, Encoding);
                 }
             }
             base.OpenFile(fileName, true);
