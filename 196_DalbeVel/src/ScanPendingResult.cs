@@ -421,7 +421,7 @@ namespace DalbeVel
                             // query neigbhors
                             var neighbors = new List<FoundNeighbor>();
 
-                            if (sysObjectIdValue.StartsWith("1.3.6.1.4.1.9"))
+                            if (sysObjectIdValue.StartsWith("1.3.6.1.4.1.9."))
                             {
                                 // cisco device, query cdp
                                 success2 = ipWorksSnmp.QueryCDPRemoteSystem(retry, ref neighbors);   // not LLDP
