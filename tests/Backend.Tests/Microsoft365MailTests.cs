@@ -25,6 +25,8 @@ namespace Backend.Tests
             string post = BelvaNix.PSExtensions.GetPSResource("PostTeamsMessage.ps");   // reads what PostTeamsMessage sets
             foreach (string variable in new[] { "$OmegaHome", "$flowUrl", "$scope", "$payload", "$applicationID", "$tenantID", "$thumbprint" })
                 Assert.Contains(variable, post);
+            var missing = Assert.Throws<DrareVel.MyUserException>(() => BelvaNix.PSExtensions.GetPSResource("NoSuchScript.ps"));
+            Assert.Contains("NoSuchScript.ps", missing.Message);
         }
 
         [Fact]
