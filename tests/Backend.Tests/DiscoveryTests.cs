@@ -22,14 +22,17 @@ namespace Backend.Tests
         readonly string dir = Path.Combine(Path.GetTempPath(), "snmpd-" + Guid.NewGuid().ToString("N"));
         public int Port { get; }
 
-        public LocalSnmpAgent()
+        public LocalSnmpAgent() : this("127.0.0.1", 0, "sysName discovery-test\n") { }
+
+        // An agent on another loopback address and a given port (0: a free one), with more snmpd.conf lines
+        internal LocalSnmpAgent(string address, int port, string conf)
         {
             Directory.CreateDirectory(dir);
-            using (var probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            using (var probe = new UdpClient(new IPEndPoint(IPAddress.Parse(address), port)))
                 Port = ((IPEndPoint)probe.Client.LocalEndPoint).Port;
-            File.WriteAllText(Path.Combine(dir, "snmpd.conf"), "rocommunity public 127.0.0.1\nsysName discovery-test\n");
+            File.WriteAllText(Path.Combine(dir, "snmpd.conf"), "rocommunity public 127.0.0.1\n" + conf);
             var info = new ProcessStartInfo("/usr/sbin/snmpd",
-                $"-f -Lf {dir}/log -C -c {dir}/snmpd.conf -p {dir}/pid udp:127.0.0.1:{Port}")
+                $"-f -Lf {dir}/log -C -c {dir}/snmpd.conf -p {dir}/pid udp:{address}:{Port}")
             { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
             info.EnvironmentVariables["MIBS"] = "";
             process = Process.Start(info);
@@ -123,6 +126,35 @@ namespace Backend.Tests
 
             Assert.Contains(items, i => i.name == "127.0.0.1" && i.displayName == "discovery-test" && i.sysobjectid.StartsWith("1.3.6.1.4.1.8072"));
             Assert.Contains(scan.IP2Ports["127.0.0.1"], p => p.ifname == "lo" || p.ifdesc == "lo");
+        }
+
+        [Fact]
+        public void SnmpScanWithLinksNamesCdpLinkBySysNamesAndPorts()
+        {
+            // a Cisco switch-a whose CDP cache lists switch-b (127.0.0.2) seen on its interface 1, and switch-b itself
+            using (var a = new LocalSnmpAgent("127.0.0.1", 0, "sysName switch-a\nsysObjectID .1.3.6.1.4.1.9.1.1\n" +
+                "override .1.3.6.1.4.1.9.9.23.1.2.1.1.1.1.5 integer 1\n" +
+                "override .1.3.6.1.4.1.9.9.23.1.2.1.1.3.1.5 integer 1\n" +
+                "override .1.3.6.1.4.1.9.9.23.1.2.1.1.4.1.5 octet_str 0x7f000002\n" +
+                "override .1.3.6.1.4.1.9.9.23.1.2.1.1.6.1.5 octet_str switch-b\n" +
+                "override .1.3.6.1.4.1.9.9.23.1.2.1.1.7.1.5 octet_str lo\n"))
+            using (var b = new LocalSnmpAgent("127.0.0.2", a.Port, "sysName switch-b\n"))
+            {
+                ScanNetworkHelper.DoScanSnmpHelper(new OmegaCMDBXSnmpScanParams
+                {
+                    port = a.Port,
+                    timeout = 2,
+                    retry = 0,
+                    include_links = true,
+                    credentials = new List<ScanCredential> { new ScanCredential { snmpver = 2, community = "public" } },
+                    segments = new List<ScanNetworkSegment> { new ScanNetworkSegment { start_ip_address = "127.0.0.1", end_ip_address = "127.0.0.2", network_mask = "255.255.255.0" } },
+                }, Guid.Empty, out SnmpNetworkScanResults scan);
+
+                string localPort = scan.IP2Ports["127.0.0.1"].Single(p => p.ifindex == "1").GetPortName();
+                var link = Assert.Single(scan.dictConnctions);
+                Assert.Equal("LINK_switch-a_switch-b", link.Key);
+                Assert.Equal(localPort, link.Value.port_1);
+            }
         }
 
         [Fact]
