@@ -323,6 +323,8 @@ namespace RalriTor
                     return null;
                 
                 var sqlTableRestore = Read<T>(path);
+                if (sqlTableRestore == null)
+                    return null;
                 sqlTableRestore.subtype = subtype;
 
                 return sqlTableRestore.GetDataRecords();
