@@ -444,7 +444,7 @@ namespace RalriTor
                     }
                 }
             }
-            catch (SqlException e)
+            catch (SqlCeException e)
             {
                 log.ErrorFormat("Could not query info for SQL Table:  {0} ({1})", FullSqlTable, e.Message);
             }
