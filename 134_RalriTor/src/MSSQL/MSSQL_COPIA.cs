@@ -91,8 +91,9 @@ namespace RalriTor.MSSQL
 
                 return true;
             }
-            catch
+            catch (Exception x)
             {
+                log.Error("Initialize failed", x);
                 return false;
             }
         }

@@ -36,8 +36,9 @@ namespace RalriTor.SQLITE
                     return PrepareSqlTables.CreateDatabase(connectionString);
                 }
             }
-            catch
+            catch (System.Exception x)
             {
+                log.Error("Initialize failed", x);
                 return false;
             }
 
