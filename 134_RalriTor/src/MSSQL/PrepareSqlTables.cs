@@ -221,8 +221,10 @@ namespace RalriTor.MSSQL
                                 if (!bAlterOnly) {
                                     if (item.Nullable) {
                                         sql += " null";
+                                    } else if (item.TypeName.ToLower().StartsWith("varbinary")) {
+                                        sql += " not null default 0x";
                                     } else {
-                                        sql += " not null";
+                                        sql += " not null default ''";
                                     }
                                 }
                                 if (!string.IsNullOrEmpty(sql)) {

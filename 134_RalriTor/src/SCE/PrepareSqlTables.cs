@@ -262,9 +262,13 @@ namespace RalriTor.SCE
                                     {
                                         sql += " null";
                                     }
+                                    else if (p.TypeName.ToLower().StartsWith("varbinary"))
+                                    {
+                                        sql += " not null default 0x";
+                                    }
                                     else
                                     {
-                                        sql += " not null";
+                                        sql += " not null default ''";
                                     }
                                 }
 
