@@ -91,6 +91,22 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void SqliteCheckAddsAMissingRequiredTextColumnToATableWithRows()
+        {
+            // a holiday table from before the NAME column, holding a row: the check adds the column and keeps the row
+            NewSqlite("old.db");
+            Assert.Equal(1, CAL_COPIA.Add(NewYear()));
+            using (var context = CAL_COPIA.GetDbContext())
+            {
+                context.Database.ExecuteSqlCommand("DROP INDEX [IX_NAME_A8EBC2EB-164E-43CC-8DE1-92EA7A65A6AE]");
+                context.Database.ExecuteSqlCommand("ALTER TABLE VALNEVO_HOLIDAY DROP COLUMN NAME");
+            }
+
+            Assert.True(CAL_COPIA.CheckDatabase());
+            Assert.Equal(Holiday_Definition_Option.SPECIFIC, (Holiday_Definition_Option)Assert.Single(CAL_COPIA.Query<HolidayTable>()).Option);
+        }
+
+        [Fact]
         public void LockHeldByAnotherProcessIsRefusedUntilStale()
         {
             NewSqlite("lock.db");
