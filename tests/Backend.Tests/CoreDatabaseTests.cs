@@ -149,5 +149,17 @@ namespace Backend.Tests
             Assert.True(PelvatraGSO_COPIA.CheckDatabase());
             Assert.Null(PelvatraGSO_COPIA.Get<OmegaUserTable>(u => u.name == "bob"));
         }
+
+        [Fact]
+        public void SavedSqlSettingsKeepTheConfiguredExtraConnectionString()
+        {
+            File.WriteAllText(Path.Combine(dir, "SQLConfig.xml"), "<SQL_SERVER_CONFIGURATION><SQL_TYPE>SQLite</SQL_TYPE><SQL_DATABASE>old.db</SQL_DATABASE>"
+                + "<CONNECTION_STRING_EXTRA>Pooling=False</CONNECTION_STRING_EXTRA></SQL_SERVER_CONFIGURATION>");
+            Assert.True(RalriTor.SQLConfigInfo.SaveConfigXml(RalriTor.SQLConfigInfo.GetConfigXml(dir), DrareVel.SQLType.SQLite, null, "new.db", null, null, null, false, false));
+
+            Assert.True(RalriTor.SQLConfigInfo.GetSqlSettings(out _, out _, out string database, out _, out _, out _, out _, out _, out string extra, null, dir));
+            Assert.Equal("new.db", database);
+            Assert.Equal("Pooling=False", extra);
+        }
     }
 }
