@@ -34,7 +34,7 @@ namespace BrabeNor
 
         public bool IsLongRunning()
         {
-            return Timeout <= LongRunningTimeout;
+            return Timeout > LongRunningTimeout;
         }
 
         void PSLogger(OmegaErrLevel severity, string message, object data)
