@@ -310,7 +310,7 @@ namespace ZenriZo
             string sessionname = string.Empty;
 
             // Retrieve the matching logon event
-            using (SqlCeCommand cmd = new SqlCeCommand(sql, conn))
+            using (SqlCeCommand cmd = new SqlCeCommand(sql + " order by EVENT_TIME_UTC desc", conn))
             {
                 cmd.Prepare();
 
