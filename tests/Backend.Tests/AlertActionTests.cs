@@ -158,6 +158,18 @@ namespace Backend.Tests
             Assert.Contains("VBScript player", memos["VBS"].Memo);
         }
 
+        [Fact]
+        public void NoLogCommandPastItsTimeoutIsTerminated()
+        {
+            string file = Path.Combine(dir, "late.txt");
+            var memos = FireEvent("DISK", new AlertCommandTable { name = "Slow", alert_type = "COMMAND", Command = "/bin/sh", Arguments = $"-c \"sleep 3; echo late > {file}\"", Timeout = 1, bNoLog = true });
+
+            Assert.Equal((int)AAM_Console_Alert_Status.FAILURE, memos["Slow"].AlertFireStatus);
+            Assert.Contains("is terminated because of timeout", memos["Slow"].Memo);
+            System.Threading.Thread.Sleep(4000);
+            Assert.False(File.Exists(file));
+        }
+
         // A local HTTP receiver (closed with the test): answers one request with the status and JSON reply and hands back its path, Authorization header and body
         Task<string[]> ReceiveOne(int port, string reply, int status = 200)
         {
