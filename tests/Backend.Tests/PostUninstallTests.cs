@@ -25,5 +25,26 @@ namespace Backend.Tests
             Assert.Contains("NOT DELETED: " + other, output);
             Directory.Delete(dir, true);
         }
+
+        // Under a Turkish system culture "i" upper-cases to a dotted capital; the listed alert-mechanism folder is still deleted.
+        [Fact]
+        public void DeletesListedFoldersUnderTurkishCulture()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "postun-" + Guid.NewGuid().ToString("N"));
+            string aam = Path.Combine(dir, "PelvatraAlertMechanism");
+            Directory.CreateDirectory(aam);
+            string list = Path.Combine(dir, "dirs.txt");
+            File.WriteAllLines(list, new[] { aam });
+
+            var psi = new ProcessStartInfo("mono", $"\"{Path.Combine(Run.Out, "OmegaPostUninstall.exe")}\" \"{list}\" {int.MaxValue}") { UseShellExecute = false, RedirectStandardOutput = true };
+            psi.EnvironmentVariables["LANG"] = psi.EnvironmentVariables["LC_ALL"] = "tr_TR.UTF-8";
+            using (var p = Process.Start(psi))
+            {
+                string output = p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+                Assert.False(Directory.Exists(aam), output);
+            }
+            Directory.Delete(dir, true);
+        }
     }
 }
