@@ -98,6 +98,33 @@ namespace Backend.Tests
             Assert.Equal("DC01$", read.CALLER_USER_NAME_VC256);
             Assert.Equal(1, read.LOGON_STATUS_INT);
         }
+
+        // A logoff (4634) closes the latest logon with its logon ID on that machine, not an older one from before a reboot.
+        [Fact]
+        public void LogoffClosesTheLatestLogonWithItsLogonId()
+        {
+            NewSiemDb(dir);
+            var before = new ComplianceLogonLogoffTable { MACHINE_VC256 = "DC01", EVENT_ID_INT = 4624, LOGON_ID_VC256 = "0x3e7a", USERNAME_VC256 = "alice", LOGON_TYPE_VC256 = "Interactive", EVENT_TIME_UTC = new DateTime(2026, 3, 1, 8, 0, 0) };
+            var after = new ComplianceLogonLogoffTable { MACHINE_VC256 = "DC01", EVENT_ID_INT = 4624, LOGON_ID_VC256 = "0x3e7a", USERNAME_VC256 = "bob", LOGON_TYPE_VC256 = "Interactive", EVENT_TIME_UTC = new DateTime(2026, 3, 2, 8, 0, 0) };
+            Assert.True(PelvatraSIEM_COPIA.Add(before) > 0);
+            Assert.True(PelvatraSIEM_COPIA.Add(after) > 0);
+
+            Assembly zenriZo = Assembly.LoadFrom(Path.Combine(Run.Out, "ZenriZo.dll"));
+            Type rawType = Assembly.LoadFrom(Path.Combine(Run.Out, "ObleDor.dll")).GetType("ObleDor.RawWinEvent");
+            object raw = Activator.CreateInstance(rawType);
+            rawType.GetProperty("EventId").SetValue(raw, 4634);
+            rawType.GetProperty("EventTimeUtc").SetValue(raw, new DateTime(2026, 3, 2, 9, 0, 0));
+            foreach (var (value, i) in new[] { "S-1-5-21-1-2-3-1105", "bob", "CORP", "0x3e7a", "2" }.Select((v, i) => (v, i)))
+                rawType.GetMethod("AddUserData").Invoke(raw, new object[] { "Data" + i, value });
+            using (var conn = new System.Data.SQLite.SQLiteConnection(PelvatraSIEM_COPIA.GetConnectionString()))
+            {
+                conn.Open();
+                zenriZo.GetType("ZenriZo.LogonLogoffEventExtension").GetMethod("DoCorrelateOneLogoffEvent").Invoke(null, new object[] { raw, "DC01", null, "VALNEVO_COMPLIANCE_", "", conn });
+            }
+
+            Assert.Equal(new DateTime(2026, 3, 2, 9, 0, 0), PelvatraSIEM_COPIA.Query<ComplianceLogonLogoffTable>(r => r.USERNAME_VC256 == "bob").Single().LOGOFF_EVENT_TIME_UTC);
+            Assert.Null(PelvatraSIEM_COPIA.Query<ComplianceLogonLogoffTable>(r => r.USERNAME_VC256 == "alice").Single().LOGOFF_EVENT_TIME_UTC);
+        }
             // A failed Kerberos pre-authentication (4771) through its ZenriZo map into VALNEVO_COMPLIANCE_AUDIT_KERBEROS_AUTH:
         // the user data land in the columns the map names, and @KERBEROSCODE turns the status into its text.
         [Fact]
