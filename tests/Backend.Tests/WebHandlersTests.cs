@@ -114,6 +114,39 @@ namespace Backend.Tests
             using (Start(port, new[] { "127.0.0.?" }))
                 Assert.StartsWith("HTTP/1.1 200", Get("127.0.0.2", port, "/health"));
         }
+
+        class PlainController : ApiController { }
+
+        // A user's allow-list (TestClientIP) goes by the address the request came from, whatever forwarded-for header it carries.
+        [Fact]
+        public void UserAllowListGoesByTheCallersAddress()
+        {
+            Func<string, bool> test = from =>
+            {
+                var req = new HttpRequestMessage(HttpMethod.Get, "http://127.0.0.1/api/x");
+                req.Properties["System.ServiceModel.Channels.RemoteEndpointMessageProperty"] = new RemoteEndpointMessageProperty(from, 50000);
+                req.Headers.TryAddWithoutValidation("X-Forwarded-For", "");
+                return RalneZo.MyWebApiExtension.TestClientIP(new PlainController { Request = req }, "10.9.8.*, 192.168.1.5", true, out string ip) && ip == from;
+            };
+            Assert.True(test("10.9.8.7"));
+            Assert.False(test("127.0.0.2"));
+        }
+
+        // The default location is stored as "name,latitude,longitude", whatever the decimal separator of the culture.
+        [Fact]
+        public void LocationValueKeepsItsCoordinatesUnderACommaDecimalCulture()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Assert.True(RalneZo.DefaultValues.ParseLocationValue(RalneZo.DefaultValues.ComposeLocationValue("Berlin", 52.52, 13.405), out string location, out double lat, out double lng));
+                Assert.Equal("Berlin", location);
+                Assert.Equal(52.52, lat);
+                Assert.Equal(13.405, lng);
+            }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
+        }
             public class WhoAmIController : ApiController
         {
             [DemoUserNoActionFilter]
