@@ -108,7 +108,7 @@ namespace Backend.Tests
             string sql = (string)asm.GetType("NorsaRio.Program").GetMethod("GetTableCreateString", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
             string[] lines = sql.Split('\n').Select(l => System.Text.RegularExpressions.Regex.Replace(l, " +", " ").Trim()).ToArray();
             Assert.Equal(new[] { "CREATE TABLE [DBO].[MY TABLE](", "[ID] bigint IDENTITY(10,5) NOT NULL ,", "[NAME] nvarchar(40) ,",
-                "[NOTE]]X] nvarchar(max) ,", "[AT] datetime2 ,", "[VALUE] real", ")" }, lines);
+                "[NOTE]]X] nvarchar(max) ,", "[AT] datetime2 ,", "[VALUE] float", ")" }, lines);
         }
 
         // NortaRel's steps after its service check (the Windows service manager is absent under Mono), on SQLite.
