@@ -133,6 +133,7 @@ namespace AAMSvc
         {
             try
             {
+                GlobalVariables.g_DaughterProcess?.Dispose();
                 GlobalVariables.g_DaughterProcess = new Process();
                 GlobalVariables.g_DaughterProcess.StartInfo.UseShellExecute = false;
                 GlobalVariables.g_DaughterProcess.StartInfo.FileName = System.IO.Path.Combine(Utilities.GetCurrentAssemblyDirectory(), GlobalVariables.AAMServiceProcess);
