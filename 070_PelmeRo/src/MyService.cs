@@ -97,6 +97,7 @@ namespace PelmeRo
                 start.Arguments = "/ENGINE_ALIAS:" + GlobalVariables.g_EngineAlias;
             try
             {
+                process?.Dispose();
                 process = Process.Start(start);
                 log.InfoFormat("Started {0} (process {1})", (start.FileName + " " + start.Arguments).TrimEnd(), process.Id);
                 return process;
