@@ -185,6 +185,10 @@ namespace Backend.Tests
                     lock (output) text = output.ToString();
                     Assert.Contains("Daughter Process terminated unexpectedly. Attempt to restart", text);
                     Assert.Equal(2, text.Split('\n').Count(l => l.Contains("Started Daughter Process: " + Path.Combine(Run.Out, "AOFMain.exe"))));
+                    // the check runs once a minute, not at each ten-second wake-up after the first minute
+                    System.Threading.Thread.Sleep(12000);
+                    lock (output) text = output.ToString();
+                    Assert.Equal(2, text.Split('\n').Count(l => l.Contains("Started Daughter Process: " + Path.Combine(Run.Out, "AOFMain.exe"))));
                 }
                 finally
                 {
