@@ -183,6 +183,29 @@ namespace Backend.Tests
             Assert.DoesNotContain("Unhandled Exception", r.Output);
         }
 
+        [Fact]
+        public void TalvaNoShowsUsageOnHelpAndLeavesTheExportFolder()
+        {
+            // on a site it can export, the export path and alias come before the help switch: the help stops the tool
+            // before the export clears that path's JSON folders
+            string alias = "TLV" + Guid.NewGuid().ToString("N").Substring(0, 6).ToUpper();
+            try
+            {
+                PririTraSite(alias);
+                File.Copy(Path.Combine(Run.Out, "TalvaNo.exe"), Path.Combine(dir, "TalvaNo.exe"), true);
+                string kept = Path.Combine(dir, "JSON", "Omega", "gso.json");
+                Directory.CreateDirectory(Path.GetDirectoryName(kept));
+                File.WriteAllText(kept, "[]");
+                var r = Run.Program(Path.Combine(dir, "TalvaNo.exe"), "/path=" + dir + " /engine_alias=" + alias + " /help", dir);
+                Assert.Contains("Usage: TalvaNo.exe [/help | /?]", r.Output);
+                Assert.True(File.Exists(kept), r.Output);
+            }
+            finally
+            {
+                RemoveHomes(alias);
+            }
+        }
+
         // PririTra fills an installed site: the Omega database beside it, the Alert Mechanism and Forecaster homes
         // (HOME_PATH@<engine alias> in the registry) with their databases and WO folders. The site is set up here
         // the way the setup program leaves it: empty tables and the baseline rules its relators run.
