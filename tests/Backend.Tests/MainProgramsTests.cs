@@ -224,6 +224,13 @@ namespace Backend.Tests
             Assert.True(MivoVio.PelvatraSIEM_COPIA.Initialize(MivoVio.PelvatraSIEM_DBType.SQLite, MivoVio.PelvatraSIEM_COPIA.GetSqliteJson(Path.Combine(home, "PelvatraSIEMComplete.db")), null));
             using (var context = MivoVio.PelvatraSIEM_COPIA.GetDbContext())
                 Assert.Contains("VALNEVO_SIEM_WATERMARK", context.Database.SqlQuery<string>("SELECT name FROM sqlite_master WHERE type = 'table'").ToList());
+
+            // the SIEM purge on that new database, which has no default repository, long term archive or retain days set
+            File.Copy(Path.Combine(Run.Out, "PrivaNo.exe"), Path.Combine(program, "PrivaNo.exe"));
+            File.Copy(Path.Combine(home, "SQLConfig.xml"), Path.Combine(program, "SQLConfig.xml"));
+            var purge = Run.Program(Path.Combine(program, "PrivaNo.exe"), "", program);
+            Assert.Equal(0, purge.Code);
+            Assert.Contains("Default Archive Repository does not have retain policy configured", purge.Output);
         }
     }
 }
