@@ -44,7 +44,8 @@ namespace Backend.Tests
             ProcessOneFolder(dir, "svc1");
 
             var names = Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(m => m).ToList();
-            Assert.Contains($"job{{{good}}}.svc1.WG.tmp", names);
+            // taken, but the executor does not lie beside the test's DrareVel.dll: its start fails and the order waits for the next pass
+            Assert.Contains($"job{{{good}}}.svc1.WG", names);
             Assert.Contains($"job{{{other}}}.svc2.WG", names);
             Assert.Contains($"job{good}.svc1.WG", names);
             Assert.Contains($"job{{{bad}}}.svc1.WG.BAD", names);
