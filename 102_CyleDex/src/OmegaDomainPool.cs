@@ -134,8 +134,6 @@ namespace CyleDex
             returnValue.api = PlugInFactory.Create(returnValue.domain, assemblyPrefix + "WebApi", "OmegaWebApi", apiPath) as OmegaWebApiInterface;
             if (null == returnValue.api)
             {
-                AppDomain.Unload(returnValue.domain);
-                returnValue.domain = null;
                 throw new MyUserException("Missing interface implementation (OmegaWebApiInterface) in {0}", assemblyPrefix + "WebApi.dll");
             }
 
@@ -161,8 +159,7 @@ namespace CyleDex
             }
             catch
             {
-                if (null != returnValue.domain)
-                    AppDomain.Unload(returnValue.domain);
+                AppDomain.Unload(returnValue.domain);
                 throw;
             }
 

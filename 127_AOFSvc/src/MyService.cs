@@ -113,11 +113,7 @@ namespace AOFSvc
         {
             try
             {
-                if (GlobalVariables.g_DaughterProcess != null)
-                {
-                    GlobalVariables.g_DaughterProcess.Dispose();
-                }
-
+                GlobalVariables.g_DaughterProcess?.Dispose();
                 GlobalVariables.g_DaughterProcess = new Process();
                 GlobalVariables.g_DaughterProcess.StartInfo.UseShellExecute = false;
                 GlobalVariables.g_DaughterProcess.StartInfo.FileName = System.IO.Path.Combine(Utilities.GetCurrentAssemblyDirectory(), "AOFMain.exe");

@@ -78,19 +78,10 @@ namespace TorraBex
         {
             try
             {
-                // wait for the process to exit monitoring the exit event
-                WqlEventQuery wmiproc_query = new WqlEventQuery("Win32_ProcessStopTrace");
-
-                ManagementEventWatcher started = watcher;
-                watcher = null;
-                using (ManagementEventWatcher w = started ?? new ManagementEventWatcher(GlobalVariables.g_scope, wmiproc_query))
+                // wait for the process to exit monitoring the exit event (StartCLIWMI started the watcher)
+                using (ManagementEventWatcher w = watcher)
                 {
-                    if (started == null)
-                    {
-                        w.EventArrived += new EventArrivedEventHandler(ProcessStoptEventArrived);
-
-                        w.Start();
-                    }
+                    watcher = null;
                     if (!mre.WaitOne(timeout*1000))
                     {
                         w.Stop();
