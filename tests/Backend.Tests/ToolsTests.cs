@@ -17,7 +17,7 @@ using Xunit;
 
 namespace Backend.Tests
 {
-    // Command-line tools of issue 24: 094 NorsaRio (XML DataSet -> SQL Server table), 190 NortaRel (test load generator)
+    // Command-line tools: 094 NorsaRio (XML DataSet -> SQL Server table), 190 NortaRel (test load generator)
     // and 071 PririTra (demo site generator).
     public class ToolsTests : IDisposable
     {
