@@ -289,7 +289,7 @@ namespace GardeRex
                             continue;
                         }
 
-                        string ttt; 
+                        string fieldName; 
                         
                         ATTokenCompare tc;
                         
@@ -299,15 +299,15 @@ namespace GardeRex
                             {
                                 ATTokenCompare t_tc = tc;
                                 
-                                string ttc;
+                                string compareText;
 
                                 if (tc == ATTokenCompare.IS_SIGNED || tc == ATTokenCompare.IS_NOT_SIGNED)
                                 {
-                                    ttc = string.Empty;
+                                    compareText = string.Empty;
                                 }
                                 else
                                 {
-                                    if (!tt.IsNextToken("String") || !tt.GetNextToken(out ttc))
+                                    if (!tt.IsNextToken("String") || !tt.GetNextToken(out compareText))
                                     {
                                         continue; // Invalid Format, ignore
                                     }
@@ -327,35 +327,35 @@ namespace GardeRex
                                     {
                                         int save_index = tt.index;
 
-                                        if (!(tt.GetNextToken(out ttt)))
+                                        if (!(tt.GetNextToken(out fieldName)))
                                         {                                            
                                             break;
                                         }
 
-                                        EventSegmentType eat = EventSegmentType.NoEventSegment;
+                                        EventSegmentType segmentType = EventSegmentType.NoEventSegment;
 
-                                        if (string.Compare(ttt, "Source", true) == 0)
+                                        if (string.Compare(fieldName, "Source", true) == 0)
                                         {
-                                            eat = EventSegmentType.EventSegmentSource;
-                                        }
-
-                                        else if (string.Compare(ttt, "Category", true) == 0)
-                                        {
-                                            eat = EventSegmentType.EventSegmentCategory;
-                                        }
-                                        else if (string.Compare(ttt, "Text", true) == 0)
-                                        {
-                                            eat = EventSegmentType.EventSegmentText;
-                                        }
-                                        else if (string.Compare(ttt, "User", true) == 0)
-                                        {
-                                            eat = EventSegmentType.EventSegmentUser;
+                                            segmentType = EventSegmentType.EventSegmentSource;
                                         }
 
-                                        else if (ttt.StartsWith("UserData(") && ttt.EndsWith(")"))
+                                        else if (string.Compare(fieldName, "Category", true) == 0)
                                         {
-                                            eat = EventSegmentType.EventSegmentUserData;
-                                            m_User_Data = int.Parse(ttt.Substring("UserData(".Length, ttt.Length - "UserData(".Length - 1));
+                                            segmentType = EventSegmentType.EventSegmentCategory;
+                                        }
+                                        else if (string.Compare(fieldName, "Text", true) == 0)
+                                        {
+                                            segmentType = EventSegmentType.EventSegmentText;
+                                        }
+                                        else if (string.Compare(fieldName, "User", true) == 0)
+                                        {
+                                            segmentType = EventSegmentType.EventSegmentUser;
+                                        }
+
+                                        else if (fieldName.StartsWith("UserData(") && fieldName.EndsWith(")"))
+                                        {
+                                            segmentType = EventSegmentType.EventSegmentUserData;
+                                            m_User_Data = int.Parse(fieldName.Substring("UserData(".Length, fieldName.Length - "UserData(".Length - 1));
                                         }
                                         else
                                         {
@@ -363,7 +363,7 @@ namespace GardeRex
                                             break;
                                         }
 
-                                        eventSegments.Add(eat);
+                                        eventSegments.Add(segmentType);
                                     }
 
                                     ParseOtherTextOptions(tt, out m_Match_Case, out m_Match_Whole_Word, out m_Match_Regular_Expr);
@@ -384,11 +384,11 @@ namespace GardeRex
 
                                                 if (string.IsNullOrEmpty(e.event_category))
                                                 {
-                                                    e.event_category = ttc;
+                                                    e.event_category = compareText;
                                                 }
                                                 else
                                                 {
-                                                    e.event_category += "," + ttc;
+                                                    e.event_category += "," + compareText;
                                                 }
 
                                                 e.event_category_match_case = m_Match_Case;
@@ -410,11 +410,11 @@ namespace GardeRex
                                                 
                                                 if (string.IsNullOrEmpty(e.event_source))
                                                 {
-                                                    e.event_source = ttc;
+                                                    e.event_source = compareText;
                                                 }
                                                 else
                                                 {
-                                                    e.event_source += "," + ttc;
+                                                    e.event_source += "," + compareText;
                                                 }
 
                                                 e.event_source_match_case = m_Match_Case;
@@ -436,11 +436,11 @@ namespace GardeRex
                                                 
                                                 if (string.IsNullOrEmpty(e.event_user))
                                                 {
-                                                    e.event_user = ttc;
+                                                    e.event_user = compareText;
                                                 }
                                                 else
                                                 {
-                                                    e.event_user += "," + ttc;
+                                                    e.event_user += "," + compareText;
                                                 }
 
                                                 e.event_user_match_case = m_Match_Case;
@@ -461,11 +461,11 @@ namespace GardeRex
                                                 
                                                 if (string.IsNullOrEmpty(e.event_message))
                                                 {
-                                                    e.event_message = ttc;
+                                                    e.event_message = compareText;
                                                 }
                                                 else
                                                 {
-                                                    e.event_message += "," + ttc;
+                                                    e.event_message += "," + compareText;
                                                 }
 
                                                 e.event_message_match_case = m_Match_Case;
@@ -487,11 +487,11 @@ namespace GardeRex
                                                 
                                                 if (string.IsNullOrEmpty(e.user_data))
                                                 {
-                                                    e.user_data = ttc;
+                                                    e.user_data = compareText;
                                                 }
                                                 else
                                                 {
-                                                    e.user_data += "," + ttc;
+                                                    e.user_data += "," + compareText;
                                                 }
 
                                                 e.user_data_index = m_User_Data;
