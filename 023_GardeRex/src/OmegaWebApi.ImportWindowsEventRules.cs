@@ -62,12 +62,12 @@ namespace GardeRex
 
                 int flags = ss.GetIntValue(4) ?? 0;
 
-                if ((flags & (int)1) != 0)
+                if ((flags & 1) != 0)
                 {
                     levels.Add("Error");
                 }
                 
-                if ((flags & (int)2) != 0)
+                if ((flags & 2) != 0)
                 {
                     levels.Add("Critical");
                 }
