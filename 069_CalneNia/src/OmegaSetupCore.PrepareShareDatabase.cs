@@ -87,7 +87,7 @@ namespace CalneNia
 					adEngine = new OmegaMotorTable();
 					adEngine.uuid = Guid.NewGuid();
 					adEngine.name = GlobalVariables.EngineName;
-					adEngine.weight = (int)100;
+					adEngine.weight = 100;
 					adEngine.NETBIOS = Environment.MachineName;
 					adEngine.home_path = GlobalVariables.g_OmegaInstallPath;
 					adEngine.version = Assembly.GetEntryAssembly().GetName().Version.ToString();
