@@ -35,9 +35,7 @@ namespace CalneNia
 
         private static string GetAOFShare()
         {
-            string share = string.IsNullOrEmpty(GlobalVariables.g_EngineAlias) ? "PelvatraForecaster" : DrareVel.Utilities.GetMotorShare(GlobalVariables.g_EngineAlias, Environment.MachineName, "PelvatraForecaster");
-
-            return share;
+            return string.IsNullOrEmpty(GlobalVariables.g_EngineAlias) ? "PelvatraForecaster" : DrareVel.Utilities.GetMotorShare(GlobalVariables.g_EngineAlias, Environment.MachineName, "PelvatraForecaster");
         }
 
 
