@@ -37,11 +37,7 @@ namespace ObnoLia
         }
         public static int Delete<T>(Expression<Func<T, bool>> pr, DbAuditUser auditUser = null) where T : class
         {
-            int nRet = 0;
-
-            nRet = Delete<T, T>(pr, auditUser);
-
-            return nRet;
+            return Delete<T, T>(pr, auditUser);
         }
 
     }
