@@ -220,7 +220,7 @@ namespace TorlaTix
                         cmd.Parameters.Add(new SqlParameter("@PRODUCT", "Pelvatra Omega"));
                         cmd.Parameters.Add(new SqlParameter("@USER", Environment.UserDomainName + "\\" + Environment.UserName));
                         cmd.Parameters.Add(new SqlParameter("@WORKSTATION", Environment.MachineName));
-                        cmd.Parameters.Add(new SqlParameter("@SEVERITY", (int)SeverityType.MEDIUM));
+                        cmd.Parameters.Add(new SqlParameter("@SEVERITY", SeverityType.MEDIUM));
                         cmd.Parameters.Add(new SqlParameter("@SOURCE", "TorlaTix"));
                         cmd.Parameters.Add(new SqlParameter("@ENTITY", "SQL Database"));
                         cmd.Parameters.Add(new SqlParameter("@EVENT_TIME_UTC", DateTime.UtcNow));
