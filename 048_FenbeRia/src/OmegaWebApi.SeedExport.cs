@@ -180,10 +180,10 @@ namespace FenbeRia
                 File.WriteAllText(folder + @"\MailboxInactive.json".ToLower(),
                     JToken.FromObject(mailboxinactives, new JsonSerializer() { ReferenceLoopHandling = ReferenceLoopHandling.Ignore }).ToString());
                 //
-                var messagecents = context.omegasdkrules.OfType<OmegaSDKRuleMessageCenterTable>()
+                var messagecenters = context.omegasdkrules.OfType<OmegaSDKRuleMessageCenterTable>()
                     .OrderBy(a => a.name).ToList<OmegaSDKRuleMessageCenterTable>();
                 File.WriteAllText(folder + @"\MessageCenter.json".ToLower(),
-                    JToken.FromObject(messagecents, new JsonSerializer() { ReferenceLoopHandling = ReferenceLoopHandling.Ignore }).ToString());
+                    JToken.FromObject(messagecenters, new JsonSerializer() { ReferenceLoopHandling = ReferenceLoopHandling.Ignore }).ToString());
                 //
                 var servicehealths = context.omegasdkrules.OfType<OmegaSDKRuleServiceHealthTable>()
                     .OrderBy(a => a.name).ToList<OmegaSDKRuleServiceHealthTable>();
