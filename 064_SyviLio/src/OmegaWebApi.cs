@@ -195,7 +195,7 @@ namespace SyviLio
 
         private void InternalPrimeEFType<T>(FenraBexContext context) where T : OmegaSDKRuleTable
         {
-            var bob = context.omegasdkrules.OfType<T>().FirstOrDefault();
+            var first = context.omegasdkrules.OfType<T>().FirstOrDefault();
         }
 
         public void PrimeEFInternalViewCache()
