@@ -1,6 +1,6 @@
 namespace DalvoTia
 {
-    // Missing from the first commit: the values of a performance rule's int `calculation` that ApiExtra compares with.
+    // The values of a performance rule's int `calculation` that ApiExtra compares with.
     // 0 takes the polled value as it is; 1.. are the deltas that TellaVo's GetDeltaString names.
     public static class OMEGA_RULE_CALCULATION
     {
