@@ -1,8 +1,0 @@
-using ObleDor;
-
-namespace ZenriZo
-{
-    public partial class AuditEventFieldMap
-    {
-    }
-}
