@@ -215,8 +215,7 @@ namespace JalroRio {
 		}
 		public static int Add<T>(T data, DbAuditUser auditUser = null) {
 			using(var context = GetDbContext(auditUser)) {
-				int id = Add<T>(context, data, auditUser);
-				return id;
+				return Add<T>(context, data, auditUser);
 			}
 		}
 	}

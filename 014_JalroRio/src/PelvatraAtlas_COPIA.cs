@@ -50,8 +50,7 @@ namespace JalroRio
             }
 
             JsonSerializerSettings ss = new JsonSerializerSettings() { NullValueHandling = NullValueHandling.Ignore };
-            string finalJson = JsonConvert.SerializeObject(rawInit, Formatting.Indented, ss);
-            return finalJson;
+            return JsonConvert.SerializeObject(rawInit, Formatting.Indented, ss);
         }
 
         public static string GetSqlServerCompactJson(string path, bool? log_sql_to_console = null)
@@ -63,8 +62,7 @@ namespace JalroRio
             ((RalriTor.COPIA_InitExtra)rawInit).log_sql_to_console = log_sql_to_console;
 
             JsonSerializerSettings ss = new JsonSerializerSettings() { NullValueHandling = NullValueHandling.Ignore };
-            string finalJson = JsonConvert.SerializeObject(rawInit, Newtonsoft.Json.Formatting.Indented, ss);
-            return finalJson;
+            return JsonConvert.SerializeObject(rawInit, Newtonsoft.Json.Formatting.Indented, ss);
         }
 
         public static string GetSqliteJson(string path, bool? log_sql_to_console = null)
@@ -76,8 +74,7 @@ namespace JalroRio
             ((RalriTor.COPIA_InitExtra)rawInit).log_sql_to_console = log_sql_to_console;
 
             JsonSerializerSettings ss = new JsonSerializerSettings() { NullValueHandling = NullValueHandling.Ignore };
-            string finalJson = JsonConvert.SerializeObject(rawInit, Newtonsoft.Json.Formatting.Indented, ss);
-            return finalJson;
+            return JsonConvert.SerializeObject(rawInit, Newtonsoft.Json.Formatting.Indented, ss);
         }
 
         public static int GetBatchUpdateSize()
