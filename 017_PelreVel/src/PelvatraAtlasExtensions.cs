@@ -74,8 +74,7 @@ namespace PelreVel
 
         static EntityTable InternalGetEntityByNameAndType<T>(QuaroViaContext context, string name) where T : EntityTable
         {
-            var result = context.entitys.OfType<T>().Where(m => m.name == name).FirstOrDefault();
-            return result;
+            return context.entitys.OfType<T>().Where(m => m.name == name).FirstOrDefault();
         }
 
         public static EntityTable GetEntityByName(this QuaroViaContext context, string name)
