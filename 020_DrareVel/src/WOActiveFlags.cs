@@ -149,8 +149,7 @@ namespace DrareVel
 			if (!File.Exists(path))
 				return false;
 			var dt = File.GetLastWriteTimeUtc(path);
-			var cond = ((DateTime.UtcNow - dt).TotalMinutes > allowedQuietMinutes);
-			return cond;
+			return (DateTime.UtcNow - dt).TotalMinutes > allowedQuietMinutes;
 		}
 		public void SetEngineActiveFlag(bool bActive, bool bRunning = false, string extra = null)
 		{
