@@ -23,7 +23,7 @@ namespace AlbeRia
         public override SQLType GetSqlType(out string connectionString)
         {
             connectionString = MivoVio.PelvatraSIEM_COPIA.GetConnectionString();
-            SQLType sqlType = (SQLType)MivoVio.PelvatraSIEM_COPIA.GetDBType().Int2Enum(SQLType.SQLServer);
+            SQLType sqlType = MivoVio.PelvatraSIEM_COPIA.GetDBType().Int2Enum(SQLType.SQLServer);
             switch (sqlType)
             {
                 case SQLType.SQLite:

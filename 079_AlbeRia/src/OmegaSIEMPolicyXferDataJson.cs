@@ -30,7 +30,7 @@ namespace AlbeRia
         public override SQLType GetSqlType(out string connectionString)
         {
             connectionString = PelvatraSIEM_COPIA.GetConnectionString();
-            SQLType iDBType = ((int)PelvatraSIEM_COPIA.GetDBType()).Int2Enum<SQLType>(default(SQLType));
+            SQLType iDBType = PelvatraSIEM_COPIA.GetDBType().Int2Enum<SQLType>(default(SQLType));
 
             if ((iDBType == SQLType.SQLServerCompact) || (iDBType == SQLType.SQLite)) schema = String.Empty;
             else schema = "dbo";
