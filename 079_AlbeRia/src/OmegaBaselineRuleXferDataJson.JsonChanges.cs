@@ -58,56 +58,56 @@ namespace AlbeRia
 
                     else if (rule is OmegaRuleDownTable)
                     {
-                        OmegaRuleDownTable tmp = rule as OmegaRuleDownTable;
-                        List<OmegaRuleDownScriptTable> moList = tmp.omegaruledownscripts.ToList();
+                        OmegaRuleDownTable typedRule = rule as OmegaRuleDownTable;
+                        List<OmegaRuleDownScriptTable> moList = typedRule.omegaruledownscripts.ToList();
                         moList.ForEach(m => m.parent = null);
-                        tmp.omegaruledownscripts = moList;
+                        typedRule.omegaruledownscripts = moList;
 
-                        List<OmegaRuleDownCascadeLogicTable> lgt = tmp.omegaruledowncascadelogics.ToList();
+                        List<OmegaRuleDownCascadeLogicTable> lgt = typedRule.omegaruledowncascadelogics.ToList();
                         lgt.ForEach(m => m.parent = null);
-                        tmp.omegaruledowncascadelogics = lgt;
+                        typedRule.omegaruledowncascadelogics = lgt;
                     }
                     else if (rule is OmegaRuleServiceTable)
                     {
-                        OmegaRuleServiceTable tmp1 = rule as OmegaRuleServiceTable;
-                        List<OmegaRuleOneServiceTable> moList = tmp1.omegaruleoneservices.ToList();
+                        OmegaRuleServiceTable typedRule = rule as OmegaRuleServiceTable;
+                        List<OmegaRuleOneServiceTable> moList = typedRule.omegaruleoneservices.ToList();
                         moList.ForEach(m => m.parent = null);
-                        tmp1.omegaruleoneservices = moList;
+                        typedRule.omegaruleoneservices = moList;
                     }
                     else if (rule is OmegaRuleProcTable)
                     {
-                        OmegaRuleProcTable tmp1 = rule as OmegaRuleProcTable;
-                        List<OmegaRuleOneProcTable> moList = tmp1.omegaruleoneprocs.ToList();
+                        OmegaRuleProcTable typedRule = rule as OmegaRuleProcTable;
+                        List<OmegaRuleOneProcTable> moList = typedRule.omegaruleoneprocs.ToList();
                         moList.ForEach(m => m.parent = null);
-                        tmp1.omegaruleoneprocs = moList;
+                        typedRule.omegaruleoneprocs = moList;
                     }
                     else if (rule is OmegaRulePerfTable)
                     {
-                        OmegaRulePerfTable tmp1 = rule as OmegaRulePerfTable;
-                        List<OmegaRuleOneCounterTable> moList = tmp1.omegaruleonecounters.ToList();
+                        OmegaRulePerfTable typedRule = rule as OmegaRulePerfTable;
+                        List<OmegaRuleOneCounterTable> moList = typedRule.omegaruleonecounters.ToList();
                         moList.ForEach(m => m.parent = null);
-                        tmp1.omegaruleonecounters = moList;
+                        typedRule.omegaruleonecounters = moList;
                     }
                     else if (rule is OmegaRulePSTable)
                     {
-                        OmegaRulePSTable tmp1 = rule as OmegaRulePSTable;
-                        List<OmegaRulePSParamTable> moList = tmp1.omegarulepsparams.ToList();
+                        OmegaRulePSTable typedRule = rule as OmegaRulePSTable;
+                        List<OmegaRulePSParamTable> moList = typedRule.omegarulepsparams.ToList();
                         moList.ForEach(m => m.parent = null);
-                        tmp1.omegarulepsparams = moList;
+                        typedRule.omegarulepsparams = moList;
                     }
                     else if (rule is OmegaRuleWMITable)
                     {
-                        OmegaRuleWMITable tmp1 = rule as OmegaRuleWMITable;
-                        List<OmegaRuleWMIParamTable> moList = tmp1.omegarulewmiparams.ToList();
+                        OmegaRuleWMITable typedRule = rule as OmegaRuleWMITable;
+                        List<OmegaRuleWMIParamTable> moList = typedRule.omegarulewmiparams.ToList();
                         moList.ForEach(m => m.parent = null);
-                        tmp1.omegarulewmiparams = moList;
+                        typedRule.omegarulewmiparams = moList;
                     }
                     else if (rule is OmegaRuleUnixTable)
                     {
-                        OmegaRuleUnixTable tmp1 = rule as OmegaRuleUnixTable;
-                        List<OmegaRuleUnixParamTable> moList = tmp1.omegaruleunixparams.ToList();
+                        OmegaRuleUnixTable typedRule = rule as OmegaRuleUnixTable;
+                        List<OmegaRuleUnixParamTable> moList = typedRule.omegaruleunixparams.ToList();
                         moList.ForEach(m => m.parent = null);
-                        tmp1.omegaruleunixparams = moList;
+                        typedRule.omegaruleunixparams = moList;
                     }
                 });
             #endregion
