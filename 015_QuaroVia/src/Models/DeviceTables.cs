@@ -144,8 +144,7 @@ namespace QuaroVia.Models
         public virtual IpDeviceTable parent { get; set; }
         public string calculateCheckSum()
         {
-            var value = Utilities.calculateCheckSum(this, null);
-            return value;
+            return Utilities.calculateCheckSum(this, null);
         }
     }
 
@@ -185,8 +184,7 @@ namespace QuaroVia.Models
         public virtual IpDeviceTable parent { get; set; }
         public string calculateCheckSum()
         {
-            var value = Utilities.calculateCheckSum(this, null);
-            return value;
+            return Utilities.calculateCheckSum(this, null);
         }
     }
     #endregion
