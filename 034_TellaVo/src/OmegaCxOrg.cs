@@ -475,8 +475,7 @@ namespace TellaVo
                 return false;
 
             Regex re = new Regex("%AGVAR\\(\"(.+)\"\\)%", RegexOptions.IgnoreCase);
-            bool isMatch = re.IsMatch(comment);
-            return isMatch;
+            return re.IsMatch(comment);
         }
     }
 
