@@ -294,10 +294,10 @@ namespace BelraVio
 
             ATTokenCompare cmp1 = cmpToken;
 
-            string s1;
+            string content;
             if (cmpToken == ATTokenCompare.STARTING_WITH || cmpToken == ATTokenCompare.ENDING_WITH)
             {
-                s1 = String.Empty;
+                content = String.Empty;
             }
             else
             {
@@ -307,7 +307,7 @@ namespace BelraVio
                 string t;
                 if (!stringTokens.GetNextToken(out t))
                     throw new MyUserException("Bad Syntax: {0}", value);
-                s1 = t;
+                content = t;
             }
 
             int UserDataIndex = 0;
@@ -437,7 +437,7 @@ namespace BelraVio
                     eventContentFilter.compare = TextCondition.ENDS_WITH;
                     break;
             }
-            eventContentFilter.content = s1;
+            eventContentFilter.content = content;
             eventContentFilter.match_case = matchcase;
             eventContentFilter.match_whole_word = matchwholeword;
             eventContentFilter.locations = locations;
@@ -530,9 +530,9 @@ namespace BelraVio
 
                 DateTime localTime = Utc2LocalTime(evt.EventTimeUtc, node.TZ, node.bNoDST);
 
-                string s1 = localTime.ToString("HH:mm:ss");
+                string timeOfDay = localTime.ToString("HH:mm:ss");
 
-                return String.Compare(s1, filter1.startTime, true) >= 0 && String.Compare(s1, filter1.endTime, true) <= 0;
+                return String.Compare(timeOfDay, filter1.startTime, true) >= 0 && String.Compare(timeOfDay, filter1.endTime, true) <= 0;
             }
 
             throw new MyUserException("Unexpected filer type: {0}", filter.GetType());
