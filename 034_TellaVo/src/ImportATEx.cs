@@ -201,7 +201,7 @@ namespace TellaVo
                                 s = s.Substring(0, n);
 							}
 							n = s.IndexOf('@');
-							string str9;
+							string counterOrExpr;
 							if (n >= 0)
 							{
                                 arr = Array.ConvertAll(s.Substring(n + 1).Split(new Char[] { ',' }), p => p.Trim()).ToArray();
@@ -228,22 +228,22 @@ namespace TellaVo
 							n = s.IndexOf('\t');
 							if (n >= 0)
 							{
-								str9 = s.Substring(0, n);
+								counterOrExpr = s.Substring(0, n);
 								s = s.Substring(n + 1);
-								if (str9.ToUpper().StartsWith("EXPR") && str9.EndsWith(")"))
+								if (counterOrExpr.ToUpper().StartsWith("EXPR") && counterOrExpr.EndsWith(")"))
 								{
 									m2.subrule_type = (int)OmegaSDKRuleOneCounterTable.OPT_SUBRULE_TYPE.FORMULA;
-									n = str9.IndexOf("(");
+									n = counterOrExpr.IndexOf("(");
 									if (n < 0)
 									{
 										continue;
 									}
-									m2.formula = str9.Substring(n + 1);
+									m2.formula = counterOrExpr.Substring(n + 1);
 									m2.formula = m2.formula.Substring(0, m2.formula.Length - 1).Trim();
-									str9 = str9.Substring(0, n);
-									if (str9.ToUpper().StartsWith("EXPR_"))
+									counterOrExpr = counterOrExpr.Substring(0, n);
+									if (counterOrExpr.ToUpper().StartsWith("EXPR_"))
 									{
-										m2.var_name = str9.Substring(5);
+										m2.var_name = counterOrExpr.Substring(5);
 									}
 									if (string.Compare(s, "Predictor", true) == 0)
 									{
@@ -295,17 +295,17 @@ namespace TellaVo
 								else
 								{
 									m2.subrule_type = (int)OmegaSDKRuleOneCounterTable.OPT_SUBRULE_TYPE.COUNTER;
-									string str, str2, str3;
-									str9.ParseCounterPath(out str, out str2, out str3);
-									m2.perf_object = str;
-									m2.perf_counter = str2;
-									m2.perf_instance = str3;
+									string perfObject, perfCounter, perfInstance;
+									counterOrExpr.ParseCounterPath(out perfObject, out perfCounter, out perfInstance);
+									m2.perf_object = perfObject;
+									m2.perf_counter = perfCounter;
+									m2.perf_instance = perfInstance;
 									string[] strArray2 = Array.ConvertAll(s.Split(new Char[] { '\t' }), p => p.Trim()).ToArray();
 									if (strArray2.Length <= 3)
 									{
 										continue;
 									}
-									if (str3 != "*")
+									if (perfInstance != "*")
 									{
 										m2.algorithm = 0;
 									}
@@ -335,7 +335,7 @@ namespace TellaVo
 									}
 									try { m2.perf_instance_include = strArray2.GetIntValue(1) == 0; }
 									catch { m2.perf_instance_include = true; }
-                                    m2.perf_instance = (str3 == "*") ? strArray2.GetStringValue(2) : str3;
+                                    m2.perf_instance = (perfInstance == "*") ? strArray2.GetStringValue(2) : perfInstance;
                                     if (string.Compare(strArray2.GetStringValue(3), "Predictor", true) == 0)
                                     {
                                         m.save_prd_only = true;
