@@ -14,16 +14,16 @@ namespace CyraLix
             ret.assemblyPrefix = "PelvatraOmegaforActiveDirectory";
             ret.bUseTaskState = false;
 
-            Type t1 = rule.GetType();
-            if (t1 == typeof(OmegaBaselineRuleService))
+            Type type = rule.GetType();
+            if (type == typeof(OmegaBaselineRuleService))
             {
                 ret.ruleType = "SERVICE";
             }
-            else if (t1 == typeof(OmegaBaselineRulePerf))
+            else if (type == typeof(OmegaBaselineRulePerf))
             {
                 ret.ruleType = "PERFORMANCE";
             }
-            else if (t1 == typeof(OmegaBaselineRulePS))
+            else if (type == typeof(OmegaBaselineRulePS))
             {
                 ret.ruleType = "PS";
                 OmegaBaselineRulePS rulePS = rule as OmegaBaselineRulePS;
@@ -32,15 +32,15 @@ namespace CyraLix
                     ret.bUseTaskState = true;
                 }
             }
-            else if (t1 == typeof(OmegaSDKRuleLDAPQuery))
+            else if (type == typeof(OmegaSDKRuleLDAPQuery))
             {
                 ret.ruleType = Constants.RuleLDAPQueryTypeString;
             }
-            else if (t1 == typeof(OmegaSDKRuleDNS))
+            else if (type == typeof(OmegaSDKRuleDNS))
             {
                 ret.ruleType = Constants.RuleDNSTypeString;
             }
-            else if (t1 == typeof(OmegaSDKRuleActiveDirectory))
+            else if (type == typeof(OmegaSDKRuleActiveDirectory))
             {
                 ret.ruleType = Constants.RuleActiveDirectoryTypeString;
             }
