@@ -9,61 +9,61 @@ namespace QuaveDex
 		public static TellaVo.OmegaRuleMarshal Wrap(TellaVo.OmegaRuleBase rule)
 		{
 			// Connvert the rule into a marshallable object
-			TellaVo.OmegaRuleMarshal ruleMarshal2 = new TellaVo.OmegaRuleMarshal();
+			TellaVo.OmegaRuleMarshal ruleMarshal = new TellaVo.OmegaRuleMarshal();
 
-			ruleMarshal2.name = rule.name;
-			ruleMarshal2.description = rule.description;
+			ruleMarshal.name = rule.name;
+			ruleMarshal.description = rule.description;
 
-			ruleMarshal2.assemblyPrefix = "PelvatraOmegaforSQLServer";
-			ruleMarshal2.bUseTaskState = false;
+			ruleMarshal.assemblyPrefix = "PelvatraOmegaforSQLServer";
+			ruleMarshal.bUseTaskState = false;
 
 			Type ruleType = rule.GetType();
-			if (ruleType == typeof(TellaVo.OmegaBaselineRuleService)) { ruleMarshal2.ruleType = "SERVICE"; }
-			else if (ruleType == typeof(TellaVo.OmegaBaselineRulePerf)) { ruleMarshal2.ruleType = "PERFORMANCE"; }
+			if (ruleType == typeof(TellaVo.OmegaBaselineRuleService)) { ruleMarshal.ruleType = "SERVICE"; }
+			else if (ruleType == typeof(TellaVo.OmegaBaselineRulePerf)) { ruleMarshal.ruleType = "PERFORMANCE"; }
 			else if (ruleType == typeof(TellaVo.OmegaBaselineRulePS)) 
 			{ 
-				ruleMarshal2.ruleType = "PS";
+				ruleMarshal.ruleType = "PS";
 				TellaVo.OmegaBaselineRulePS tPS = rule as TellaVo.OmegaBaselineRulePS;
-				if (tPS.script?.IndexOf("SetTaskState") >= 0 || tPS.script?.IndexOf("DiscoverSFTPChanges") >= 0) { ruleMarshal2.bUseTaskState = true; }
+				if (tPS.script?.IndexOf("SetTaskState") >= 0 || tPS.script?.IndexOf("DiscoverSFTPChanges") >= 0) { ruleMarshal.bUseTaskState = true; }
 			}
 			else if (ruleType == typeof(OmegaSDKRuleSQLQuery))
 			{
-				ruleMarshal2.ruleType = "SQLQUERY";
+				ruleMarshal.ruleType = "SQLQUERY";
 				if ((rule as OmegaSDKRuleSQLQuery) != null && String.Compare((rule as OmegaSDKRuleSQLQuery).CheckOption, "Rule Is Broken If Query Results Are Changed", true) == 0)
 				{
-					ruleMarshal2.bUseTaskState = true;
+					ruleMarshal.bUseTaskState = true;
 				}
 			}
-			else if (ruleType == typeof(OmegaSDKRuleSQLLogon)) { ruleMarshal2.ruleType = "SQLLOGON"; }
-			else if (ruleType == typeof(OmegaSDKRuleSQLJob)) { ruleMarshal2.ruleType = "SQLJOB"; }
-			else if (ruleType == typeof(OmegaSDKRuleConcurrentUser)) { ruleMarshal2.ruleType = "CONCURRENTUSER"; }
-			else if (ruleType == typeof(OmegaSDKRuleSQLLock)) { ruleMarshal2.ruleType = "SQLLOCK"; }
-			else if (ruleType == typeof(OmegaSDKRuleSQLDeadlock)) { ruleMarshal2.ruleType = "SQLDEADLOCK"; }
-			else if (ruleType == typeof(OmegaSDKRuleDatabaseBackup)) { ruleMarshal2.ruleType = "DATABASEBACKUP"; }
-			else if (ruleType == typeof(OmegaSDKRuleDatabaseIntegrityCheck)) { ruleMarshal2.ruleType = "DATABASEINTEGRITYCHECK"; }
-			else if (ruleType == typeof(OmegaSDKRuleSQLProcessorUsage)) { ruleMarshal2.ruleType = "SQLPROCESSORUSAGE"; }
-			else if (ruleType == typeof(OmegaSDKRuleSQLIOUsage)) { ruleMarshal2.ruleType = "SQLIOUSAGE"; }
-			else if (ruleType == typeof(OmegaSDKRuleDatabaseSize)) { ruleMarshal2.ruleType = "DATABASESIZE"; }
-			else if (ruleType == typeof(OmegaSDKRuleTransactionLogSize)) { ruleMarshal2.ruleType = "TRANSACTIONLOGSIZE"; }
-			else if (ruleType == typeof(OmegaSDKRuleQueryBlockedProcess)) { ruleMarshal2.ruleType = "QUERYBLOCKEDPROCESS"; }
-			else if (ruleType == typeof(OmegaSDKRuleQueryRunawayProcess)) { ruleMarshal2.ruleType = "QUERYRUNAWAYPROCESS"; }
-			else if (ruleType == typeof(OmegaSDKRuleRunawayQuery)) { ruleMarshal2.ruleType = "RUNAWAYQUERY"; }
-			else if (ruleType == typeof(OmegaSDKRuleInProcessRunawayQuery)) { ruleMarshal2.ruleType = "INPROCESSRUNAWAYQUERY"; }
-			else if (ruleType == typeof(OmegaSDKRuleBlockedQuery)) { ruleMarshal2.ruleType = "BLOCKEDQUERY"; }
-			else if (ruleType == typeof(OmegaSDKRuleSlowRunningTrigger)) { ruleMarshal2.ruleType = "SLOWRUNNINGTRIGGER"; }
-			else if (ruleType == typeof(OmegaSDKRuleSlowRunningProcedure)) { ruleMarshal2.ruleType = "SLOWRUNNINGPROCEDURE"; }
-			else if (ruleType == typeof(OmegaSDKRuleAverageFragmentationInPercent)) { ruleMarshal2.ruleType = "AVERAGEFRAGMENTATIONINPERCENT"; }
-			else if (ruleType == typeof(OmegaSDKRuleOfflineDatabase)) { ruleMarshal2.ruleType = "OFFLINEDATABASE"; }
-			else if (ruleType == typeof(OmegaSDKRuleSecurity)) { ruleMarshal2.ruleType = "SECURITY"; }
-			else if (ruleType == typeof(OmegaSDKRuleLongRunningOpenTransactions)) { ruleMarshal2.ruleType = "LONGRUNNINGOPENTRANSACTIONS"; }
+			else if (ruleType == typeof(OmegaSDKRuleSQLLogon)) { ruleMarshal.ruleType = "SQLLOGON"; }
+			else if (ruleType == typeof(OmegaSDKRuleSQLJob)) { ruleMarshal.ruleType = "SQLJOB"; }
+			else if (ruleType == typeof(OmegaSDKRuleConcurrentUser)) { ruleMarshal.ruleType = "CONCURRENTUSER"; }
+			else if (ruleType == typeof(OmegaSDKRuleSQLLock)) { ruleMarshal.ruleType = "SQLLOCK"; }
+			else if (ruleType == typeof(OmegaSDKRuleSQLDeadlock)) { ruleMarshal.ruleType = "SQLDEADLOCK"; }
+			else if (ruleType == typeof(OmegaSDKRuleDatabaseBackup)) { ruleMarshal.ruleType = "DATABASEBACKUP"; }
+			else if (ruleType == typeof(OmegaSDKRuleDatabaseIntegrityCheck)) { ruleMarshal.ruleType = "DATABASEINTEGRITYCHECK"; }
+			else if (ruleType == typeof(OmegaSDKRuleSQLProcessorUsage)) { ruleMarshal.ruleType = "SQLPROCESSORUSAGE"; }
+			else if (ruleType == typeof(OmegaSDKRuleSQLIOUsage)) { ruleMarshal.ruleType = "SQLIOUSAGE"; }
+			else if (ruleType == typeof(OmegaSDKRuleDatabaseSize)) { ruleMarshal.ruleType = "DATABASESIZE"; }
+			else if (ruleType == typeof(OmegaSDKRuleTransactionLogSize)) { ruleMarshal.ruleType = "TRANSACTIONLOGSIZE"; }
+			else if (ruleType == typeof(OmegaSDKRuleQueryBlockedProcess)) { ruleMarshal.ruleType = "QUERYBLOCKEDPROCESS"; }
+			else if (ruleType == typeof(OmegaSDKRuleQueryRunawayProcess)) { ruleMarshal.ruleType = "QUERYRUNAWAYPROCESS"; }
+			else if (ruleType == typeof(OmegaSDKRuleRunawayQuery)) { ruleMarshal.ruleType = "RUNAWAYQUERY"; }
+			else if (ruleType == typeof(OmegaSDKRuleInProcessRunawayQuery)) { ruleMarshal.ruleType = "INPROCESSRUNAWAYQUERY"; }
+			else if (ruleType == typeof(OmegaSDKRuleBlockedQuery)) { ruleMarshal.ruleType = "BLOCKEDQUERY"; }
+			else if (ruleType == typeof(OmegaSDKRuleSlowRunningTrigger)) { ruleMarshal.ruleType = "SLOWRUNNINGTRIGGER"; }
+			else if (ruleType == typeof(OmegaSDKRuleSlowRunningProcedure)) { ruleMarshal.ruleType = "SLOWRUNNINGPROCEDURE"; }
+			else if (ruleType == typeof(OmegaSDKRuleAverageFragmentationInPercent)) { ruleMarshal.ruleType = "AVERAGEFRAGMENTATIONINPERCENT"; }
+			else if (ruleType == typeof(OmegaSDKRuleOfflineDatabase)) { ruleMarshal.ruleType = "OFFLINEDATABASE"; }
+			else if (ruleType == typeof(OmegaSDKRuleSecurity)) { ruleMarshal.ruleType = "SECURITY"; }
+			else if (ruleType == typeof(OmegaSDKRuleLongRunningOpenTransactions)) { ruleMarshal.ruleType = "LONGRUNNINGOPENTRANSACTIONS"; }
 			else
 			{
 				throw new Exception("Unknown Rule type: " + rule.GetType().ToString());
 			}
 
 			JsonSerializerSettings settings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto };
-			ruleMarshal2.json = JsonConvert.SerializeObject(rule, settings);
-				return ruleMarshal2;
+			ruleMarshal.json = JsonConvert.SerializeObject(rule, settings);
+				return ruleMarshal;
 		}
 
 		public static TellaVo.OmegaRuleBase Unwrap(TellaVo.OmegaRuleMarshal rule)
