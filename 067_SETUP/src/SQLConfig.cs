@@ -222,21 +222,21 @@ namespace SETUP
             {
                 case EngineType.SECONDARY_GENERATOR:
                     {
-                        DaughterConfiguration form0 = new DaughterConfiguration();
-                        form0.Show();
+                        DaughterConfiguration form = new DaughterConfiguration();
+                        form.Show();
                         break;
                     }
                 case EngineType.OFFLOAD_GENERATOR:
                     {
-                        TrustedEngineConfiguration form0 = new TrustedEngineConfiguration();
-                        form0.Show();
+                        TrustedEngineConfiguration form = new TrustedEngineConfiguration();
+                        form.Show();
                         break;
                     }
                 case EngineType.PRIMARY_GENERATOR:
                 default:
                     {
-                        MainConfiguration form0 = new MainConfiguration();
-                        form0.Show();
+                        MainConfiguration form = new MainConfiguration();
+                        form.Show();
                         break;
                     }
             }
