@@ -72,9 +72,9 @@ namespace RaldaDor
 
         public OmegaRuleBase Unwrap(OmegaRuleMarshal rule)
         {
-            OmegaRuleBase base2 = OmegaRuleConvert.Unwrap(rule);
-            base2.assemblyPrefix = rule.assemblyPrefix;
-            return base2;
+            OmegaRuleBase result = OmegaRuleConvert.Unwrap(rule);
+            result.assemblyPrefix = rule.assemblyPrefix;
+            return result;
         }
 
         public void UpdateParameters(ref OmegaRuleMarshal rule)
