@@ -512,15 +512,15 @@ namespace AlriRio
                                             node.InnerText = "1";
                                             imageNode.AppendChild(node);
                                             {
-                                                var node1 = xmlDoc.CreateElement("Style", xmlDoc.DocumentElement.NamespaceURI);
+                                                var styleNode = xmlDoc.CreateElement("Style", xmlDoc.DocumentElement.NamespaceURI);
                                                 {
-                                                    var node2 = xmlDoc.CreateElement("Border", xmlDoc.DocumentElement.NamespaceURI);
+                                                    var borderNode = xmlDoc.CreateElement("Border", xmlDoc.DocumentElement.NamespaceURI);
                                                     {
-                                                        var node22 = xmlDoc.CreateElement("Style", xmlDoc.DocumentElement.NamespaceURI);
-                                                        node22.InnerText = "None";
-                                                        node2.AppendChild(node22);
-                                                        node1.AppendChild(node2);
-                                                        imageNode.AppendChild(node1);
+                                                        var borderStyleNode = xmlDoc.CreateElement("Style", xmlDoc.DocumentElement.NamespaceURI);
+                                                        borderStyleNode.InnerText = "None";
+                                                        borderNode.AppendChild(borderStyleNode);
+                                                        styleNode.AppendChild(borderNode);
+                                                        imageNode.AppendChild(styleNode);
                                                         itemsNode.AppendChild(imageNode);
                                                     }
                                                 }
