@@ -43,7 +43,7 @@ namespace DrateVo
 
             internal int CompareByName(T m1, T m2)
             {
-                return string.Compare(((OmegaSDKRuleTableBase)m1).name, ((OmegaSDKRuleTableBase)m2).name, true);
+                return string.Compare(m1.name, m2.name, true);
             }
         }
     }

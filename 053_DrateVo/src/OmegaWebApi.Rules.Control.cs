@@ -63,7 +63,7 @@ namespace DrateVo {
 					gd = ax.uuid;
 				}
 			} finally {
-				if (null != ctx) ((IDisposable)ctx).Dispose();
+				if (null != ctx) ctx.Dispose();
 			}
 			return gd;
 		}
@@ -116,7 +116,7 @@ namespace DrateVo {
 					gd = ax.uuid;
 				}
 			} finally {
-				if (null != ctx) ((IDisposable)ctx).Dispose();
+				if (null != ctx) ctx.Dispose();
 			}
 			return gd;
 		}
@@ -169,7 +169,7 @@ namespace DrateVo {
 					gd = ax.uuid;
 				}
 			} finally {
-				if (null != ctx) ((IDisposable)ctx).Dispose();
+				if (null != ctx) ctx.Dispose();
 			}
 			return gd;
 		}
@@ -222,7 +222,7 @@ namespace DrateVo {
 					gd = ax.uuid;
 				}
 			} finally {
-				if (null != ctx) ((IDisposable)ctx).Dispose();
+				if (null != ctx) ctx.Dispose();
 			}
 			return gd;
 		}
@@ -275,7 +275,7 @@ namespace DrateVo {
 					gd = ax.uuid;
 				}
 			} finally {
-				if (null != ctx) ((IDisposable)ctx).Dispose();
+				if (null != ctx) ctx.Dispose();
 			}
 			return gd;
 		}
@@ -328,7 +328,7 @@ namespace DrateVo {
 					gd = ax.uuid;
 				}
 			} finally {
-				if (null != ctx) ((IDisposable)ctx).Dispose();
+				if (null != ctx) ctx.Dispose();
 			}
 			return gd;
 		}
@@ -381,7 +381,7 @@ namespace DrateVo {
 					gd = ax.uuid;
 				}
 			} finally {
-				if (null != ctx) ((IDisposable)ctx).Dispose();
+				if (null != ctx) ctx.Dispose();
 			}
 			return gd;
 		}

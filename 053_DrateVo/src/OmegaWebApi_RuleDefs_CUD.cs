@@ -37,7 +37,7 @@ namespace DrateVo
                     // update rule
                     if (ctx.Update<OmegaSDKRuleExcessiveQueryParseTimeTable, OmegaSDKRuleTable>((WellaFenContext ctx2, OmegaSDKRuleExcessiveQueryParseTimeTable rc) =>
                     {
-                        rc.AssignOmegaRuleBaseTable((OmegaRuleBase)rule);
+                        rc.AssignOmegaRuleBaseTable(rule);
                         rc.low = rule.low;
                         rc.medium = rule.medium;
                         rc.critical = rule.critical;
@@ -51,7 +51,7 @@ namespace DrateVo
                 {
                     // insert rule
                     var newrule = new OmegaSDKRuleExcessiveQueryParseTimeTable() { name = rule.name };
-                    newrule.AssignOmegaRuleBaseTable((OmegaRuleBase)rule);
+                    newrule.AssignOmegaRuleBaseTable(rule);
                     newrule.low = rule.low;
                     newrule.medium = rule.medium;
                     newrule.critical = rule.critical;
@@ -86,7 +86,7 @@ namespace DrateVo
                     // update rule
                     if (ctx.Update<OmegaSDKRuleBufferCacheUsageTable, OmegaSDKRuleTable>((WellaFenContext ctx2, OmegaSDKRuleBufferCacheUsageTable rc) =>
                     {
-                        rc.AssignOmegaRuleBaseTable((OmegaRuleBase)rule);
+                        rc.AssignOmegaRuleBaseTable(rule);
                         rc.low = rule.low;
                         rc.medium = rule.medium;
                         rc.critical = rule.critical;
@@ -100,7 +100,7 @@ namespace DrateVo
                 {
                     // insert rule
                     var newrule = new OmegaSDKRuleBufferCacheUsageTable() { name = rule.name };
-                    newrule.AssignOmegaRuleBaseTable((OmegaRuleBase)rule);
+                    newrule.AssignOmegaRuleBaseTable(rule);
                     newrule.low = rule.low;
                     newrule.medium = rule.medium;
                     newrule.critical = rule.critical;
@@ -135,7 +135,7 @@ namespace DrateVo
                     // update rule
                     if (ctx.Update<OmegaSDKRuleLibraryCacheUsageTable, OmegaSDKRuleTable>((WellaFenContext ctx2, OmegaSDKRuleLibraryCacheUsageTable rc) =>
                     {
-                        rc.AssignOmegaRuleBaseTable((OmegaRuleBase)rule);
+                        rc.AssignOmegaRuleBaseTable(rule);
                         rc.low = rule.low;
                         rc.medium = rule.medium;
                         rc.critical = rule.critical;
@@ -149,7 +149,7 @@ namespace DrateVo
                 {
                     // insert rule
                     var newrule = new OmegaSDKRuleLibraryCacheUsageTable() { name = rule.name };
-                    newrule.AssignOmegaRuleBaseTable((OmegaRuleBase)rule);
+                    newrule.AssignOmegaRuleBaseTable(rule);
                     newrule.low = rule.low;
                     newrule.medium = rule.medium;
                     newrule.critical = rule.critical;
@@ -184,7 +184,7 @@ namespace DrateVo
                     // update rule
                     if (ctx.Update<OmegaSDKRuleDictionaryCacheUsageTable, OmegaSDKRuleTable>((WellaFenContext ctx2, OmegaSDKRuleDictionaryCacheUsageTable rc) =>
                     {
-                        rc.AssignOmegaRuleBaseTable((OmegaRuleBase)rule);
+                        rc.AssignOmegaRuleBaseTable(rule);
                         rc.low = rule.low;
                         rc.medium = rule.medium;
                         rc.critical = rule.critical;
@@ -198,7 +198,7 @@ namespace DrateVo
                 {
                     // insert rule
                     var newrule = new OmegaSDKRuleDictionaryCacheUsageTable() { name = rule.name };
-                    newrule.AssignOmegaRuleBaseTable((OmegaRuleBase)rule);
+                    newrule.AssignOmegaRuleBaseTable(rule);
                     newrule.low = rule.low;
                     newrule.medium = rule.medium;
                     newrule.critical = rule.critical;
@@ -233,7 +233,7 @@ namespace DrateVo
                     // update rule
                     if (ctx.Update<OmegaSDKRuleLongSessionUsageTable, OmegaSDKRuleTable>((WellaFenContext ctx2, OmegaSDKRuleLongSessionUsageTable rc) =>
                     {
-                        rc.AssignOmegaRuleBaseTable((OmegaRuleBase)rule);
+                        rc.AssignOmegaRuleBaseTable(rule);
                         rc.low = rule.low;
                         rc.medium = rule.medium;
                         rc.critical = rule.critical;
@@ -247,7 +247,7 @@ namespace DrateVo
                 {
                     // insert rule
                     var newrule = new OmegaSDKRuleLongSessionUsageTable() { name = rule.name };
-                    newrule.AssignOmegaRuleBaseTable((OmegaRuleBase)rule);
+                    newrule.AssignOmegaRuleBaseTable(rule);
                     newrule.low = rule.low;
                     newrule.medium = rule.medium;
                     newrule.critical = rule.critical;
@@ -282,7 +282,7 @@ namespace DrateVo
                     // update rule
                     if (ctx.Update<OmegaSDKRuleSessionCountTable, OmegaSDKRuleTable>((WellaFenContext ctx2, OmegaSDKRuleSessionCountTable rc) =>
                     {
-                        rc.AssignOmegaRuleBaseTable((OmegaRuleBase)rule);
+                        rc.AssignOmegaRuleBaseTable(rule);
                         rc.low = rule.low;
                         rc.medium = rule.medium;
                         rc.critical = rule.critical;
@@ -296,7 +296,7 @@ namespace DrateVo
                 {
                     // insert rule
                     var newrule = new OmegaSDKRuleSessionCountTable() { name = rule.name };
-                    newrule.AssignOmegaRuleBaseTable((OmegaRuleBase)rule);
+                    newrule.AssignOmegaRuleBaseTable(rule);
                     newrule.low = rule.low;
                     newrule.medium = rule.medium;
                     newrule.critical = rule.critical;
