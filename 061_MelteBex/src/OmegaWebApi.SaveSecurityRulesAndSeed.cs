@@ -31,7 +31,7 @@ namespace MelteBex
                     int ret = PelvatraOmegaforSQLServer_COPIA.Update<OmegaSDKRuleOfflineDatabaseTable, OmegaSDKRuleTable>(ctx, (dc, rc) =>
                     {
                         // Base
-                        ((OmegaSDKRuleTableBase)rc).AssignOmegaRuleBaseTable(rule);
+                        rc.AssignOmegaRuleBaseTable(rule);
 
                         // Properties
                         rc.BreakRuleWhenSQLServerNotAvailable = rule.BreakRuleWhenSQLServerNotAvailable;
@@ -86,7 +86,7 @@ namespace MelteBex
                     int ret = PelvatraOmegaforSQLServer_COPIA.Update<OmegaSDKRuleSecurityTable, OmegaSDKRuleTable>(ctx, (dc, rc) =>
                     {
                         // Base
-                        ((OmegaSDKRuleTableBase)rc).AssignOmegaRuleBaseTable(rule);
+                        rc.AssignOmegaRuleBaseTable(rule);
 
                         // Properties
                         rc.SQLServerInstanceName = rule.SQLServerInstanceName;
@@ -137,7 +137,7 @@ namespace MelteBex
                     int ret = PelvatraOmegaforSQLServer_COPIA.Update<OmegaSDKRuleLongRunningOpenTransactionsTable, OmegaSDKRuleTable>(ctx, (dc, rc) =>
                     {
                         // Base
-                        ((OmegaSDKRuleTableBase)rc).AssignOmegaRuleBaseTable(rule);
+                        rc.AssignOmegaRuleBaseTable(rule);
 
                         // Properties
                         rc.BreakRuleWhenSQLServerNotAvailable = rule.BreakRuleWhenSQLServerNotAvailable;
