@@ -34,7 +34,7 @@ namespace NORLATOR
 			}
 		}
 		public static string g_WOInputPath = String.Empty;
-		public static int g_iLongQueueLimit = 100;			//number of WOs that can be included in a single email.
+		public static int g_iLongQueueLimit = Constants.DefaultLongQueueLimit;			//number of WOs that can be included in a single email.
 		public static int g_iLoopInterval = 3;
 		public static int g_iSendDelay = 10;
 		public static int g_iSendRetry = 3;
@@ -42,7 +42,7 @@ namespace NORLATOR
         public static bool g_bExchangeAcceptExpiredCertificate = false;
         public static string g_EWSAccessToken = String.Empty;
         public static DateTime? g_EWSAccessToken_Acquired_Time = null;
-        public static int g_EWSAccessToken_Keep_Minutes = 5;
+        public static int g_EWSAccessToken_Keep_Minutes = Constants.DefaultEWSTokenKeepMinutes;
         public static bool g_bInboxShareMode = false;
 		public static string g_DebugLevel = String.Empty;
 		public static int g_BadMailRetainHours = 24;

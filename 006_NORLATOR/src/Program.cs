@@ -1530,13 +1530,13 @@ namespace NORLATOR
 				string strQueueLimit = System.Configuration.ConfigurationManager.AppSettings["queue_warn_limit"];
 				if (!int.TryParse(strQueueLimit, out GlobalVariables.g_iLongQueueLimit))
 				{
-					GlobalVariables.g_iLongQueueLimit = 100;
+					GlobalVariables.g_iLongQueueLimit = Constants.DefaultLongQueueLimit;
 				}
 				else
 				{
 					if (GlobalVariables.g_iLongQueueLimit <= 0)
 					{
-						GlobalVariables.g_iLongQueueLimit = 100;
+						GlobalVariables.g_iLongQueueLimit = Constants.DefaultLongQueueLimit;
 					}
 					else if (GlobalVariables.g_iLongQueueLimit > 1000)
 					{
@@ -1594,7 +1594,7 @@ namespace NORLATOR
 				string strEWSTokenRetireMinutes = System.Configuration.ConfigurationManager.AppSettings["ews_token_retire_minutes"];
 				if (string.IsNullOrEmpty(strEWSTokenRetireMinutes) || !int.TryParse(strEWSTokenRetireMinutes, out GlobalVariables.g_EWSAccessToken_Keep_Minutes))
 				{
-					GlobalVariables.g_EWSAccessToken_Keep_Minutes = 5; // 5 minutes
+					GlobalVariables.g_EWSAccessToken_Keep_Minutes = Constants.DefaultEWSTokenKeepMinutes; // 5 minutes
 				}
 				log.Info(Utilities.PairValues("EWS Token Retire Minutes", GlobalVariables.g_EWSAccessToken_Keep_Minutes.ToString("n0")));
 
