@@ -29,7 +29,7 @@ namespace PELSALOR
         public static string g_WOInputPath = String.Empty;
         public static int? g_MaxTextLength = null;
 
-        public static int g_iLongQueueLimit = 100;
+        public static int g_iLongQueueLimit = Constants.DefaultLongQueueLimit;
         public static int g_iLoopInterval = 3;
         public static int g_iSendDelay = 30;
         public static int g_iSendRetry = 3;

@@ -912,14 +912,14 @@ namespace PELSALOR
                 if (!int.TryParse(ConfigurationManager.AppSettings["queue_warn_limit"], out GlobalVariables.g_iLongQueueLimit))
                 {
                     // Default 100
-                    GlobalVariables.g_iLongQueueLimit = 100;
+                    GlobalVariables.g_iLongQueueLimit = Constants.DefaultLongQueueLimit;
                 }
                 else
                 {
                     if (GlobalVariables.g_iLongQueueLimit <= 0)
                     {
                         // back to default 100
-                        GlobalVariables.g_iLongQueueLimit = 100;
+                        GlobalVariables.g_iLongQueueLimit = Constants.DefaultLongQueueLimit;
                     }
                     else if (GlobalVariables.g_iLongQueueLimit > 1000)
                     {
