@@ -20,7 +20,7 @@ namespace MelteBex {
                 if (!String.IsNullOrEmpty(sParams)) {
                     List<string> newParams = new List<string>(sParams.Split('\t'));
                     if (newParams.Count > 0) {
-                        #region MyRegion
+                        #region RULE_DEF_1 fields
                         try { OUT_objRule.SQLDatabaseName = newParams[1]; } catch { OUT_objRule.SQLDatabaseName = "master"; }
                         try {
                             if (String.IsNullOrEmpty(newParams[2]))
@@ -92,7 +92,7 @@ namespace MelteBex {
                 if (!String.IsNullOrEmpty(sParams)) {
                     List<string> newParams = new List<string>(sParams.Split('\t'));
                     if (newParams.Count > 0) {
-                        #region MyRegion
+                        #region RULE_DEF_1 fields
                         try { OUT_objRule.SQLServerInstanceName = newParams[0]; } catch { OUT_objRule.SQLServerInstanceName = "*"; }
                         try { OUT_objRule.SQLTimeout = int.Parse(newParams[1]); } catch { OUT_objRule.SQLTimeout = 30; }
                         OUT_objRule.ExcludeSpecificInstances = false;
