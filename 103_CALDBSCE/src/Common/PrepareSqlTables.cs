@@ -23,8 +23,7 @@ namespace CAL_DB_SCE.Common
             {
                 using (var context = new CAL_DataContext(connectionString, false))
                 {
-                    var existsTable = CheckTableStructure(context, columnInfos);
-                    return existsTable;
+                    return CheckTableStructure(context, columnInfos);
                 }
             }
             else
