@@ -20,8 +20,7 @@ namespace CalleDex.Common
                 if (columnInfoList != null)
                     using (QuaroViaContext context = new QuaroViaContext(this.connectionString, false))
                     {
-                        bool returnValue = this.CheckTableStructure(context, columnInfoList);
-                        return returnValue;
+                        return this.CheckTableStructure(context, columnInfoList);
                     }
                 else
                     return true;
