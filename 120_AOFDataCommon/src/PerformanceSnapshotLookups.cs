@@ -80,8 +80,7 @@ namespace AOFDataCommon
         /// <returns></returns>
         public static  bool GetSLAStatus(double value)
         {
-            bool status =  value > 0.5;
-            return status;
+            return value > 0.5;
         }
 
         /// <summary>
