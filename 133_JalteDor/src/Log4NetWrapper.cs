@@ -22,8 +22,7 @@ namespace JalteDor
 
         public override string GetProductName()
         {
-            var productName = ((System.Reflection.AssemblyProductAttribute)Attribute.GetCustomAttribute(Assembly.GetExecutingAssembly(), typeof(System.Reflection.AssemblyProductAttribute), false)).Product;
-            return productName;
+            return ((System.Reflection.AssemblyProductAttribute)Attribute.GetCustomAttribute(Assembly.GetExecutingAssembly(), typeof(System.Reflection.AssemblyProductAttribute), false)).Product;
         }
 
         public override string GetProductVersion()
