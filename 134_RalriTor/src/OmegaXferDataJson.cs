@@ -72,8 +72,7 @@ namespace RalriTor
                 try
                 {
                     var serializationSettings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.None };
-                    var obj = JsonConvert.DeserializeObject<T>(jsonString, serializationSettings);
-                    return obj;
+                    return JsonConvert.DeserializeObject<T>(jsonString, serializationSettings);
                 }
                 catch (Exception ex2)
                 {
