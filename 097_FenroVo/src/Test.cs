@@ -183,7 +183,7 @@ namespace FenroVo
 									}
 
 									if (holiday.MonthWeekDayNumber < 4)
-										bSuccess = (int)((dtCheck.Day + 6) / 7) == holiday.MonthWeekDayNumber + 1;
+										bSuccess = (dtCheck.Day + 6) / 7 == holiday.MonthWeekDayNumber + 1;
 									else
 									{
 										DateTime dt2 = dtCheck + TimeSpan.FromDays(7);
@@ -421,7 +421,7 @@ namespace FenroVo
 			else
 			{
 				if (calendar.MonthWeekDayNumber < 4)
-					return ((int)((dt.Day + 6) / 7) == calendar.MonthWeekDayNumber + 1);
+					return ((dt.Day + 6) / 7 == calendar.MonthWeekDayNumber + 1);
 				DateTime dt2 = dt + TimeSpan.FromDays(7);
 				return (dt2.Month != dt.Month);
 			}
