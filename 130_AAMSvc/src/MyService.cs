@@ -25,10 +25,10 @@ namespace AAMSvc
                 GlobalVariables.SignalShutDown(false);    // Only if there's no restart
                 e.Cancel = true;
             }
-            catch (Exception exc13)
+            catch (Exception ex)
             {
-                log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, exc13.Message);
-                log.FatalFormat("Exception Trace: {0}", exc13.StackTrace);
+                log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.Message);
+                log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
             }
         }
 
@@ -96,10 +96,10 @@ namespace AAMSvc
 
                 return true;
             }
-            catch (Exception exc16)
+            catch (Exception ex)
             {
-                log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, exc16.ExceptionToString());
-                log.FatalFormat("Exception Trace: {0}", exc16.StackTrace);
+                log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
+                log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
             }
 
             return false;
@@ -114,10 +114,10 @@ namespace AAMSvc
 
                 return true;
             }
-            catch (Exception exc17)
+            catch (Exception ex)
             {
-                log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, exc17.ExceptionToString());
-                log.FatalFormat("Exception Trace: {0}", exc17.StackTrace);
+                log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
+                log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
             }
 
             return false;
@@ -149,11 +149,11 @@ namespace AAMSvc
                 log.InfoFormat(@"Started Daughter Process: {0} {1}", GlobalVariables.g_DaughterProcess.StartInfo.FileName, GlobalVariables.g_DaughterProcess.StartInfo.Arguments);
 
             }
-            catch (Exception exc18)
+            catch (Exception ex)
             {
                 log.InfoFormat(@"Failed to start Daughter Process: {0} {1}", GlobalVariables.g_DaughterProcess.StartInfo.FileName, GlobalVariables.g_DaughterProcess.StartInfo.Arguments);
-                log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, exc18.ExceptionToString());
-                log.FatalFormat("Exception Trace: {0}", exc18.StackTrace);
+                log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
+                log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
                 GlobalVariables.SignalShutDown(false);
             }
         }
@@ -178,10 +178,10 @@ namespace AAMSvc
                 StartWorkerProcess();
 
             }
-            catch (Exception exc19)
+            catch (Exception ex)
             {
-                log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, exc19.ExceptionToString());
-                log.FatalFormat("Exception Trace: {0}", exc19.StackTrace);
+                log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
+                log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
             }
         }
 
@@ -300,10 +300,10 @@ namespace AAMSvc
             {
                 log.Error(uexc.Message);
             }
-            catch (Exception exc20)
+            catch (Exception ex)
             {
-                log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, exc20.ExceptionToString());
-                log.FatalFormat("Exception Trace: {0}", exc20.StackTrace);
+                log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, ex.ExceptionToString());
+                log.FatalFormat("Exception Trace: {0}", ex.StackTrace);
             }
             finally
             {
