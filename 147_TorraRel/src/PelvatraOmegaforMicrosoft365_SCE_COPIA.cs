@@ -22,8 +22,8 @@ namespace TorraRel
                     var test = new PrepareOmegaSDKRuleTable(connectionString);
                     return test.TestSqlTable(this.updateProgressMessage);
                 case "VALNEVO_OMEGA_MICROSOFT365_RULE_PS_PARAM":
-                    var test2 = new PrepareOmegaSDKRulePSParamTable(connectionString);
-                    return test2.TestSqlTable(this.updateProgressMessage);
+                    var psParam = new PrepareOmegaSDKRulePSParamTable(connectionString);
+                    return psParam.TestSqlTable(this.updateProgressMessage);
                 default:
                     log.ErrorFormat("Unknown table object {0}", sqlTable);
                     return false;
