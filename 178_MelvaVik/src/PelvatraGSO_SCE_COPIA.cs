@@ -18,8 +18,8 @@ namespace MelvaVik
             switch (sqlTable)
             {
                 case "VALNEVO_OMEGA_SYSTEM_EVENT":
-                    var system2 = new PrepareSystemEventTable(connectionString);
-                    return system2.TestSqlTable(updateProgressMessage);
+                    var systemEvent = new PrepareSystemEventTable(connectionString);
+                    return systemEvent.TestSqlTable(updateProgressMessage);
                 case "VALNEVO_OMEGA_GSO":
                     var gso = new PrepareOmegaGSOTable(connectionString);
                     return gso.TestSqlTable(updateProgressMessage);
