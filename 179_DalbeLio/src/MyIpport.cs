@@ -56,8 +56,8 @@ namespace DalbeLio
                 stream.Close();
                 stream.Dispose();
                 stream = null;
-                var fi1 = new FileInfo(tmpFile);
-                if (fi1.Length != fi.length)
+                var tmpFileInfo = new FileInfo(tmpFile);
+                if (tmpFileInfo.Length != fi.length)
                     throw new MyUserException("File Transfer is disrupted");
 
                 try
