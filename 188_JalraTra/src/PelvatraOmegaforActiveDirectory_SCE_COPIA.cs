@@ -22,24 +22,24 @@ namespace JalraTra
 
                 case "VALNEVO_OMEGA_ACTIVEDIRECTORY_RULE":
                 {
-                    JalraTra.ADO.PrepareOmegaSDKRuleTable table1 = new JalraTra.ADO.PrepareOmegaSDKRuleTable(connectionString);
-                    return table1.TestSqlTable(updateProgressMessage);
+                    JalraTra.ADO.PrepareOmegaSDKRuleTable table = new JalraTra.ADO.PrepareOmegaSDKRuleTable(connectionString);
+                    return table.TestSqlTable(updateProgressMessage);
                 }
 
                 case "VALNEVO_OMEGA_ACTIVEDIRECTORY_RULE_ONE_SERVICE":
                 {
-                    JalraTra.ADO.PrepareOmegaSDKRuleOneServiceTable table2 = new JalraTra.ADO.PrepareOmegaSDKRuleOneServiceTable(connectionString);
-                    return table2.TestSqlTable(updateProgressMessage);
+                    JalraTra.ADO.PrepareOmegaSDKRuleOneServiceTable table = new JalraTra.ADO.PrepareOmegaSDKRuleOneServiceTable(connectionString);
+                    return table.TestSqlTable(updateProgressMessage);
                 }
                 case "VALNEVO_OMEGA_ACTIVEDIRECTORY_RULE_ONE_COUNTER":
                 {
-                    JalraTra.ADO.PrepareOmegaSDKRuleOneCounterTable table3 = new JalraTra.ADO.PrepareOmegaSDKRuleOneCounterTable(connectionString);
-                    return table3.TestSqlTable(updateProgressMessage);
+                    JalraTra.ADO.PrepareOmegaSDKRuleOneCounterTable table = new JalraTra.ADO.PrepareOmegaSDKRuleOneCounterTable(connectionString);
+                    return table.TestSqlTable(updateProgressMessage);
                 }
                 case "VALNEVO_OMEGA_ACTIVEDIRECTORY_RULE_PS_PARAM":
                 {
-                    JalraTra.ADO.PrepareOmegaSDKRulePSParamTable table4 = new JalraTra.ADO.PrepareOmegaSDKRulePSParamTable(connectionString);
-                    return table4.TestSqlTable(updateProgressMessage);
+                    JalraTra.ADO.PrepareOmegaSDKRulePSParamTable table = new JalraTra.ADO.PrepareOmegaSDKRulePSParamTable(connectionString);
+                    return table.TestSqlTable(updateProgressMessage);
                 }
 
                 default:
