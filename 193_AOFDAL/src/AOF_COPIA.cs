@@ -548,9 +548,9 @@ namespace AOF_DAL
                     using (var context = new AOF_DB_MSSQL.AOF_DataContext(GlobalVariables.g_connection_string, GlobalVariables.g_sql_log))
                     {
                         var query = context.Database.SqlQuery<DateTime>("select GETUTCDATE();");
-                        foreach (DateTime qq in query)
+                        foreach (DateTime utc in query)
                         {
-                            SqlUtc = qq;
+                            SqlUtc = utc;
                             return true;
                         }
 
