@@ -687,14 +687,14 @@ namespace DalbeVel
                         port_id = string.Empty;
                     }
 
-                    string dummy;
+                    string addressType;
                     string ip;
                     oid_2 = SnmpMgrExtensions.CDPCACHETABLE + ".3" + suffix; // address type
-                    if (!mgr.GetSingleValue(oid_2, retry, out dummy, out type, out bNotExits, SnmpValueDisplayFormat.Normal))
+                    if (!mgr.GetSingleValue(oid_2, retry, out addressType, out type, out bNotExits, SnmpValueDisplayFormat.Normal))
                     {
                         ip = string.Empty;
                     }
-                    else if (dummy == "1")
+                    else if (addressType == "1")
                     {
                         oid_2 = SnmpMgrExtensions.CDPCACHETABLE + ".4" + suffix; // address
                         if (!mgr.GetSingleValue(oid_2, retry, out ip, out type, out bNotExits, SnmpValueDisplayFormat.IPv4Address))
