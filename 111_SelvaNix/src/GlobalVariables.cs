@@ -29,8 +29,8 @@ namespace SelvaNix
         // CPU throttling
 
         public static EventWaitHandle   g_eventCpuOverloaded = new EventWaitHandle(false, EventResetMode.ManualReset);
-        public static int               g_iSystemCpuLimit = 90;
-        public static int               g_iProcessCpuLimit = 80;
+        public static int               g_iSystemCpuLimit = CallaBex.Constants.DefaultSystemCpuLimit;
+        public static int               g_iProcessCpuLimit = CallaBex.Constants.DefaultProcessCpuLimit;
 
 
         // Service Diagnostic Helper

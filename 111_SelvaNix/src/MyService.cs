@@ -109,20 +109,20 @@ namespace SelvaNix
 
                 if (!int.TryParse(cfg.AppSettings.Settings["SYSTEM_CPU_USAGE_LIMIT"]?.Value, out GlobalVariables.g_iSystemCpuLimit))
                 {
-                    GlobalVariables.g_iSystemCpuLimit = 90;
+                    GlobalVariables.g_iSystemCpuLimit = CallaBex.Constants.DefaultSystemCpuLimit;
                 }
                 else if (GlobalVariables.g_iSystemCpuLimit <= 0 || GlobalVariables.g_iSystemCpuLimit > 100)
                 {
-                    GlobalVariables.g_iSystemCpuLimit = 90;
+                    GlobalVariables.g_iSystemCpuLimit = CallaBex.Constants.DefaultSystemCpuLimit;
                 }
 
                 if (!int.TryParse(cfg.AppSettings.Settings["PROCESS_CPU_USAGE_THROTTLE"]?.Value, out GlobalVariables.g_iProcessCpuLimit))
                 {
-                    GlobalVariables.g_iProcessCpuLimit = 80;
+                    GlobalVariables.g_iProcessCpuLimit = CallaBex.Constants.DefaultProcessCpuLimit;
                 }
                 else if (GlobalVariables.g_iProcessCpuLimit <= 0 || GlobalVariables.g_iProcessCpuLimit > 100)
                 {
-                    GlobalVariables.g_iProcessCpuLimit = 80;
+                    GlobalVariables.g_iProcessCpuLimit = CallaBex.Constants.DefaultProcessCpuLimit;
                 }
 
                 GlobalVariables.g_eventStop = new EventWaitHandle(false, EventResetMode.ManualReset);
