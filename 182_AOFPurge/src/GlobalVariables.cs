@@ -22,7 +22,7 @@ namespace AOFPurge
         public static bool g_bSqlLog = false;
         static public String g_EngineAlias = null;
         static public String g_datastore = null;
-        static public int g_PurgeBatchSize = 3000;
+        static public int g_PurgeBatchSize = Constants.defaultPurgeTopCount;
         static public int? g_iSlowMinutes = null;
 
         public static String ProductName
