@@ -44,7 +44,7 @@ REFERENCES [dbo].[VALNEVO_OMEGA_LOCATION] ([UUID])
 ON DELETE CASCADE
 ";
 
-            const string t_key2 = @"
+            const string t_key_check = @"
 ALTER TABLE [dbo].[VALNEVO_OMEGA_LOCATION_PREFERRED_ENGINE] CHECK CONSTRAINT [FK_ARGENTGSO_OMEGALOCATIONPREFERENGINE_OMEGALOCATION_MOTHER_UUID]
 ";
 
@@ -56,7 +56,7 @@ CREATE INDEX [MOTHER_UUID] ON [dbo].[VALNEVO_OMEGA_LOCATION_PREFERRED_ENGINE] ([
             {
                 t_create,
                 t_key,
-                t_key2,
+                t_key_check,
                 t_index
             }.ToArray();
         }
