@@ -238,9 +238,7 @@ namespace SelvaNix
                     TypeNameHandling = Newtonsoft.Json.TypeNameHandling.None
                 };
 
-                OmegaReqWO omegaWO = Newtonsoft.Json.JsonConvert.DeserializeObject<OmegaReqWO>(json, settings);
-
-                return omegaWO;
+                return Newtonsoft.Json.JsonConvert.DeserializeObject<OmegaReqWO>(json, settings);
             }
             catch(Exception ex)
             {
