@@ -71,13 +71,11 @@ namespace SyvaVia
                 }
             }
 
-            var obj_str = JsonConvert.SerializeObject(ss, Formatting.Indented,
+            return JsonConvert.SerializeObject(ss, Formatting.Indented,
                 new JsonSerializerSettings
                 {
                     NullValueHandling = NullValueHandling.Ignore
                 });
-
-            return obj_str;
         }
         public static string GetSqlServerCompactJson(string path, Boolean? log_sql_to_console = null)
         {
@@ -85,13 +83,11 @@ namespace SyvaVia
                 log_sql_to_console = log_sql_to_console
             };
 
-            var obj_str = JsonConvert.SerializeObject(ss, Formatting.Indented,
+            return JsonConvert.SerializeObject(ss, Formatting.Indented,
                 new JsonSerializerSettings
                 {
                     NullValueHandling = NullValueHandling.Ignore
                 });
-
-            return obj_str;
         }
         public static string GetSqliteJson(string path, Boolean? log_sql_to_console = null)
         {
@@ -99,13 +95,11 @@ namespace SyvaVia
                 log_sql_to_console = log_sql_to_console
             };
 
-            var obj_str = JsonConvert.SerializeObject(ss, Formatting.Indented,
+            return JsonConvert.SerializeObject(ss, Formatting.Indented,
                 new JsonSerializerSettings
                 {
                     NullValueHandling = NullValueHandling.Ignore
                 });
-
-            return obj_str;
         }
         public static int GetBatchUpdateSize()
         {
