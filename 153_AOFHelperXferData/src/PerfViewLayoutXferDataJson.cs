@@ -61,7 +61,7 @@ namespace AOFHelper.XferData
 
         public override ImportSelection GetDataRecords()
         {   
-            var selection = new ImportSelection() 
+            return new ImportSelection() 
             {
                 objects = perfviewlayouts?.Select(m => (new ImportObject() 
                 {
@@ -72,8 +72,6 @@ namespace AOFHelper.XferData
                     modify_machine = m.record_header.modify_machine
                 })).ToList(),
             };
-
-            return selection;
         }
 
         private List<PerfViewLayoutTable> GetEntityList(List<PerfViewLayoutTable> dataList)
