@@ -736,10 +736,7 @@ namespace DravaZa
 
         protected override String GetLogFilePath()
         {
-            String strLogFile = 
-                "LOGS\\" + GlobalVariables.OmegaServiceName.Replace(' ', '_') + "_Log.txt";
-
-            return strLogFile;
+            return "LOGS\\" + GlobalVariables.OmegaServiceName.Replace(' ', '_') + "_Log.txt";
         }
     }
 }
