@@ -44,7 +44,7 @@ namespace SyvaVia
             Boolean trust_server_certificate, Boolean encrypt,
             Boolean? log_sql_to_console = null)
         {
-            var ss = new SQLServerInitJson
+            var json = new SQLServerInitJson
             {
                 sql_server = server,
                 database = database,
@@ -59,19 +59,19 @@ namespace SyvaVia
             {
                 if (sqlmi.ToUpper() == "ADPASS")
                 {
-                    ss.sqlmi = SQLMILogonOption.ADPASS;
+                    json.sqlmi = SQLMILogonOption.ADPASS;
                 }
                 else if (sqlmi.ToUpper() == "ADINTEGRATE")
                 {
-                    ss.sqlmi = SQLMILogonOption.ADINTEGRATE;
+                    json.sqlmi = SQLMILogonOption.ADINTEGRATE;
                 }
                 else
                 {
-                    ss.sqlmi = SQLMILogonOption.SQLSERVER;
+                    json.sqlmi = SQLMILogonOption.SQLSERVER;
                 }
             }
 
-            return JsonConvert.SerializeObject(ss, Formatting.Indented,
+            return JsonConvert.SerializeObject(json, Formatting.Indented,
                 new JsonSerializerSettings
                 {
                     NullValueHandling = NullValueHandling.Ignore
@@ -79,11 +79,11 @@ namespace SyvaVia
         }
         public static string GetSqlServerCompactJson(string path, Boolean? log_sql_to_console = null)
         {
-            var ss = new SQLServerCompactInitJson { database = path,
+            var json = new SQLServerCompactInitJson { database = path,
                 log_sql_to_console = log_sql_to_console
             };
 
-            return JsonConvert.SerializeObject(ss, Formatting.Indented,
+            return JsonConvert.SerializeObject(json, Formatting.Indented,
                 new JsonSerializerSettings
                 {
                     NullValueHandling = NullValueHandling.Ignore
@@ -91,11 +91,11 @@ namespace SyvaVia
         }
         public static string GetSqliteJson(string path, Boolean? log_sql_to_console = null)
         {
-            var ss = new SQLiteInitJson { database = path,
+            var json = new SQLiteInitJson { database = path,
                 log_sql_to_console = log_sql_to_console
             };
 
-            return JsonConvert.SerializeObject(ss, Formatting.Indented,
+            return JsonConvert.SerializeObject(json, Formatting.Indented,
                 new JsonSerializerSettings
                 {
                     NullValueHandling = NullValueHandling.Ignore
