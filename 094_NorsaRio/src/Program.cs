@@ -233,7 +233,7 @@ namespace NorsaRio
                     return 1;
                 }
 
-                using (TorsaTorContext PelvatraDB = PelvatraOmega_COPIA.GetDbContext((DbAuditUser)null))
+                using (TorsaTorContext PelvatraDB = PelvatraOmega_COPIA.GetDbContext(null))
                 {
                     string sql = GetTableCreateString();
 
