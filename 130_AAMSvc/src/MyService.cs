@@ -232,7 +232,7 @@ namespace AAMSvc
                 CurrentDirectory + GlobalVariables.AAMServiceProcess
             };
             // Test CRC
-            FileListInfo.TestFileCRC(FilesToTest.ToArray(), (string)null);
+            FileListInfo.TestFileCRC(FilesToTest.ToArray(), null);
         }
 
         // Service main procedure, loop to do stuff if not stopping, called from a new thread
