@@ -1376,7 +1376,7 @@ namespace NorviRa
                     }
                     else if (string.Compare(name, "Proxy Password", true) == 0)
                     {
-                        value = this.internet_object.UrlProxyUser;
+                        value = this.internet_object.UrlProxyPassword;
                         return true;
                     }
                     else if (string.Compare(name, "Vital URLs To Check", true) == 0)

@@ -124,5 +124,14 @@ namespace Backend.Tests
             creds.SyncFromDatabase(false);
             Assert.Equal(new[] { "&CRED_A", "&CRED_B" }, creds.pass.Select(m => m.name));
         }
+
+        // 019 NorviRa: the audit of an internet object notes a changed proxy password
+        [Fact]
+        public void AuditNotesAChangedProxyPassword()
+        {
+            var old = new NorviRa.OmegaCMDBXEntity { name = "WEB1", internet_object = new NorviRa.OmegaCMDBXEntityPropInternetObject { UrlProxyUser = "proxy", UrlProxyPassword = "old" } };
+            var now = new NorviRa.OmegaCMDBXEntity { name = "WEB1", internet_object = new NorviRa.OmegaCMDBXEntityPropInternetObject { UrlProxyUser = "proxy", UrlProxyPassword = "new" } };
+            Assert.Contains("'Proxy Password': (changed)", NorviRa.OmegaCMDBXEntity.GetAuditPropertyChanges(old, now));
+        }
     }
 }
