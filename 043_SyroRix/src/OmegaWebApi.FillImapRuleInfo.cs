@@ -34,7 +34,7 @@ namespace SyroRix
                         { iExchangeAccess = int.Parse(lstRuleRowItems[10]); }
                         catch { iExchangeAccess = 4; }
 
-                        if (iExchangeAccess != 4 && !OUT_objRule.SavePredictorOnly)
+                        if (iExchangeAccess != 4 && !(int.TryParse(lstRuleRowItems.ElementAtOrDefault(14), out int iPredictor) && iPredictor == 1))
                         {
                             return false;
                         }

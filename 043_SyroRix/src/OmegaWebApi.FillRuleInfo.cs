@@ -36,7 +36,7 @@ namespace SyroRix
         try { iRuleSynthesisMode = int.Parse(aFields[09]); }
         catch { iRuleSynthesisMode = 4; }
 
-        if ((iRuleSynthesisMode != 4) && !OUT_objRule.SavePredictorOnly)
+        if ((iRuleSynthesisMode != 4) && !(int.TryParse(aFields.ElementAtOrDefault(13), out int iPredictor) && iPredictor == 1))
         {
           goto exit_point;
         }
@@ -160,7 +160,7 @@ namespace SyroRix
         try { iRuleSynthesisMode = int.Parse(aFields[11]); }
         catch { iRuleSynthesisMode = 4; }
 
-        if ((iRuleSynthesisMode != 4) && !OUT_objRule.SavePredictorOnly)
+        if ((iRuleSynthesisMode != 4) && !(int.TryParse(aFields.ElementAtOrDefault(15), out int iPredictor) && iPredictor == 1))
         {
           goto exit_point;
         }
@@ -239,7 +239,7 @@ namespace SyroRix
         try { iRuleSynthesisMode = int.Parse(aFields[11]); }
         catch { iRuleSynthesisMode = 4; }
 
-        if ((iRuleSynthesisMode != 4) && !OUT_objRule.SavePredictorOnly)
+        if ((iRuleSynthesisMode != 4) && !(int.TryParse(aFields.ElementAtOrDefault(15), out int iPredictor) && iPredictor == 1))
         {
           goto exit_point;
         }
@@ -318,7 +318,7 @@ namespace SyroRix
         try { iRuleSynthesisMode = int.Parse(aFields[10]); }
         catch { iRuleSynthesisMode = 4; }
 
-        if ((iRuleSynthesisMode != 4) && !OUT_objRule.SavePredictorOnly)
+        if ((iRuleSynthesisMode != 4) && !(int.TryParse(aFields.ElementAtOrDefault(14), out int iPredictor) && iPredictor == 1))
         {
           goto exit_point;
         }
@@ -411,7 +411,7 @@ namespace SyroRix
         try { iRuleSynthesisMode = int.Parse(aFields[10]); }
         catch { iRuleSynthesisMode = 4; }
 
-        if ((iRuleSynthesisMode != 4) && !OUT_objRule.SavePredictorOnly)
+        if ((iRuleSynthesisMode != 4) && !(int.TryParse(aFields.ElementAtOrDefault(14), out int iPredictor) && iPredictor == 1))
         {
           goto exit_point;
         }
@@ -491,7 +491,7 @@ namespace SyroRix
         try { iRuleSynthesisMode = int.Parse(aFields[10]); }
         catch { iRuleSynthesisMode = 4; }
 
-        if ((iRuleSynthesisMode != 4) && !OUT_objRule.SavePredictorOnly)
+        if ((iRuleSynthesisMode != 4) && !(int.TryParse(aFields.ElementAtOrDefault(14), out int iPredictor) && iPredictor == 1))
         {
           goto exit_point;
         }
@@ -583,7 +583,7 @@ namespace SyroRix
         try { iRuleSynthesisMode = int.Parse(aFields[10]); }
         catch { iRuleSynthesisMode = 4; }
 
-        if ((iRuleSynthesisMode != 4) && !OUT_objRule.SavePredictorOnly)
+        if ((iRuleSynthesisMode != 4) && !(int.TryParse(aFields.ElementAtOrDefault(14), out int iPredictor) && iPredictor == 1))
         {
           goto exit_point;
         }
@@ -669,7 +669,7 @@ namespace SyroRix
         try { iRuleSynthesisMode = int.Parse(aFields[13]); }
         catch { iRuleSynthesisMode = 4; }
 
-        if ((iRuleSynthesisMode != 4) && !OUT_objRule.SavePredictorOnly)
+        if ((iRuleSynthesisMode != 4) && !(int.TryParse(aFields.ElementAtOrDefault(17), out int iPredictor) && iPredictor == 1))
         {
           goto exit_point;
         }
@@ -847,7 +847,7 @@ namespace SyroRix
         try { iRuleSynthesisMode = int.Parse(aFields[11]); }
         catch { iRuleSynthesisMode = 4; }
 
-        if ((iRuleSynthesisMode != 4) && !OUT_objRule.SavePredictorOnly)
+        if ((iRuleSynthesisMode != 4) && !(int.TryParse(aFields.ElementAtOrDefault(15), out int iPredictor) && iPredictor == 1))
         {
           goto exit_point;
         }
@@ -947,7 +947,7 @@ namespace SyroRix
         try { iRuleSynthesisMode = int.Parse(aFields[9]); }
         catch { iRuleSynthesisMode = 4; }
 
-        if ((iRuleSynthesisMode != 4) && !OUT_objRule.SavePredictorOnly)
+        if ((iRuleSynthesisMode != 4) && !(int.TryParse(aFields.ElementAtOrDefault(13), out int iPredictor) && iPredictor == 1))
         {
           goto exit_point;
         }

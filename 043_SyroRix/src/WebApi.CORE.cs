@@ -270,7 +270,7 @@ namespace SyroRix
                 int validation_status;
                 try { validation_status = int.Parse(imageItems[7]); } catch { validation_status = (int)OmegaValidationStatus.FinalApproved; } // 0 - new, 1 - autofix=on or fixedup, 2 - fixedupFailed, 3 - notFound, 4 - normal approved
 
-                if( validation_status != (int)OmegaValidationStatus.FinalApproved && !OUT_objRule.SavePredictorOnly ) // make saver pass
+                if( validation_status != (int)OmegaValidationStatus.FinalApproved && !(int.TryParse(imageItems.ElementAtOrDefault(11), out int iPredictor) && iPredictor == 1) ) // make saver pass
                     return bRet;
 
                 //--------Critical | Failover | SendTo | Target | PredictorOnly
@@ -300,7 +300,7 @@ namespace SyroRix
                 int validation_status;
                 try { validation_status = int.Parse(imageItems[8]); } catch { validation_status = (int)OmegaValidationStatus.FinalApproved; } // 0 - new, 1 - autofix=on or fixedup, 2 - fixedupFailed, 3 - notFound, 4 - normal approved
 
-                if( validation_status != (int)OmegaValidationStatus.FinalApproved && !OUT_objRule.SavePredictorOnly ) // make saver pass
+                if( validation_status != (int)OmegaValidationStatus.FinalApproved && !(int.TryParse(imageItems.ElementAtOrDefault(12), out int iPredictor) && iPredictor == 1) ) // make saver pass
                     return bRet;
 
                 //--------Critical | Failover | Identity | Database | DomainController
@@ -331,7 +331,7 @@ namespace SyroRix
                 int validation_status;
                 try { validation_status = int.Parse(imageItems[6]); } catch { validation_status = (int)OmegaValidationStatus.FinalApproved; } // 0 - new, 1 - autofix=on or fixedup, 2 - fixedupFailed, 3 - notFound, 4 - normal approved
 
-                if( validation_status != (int)OmegaValidationStatus.FinalApproved && !OUT_objRule.SavePredictorOnly ) // make saver pass
+                if( validation_status != (int)OmegaValidationStatus.FinalApproved && !(int.TryParse(imageItems.ElementAtOrDefault(10), out int iPredictor) && iPredictor == 1) ) // make saver pass
                     return bRet;
 
                 //--------Critical | Failover | TrustAnySSLCertificates

@@ -177,5 +177,23 @@ namespace Backend.Tests
             Assert.Equal("legacy", domain.api.GetByName("EWS1").description);
             Unload(pool);
         }
+
+        [Fact]
+        public void ImportATRulesKeepsPredictorOnlyRulesWithAnUnapprovedCondition()
+        {
+            // IMAP (10 exchange access 0, 14 predictor only 1), SMTP (11 synthesis mode 0, 15 predictor only 1), EWS (6 status 0, 10 predictor only 1)
+            string xml = Path.Combine(dir, "at.xml");
+            File.WriteAllText(xml, "<RULES><RULE><NAME>IMAP1</NAME><RULE_TYPE>a7efadef-f4af-43a6-ad3b-d71217eea627</RULE_TYPE><RULE_DEF_1>a\tb\tc\t0\t0\t\t\t143\tprobe\t0\t0\tx\tx\tx\t1</RULE_DEF_1></RULE>"
+                + "<RULE><NAME>SMTP1</NAME><RULE_TYPE>a2bec928-86e4-4bf6-9df9-e3481b7b0215</RULE_TYPE><RULE_DEF_1>a\tb\tc\t0\t0\t\t\thelo\t25\t0\t0\t0\tx\tx\tx\t1</RULE_DEF_1></RULE>"
+                + "<RULE><NAME>EWS1</NAME><RULE_TYPE>d6a602e9-227f-46d9-84dc-7f931d0dc7ee</RULE_TYPE><RULE_DEF_1>a\tb\tc\t0\t0\t0\t0\tx\tx\tx\t1</RULE_DEF_1></RULE></RULES>");
+            var pool = new OmegaDomainPool();
+            OmegaDomain domain = NewDomain(pool, "at.db");
+            domain.api.Initialize(new DomainHost((LogWebApiMessage)null, null));
+
+            Assert.True(domain.api.ImportATRules(xml, false, false, null, null, null, null, null));
+            Assert.Equal(new[] { "EWS1", "IMAP1", "SMTP1" }, domain.api.GetList("*").Select(m => m.name).OrderBy(m => m).ToArray());
+            Assert.True(Assert.IsType<OmegaSDKRuleIMAPProtocol>(domain.api.GetByName("IMAP1")).SavePredictorOnly);
+            Unload(pool);
+        }
     }
 }
