@@ -422,10 +422,10 @@ namespace BelraVio
                     eventContentFilter.compare = bRegex ? TextCondition.REGEX_NOT_MATCH : TextCondition.NOT_CONTAIN;
                     break;
                 case ATTokenCompare.NOT_MATCH:
-                    eventContentFilter.compare = bRegex ? TextCondition.REGEX_MATCH : TextCondition.NOT_MATCH;
+                    eventContentFilter.compare = bRegex ? TextCondition.REGEX_NOT_MATCH : TextCondition.NOT_MATCH;
                     break;
                 case ATTokenCompare.CONTAIN:
-                    eventContentFilter.compare = bRegex ? TextCondition.REGEX_NOT_MATCH : TextCondition.CONTAINS;
+                    eventContentFilter.compare = bRegex ? TextCondition.REGEX_MATCH : TextCondition.CONTAINS;
                     break;
                 case ATTokenCompare.MATCH:
                     eventContentFilter.compare = bRegex ? TextCondition.REGEX_MATCH : TextCondition.MATCH;
