@@ -112,14 +112,14 @@ namespace BelraVio
                             iThreshold = iThreshold - 1;
                             break;
                         case ATTokenCompare.TOK_LE:
-                            numericCompare = NumericCondition.GREATER_THAN;
+                            numericCompare = NumericCondition.LESS_THAN;
+                            iThreshold = iThreshold + 1;
                             break;
                         case ATTokenCompare.TOK_EQ:
                             numericCompare = NumericCondition.EQUAL;
                             break;
                         case ATTokenCompare.TOK_NE:
-                            numericCompare = NumericCondition.EQUAL;
-                            iThreshold = iThreshold + 1;
+                            numericCompare = NumericCondition.NOT_EQUAL;
                             break;
                         default:
                             throw new MyUserException("Bad Syntax: {0}", value);
