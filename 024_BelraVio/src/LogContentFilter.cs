@@ -150,9 +150,11 @@ namespace BelraVio
                         case ATTokenCompare.NOT_CONTAIN:
                             filter.compare = bRegex ? TextCondition.REGEX_NOT_MATCH : TextCondition.NOT_CONTAIN;
                             break;
+                        case ATTokenCompare.MATCH:
                         case ATTokenCompare.TOK_EQ:
                             filter.compare = bRegex ? TextCondition.REGEX_MATCH : TextCondition.MATCH;
                             break;
+                        case ATTokenCompare.NOT_MATCH:
                         case ATTokenCompare.TOK_NE:
                             filter.compare = bRegex ? TextCondition.REGEX_NOT_MATCH : TextCondition.NOT_MATCH;
                             break;
