@@ -169,7 +169,7 @@ namespace VelvaLor
                         continue;
                     }
 
-                    if (reg == null)
+                    if (reg == null || reg.lock_owner != this.lockOwner)
                     {
                         this.bLocked = false;
                         return true;
