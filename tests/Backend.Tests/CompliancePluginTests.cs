@@ -184,5 +184,19 @@ namespace Backend.Tests
                 new OmegaSDKRuleWindowsEventLog { name = "ADV3", filter_option = 1, advanced_filter = "Event With ID Equal 4625 Or" }, true, user)).Message);
             pool.Release(Prefix);
         }
+
+        [Fact]
+        public void EventAndLogContentFiltersKeepTheSenseOfTheirComparison()
+        {
+            var evt = new ObleDor.RawWinEvent { EventBody = "logon failed for bob" };
+            Assert.True(new EventLogLogicFormula().Parse("Event Contains String \"fail.d\" From Event Fields: Text (Regular Expression)").IsTrue(null, evt));
+            Assert.False(new EventLogLogicFormula().Parse("Event Does Not Match String \"logon.*bob\" From Event Fields: Text (Regular Expression)").IsTrue(null, evt));
+
+            LogicFormula le = new FileLogLogicFormula().Parse("Log Contains String \"\\d+ ms\" (Numeric Less Than Or Equal 100) (Regular Expression)");
+            Assert.True(le.IsTrue(null, "request took 100 ms"));
+            Assert.False(le.IsTrue(null, "request took 250 ms"));
+            Assert.True(new FileLogLogicFormula().Parse("Log Contains String \"\\d+ ms\" (Numeric Not Equal 100) (Regular Expression)").IsTrue(null, "request took 50 ms"));
+            Assert.False(new FileLogLogicFormula().Parse("Log Does Not Match String \"request done\"").IsTrue(null, "request done"));
+        }
     }
 }
