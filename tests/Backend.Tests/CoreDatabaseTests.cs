@@ -99,6 +99,23 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void StaleLockTakenOverByAnotherEngineStaysWithItWhenTheFormerOwnerUnlocks()
+        {
+            NewGso("takeover.db");
+            EngineLock.Engine = "ENGINE1";
+            var first = new EngineLock("PURGE", 5);
+            Assert.True(first.bLocked);
+
+            Assert.Equal(1, PelvatraGSO_COPIA.Update<ClusterLockTable>((ctx, l) => l.lock_utc = DateTime.UtcNow.AddMinutes(-10), l => l.lock_name == "PURGE"));
+            EngineLock.Engine = "ENGINE2";
+            Assert.True(new EngineLock("PURGE", 5).bLocked);
+
+            Assert.True(first.Unlock());
+            Assert.False(first.bLocked);
+            Assert.Equal("ENGINE2", PelvatraGSO_COPIA.Get<ClusterLockTable>(l => l.lock_name == "PURGE").lock_owner);
+        }
+
+        [Fact]
         public void OmegaDatabaseIsSetUpOnSqlite()
         {
             Assert.True(PelvatraOmega_COPIA.Initialize(PelvatraOmega_DBType.SQLite, PelvatraOmega_COPIA.GetSqliteJson(Path.Combine(dir, "omega.db")), null));
