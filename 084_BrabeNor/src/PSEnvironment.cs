@@ -189,7 +189,7 @@ namespace BrabeNor
             else if (!string.IsNullOrEmpty(node.windows?.Logon)) // Not defined. Take default
             {
                 user = node.windows.Logon;
-                pass = node.windows.Password;
+                pass = Utilities.EncryptOrDecryptPassword(node.windows.Logon, node.windows.Password, false);
             }
             else
                 throw new Exception("Credential is not defined");
@@ -231,7 +231,7 @@ namespace BrabeNor
                 else if (!string.IsNullOrEmpty(node.windows?.Logon)) // Not defined. Take default
                 {
                     user = node.windows.Logon;
-                    pass = node.windows.Password;
+                    pass = Utilities.EncryptOrDecryptPassword(node.windows.Logon, node.windows.Password, false);
                 }
                 else
                     throw new Exception("Credential is not defined");
