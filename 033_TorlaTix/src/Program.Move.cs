@@ -255,23 +255,58 @@ namespace TorlaTix
             Thread.Sleep(10000);
             log.Info("Stopped");
 
-            // Loop current root installation path
-            List<string> list_installation_path = new List<string>();
+            try
+            {
+                // Loop current root installation path
+                List<string> list_installation_path = new List<string>();
 
-            string new_install_path;
+                string new_install_path;
             
-            string logon_account = (string.Compare(GlobalVariables.EngineName, Environment.MachineName, true) == 0) ? string.Empty : "@" + GlobalVariables.EngineName;
+                string logon_account = (string.Compare(GlobalVariables.EngineName, Environment.MachineName, true) == 0) ? string.Empty : "@" + GlobalVariables.EngineName;
 
-            string AAM_home_path = null;
-            string AOF_home_path = null;
+                string AAM_home_path = null;
+                string AOF_home_path = null;
 
-            if (GlobalVariables.g_eEngineType == TellaVo.EngineType.PRIMARY_GENERATOR)
-            {
-                if (!Utilities.GetHomePathByReg("Software\\Pelvatra\\PELVATRA_ALERT_MECHANISM", GlobalVariables.EngineName, out AAM_home_path))
+                if (GlobalVariables.g_eEngineType == TellaVo.EngineType.PRIMARY_GENERATOR)
                 {
-                    throw new MyUserException("Cannot determine Pelvatra Alert Mechanism Home Path");
+                    if (!Utilities.GetHomePathByReg("Software\\Pelvatra\\PELVATRA_ALERT_MECHANISM", GlobalVariables.EngineName, out AAM_home_path))
+                    {
+                        throw new MyUserException("Cannot determine Pelvatra Alert Mechanism Home Path");
+                    }
+                    new_install_path = Path.Combine(GlobalVariables.g_value, "PelvatraAlertMechanism" + logon_account);
+                    if (Directory.Exists(new_install_path))
+                    {
+                        if (Directory.GetFiles(new_install_path).Length != 0 || Directory.GetDirectories(new_install_path).Length != 0)
+                        {
+                            throw new MyUserException("Destination path is NOT empty ({0})", new_install_path);
+                        }
+                    }
+
+                    if (!Utilities.GetHomePathByReg("Software\\Pelvatra\\PELVATRA_OMEGA_FORECASTER", GlobalVariables.EngineName, out AOF_home_path))
+                    {
+                        throw new MyUserException("Cannot determine Pelvatra Forecaster Home Path");
+                    }
+                    new_install_path = Path.Combine(GlobalVariables.g_value, "PelvatraForecaster" + logon_account);
+                    if (Directory.Exists(new_install_path))
+                    {
+                        if (Directory.GetFiles(new_install_path).Length != 0 || Directory.GetDirectories(new_install_path).Length != 0)
+                        {
+                            throw new MyUserException("Destination path is NOT empty ({0})", new_install_path);
+                        }
+                    }
                 }
-                new_install_path = Path.Combine(GlobalVariables.g_value, "PelvatraAlertMechanism" + logon_account);
+
+                string Omega_home_path;
+                string Omega_hive_subkey = "Software\\Pelvatra\\PELVATRA_OMEGA";
+                if (GlobalVariables.g_eEngineType == TellaVo.EngineType.SECONDARY_GENERATOR)
+                {
+                    Omega_hive_subkey += "@DAUGHTER";
+                }
+                if (!Utilities.GetHomePathByReg(Omega_hive_subkey, GlobalVariables.EngineName, out Omega_home_path))
+                {
+                    throw new MyUserException("Cannot determine Pelvatra Omega Home Path");
+                }
+                new_install_path = Path.Combine(GlobalVariables.g_value, "PelvatraOmega" + logon_account);
                 if (Directory.Exists(new_install_path))
                 {
                     if (Directory.GetFiles(new_install_path).Length != 0 || Directory.GetDirectories(new_install_path).Length != 0)
@@ -280,140 +315,115 @@ namespace TorlaTix
                     }
                 }
 
-                if (!Utilities.GetHomePathByReg("Software\\Pelvatra\\PELVATRA_OMEGA_FORECASTER", GlobalVariables.EngineName, out AOF_home_path))
+                string reg_key_path;
+
+                if (GlobalVariables.g_eEngineType == TellaVo.EngineType.PRIMARY_GENERATOR)
                 {
-                    throw new MyUserException("Cannot determine Pelvatra Forecaster Home Path");
-                }
-                new_install_path = Path.Combine(GlobalVariables.g_value, "PelvatraForecaster" + logon_account);
-                if (Directory.Exists(new_install_path))
-                {
-                    if (Directory.GetFiles(new_install_path).Length != 0 || Directory.GetDirectories(new_install_path).Length != 0)
+                    log.Info("Copying Pelvatra Alert Mechanism Files...");
+                    new_install_path = Path.Combine(GlobalVariables.g_value, "PelvatraAlertMechanism" + logon_account);
+                    Utilities.CopyDirectory(AAM_home_path, new_install_path, overwrite: true);
+                    // delete share and then create share on new path
+                    Utilities.DeleteShareFolder(GlobalVariables.AAMShare);
+                    Utilities.PrepareShareFolder(new_install_path, GlobalVariables.AAMShare, "Pelvatra Alert Mechanism share", new string[] { string.Empty }, new string[] { "Administrators" });
+                    UpdateHomePathRegHive("PELVATRA_ALERT_MECHANISM", new_install_path);
+                    using (ArgentGSO_DATA.ArgentGSO_DataContext db1 = PelvatraGSO_COPIA.GetDbContext())
                     {
-                        throw new MyUserException("Destination path is NOT empty ({0})", new_install_path);
+                        ArgentGSO_DATA.Models.OmegaMotorTable generator_to_configure = db1.omegamotors.Where(m => m.name == GlobalVariables.EngineName).FirstOrDefault();
+                        if (generator_to_configure != null)
+                        {
+                            generator_to_configure.aam_home_path = new_install_path;
+                            db1.SaveChanges();
+                        }
                     }
+                    list_installation_path.Add(AAM_home_path);
+
+                    if (!Utilities.GetHomePathByReg("Software\\Pelvatra\\PELVATRA_OMEGA_FORECASTER", GlobalVariables.EngineName, out AOF_home_path))
+                    {
+                        throw new MyUserException("Cannot determine Pelvatra Forecaster Home Path");
+                    }
+                    log.Info("Copying Pelvatra Forecaster Files...");
+                    new_install_path = Path.Combine(GlobalVariables.g_value, "PelvatraForecaster" + logon_account);
+                    Utilities.CopyDirectory(AOF_home_path, new_install_path, overwrite: true);
+                    // delete share and then create share on new path
+                    Utilities.DeleteShareFolder(GlobalVariables.AOFShare);
+                    Utilities.PrepareShareFolder(new_install_path, GlobalVariables.AOFShare, "Pelvatra Forecaster share", new string[] { string.Empty }, new string[] { "Administrators" });
+                    UpdateHomePathRegHive("PELVATRA_OMEGA_FORECASTER", new_install_path);
+                    using (ArgentGSO_DATA.ArgentGSO_DataContext db1 = PelvatraGSO_COPIA.GetDbContext())
+                    {
+                        ArgentGSO_DATA.Models.OmegaMotorTable generator_to_configure = db1.omegamotors.Where(m => m.name == GlobalVariables.EngineName).FirstOrDefault();
+                        if (generator_to_configure != null)
+                        {
+                            generator_to_configure.aof_home_path = new_install_path;
+                            db1.SaveChanges();
+                        }
+                    }
+                    list_installation_path.Add(AOF_home_path);
                 }
-            }
 
-            string Omega_home_path;
-            string Omega_hive_subkey = "Software\\Pelvatra\\PELVATRA_OMEGA";
-            if (GlobalVariables.g_eEngineType == TellaVo.EngineType.SECONDARY_GENERATOR)
-            {
-                Omega_hive_subkey += "@DAUGHTER";
-            }
-            if (!Utilities.GetHomePathByReg(Omega_hive_subkey, GlobalVariables.EngineName, out Omega_home_path))
-            {
-                throw new MyUserException("Cannot determine Pelvatra Omega Home Path");
-            }
-            new_install_path = Path.Combine(GlobalVariables.g_value, "PelvatraOmega" + logon_account);
-            if (Directory.Exists(new_install_path))
-            {
-                if (Directory.GetFiles(new_install_path).Length != 0 || Directory.GetDirectories(new_install_path).Length != 0)
-                {
-                    throw new MyUserException("Destination path is NOT empty ({0})", new_install_path);
-                }
-            }
-
-            string reg_key_path;
-
-            if (GlobalVariables.g_eEngineType == TellaVo.EngineType.PRIMARY_GENERATOR)
-            {
-                log.Info("Copying Pelvatra Alert Mechanism Files...");
-                new_install_path = Path.Combine(GlobalVariables.g_value, "PelvatraAlertMechanism" + logon_account);
-                Utilities.CopyDirectory(AAM_home_path, new_install_path, overwrite: true);
+                log.Info("Copying Pelvatra Omega Files...");
+                // 2.2.2603.05
+                new_install_path = Path.Combine(GlobalVariables.g_value, "PelvatraOmega" + logon_account);
+                Utilities.CopyDirectory(Omega_home_path, new_install_path, overwrite: true);
+                // 2.2.2603.05
                 // delete share and then create share on new path
-                Utilities.DeleteShareFolder(GlobalVariables.AAMShare);
-                Utilities.PrepareShareFolder(new_install_path, GlobalVariables.AAMShare, "Pelvatra Alert Mechanism share", new string[] { string.Empty }, new string[] { "Administrators" });
-                UpdateHomePathRegHive("PELVATRA_ALERT_MECHANISM", new_install_path);
+                Utilities.DeleteShareFolder(GlobalVariables.OmegaShare);
+                Utilities.PrepareShareFolder(new_install_path, GlobalVariables.OmegaShare, "Pelvatra Omega share", new string[] { string.Empty }, new string[] { "Administrators" });
+
+                reg_key_path = "PELVATRA_OMEGA";
+                if (GlobalVariables.g_eEngineType == TellaVo.EngineType.SECONDARY_GENERATOR)
+                {
+                    reg_key_path += "@DAUGHTER";
+                }
+                UpdateHomePathRegHive(reg_key_path, new_install_path);
                 using (ArgentGSO_DATA.ArgentGSO_DataContext db1 = PelvatraGSO_COPIA.GetDbContext())
                 {
                     ArgentGSO_DATA.Models.OmegaMotorTable generator_to_configure = db1.omegamotors.Where(m => m.name == GlobalVariables.EngineName).FirstOrDefault();
                     if (generator_to_configure != null)
                     {
-                        generator_to_configure.aam_home_path = new_install_path;
+                        generator_to_configure.home_path = new_install_path;
                         db1.SaveChanges();
                     }
                 }
-                list_installation_path.Add(AAM_home_path);
+                list_installation_path.Add(Omega_home_path);
 
-                if (!Utilities.GetHomePathByReg("Software\\Pelvatra\\PELVATRA_OMEGA_FORECASTER", GlobalVariables.EngineName, out AOF_home_path))
+                log.InfoFormat("Configuring Service binary path: {0}", Path.Combine(new_install_path, "PelmeRo.exe"));
+                ServiceInstaller.SetServicePath(Environment.MachineName, dummy_desc, Path.Combine(new_install_path, "PelmeRo.exe"));
+                log.Info("Configured");
+
+                log.InfoFormat("Starting Windows service '{0}'...", real_service_name);
+                ServiceInstaller.StartService(Environment.MachineName, dummy_desc, true, 30);
+                log.Info("Started");
+
+                LogUserEvent("Pelvatra Omega", Environment.UserDomainName + "\\" + Environment.UserName, Environment.MachineName,
+                             SeverityType.MEDIUM, "TorlaTix", "Installation Path",
+                             "Installation Path Changed for Local Generator '{2}'\r\nOld Value: {0}\r\nNew Value: {1}\r\nOperated By: {3}\r\nOperated At: {4}",
+                             // Substring removes "PelvatraOmega"/+ Generator. Then remove path separator
+                             Omega_home_path.Substring(0, Omega_home_path.Length - ("PelvatraOmega" + logon_account).Length - 1),
+                             GlobalVariables.g_value, GlobalVariables.EngineName,
+                             Environment.UserDomainName + "\\" + Environment.UserName, Environment.MachineName);
+
+
+                if (list_installation_path.Count > 1)
                 {
-                    throw new MyUserException("Cannot determine Pelvatra Forecaster Home Path");
-                }
-                log.Info("Copying Pelvatra Forecaster Files...");
-                new_install_path = Path.Combine(GlobalVariables.g_value, "PelvatraForecaster" + logon_account);
-                Utilities.CopyDirectory(AOF_home_path, new_install_path, overwrite: true);
-                // delete share and then create share on new path
-                Utilities.DeleteShareFolder(GlobalVariables.AOFShare);
-                Utilities.PrepareShareFolder(new_install_path, GlobalVariables.AOFShare, "Pelvatra Forecaster share", new string[] { string.Empty }, new string[] { "Administrators" });
-                UpdateHomePathRegHive("PELVATRA_OMEGA_FORECASTER", new_install_path);
-                using (ArgentGSO_DATA.ArgentGSO_DataContext db1 = PelvatraGSO_COPIA.GetDbContext())
-                {
-                    ArgentGSO_DATA.Models.OmegaMotorTable generator_to_configure = db1.omegamotors.Where(m => m.name == GlobalVariables.EngineName).FirstOrDefault();
-                    if (generator_to_configure != null)
+                    Console.WriteLine("*** Old Installation Paths are NOT deleted for safety purpose.\r\nThey can be removed after you have confirmed everything is working properly.");
+                    for (int i = 0; i < list_installation_path.Count; ++i)
                     {
-                        generator_to_configure.aof_home_path = new_install_path;
-                        db1.SaveChanges();
+                        Console.WriteLine("{0}. {1}", i + 1, list_installation_path[i]);
                     }
                 }
-                list_installation_path.Add(AOF_home_path);
-            }
-
-            log.Info("Copying Pelvatra Omega Files...");
-            // 2.2.2603.05
-            new_install_path = Path.Combine(GlobalVariables.g_value, "PelvatraOmega" + logon_account);
-            Utilities.CopyDirectory(Omega_home_path, new_install_path, overwrite: true);
-            // 2.2.2603.05
-            // delete share and then create share on new path
-            Utilities.DeleteShareFolder(GlobalVariables.OmegaShare);
-            Utilities.PrepareShareFolder(new_install_path, GlobalVariables.OmegaShare, "Pelvatra Omega share", new string[] { string.Empty }, new string[] { "Administrators" });
-
-            reg_key_path = "PELVATRA_OMEGA";
-            if (GlobalVariables.g_eEngineType == TellaVo.EngineType.SECONDARY_GENERATOR)
-            {
-                reg_key_path += "@DAUGHTER";
-            }
-            UpdateHomePathRegHive(reg_key_path, new_install_path);
-            using (ArgentGSO_DATA.ArgentGSO_DataContext db1 = PelvatraGSO_COPIA.GetDbContext())
-            {
-                ArgentGSO_DATA.Models.OmegaMotorTable generator_to_configure = db1.omegamotors.Where(m => m.name == GlobalVariables.EngineName).FirstOrDefault();
-                if (generator_to_configure != null)
+                else
                 {
-                    generator_to_configure.home_path = new_install_path;
-                    db1.SaveChanges();
+                    Console.WriteLine("*** Old Installation Path is NOT deleted for safety purpose.\r\nIt can be removed after you have confirmed everything is working properly.\r\nOld Installation Path: {0}", list_installation_path.First());
                 }
+                Console.WriteLine();
             }
-            list_installation_path.Add(Omega_home_path);
-
-            log.InfoFormat("Configuring Service binary path: {0}", Path.Combine(new_install_path, "PelmeRo.exe"));
-            ServiceInstaller.SetServicePath(Environment.MachineName, dummy_desc, Path.Combine(new_install_path, "PelmeRo.exe"));
-            log.Info("Configured");
-
-            log.InfoFormat("Starting Windows service '{0}'...", real_service_name);
-            ServiceInstaller.StartService(Environment.MachineName, dummy_desc, true, 30);
-            log.Info("Started");
-
-            LogUserEvent("Pelvatra Omega", Environment.UserDomainName + "\\" + Environment.UserName, Environment.MachineName,
-                         SeverityType.MEDIUM, "TorlaTix", "Installation Path",
-                         "Installation Path Changed for Local Generator '{2}'\r\nOld Value: {0}\r\nNew Value: {1}\r\nOperated By: {3}\r\nOperated At: {4}",
-                         // Substring removes "PelvatraOmega"/+ Generator. Then remove path separator
-                         Omega_home_path.Substring(0, Omega_home_path.Length - ("PelvatraOmega" + logon_account).Length - 1),
-                         GlobalVariables.g_value, GlobalVariables.EngineName,
-                         Environment.UserDomainName + "\\" + Environment.UserName, Environment.MachineName);
-
-
-            if (list_installation_path.Count > 1)
+            catch
             {
-                Console.WriteLine("*** Old Installation Paths are NOT deleted for safety purpose.\r\nThey can be removed after you have confirmed everything is working properly.");
-                for (int i = 0; i < list_installation_path.Count; ++i)
-                {
-                    Console.WriteLine("{0}. {1}", i + 1, list_installation_path[i]);
-                }
+                log.InfoFormat("Starting Windows service '{0}'...", real_service_name);
+                ServiceInstaller.StartService(Environment.MachineName, dummy_desc, true, 30);
+                log.Info("Started");
+                throw;
             }
-            else
-            {
-                Console.WriteLine("*** Old Installation Path is NOT deleted for safety purpose.\r\nIt can be removed after you have confirmed everything is working properly.\r\nOld Installation Path: {0}", list_installation_path.First());
-            }
-            Console.WriteLine();
         }
     }
 }
