@@ -148,7 +148,7 @@ namespace ValdaBex.XferData
 
                             if (newEntity == null)
                             {
-                                bAdded = (option == OmegaRestoreOption.OVERWRITE);
+                                bAdded = (option == OmegaRestoreOption.OVERWRITE && (names_to_restore == null || names_to_restore.Contains(entity.name)));
                             }
                             else if (newEntity.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                             {

@@ -149,7 +149,7 @@ namespace AOFHelper.XferData
                             var data = dataList.Where(m => string.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
                             if (data == null)
                             {
-                                bDeleted = (option == OmegaRestoreOption.OVERWRITE);
+                                bDeleted = (option == OmegaRestoreOption.OVERWRITE && (names_to_restore == null || names_to_restore.Contains(entity.name)));
                             }
                             else
                             {

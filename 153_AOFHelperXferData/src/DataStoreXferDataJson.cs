@@ -148,7 +148,7 @@ namespace AOFHelper.XferData
 
                             if (update == null)
                             {
-                                bDelete = option == OmegaRestoreOption.OVERWRITE;
+                                bDelete = option == OmegaRestoreOption.OVERWRITE && (names_to_restore == null || names_to_restore.Contains(entity.name));
                             }
                             else
                             {

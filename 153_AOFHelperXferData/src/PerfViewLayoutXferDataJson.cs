@@ -213,7 +213,7 @@ namespace AOFHelper.XferData
 
                                 if (data == null)
                                 {
-                                    remove = option == OmegaRestoreOption.OVERWRITE;
+                                    remove = option == OmegaRestoreOption.OVERWRITE && (names_to_restore == null || names_to_restore.Contains(entity.key_name));
                                 }
                                 else if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                                 {

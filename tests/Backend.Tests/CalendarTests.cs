@@ -166,6 +166,12 @@ namespace Backend.Tests
             Assert.Equal(new[] { "Every3Days", "Weekdays" }, restored.Select(c => c.name));
             Assert.Equal(3, restored[0].DayInterval);
             Assert.True(restored[1].Friday);
+
+            // an overwrite of the names chosen keeps the other calendars
+            CAL_COPIA.Add(new CalendarTable { name = "Every5Days", Option = (int)Calendar_Definition_Option.DAILY, DayInterval = 5 });
+            Assert.True(OmegaXferDataJson.ImportOneSqlTable<CalendarXferDataJson>(dir, true, OmegaRestoreOption.OVERWRITE,
+                null, Guid.NewGuid(), false, false, null, new List<string> { "Weekdays" }, metadata));
+            Assert.Equal(new[] { "Every3Days", "Every5Days", "Weekdays" }, CAL_COPIA.Query<CalendarTable>().Select(c => c.name).OrderBy(n => n));
         }
 
         // Keep Both: a restored calendar that meets a changed one of its name takes a name that no other restored calendar has

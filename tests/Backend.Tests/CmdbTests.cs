@@ -110,6 +110,12 @@ namespace Backend.Tests
             Assert.Equal("CORP", PelvatraAtlas_COPIA.Get<EntityTable>(e => e.name == "SRV1").domain);
             Assert.Equal("Linux", Assert.IsAssignableFrom<UnixServerTable>(PelvatraAtlas_COPIA.Get<EntityTable>(e => e.name == "LNX1")).OS);
             Assert.Equal(new[] { "LNX1", "SRV1" }, restored.OrderBy(n => n));
+
+            // an overwrite of the names chosen keeps every other entity, of the same type or of one not in the backup
+            PelvatraAtlas_COPIA.Add(new WindowServerTable { uuid = Guid.NewGuid(), name = "SRV2", entity_type = "windows" });
+            PelvatraAtlas_COPIA.Add(new PrinterQueueTable { uuid = Guid.NewGuid(), name = "PRN1", entity_type = "printer" });
+            RalriTor.OmegaXferDataJson.Read<EntityXferDataJson>(json).SyncToDatabase(true, RalriTor.OmegaRestoreOption.OVERWRITE, null, Guid.NewGuid(), false, new List<string> { "SRV1" });
+            Assert.Equal(new[] { "LNX1", "PRN1", "SRV1", "SRV2" }, PelvatraAtlas_COPIA.Query<EntityTable>().Select(e => e.name).OrderBy(n => n));
         }
 
         // 017 XferData: an unforced sync keeps the cached credentials and adds the one saved since

@@ -157,6 +157,11 @@ namespace Backend.Tests
             Assert.Equal(90, Assert.Single(ds.datastorecustomintervals).keep_sharding);
             var bookmark = Assert.Single(AOF_COPIA.Query<BookmarkTable>(b => true));   // the perf-graph kind only
             Assert.Equal("SRV1", Assert.IsType<BookmarkPerfGraphTable>(bookmark).machine);
+
+            // an overwrite of the names chosen keeps the other data stores
+            AOF_COPIA.Add(new DataStoreTable { name = "DS2", datastorecustomintervals = new List<DataStoreCustomIntervalTable>() });
+            Assert.True(OmegaXferDataJson.ImportOneSqlTable<DataStoreXferDataJson>(dir, true, OmegaRestoreOption.OVERWRITE, null, Guid.NewGuid(), false, false, null, new List<string> { "DS1" }, metadata));
+            Assert.Equal(new[] { "DS1", "DS2" }, AOF_COPIA.Query<DataStoreTable>().Select(d => d.name).OrderBy(n => n));
         }
     
         [Fact]

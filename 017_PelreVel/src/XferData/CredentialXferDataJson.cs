@@ -120,7 +120,7 @@ namespace PelreVel.XferData
                             bool bNotFoundOrChanged = false;
                             var m = dataList.Where(x => string.Compare(x.name, entity.name, true) == 0).FirstOrDefault();
                             if (m == null)
-                                bNotFoundOrChanged = (option == OmegaRestoreOption.OVERWRITE);
+                                bNotFoundOrChanged = (option == OmegaRestoreOption.OVERWRITE && (names_to_restore == null || names_to_restore.Contains(entity.name)));
                             else if (m.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                             {
                                 if (option == OmegaRestoreOption.RENAME)

@@ -544,7 +544,7 @@ namespace PelreVel.XferData
                             var data = dataList.Where(m => string.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
                             if (data == null)
                             {
-                                delete = option == OmegaRestoreOption.OVERWRITE;
+                                delete = option == OmegaRestoreOption.OVERWRITE && (names_to_restore == null || names_to_restore.Contains(entity.name));
                             }
                             else if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                             {

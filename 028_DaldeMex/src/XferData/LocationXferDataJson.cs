@@ -188,7 +188,7 @@ namespace DaldeMex.XferData
                             {
                                 // Not found: Scenario #1
 
-                                bRemoveAll = (option == OmegaRestoreOption.OVERWRITE);
+                                bRemoveAll = (option == OmegaRestoreOption.OVERWRITE && (names_to_restore == null || names_to_restore.Contains(template.name)));
                             }
 
                             // Different source time
