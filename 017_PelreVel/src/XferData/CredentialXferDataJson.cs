@@ -246,7 +246,7 @@ namespace PelreVel.XferData
                         }
                         else
                         {
-                            foreach (var entity in laList)
+                            foreach (var entity in laList.Where(m => names_to_restore == null || names_to_restore.Contains(m.name)))
                             {
                                 funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name, null);
                                 if (!bSimulate)

@@ -505,7 +505,7 @@ namespace PelreVel.XferData
                             return true;
                         }
                         count = 0;
-                        foreach (var m in entitys)
+                        foreach (var m in entitys.Where(x => names_to_restore == null || names_to_restore.Contains(x.name)))
                         {
                             if (funcLogger != null)
                             {
