@@ -239,7 +239,7 @@ namespace ValdaBex.XferData
                                     {
                                         if (funcLogger != null)
                                         {
-                                            funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, newEntity.name, null);
+                                            funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, newEntity.name, null);
                                         }
                                     }
                                     else
@@ -254,7 +254,7 @@ namespace ValdaBex.XferData
                                 {
                                     if (funcLogger != null)
                                     {
-                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, newEntity.name, null);
+                                        funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, newEntity.name, null);
                                     }
                                 }
                             }

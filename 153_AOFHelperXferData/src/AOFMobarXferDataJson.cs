@@ -169,7 +169,7 @@ namespace AOFHelper.XferData
                                 String oldValue = dictToLog[entity.key_name.ToUpper()];
                                 if (String.IsNullOrEmpty(oldValue))
                                 {
-                                    if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, entity.key_name);
+                                    if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, entity.key_name);
                                 }
                                 else
                                 {
@@ -178,7 +178,7 @@ namespace AOFHelper.XferData
                             }
                             catch
                             {
-                                if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, entity.key_name);
+                                if (funcLogger != null) funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, entity.key_name);
                             }
                         }
                         if (!bSimulate)

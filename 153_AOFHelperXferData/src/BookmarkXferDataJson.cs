@@ -218,7 +218,7 @@ namespace AOFHelper.XferData
                                     var name = dictKeyToValue[incoming.name.ToUpper()];
                                     if (string.IsNullOrEmpty(name))
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, incoming.name);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, incoming.name);
                                     }
                                     else
                                     {
@@ -227,7 +227,7 @@ namespace AOFHelper.XferData
                                 }
                                 catch
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, incoming.name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, incoming.name);
                                 }
                             }
                             if (!bSimulate)

@@ -223,7 +223,7 @@ namespace AOFHelper.XferData
 
                                     if (string.IsNullOrEmpty(origName))
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, update.name);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, update.name);
                                     }
                                     else
                                     {
@@ -232,7 +232,7 @@ namespace AOFHelper.XferData
                                 }
                                 catch
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, update.name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, update.name);
                                 }
                             }
                             if (!bSimulate)

@@ -306,8 +306,8 @@ namespace DaldeMex.XferData
                                     string oldName = renameMapper[data.name.ToUpper()];
                                     if (string.IsNullOrEmpty(oldName))
                                     {
-                                        // New one
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name);
+                                        // Replaced one
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name);
                                     }
                                     else
                                     {
@@ -318,7 +318,7 @@ namespace DaldeMex.XferData
                                 catch
                                 {
                                     // Forced New
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name);
                                 }
                             }
 
