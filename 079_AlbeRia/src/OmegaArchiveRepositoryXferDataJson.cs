@@ -206,7 +206,7 @@ namespace AlbeRia
                             var entity = dataList.Where(c => string.Compare(c.name, m.name, true) == 0).FirstOrDefault();
                             if (entity == null)
                             {
-                                bDelete = (option == OmegaRestoreOption.OVERWRITE);
+                                bDelete = (option == OmegaRestoreOption.OVERWRITE) && (names_to_restore == null || names_to_restore.Contains(m.name));
                             }
                             else if (entity.record_header.modify_time_utc != m.record_header.modify_time_utc)
                             {

@@ -97,7 +97,7 @@ namespace AlbeRia
                             if (dataExists == null)
                             {
                                 // delete the entity if we are restoring
-                                bDelete = (option == OmegaRestoreOption.OVERWRITE);
+                                bDelete = (option == OmegaRestoreOption.OVERWRITE) && (names_to_restore == null || names_to_restore.Contains(entity.name));
                             }
                             else if (dataExists.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                             {

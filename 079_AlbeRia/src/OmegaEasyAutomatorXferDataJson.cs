@@ -167,7 +167,7 @@ namespace AlbeRia
                             OmegaEasyAutomatorTable dataEntity = dataList.Where(m => string.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
                             if (dataEntity == null)
                             {
-                                bDelete = (option == OmegaRestoreOption.OVERWRITE);
+                                bDelete = (option == OmegaRestoreOption.OVERWRITE) && (names_to_restore == null || names_to_restore.Contains(entity.name));
                             }
                             else if (dataEntity.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                             {

@@ -255,7 +255,7 @@ namespace AlbeRia
                             var bRemoveOrg = false;
                             var data = dataList.Where(m => string.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
                             if (data == null)
-                                bRemoveOrg = option == OmegaRestoreOption.OVERWRITE;
+                                bRemoveOrg = option == OmegaRestoreOption.OVERWRITE && (names_to_restore == null || names_to_restore.Contains(entity.name));
                             else
                             {
                                 if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)

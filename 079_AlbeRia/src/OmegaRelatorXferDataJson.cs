@@ -290,7 +290,7 @@ namespace AlbeRia
 
                             if (data == null)
                             {
-                                bool_delete = option == OmegaRestoreOption.OVERWRITE;
+                                bool_delete = option == OmegaRestoreOption.OVERWRITE && (names_to_restore == null || names_to_restore.Contains(entity.name));
                             }
                             else
                             {

@@ -225,7 +225,7 @@ namespace AlbeRia
                             var data = dataList.Where(m => String.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
                             if (data == null)
                             {
-                                bMustDelete = (option == OmegaRestoreOption.OVERWRITE);
+                                bMustDelete = (option == OmegaRestoreOption.OVERWRITE) && (names_to_restore == null || names_to_restore.Contains(entity.name));
                             }
                             else
                             {

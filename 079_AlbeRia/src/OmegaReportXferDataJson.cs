@@ -207,7 +207,7 @@ namespace AlbeRia
                             OmegaReportTable data = dataList.Where(m => string.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
                             if (data == null)
                             {
-                                remove = (option == OmegaRestoreOption.OVERWRITE);
+                                remove = (option == OmegaRestoreOption.OVERWRITE) && (names_to_restore == null || names_to_restore.Contains(entity.name));
                             }
                             else if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                             {

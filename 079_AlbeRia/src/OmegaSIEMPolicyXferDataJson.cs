@@ -225,7 +225,7 @@ namespace AlbeRia
 
                             if (data == null)       // Il dato non esiste in quelli ricevuti
                             {
-                                doUpdate = (option == OmegaRestoreOption.OVERWRITE);
+                                doUpdate = (option == OmegaRestoreOption.OVERWRITE) && (names_to_restore == null || names_to_restore.Contains(entity.name));
                             }
                             else if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)       // Dato presente, ma modificato su database
                             {

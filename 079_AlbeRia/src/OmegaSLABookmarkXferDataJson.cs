@@ -177,7 +177,7 @@ namespace AlbeRia
                             BookmarkTable m2 = dataList.Where(m => string.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
                             if (m2 == null)
                             {
-                                bRemove = (option == OmegaRestoreOption.OVERWRITE);
+                                bRemove = (option == OmegaRestoreOption.OVERWRITE) && (names_to_restore == null || names_to_restore.Contains(entity.name));
                             }
                             else if (m2.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                             {

@@ -191,7 +191,7 @@ namespace AlbeRia
                         bool bDelete = false;
                         OmegaWorkflowTable data = dataList.Where(m => String.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
                         if (data == null)
-                            bDelete = (option == OmegaRestoreOption.OVERWRITE);
+                            bDelete = (option == OmegaRestoreOption.OVERWRITE) && (names_to_restore == null || names_to_restore.Contains(entity.name));
                         else if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                         {
                             if (option == OmegaRestoreOption.RENAME)
