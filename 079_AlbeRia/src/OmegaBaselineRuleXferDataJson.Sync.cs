@@ -58,7 +58,7 @@ namespace AlbeRia
                         }
 
                         int count3 = 0;
-                        foreach (var entity in entities)
+                        foreach (var entity in entities.Where(m => names_to_restore == null || names_to_restore.Contains(m.name)))
                         {
                             funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name, null);
                             if (!bSimulate)

@@ -219,7 +219,7 @@ namespace AlbeRia
 
                         {
                             var i = 0;
-                            foreach (var entity in entityList)
+                            foreach (var entity in entityList.Where(m => names_to_restore == null || names_to_restore.Contains(m.name)))
                             {
                                 funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, entity.name);
                                 if (!bSimulate)

@@ -160,6 +160,13 @@ namespace Backend.Tests
             Assert.Equal(99, Assert.IsType<OmegaBaselineRuleSLA>(api.GetRule("Web SLA")).timeout);
             Assert.Equal(10, Assert.IsType<OmegaBaselineRuleSLA>(api.GetRule("Web SLA_1")).timeout);
             Assert.Contains("RENAME Web SLA_1", log);
+
+            // OVERWRITE of one selected rule replaces that rule only: the others, in the backup or not, stay
+            api.Save(new OmegaBaselineRulePerf { name = "CPU busy", perf_object = "Processor", perf_counter = "% Processor Time", compare = 1, value_1 = 90 }, true, user);
+            Assert.True(OmegaXferDataJson.ImportOneSqlTable<OmegaBaselineRuleXferDataJson>(dir, true, OmegaRestoreOption.OVERWRITE,
+                (task, category, op, name, old) => log.Add(op + " " + name), Guid.NewGuid(), false, false, null, new List<string> { "Web SLA" }, metadata));
+            Assert.Equal(10, Assert.IsType<OmegaBaselineRuleSLA>(api.GetRule("Web SLA")).timeout);
+            Assert.Equal(new[] { "CPU busy", "Spooler check", "Web SLA", "Web SLA_1" }, api.GetList("*").Select(m => m.name).OrderBy(m => m));
         }
 
         [Fact]
