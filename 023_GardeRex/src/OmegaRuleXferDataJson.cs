@@ -487,7 +487,7 @@ namespace GardeRex
 					var foundData = dataList.Where(m => string.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
 					if (foundData == null)
 					{
-						isDelete = (option == OmegaRestoreOption.RESTORE);
+						isDelete = (option == OmegaRestoreOption.RESTORE && (names_to_restore == null || names_to_restore.Contains(entity.name)));
 					}
 					else if (foundData.record_header.modify_time_utc != entity.record_header.modify_time_utc)
 					{

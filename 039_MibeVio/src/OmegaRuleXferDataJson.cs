@@ -178,8 +178,8 @@ namespace MibeVio
                 var remote_entity = dataList.FirstOrDefault(m => string.Compare(m.name, localEntity.name, true) == 0);
                 if (remote_entity == null)
                 {
-                    // a rule missing from the backup is removed unless the restore keeps or renames
-                    if (option == OmegaRestoreOption.RESTORE)
+                    // a selected rule missing from the backup is removed unless the restore keeps or renames
+                    if (option == OmegaRestoreOption.RESTORE && (names_to_restore == null || names_to_restore.Any(x => string.Compare(x, localEntity.name, true) == 0)))
                     {
                         funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.DELETE, localEntity.name, null);
                         if (!bSimulate)

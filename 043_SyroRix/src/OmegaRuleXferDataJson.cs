@@ -816,7 +816,7 @@ namespace SyroRix
                     var data = dataList.Where(m => String.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
                     if (data == null)
                     {
-                        flag = (option == OmegaRestoreOption.RESTORE);
+                        flag = (option == OmegaRestoreOption.RESTORE && (names_to_restore == null || names_to_restore.Contains(entity.name)));
                     }
                     else if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                     {

@@ -521,7 +521,7 @@ namespace FenbeRia
                     var remote_entity = dataList?.Where(m => string.Compare(m.name, localEntity.name, true) == 0).FirstOrDefault();
                     if (remote_entity == null)
                     {
-                        if (option == OmegaRestoreOption.RESTORE)
+                        if (option == OmegaRestoreOption.RESTORE && (names_to_restore == null || names_to_restore.Contains(localEntity.name)))
                         {
                             if (!renameList.ContainsKey(localEntity.name.ToUpper()))
                                 funcLogger?.Invoke(taskUuid, GetCategory(), global::RalriTor.OmegaRestoreOperation.DELETE, localEntity.name, null);

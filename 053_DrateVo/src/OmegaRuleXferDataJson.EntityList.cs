@@ -168,7 +168,7 @@ namespace DrateVo
                     T data = dataList.Where(m => string.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
                     if (data == null)
                     {
-                        bFlag = option == OmegaRestoreOption.RESTORE;
+                        bFlag = option == OmegaRestoreOption.RESTORE && (names_to_restore == null || names_to_restore.Contains(entity.name));
                     }
                     else if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                     {

@@ -637,7 +637,7 @@ namespace VelroVex
                     if (existedData == null)
                     {
                         //not in the restore data, delete it only when overwriting
-                        needDelete = option == OmegaRestoreOption.OVERWRITE;
+                        needDelete = option == OmegaRestoreOption.OVERWRITE && (names_to_restore == null || names_to_restore.Contains(entity.name));
                     }
                     else if (existedData.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                     {

@@ -652,7 +652,7 @@ namespace MelteBex
                     var data = dataList.Where(m => string.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
                     if (data == null)
                     {
-                        bDelete = (option == OmegaRestoreOption.OVERWRITE);
+                        bDelete = (option == OmegaRestoreOption.OVERWRITE && (names_to_restore == null || names_to_restore.Contains(entity.name)));
                     }
                     else if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                     {

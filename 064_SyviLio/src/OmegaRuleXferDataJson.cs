@@ -869,7 +869,7 @@ namespace SyviLio
                 var data = dataList.Where(m => string.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
                 if (data == null)
                 {
-                    remove = option == OmegaRestoreOption.RESTORE;
+                    remove = option == OmegaRestoreOption.RESTORE && (names_to_restore == null || names_to_restore.Contains(entity.name));
                 }
                 else if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                 {

@@ -625,7 +625,7 @@ namespace FenvaNix
                     var data = dataList.Where(m => String.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
                     if (data == null)
                     {
-                        needRemove = (option == OmegaRestoreOption.OVERWRITE);
+                        needRemove = (option == OmegaRestoreOption.OVERWRITE && (names_to_restore == null || names_to_restore.Contains(entity.name)));
                     }
                     else if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                     {

@@ -148,6 +148,11 @@ namespace Backend.Tests
             Assert.True(domain.api.ImportControlInfo("ADRULES", "VALNEVO_OMEGA_ACTIVEDIRECTORY_RULE", 2, DateTime.UtcNow, backup, true, OmegaRestoreOption.RESTORE, Guid.NewGuid(), false, false));
 
             Assert.Equal(new[] { "AD services:SERVICE", "DC record:DNS" }, domain.api.GetList("*").Select(m => m.name + ":" + m.type).ToArray());
+            // a restore of a selected name keeps the rules outside the selection
+            domain.api.Initialize(new DomainHost((LogWebApiMessage)null, null) { names_to_restore = new List<string> { "DC record" } });
+            Assert.True(domain.api.ImportControlInfo("ADRULES", "VALNEVO_OMEGA_ACTIVEDIRECTORY_RULE", 2, DateTime.UtcNow, backup, true, OmegaRestoreOption.RESTORE, Guid.NewGuid(), false, false));
+            Assert.Equal(new[] { "AD services", "DC record" }, domain.api.GetList("*").Select(m => m.name).ToArray());
+            domain.api.Initialize(new DomainHost((LogWebApiMessage)null, null));
             var service = Assert.IsType<OmegaBaselineRuleService>(domain.api.GetByName("AD services"));
             Assert.True(service.running);
             Assert.Equal(new[] { "kdc", "Netlogon" }, service.omegaruleoneservices.Select(m => m.service_name).OrderBy(m => m).ToArray());

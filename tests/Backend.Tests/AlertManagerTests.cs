@@ -343,6 +343,10 @@ namespace Backend.Tests
             Assert.Equal(new[] { "Mail Ops", "Restart" }, restored.Select(a => a.name));
             Assert.Equal("ops@example.com", Assert.IsType<AlertEmailTable>(restored[0]).To);
             Assert.Equal("restart.sh", Assert.IsType<AlertCommandTable>(restored[1]).Command);
+            // a restore of a selected name keeps the alerts outside the selection
+            Assert.True(OmegaXferDataJson.ImportOneSqlTable<AlertXferDataJson>(dir, true, OmegaRestoreOption.OVERWRITE,
+                null, Guid.NewGuid(), false, false, null, new List<string> { "Restart" }, metadata));
+            Assert.Equal(new[] { "Mail Ops", "Restart" }, AAM_COPIA.Query<AlertTable>().Select(a => a.name).OrderBy(n => n));
         }
 
         // An export that cannot read its table fails and leaves the last export file as it was

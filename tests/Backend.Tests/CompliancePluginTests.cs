@@ -100,6 +100,10 @@ namespace Backend.Tests
             var evt = Assert.IsType<OmegaSDKRuleWindowsEventLog>(empty.api.GetByName("EVT1"));
             Assert.Equal("7036", evt.event_id);
             Assert.Equal("7036=service state", evt.comments.Select(c => c.event_id + "=" + c.comment).Single());
+            // a restore of a selected name keeps the rules outside the selection
+            empty.api.Initialize(new DomainHost((LogWebApiMessage)null, null) { names_to_restore = new List<string> { "EVT1" } });
+            Assert.True(empty.api.ImportControlInfo("COMPLIANCE_RULES", "VALNEVO_OMEGA_COMPLIANCE_RULE", 2, DateTime.UtcNow, folder, true, OmegaRestoreOption.RESTORE, Guid.NewGuid(), false, false));
+            Assert.Equal(new[] { "EVT1", "SYSLOG1" }, empty.api.GetList("*").Select(m => m.name).OrderBy(m => m).ToArray());
             pool.Release(Prefix);
             pool2.Release(Prefix);
         }

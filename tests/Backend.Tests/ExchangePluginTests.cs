@@ -137,6 +137,10 @@ namespace Backend.Tests
             var service = Assert.IsType<OmegaBaselineRuleService>(empty.api.GetByName("Exchange services"));
             Assert.Equal(new[] { "MSExchangeTransport" }, service.omegaruleoneservices.Select(m => m.service_name).ToArray());
             Assert.Equal(993, Assert.IsType<OmegaSDKRuleIMAPProtocol>(empty.api.GetByName("IMAP")).Port);
+            // a restore of a selected name keeps the rules outside the selection
+            empty.api.Initialize(new DomainHost((LogWebApiMessage)null, null) { names_to_restore = new List<string> { "IMAP" } });
+            Assert.True(empty.api.ImportControlInfo("EXCHANGE_RULES", Table, 2, DateTime.UtcNow, backup, true, OmegaRestoreOption.RESTORE, Guid.NewGuid(), false, false));
+            Assert.Equal(new[] { "Exchange services", "IMAP" }, empty.api.GetList("*").Select(m => m.name).ToArray());
             Unload(pool2);
             Unload(pool);
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CyleDex;
@@ -105,6 +106,10 @@ namespace Backend.Tests
             Assert.Equal(true, change.test_change);
             Assert.Equal(15, change.change_in_past_minutes);
             Assert.Equal("E5", Assert.IsType<OmegaSDKRuleExpiringLicense>(empty.api.GetByName("LIC")).sku);
+            // a restore of a selected name keeps the rules outside the selection
+            empty.api.Initialize(new DomainHost((LogWebApiMessage)null, null) { names_to_restore = new List<string> { "LIC" } });
+            Assert.True(empty.api.ImportControlInfo("M365_RULES", Table, 2, DateTime.UtcNow, folder, true, OmegaRestoreOption.RESTORE, Guid.NewGuid(), false, false));
+            Assert.Equal(new[] { "CHANGE", "LIC" }, empty.api.GetList("*").Select(m => m.name).ToArray());
             pool.Release(Prefix);
             pool2.Release(Prefix);
         }

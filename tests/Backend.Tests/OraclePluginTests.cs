@@ -116,6 +116,14 @@ namespace Backend.Tests
             var query = Assert.IsType<OmegaSDKRuleOracleQuery>(domain.api.GetByName("Q1"));
             Assert.StartsWith("select count(*) from v$session", query.StatementToExecute);
             Assert.Equal(new[] { "s=ACTIVE", "u=SCOTT" }, query.omegasdkrulequeryparams.Select(p => p.name + "=" + p.value).OrderBy(p => p).ToArray());
+            // a restore of selected names replaces a changed rule, adds a missing one and keeps a rule outside the selection
+            domain.api.Save(new OmegaSDKRuleDataFile { name = "DF1", critical = 95 }, false, user);
+            domain.api.Save(new OmegaSDKRuleDataFile { name = "DF2", critical = 80 }, true, user);
+            Assert.True(domain.api.Delete("Q1", user));
+            var ops = new List<string>();
+            domain.api.Initialize(new DomainHost((LogWebApiMessage)null, null) { names_to_restore = new List<string> { "DF1", "Q1" }, fnXferLogger = (task, category, operation, name, old) => ops.Add(operation + " " + name) });
+            Assert.True(domain.api.ImportControlInfo("ORACLE_RULES", "VALNEVO_OMEGA_ORACLE_RULE", 2, DateTime.UtcNow, work, true, OmegaRestoreOption.RESTORE, Guid.NewGuid(), false, false));
+            Assert.Equal(new[] { "DF1", "DF2", "Q1" }, domain.api.GetList("*").Select(m => m.name).OrderBy(m => m).ToArray());
             pool.Release("PelvatraOmegaforOracle");
             pool.RemoveUnused(0);
         }

@@ -143,6 +143,11 @@ namespace Backend.Tests
             Assert.Equal(new[] { "INSERT CFG1", "INSERT IF1" }, restored.OrderBy(m => m).ToArray());
             Assert.Equal(new[] { "CFG1", "IF1" }, empty.api.GetList("*").Select(m => m.name).ToArray());
             Assert.Equal(2, Assert.IsType<OmegaSDKRuleSNMP>(empty.api.GetByName("IF1")).omegasdkruleoneobjects.Count);
+            // a restore of a selected name keeps the rules outside the selection
+            empty.api.Initialize(new DomainHost((LogWebApiMessage)null, null) { names_to_restore = new List<string> { "IF1" } });
+            Assert.True(empty.api.ImportControlInfo("SNMP_RULES", "VALNEVO_OMEGA_SNMP_RULE", 2, DateTime.UtcNow, work, true, OmegaRestoreOption.OVERWRITE, Guid.NewGuid(), false, false));
+            Assert.Equal(new[] { "CFG1", "IF1" }, empty.api.GetList("*").Select(m => m.name).ToArray());
+            empty.api.Initialize(new DomainHost((LogWebApiMessage)null, null));
         }
 
         [Fact]

@@ -126,6 +126,10 @@ namespace Backend.Tests
             var frag = Assert.IsType<OmegaSDKRuleAverageFragmentationInPercent>(empty.api.GetByName("FRAG"));
             Assert.Equal(new double?[] { 10.5, 20.25, 30.75 }, new[] { frag.low, frag.medium, frag.critical });
             Assert.Equal("nightly", Assert.IsType<OmegaSDKRuleSQLJob>(empty.api.GetByName("JOB")).SQLJobName);
+            // a restore of a selected name keeps the rules outside the selection
+            empty.api.Initialize(new DomainHost((LogWebApiMessage)null, null) { names_to_restore = new List<string> { "JOB" } });
+            Assert.True(empty.api.ImportControlInfo("SQLSERVER_RULES", "VALNEVO_OMEGA_SQLSERVER_RULE", 2, DateTime.UtcNow, folder, true, OmegaRestoreOption.OVERWRITE, Guid.NewGuid(), false, false));
+            Assert.Equal(new[] { "FRAG", "JOB" }, empty.api.GetList("*").Select(m => m.name).OrderBy(m => m).ToArray());
             pool.Release(Prefix);
             pool2.Release(Prefix);
         }

@@ -162,6 +162,11 @@ namespace Backend.Tests
             var ps = Assert.IsType<OmegaBaselineRulePS>(empty.api.GetByName("PS1"));
             Assert.Equal("vc1", Assert.Single(ps.parameters).value);
             Assert.Equal(3, Assert.IsType<OmegaSDKRuleSnapshot>(empty.api.GetByName("SNAP1")).exceed_count);
+            // a restore of a selected name keeps the rules outside the selection
+            empty.api.Initialize(new DomainHost((LogWebApiMessage)null, null) { names_to_restore = new List<string> { "SNAP1" } });
+            Assert.True(empty.api.ImportControlInfo("VMWARE_RULES", "VALNEVO_OMEGA_VMWARE_RULE", 2, DateTime.UtcNow, work, true, OmegaRestoreOption.RESTORE, Guid.NewGuid(), false, false));
+            Assert.Equal(new[] { "PS1", "SNAP1" }, empty.api.GetList("*").Select(m => m.name).ToArray());
+            empty.api.Initialize(new DomainHost((LogWebApiMessage)null, null));
         }
 
         [Fact]

@@ -163,6 +163,11 @@ namespace Backend.Tests
             Assert.True(empty.api.ImportControlInfo("WEBDEFENDER_RULES", "VALNEVO_OMEGA_WEBDEFENDER_RULE", 2, DateTime.UtcNow, work, true, OmegaRestoreOption.RESTORE, Guid.NewGuid(), false, false));
             Assert.Equal(new[] { "RT1", "WS1" }, empty.api.GetList("*").Select(m => m.name).ToArray());
             Assert.Equal("user=admin", Assert.IsType<OmegaSDKRuleWebSession>(empty.api.GetByName("WS1")).parameters);
+            // a restore of a selected name keeps the rules outside the selection
+            empty.api.Initialize(new DomainHost((LogWebApiMessage)null, null) { names_to_restore = new List<string> { "RT1" } });
+            Assert.True(empty.api.ImportControlInfo("WEBDEFENDER_RULES", "VALNEVO_OMEGA_WEBDEFENDER_RULE", 2, DateTime.UtcNow, work, true, OmegaRestoreOption.OVERWRITE, Guid.NewGuid(), false, false));
+            Assert.Equal(new[] { "RT1", "WS1" }, empty.api.GetList("*").Select(m => m.name).ToArray());
+            empty.api.Initialize(new DomainHost((LogWebApiMessage)null, null));
         }
 
         [Fact]

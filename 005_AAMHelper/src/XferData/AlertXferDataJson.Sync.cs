@@ -212,7 +212,7 @@ namespace AAMHelper.XferData
 
                             if (e == null)
                             {
-                                bRemove = (option == OmegaRestoreOption.OVERWRITE);
+                                bRemove = (option == OmegaRestoreOption.OVERWRITE && (names_to_restore == null || names_to_restore.Contains(entity.name)));
                             }
                             else
                             {

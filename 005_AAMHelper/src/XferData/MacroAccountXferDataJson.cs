@@ -182,7 +182,7 @@ namespace AAMHelper.XferData
 
                             if (table == null)
                             {
-                                bRemoveThisRecord = (option == OmegaRestoreOption.OVERWRITE);
+                                bRemoveThisRecord = (option == OmegaRestoreOption.OVERWRITE && (names_to_restore == null || names_to_restore.Contains(entity.name)));
                             }
                             else if (table.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                             {

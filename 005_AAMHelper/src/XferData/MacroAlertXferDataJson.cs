@@ -162,7 +162,7 @@ namespace AAMHelper.XferData
 
                         // find record in restoration file
                         var data = dataList.Where(m => string.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
-                        if (data is null) bDelete = (option == OmegaRestoreOption.OVERWRITE);
+                        if (data is null) bDelete = (option == OmegaRestoreOption.OVERWRITE && (names_to_restore == null || names_to_restore.Contains(entity.name)));
                         // found with a different date_time, rename or replace
                         else if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                         {

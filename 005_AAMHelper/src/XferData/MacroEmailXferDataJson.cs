@@ -190,7 +190,7 @@ namespace AAMHelper.XferData
                             if (data == null)
                             {
                                 // DELETE - for record that exist on the DB but not in the restore list
-                                bRemove = (option == OmegaRestoreOption.OVERWRITE);
+                                bRemove = (option == OmegaRestoreOption.OVERWRITE && (names_to_restore == null || names_to_restore.Contains(entity.name)));
                             }
                             else if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                             {

@@ -154,7 +154,7 @@ namespace AAMHelper.XferData
                             if (local == null)
                             {
                                 // Does not exist locally, remove it.  However, can only do this when in remote override mode
-                                deleteRemote = (option == OmegaRestoreOption.OVERWRITE);
+                                deleteRemote = (option == OmegaRestoreOption.OVERWRITE && (names_to_restore == null || names_to_restore.Contains(remote.name)));
                             }
                             else
                             {

@@ -124,7 +124,7 @@ namespace AAMHelper.XferData
                             bool delTotal = false;
                             var once = dataList.Where(m => string.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
                             if (once == null) {
-                                delTotal = (option == OmegaRestoreOption.OVERWRITE);
+                                delTotal = (option == OmegaRestoreOption.OVERWRITE && (names_to_restore == null || names_to_restore.Contains(entity.name)));
                             } else if (once.record_header.modify_time_utc != entity.record_header.modify_time_utc) {
                                 if (option == OmegaRestoreOption.RENAME) {
                                     int newIndex = 1;

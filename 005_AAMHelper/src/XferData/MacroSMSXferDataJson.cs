@@ -171,7 +171,7 @@ namespace AAMHelper.XferData
 							var dupEntity = dataList.Where(m => string.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
 							if (dupEntity == null)
 							{
-								bDelete = (option == OmegaRestoreOption.OVERWRITE);
+								bDelete = (option == OmegaRestoreOption.OVERWRITE && (names_to_restore == null || names_to_restore.Contains(entity.name)));
 							}
 							else if (dupEntity.record_header.modify_time_utc != entity.record_header.modify_time_utc)
 							{

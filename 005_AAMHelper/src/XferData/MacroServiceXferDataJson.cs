@@ -165,7 +165,7 @@ namespace AAMHelper.XferData
                             if (match == null)
                             {
                                 // no match = missing record in input list
-                                bRemoveFromDb = (option == OmegaRestoreOption.OVERWRITE);
+                                bRemoveFromDb = (option == OmegaRestoreOption.OVERWRITE && (names_to_restore == null || names_to_restore.Contains(entity.name)));
                             }
                             else if (match.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                             {

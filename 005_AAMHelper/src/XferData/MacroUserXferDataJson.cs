@@ -155,7 +155,7 @@ namespace AAMHelper.XferData
               MacroUserTable data = qry.FirstOrDefault();
               if (data == null)
               {
-                bRestore = (option == OmegaRestoreOption.OVERWRITE);
+                bRestore = (option == OmegaRestoreOption.OVERWRITE && (names_to_restore == null || names_to_restore.Contains(entity.name)));
               }
               else if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
               {

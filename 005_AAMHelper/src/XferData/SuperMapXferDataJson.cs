@@ -228,7 +228,7 @@ namespace AAMHelper.XferData
                         bool bDelete = false;
                         if (otherData == null)
                         {
-                            bDelete = (option == OmegaRestoreOption.OVERWRITE);
+                            bDelete = (option == OmegaRestoreOption.OVERWRITE && (names_to_restore == null || names_to_restore.Contains(entity.name)));
                         }
                         else if (otherData.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                         {

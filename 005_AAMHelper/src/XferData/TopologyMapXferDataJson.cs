@@ -173,7 +173,7 @@ namespace AAMHelper.XferData
                             var data = dataList.Where(m => string.Compare(m.name, entity.name, true) == 0).FirstOrDefault();
                             if (data == null)
                             {
-                                bRemove = (option == OmegaRestoreOption.OVERWRITE);
+                                bRemove = (option == OmegaRestoreOption.OVERWRITE && (names_to_restore == null || names_to_restore.Contains(entity.name)));
                             }
                             else if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                             {
