@@ -911,7 +911,7 @@ namespace SyroRix
                             var name0 = dictRename[data.name.ToUpper()];
                             if (string.IsNullOrEmpty(name0))
                             {
-                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name);
                             }
                             else
                             {
@@ -920,7 +920,7 @@ namespace SyroRix
                         }
                         catch
                         {
-                            funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name);
+                            funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name);
                         }
                     }
                     if (!bSimulate)

@@ -606,13 +606,13 @@ namespace FenbeRia
                         {
                             var oldName = renameList[data.name.ToUpper()];
                             if (string.IsNullOrEmpty(oldName))
-                                funcLogger?.Invoke(taskUuid, GetCategory(), global::RalriTor.OmegaRestoreOperation.INSERT, data.name, null);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), global::RalriTor.OmegaRestoreOperation.UPDATE, data.name, null);
                             else
                                 funcLogger?.Invoke(taskUuid, GetCategory(), global::RalriTor.OmegaRestoreOperation.RENAME, data.name, oldName);
                         }
                         catch
                         {
-                            funcLogger?.Invoke(taskUuid, GetCategory(), global::RalriTor.OmegaRestoreOperation.UPDATE, data.name, null);
+                            funcLogger?.Invoke(taskUuid, GetCategory(), global::RalriTor.OmegaRestoreOperation.INSERT, data.name, null);
                         }
                     }
                     if (!bSimulate)

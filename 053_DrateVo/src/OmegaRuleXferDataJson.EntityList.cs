@@ -263,7 +263,7 @@ namespace DrateVo
                             string old_name = record_to_name[data.name.ToUpper()];
                             if (string.IsNullOrEmpty(old_name))
                             {
-                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name);
+                                funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name);
                             }
                             else
                             {
@@ -273,7 +273,7 @@ namespace DrateVo
                         }
                         catch
                         {
-                            funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name);
+                            funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name);
                         }
                     }
                     if (!bSimulate)

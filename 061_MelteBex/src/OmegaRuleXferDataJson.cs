@@ -756,7 +756,7 @@ namespace MelteBex
                             {
                                 if (funcLogger != null)
                                 {
-                                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, rule.name, null);
+                                    funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, rule.name, null);
                                 }
                             }
                             else
@@ -771,7 +771,7 @@ namespace MelteBex
                         {
                             if (funcLogger != null)
                             {
-                                funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, rule.name, null);
+                                funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, rule.name, null);
                             }
                         }
                     }

@@ -696,7 +696,7 @@ namespace FenvaNix
                         {
                             String newName = renames[data.name.ToUpper()];
                             if (string.IsNullOrEmpty(newName))
-                                funcLogger?.Invoke(taskUuid, this.GetCategory(), OmegaRestoreOperation.INSERT, data.name, null);
+                                funcLogger?.Invoke(taskUuid, this.GetCategory(), OmegaRestoreOperation.UPDATE, data.name, null);
                             else
                                 funcLogger?.Invoke(taskUuid, this.GetCategory(), OmegaRestoreOperation.RENAME, data.name, newName);
                         }

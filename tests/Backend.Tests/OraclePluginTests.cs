@@ -124,6 +124,7 @@ namespace Backend.Tests
             domain.api.Initialize(new DomainHost((LogWebApiMessage)null, null) { names_to_restore = new List<string> { "DF1", "Q1" }, fnXferLogger = (task, category, operation, name, old) => ops.Add(operation + " " + name) });
             Assert.True(domain.api.ImportControlInfo("ORACLE_RULES", "VALNEVO_OMEGA_ORACLE_RULE", 2, DateTime.UtcNow, work, true, OmegaRestoreOption.RESTORE, Guid.NewGuid(), false, false));
             Assert.Equal(new[] { "DF1", "DF2", "Q1" }, domain.api.GetList("*").Select(m => m.name).OrderBy(m => m).ToArray());
+            Assert.Equal(new[] { "INSERT Q1", "UPDATE DF1" }, ops.OrderBy(m => m).ToArray());
             pool.Release("PelvatraOmegaforOracle");
             pool.RemoveUnused(0);
         }

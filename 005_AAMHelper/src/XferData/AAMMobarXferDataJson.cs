@@ -281,7 +281,7 @@ namespace AAMHelper.XferData
                                 }
                                 else
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, entity.key_name, updated);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, entity.key_name, updated);
                                 }
                             }
                             catch

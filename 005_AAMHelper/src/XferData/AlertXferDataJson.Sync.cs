@@ -298,7 +298,7 @@ namespace AAMHelper.XferData
 
                                     if (String.IsNullOrEmpty(oldName))
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, e.name);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, e.name);
                                     }
                                     else
                                     {
@@ -307,7 +307,7 @@ namespace AAMHelper.XferData
                                 }
                                 catch
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, e.name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, e.name);
                                 }
                             }
 

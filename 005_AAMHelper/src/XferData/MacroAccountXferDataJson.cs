@@ -261,7 +261,7 @@ namespace AAMHelper.XferData
                                     string content = dictRenamed[data.name.ToUpper()];
                                     if (string.IsNullOrEmpty(content))
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name, null);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name, null);
                                     }
                                     else
                                     {
@@ -270,7 +270,7 @@ namespace AAMHelper.XferData
                                 }
                                 catch
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name, null);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name, null);
                                 }
                             }
 

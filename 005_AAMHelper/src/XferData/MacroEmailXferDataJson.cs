@@ -271,7 +271,7 @@ namespace AAMHelper.XferData
                                     var oldname = recorder[data.name.ToUpper()];
                                     if (string.IsNullOrEmpty(oldname))
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name);
                                     }
                                     else
                                     {

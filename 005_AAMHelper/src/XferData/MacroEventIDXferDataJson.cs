@@ -229,7 +229,7 @@ namespace AAMHelper.XferData
                                     String oldName = renameDict[local.name.ToUpper()];
                                     if (String.IsNullOrEmpty(oldName))
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, local.name, null);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, local.name, null);
                                     }
                                     else
                                     {

@@ -185,12 +185,12 @@ namespace AAMHelper.XferData
                                 try {
                                     String oldName = renamed_dict[data.name.ToUpper()];
                                     if (string.IsNullOrEmpty(oldName)) {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name, null);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name, null);
                                     } else {
                                         funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, data.name, oldName);
                                     }
                                 } catch {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name, null);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name, null);
                                 }
                             }
                             if (!bSimulate) {

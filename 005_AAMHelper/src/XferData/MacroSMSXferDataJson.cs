@@ -251,7 +251,7 @@ namespace AAMHelper.XferData
 									{
 										if (funcLogger != null)
 										{
-											funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name, null);
+											funcLogger(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name, null);
 										}
 									}
 									else

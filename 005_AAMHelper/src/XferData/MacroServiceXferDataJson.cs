@@ -244,8 +244,8 @@ namespace AAMHelper.XferData
                                     string s = keymap[data.name.ToUpper()];
                                     if (string.IsNullOrEmpty(s))
                                     {
-                                        // ADD
-                                        funcLogger?.Invoke(taskUuid, this.GetCategory(), OmegaRestoreOperation.INSERT, data.name, null);
+                                        // UPDATE
+                                        funcLogger?.Invoke(taskUuid, this.GetCategory(), OmegaRestoreOperation.UPDATE, data.name, null);
                                     }
                                     else
                                     {

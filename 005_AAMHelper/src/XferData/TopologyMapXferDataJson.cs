@@ -262,7 +262,7 @@ namespace AAMHelper.XferData
                                     var entityName = duplicateList[data.name.ToUpper()];
                                     if (string.IsNullOrEmpty(entityName))
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name);
                                     }
                                     else
                                     {
@@ -271,7 +271,7 @@ namespace AAMHelper.XferData
                                 }
                                 catch
                                 {
-                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name);
+                                    funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, data.name);
                                 }
                             }
                             if (!bSimulate)
