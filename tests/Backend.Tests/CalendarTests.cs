@@ -107,6 +107,19 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void SqliteCheckAddsAMissingRequiredDateTimeColumn()
+        {
+            // a holiday table from before the MODIFY_TIME_UTC column, holding a row: the check adds the column and keeps the row
+            NewSqlite("old-time.db");
+            Assert.Equal(1, CAL_COPIA.Add(NewYear()));
+            using (var context = CAL_COPIA.GetDbContext())
+                context.Database.ExecuteSqlCommand("ALTER TABLE VALNEVO_HOLIDAY DROP COLUMN MODIFY_TIME_UTC");
+
+            Assert.True(CAL_COPIA.CheckDatabase());
+            Assert.Equal("New Year", Assert.Single(CAL_COPIA.Query<HolidayTable>()).name);
+        }
+
+        [Fact]
         public void LockHeldByAnotherProcessIsRefusedUntilStale()
         {
             NewSqlite("lock.db");

@@ -229,7 +229,7 @@ namespace RalriTor.SQLITE
                                         if (inner.Nullable)
                                             alter += " null";
                                         else
-                                            alter += " not null";
+                                            alter += " not null default '0001-01-01 00:00:00'";
                                         break;
 
                                     case "int":
@@ -273,7 +273,7 @@ namespace RalriTor.SQLITE
                                         if (inner.Nullable)
                                             alter += " null";
                                         else
-                                            alter += " not null";
+                                            alter += " not null default '00000000-0000-0000-0000-000000000000'";
                                         break;
 
                                     default:
