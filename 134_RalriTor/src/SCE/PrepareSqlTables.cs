@@ -210,7 +210,7 @@ namespace RalriTor.SCE
                                         if (p.Nullable)
                                             sql += " null";
                                         else
-                                            sql += " not null";
+                                            sql += " not null default getdate()";
                                         break;
                                     case "int":
                                         sql = String.Format("alter table {0} add [{1}] int", FullSqlTable, p.Name);
