@@ -141,7 +141,7 @@ namespace NorsaRio
                         sql += " tinyint";
                         break;
                     case "System.Decimal":
-                        sql += " decimal ";
+                        sql += " decimal(38,18) ";
                         break;
                     case "System.Double":
                         sql += " float ";
