@@ -349,6 +349,28 @@ namespace Backend.Tests
             Assert.Equal(new[] { "Mail Ops", "Restart" }, AAM_COPIA.Query<AlertTable>().Select(a => a.name).OrderBy(n => n));
         }
 
+        // Keep Both: a restored account or user macro that meets a changed one of its name is added under a new name
+        [Fact]
+        public void MacroKeepBothRestoreKeepsTheChangedMacro()
+        {
+            NewSqlite("backup.db");
+            AAM_COPIA.Add(new MacroAccountTable { name = "&ACC", macroaccountitems = new List<MacroAccountItemTable>() });
+            AAM_COPIA.Add(new MacroUserTable { name = "&USR", definition = "backup" });
+            var metadata = new Dictionary<string, OmegaXferDataInfo>();
+            Assert.True(OmegaXferDataJson.ExportOneSqlTable<MacroAccountXferDataJson>(dir, true, metadata));
+            Assert.True(OmegaXferDataJson.ExportOneSqlTable<MacroUserXferDataJson>(dir, true, metadata));
+
+            NewSqlite("live.db");
+            AAM_COPIA.Add(new MacroAccountTable { name = "&ACC", macroaccountitems = new List<MacroAccountItemTable>() });
+            AAM_COPIA.Add(new MacroUserTable { name = "&USR", definition = "live" });
+            Assert.True(OmegaXferDataJson.ImportOneSqlTable<MacroAccountXferDataJson>(dir, true, OmegaRestoreOption.RENAME,
+                null, Guid.NewGuid(), false, false, null, null, metadata));
+            Assert.True(OmegaXferDataJson.ImportOneSqlTable<MacroUserXferDataJson>(dir, true, OmegaRestoreOption.RENAME,
+                null, Guid.NewGuid(), false, false, null, null, metadata));
+            Assert.Equal(new[] { "&ACC", "&ACC_1" }, AAM_COPIA.Query<MacroAccountTable>().Select(m => m.name).OrderBy(n => n));
+            Assert.Equal(new[] { "&USR", "&USR_1" }, AAM_COPIA.Query<MacroUserTable>().Select(m => m.name).OrderBy(n => n));
+        }
+
         // An export that cannot read its table fails and leaves the last export file as it was
         [Fact]
         public void MacroExportFailsAndKeepsTheLastFileWhenTheDatabaseCannotBeRead()

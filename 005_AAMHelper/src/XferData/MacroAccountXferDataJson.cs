@@ -187,7 +187,7 @@ namespace AAMHelper.XferData
                             else if (table.record_header.modify_time_utc != entity.record_header.modify_time_utc)
                             {
                                 // 若同名，但最後修改時間不一樣
-                                if (option == OmegaRestoreOption.RESTORE)
+                                if (option == OmegaRestoreOption.RENAME)
                                 {
                                     int index = 1;
                                     while (true)

@@ -159,7 +159,7 @@ namespace AAMHelper.XferData
               }
               else if (data.record_header.modify_time_utc != entity.record_header.modify_time_utc)
               {
-                if (option == OmegaRestoreOption.RESTORE)
+                if (option == OmegaRestoreOption.RENAME)
                 {
                   for (int i = 1; ; i++)
                   {
