@@ -573,7 +573,7 @@ namespace GardeRex
 							}
 							else
 							{
-								funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.UPDATE, data.name, newName);
+								funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, data.name, newName);
 							}
 						}
 						catch

@@ -302,7 +302,7 @@ namespace AAMHelper.XferData
                                     }
                                     else
                                     {
-                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.INSERT, e.name, oldName);
+                                        funcLogger?.Invoke(taskUuid, GetCategory(), OmegaRestoreOperation.RENAME, e.name, oldName);
                                     }
                                 }
                                 catch

@@ -250,7 +250,7 @@ namespace AAMHelper.XferData
                                     else
                                     {
                                         // ADD.COPY
-                                        funcLogger?.Invoke(taskUuid, this.GetCategory(), OmegaRestoreOperation.INSERT, data.name, s);
+                                        funcLogger?.Invoke(taskUuid, this.GetCategory(), OmegaRestoreOperation.RENAME, data.name, s);
                                     }
                                 }
                                 catch
