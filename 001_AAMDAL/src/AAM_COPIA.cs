@@ -177,7 +177,7 @@ namespace AAM_DAL
                 if (typeof(T) == typeof(AlertTable))
                     return aam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_AAM_ALERT");
             }
-            else
+            else if (typeof(T) == typeof(AlertTable))
             {
                 if (!aam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_AAM_ALERT"))
                     return false;
@@ -190,7 +190,7 @@ namespace AAM_DAL
                 if (typeof(T) == typeof(EventConsoleTable))
                     return aam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_AAM_CONSOLE");
             }
-            else
+            else if (typeof(T) == typeof(EventConsoleTable))
             {
                 if (!aam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_AAM_CONSOLE"))
                     return false;
@@ -240,7 +240,7 @@ namespace AAM_DAL
                 if (typeof(T) == typeof(MacroAlertTable))
                     return aam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_AAM_MACRO_ALERT");
             }
-            else
+            else if (typeof(T) == typeof(MacroAlertTable))
             {
                 if (!aam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_AAM_MACRO_ALERT"))
                     return false;
@@ -258,7 +258,7 @@ namespace AAM_DAL
                 if (typeof(T) == typeof(MacroEmailTable))
                     return aam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_AAM_MACRO_EMAIL");
             }
-            else
+            else if (typeof(T) == typeof(MacroEmailTable))
             {
                 if (!aam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_AAM_MACRO_EMAIL"))
                     return false;
@@ -276,7 +276,7 @@ namespace AAM_DAL
                 if (typeof(T) == typeof(MacroSMSTable))
                     return aam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_AAM_MACRO_SMS");
             }
-            else
+            else if (typeof(T) == typeof(MacroSMSTable))
             {
                 if (!aam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_AAM_MACRO_SMS"))
                     return false;
@@ -294,7 +294,7 @@ namespace AAM_DAL
                 if (typeof(T) == typeof(MacroServiceTable))
                     return aam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_AAM_MACRO_SERVICE");
             }
-            else
+            else if (typeof(T) == typeof(MacroServiceTable))
             {
                 if (!aam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_AAM_MACRO_SERVICE"))
                     return false;
@@ -312,7 +312,7 @@ namespace AAM_DAL
                 if (typeof(T) == typeof(MapTable))
                     return aam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_AAM_MAP");
             }
-            else
+            else if (typeof(T) == typeof(MapTable))
             {
                 if (!aam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_AAM_MAP"))
                     return false;
@@ -358,7 +358,7 @@ namespace AAM_DAL
                 if (typeof(T) == typeof(MacroProgramTable))
                     return aam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_AAM_MACRO_PROGRAM");
             }
-            else
+            else if (typeof(T) == typeof(MacroProgramTable))
             {
                 if (!aam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_AAM_MACRO_PROGRAM"))
                     return false;
@@ -376,7 +376,7 @@ namespace AAM_DAL
                 if (typeof(T) == typeof(MacroAccountTable))
                     return aam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_AAM_MACRO_ACCOUNT");
             }
-            else
+            else if (typeof(T) == typeof(MacroAccountTable))
             {
                 if (!aam.TestSqlTable(GlobalVariables.g_connection_string, "VALNEVO_AAM_MACRO_ACCOUNT"))
                     return false;

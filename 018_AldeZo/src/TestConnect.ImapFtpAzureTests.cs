@@ -327,7 +327,7 @@ namespace AldeZo
                 return false;
             }
 
-            Runspace runspace = RunspaceFactory.CreateRunspace();
+            using Runspace runspace = RunspaceFactory.CreateRunspace();
             runspace.Open();
 
             string moduleName = "AzureAD";
@@ -495,7 +495,7 @@ namespace AldeZo
                 return false;
             }
 
-            Runspace runspace = RunspaceFactory.CreateRunspace();
+            using Runspace runspace = RunspaceFactory.CreateRunspace();
             runspace.Open();
 
             string moduleName = "ExchangeOnlineManagement";

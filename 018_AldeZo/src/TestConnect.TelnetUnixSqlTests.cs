@@ -202,7 +202,7 @@ namespace AldeZo
                 }
             }
 
-            if (unix.ExecuteScript($"echo {delimiter};cat /proc/cpuinfo | grep 'cpu cores' | wc -l;", ref reason, out iRC, out e))
+            if (unix.ExecuteScript($"echo {delimiter};cat /proc/cpuinfo | grep -E '^(physical id|core id)' | paste - - | sort -u | wc -l;", ref reason, out iRC, out e))
             {
                 outputString = unix.OutputString;
                 if (!delimiter.StripSeparator(ref outputString))

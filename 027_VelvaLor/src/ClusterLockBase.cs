@@ -120,7 +120,7 @@ namespace VelvaLor
                                 e.lock_owner = engine;
                                 e.lock_utc = utcNow;
                             },
-                            e => (e.uuid == reg.uuid), null) > 0)
+                            e => (e.uuid == reg.uuid && e.lock_owner == reg.lock_owner), null) > 0)
                             {
                                 this.bLocked = true;
                                 this.lockOwner = engine;

@@ -184,6 +184,7 @@ namespace AlbeRia
                 dataList?.ForEach(m => m.RowVersion = null);
 
                 using (var db = PelvatraOmega_COPIA.GetDbContext())
+                using (var transaction = db.Database.BeginTransaction())
                  {
                     var entityList = db.omeganetworkscans.OfType<T>().ToList();
 
@@ -214,6 +215,7 @@ namespace AlbeRia
                                 if (!bSimulate && i > 0)
                                     db.SaveChanges();
                             }
+                            transaction.Commit();
                             return true;
                         }
 
@@ -355,6 +357,7 @@ namespace AlbeRia
                         if (i > 0)
                             db.SaveChanges();
                     }
+                    transaction.Commit();
                 }
             }
             catch (Exception ex)

@@ -32,7 +32,7 @@ namespace FenroVo
 					error = "Empty definition script";
 					return false;
 				}
-				Runspace runSpace = RunspaceFactory.CreateRunspace();
+				using Runspace runSpace = RunspaceFactory.CreateRunspace();
 				runSpace.Open();
 				runSpace.SessionStateProxy.SetVariable("dtVar", dt);
 				Pipeline pipeLine = runSpace.CreatePipeline(script);
@@ -540,20 +540,20 @@ namespace FenroVo
 							do
 							{
 								dt = dt.AddDays(1);
-								if ((dt.DayOfWeek != DayOfWeek.Sunday) && (dt.DayOfWeek != DayOfWeek.Saturday))
-									return (TestBase(context, calendar, dt, 0, out error, ref dependent_calendars) && IsHoliday(context, dt));
-							} while (!IsHoliday(context, dt));
-							return true;
+								if (TestBase(context, calendar, dt, 0, out error, ref dependent_calendars) && IsHoliday(context, dt))
+									return true;
+							} while ((dt.DayOfWeek == DayOfWeek.Sunday) || (dt.DayOfWeek == DayOfWeek.Saturday) || IsHoliday(context, dt));
+							return false;
 						case Calendar_Holiday_Option.USE_PRIOR_WORKDAY:
 							if ((dt.DayOfWeek == DayOfWeek.Sunday) || (dt.DayOfWeek == DayOfWeek.Saturday))
 								return false;
 							do
 							{
 								dt = dt.AddDays(-1);
-								if ((dt.DayOfWeek != DayOfWeek.Sunday) && (dt.DayOfWeek != DayOfWeek.Saturday))
-									return (TestBase(context, calendar, dt, 0, out error, ref dependent_calendars) && IsHoliday(context, dt));
-							} while (!IsHoliday(context, dt));
-							return true;
+								if (TestBase(context, calendar, dt, 0, out error, ref dependent_calendars) && IsHoliday(context, dt))
+									return true;
+							} while ((dt.DayOfWeek == DayOfWeek.Sunday) || (dt.DayOfWeek == DayOfWeek.Saturday) || IsHoliday(context, dt));
+							return false;
 						default:
 							return false;
 					}

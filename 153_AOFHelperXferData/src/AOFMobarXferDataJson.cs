@@ -157,6 +157,11 @@ namespace AOFHelper.XferData
                             bUpdated = true;
                         }
                     }
+                    if (!bSimulate && batchCount > 0)
+                    {
+                        ctx.SaveChanges();
+                        batchCount = 0;
+                    }
                     foreach (ConfigTable entity in dataList)
                     {
                         if (option != OmegaRestoreOption.OVERWRITE) entity.uuid = Guid.NewGuid();

@@ -137,38 +137,35 @@ namespace PrivaNo
 
             log.Info(Utilities.PairValues("Batch Size", GlobalVariables.g_PurgeBatchSize.ToString("n0")));
 
-            if (string.IsNullOrEmpty(GlobalVariables.g_repository))
+            using (NorveNexContext siemDbContext = PelvatraSIEM_COPIA.GetDbContext())
             {
-               using (NorveNexContext siemDbContext = PelvatraSIEM_COPIA.GetDbContext())
+               ConfigTable cfgRepo = siemDbContext.configs.Where(m => m.key_name == "DEFAULT_REPOSITORY").FirstOrDefault();
+               if (string.IsNullOrEmpty(GlobalVariables.g_repository) && cfgRepo != null && cfgRepo.key_value != null && !cfgRepo.key_value.IsEmptyString("{default}"))
                {
-                  ConfigTable cfgRepo = siemDbContext.configs.Where(m => m.key_name == "DEFAULT_REPOSITORY").FirstOrDefault();
-                  if (cfgRepo != null && cfgRepo.key_value != null && !cfgRepo.key_value.IsEmptyString("{default}"))
-                  {
-                     GlobalVariables.g_repository = cfgRepo.key_value;
-                     log.Info(Utilities.PairValues("Default Archive Repository", GlobalVariables.g_repository));
-                  }
-
-                  ConfigTable cfgLtaDays = siemDbContext.configs.Where(m => m.key_name == "DEFAULT_LTA").FirstOrDefault();
-                  if (cfgLtaDays != null && cfgLtaDays.key_value != null && !cfgLtaDays.key_value.IsEmptyString("{default}"))
-                  {
-                     if (cfgLtaDays.key_value == "{Disabled}")
-                        GlobalVariables.g_DefaultLTA = null;
-                     else
-                        GlobalVariables.g_DefaultLTA = cfgLtaDays.key_value;
-                  }
-                  else
-                  {
-                     GlobalVariables.g_DefaultLTA = Path.Combine(Utilities.GetCurrentAssemblyDirectory(), "LONG_TERM_ARCHIVE");
-                  }
-                  log.Info(Utilities.PairValues("Default Long Term Storage Folder", GlobalVariables.g_DefaultLTA));
-
-                  ConfigTable cfgLtaRetainDays = siemDbContext.configs.Where(m => m.key_name == "DEFAULT_LTA_RETAIN_DAYS").FirstOrDefault();
-
-                  try { GlobalVariables.g_DefaultLTA_Retain_Days = int.Parse(cfgLtaRetainDays.key_value); }
-                  catch { GlobalVariables.g_DefaultLTA_Retain_Days = 0; }
-
-                  log.Info(Utilities.PairValues("Default Long Term Data Retaining Days", GlobalVariables.g_DefaultLTA_Retain_Days > 0 ? GlobalVariables.g_DefaultLTA_Retain_Days.ToString("n0") : "Never"));
+                  GlobalVariables.g_repository = cfgRepo.key_value;
+                  log.Info(Utilities.PairValues("Default Archive Repository", GlobalVariables.g_repository));
                }
+
+               ConfigTable cfgLtaDays = siemDbContext.configs.Where(m => m.key_name == "DEFAULT_LTA").FirstOrDefault();
+               if (cfgLtaDays != null && cfgLtaDays.key_value != null && !cfgLtaDays.key_value.IsEmptyString("{default}"))
+               {
+                  if (cfgLtaDays.key_value == "{Disabled}")
+                     GlobalVariables.g_DefaultLTA = null;
+                  else
+                     GlobalVariables.g_DefaultLTA = cfgLtaDays.key_value;
+               }
+               else
+               {
+                  GlobalVariables.g_DefaultLTA = Path.Combine(Utilities.GetCurrentAssemblyDirectory(), "LONG_TERM_ARCHIVE");
+               }
+               log.Info(Utilities.PairValues("Default Long Term Storage Folder", GlobalVariables.g_DefaultLTA));
+
+               ConfigTable cfgLtaRetainDays = siemDbContext.configs.Where(m => m.key_name == "DEFAULT_LTA_RETAIN_DAYS").FirstOrDefault();
+
+               try { GlobalVariables.g_DefaultLTA_Retain_Days = int.Parse(cfgLtaRetainDays.key_value); }
+               catch { GlobalVariables.g_DefaultLTA_Retain_Days = 0; }
+
+               log.Info(Utilities.PairValues("Default Long Term Data Retaining Days", GlobalVariables.g_DefaultLTA_Retain_Days > 0 ? GlobalVariables.g_DefaultLTA_Retain_Days.ToString("n0") : "Never"));
             }
 
             string defaultConnectionString = PelvatraSIEM_COPIA.GetConnectionString();

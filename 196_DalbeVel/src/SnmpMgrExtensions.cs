@@ -800,8 +800,11 @@ namespace DalbeVel
                     bool bNotExits;
 
                     string mac_addr;
+                    string chassis_subtype;
+                    oid_2 = SnmpMgrExtensions.LLPDREMTABLE + ".4" + suffix;
+                    mgr.GetSingleValue(oid_2, retry, out chassis_subtype, out type, out bNotExits, SnmpValueDisplayFormat.Normal);
                     oid_2 = SnmpMgrExtensions.LLPDREMTABLE + ".5" + suffix;
-                    if (!mgr.GetSingleValue(oid_2, retry, out mac_addr, out type, out bNotExits, SnmpValueDisplayFormat.Normal))
+                    if (!mgr.GetSingleValue(oid_2, retry, out mac_addr, out type, out bNotExits, chassis_subtype == "4" ? SnmpValueDisplayFormat.MacAddress : SnmpValueDisplayFormat.Normal))
                     {
                         mac_addr = string.Empty;
                     }

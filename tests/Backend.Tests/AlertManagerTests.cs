@@ -49,6 +49,10 @@ namespace Backend.Tests
             {
                 var tables = context.Database.SqlQuery<string>("SELECT name FROM sqlite_master WHERE type = 'table'").ToList();
                 Assert.Equal(36, tables.Count(t => t.StartsWith("VALNEVO_AAM_")));
+                // a check of the map comes to its child tables and makes a lost one again
+                context.Database.ExecuteSqlCommand("DROP TABLE VALNEVO_AAM_MAP_STICKER");
+                Assert.True(AAM_COPIA.CheckObjectDB<MapTable>());
+                Assert.Equal(1L, context.Database.SqlQuery<long>("SELECT count(*) FROM sqlite_master WHERE name = 'VALNEVO_AAM_MAP_STICKER'").Single());
             }
 
             Assert.Equal(1, AAM_COPIA.Add(EmailAlert("Mail Ops", "ops@example.com")));
@@ -346,6 +350,15 @@ namespace Backend.Tests
             // a restore of a selected name keeps the alerts outside the selection
             Assert.True(OmegaXferDataJson.ImportOneSqlTable<AlertXferDataJson>(dir, true, OmegaRestoreOption.OVERWRITE,
                 null, Guid.NewGuid(), false, false, null, new List<string> { "Restart" }, metadata));
+            Assert.Equal(new[] { "Mail Ops", "Restart" }, AAM_COPIA.Query<AlertTable>().Select(a => a.name).OrderBy(n => n));
+            // the notification and correction groups restore what they export
+            var groups = new[] { "notification", "correction" };
+            foreach (var group in groups)
+                Assert.True(OmegaXferDataJson.ExportOneSqlTable<AlertXferDataJson>(dir, true, metadata, null, group));
+            NewSqlite("groups.db");
+            foreach (var group in groups)
+                Assert.True(OmegaXferDataJson.ImportOneSqlTable<AlertXferDataJson>(dir, true, OmegaRestoreOption.OVERWRITE,
+                    null, Guid.NewGuid(), false, false, group, null, metadata));
             Assert.Equal(new[] { "Mail Ops", "Restart" }, AAM_COPIA.Query<AlertTable>().Select(a => a.name).OrderBy(n => n));
         }
 

@@ -158,6 +158,28 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void LldpNeighborWithMacChassisIdGivesFormattedMacAddress()
+        {
+            // LLDP remote table row 0.1.1: chassis id subtype 4 (macAddress), chassis id 00:1A:2B:3C:4D:5E, sysName switch-b
+            using (var a = new LocalSnmpAgent("127.0.0.1", 0, "override .1.0.8802.1.1.2.1.4.1.1.4.0.1.1 integer 4\n" +
+                "override .1.0.8802.1.1.2.1.4.1.1.5.0.1.1 octet_str 0x001a2b3c4d5e\n" +
+                "override .1.0.8802.1.1.2.1.4.1.1.9.0.1.1 octet_str switch-b\n"))
+            {
+                ScanNetworkHelper.DoScanSnmpHelper(new OmegaCMDBXSnmpScanParams
+                {
+                    port = a.Port,
+                    timeout = 2,
+                    retry = 0,
+                    include_links = true,
+                    credentials = new List<ScanCredential> { new ScanCredential { snmpver = 2, community = "public" } },
+                    segments = new List<ScanNetworkSegment> { new ScanNetworkSegment { start_ip_address = "127.0.0.1", end_ip_address = "127.0.0.1", network_mask = "255.255.255.0" } },
+                }, Guid.Empty, out SnmpNetworkScanResults scan);
+
+                Assert.Equal("00-1A-2B-3C-4D-5E", Assert.Single(scan.IP2Neighbors["127.0.0.1"]).mac_address);
+            }
+        }
+
+        [Fact]
         public void DeviceInterfacesOfAgentGiveOneSegmentPerNonLoopbackAddress()
         {
             var segments = new List<ScanNetworkSegment>();

@@ -231,6 +231,15 @@ namespace Backend.Tests
             var purge = Run.Program(Path.Combine(program, "PrivaNo.exe"), "", program);
             Assert.Equal(0, purge.Code);
             Assert.Contains("Default Archive Repository does not have retain policy configured", purge.Output);
+
+            // the purge of all repositories takes in the default long term archive and its retain days
+            string lta = Path.Combine(dir, "lta");
+            Directory.CreateDirectory(Path.Combine(lta, "2000-01-01"));
+            MivoVio.PelvatraSIEM_COPIA.Add(new NorveNex.Models.ConfigTable { uuid = Guid.NewGuid(), key_name = "DEFAULT_LTA", key_value = lta });
+            MivoVio.PelvatraSIEM_COPIA.Add(new NorveNex.Models.ConfigTable { uuid = Guid.NewGuid(), key_name = "DEFAULT_LTA_RETAIN_DAYS", key_value = "1" });
+            purge = Run.Program(Path.Combine(program, "PrivaNo.exe"), "/repository:*", program);
+            Assert.Equal(0, purge.Code);
+            Assert.False(Directory.Exists(Path.Combine(lta, "2000-01-01")), purge.Output);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -8,6 +9,7 @@ using System.Threading;
 using AldeZo;
 using DrareVel;
 using JalroRio;
+using PelvatraUnixCommon;
 using QuaroVia.Models;
 using Xunit;
 
@@ -167,6 +169,39 @@ namespace Backend.Tests
                 Assert.Contains("Connection refused", report);
             }
             finally { listener.Stop(); }
+        }
+
+        // an agent that runs each script in the local shell, with /proc/cpuinfo read from a file of the test
+        class ShellAgent : TestPelvatraUnix
+        {
+            readonly string cpuinfo;
+            public ShellAgent(string cpuinfo) : base(null, "TEST") { this.cpuinfo = cpuinfo; }
+            public override bool ExecuteScript(string script, ref string reason, out int iRC, out UnixErrorType e)
+            {
+                var sh = Process.Start(new ProcessStartInfo("/bin/sh") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
+                sh.StandardInput.Write(script.Replace("/proc/cpuinfo", cpuinfo));
+                sh.StandardInput.Close();
+                OutputString = sh.StandardOutput.ReadToEnd();
+                sh.WaitForExit();
+                iRC = sh.ExitCode;
+                e = UnixErrorType.None;
+                return true;
+            }
+        }
+
+        // Linux hardware through an agent: 2 CPUs of 2 cores with 2 threads each are 4 cores and 8 logical processors
+        [Fact]
+        public void AgentLinuxHardwareCountsCoresApartFromProcessors()
+        {
+            string cpuinfo = Path.Combine(dir, "cpuinfo");
+            File.WriteAllText(cpuinfo, string.Concat(Enumerable.Range(0, 8).Select(i =>
+                $"processor\t: {i}\nmodel name\t: Test CPU\nphysical id\t: {i / 4}\ncore id\t\t: {i / 2 % 2}\ncpu cores\t: 2\n\n")));
+            string reason = null;
+            Assert.True(TestConnect.TestUnixPelvatraHelper(new ShellAgent(cpuinfo), true, out bool? linux, out _, out _, out _, out _,
+                out string cpu, out int? core, out int? processor, out _, ref reason));
+            Assert.Equal("Test CPU", cpu);
+            Assert.Equal(4, core);
+            Assert.Equal(8, processor);
         }
 
         // a closed port: the URL test reports the error its code writes; an unknown machine: the lookup message

@@ -355,60 +355,60 @@ namespace AAMHelper.XferData
             if (IsChanged(this) || bForced)
             {
                 // Modify alert json data
-                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertservicenow")
+                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertservicenow" || subtype.ToLower() == "notification")
                 {
                     SetEntityList(servicenow, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                 }
-                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertservicemanager")
+                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertservicemanager" || subtype.ToLower() == "notification")
                 {
                     SetEntityList(servicemanager, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                 }
-                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertopsgenie")
+                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertopsgenie" || subtype.ToLower() == "notification")
                 {
                     SetEntityList(opsgenie, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                 }
 
-                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertbeep")
+                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertbeep" || subtype.ToLower() == "notification")
                 {
                     SetEntityList(beep, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                 }
-                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertteams")
+                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertteams" || subtype.ToLower() == "notification")
                 {
                     SetEntityList(teams, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                 }
-                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertemail")
+                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertemail" || subtype.ToLower() == "notification")
                 {
                     SetEntityList(email, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                 }
-                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertmessage")
+                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertmessage" || subtype.ToLower() == "notification")
                 {
                     SetEntityList(message, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                 }
-                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertreboot")
+                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertreboot" || subtype.ToLower() == "correction")
                 {
                     SetEntityList(reboot, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                 }
-                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertsnmp")
+                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertsnmp" || subtype.ToLower() == "notification")
                 {
                     SetEntityList(snmp, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                 }
-                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertcommand")
+                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertcommand" || subtype.ToLower() == "correction")
                 {
                     SetEntityList(command, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                 }
-                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertas400")
+                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertas400" || subtype.ToLower() == "correction")
                 {
                     SetEntityList(as400, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                 }
-                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertsql")
+                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertsql" || subtype.ToLower() == "correction")
                 {
                     SetEntityList(sql, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                 }
-                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertservice")
+                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertservice" || subtype.ToLower() == "correction")
                 {
                     SetEntityList(service, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                 }
-                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertsms")
+                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertsms" || subtype.ToLower() == "notification")
                 {
                     SetEntityList(sms, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                 }
@@ -421,23 +421,23 @@ namespace AAMHelper.XferData
                 {
                     SetEntityList(unix, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                 }
-                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertwmiaction")
+                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertwmiaction" || subtype.ToLower() == "correction")
                 {
                     SetEntityList(wmi, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                 }
-                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alerthelpdesk")
+                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alerthelpdesk" || subtype.ToLower() == "notification")
                 {
                     SetEntityList(helpdesk, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                 }
-                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alerteventlog")
+                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alerteventlog" || subtype.ToLower() == "notification")
                 {
                     SetEntityList(eventlog, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                 }
-                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertps")
+                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alertps" || subtype.ToLower() == "notification")
                 {
                     SetEntityList(ps, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                 }
-                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alerttweet")
+                if (String.IsNullOrEmpty(subtype) || subtype.ToLower() == "alerttweet" || subtype.ToLower() == "notification")
                 {
                     SetEntityList(tweet, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                 }
