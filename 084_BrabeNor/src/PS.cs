@@ -427,6 +427,7 @@ namespace BrabeNor
                         }
                     }
 
+                    bool bPSErrors = pipeline.Error.Count > 0;
                     if (pipeline.Error.Count > 0)
                     {
                         Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.INFORMATIONAL, "---------------- PS Error ----------------");
@@ -443,7 +444,7 @@ namespace BrabeNor
                         Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.INFORMATIONAL, "None");
                     }
 
-                    if (pipeline.Error.Count > 0)
+                    if (bPSErrors)
                     {
                         Logger.LogMessage(logger ?? PSLogger, data, OmegaErrLevel.INFORMATIONAL, "---------------- PS Error ----------------");
                         while (!pipeline.Error.EndOfPipeline)
@@ -497,6 +498,7 @@ namespace BrabeNor
                         {
                             runspace.RemoveRemoteSession();
                         }
+                        runspace.Dispose();
                     }
                     catch { }
                 }

@@ -65,7 +65,7 @@ namespace BrabeNor
         {
             try
             {
-                Snmpagent snmpAgent = new Snmpagent();
+                using Snmpagent snmpAgent = new Snmpagent();
                 snmpAgent.RuntimeLicense = General.IPWorksSNMPRuntimeLicense;
 
                 bool bIgnoreCommunity = false;
@@ -91,7 +91,7 @@ namespace BrabeNor
                 }
 
 
-                snmpAgent.SysUpTime = (long)((int)(System.DateTime.Now - this.EngineStartTime).TotalMilliseconds / 10); // In hundreds
+                snmpAgent.SysUpTime = (System.DateTime.Now - this.EngineStartTime).Ticks / 100000 % 0x100000000L; // In hundreds, wrapping as TimeTicks do
 
                 // Open an arbitrary port so that the agent treats itself as active
                 if (!snmpAgent.Active)

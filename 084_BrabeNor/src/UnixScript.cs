@@ -40,7 +40,7 @@ namespace BrabeNor
 
             try
             {
-                Sexec ssh = new Sexec();
+                using Sexec ssh = new Sexec();
                 ssh.RuntimeLicense = General.IPWorksSSHRuntimeLicense;
                 ssh.Config("SSHAcceptAnyServerHostKey=true");
 

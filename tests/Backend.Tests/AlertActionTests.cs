@@ -85,6 +85,14 @@ namespace Backend.Tests
                 // enterprise OID 1.3.6.1.4.1.9999 (9999 = 0xCE 0x0F in base 128) as the value of snmpTrapEnterprise.0
                 Assert.Contains(Encoding.GetEncoding(28591).GetString(new byte[] { 0x06, 0x07, 0x2B, 6, 1, 4, 1, 0xCE, 0x0F }),
                     Encoding.GetEncoding(28591).GetString(packet));
+
+                // an engine started 30 days ago sends 30 days of uptime in hundredths as the trap's sysUpTime.0
+                Assert.True(new BrabeNor.SnmpTrap { Version = DrareVel.SnmpVersion.SNMPv2c, ManagerIPAddress = "127.0.0.1", EngineStartTime = DateTime.Now.AddDays(-30) }
+                    .FireAlert(null, null, null, null));
+                packet = listener.Receive(ref from);
+                string sysUpTime = Encoding.GetEncoding(28591).GetString(new byte[] { 0x06, 0x08, 0x2B, 6, 1, 2, 1, 1, 3, 0, 0x43 });
+                int at = Encoding.GetEncoding(28591).GetString(packet).IndexOf(sysUpTime) + sysUpTime.Length;
+                Assert.InRange(packet.Skip(at + 1).Take(packet[at]).Aggregate(0L, (v, b) => v << 8 | b), 259200000L, 259210000L);
             }
         }
 
@@ -273,6 +281,9 @@ namespace Backend.Tests
                     Assert.Equal((int)AAM_Console_Alert_Status.FAILURE, memos["Fails"].AlertFireStatus);
                     Assert.Contains("exit code: 3", memos["Fails"].Memo);
                     Assert.Contains("err", memos["Fails"].Memo);
+                    // each alert logs off its SSH session
+                    Assert.DoesNotContain(System.Net.NetworkInformation.IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections(),
+                        c => c.RemoteEndPoint.Port == port && c.State == System.Net.NetworkInformation.TcpState.Established);
                 }
                 finally { sshd.Kill(); }
             }
