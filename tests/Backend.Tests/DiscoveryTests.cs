@@ -112,17 +112,21 @@ namespace Backend.Tests
             finally { CommonGlobalVariables.g_UseOldPingImpl = old; }
         }
 
+        // SNMP v2c "public" scan of the loopback segment 127.0.0.1..lastAddress on the agent's port
+        static OmegaCMDBXSnmpScanParams ScanParams(int port, string lastAddress, bool includeLinks) => new OmegaCMDBXSnmpScanParams
+        {
+            port = port,
+            timeout = 2,
+            retry = 0,
+            include_links = includeLinks,
+            credentials = new List<ScanCredential> { new ScanCredential { snmpver = 2, community = "public" } },
+            segments = new List<ScanNetworkSegment> { new ScanNetworkSegment { start_ip_address = "127.0.0.1", end_ip_address = lastAddress, network_mask = "255.255.255.0" } },
+        };
+
         [Fact]
         public void SnmpScanFindsAgentAndReadsItsName()
         {
-            var items = ScanNetworkHelper.DoScanSnmpHelper(new OmegaCMDBXSnmpScanParams
-            {
-                port = agent.Port,
-                timeout = 2,
-                retry = 0,
-                credentials = new List<ScanCredential> { new ScanCredential { snmpver = 2, community = "public" } },
-                segments = new List<ScanNetworkSegment> { new ScanNetworkSegment { start_ip_address = "127.0.0.1", end_ip_address = "127.0.0.1", network_mask = "255.255.255.0" } },
-            }, Guid.Empty, out SnmpNetworkScanResults scan);
+            var items = ScanNetworkHelper.DoScanSnmpHelper(ScanParams(agent.Port, "127.0.0.1", false), Guid.Empty, out SnmpNetworkScanResults scan);
 
             Assert.Contains(items, i => i.name == "127.0.0.1" && i.displayName == "discovery-test" && i.sysobjectid.StartsWith("1.3.6.1.4.1.8072"));
             Assert.Contains(scan.IP2Ports["127.0.0.1"], p => p.ifname == "lo" || p.ifdesc == "lo");
@@ -140,15 +144,7 @@ namespace Backend.Tests
                 "override .1.3.6.1.4.1.9.9.23.1.2.1.1.7.1.5 octet_str lo\n"))
             using (var b = new LocalSnmpAgent("127.0.0.2", a.Port, "sysName switch-b\n"))
             {
-                ScanNetworkHelper.DoScanSnmpHelper(new OmegaCMDBXSnmpScanParams
-                {
-                    port = a.Port,
-                    timeout = 2,
-                    retry = 0,
-                    include_links = true,
-                    credentials = new List<ScanCredential> { new ScanCredential { snmpver = 2, community = "public" } },
-                    segments = new List<ScanNetworkSegment> { new ScanNetworkSegment { start_ip_address = "127.0.0.1", end_ip_address = "127.0.0.2", network_mask = "255.255.255.0" } },
-                }, Guid.Empty, out SnmpNetworkScanResults scan);
+                ScanNetworkHelper.DoScanSnmpHelper(ScanParams(a.Port, "127.0.0.2", true), Guid.Empty, out SnmpNetworkScanResults scan);
 
                 string localPort = scan.IP2Ports["127.0.0.1"].Single(p => p.ifindex == "1").GetPortName();
                 var link = Assert.Single(scan.dictConnctions);
@@ -165,15 +161,7 @@ namespace Backend.Tests
                 "override .1.0.8802.1.1.2.1.4.1.1.5.0.1.1 octet_str 0x001a2b3c4d5e\n" +
                 "override .1.0.8802.1.1.2.1.4.1.1.9.0.1.1 octet_str switch-b\n"))
             {
-                ScanNetworkHelper.DoScanSnmpHelper(new OmegaCMDBXSnmpScanParams
-                {
-                    port = a.Port,
-                    timeout = 2,
-                    retry = 0,
-                    include_links = true,
-                    credentials = new List<ScanCredential> { new ScanCredential { snmpver = 2, community = "public" } },
-                    segments = new List<ScanNetworkSegment> { new ScanNetworkSegment { start_ip_address = "127.0.0.1", end_ip_address = "127.0.0.1", network_mask = "255.255.255.0" } },
-                }, Guid.Empty, out SnmpNetworkScanResults scan);
+                ScanNetworkHelper.DoScanSnmpHelper(ScanParams(a.Port, "127.0.0.1", true), Guid.Empty, out SnmpNetworkScanResults scan);
 
                 Assert.Equal("00-1A-2B-3C-4D-5E", Assert.Single(scan.IP2Neighbors["127.0.0.1"]).mac_address);
             }
