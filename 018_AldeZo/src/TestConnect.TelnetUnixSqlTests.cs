@@ -459,7 +459,7 @@ namespace AldeZo
                 using (var connection = new Oracle.ManagedDataAccess.Client.OracleConnection())
                 {
                     var csb = new Oracle.ManagedDataAccess.Client.OracleConnectionStringBuilder();
-                    string dataSource = string.Format("(DESCRIPTION=(ADDRESS=(PROTOCOL=TCP)(HOST={0})(PORT={1}))(CONNECT_DATA=(SERVICE_NAME={2}))))", host, port ?? 1521, service_name);
+                    string dataSource = string.Format("(DESCRIPTION=(ADDRESS=(PROTOCOL=TCP)(HOST={0})(PORT={1}))(CONNECT_DATA=(SERVICE_NAME={2})))", host, port ?? 1521, service_name);
                     csb.UserID = logon;
                     csb.Password = password;
                     csb.DataSource = dataSource;

@@ -73,7 +73,7 @@ namespace BelraVio
                         if (!stringTokens.IsNextToken("Group"))
                             throw new MyUserException("Bad Syntax: {0}", value);
 
-                        if (!stringTokens.GetNextToken(out string snumericGroup) || !int.TryParse(snumericGroup, out group))
+                        if (!stringTokens.GetNextToken(out string snumericGroup) || !int.TryParse(snumericGroup.TrimEnd(')'), out group))
                             throw new MyUserException("Bad Syntax: {0}", value);
 
                         numericGroup = group;

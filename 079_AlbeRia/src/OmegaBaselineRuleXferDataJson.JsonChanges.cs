@@ -44,8 +44,8 @@ namespace AlbeRia
 
 
             #region Delete obsolete rule
-            tableList.Where(m => 
-                !dict.ContainsKey(m.name.ToUpper())).ToList().ForEach(m => _repo.RemoveEntity(m));
+            _repo.GetEntities().Where(m => 
+                !tableList.Any(x => string.Compare(x.name, m.name, true) == 0)).ToList().ForEach(m => _repo.RemoveEntity(m));
             #endregion
 
             #region Add or update any change rule

@@ -197,6 +197,7 @@ namespace AlbeRia
                 if (dataList != null) dataList.ForEach(m => m.RowVersion = null);        // Patch to bypass concurrency check on entity
 
                 using (NorveNexContext dbContext = PelvatraSIEM_COPIA.GetDbContext())
+                using (var transaction = dbContext.Database.BeginTransaction())
                 {
                     List<PolicyTable> entityList = dbContext.policys.ToList();
 
@@ -337,6 +338,7 @@ namespace AlbeRia
 
                         if (batchCount > 0) dbContext.SaveChanges();
                     }
+                    transaction.Commit();
                 }
             }
             catch (Exception ex)

@@ -387,7 +387,7 @@ namespace BrabeNor
             bool https = node.windows?.bPSHttps ?? false;
             string logon = node.windows?.Logon;
             string password = Utilities.EncryptOrDecryptPassword(logon, node.windows?.Password, false);
-            Runspace runspace = global::DrareVel.PSExtensions.GetPSRemotingRunspace(ip, logon, password, node.windows?.PSPort, https, false);
+            using Runspace runspace = global::DrareVel.PSExtensions.GetPSRemotingRunspace(ip, logon, password, node.windows?.PSPort, https, false);
             Log(OmegaErrLevel.INFORMATIONAL, "About to PS Remoting to {0} (User: {1}) ...", ip, logon);
             try
             {
@@ -538,9 +538,9 @@ namespace BrabeNor
                 Logon = logon,
                 Password = password,
                 LogonOption = bKBInteractive ? UnixLogonOption.KB_INTERACTIVE : UnixLogonOption.LOGON_PSWD,
-                SSHTimeout = node.unix.SSHTimeout,
-                ElevatePassword = node.unix.ElevatePassword,
-                RequireDismissBanner = node.unix.RequireDismissBanner
+                SSHTimeout = timeout,
+                ElevatePassword = null,
+                RequireDismissBanner = RequireDismissBanner
             };
             if (port == null || port <= 0)
                 port = 22;

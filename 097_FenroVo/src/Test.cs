@@ -529,17 +529,17 @@ namespace FenroVo
 						case Calendar_Holiday_Option.SKIP_COMPLETELY:
 							return false;
 						case Calendar_Holiday_Option.USE_NEXT_DAY:
-							dt = dt.AddDays(1);
+							dt = dt.AddDays(-1);
 							break;
 						case Calendar_Holiday_Option.USE_PRIOR_DAY:
-							dt = dt.AddDays(-1);
+							dt = dt.AddDays(1);
 							break;
 						case Calendar_Holiday_Option.USE_NEXT_WORKDAY:
 							if ((dt.DayOfWeek == DayOfWeek.Sunday) || (dt.DayOfWeek == DayOfWeek.Saturday))
 								return false;
 							do
 							{
-								dt = dt.AddDays(1);
+								dt = dt.AddDays(-1);
 								if (TestBase(context, calendar, dt, 0, out error, ref dependent_calendars) && IsHoliday(context, dt))
 									return true;
 							} while ((dt.DayOfWeek == DayOfWeek.Sunday) || (dt.DayOfWeek == DayOfWeek.Saturday) || IsHoliday(context, dt));
@@ -549,7 +549,7 @@ namespace FenroVo
 								return false;
 							do
 							{
-								dt = dt.AddDays(-1);
+								dt = dt.AddDays(1);
 								if (TestBase(context, calendar, dt, 0, out error, ref dependent_calendars) && IsHoliday(context, dt))
 									return true;
 							} while ((dt.DayOfWeek == DayOfWeek.Sunday) || (dt.DayOfWeek == DayOfWeek.Saturday) || IsHoliday(context, dt));

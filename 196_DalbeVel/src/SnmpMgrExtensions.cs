@@ -444,7 +444,7 @@ namespace DalbeVel
                     mgr.GetSingleValue(oid_2, retry, out line_speed, out type, out bNotExists);
                     Int32 ifm_speed;
                     if (!Int32.TryParse(line_speed, out ifm_speed))
-                        ifm_speed = 0;
+                        ifm_speed = UInt32.TryParse(line_speed, out _) ? Int32.MaxValue : 0;
                     // 4. oper status
                     oid_2 = "1.3.6.1.2.1.2.2.1.8" + if_index_suffix;
                     string oper_status;

@@ -332,6 +332,7 @@ namespace Backend.Tests
             NewSqlite("source.db");
             AAM_COPIA.Add(EmailAlert("Mail Ops", "ops@example.com"));
             AAM_COPIA.Add(new AlertCommandTable { name = "Restart", alert_type = "COMMANDS", Command = "restart.sh", Timeout = 30 });
+            AAM_COPIA.Add(new AlertUnixActionTable { name = "Unix Fix", alert_type = "UNIX", Script = "fix.sh", Timeout = 30 });
 
             var metadata = new Dictionary<string, OmegaXferDataInfo>();
             Assert.True(OmegaXferDataJson.ExportOneSqlTable<AlertXferDataJson>(dir, true, metadata));
@@ -344,13 +345,13 @@ namespace Backend.Tests
                 null, Guid.NewGuid(), false, false, null, null, metadata));
 
             var restored = AAM_COPIA.Query<AlertTable>().OrderBy(a => a.name).ToList();
-            Assert.Equal(new[] { "Mail Ops", "Restart" }, restored.Select(a => a.name));
+            Assert.Equal(new[] { "Mail Ops", "Restart", "Unix Fix" }, restored.Select(a => a.name));
             Assert.Equal("ops@example.com", Assert.IsType<AlertEmailTable>(restored[0]).To);
             Assert.Equal("restart.sh", Assert.IsType<AlertCommandTable>(restored[1]).Command);
             // a restore of a selected name keeps the alerts outside the selection
             Assert.True(OmegaXferDataJson.ImportOneSqlTable<AlertXferDataJson>(dir, true, OmegaRestoreOption.OVERWRITE,
                 null, Guid.NewGuid(), false, false, null, new List<string> { "Restart" }, metadata));
-            Assert.Equal(new[] { "Mail Ops", "Restart" }, AAM_COPIA.Query<AlertTable>().Select(a => a.name).OrderBy(n => n));
+            Assert.Equal(new[] { "Mail Ops", "Restart", "Unix Fix" }, AAM_COPIA.Query<AlertTable>().Select(a => a.name).OrderBy(n => n));
             // the notification and correction groups restore what they export
             var groups = new[] { "notification", "correction" };
             foreach (var group in groups)
@@ -359,7 +360,7 @@ namespace Backend.Tests
             foreach (var group in groups)
                 Assert.True(OmegaXferDataJson.ImportOneSqlTable<AlertXferDataJson>(dir, true, OmegaRestoreOption.OVERWRITE,
                     null, Guid.NewGuid(), false, false, group, null, metadata));
-            Assert.Equal(new[] { "Mail Ops", "Restart" }, AAM_COPIA.Query<AlertTable>().Select(a => a.name).OrderBy(n => n));
+            Assert.Equal(new[] { "Mail Ops", "Restart", "Unix Fix" }, AAM_COPIA.Query<AlertTable>().Select(a => a.name).OrderBy(n => n));
         }
 
         // Keep Both: a restored account or user macro that meets a changed one of its name is added under a new name

@@ -154,13 +154,15 @@ namespace Backend.Tests
             Assert.True(FenroVo.Test.IsDayOK("Weekdays", new DateTime(2026, 9, 14), out error));
 
             // a Monday rule shifted to the work day before it, a Friday rule to the work day after it: weekends and holidays are passed over
-            CAL_COPIA.Add(new CalendarTable { name = "Mondays", Option = (int)Calendar_Definition_Option.WEEKLY, HolidayOption = (int)Calendar_Holiday_Option.USE_NEXT_WORKDAY, Monday = true });
-            CAL_COPIA.Add(new CalendarTable { name = "Fridays", Option = (int)Calendar_Definition_Option.WEEKLY, HolidayOption = (int)Calendar_Holiday_Option.USE_PRIOR_WORKDAY, Friday = true });
+            CAL_COPIA.Add(new CalendarTable { name = "Mondays", Option = (int)Calendar_Definition_Option.WEEKLY, HolidayOption = (int)Calendar_Holiday_Option.USE_PRIOR_WORKDAY, Monday = true });
+            CAL_COPIA.Add(new CalendarTable { name = "Fridays", Option = (int)Calendar_Definition_Option.WEEKLY, HolidayOption = (int)Calendar_Holiday_Option.USE_NEXT_WORKDAY, Friday = true });
             foreach (int day in new[] { 3, 9, 12 }) // Saturday, Friday, Monday
                 CAL_COPIA.Add(new HolidayTable { name = "Jan " + day, Option = (int)Holiday_Definition_Option.SPECIFIC, Month = 0, Day = day });
             Assert.False(FenroVo.Test.IsDayOK("Mondays", new DateTime(2026, 1, 2), out error)); // Friday before a Saturday holiday, Monday 5th no holiday
             Assert.True(FenroVo.Test.IsDayOK("Mondays", new DateTime(2026, 1, 8), out error)); // Thursday before holidays Friday 9th and Monday 12th
             Assert.True(FenroVo.Test.IsDayOK("Fridays", new DateTime(2026, 1, 13), out error)); // Tuesday after them
+            CAL_COPIA.Add(new CalendarTable { name = "FridaysNextDay", Option = (int)Calendar_Definition_Option.WEEKLY, HolidayOption = (int)Calendar_Holiday_Option.USE_NEXT_DAY, Friday = true });
+            Assert.True(FenroVo.Test.IsDayOK("FridaysNextDay", new DateTime(2026, 1, 10), out error)); // Saturday after the Friday holiday
 
             Assert.False(FenroVo.Test.IsDayOK("Missing", new DateTime(2026, 1, 6), out error));
             Assert.Equal("Calendar definition does not exist", error);

@@ -201,6 +201,8 @@ namespace Backend.Tests
             Assert.False(le.IsTrue(null, "request took 250 ms"));
             Assert.True(new FileLogLogicFormula().Parse("Log Contains String \"\\d+ ms\" (Numeric Not Equal 100) (Regular Expression)").IsTrue(null, "request took 50 ms"));
             Assert.False(new FileLogLogicFormula().Parse("Log Does Not Match String \"request done\"").IsTrue(null, "request done"));
+            // a group clause that closes with its group number
+            Assert.True(new FileLogLogicFormula().Parse("Log Contains String \"took\" (Numeric Of Group 0)").IsTrue(null, "request took 50 ms"));
         }
     }
 }

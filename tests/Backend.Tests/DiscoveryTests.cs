@@ -15,14 +15,14 @@ using Xunit;
 
 namespace Backend.Tests
 {
-    // A Debian snmpd on a free UDP port of 127.0.0.1 (community "public", sysName "discovery-test")
+    // A Debian snmpd on a free UDP port of 127.0.0.1 (community "public", sysName "discovery-test", lo at 10 Gbit/s)
     public sealed class LocalSnmpAgent : IDisposable
     {
         readonly Process process;
         readonly string dir = Path.Combine(Path.GetTempPath(), "snmpd-" + Guid.NewGuid().ToString("N"));
         public int Port { get; }
 
-        public LocalSnmpAgent() : this("127.0.0.1", 0, "sysName discovery-test\n") { }
+        public LocalSnmpAgent() : this("127.0.0.1", 0, "sysName discovery-test\ninterface lo 24 10000000000\n") { }
 
         // An agent on another loopback address and a given port (0: a free one), with more snmpd.conf lines
         internal LocalSnmpAgent(string address, int port, string conf)
@@ -129,7 +129,8 @@ namespace Backend.Tests
             var items = ScanNetworkHelper.DoScanSnmpHelper(ScanParams(agent.Port, "127.0.0.1", false), Guid.Empty, out SnmpNetworkScanResults scan);
 
             Assert.Contains(items, i => i.name == "127.0.0.1" && i.displayName == "discovery-test" && i.sysobjectid.StartsWith("1.3.6.1.4.1.8072"));
-            Assert.Contains(scan.IP2Ports["127.0.0.1"], p => p.ifname == "lo" || p.ifdesc == "lo");
+            // lo set to 10 Gbit/s reports the Gauge32 maximum
+            Assert.Contains(scan.IP2Ports["127.0.0.1"], p => (p.ifname == "lo" || p.ifdesc == "lo") && p.line_speed == int.MaxValue);
         }
 
         [Fact]

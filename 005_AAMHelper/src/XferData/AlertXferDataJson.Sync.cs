@@ -82,7 +82,7 @@ namespace AAMHelper.XferData
                     subtype.ToLower() == "alertaix" ||
                     subtype.ToLower() == "alerthpux" ||
                     subtype.ToLower() == "alertsolaris" ||
-                    subtype.ToLower() == "alertsco")
+                    subtype.ToLower() == "alertsco" || subtype.ToLower() == "correction")
                 {
                     unix = GetEntityList<AlertUnixActionTable>(bForced ? null : unix);
                 }
@@ -417,7 +417,7 @@ namespace AAMHelper.XferData
                     subtype.ToLower() == "alertaix" ||
                     subtype.ToLower() == "alerthpux" ||
                     subtype.ToLower() == "alertsolaris" ||
-                    subtype.ToLower() == "alertsco")
+                    subtype.ToLower() == "alertsco" || subtype.ToLower() == "correction")
                 {
                     SetEntityList(unix, option, funcLogger, taskUuid, bSimulate, names_to_restore);
                 }
